@@ -1,0 +1,26 @@
+using UnityEngine;
+
+public class AnimationAudioEventPlayer : MonoBehaviour {
+	private uint playingID = 0;
+
+	public void postAudioEvent(string audioEvent) {
+		// Stops the previous event so only one event plays per object.
+		if(playingID != 0) {
+			AkSoundEngine.StopPlayingID(playingID);
+		}
+		playingID = AkSoundEngine.PostEvent(audioEvent, this.gameObject, (uint)AkCallbackType.AK_EndOfEvent, new AkCallbackManager.EventCallback(onAudioFinished), null);
+	}
+
+	public void stopAudio() {
+		if(playingID != 0) {
+			AkSoundEngine.StopPlayingID(playingID);
+		}
+	}
+
+	/// <summary>
+	/// Fires on the end of the event and clears the id, so a stop never targets a finished event.
+	/// </summary>
+	public void onAudioFinished(object cookie, AkCallbackType type, object info) {
+		playingID = 0;
+	}
+}

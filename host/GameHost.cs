@@ -1,0 +1,70 @@
+// The start's part of the engine player: runs the game's [RuntimeInitializeOnLoadMethod] methods,
+// registers the scene builders and prefabs, loads the first scene, then steps frames and carries out
+// the typed commands between them.
+using System;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class GameHost
+{
+    public const string FirstScene = "startmenuV2";
+
+    public bool QuitRequested => EngineLoop.quitRequested;
+
+    public void Boot(string firstScene = FirstScene)
+    {
+        RunInitializers(RuntimeInitializeLoadType.BeforeSceneLoad);
+        Scenes.Register();
+        SceneManager.LoadScene(firstScene);
+        RunInitializers(RuntimeInitializeLoadType.AfterSceneLoad);
+    }
+
+    static void RunInitializers(RuntimeInitializeLoadType when)
+    {
+        const BindingFlags flags = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+        foreach (Type type in typeof(Analytics).Assembly.GetTypes())
+            foreach (MethodInfo m in type.GetMethods(flags))
+                if (m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>() is RuntimeInitializeOnLoadMethodAttribute a && a.loadType == when)
+                    m.Invoke(null, null);
+    }
+
+    public void Frames(int count)
+    {
+        for (int i = 0; i < count && !QuitRequested; i++) EngineLoop.Step();
+    }
+
+    /// Presses a key or input action for one frame.
+    public void Press(string name)
+    {
+        Input.Hold(name);
+        Frames(1);
+        Input.Release(name);
+    }
+
+    /// Carries out one typed command; false once the game should stop.
+    public bool Run(string line)
+    {
+        line = line.Trim();
+        int space = line.IndexOf(' ');
+        string command = space < 0 ? line : line.Substring(0, space);
+        string argument = space < 0 ? "" : line.Substring(space + 1).Trim();
+        switch (command)
+        {
+            case "": break;
+            case "quit": return false;
+            case "wait": Frames(int.TryParse(argument, out int n) ? n : 1); break;
+            case "key": Press(argument); break;
+            case "hold": Input.Hold(argument); break;
+            case "release": Input.Release(argument); break;
+            case "screen":
+            case "click":
+                Console.WriteLine(command + ": no text is drawn by this build yet");
+                break;
+            case "console": Console.WriteLine("console: the developer console is not in this build yet"); break;
+            default: Console.WriteLine("unknown command: " + command); break;
+        }
+        return !QuitRequested;
+    }
+}

@@ -1,0 +1,62 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Gameplay telemetry. There is no analytics server in this build, so an event is written to the
+/// log instead of being sent. Events are only built while enabled.
+/// </summary>
+public static class Analytics
+{
+    public static bool enabled = false;
+
+    public static string playerGUID = makeGUID();
+
+    /// Counters of the current mission, while one is being tracked.
+    public static MissionStats missionStats;
+
+    public class MissionStats
+    {
+        public int mapOpenCount;
+        public float radiationDamage;
+        public List<int> modulesVisited = new List<int>();
+        public int enemiesKilled;
+
+        public void onEnemyKilled(Component enemy)
+        {
+            enemiesKilled++;
+        }
+    }
+
+    /// Identifies this build of the game's scripts.
+    public static string getBuildID()
+    {
+        return typeof(Analytics).Assembly.ManifestModule.ModuleVersionId.ToString("N").Substring(0, 8);
+    }
+
+    public static string makeGUID()
+    {
+        return Guid.NewGuid().ToString();
+    }
+
+    /// The demo build's campaigns are told apart from real ones by their id.
+    public static string makeDemoGUID(string guid)
+    {
+        return "demo-" + guid;
+    }
+
+    public static void enableTestAnalytics()
+    {
+        enabled = true;
+    }
+
+    public static void postEvent(string eventName, string[] keys, string[] values, bool includePlayer = true, bool includeBuild = true)
+    {
+        List<string> fields = new List<string>();
+        if (includeBuild) fields.Add("build=" + getBuildID());
+        if (includePlayer) fields.Add("player=" + playerGUID);
+        for (int i = 0; i < keys.Length && i < values.Length; i++)
+            fields.Add(keys[i] + "=" + values[i]);
+        Debug.Log("Analytics event " + eventName + ": " + string.Join(", ", fields));
+    }
+}

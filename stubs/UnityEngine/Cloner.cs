@@ -1,0 +1,108 @@
+// Stand-in for the engine's Instantiate copy: clones a GameObject hierarchy with its components and
+// their serialised fields; references into the original hierarchy point into the clone.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+
+namespace UnityEngine
+{
+    internal static class Cloner
+    {
+        const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        static readonly Assembly engine = typeof(Object).Assembly;
+
+        internal static GameObject CopyHierarchy(GameObject source, Dictionary<object, object> map)
+        {
+            var pairs = new List<(Component from, Component to)>();
+            GameObject copy = null;
+            EngineLoop.Build(() => copy = CopyObject(source, map, pairs));
+            foreach (var (from, to) in pairs) CopyFields(from, to, from.GetType(), map);
+            return copy;
+        }
+
+        static GameObject CopyObject(GameObject source, Dictionary<object, object> map, List<(Component, Component)> pairs)
+        {
+            var go = new GameObject(source.name);
+            go.tag = source.tag; go.layer = source.layer; go.isStatic = source.isStatic; go.hideFlags = source.hideFlags;
+            go.activeSelfFlag = source.activeSelfFlag;
+            map[source] = go;
+            foreach (Component c in source.components)
+            {
+                Component to = c is Transform ? (c.GetType() == typeof(Transform) ? go.transform : go.AddComponent(c.GetType())) : go.AddComponentInternal(c.GetType());
+                if (to is Behaviour b) b.enabled = ((Behaviour)c).enabled;
+                map[c] = to;
+                pairs.Add((c, to));
+            }
+            Transform t = go.transform, st = source.transform;
+            t.localPosition = st.localPosition; t.localRotation = st.localRotation; t.localScale = st.localScale;
+            foreach (Transform child in st.children.ToArray())
+                CopyObject(child.gameObject, map, pairs).transform.SetParent(t, false);
+            return go;
+        }
+
+        /// Serialised fields: public or [SerializeField], not readonly or [NonSerialized]; the engine's
+        /// own types keep all their state. The engine's bases hold no field to copy.
+        static IEnumerable<FieldInfo> Fields(Type type)
+        {
+            for (Type t = type; t != null && t != typeof(object) && t != typeof(Object) && t != typeof(Component)
+                && t != typeof(Behaviour) && t != typeof(MonoBehaviour) && t != typeof(Transform); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(Flags))
+                {
+                    if (f.IsInitOnly || f.IsNotSerialized) continue;
+                    if (t.Assembly == engine || (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(CompilerGeneratedAttribute)))
+                        yield return f;
+                }
+        }
+
+        static void CopyFields(object from, object to, Type type, Dictionary<object, object> map)
+        {
+            foreach (FieldInfo f in Fields(type))
+                f.SetValue(to, Copy(f.GetValue(from), map));
+        }
+
+        static object Copy(object value, Dictionary<object, object> map)
+        {
+            switch (value)
+            {
+                case null: return null;
+                case Object o: return map.TryGetValue(o, out object mapped) ? mapped : o;
+                case string _: return value;
+                case Delegate _: return value;
+            }
+            Type type = value.GetType();
+            if (type.IsPrimitive || type.IsEnum || (type.IsValueType && type.Assembly == engine)) return value;
+            if (!type.IsValueType && map.TryGetValue(value, out object done)) return done;
+            if (value is Array array)
+            {
+                Array copy = Array.CreateInstance(type.GetElementType(), array.Length);
+                map[value] = copy;
+                for (int i = 0; i < array.Length; i++) copy.SetValue(Copy(array.GetValue(i), map), i);
+                return copy;
+            }
+            if (value is IList list && type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                var copy = (IList)Activator.CreateInstance(type);
+                map[value] = copy;
+                foreach (object item in list) copy.Add(Copy(item, map));
+                return copy;
+            }
+            if (!type.IsValueType && !type.IsSerializable) return value;
+            object result = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(type, true) : RuntimeHelpers.GetUninitializedObject(type);
+            if (!type.IsValueType) map[value] = result;
+            CopyFields(value, result, type, map);
+            return result;
+        }
+
+        internal static Object CloneAsset(Object original)
+        {
+            var copy = (Object)typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(original, null);
+            copy.Renew();
+            copy.name = original.name + "(Clone)";
+            return copy;
+        }
+    }
+}

@@ -1,0 +1,47 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class BootTests
+{
+    [Fact]
+    public void J01_StartupLogsTheBuildLine()
+    {
+        using (var game = new GameBoot())
+        {
+            string build = "Build: " + Analytics.getBuildID();
+            Assert.Contains(game.Log.SelectMany(l => l.Split('\n')), line => line == build);
+        }
+    }
+
+    [Fact]
+    public void J07_DebugLightControlKeysStepTheLightAndTheAmbientIntensity()
+    {
+        using (var game = new GameBoot())
+        {
+            Light light = null;
+            RenderSettings.ambientIntensity = 0.5f;
+            game.Build(() =>
+            {
+                var go = new GameObject("Light");
+                light = go.AddComponent<Light>();
+                light.intensity = 2f;
+                go.AddComponent<DebugLightControl>();
+            });
+            game.Host.Frames(1);
+
+            game.Host.Press("Minus");
+            Assert.Equal(0.81f * 2f, light.intensity, 4);
+            game.Host.Press("Equals");
+            game.Host.Press("Equals");
+            Assert.Equal(1.21f * 2f, light.intensity, 4);
+
+            game.Host.Press("RightBracket");
+            Assert.Equal(1.21f * 0.5f, RenderSettings.ambientIntensity, 4);
+            for (int i = 0; i < 12; i++) game.Host.Press("LeftBracket");
+            Assert.Equal(0f, RenderSettings.ambientIntensity);
+            game.Host.Press("RightBracket");
+            Assert.Equal(0.01f * 0.5f, RenderSettings.ambientIntensity, 4);
+        }
+    }
+}

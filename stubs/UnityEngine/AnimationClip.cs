@@ -1,0 +1,5 @@
+// Stand-in for the engine's AnimationClip.
+namespace UnityEngine
+{
+    public class AnimationClip : UnityEngine.Object { }
+}

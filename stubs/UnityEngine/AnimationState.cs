@@ -1,0 +1,5 @@
+// Stand-in for the engine's AnimationState.
+namespace UnityEngine
+{
+    public class AnimationState { }
+}

@@ -1,0 +1,5 @@
+// Stand-in for the engine's AudioSource.
+namespace UnityEngine
+{
+    public class AudioSource : UnityEngine.Behaviour { }
+}

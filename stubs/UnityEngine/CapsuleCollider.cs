@@ -1,0 +1,5 @@
+// Stand-in for the engine's CapsuleCollider.
+namespace UnityEngine
+{
+    public class CapsuleCollider : UnityEngine.Collider { }
+}

@@ -1,0 +1,5 @@
+// Stand-in for the engine's Collider.
+namespace UnityEngine
+{
+    public class Collider : UnityEngine.Component { }
+}

@@ -1,0 +1,5 @@
+// Stand-in for the engine's Collision.
+namespace UnityEngine
+{
+    public class Collision { }
+}

@@ -1,0 +1,5 @@
+// Stand-in for the engine's ColorUtility.
+namespace UnityEngine
+{
+    public class ColorUtility { }
+}

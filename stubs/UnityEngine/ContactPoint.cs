@@ -1,0 +1,5 @@
+// Stand-in for the engine's ContactPoint.
+namespace UnityEngine
+{
+    public struct ContactPoint { }
+}

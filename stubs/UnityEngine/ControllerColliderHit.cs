@@ -1,0 +1,5 @@
+// Stand-in for the engine's ControllerColliderHit.
+namespace UnityEngine
+{
+    public class ControllerColliderHit { }
+}

@@ -1,0 +1,5 @@
+// Stand-in for the engine's Cursor.
+namespace UnityEngine
+{
+    public class Cursor { }
+}

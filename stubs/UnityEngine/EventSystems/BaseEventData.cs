@@ -1,0 +1,5 @@
+// Stand-in for the engine's BaseEventData.
+namespace UnityEngine.EventSystems
+{
+    public class BaseEventData { }
+}

@@ -1,0 +1,5 @@
+// Stand-in for the engine's ExecuteEvents.
+namespace UnityEngine.EventSystems
+{
+    public static class ExecuteEvents { }
+}

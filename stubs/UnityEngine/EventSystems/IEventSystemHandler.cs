@@ -1,0 +1,5 @@
+// Stand-in for the engine's IEventSystemHandler.
+namespace UnityEngine.EventSystems
+{
+    public interface IEventSystemHandler { }
+}

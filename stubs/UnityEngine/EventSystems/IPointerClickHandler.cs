@@ -1,0 +1,5 @@
+// Stand-in for the engine's IPointerClickHandler.
+namespace UnityEngine.EventSystems
+{
+    public interface IPointerClickHandler : UnityEngine.EventSystems.IEventSystemHandler { }
+}

@@ -1,0 +1,5 @@
+// Stand-in for the engine's IPointerDownHandler.
+namespace UnityEngine.EventSystems
+{
+    public interface IPointerDownHandler : UnityEngine.EventSystems.IEventSystemHandler { }
+}

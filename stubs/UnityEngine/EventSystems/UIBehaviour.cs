@@ -1,0 +1,5 @@
+// Stand-in for the engine's UIBehaviour.
+namespace UnityEngine.EventSystems
+{
+    public class UIBehaviour : UnityEngine.MonoBehaviour { }
+}

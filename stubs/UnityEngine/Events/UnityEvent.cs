@@ -1,0 +1,5 @@
+// Stand-in for the engine's UnityEvent.
+namespace UnityEngine.Events
+{
+    public class UnityEvent<T0> { }
+}

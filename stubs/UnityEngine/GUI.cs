@@ -1,0 +1,5 @@
+// Stand-in for the engine's GUI.
+namespace UnityEngine
+{
+    public class GUI { }
+}

@@ -1,0 +1,5 @@
+// Stand-in for the engine's GUIContent.
+namespace UnityEngine
+{
+    public class GUIContent { }
+}

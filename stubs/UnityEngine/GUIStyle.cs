@@ -1,0 +1,5 @@
+// Stand-in for the engine's GUIStyle.
+namespace UnityEngine
+{
+    public class GUIStyle { }
+}

@@ -1,0 +1,5 @@
+// Stand-in for the engine's GUIStyleState.
+namespace UnityEngine
+{
+    public class GUIStyleState { }
+}

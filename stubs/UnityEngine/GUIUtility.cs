@@ -1,0 +1,5 @@
+// Stand-in for the engine's GUIUtility.
+namespace UnityEngine
+{
+    public class GUIUtility { }
+}

@@ -1,0 +1,5 @@
+// Stand-in for the engine's Gizmos.
+namespace UnityEngine
+{
+    public class Gizmos { }
+}

@@ -1,0 +1,5 @@
+// Stand-in for the engine's LayerMask.
+namespace UnityEngine
+{
+    public struct LayerMask { }
+}

@@ -1,0 +1,5 @@
+// Stand-in for the engine's Material.
+namespace UnityEngine
+{
+    public class Material : UnityEngine.Object { }
+}

@@ -1,0 +1,5 @@
+// Stand-in for the engine's MaterialPropertyBlock.
+namespace UnityEngine
+{
+    public class MaterialPropertyBlock { }
+}

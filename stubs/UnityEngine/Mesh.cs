@@ -1,0 +1,5 @@
+// Stand-in for the engine's Mesh.
+namespace UnityEngine
+{
+    public class Mesh : UnityEngine.Object { }
+}

@@ -1,0 +1,5 @@
+// Stand-in for the engine's MeshFilter.
+namespace UnityEngine
+{
+    public class MeshFilter : UnityEngine.Component { }
+}

@@ -1,0 +1,5 @@
+// Stand-in for the engine's ParticleSystem.
+namespace UnityEngine
+{
+    public class ParticleSystem : UnityEngine.Component { }
+}

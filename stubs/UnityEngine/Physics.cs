@@ -1,0 +1,5 @@
+// Stand-in for the engine's Physics.
+namespace UnityEngine
+{
+    public static class Physics { }
+}

@@ -1,0 +1,5 @@
+// Stand-in for the engine's Profiler.
+namespace UnityEngine.Profiling
+{
+    public class Profiler { }
+}

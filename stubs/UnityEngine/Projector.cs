@@ -1,0 +1,5 @@
+// Stand-in for the engine's Projector.
+namespace UnityEngine
+{
+    public class Projector : UnityEngine.Behaviour { }
+}

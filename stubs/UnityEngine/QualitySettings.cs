@@ -1,0 +1,5 @@
+// Stand-in for the engine's QualitySettings.
+namespace UnityEngine
+{
+    public class QualitySettings { }
+}

@@ -1,0 +1,5 @@
+// Stand-in for the engine's QueryTriggerInteraction.
+namespace UnityEngine
+{
+    public enum QueryTriggerInteraction { Ignore }
+}

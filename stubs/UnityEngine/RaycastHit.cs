@@ -1,0 +1,5 @@
+// Stand-in for the engine's RaycastHit.
+namespace UnityEngine
+{
+    public struct RaycastHit { }
+}

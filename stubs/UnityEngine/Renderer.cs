@@ -1,0 +1,5 @@
+// Stand-in for the engine's Renderer.
+namespace UnityEngine
+{
+    public class Renderer : UnityEngine.Component { }
+}

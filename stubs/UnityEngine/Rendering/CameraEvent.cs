@@ -1,0 +1,5 @@
+// Stand-in for the engine's CameraEvent.
+namespace UnityEngine.Rendering
+{
+    public enum CameraEvent { BeforeImageEffects }
+}

@@ -1,0 +1,5 @@
+// Stand-in for the engine's CommandBuffer.
+namespace UnityEngine.Rendering
+{
+    public class CommandBuffer { }
+}

@@ -1,0 +1,5 @@
+// Stand-in for the engine's Resolution.
+namespace UnityEngine
+{
+    public struct Resolution { }
+}

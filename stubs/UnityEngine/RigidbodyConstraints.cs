@@ -1,0 +1,5 @@
+// Stand-in for the engine's RigidbodyConstraints.
+namespace UnityEngine
+{
+    public enum RigidbodyConstraints {  }
+}

@@ -1,0 +1,5 @@
+// Stand-in for the engine's ScreenCapture.
+namespace UnityEngine
+{
+    public class ScreenCapture { }
+}

@@ -1,0 +1,5 @@
+// Stand-in for the engine's SpriteRenderer.
+namespace UnityEngine
+{
+    public class SpriteRenderer : UnityEngine.Renderer { }
+}

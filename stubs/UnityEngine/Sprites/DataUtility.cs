@@ -1,0 +1,5 @@
+// Stand-in for the engine's DataUtility.
+namespace UnityEngine.Sprites
+{
+    public class DataUtility { }
+}

@@ -1,0 +1,5 @@
+// Stand-in for the engine's SystemInfo.
+namespace UnityEngine
+{
+    public class SystemInfo { }
+}

@@ -1,0 +1,5 @@
+// Stand-in for the engine's TextAsset.
+namespace UnityEngine
+{
+    public class TextAsset : UnityEngine.Object { }
+}

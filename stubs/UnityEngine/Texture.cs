@@ -1,0 +1,5 @@
+// Stand-in for the engine's Texture.
+namespace UnityEngine
+{
+    public class Texture : UnityEngine.Object { }
+}

@@ -1,0 +1,5 @@
+// Stand-in for the engine's TrailRenderer.
+namespace UnityEngine
+{
+    public class TrailRenderer : UnityEngine.Renderer { }
+}

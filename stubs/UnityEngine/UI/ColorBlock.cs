@@ -1,0 +1,5 @@
+// Stand-in for the engine's ColorBlock.
+namespace UnityEngine.UI
+{
+    public struct ColorBlock { }
+}

@@ -1,0 +1,5 @@
+// Stand-in for the engine's ILayoutController.
+namespace UnityEngine.UI
+{
+    public interface ILayoutController { }
+}

@@ -1,0 +1,5 @@
+// Stand-in for the engine's RawImage.
+namespace UnityEngine.UI
+{
+    public class RawImage : UnityEngine.UI.Graphic { }
+}

@@ -1,0 +1,5 @@
+// Stand-in for the engine's VideoClip.
+namespace UnityEngine.Video
+{
+    public class VideoClip { }
+}

@@ -1,0 +1,5 @@
+// Stand-in for the engine's VideoPlayer.
+namespace UnityEngine.Video
+{
+    public class VideoPlayer : UnityEngine.MonoBehaviour { }
+}

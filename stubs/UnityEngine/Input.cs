@@ -23,6 +23,8 @@ namespace UnityEngine
         internal static bool IsHeld(string name) => held.Contains(name);
         internal static bool WentDown(string name) => down.Contains(name);
         internal static bool WentUp(string name) => up.Contains(name);
+        /// A named axis: +1 while NAME is held, -1 while -NAME is held.
+        internal static float Axis(string name) => (IsHeld(name) ? 1f : 0f) - (IsHeld("-" + name) ? 1f : 0f);
 
         public static bool GetKey(KeyCode key) => IsHeld(key.ToString());
         public static bool GetKeyDown(KeyCode key) => WentDown(key.ToString());

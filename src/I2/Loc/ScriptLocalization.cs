@@ -1,0 +1,17 @@
+// The game's generated term accessor: terms are looked up through LocalizationManager in the current
+// language. Callers test the result against string.Empty, so a missing term gives an empty string.
+namespace I2.Loc
+{
+	public static class ScriptLocalization
+	{
+		public static string Get(string Term) => LocalizationManager.GetTranslation(Term) ?? string.Empty;
+
+		// Same lookup; callers use it to test whether an optional term exists.
+		public static string GetSafe(string Term) => LocalizationManager.GetTranslation(Term) ?? string.Empty;
+
+		public static class Map
+		{
+			public static string Out_of_Scan_Range => Get("Map/Out_of_Scan_Range");
+		}
+	}
+}

@@ -1,5 +1,8 @@
-// Stand-in for the engine's AnimationClip.
+// Stand-in for the engine's AnimationClip: a named clip of a given length in seconds (no curves).
 namespace UnityEngine
 {
-    public class AnimationClip : UnityEngine.Object { }
+    public class AnimationClip : Object
+    {
+        public float length { get; internal set; }
+    }
 }

@@ -1,5 +1,5 @@
-// Stand-in for the engine's AudioClip.
+// Stand-in for the engine's AudioClip: a named sound asset; no samples are held.
 namespace UnityEngine
 {
-    public class AudioClip : UnityEngine.Object { }
+    public class AudioClip : Object { }
 }

@@ -85,6 +85,7 @@ namespace UnityEngine
 
         static void RefreshComponent(Component c)
         {
+            if (c is ParticleSystem ps && !ps.destroyed) ps.OnLiveChanged(ps.owner.isLive);
             if (!(c is MonoBehaviour mb) || mb.destroyed || mb.owner.destroyed) return;
             if (mb.owner.isLive && !mb.awoken) { mb.awoken = true; Call(mb, "Awake"); }
             bool live = !mb.destroyed && mb.owner.isLive;
@@ -211,6 +212,7 @@ namespace UnityEngine
             Resources.Clear();
             Input.Clear();
             Time.timeScale = 1f;
+            Screen.Reset(); QualitySettings.Reset(); Cursor.Reset();
         }
 
         internal static IEnumerable<GameObject> Roots(SceneData scene) =>

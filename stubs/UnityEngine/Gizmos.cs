@@ -1,5 +1,8 @@
-// Stand-in for the engine's Gizmos.
+// Stand-in for the engine's Gizmos: editor-only scene markers; there is no editor, so nothing is drawn.
 namespace UnityEngine
 {
-    public class Gizmos { }
+    public static class Gizmos
+    {
+        public static void DrawIcon(Vector3 center, string name, bool allowScaling) { }
+    }
 }

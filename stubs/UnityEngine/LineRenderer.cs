@@ -1,5 +1,18 @@
-// Stand-in for the engine's LineRenderer.
+// Stand-in for the engine's LineRenderer: holds the points of its line; nothing is drawn.
+using System;
+
 namespace UnityEngine
 {
-    public class LineRenderer : UnityEngine.Renderer { }
+    public class LineRenderer : Renderer
+    {
+        Vector3[] points = new Vector3[2];
+
+        public int positionCount { get => points.Length; set => Array.Resize(ref points, Math.Max(0, value)); }
+
+        public void SetPosition(int index, Vector3 position)
+        {
+            if (index < 0 || index >= points.Length) { Debug.LogError("LineRenderer.SetPosition index out of bounds!"); return; }
+            points[index] = position;
+        }
+    }
 }

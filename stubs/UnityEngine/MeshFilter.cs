@@ -1,5 +1,8 @@
-// Stand-in for the engine's MeshFilter.
+// Stand-in for the engine's MeshFilter: holds the mesh its object's renderer shows.
 namespace UnityEngine
 {
-    public class MeshFilter : UnityEngine.Component { }
+    public class MeshFilter : Component
+    {
+        public Mesh mesh { get; set; }
+    }
 }

@@ -1,5 +1,5 @@
-// Stand-in for the engine's MeshRenderer.
+// Stand-in for the engine's MeshRenderer: a Renderer for the mesh of its object's MeshFilter.
 namespace UnityEngine
 {
-    public class MeshRenderer : UnityEngine.Renderer { }
+    public class MeshRenderer : Renderer { }
 }

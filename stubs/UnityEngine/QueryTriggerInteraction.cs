@@ -1,5 +1,5 @@
-// Stand-in for the engine's QueryTriggerInteraction.
+// Stand-in for the engine's QueryTriggerInteraction: whether a cast may hit trigger colliders.
 namespace UnityEngine
 {
-    public enum QueryTriggerInteraction { Ignore }
+    public enum QueryTriggerInteraction { UseGlobal = 0, Ignore = 1, Collide = 2 }
 }

@@ -1,5 +1,8 @@
-// Stand-in for the engine's ScreenCapture.
+// Stand-in for the engine's ScreenCapture: nothing is rendered, so there is no picture to save.
 namespace UnityEngine
 {
-    public class ScreenCapture { }
+    public static class ScreenCapture
+    {
+        public static void CaptureScreenshot(string filename) { }
+    }
 }

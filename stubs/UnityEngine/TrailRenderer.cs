@@ -1,5 +1,8 @@
-// Stand-in for the engine's TrailRenderer.
+// Stand-in for the engine's TrailRenderer: draws nothing, so it keeps no trail points to clear.
 namespace UnityEngine
 {
-    public class TrailRenderer : UnityEngine.Renderer { }
+    public class TrailRenderer : Renderer
+    {
+        public void Clear() { }
+    }
 }

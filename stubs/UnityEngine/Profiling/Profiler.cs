@@ -1,5 +1,8 @@
-// Stand-in for the engine's Profiler.
+// Stand-in for the engine's Profiler: the managed heap in use, as the runtime reports it.
 namespace UnityEngine.Profiling
 {
-    public class Profiler { }
+    public static class Profiler
+    {
+        public static long GetMonoUsedSizeLong() => System.GC.GetTotalMemory(false);
+    }
 }

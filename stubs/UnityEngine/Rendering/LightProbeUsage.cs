@@ -1,5 +1,5 @@
-// Stand-in for the engine's LightProbeUsage.
+// Stand-in for the engine's LightProbeUsage: whether a renderer is lit by light probes.
 namespace UnityEngine.Rendering
 {
-    public enum LightProbeUsage { Off }
+    public enum LightProbeUsage { Off = 0, BlendProbes = 1 }
 }

@@ -1,5 +1,10 @@
-// Stand-in for the engine's SplashScreen.
+// Stand-in for the engine's SplashScreen: there is no splash to show, so it is finished from the start.
 namespace UnityEngine.Rendering
 {
-    public class SplashScreen { }
+    public static class SplashScreen
+    {
+        public static bool isFinished => true;
+        public static void Begin() { }
+        public static void Draw() { }
+    }
 }

@@ -1,5 +1,12 @@
-// Stand-in for the engine's VideoClip.
+// Stand-in for the engine's VideoClip: a named video of a number of frames at 60 frames a second
+// (no pictures are held).
 namespace UnityEngine.Video
 {
-    public class VideoClip { }
+    public class VideoClip : Object
+    {
+        internal const double FrameRate = 60.0;
+
+        public ulong frameCount { get; internal set; }
+        public double length => frameCount / FrameRate;
+    }
 }

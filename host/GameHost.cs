@@ -62,7 +62,7 @@ public class GameHost
             case "click":
                 Console.WriteLine(command + ": no text is drawn by this build yet");
                 break;
-            case "console": Console.WriteLine("console: the developer console is not in this build yet"); break;
+            case "console": DevConsole.Console.ExecuteCommand(argument); break;
             default: Console.WriteLine("unknown command: " + command); break;
         }
         return !QuitRequested;

@@ -90,19 +90,25 @@ namespace UnityEngine
                 return copy;
             }
             if (!type.IsValueType && !type.IsSerializable) return value;
-            object result = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-                ? Activator.CreateInstance(type, true) : RuntimeHelpers.GetUninitializedObject(type);
+            object result = New(type);
             if (!type.IsValueType) map[value] = result;
             CopyFields(value, result, type, map);
             return result;
         }
 
+        /// An asset (not a GameObject) is copied with its serialised state, as a new object.
         internal static Object CloneAsset(Object original)
         {
-            var copy = (Object)typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(original, null);
+            Type type = original.GetType();
+            var copy = (Object)New(type);
             copy.Renew();
+            CopyFields(original, copy, type, new Dictionary<object, object>(ReferenceEqualityComparer.Instance) { [original] = copy });
             copy.name = original.name + "(Clone)";
             return copy;
         }
+
+        static object New(Type type) =>
+            type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(type, true) : RuntimeHelpers.GetUninitializedObject(type);
     }
 }

@@ -1,5 +1,5 @@
-// Stand-in for the engine's Font.
+// Stand-in for the engine's Font: a blank placeholder (the game only names the type).
 namespace UnityEngine
 {
-    public class Font : UnityEngine.Object { }
+    public class Font : Object { }
 }

@@ -46,9 +46,12 @@ namespace UnityEngine
                 localScl = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
             }
             if (newParent == null) { gameObject.sceneData = oldRoot.sceneData; gameObject.isAsset = oldRoot.isAsset; }
+            ParentChanged();
             EngineLoop.Refresh(gameObject);
         }
         static float Div(float a, float b) => b == 0f ? 0f : a / b;
+        /// A RectTransform places itself in its new parent's rect.
+        internal virtual void ParentChanged() { }
 
         public Vector3 localPosition { get => localPos; set => localPos = value; }
         public Quaternion localRotation { get => localRot; set => localRot = value; }

@@ -1,5 +1,8 @@
-// Stand-in for the engine's IPointerClickHandler.
+// Stand-in for the engine's IPointerClickHandler: what a component implements to receive PointerClick.
 namespace UnityEngine.EventSystems
 {
-    public interface IPointerClickHandler : UnityEngine.EventSystems.IEventSystemHandler { }
+    public interface IPointerClickHandler : IEventSystemHandler
+    {
+        void OnPointerClick(PointerEventData eventData);
+    }
 }

@@ -1,5 +1,8 @@
-// Stand-in for the engine's IPointerDownHandler.
+// Stand-in for the engine's IPointerDownHandler: what a component implements to receive PointerDown.
 namespace UnityEngine.EventSystems
 {
-    public interface IPointerDownHandler : UnityEngine.EventSystems.IEventSystemHandler { }
+    public interface IPointerDownHandler : IEventSystemHandler
+    {
+        void OnPointerDown(PointerEventData eventData);
+    }
 }

@@ -1,5 +1,8 @@
-// Stand-in for the engine's IPointerEnterHandler.
+// Stand-in for the engine's IPointerEnterHandler: what a component implements to receive PointerEnter.
 namespace UnityEngine.EventSystems
 {
-    public interface IPointerEnterHandler : UnityEngine.EventSystems.IEventSystemHandler { }
+    public interface IPointerEnterHandler : IEventSystemHandler
+    {
+        void OnPointerEnter(PointerEventData eventData);
+    }
 }

@@ -1,5 +1,8 @@
-// Stand-in for the engine's IPointerExitHandler.
+// Stand-in for the engine's IPointerExitHandler: what a component implements to receive PointerExit.
 namespace UnityEngine.EventSystems
 {
-    public interface IPointerExitHandler : UnityEngine.EventSystems.IEventSystemHandler { }
+    public interface IPointerExitHandler : IEventSystemHandler
+    {
+        void OnPointerExit(PointerEventData eventData);
+    }
 }

@@ -1,5 +1,8 @@
-// Stand-in for the engine's IPointerUpHandler.
+// Stand-in for the engine's IPointerUpHandler: what a component implements to receive PointerUp.
 namespace UnityEngine.EventSystems
 {
-    public interface IPointerUpHandler : UnityEngine.EventSystems.IEventSystemHandler { }
+    public interface IPointerUpHandler : IEventSystemHandler
+    {
+        void OnPointerUp(PointerEventData eventData);
+    }
 }

@@ -1,5 +1,8 @@
-// Stand-in for the engine's ISubmitHandler.
+// Stand-in for the engine's ISubmitHandler: what a component implements to receive Submit.
 namespace UnityEngine.EventSystems
 {
-    public interface ISubmitHandler : UnityEngine.EventSystems.IEventSystemHandler { }
+    public interface ISubmitHandler : IEventSystemHandler
+    {
+        void OnSubmit(BaseEventData eventData);
+    }
 }

@@ -1,5 +1,10 @@
-// Stand-in for the engine's ILayoutController.
+// Stand-in for the engine's ILayoutController: a component that lays out rects when the layout
+// is rebuilt.
 namespace UnityEngine.UI
 {
-    public interface ILayoutController { }
+    public interface ILayoutController
+    {
+        void SetLayoutHorizontal();
+        void SetLayoutVertical();
+    }
 }

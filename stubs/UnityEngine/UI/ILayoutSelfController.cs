@@ -1,5 +1,5 @@
-// Stand-in for the engine's ILayoutSelfController.
+// Stand-in for the engine's ILayoutSelfController: a layout controller that lays out its own rect.
 namespace UnityEngine.UI
 {
-    public interface ILayoutSelfController : UnityEngine.UI.ILayoutController { }
+    public interface ILayoutSelfController : ILayoutController { }
 }

@@ -1,5 +1,5 @@
-// Stand-in for the engine's RawImage.
+// Stand-in for the engine's RawImage: a graphic showing a texture (the game only names the type).
 namespace UnityEngine.UI
 {
-    public class RawImage : UnityEngine.UI.Graphic { }
+    public class RawImage : Graphic { }
 }

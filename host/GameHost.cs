@@ -2,10 +2,13 @@
 // registers the scene builders and prefabs, loads the first scene, then steps frames and carries out
 // the typed commands between them.
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 public class GameHost
 {
@@ -43,6 +46,23 @@ public class GameHost
         Input.Release(name);
     }
 
+    /// The texts shown in the last frame, each with the screen point at its centre.
+    public List<(string text, Vector2 point)> Texts() => ScreenTexts.Current();
+
+    /// Puts the mouse on a text shown in the last frame (the topmost of that name), lets a frame
+    /// see it there, then presses the left button for one frame; false when no such text is shown.
+    public bool Click(string text)
+    {
+        var shown = Texts();
+        int i = shown.FindLastIndex(t => t.text == text);
+        if (i < 0) i = shown.FindLastIndex(t => string.Equals(t.text, text, StringComparison.OrdinalIgnoreCase));
+        if (i < 0) return false;
+        Input.mousePosition = new Vector3(shown[i].point.x, shown[i].point.y, 0f);
+        Frames(1);
+        Press("Mouse0");
+        return true;
+    }
+
     /// Carries out one typed command; false once the game should stop.
     public bool Run(string line)
     {
@@ -59,8 +79,13 @@ public class GameHost
             case "hold": Input.Hold(argument); break;
             case "release": Input.Release(argument); break;
             case "screen":
+                var shown = Texts();
+                if (shown.Count == 0) Console.WriteLine("screen: no text");
+                foreach (var (text, point) in shown)
+                    Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0,5:0} {1,5:0}  {2}", point.x, point.y, text));
+                break;
             case "click":
-                Console.WriteLine(command + ": no text is drawn by this build yet");
+                if (!Click(argument)) Console.WriteLine("click: no text \"" + argument + "\" on the screen");
                 break;
             case "console": Console.WriteLine("console: the developer console is not in this build yet"); break;
             default: Console.WriteLine("unknown command: " + command); break;

@@ -25,7 +25,7 @@ public class PlugInJobTests
         using (var game = new GameBoot())
         {
             var guid = Guid.NewGuid();
-            Texture a = new Texture(), b = new Texture(), fallback = new Texture();
+            Texture a = new Texture2D(1, 1), b = new Texture2D(1, 1), fallback = new Texture2D(1, 1);
             ControllerPrompts prompts = null;
             game.Build(() =>
             {

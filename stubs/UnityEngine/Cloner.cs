@@ -17,8 +17,7 @@ namespace UnityEngine
         internal static GameObject CopyHierarchy(GameObject source, Dictionary<object, object> map)
         {
             var pairs = new List<(Component from, Component to)>();
-            GameObject copy = null;
-            EngineLoop.Build(() => copy = CopyObject(source, map, pairs));
+            GameObject copy = CopyObject(source, map, pairs);
             foreach (var (from, to) in pairs) CopyFields(from, to, from.GetType(), map);
             return copy;
         }

@@ -61,7 +61,6 @@ namespace UnityEngine
             finally { assetMode = was; }
         }
 
-        internal static void Adopt(GameObject copy) => Refresh(copy);
         internal static void KeepOnLoad(GameObject root) => root.sceneData = keepScene;
 
         internal static void OnComponentAdded(Component c)

@@ -54,13 +54,17 @@ namespace UnityEngine
             GameObject source = original is Component c ? c.gameObject : original as GameObject;
             if (source == null) return Cloner.CloneAsset(original);
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-            GameObject copy = Cloner.CopyHierarchy(source, map);
-            copy.name = source.name + "(Clone)";
-            Transform t = copy.transform;
-            t.SetParent(parent, false);
-            if (position.HasValue) { t.position = position.Value; t.rotation = rotation.Value; }
-            else if (worldPositionStays && parent != null) { t.position = source.transform.position; t.rotation = source.transform.rotation; }
-            EngineLoop.Adopt(copy);
+            GameObject copy = null;
+            // The copy wakes once it is whole and placed, as the engine's Instantiate does.
+            EngineLoop.Build(() =>
+            {
+                copy = Cloner.CopyHierarchy(source, map);
+                copy.name = source.name + "(Clone)";
+                Transform t = copy.transform;
+                t.SetParent(parent, false);
+                if (position.HasValue) { t.position = position.Value; t.rotation = rotation.Value; }
+                else if (worldPositionStays && parent != null) { t.position = source.transform.position; t.rotation = source.transform.rotation; }
+            });
             return original is Component ? (Object)map[original] : copy;
         }
 

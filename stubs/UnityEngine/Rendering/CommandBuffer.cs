@@ -22,11 +22,14 @@ namespace UnityEngine.Rendering
         public void SetViewMatrix(Matrix4x4 view) => this.view = view;
         public void SetProjectionMatrix(Matrix4x4 proj) => projection = proj;
 
-        public void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int submeshIndex, int shaderPass, MaterialPropertyBlock properties) =>
+        public void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int submeshIndex, int shaderPass, MaterialPropertyBlock properties)
+        {
+            UI.ScreenTexts.MeshDrawn(mesh, projection * view * matrix);
             draws.Add(new Draw
             {
                 mesh = mesh, matrix = matrix, view = view, projection = projection, material = material,
                 submeshIndex = submeshIndex, shaderPass = shaderPass, properties = properties?.Snapshot()
             });
+        }
     }
 }

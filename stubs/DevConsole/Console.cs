@@ -42,6 +42,7 @@ namespace DevConsole
 
         public static bool isOpen { get; private set; }
         public static void Open() => isOpen = true;
+        internal static void Reset() { commands.Clear(); lines.Clear(); isOpen = false; }
         public static void Close() => isOpen = false;
 
         /// A later command of the same name replaces the earlier one.

@@ -20,4 +20,6 @@ public static class vp_Gameplay
     }
 
     public static bool IsMaster => true;
+
+    internal static void Reset() { paused = false; timeScaleBeforePause = 1f; }
 }

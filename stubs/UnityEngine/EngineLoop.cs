@@ -211,6 +211,10 @@ namespace UnityEngine
             Resources.Clear();
             Input.Clear();
             Time.timeScale = 1f;
+            // The plug-ins' state is the player's too.
+            AkSoundEngine.Reset();
+            DevConsole.Console.Reset();
+            vp_Gameplay.Reset();
             Screen.Reset(); QualitySettings.Reset(); Cursor.Reset();
         }
 

@@ -30,6 +30,11 @@ public static class AkSoundEngine
 
     public static bool IsInitialized() => true;
 
+    internal static void Reset()
+    {
+        playing.Clear(); posted.Clear(); states.Clear(); switches.Clear(); rtpcValues.Clear();
+    }
+
     public static uint PostEvent(string eventName, GameObject gameObject) => PostEvent(eventName, gameObject, 0, null, null);
 
     public static uint PostEvent(string eventName, GameObject gameObject, uint flags, AkCallbackManager.EventCallback callback, object cookie)

@@ -141,7 +141,7 @@ public class SaveData
 		foreach (KeyValuePair<string, object> pair in values)
 		{
 			XElement element = toElement(pair.Value);
-			element.SetAttributeValue("key", pair.Key);
+			element.ReplaceAttributes(new XAttribute("key", pair.Key), element.Attributes());
 			root.Add(element);
 		}
 		new XDocument(root).Save(stream);
@@ -208,7 +208,7 @@ public class SaveData
 	#region Reading
 	public static SaveData Load(Stream stream)
 	{
-		XElement root = XDocument.Load(stream).Root;
+		XElement root = XDocument.Load(stream, LoadOptions.PreserveWhitespace).Root;
 		if (root == null || root.Name.LocalName != "SaveData")
 			throw new InvalidDataException("Not a save: the document's root is not SaveData");
 		SaveData data = new SaveData((string)root.Attribute("name"));

@@ -129,6 +129,7 @@ public class SaveData
 
 	public void Save(string path)
 	{
+		path = localPath(path);
 		string directory = Path.GetDirectoryName(path);
 		if (!string.IsNullOrEmpty(directory))
 			Directory.CreateDirectory(directory);
@@ -205,6 +206,14 @@ public class SaveData
 	}
 	#endregion
 
+	/// <summary>
+	/// Callers build some paths with backslashes; they are read as this machine's separator.
+	/// </summary>
+	private static string localPath(string path)
+	{
+		return path.Replace('\\', Path.DirectorySeparatorChar);
+	}
+
 	#region Reading
 	public static SaveData Load(Stream stream)
 	{
@@ -223,7 +232,7 @@ public class SaveData
 
 	public static SaveData Load(string path)
 	{
-		using (FileStream stream = File.OpenRead(path))
+		using (FileStream stream = File.OpenRead(localPath(path)))
 			return Load(stream);
 	}
 

@@ -28,6 +28,7 @@ namespace Rewired
         public sealed class ControllerHelper
         {
             internal readonly Controller keyboard = new Controller(0, "Keyboard", ControllerType.Keyboard, "");
+            public Controller Keyboard => keyboard;
             readonly List<Joystick> joysticks = new List<Joystick>();
             int nextJoystickId;
 

@@ -131,6 +131,16 @@ public class PlatformManager : MonoBehaviour
 		platform.SetPresence(presenceLocation);
 	}
 
+	public void UnlockAchievement(string achievementId)
+	{
+		platform.UnlockAchievement(achievementId);
+	}
+
+	public void ClearAchievements()
+	{
+		platform.ClearAchievements();
+	}
+
 	public bool ownsDLC(DLC dlc)
 	{
 		return platform.ownsDLC(dlc);

@@ -81,6 +81,14 @@ namespace UnityEngine
                 for (int i = 0; i < array.Length; i++) copy.SetValue(Copy(array.GetValue(i), map), i);
                 return copy;
             }
+            // A dictionary type the game marks serialisable keeps its entries, as its own serialisation would.
+            if (value is IDictionary dict && type.IsDefined(typeof(SerializableAttribute), false) && !(type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Dictionary<,>)))
+            {
+                var copy = (IDictionary)New(type);
+                map[value] = copy;
+                foreach (DictionaryEntry e in dict) copy[Copy(e.Key, map)] = Copy(e.Value, map);
+                return copy;
+            }
             if (value is IList list && type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
             {
                 var copy = (IList)Activator.CreateInstance(type);

@@ -1,0 +1,68 @@
+// The opening between two rooms (a door's or a doorway's): which rooms it joins, whether it is locked
+// and whether sound passes it. Unset rooms are found as the rooms around the portal's position.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class Portal : MonoBehaviour
+{
+    static readonly List<Portal> pending = new List<Portal>();
+
+    public Room roomA;
+    public Room roomB;
+    public bool locked;
+    public bool propagatesAudio = true;
+    /// How far beyond a room's box the portal may stand and still join it.
+    public float linkMargin = 1f;
+
+    /// The room on the far side from room; null when the portal does not touch room.
+    public Room getOther(Room room)
+    {
+        if (room == null) return null;
+        if (room == roomA) return roomB;
+        if (room == roomB) return roomA;
+        return null;
+    }
+
+    void Start()
+    {
+        link();
+    }
+
+    void OnDestroy()
+    {
+        pending.Remove(this);
+        if (roomA != null) roomA.removePortal(this);
+        if (roomB != null) roomB.removePortal(this);
+    }
+
+    /// Fills unset ends from the rooms around the portal and registers with both rooms; a portal
+    /// missing a room waits for rooms placed later.
+    void link()
+    {
+        foreach (Room room in Room.all)
+        {
+            if (roomA != null && roomB != null) break;
+            if (room == null || room == roomA || room == roomB || !room.contains(transform.position, linkMargin)) continue;
+            if (roomA == null) roomA = room; else roomB = room;
+        }
+        if (roomA != null) roomA.addPortal(this);
+        if (roomB != null) roomB.addPortal(this);
+        if (roomA == null || roomB == null)
+        {
+            if (!pending.Contains(this)) pending.Add(this);
+        }
+        else
+        {
+            pending.Remove(this);
+        }
+    }
+
+    internal static void linkPending()
+    {
+        pending.RemoveAll(p => p == null);
+        foreach (Portal portal in pending.ToArray())
+        {
+            portal.link();
+        }
+    }
+}

@@ -1,0 +1,17 @@
+// Helpers for the objects a prefab builds at run time.
+using UnityEngine;
+
+public static class PrefabBase
+{
+    /// Marks a node static (never moving), and its whole subtree when includeChildren is set.
+    public static void makeStatic(GameObject node, bool includeChildren)
+    {
+        if (node == null) return;
+        node.isStatic = true;
+        if (!includeChildren) return;
+        foreach (Transform child in node.transform)
+        {
+            makeStatic(child.gameObject, true);
+        }
+    }
+}

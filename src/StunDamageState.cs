@@ -1,0 +1,13 @@
+// The effect carried by a stunned NPC (its sparks): made when the stun starts, fixed to the NPC, and
+// destroyed when the stun ends.
+using UnityEngine;
+
+public class StunDamageState : MonoBehaviour
+{
+    /// Fixes the effect to target, keeping its own offset as a local one.
+    public void attachTo(Transform target)
+    {
+        transform.SetParent(target, false);
+        transform.localRotation = Quaternion.identity;
+    }
+}

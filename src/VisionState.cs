@@ -1,0 +1,25 @@
+// Whether an NPC's sight is blocked (VisionBlocker volumes say so as the NPC moves in and out);
+// while blocked it sees nothing at obscuredVisionMin or further.
+using UnityEngine;
+
+public class VisionState : MonoBehaviour
+{
+    public float obscuredVisionMin = 3f;
+
+    bool blocked;
+
+    public bool isVisionBlocked()
+    {
+        return blocked && enabled;
+    }
+
+    public void onVisionBlocked()
+    {
+        blocked = true;
+    }
+
+    public void onVisionUnblocked()
+    {
+        blocked = false;
+    }
+}

@@ -8,8 +8,8 @@ public class WanderState : NPCState
 {
     public static string NAME = "Wander";
 
-    public float idleMin = 3f;
-    public float idleMax = 6f;
+    public float idleMin = 5f;
+    public float idleMax = 10f;
     /// How far the random path may lead, in path cost (1000 a unit, as the other states use).
     public int wanderSearchLength = 5000;
     public float minDuration = 3f;

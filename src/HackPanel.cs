@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using I2.Loc;
 using System;
 using UnityEngine.EventSystems;
-using FL_Events;
+using static FL_Events;
 
 /// <summary>
 /// Panel that spends nanobots to advance one hack level at a time, driving light countdown, sound

@@ -1,5 +1,5 @@
 using UnityEngine;
-using FL_Events;
+using static FL_Events;
 
 /// <summary>
 /// Hands out one torpedo pickup at a time; hacking is allowed only after the current one is taken.

@@ -1,5 +1,5 @@
 using UnityEngine;
-using FL_Events;
+using static FL_Events;
 using System.Collections.Generic;
 using I2.Loc;
 using Rewired;

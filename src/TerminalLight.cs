@@ -1,5 +1,5 @@
 using UnityEngine;
-using FL_Events;
+using static FL_Events;
 
 /// <summary>
 /// Swaps between two materials to show a light as on or off.

@@ -1,5 +1,5 @@
 using UnityEngine;
-using FL_Events;
+using static FL_Events;
 
 /// <summary>
 /// Spawns one torpedo pickup at a time; a new one can be hacked out only after the current one is

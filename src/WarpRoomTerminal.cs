@@ -1,5 +1,5 @@
 using UnityEngine;
-using FL_Events;
+using static FL_Events;
 
 /// <summary>
 /// Swaps enemies inside a WarpZone for other kinds after a delay, with a limited number of uses.

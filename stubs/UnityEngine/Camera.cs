@@ -22,6 +22,7 @@ namespace UnityEngine
 
         /// Vertical field of view in degrees.
         public float fieldOfView { get; set; } = 60f;
+        public float farClipPlane { get; set; } = 1000f;
 
         /// Screen pixels (origin bottom left) of a world point; z is its depth in front of the camera.
         public Vector3 WorldToScreenPoint(Vector3 position)

@@ -1411,10 +1411,10 @@ public class Campaign : MonoBehaviour, IStarMapInterruption {
 						// low-light or normal-power traits, or for three or more traits. Otherwise
 						// it is low if the trait says so or a random roll is under lowPowerChance.
 						level.powerState = (!levelToUse.Value.getModuleNames().Contains("Powerplant") || level.hasTraitTag(ShipTrait.Tag.LOCKDOWN) || level.hasTraitTag(ShipTrait.Tag.LOW_LIGHT) || level.hasTraitTag(ShipTrait.Tag.NORMAL_POWER) || level.traitTags.Count >= 3) 
-								? PowerTerminal.PowerState.ON 
+								? PowerTerminal.PowerState.NORMAL 
 									: (level.hasTraitTag(ShipTrait.Tag.LOW_POWER) || UnityEngine.Random.value < lowPowerChance)
 										? PowerTerminal.PowerState.LOW 
-										: PowerTerminal.PowerState.ON;
+										: PowerTerminal.PowerState.NORMAL;
 
 						LevelCampaignLocation levelLocation = new GameObject().AddComponent<LevelCampaignLocation>();
 						levelLocation.init(level, subX, subY);

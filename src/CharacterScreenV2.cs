@@ -563,8 +563,8 @@ public class CharacterScreenV2 : MonoBehaviour, IPageNavigateListener {
 				foreach (CarePackageItem carePackageItem in carePackageItems) {
 					// Targets are set on entering delivery, since the profile layout is only known
 					// by then.
-					carePackageItem.setTargetPosition(profile.getItemTargetX(carePackageItem.unit),
-						profile.getItemTargetY(carePackageItem.unit));
+					carePackageItem.setTargetPosition(profile.getItemTargetX(carePackageItem.unit, carePackageItems.IndexOf(carePackageItem)),
+						profile.getItemTargetY(carePackageItem.unit, carePackageItems.IndexOf(carePackageItem)));
 				}
 				profile.currentTab = ProfileDisplay.Tab.STATUS;
 				break;

@@ -461,9 +461,9 @@ public class DebriefV2 : MonoBehaviour, IPageNavigateListener {
         bool nextClicked = FUI.drawButton(
             nextButton, nextSubButton,
             FUI.width - FUI.gutter * 3.0f + nextPageButtonOffset.x,
-            FUI.height - FUI.gutter * 0.5f + nextPageButtonOffset.y,
-            audioName: nextAudio,
-            active: nextActive);
+            FUI.height - FUI.gutter * 0.5f + nextPageButtonOffset.y, 1.0f, 1.0f,
+            pressSound: nextAudio,
+            enabled: nextActive);
 
         if (nextClicked) {
             switch(state) {

@@ -133,7 +133,7 @@ public class DemoRestartDialog : MonoBehaviour
 				// as 5.
 				FUI.drawString(this.bodyFont, ScriptLocalization.Get("DemoDialog/RestartIn") + " " + Mathf.CeilToInt(Mathf.Max((float) this.autoRestartDuration - (Time.unscaledTime - this.startTime), 0.0f)) + " " + ScriptLocalization.Get("DemoDialog/Seconds"), "DemoDialog-RestartIn", FUI.width * 0.5f, bodyY, FUI.width, FUI.height * 0.5f, new Color?(Color.white), new TextAlignmentOptions?(TextAlignmentOptions.Midline), new float?(), new float?());
 				float buttonY = bodyY + FUI.stringHeight("DemoDialog-RestartIn");
-				if (FUI.drawButton("DemoDialog/Continue", string.Empty, FUI.width * 0.5f - (float) this.buttonGap, buttonY + (float) this.buttonOffset, 0.5f, 0.5f, new Color?(PauseMenu.instance.buttonColor), true, (UnityEngine.UI.Image) null, (Sprite) null, (Sprite) null, (Sprite) null, "Cancel", false, -1f, false, false))
+				if (FUI.drawButton("DemoDialog/Continue", string.Empty, FUI.width * 0.5f - (float) this.buttonGap, buttonY + (float) this.buttonOffset, 0.5f, 0.5f, new Color?(PauseMenu.instance.buttonColor), true, null, null, null, null, "Cancel", false, -1f, false, false))
 				{
 					// Continuing after death requests a respawn through the loading sequence;
 					// after inactivity it just hides.
@@ -144,7 +144,7 @@ public class DemoRestartDialog : MonoBehaviour
 					}
 					this.hide();
 				}
-				if (FUI.drawButton("DemoDialog/Restart", string.Empty, FUI.width * 0.5f + (float) this.buttonGap, buttonY + (float) this.buttonOffset, 0.5f, 0.5f, new Color?(PauseMenu.instance.buttonColor), true, (UnityEngine.UI.Image) null, (Sprite) null, (Sprite) null, (Sprite) null, "Accept1", false, -1f, false, false))
+				if (FUI.drawButton("DemoDialog/Restart", string.Empty, FUI.width * 0.5f + (float) this.buttonGap, buttonY + (float) this.buttonOffset, 0.5f, 0.5f, new Color?(PauseMenu.instance.buttonColor), true, null, null, null, null, "Accept1", false, -1f, false, false))
 				{
 					Campaign.instance.demoLoad();
 					this.hide();

@@ -47,6 +47,11 @@ public class FL_UnitType : vp_UnitType
 		get { return term("_PLURAL") ?? singularName; }
 	}
 
+	public string localisedDescription
+	{
+		get { return term("_DESCRIPTION") ?? string.Empty; }
+	}
+
 	public string getNameForCount(int count)
 	{
 		return count == 1 ? singularName : pluralName;

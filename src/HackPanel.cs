@@ -11,7 +11,7 @@ using static FL_Events;
 /// any ancestor's siblings.
 /// </summary>
 public class HackPanel : MonoBehaviour {
-    public enum HackClass { DOOR=0, TURRET=1, CONTAINER=2, ROBOT=3, TERMINAL=4 }
+    public enum HackClass { DOOR=0, TURRET=1, CONTAINER=2, ROBOT=3, TERMINAL=4, CLOSET=5 }
     public enum HackDifficulty { NORMAL=0, HARD=1 }
 
     public HackClass hackClass;

@@ -175,7 +175,7 @@ public class HermitCampaignLocation : CampaignLocation, IStarMapInterruption
 		}
 		// The illustration is centred vertically in rect, and its height is returned as the height
 		// the panel used.
-		FUI.drawTexture(this.illustration, rect.x, rect.y + rect.height * 0.5f - (float)this.illustration.height * 0.5f, -1f, -1f, -1f, -1f, 0, -1f, -1f);
+		FUI.drawTexture(this.illustration, rect.x, rect.y + rect.height * 0.5f - (float)this.illustration.height * 0.5f);
 		return (float)this.illustration.height;
 	}
 

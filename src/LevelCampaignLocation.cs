@@ -233,12 +233,12 @@ public class LevelCampaignLocation : CampaignLocation
 		// top, at a fixed offset from the rect.
 		if (!I2.Loc.LocalizationManager.CurrentLanguage.Contains("English") && texture == instance.previouslyBoardedIllustration)
 		{
-			FUI.drawTexture(instance.previouslyBoardedBlank, rect.x, rect.y + rect.height * 0.5f - (float)texture.height * 0.5f, -1f, -1f, -1f, -1f, 0, -1f, -1f);
+			FUI.drawTexture(instance.previouslyBoardedBlank, rect.x, rect.y + rect.height * 0.5f - (float)texture.height * 0.5f);
 			FUI.drawString(instance.travelDetailBacsFSFont, I2.Loc.ScriptLocalization.Get("Star Map/LocationAlreadyComplete"), "StarMapLocationAlreadyComplete", rect.x - 90f, rect.y + 440f, 96f, 80f, null, null, null, null, 1f, true);
 		}
 		else
 		{
-			FUI.drawTexture(texture, rect.x, rect.y + rect.height * 0.5f - (float)texture.height * 0.5f, -1f, -1f, -1f, -1f, 0, -1f, -1f);
+			FUI.drawTexture(texture, rect.x, rect.y + rect.height * 0.5f - (float)texture.height * 0.5f);
 		}
 		this.drawActionButton(id, id2, rect, doAccept, text, "Accept1");
 		// The panel height follows the chosen texture, even when the blank art is what gets drawn.

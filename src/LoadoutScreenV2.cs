@@ -476,7 +476,7 @@ public class LoadoutScreenV2 : MonoBehaviour, IPageNavigateListener
 					}
 				}
 
-				if ((element.unequippedAnchor.buttonState & (FUI.ButtonState.PUSHED | FUI.ButtonState.RELEASED)) != 0)
+				if ((element.unequippedAnchor.buttonState & (FUI.ButtonState.DOWN | FUI.ButtonState.RELEASED)) != 0)
 				{
 					scale = equippedScale;
 				}

@@ -39,7 +39,7 @@ public class Module : MonoBehaviour {
 			if (unitType is AmmoItem) {
 				// EASY multipliers are always used here, not the current difficulty. Min, max and
 				// expected are therefore estimates on the easy scale.
-				minCount = Mathf.RoundToInt(minCount * (Campaign.instance != null ? Campaign.instance.difficultyAmmoCountMultipliers[(int)DifficultyManager.Difficulty.EASY] : 1f));
+				minCount = Mathf.RoundToInt(minCount * (Campaign.instance != null ? Campaign.instance.difficultyAmmoCountMultipliers[(int)Campaign.Difficulty.EASY] : 1f));
 			}
 
 			return dropRate.minInstances * minCount;
@@ -55,7 +55,7 @@ public class Module : MonoBehaviour {
 
 			int maxCount = dropRate.maxCountPerInstance;
 			if (unitType is AmmoItem) {
-				maxCount = Mathf.RoundToInt(maxCount * (Campaign.instance != null ? Campaign.instance.difficultyAmmoCountMultipliers[(int)DifficultyManager.Difficulty.EASY] : 1f));
+				maxCount = Mathf.RoundToInt(maxCount * (Campaign.instance != null ? Campaign.instance.difficultyAmmoCountMultipliers[(int)Campaign.Difficulty.EASY] : 1f));
 			}
 
 			return dropRate.maxInstances * maxCount;
@@ -70,9 +70,9 @@ public class Module : MonoBehaviour {
 			int maxCountPerInstance = dropRate.maxCountPerInstance;
 
 			if (unitType is AmmoItem) {
-				chance *= Campaign.instance != null ? Campaign.instance.difficultyAmmoChanceMultipliers[(int)DifficultyManager.Difficulty.EASY] : 1f;
-				minCountPerInstance = Mathf.RoundToInt(minCountPerInstance * (Campaign.instance != null ? Campaign.instance.difficultyAmmoCountMultipliers[(int)DifficultyManager.Difficulty.EASY] : 1f));
-				maxCountPerInstance = Mathf.RoundToInt(maxCountPerInstance * (Campaign.instance != null ? Campaign.instance.difficultyAmmoCountMultipliers[(int)DifficultyManager.Difficulty.EASY] : 1f));
+				chance *= Campaign.instance != null ? Campaign.instance.difficultyAmmoChanceMultipliers[(int)Campaign.Difficulty.EASY] : 1f;
+				minCountPerInstance = Mathf.RoundToInt(minCountPerInstance * (Campaign.instance != null ? Campaign.instance.difficultyAmmoCountMultipliers[(int)Campaign.Difficulty.EASY] : 1f));
+				maxCountPerInstance = Mathf.RoundToInt(maxCountPerInstance * (Campaign.instance != null ? Campaign.instance.difficultyAmmoCountMultipliers[(int)Campaign.Difficulty.EASY] : 1f));
 			}
 
 			// Expected amount = chance × mean instances × mean count. For example, 0.5 × (1+3)/2 ×

@@ -529,7 +529,7 @@ public class NPCController : MonoBehaviour, FL_Events.IAudioHandler, FL_Events.I
 		float maxLookRangeFinal = maxLookRange;
 		// The campaign override for vision range applies only below medium alertness. It sets both
 		// the near and the far range to the same value.
-		if (currentState == null || currentState.GetAlertnessLevel() < NPCState.AlertnessLevel.MEDIUM) {
+		if (currentState == null || currentState.GetAlertnessLevel() < NPCState.AlertnessLevel.Medium) {
 			if (CampaignMode.hasModifier(CampaignMode.Modifier.Key.MONSTER_VISION_RANGE_OVERRIDE)) {
 				lookRangeFinal = maxLookRangeFinal = CampaignMode.getModifier(CampaignMode.Modifier.Key.MONSTER_VISION_RANGE_OVERRIDE).value;
 			}

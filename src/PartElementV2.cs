@@ -340,9 +340,9 @@ public class PartElementV2 : MonoBehaviour {
 			}
 			// The hitbox is centred on (x, y).
 			FUI.ButtonState buttonState = FUI.getButtonState(
-				_minX: x - hitbox.x * 0.5f, _maxX: x + hitbox.x * 0.5f,
-				_minY: y - hitbox.y * 0.5f, _maxY: y + hitbox.y * 0.5f,
-				message: hoverMessage, buttonClick: clickMessage);
+				left: x - hitbox.x * 0.5f, right: x + hitbox.x * 0.5f,
+				top: y - hitbox.y * 0.5f, bottom: y + hitbox.y * 0.5f,
+				hoverSound: hoverMessage, pressSound: clickMessage);
 			underCursor = ((buttonState & FUI.ButtonState.HOVER) != 0);
 			// Acting on release means a press that starts on one tile and ends on another does not
 			// trigger anything.

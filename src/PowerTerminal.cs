@@ -157,7 +157,7 @@ public class PowerTerminal : Terminal {
 				} else if(c is SecurityRobotController) {
 					SecurityRobotController c2 = (c as SecurityRobotController);
  					// Only enemy-team robots are switched back on.
- 					if(!SecurityTerminal.securityIsDeactivated() && c2.team == NPCController.Team.ENEMY) {
+ 					if(!SecurityTerminal.securityIsDeactivated() && c2.team == NPCController.Team.SECURITY) {
 						c2.activate();
 					}
 					c2.restorePower();

@@ -145,7 +145,7 @@ public class ProfileDisplay : MonoBehaviour {
 
         private bool drawScrollButton(ProfileDisplay parent, float x, float y, int yFlip) {
             Texture image = parent.inventoryScrollArrow;
-            FUI.ButtonState state = FUI.getButtonState(x - image.width * 0.5f, x + image.width * 0.5f, y - image.height * 0.5f, y + image.height * 0.5f, parent.hoverInvScroll, parent.unhoverInvScroll, parent.pressInvScroll, shortcutTexture: yFlip > 0 ? "Scroll Up" : "Scroll Down");
+            FUI.ButtonState state = FUI.getButtonState(x - image.width * 0.5f, x + image.width * 0.5f, y - image.height * 0.5f, y + image.height * 0.5f, parent.hoverInvScroll, parent.unhoverInvScroll, parent.pressInvScroll, shortcutInput: yFlip > 0 ? "Scroll Up" : "Scroll Down");
             float yOffset = 0;
             if ((state & FUI.ButtonState.DOWN) > 0) {
                 image = parent.inventoryScrollArrowDown;
@@ -154,7 +154,7 @@ public class ProfileDisplay : MonoBehaviour {
                 yOffset = parent.inventoryScrollArrowHoverOffset;
             }
             FUI.drawTexture(image, x, y + yOffset, Color.white, image.width, image.height * yFlip);
-            return (state & FUI.ButtonState.PRESS) > 0;
+            return (state & FUI.ButtonState.PRESSED) > 0;
         }
 
         public float getMiddleX(ProfileDisplay parent) {
@@ -442,13 +442,13 @@ public class ProfileDisplay : MonoBehaviour {
                 } else if (((int)currentTab - (int)this.currentTab) == 1) {
                     shortcut = "Scroll Right";
                 }
-                FUI.ButtonState state = FUI.getButtonState(this.tabsLeft + tabWidth * i, this.tabsLeft + tabWidth * (i + 1), this.tabsTop, this.tabsTop + this.tabButtonHeight, hoverSound, unhoverSound, pressSound, shortcutTexture: shortcut);
+                FUI.ButtonState state = FUI.getButtonState(this.tabsLeft + tabWidth * i, this.tabsLeft + tabWidth * (i + 1), this.tabsTop, this.tabsTop + this.tabButtonHeight, hoverSound, unhoverSound, pressSound, shortcutInput: shortcut);
                 // A hover reported through a shortcut does not count as a mouse hover, so the tab
                 // is not drawn raised just because its shortcut is available.
                 if (((state & FUI.ButtonState.HOVER)) > 0 && ((state & FUI.ButtonState.SHORTCUT)) == 0) {
                     this.hoverTab = currentTab;
                 }
-                if (((state & FUI.ButtonState.PRESS)) > 0) {
+                if (((state & FUI.ButtonState.PRESSED)) > 0) {
                     this.currentTab = currentTab;
                     this.tabPressCooldown = 1.0f;
                     // The loop stops at the first press so only one tab can change per frame. The
@@ -486,7 +486,7 @@ public class ProfileDisplay : MonoBehaviour {
         if (photoTexture != null) {
             FUI.drawTexture(photoTexture, middleX, middleY, Color.white, width, photoHeight);
         }
-        FUI.drawString(this.photoFont, character.data.shortName, "photo name", middleX, middleY - this.photoTextRaise + 125.0f, width - 160.0f, 32.0f, alignment: TextAlignmentOptions.Bottom, autoFitFontScale: 1.0f);
+        FUI.drawString(this.photoFont, character.data.shortName, "photo name", middleX, middleY - this.photoTextRaise + 125.0f, width - 160.0f, 32.0f, alignment: TextAlignmentOptions.Bottom);
 
         FUI.clearClipRect();
 
@@ -520,7 +520,7 @@ public class ProfileDisplay : MonoBehaviour {
         if (this.pageManager != null) {
             PageManager previousPage = this.pageManager.getPrevious();
             if (previousPage != null) {
-                if (FUI.drawButton(previousPage.getPrevLabel(), previousPage.getPrevSubLabel(), FUI.gutter * 3.0f + this.backButtonX, FUI.gutter * 0.5f + this.backButtonY, 0.0f, 0.0f, toolTipLocalizationKey: "Previous Page")) {
+                if (FUI.drawButton(previousPage.getPrevLabel(), previousPage.getPrevSubLabel(), FUI.gutter * 3.0f + this.backButtonX, FUI.gutter * 0.5f + this.backButtonY, 0.0f, 0.0f, tooltip: "Previous Page")) {
                     this.pageManager.onPrevButton();
                 }
             }

@@ -105,7 +105,7 @@ public class ShipStarMapEntity : StarMapEntity
 		{
 			// Hover test uses the ship texture size; the BACKGROUND pass never reaches here, and
 			// bit 1 of the state means hovered.
-			int buttonState = FUI.getButtonState(	drawX - shipTexture.width * .5f,
+			int buttonState = (int)FUI.getButtonState(	drawX - shipTexture.width * .5f,
 		                                     		drawX + shipTexture.width * .5f,
 		                                     		drawY - shipTexture.height * .5f,
 		                                     		drawY + shipTexture.height * .5f,
@@ -126,7 +126,7 @@ public class ShipStarMapEntity : StarMapEntity
 			                                         	drawY,
 			                                         	shipTexture.width,
 			                                         	shipTexture.height,
-			                                         	drawY < FUI.height*.25f ? FUI.ToolTipLocation.UNDER : FUI.ToolTipLocation.OVER );
+			                                         	drawY < FUI.height*.25f ? FUI.ToolTipLocation.BELOW : FUI.ToolTipLocation.ABOVE );
 			}			
 		}
 	}

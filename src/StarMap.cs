@@ -769,7 +769,7 @@ public class StarMap : MonoBehaviour, IPageNavigateListener
 				// and 2 have a fractional part of 0, so nothing fires on the first frame.
 				if ((prevTime - Math.Truncate(prevTime) > 0.5) && ((stateCooldown - Math.Truncate(stateCooldown)) <= 0.5))
 				{
-					campaign.onPlayerActionDay(doTravelSave: true);
+					campaign.onPlayerActionDay(resting: true);
 				}
 
 				if (stateCooldown == 0)
@@ -918,7 +918,7 @@ public class StarMap : MonoBehaviour, IPageNavigateListener
 
 		drawDepthTitles(mapArea);
 
-		if (state != State.INTERRUPTED && FUI.getCursorInputType() == FUI.CursorInputType.REALMOUSE)
+		if (state != State.INTERRUPTED && FUI.getCursorInputType() == FUI.CursorInputType.MOUSE)
 		{
 			drawToolTip();
 		}
@@ -1853,7 +1853,7 @@ public class StarMap : MonoBehaviour, IPageNavigateListener
 
 				// Hover and click are only tested for a real mouse. Gamepad selection goes through
 				// onGamepadMotion instead.
-				if (FUI.getCursorInputType() == FUI.CursorInputType.REALMOUSE)
+				if (FUI.getCursorInputType() == FUI.CursorInputType.MOUSE)
 				{
 					buttonState = FUI.getButtonState(
 									displayX - width * 0.5f * locationDisplayScale,
@@ -1883,7 +1883,7 @@ public class StarMap : MonoBehaviour, IPageNavigateListener
 								scale,
 								angle);
 
-				if ((buttonState & FUI.ButtonState.CLICKED) > 0)
+				if ((buttonState & FUI.ButtonState.RELEASED) > 0)
 				{
 					setSelectedLocation(location);
 					AkSoundEngine.PostEvent(clickLocationEvent, gameObject);
@@ -2679,7 +2679,7 @@ public class StarMap : MonoBehaviour, IPageNavigateListener
 
 		// With a real mouse, the action panel is drawn here, and the rest block is moved up by its
 		// height. Gamepad users get the panel as a map overlay instead.
-		if (FUI.getCursorInputType() == FUI.CursorInputType.REALMOUSE)
+		if (FUI.getCursorInputType() == FUI.CursorInputType.MOUSE)
 		{
 			detailsY = selectedLocation.drawActionPanel(detailsArea) + FUI.gutter;
 		}
@@ -2689,7 +2689,7 @@ public class StarMap : MonoBehaviour, IPageNavigateListener
 		Vector2 illustrationPosition;
 		float illustrationPositionY;
 
-		if (FUI.getCursorInputType() == FUI.CursorInputType.REALMOUSE)
+		if (FUI.getCursorInputType() == FUI.CursorInputType.MOUSE)
 		{
 			illustrationPosition = new Vector2(detailsArea.x, detailsArea.y + detailsArea.height * 0.5f - detailsY - rest.illustration.height * 0.5f);
 			FUI.drawTexture(rest.illustration, illustrationPosition.x, illustrationPosition.y);

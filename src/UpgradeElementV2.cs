@@ -345,7 +345,7 @@ public class UpgradeElementV2 : MonoBehaviour
 		// Tile animations only advance while the page is not scrolling, the screen is idle or
 		// locating, and time is running; with time paused, every timer and hover fade stays
 		// frozen.
-		bool flag = instance.pageManager.scroll == 0f && (state == WorkbenchScreenV2.State.NONE || state == WorkbenchScreenV2.State.LOCATE) && Time.deltaTime > 0f;
+		bool flag = instance.pageManager.scroll == 0f && (state == WorkbenchScreenV2.State.WORKBENCH || state == WorkbenchScreenV2.State.LOCATE) && Time.deltaTime > 0f;
 		if (flag)
 		{
 			// Only one animation stage advances per frame, in this priority: the shared start
@@ -1152,9 +1152,9 @@ public class UpgradeElementV2 : MonoBehaviour
 		WorkbenchScreenV2 instance2 = WorkbenchScreenV2.instance;
 		PlayerPersistence player = instance.getPlayer();
 		Upgrades component = player.GetComponent<Upgrades>();
-		// failOnMissingPart asks craft to fail instead of going ahead without the parts. The
-		// following steps run either way.
-		component.craft(upgrade, player, instance, failOnMissingPart: true);
+		// consumeComponents takes the parts, and craft fails without them. The following steps run
+		// either way.
+		component.craft(upgrade, player, instance, consumeComponents: true);
 		WorkbenchScreenV2.instance.refreshPartsState();
 		if (Analytics.enabled)
 		{

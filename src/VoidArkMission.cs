@@ -297,7 +297,7 @@ public class VoidArkMission : Mission
 
 		slotSelections = new List<int>();
 
-		foreach (EquipmentSlots.Slot slot in slots.slots)
+		foreach (EquipmentSlots.Slot slot in this.slots.slots)
 		{
 			// A slot is remembered only if it has a selection and the player owns that item at
 			// upgrade level 1 or above. Otherwise -1 marks it as nothing to restore.

@@ -1365,7 +1365,7 @@ public class WorkbenchScreenV2 : MonoBehaviour, IPageNavigateListener
 		Upgrades upgrades = player.GetComponent<Upgrades>();
 		foreach(Upgrade upgrade in upgrades.upgrades)
 		{
-			if(upgrade.state.phase != Upgrade.State.Phase.UNKNOWN
+			if(upgrade.state.phase != Upgrade.State.Phase.UNDISCOVERED
 			   && !upgrade.hidden
 			   && !upgrade.isDisabled()
 			   && Campaign.isDLCEnabled(upgrade.dlc))

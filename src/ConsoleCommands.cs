@@ -316,6 +316,7 @@ public class ConsoleCommands : MonoBehaviour
 
 	public void Start()
 	{
+		AddCommands();
 		for ( int i = 0; i < 100; i++ )
 		{
 			buffer100Time.Add( 0 );

@@ -21,7 +21,8 @@ public class PlatformServicesTests
                 return manager;
             }
 
-            PlatformManager platform = Start();
+            // The start menu's own platform manager first; a new one after the restart.
+            PlatformManager platform = PlatformManager.Instance;
             Assert.True(platform.IsUserLoggedIn);
             Assert.False(platform.SaveExists());
             byte[] loaded = new byte[0];

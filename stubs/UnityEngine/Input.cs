@@ -6,7 +6,7 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0, Minus = 45, Equals = 61, LeftBracket = 91, RightBracket = 93,
+        None = 0, Minus = 45, Alpha1 = 49, Alpha2 = 50, Alpha3 = 51, Alpha4 = 52, Equals = 61, LeftBracket = 91, RightBracket = 93,
         Mouse0 = 323, Mouse1 = 324, Mouse2 = 325
     }
 

@@ -1,0 +1,196 @@
+// The game's content in its plainest working form, made once a boot by Build (Scenes.Register):
+// the item assets (unit types, ammo, weapons, parts, components, junk) as static members, blank
+// placeholder art, and makers of the per-object data (upgrades, traits, photos, campaign modes) that
+// scenes and prefabs hold their own copies of. Names are the ones the game looks up; their texts are
+// terms in src/I2/Loc/Terms.csv.
+using System.Collections.Generic;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+
+static class Content
+{
+    // Units the game looks up by name.
+    public static FL_UnitType Fuel, Food, Warp, Torpedo, FurnaceKey, Nanobot, Resurrect, STEVKey, CitizenCard, HR, Biscuit;
+    public static ComponentItem BioMass, CPU, EnergyCell, Plastic, Duranium;
+    public static AmmoItem PistolBullet, ShotgunShell, LaserCharge, Nail, PoisonDart, RadDart, Grenade, Mine, Decoy, PowerPack, TeleporterCharge, VacCharge;
+    // Weapons: Pistol and Shotgun (primary), DartGun (secondary), GrenadeThrower (tool, thrown), Foon (melee, no ammo).
+    public static FL_UnitBankType Pistol, Shotgun, DartGun, GrenadeThrower, Foon;
+    // Parts found on ships: minor (Spring, CircuitBoard) and major (built from components: Lens, Battery, Gearbox).
+    public static PartItem Spring, Lens, Battery, Gearbox, CircuitBoard;
+    public static JunkItem Scrap, Teapot;
+    /// The progress parts of each depth (0 to 4), the parts of DepthProgress_L1 to _L5.
+    public static PartItem[][] ProgressParts;
+
+    public static FL_UnitType[] Units, Components;
+    public static AmmoItem[] Ammo;
+    public static FL_UnitBankType[] Weapons;
+    public static PartItem[] Parts;
+
+    // Placeholder art.
+    public static Texture2D BlankTexture, PhotoTexture;
+    public static Sprite BlankSprite;
+    public static TextMeshPro TitleFont, BodyFont, ButtonFont, LargeButtonFont, SmallFont;
+
+    public static void Build()
+    {
+        BlankTexture = new Texture2D(64, 64) { name = "Blank" };
+        PhotoTexture = new Texture2D(256, 320) { name = "Photo" };
+        BlankSprite = Sprite.Create(BlankTexture, new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f));
+        TitleFont = Font("TitleFont", 64f);
+        BodyFont = Font("BodyFont", 36f);
+        ButtonFont = Font("ButtonFont", 36f);
+        LargeButtonFont = Font("LargeButtonFont", 48f);
+        SmallFont = Font("SmallFont", 28f);
+
+        Fuel = Unit<FL_UnitType>("Fuel"); Food = Unit<FL_UnitType>("Food"); Warp = Unit<FL_UnitType>("Warp");
+        Torpedo = Unit<FL_UnitType>("Torpedo"); FurnaceKey = Unit<FL_UnitType>("FurnaceKey");
+        Nanobot = Unit<FL_UnitType>("Nanobot"); Resurrect = Unit<FL_UnitType>("Resurrect");
+        STEVKey = Unit<FL_UnitType>("STEVKey"); CitizenCard = Unit<FL_UnitType>("CitizenCard");
+        HR = Unit<FL_UnitType>("HR"); Biscuit = Unit<FL_UnitType>("Biscuit");
+        Units = new[] { Fuel, Food, Warp, Torpedo, FurnaceKey, Nanobot, Resurrect, STEVKey, CitizenCard, HR, Biscuit };
+
+        BioMass = Unit<ComponentItem>("BioMass"); CPU = Unit<ComponentItem>("CPU"); EnergyCell = Unit<ComponentItem>("EnergyCell");
+        Plastic = Unit<ComponentItem>("Plastic"); Duranium = Unit<ComponentItem>("Duranium");
+        Components = new FL_UnitType[] { Duranium, CPU, Plastic, BioMass, EnergyCell };
+
+        PistolBullet = Unit<AmmoItem>("PistolBullet"); ShotgunShell = Unit<AmmoItem>("ShotgunShell");
+        LaserCharge = Unit<AmmoItem>("LaserCharge"); Nail = Unit<AmmoItem>("Nail"); PoisonDart = Unit<AmmoItem>("PoisonDart");
+        RadDart = Unit<AmmoItem>("RadDart"); Grenade = Unit<AmmoItem>("Grenade"); Mine = Unit<AmmoItem>("Mine");
+        Decoy = Unit<AmmoItem>("Decoy"); PowerPack = Unit<AmmoItem>("PowerPack");
+        TeleporterCharge = Unit<AmmoItem>("TeleporterCharge"); VacCharge = Unit<AmmoItem>("VacCharge");
+        Ammo = new[] { PistolBullet, ShotgunShell, LaserCharge, Nail, PoisonDart, RadDart, Grenade, Mine, Decoy, PowerPack, TeleporterCharge, VacCharge };
+        foreach (AmmoItem ammo in Ammo) ammo.HUDIcon = BlankSprite;
+
+        Pistol = Weapon("Pistol", PistolBullet, 6); Shotgun = Weapon("Shotgun", ShotgunShell, 2);
+        DartGun = Weapon("DartGun", PoisonDart, 1); GrenadeThrower = Weapon("GrenadeThrower", Grenade, 1);
+        Foon = Weapon("Foon", null, 0);
+        Weapons = new[] { Pistol, Shotgun, DartGun, GrenadeThrower, Foon };
+
+        Spring = Part<PartItem>("Spring", 0, null, (Plastic, 1));
+        CircuitBoard = Part<PartItem>("CircuitBoard", 1, null, (CPU, 1));
+        Lens = Part<PartItem>("Lens", 0, new[] { (Plastic, 2), (CPU, 1) }, (Plastic, 1));
+        Battery = Part<PartItem>("Battery", 0, new[] { (EnergyCell, 2) }, (EnergyCell, 1));
+        Gearbox = Part<PartItem>("Gearbox", 1, new[] { (Duranium, 2) }, (Duranium, 1));
+        Scrap = Part<JunkItem>("Scrap", 0, null, (Duranium, 1));
+        Teapot = Part<JunkItem>("Teapot", 0, null, (BioMass, 1));
+        string[][] progress =
+        {
+            new[] { "DotMatrixPrinter", "IDCard" },
+            new[] { "WiringDiagram", "TacticalComputer", "MouseBall" },
+            new[] { "CryoFluid", "CoolPops", "WaterBasedLubricant" },
+            new[] { "RouletteWheel", "AtomicClock", "Handset" },
+            new[] { "Ink", "CNTStamp", "Laminator" },
+        };
+        ProgressParts = progress.Select((names, depth) => names.Select(n => Part<PartItem>(n, depth, null)).ToArray()).ToArray();
+        Parts = new[] { Spring, CircuitBoard, Lens, Battery, Gearbox, Scrap, Teapot }.Concat(ProgressParts.SelectMany(p => p)).ToArray();
+    }
+
+    /// A font: a TextMeshPro prefab that the immediate-mode UI copies for each text it draws.
+    public static TextMeshPro Font(string name, float size) => EngineLoop.Asset(() =>
+    {
+        var go = new GameObject(name);
+        go.AddComponent<TextMeshPro>().fontSize = size;
+        return go;
+    }).GetComponent<TextMeshPro>();
+
+    static T Unit<T>(string name) where T : FL_UnitType, new() =>
+        new T { name = name, DisplayName = name, logIcon = BlankSprite };
+
+    static FL_UnitBankType Weapon(string name, AmmoItem ammo, int capacity) =>
+        new FL_UnitBankType { name = name, DisplayName = name, Unit = ammo, Capacity = capacity, HUDIcon = BlankSprite };
+
+    static T Part<T>(string name, int depth, (ComponentItem item, int count)[] construct, params (ComponentItem item, int count)[] destruct) where T : PartItem, new()
+    {
+        T part = Unit<T>(name);
+        part.foundAtDepth = depth;
+        part.constructComponents = (construct ?? new (ComponentItem, int)[0]).Select(c => new PartItem.ComponentCount { componentItem = c.item, count = c.count }).ToArray();
+        part.destructComponents = destruct.Select(c => new PartItem.ComponentCount { componentItem = c.item, count = c.count }).ToArray();
+        return part;
+    }
+
+    /// The upgrades of a player's workbench: the starting weapons (no parts, built at once), the
+    /// others built from parts, and the five progress upgrades, one a depth.
+    public static Upgrade[] MakeUpgrades()
+    {
+        var list = new List<Upgrade>
+        {
+            MakeUpgrade("Pistol_L1", Upgrade.Slot.PRIMARY, null),
+            MakeUpgrade("DartGun_L1", Upgrade.Slot.SECONDARY, null),
+            MakeUpgrade("Shotgun_L1", Upgrade.Slot.PRIMARY, null, Spring, Lens),
+            MakeUpgrade("GrenadeThrower_L1", Upgrade.Slot.TOOL, null, Gearbox),
+            MakeUpgrade("PistolAmmo_L1", Upgrade.Slot.NONE, "Pistol_L1", Spring),
+            MakeUpgrade("Health_L1", Upgrade.Slot.NONE, null, Battery, CircuitBoard),
+            MakeUpgrade("Health_L2", Upgrade.Slot.NONE, "Health_L1", Battery, Gearbox),
+            MakeUpgrade("Resurrect_L1", Upgrade.Slot.NONE, null, CircuitBoard),
+        };
+        for (int depth = 0; depth < ProgressParts.Length; depth++)
+        {
+            Upgrade progress = MakeUpgrade("DepthProgress_L" + (depth + 1), Upgrade.Slot.NONE, depth > 0 ? "DepthProgress_L" + depth : null, ProgressParts[depth]);
+            progress.isProgress = true;
+            list.Add(progress);
+        }
+        return list.ToArray();
+    }
+
+    static Upgrade MakeUpgrade(string name, Upgrade.Slot slot, string prerequisite, params PartItem[] parts) => new Upgrade
+    {
+        internalName = name, slot = slot, workbenchTexture = BlankTexture,
+        parts = new List<PartItem>(parts),
+        prerequisites = prerequisite == null ? new List<string>() : new List<string> { prerequisite },
+    };
+
+    /// A few traits of each alignment, in pairs of one tag group.
+    public static CharacterTraits MakeTraits() => new CharacterTraits
+    {
+        traits = new[]
+        {
+            Trait(CharacterTrait.Tag.BRAWNY, CharacterTrait.TagGroup.HEALTH, CharacterTrait.Alignment.POSITIVE),
+            Trait(CharacterTrait.Tag.PUNY, CharacterTrait.TagGroup.HEALTH, CharacterTrait.Alignment.NEGATIVE),
+            Trait(CharacterTrait.Tag.DEADEYE, CharacterTrait.TagGroup.AIM, CharacterTrait.Alignment.POSITIVE),
+            Trait(CharacterTrait.Tag.WILD_SHOT, CharacterTrait.TagGroup.AIM, CharacterTrait.Alignment.NEGATIVE),
+            Trait(CharacterTrait.Tag.FLEET_FOOT, CharacterTrait.TagGroup.SPEED, CharacterTrait.Alignment.POSITIVE),
+            Trait(CharacterTrait.Tag.SLUGGARD, CharacterTrait.TagGroup.SPEED, CharacterTrait.Alignment.NEGATIVE),
+            Trait(CharacterTrait.Tag.SHALLOW_BREATHER, CharacterTrait.TagGroup.OXYGEN, CharacterTrait.Alignment.POSITIVE),
+            Trait(CharacterTrait.Tag.HEAVY_BREATHER, CharacterTrait.TagGroup.OXYGEN, CharacterTrait.Alignment.NEGATIVE),
+            Trait(CharacterTrait.Tag.SMALL_APPETITE, CharacterTrait.TagGroup.APPETITE, CharacterTrait.Alignment.POSITIVE),
+            Trait(CharacterTrait.Tag.LARGE_APPETITE, CharacterTrait.TagGroup.APPETITE, CharacterTrait.Alignment.NEGATIVE),
+            Trait(CharacterTrait.Tag.RECYCLER, CharacterTrait.TagGroup.NONE, CharacterTrait.Alignment.POSITIVE),
+        },
+    };
+
+    static CharacterTrait Trait(CharacterTrait.Tag tag, CharacterTrait.TagGroup group, CharacterTrait.Alignment alignment) =>
+        new CharacterTrait { tag = tag, tagGroup = group, alignment = alignment };
+
+    /// The clones' photos: a default set (no trait) and one for puny clones.
+    public static List<Photos> MakePhotos() => new List<Photos>
+    {
+        PhotoSet(CharacterTrait.Tag.NONE, 0f, "Male1", "Male2", "Female1", "Female2"),
+        PhotoSet(CharacterTrait.Tag.PUNY, 1f, "PunyMale", "PunyFemale"),
+    };
+
+    static Photos PhotoSet(CharacterTrait.Tag trait, float priority, params string[] names) => new Photos
+    {
+        trait = trait, priority = priority,
+        male = names.Where(n => !n.Contains("Female")).Select(n => (Texture)new Texture2D(256, 320) { name = "Photo" + n }).ToList(),
+        female = names.Where(n => n.Contains("Female")).Select(n => (Texture)new Texture2D(256, 320) { name = "Photo" + n }).ToList(),
+    };
+
+    /// The regular campaign.
+    public static CampaignMode MakeDefaultMode() => new CampaignMode { internalName = "Default", modifiers = new List<CampaignMode.Modifier>() };
+
+    /// Two workplace challenges: one open after a completion, one that also needs points.
+    public static CampaignMode[] MakeChallengeModes() => new[]
+    {
+        new CampaignMode
+        {
+            internalName = "Brittle", releaseGroup = CampaignMode.ReleaseGroup.WORKPLACE_CHALLENGES,
+            modifiers = new List<CampaignMode.Modifier> { new CampaignMode.Modifier { key = CampaignMode.Modifier.Key.BRITTLE_PLAYER, value = 1f } },
+        },
+        new CampaignMode
+        {
+            internalName = "Slippery", releaseGroup = CampaignMode.ReleaseGroup.WORKPLACE_CHALLENGES, pointsRequired = 3,
+            modifiers = new List<CampaignMode.Modifier> { new CampaignMode.Modifier { key = CampaignMode.Modifier.Key.PERMANENTLY_SLIPPERY_PLAYER, value = 1f } },
+        },
+    };
+}

@@ -1,0 +1,194 @@
+// The objects that the game's scenes share, each made with the inspector values its components
+// need: the kept-alive managers (Options, PlatformManager, LoadScreen, Campaign: a later copy of
+// one removes itself), the pause menu with its pages, the immediate-mode UI camera, and the smaller
+// helpers (demo restart dialog, controller watcher, developer console). Scene builders call them in
+// the order the game needs: Options and PlatformManager before the Campaign, the player before the
+// Campaign too (its Awake reads the player's upgrades).
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using TMPro;
+using UnityEngine;
+
+static class SceneParts
+{
+    public static readonly Color ButtonColor = new Color(0.9f, 0.75f, 0.2f);
+
+    static GameObject Make(string name, Transform parent = null)
+    {
+        var go = new GameObject(name);
+        if (parent != null) go.transform.SetParent(parent, false);
+        return go;
+    }
+
+    /// Sets a private [SerializeField] field, as the inspector does.
+    public static void SetField(object target, string field, object value) =>
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+
+    public static Options Options() => Make("Options").AddComponent<Options>();
+
+    /// The platform manager with its desktop platform prefab.
+    public static PlatformManager PlatformManager()
+    {
+        DesktopPlatform desktop = EngineLoop.Asset(() => Inspector.Fill(new GameObject("DesktopPlatform", typeof(DesktopPlatform)))).GetComponent<DesktopPlatform>();
+        PlatformManager manager = Make("PlatformManager").AddComponent<PlatformManager>();
+        manager.platforms.Add(new PlatformBinding { platform = global::PlatformManager.PlatformType.DESKTOP, platformPrefab = desktop });
+        return manager;
+    }
+
+    /// A load screen; a page manager's standaloneLoadScreen makes it the kept instance.
+    public static LoadScreen LoadScreen()
+    {
+        LoadScreen screen = Make("LoadScreen").AddComponent<LoadScreen>();
+        screen.titleFont = Content.TitleFont;
+        screen.hintFont = Content.BodyFont;
+        screen.hints = new List<string> { "LoadScreen/Hint1", "LoadScreen/Hint2" };
+        return screen;
+    }
+
+    /// The campaign with what its Awake and the menus read: traits, photos, modes and the
+    /// per-difficulty and per-depth tables. Its ship and location lists stay for the scenes that
+    /// use them to fill.
+    public static Campaign Campaign()
+    {
+        Campaign campaign = Make("Campaign").AddComponent<Campaign>();
+        campaign.characterTraits = Content.MakeTraits();
+        campaign.photos = Content.MakePhotos();
+        campaign.nonLevelLocations = new List<CampaignLocation>();
+        campaign.startCharacters = new Character.CharacterData[0];
+        campaign.defaultMode = Content.MakeDefaultMode();
+        campaign.challengeModes = Content.MakeChallengeModes();
+        // Cakewalk, Easy, Normal, Hard, Insane.
+        campaign.difficultyPlayerDamageMultipliers = new[] { 0.25f, 0.5f, 1f, 1.5f, 2f };
+        campaign.difficultyOxygenMultipliers = new[] { 2f, 1.5f, 1f, 0.9f, 0.8f };
+        campaign.difficultyStunDurationMultipliers = new[] { 2f, 1.5f, 1f, 0.75f, 0.5f };
+        campaign.difficultyAmmoCountMultipliers = new[] { 2f, 1.5f, 1f, 0.75f, 0.5f };
+        campaign.difficultyAmmoChanceMultipliers = new[] { 2f, 1.5f, 1f, 0.75f, 0.5f };
+        campaign.difficultyNormalFoodDropRate = new[] { 1f, 0.8f, 0.6f, 0.5f, 0.4f }.Select(c => new LootDropRates.DropRate { chance = c }).ToArray();
+        campaign.harmfulNonLevelDifficultyMultipliers = new[] { 0.5f, 0.75f, 1f, 1.25f, 1.5f };
+        campaign.beneficialNonLevelDifficultyMultipliers = new[] { 1.5f, 1.25f, 1f, 0.75f, 0.5f };
+        campaign.harmfulEntityDifficultyMultipliers = new[] { 0.5f, 0.75f, 1f, 1.25f, 1.5f };
+        campaign.beneficialEntityDifficultyMultipliers = new[] { 1.5f, 1.25f, 1f, 0.75f, 0.5f };
+        // Depths 1 to 5.
+        campaign.normalHackWeightByDepth = new[] { 1f, 1f, 1f, 1f, 1f };
+        campaign.hardHackWeightByDepth = new[] { 0.5f, 0.5f, 0.5f, 0.5f, 0.5f };
+        return campaign;
+    }
+
+    /// The camera the immediate-mode UI draws on (it works in OnPreRender), tagged MainCamera.
+    public static FUI UICamera()
+    {
+        GameObject go = Make("UICamera");
+        go.tag = "MainCamera";
+        go.AddComponent<Camera>();
+        FUI fui = go.AddComponent<FUI>();
+        fui.defaultMaterial = Material("Default"); fui.colorizeMaterial = Material("Colorize");
+        fui.fullAlphaMaterial = Material("FullAlpha"); fui.additiveMaterial = Material("Additive");
+        fui.default9SliceMaterial = Material("Default9Slice"); fui.colorize9SliceMaterial = Material("Colorize9Slice");
+        fui.additive9SliceMaterial = Material("Additive9Slice"); fui.defaultSliderMaterial = Material("DefaultSlider");
+        fui.colorizeSliderMaterial = Material("ColorizeSlider"); fui.gutterMaterial = Material("Gutter");
+        fui.progressBarMaterial = Material("ProgressBar"); fui.darkenMaterial = Material("Darken");
+        fui.cutoutMaterial = Material("Cutout"); fui.uncutoutMaterial = Material("Uncutout");
+        fui.comicPreprocess = Material("ComicPreprocess");
+        fui.plainTexture = Content.BlankTexture;
+        fui.buttonSprite = fui.keyInputSprite = fui.sliderSprite = fui.sliderBar = Content.BlankSprite;
+        fui.buttonLabelFont = Content.ButtonFont;
+        fui.buttonLabelLargeFont = Content.LargeButtonFont;
+        fui.keyInputFont = fui.sliderLabelFont = fui.sliderValueFont = fui.eventTextFont = fui.tooltipFont = Content.SmallFont;
+        fui.buttonHeight = 80f;
+        fui.minButtonWidth = 200f;
+        fui.buttonDrop = new Vector2(6f, 6f);
+        fui.buttonDepress = 0.5f;
+        fui.defaultButtonColor = ButtonColor;
+        fui.toggledButtonBrightness = 0.7f;
+        fui.disabledButtonColor = Color.gray;
+        fui.buttonLabelMarginLeft = 30f;
+        fui.buttonLabelMarginRight = 30f;
+        fui.keyInputHeight = 60f;
+        fui.sliderHeight = 60f;
+        fui.sliderBarInset = 8f;
+        fui.sliderDrop = new Vector2(4f, 4f);
+        fui.defaultSliderColor = ButtonColor;
+        fui.backgroundSliderColor = Color.gray;
+        fui.disabledSliderColor = Color.gray;
+        fui.sliderLabelMargin = 20f;
+        fui.tooltipMargin = fui.tooltipPadding = new Vector2(10f, 10f);
+        // Sounds: strings are never null in the inspector; the inactive ones play nothing.
+        fui.defaultButtonHoverSound = fui.defaultSliderHoverSound = "Play_UI_Hover";
+        fui.defaultButtonUnhoverSound = fui.defaultSliderUnhoverSound = "";
+        fui.defaultButtonPressSound = "Play_UI_Click";
+        fui.defaultSliderInteractSound = "Play_UI_Slider";
+        fui.defaultButtonInactiveHoverSound = fui.defaultButtonInactiveUnhoverSound = fui.defaultButtonInactivePressSound = "";
+        fui.defaultSliderInactiveHoverSound = fui.defaultSliderInactiveUnhoverSound = fui.defaultSliderInactiveInteractSound = "";
+        fui.positiveTraitAudio = "Play_Trait_Positive";
+        fui.negativeTraitAudio = "Play_Trait_Negative";
+        return fui;
+    }
+
+    static Material Material(string name) => new Material { name = name };
+
+    /// The pause menu and its pages: the main page leads to options (audio, graphics with its
+    /// keep-changes page, controller), language, difficulty, restart and quit; the controller
+    /// watcher opens the controller-disconnected page.
+    public static PauseMenu PauseMenu()
+    {
+        GameObject go = Make("PauseMenu");
+        PauseMenu menu = go.AddComponent<PauseMenu>();
+        menu.titleFont = Content.TitleFont;
+        menu.bodyFont = Content.BodyFont;
+        menu.buttonColor = ButtonColor;
+
+        MainPauseScreen main = Page<MainPauseScreen>(go);
+        OptionsScreen options = Page<OptionsScreen>(go);
+        options.audioScreen = Page<AudioOptionsScreen>(go);
+        GraphicsOptionsScreen graphics = Page<GraphicsOptionsScreen>(go);
+        graphics.keepChangesScreen = Page<KeepChangesScreen>(go);
+        options.graphicsScreen = graphics;
+        ControllerOptionsScreen controller = Page<ControllerOptionsScreen>(go);
+        controller.controllerLayouts = new[]
+        {
+            new ControllerOptionsScreen.ControllerLayoutInfo
+            {
+                platform = global::PlatformManager.PlatformType.DESKTOP, controllerImage = Content.BlankTexture,
+                controllerLabels = new[]
+                {
+                    new ControllerOptionsScreen.ControllerLabel { x = -200, y = 0, label = "Options/ControllerMenuTitle", font = Content.SmallFont },
+                },
+            },
+        };
+        options.controllerScreen = controller;
+        main.optionsScreen = options;
+        main.languageScreen = Page<LanguageScreen>(go);
+        main.difficultyScreen = Page<DifficultyScreen>(go);
+        main.restartScreen = Page<RestartConfirmScreen>(go);
+        main.quitScreen = Page<QuitConfirmScreen>(go);
+        ControllerDisconnectScreen disconnected = Page<ControllerDisconnectScreen>(go);
+        SetField(disconnected, "m_warningFont", Content.TitleFont);
+        SetField(disconnected, "m_buttonColor", ButtonColor);
+        main.controllerDisconnectScreen = disconnected;
+        menu.mainScreen = main;
+        return menu;
+    }
+
+    static T Page<T>(GameObject menu) where T : PauseMenuScreen
+    {
+        T page = Make(typeof(T).Name, menu.transform).AddComponent<T>();
+        page.background = Content.BlankSprite;
+        return page;
+    }
+
+    public static DemoRestartDialog DemoRestartDialog()
+    {
+        DemoRestartDialog dialog = Make("DemoRestartDialog").AddComponent<DemoRestartDialog>();
+        dialog.background = Content.BlankSprite;
+        dialog.width = 1000f;
+        dialog.titleFont = Content.TitleFont;
+        dialog.bodyFont = Content.BodyFont;
+        dialog.buttonColor = ButtonColor;
+        return dialog;
+    }
+
+    public static ControllerWatcher ControllerWatcher() => Make("ControllerWatcher").AddComponent<ControllerWatcher>();
+
+    public static ConsoleCommands ConsoleCommands() => Make("ConsoleCommands").AddComponent<ConsoleCommands>();
+}

@@ -1,0 +1,71 @@
+// The first scene, startmenuV2: the kept-alive managers, a player, the Campaign, the pause menu,
+// the UI camera, and the menu page itself (a page manager with StartMenuLanding, which draws the
+// main menu through the immediate-mode UI) with its intro comic, whose end starts the new run.
+using System.Collections.Generic;
+using UnityEngine;
+
+static class StartMenuScene
+{
+    public const string Name = "startmenuV2";
+
+    public static void Build()
+    {
+        SceneParts.Options();
+        SceneParts.PlatformManager();
+        LoadScreen loadScreen = SceneParts.LoadScreen();
+        PlayerPrefab.Place();
+        SceneParts.Campaign();
+        SceneParts.PauseMenu();
+        SceneParts.DemoRestartDialog();
+        SceneParts.ControllerWatcher();
+        SceneParts.ConsoleCommands();
+        FUI fui = SceneParts.UICamera();
+        fui.gameObject.AddComponent<ComicGutters>();
+
+        var page = new GameObject("StartMenu", typeof(RectTransform));
+        PageManager pages = page.AddComponent<PageManager>();
+        pages.pageName = "StartMenu";
+        pages.sceneCamera = fui.GetComponent<Camera>();
+        pages.standaloneLoadScreen = loadScreen;
+        pages.gamepadMode = FUI.GamepadCursorMode.PAUSE_MENU;
+
+        StartMenuLanding menu = page.AddComponent<StartMenuLanding>();
+        menu.warningFont = menu.detailFont = Content.BodyFont;
+        menu.titleFont = menu.unlockFont = menu.awardPointsFont = Content.TitleFont;
+        menu.DLCFont = Content.SmallFont;
+        menu.buttonColor = SceneParts.ButtonColor;
+        menu.lockedButtonColor = Color.gray;
+        menu.dialogButtonHeight = 80f;
+        menu.backgroundTexture = Content.BlankSprite;
+        menu.leftButtonBackground = menu.rightButtonBackground = Content.BlankTexture;
+        menu.foonUnlockTexture = menu.tydyStickerAvailable = menu.tydyStickerPurchased = Content.BlankTexture;
+        menu.tydyTextWidth = 200f;
+        menu.tydyTextHeight = 60f;
+        menu.challengesBackground = menu.challengesUnlockedIllustration = menu.browniePointIcon = Content.BlankTexture;
+        menu.challengeLockClosed = menu.challengeLockOpen = Content.BlankTexture;
+        menu.newChallengeAlertAnim = new List<Texture> { Content.BlankTexture, Content.BlankTexture };
+        menu.unlockSequenceScale = Curve(1f, 1f);
+        menu.unlockSequenceFrame = Curve(0f, 1f);
+        menu.unlockSequenceOpacity = Curve(1f, 0f);
+
+        // The comic plays when a new run is confirmed; its end starts the run with the menu's choices.
+        menu.cutsceneGutter = Child(page, "CutsceneGutter", false);
+        menu.comicCover = Child(page, "ComicCover", true);
+        menu.introComicGutter = Child(page, "IntroComicGutter", true);
+        menu.introComic = Child(page, "IntroComic", false);
+        GameObject comic = Child(menu.introComic, "Comic", true);
+        var animation = comic.AddComponent<Animation>();
+        animation.clip = new AnimationClip { name = "Intro", length = 2f };
+        comic.AddComponent<CutsceneAnimation>().startsNewGame = true;
+    }
+
+    static GameObject Child(GameObject parent, string name, bool active)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        go.SetActive(active);
+        return go;
+    }
+
+    static AnimationCurve Curve(float start, float end) => new AnimationCurve(new Keyframe(0f, start), new Keyframe(1f, end));
+}

@@ -44,4 +44,30 @@ public class BootTests
             Assert.Equal(0.01f * 0.5f, RenderSettings.ambientIntensity, 4);
         }
     }
+    [Fact]
+    public void J07_JaysStartScriptMakesThePlayerInvulnerableWithAmmoAndTheScreenshotScriptHidesTheHud()
+    {
+        using (var game = Combat.Boot())
+        {
+            int shells = Combat.Inventory.GetUnitCount(Content.Ammo[1]);
+            game.Build(() =>
+            {
+                var go = new GameObject("TestScene");
+                go.AddComponent<JaysStartScipt>();
+                go.AddComponent<ScreenshotStartScript>();
+            });
+            game.Host.Frames(1);
+            try
+            {
+                Assert.Equal(shells + 900, Combat.Inventory.GetUnitCount(Content.Ammo[1]));
+                Assert.False(Combat.Player.GetComponent<OxygenSupply>().enabled);
+                Assert.True(Combat.Player.GetComponent<FL_WeaponHandler>().ignoreSlots);
+                float health = Combat.Health.CurrentHealth;
+                Combat.Health.Damage(new vp_DamageInfo(100f, Combat.Player.transform, vp_DamageInfo.DamageType.Explosion));
+                Assert.Equal(health, Combat.Health.CurrentHealth);
+                Assert.True(FL_NewHUD.hideCheat);
+            }
+            finally { FL_NewHUD.hideCheat = false; }
+        }
+    }
 }

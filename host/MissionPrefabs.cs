@@ -1,0 +1,298 @@
+// The prefabs a mission holds, with the inspector values their components need: pickups, terminals
+// and their buttons, hack panels, doors, containers, hazards, projectiles, mines and bombs,
+// explosions and the NPCs. Registered as Resources ("Pickups/..." and "NPCs/..." as the console and
+// Module load them; the rest under "Mission/...") and kept as static members for the level builders,
+// which place them with Object.Instantiate.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Pathfinding;
+using Pathfinding.RVO;
+using UnityEngine;
+
+static class MissionPrefabs
+{
+    /// Pickups by unit name (every unit, component, ammo and part of Content).
+    public static Dictionary<string, GameObject> Pickups;
+    /// Every other prefab by name (the last part of its Resources path).
+    static Dictionary<string, GameObject> prefabs;
+    public static Material LitMaterial, UnlitMaterial, UnpoweredMaterial, SelectedMaterial;
+
+    public static GameObject Get(string name) => prefabs[name];
+
+    /// Puts a copy of a prefab in the scene being built (or the running one).
+    public static GameObject Place(string name, Vector3 position, Quaternion rotation = default(Quaternion)) =>
+        UnityEngine.Object.Instantiate(prefabs[name], position, rotation == default(Quaternion) ? Quaternion.identity : rotation);
+
+    public static T Place<T>(string name, Vector3 position, Quaternion rotation = default(Quaternion)) where T : Component =>
+        Place(name, position, rotation).GetComponentInChildren<T>(true);
+
+    public static void Register()
+    {
+        LitMaterial = new Material { name = "Lit" };
+        UnlitMaterial = new Material { name = "Unlit" };
+        UnpoweredMaterial = new Material { name = "Unpowered" };
+        SelectedMaterial = new Material { name = "Selected" };
+        GiveHackSkills(PlayerPrefab.Prefab.GetComponent<Upgrades>());
+
+        prefabs = new Dictionary<string, GameObject>();
+        Pickups = new Dictionary<string, GameObject>();
+        foreach (FL_UnitType type in Content.Units.Concat(Content.Components).Concat(Content.Ammo).Concat(Content.Parts))
+            Pickups[type.name] = Add("Pickups/" + type.name, () => Pickup(type, 1));
+        // Module.spawnLoot places loot from the player's list of pickup prefabs.
+        PlayerPrefab.Prefab.GetComponent<FL_PlayerInventory>().pickups = Pickups.Values.ToArray();
+
+        Add("Mission/Navigation", () =>
+        {
+            var go = new GameObject("Navigation");
+            go.AddComponent<AstarPath>();
+            go.AddComponent<TileHandlerHelper>();
+            return go;
+        });
+
+        Add("Mission/HealthTerminal", () => MakeTerminal<HealthTerminal>("HealthTerminal", 1, HackPanel.HackClass.TERMINAL));
+        Add("Mission/OxygenTerminal", () => MakeTerminal<OxygenTerminal>("OxygenTerminal", 1, HackPanel.HackClass.TERMINAL));
+        Add("Mission/PowerTerminal", () => MakeTerminal<PowerTerminal>("PowerTerminal", 1, null, t =>
+        {
+            t.powerOnAudioEvent = "Play_Power_On";
+            t.powerOffAudioEvent = "Play_Power_Off";
+        }));
+        Add("Mission/TorpedoTerminal", () => MakeTerminal<TorpedoTerminal>("TorpedoTerminal", 0, HackPanel.HackClass.TERMINAL, t =>
+        {
+            t.torpedoPickup = Pickups["Torpedo"];
+            t.spawnPoint = SpawnPoint(t.transform, "Tray").gameObject;
+        }));
+        Add("Mission/HeartstarterTerminal", () => MakeTerminal<HeartstarterTerminal>("HeartstarterTerminal", 0, HackPanel.HackClass.TERMINAL, t =>
+        {
+            t.torpedoPickup = Pickups["Resurrect"];
+            t.spawnPoint = SpawnPoint(t.transform, "Tray").gameObject;
+        }));
+        Add("Mission/BuyTerminal", () => MakeTerminal<BuyTerminal>("BuyTerminal", 3, HackPanel.HackClass.TERMINAL, t =>
+        {
+            t.stock = new[]
+            {
+                new BuyTerminal.BuySKU { pickup = Pickups["PistolBullet"], amount = 12, cost = 2 },
+                new BuyTerminal.BuySKU { pickup = Pickups["ShotgunShell"], amount = 4, cost = 3 },
+                new BuyTerminal.BuySKU { pickup = Pickups["Food"], amount = 2, cost = 4 },
+            };
+            t.spawnPoint = SpawnPoint(t.transform, "Tray");
+            t.stockLights = StockLights(t.transform, 3);
+        }));
+        Add("Mission/BuyMaterialsTerminal", () => MakeTerminal<BuyMaterialsTerminal>("BuyMaterialsTerminal", 2, HackPanel.HackClass.TERMINAL, t =>
+        {
+            t.stock = new[]
+            {
+                new BuyMaterialsTerminal.BuySKU { material = Content.Plastic, amount = 5, cost = 3 },
+                new BuyMaterialsTerminal.BuySKU { material = Content.CPU, amount = 2, cost = 4 },
+            };
+            t.spawnPoint = SpawnPoint(t.transform, "Tray");
+            t.stockLights = StockLights(t.transform, 3);
+        }));
+        Add("Mission/MapTerminal", () => MakeTerminal<MapTerminal>("MapTerminal", 1, HackPanel.HackClass.TERMINAL));
+        Add("Mission/SanitationTerminal", () => MakeTerminal<SanitationTerminal>("SanitationTerminal", 1, null));
+        Add("Mission/SecurityTerminal", () => MakeTerminal<SecurityTerminal>("SecurityTerminal", 1, null));
+        Add("Mission/CharacterTerminal", () => MakeTerminal<CharacterTerminal>("CharacterTerminal", 3, null));
+        Add("Mission/WarpEffect", () => Effect("WarpEffect", 1f));
+        Add("Mission/WarpRoom", BuildWarpRoom);
+
+        Add("Mission/Door", () => BuildDoor("Door", false));
+        Add("Mission/SecureDoor", () => BuildDoor("SecureDoor", true));
+        Add("Mission/Locker", BuildLocker);
+    }
+
+    static GameObject Add(string path, Func<GameObject> build)
+    {
+        GameObject prefab = Inspector.Fill(EngineLoop.Asset(build));
+        Resources.Register(path, prefab);
+        if (path.StartsWith("Mission/") || path.StartsWith("NPCs/")) prefabs[path.Substring(path.IndexOf('/') + 1)] = prefab;
+        return prefab;
+    }
+
+    /// The hack skill of each class comes from upgrades (Stats); a new clone has level 1 of each,
+    /// built without parts as the starting weapons are.
+    static void GiveHackSkills(Upgrades upgrades)
+    {
+        string[] names = { "HackDoor_L1", "HackContainer_L1", "HackTerminal_L1", "HackTurret_L1", "HackRobot_L1" };
+        upgrades.upgrades = upgrades.upgrades.Concat(names.Select(n => new Upgrade
+        {
+            internalName = n, workbenchTexture = Content.BlankTexture, hidden = true,
+            parts = new List<PartItem>(), prerequisites = new List<string>(),
+        })).ToArray();
+    }
+
+    static GameObject Child(Transform parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        return go;
+    }
+
+    public static GameObject Pickup(vp_ItemType type, int amount)
+    {
+        var go = new GameObject(type.name);
+        go.AddComponent<SphereCollider>().radius = 0.3f;
+        InteractivePickup pickup = go.AddComponent<InteractivePickup>();
+        pickup.ItemTypeObject = type;
+        pickup.Amount = amount;
+        return go;
+    }
+
+    static Transform SpawnPoint(Transform parent, string name)
+    {
+        Transform point = Child(parent, name).transform;
+        point.localPosition = new Vector3(0f, 1f, 0.5f);
+        return point;
+    }
+
+    static TerminalLight[] StockLights(Transform parent, int count)
+    {
+        Transform row = Child(parent, "StockLights").transform;
+        var lights = new TerminalLight[count];
+        for (int i = 0; i < count; i++)
+        {
+            GameObject go = Child(row, "StockLight" + i);
+            go.AddComponent<MeshRenderer>();
+            lights[i] = go.AddComponent<TerminalLight>();
+            lights[i].defaultMaterial = LitMaterial;
+            lights[i].disabedMaterial = UnlitMaterial;
+        }
+        return lights;
+    }
+
+    /// A terminal: the terminal component on the root; a light, the hum (AmbientAudio) and the
+    /// sound source as children; one button per buttonID; a hack panel of the class given, if any.
+    static GameObject MakeTerminal<T>(string name, int buttons, HackPanel.HackClass? hackClass, Action<T> setup = null) where T : Terminal
+    {
+        var go = new GameObject(name);
+        T terminal = go.AddComponent<T>();
+        terminal.useAudioEvent = "Play_Terminal_Use";
+        Child(go.transform, "Light").AddComponent<Light>();
+        GameObject hum = Child(go.transform, "Hum");
+        AmbientAudio ambient = hum.AddComponent<AmbientAudio>();
+        ambient.startAudioEvent = "Play_Terminal_Hum";
+        ambient.stopAudioEvent = "Stop_Terminal_Hum";
+        hum.AddComponent<WiseAudioPropagator>();
+        for (int i = 0; i < buttons; i++)
+        {
+            GameObject b = Child(go.transform, "Button" + i);
+            b.transform.localPosition = new Vector3(0.3f * (i - (buttons - 1) / 2f), 1.2f, -0.3f);
+            b.AddComponent<MeshRenderer>();
+            TerminalButton button = b.AddComponent<TerminalButton>();
+            button.buttonID = i;
+            button.defaultMaterial = LitMaterial;
+            button.selectedMaterial = SelectedMaterial;
+            button.disabedMaterial = UnlitMaterial;
+            button.unpoweredMaterial = UnpoweredMaterial;
+            button.buttonAudioEvent = "Play_Terminal_Button";
+        }
+        if (hackClass != null)
+            MakeHackPanel(go.transform, hackClass.Value, Level(1, 3, 2, "HackTerminal", 1, "Terminal"));
+        setup?.Invoke(terminal);
+        return go;
+    }
+
+    public static HackPanel.HackLevelData Level(int skill, int duration, int cost, string description, int next, string objectName) =>
+        new HackPanel.HackLevelData
+        {
+            skill = skill, duration = duration, cost = cost, successDescription = description,
+            successHackLevel = next, logMessage = true, objectName = objectName, enableMesh = string.Empty,
+        };
+
+    /// A hack panel with its button and a row of MAX_DURATION lights; levels in hack-level order.
+    static HackPanel MakeHackPanel(Transform parent, HackPanel.HackClass hackClass, params HackPanel.HackLevelData[] levels)
+    {
+        GameObject go = Child(parent, "HackPanel");
+        go.transform.localPosition = new Vector3(0.5f, 1f, -0.3f);
+        HackPanel panel = go.AddComponent<HackPanel>();
+        panel.hackClass = hackClass;
+        panel.hackLevelData = levels;
+        panel.hackButtonAudioEvent = "Play_Hack_Button";
+        panel.hackProgressAudioEvent = "Play_Hack_Progress";
+        panel.hackEndProgressAudioEvent = "Play_Hack_End_Progress";
+        panel.hackFailureAudioEvent = "Play_Hack_Failure";
+        panel.hackSuccessAudioEvent = "Play_Hack_Success";
+        GameObject lights = Child(go.transform, "Lights");
+        for (int i = 0; i < HackPanel.MAX_DURATION; i++)
+            Child(lights.transform, "Light" + i).AddComponent<MeshRenderer>();
+        panel.hackLightsParent = lights;
+        GameObject b = Child(go.transform, "Button");
+        b.AddComponent<MeshRenderer>();
+        HackPanelButton button = b.AddComponent<HackPanelButton>();
+        button.hackPanel = panel;
+        button.defaultMaterial = LitMaterial;
+        button.selectedMaterial = SelectedMaterial;
+        button.unhackableMaterial = UnlitMaterial;
+        button.hackingMaterial = UnpoweredMaterial;
+        panel.hackButton = button;
+        return panel;
+    }
+
+    /// A one-off visual effect: particles for a while, then the object removes itself.
+    static GameObject Effect(string name, float duration)
+    {
+        var go = new GameObject(name);
+        ParticleSystem particles = go.AddComponent<ParticleSystem>();
+        particles.loop = false;
+        particles.duration = duration;
+        particles.lifetime = 0.5f;
+        go.AddComponent<AutoDestroyParticle>();
+        return go;
+    }
+
+    /// A warp room: the zone that holds what stands in the room, and the terminal on a console
+    /// (the terminal finds the zone two levels up).
+    static GameObject BuildWarpRoom()
+    {
+        var room = new GameObject("WarpRoom");
+        GameObject zone = Child(room.transform, "Zone");
+        zone.AddComponent<WarpZone>();
+        GameObject console = Child(room.transform, "Console");
+        console.transform.localPosition = new Vector3(0f, 0f, 4f);
+        GameObject terminal = MakeTerminal<WarpRoomTerminal>("WarpRoomTerminal", 1, HackPanel.HackClass.TERMINAL, t => t.warpEffect = prefabs["WarpEffect"]);
+        terminal.transform.SetParent(console.transform, false);
+        return room;
+    }
+
+    /// A door: a sliding leaf (an FL_Mover between its closed and open waypoints), the portal
+    /// between the rooms it joins, a panel on each side and a hack panel (level 0 unlocks, 1 locks).
+    static GameObject BuildDoor(string name, bool secure)
+    {
+        var go = new GameObject(name);
+        Door door = go.AddComponent<Door>();
+        door.secure = secure;
+        door.startOpen = 0f;
+        door.startLocked = 0f;
+        GameObject path = Child(go.transform, "Path");
+        Child(path.transform, "Closed");
+        Child(path.transform, "Open").transform.localPosition = new Vector3(0f, 2.8f, 0f);
+        GameObject leaf = Child(go.transform, "Leaf");
+        leaf.AddComponent<SphereCollider>().radius = 1f;
+        FL_Mover mover = leaf.AddComponent<FL_Mover>();
+        mover.PathWaypoints = path.transform;
+        mover.MoveSpeed = 4f;
+        Child(go.transform, "Portal").AddComponent<Portal>();
+        for (int side = -1; side <= 1; side += 2)
+        {
+            GameObject p = Child(go.transform, side < 0 ? "PanelFront" : "PanelBack");
+            p.transform.localPosition = new Vector3(1.3f, 1.2f, 0.3f * side);
+            p.AddComponent<DoorPanel>().pressAudioEvent = "Play_Door_Button";
+        }
+        MakeHackPanel(go.transform, HackPanel.HackClass.DOOR, Level(1, 3, 2, "Unlock", 1, name), Level(1, 2, 1, "Lock", 0, name));
+        return go;
+    }
+
+    /// A locker: a container (closed, holding nothing until Module.init fills it) with its open
+    /// button and a hack panel (level 0 unlocks).
+    static GameObject BuildLocker()
+    {
+        var go = new GameObject("Locker");
+        go.AddComponent<vp_Inventory>();
+        go.AddComponent<Container>().state = Container.State.CLOSED;
+        go.AddComponent<WiseAudioPropagator>();
+        GameObject b = Child(go.transform, "Button");
+        b.transform.localPosition = new Vector3(0f, 1f, -0.35f);
+        b.AddComponent<ContainerButton>();
+        MakeHackPanel(go.transform, HackPanel.HackClass.CONTAINER, Level(1, 3, 2, "Unlock", 1, "Locker"));
+        return go;
+    }
+}

@@ -1,0 +1,65 @@
+// Boots the game and places mission objects (host/MissionPrefabs.cs) around the player, for the
+// tests of the player's weapons, health and oxygen, the NPCs, terminals, doors and containers.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+static class Combat
+{
+    /// Boots the start menu, whose scene holds the player and the campaign, and lets it start.
+    public static GameBoot Boot()
+    {
+        var game = new GameBoot();
+        game.Host.Frames(2);
+        return game;
+    }
+
+    public static GameObject Player => PlayerPersistence.instance.gameObject;
+    public static FL_FPPlayerEventHandler Events => PlayerPersistence.instance.GetComponent<FL_FPPlayerEventHandler>();
+    public static FL_PlayerInventory Inventory => PlayerPersistence.instance.GetComponent<FL_PlayerInventory>();
+    public static FL_PlayerDamageHandler Health => PlayerPersistence.instance.GetComponent<FL_PlayerDamageHandler>();
+
+    /// Places a mission prefab as a scene load does, and runs a frame so that it has started.
+    public static GameObject Place(GameBoot game, string name, Vector3 position)
+    {
+        GameObject go = null;
+        game.Build(() => go = MissionPrefabs.Place(name, position));
+        game.Host.Frames(1);
+        return go;
+    }
+
+    /// Interacts as the player's interact manager does once the view ray finds the target (the
+    /// stand-in's rays hit nothing): only when it can be interacted with now.
+    public static bool Use(FL_Interactable target) => target.canInteract() && target.TryInteract(Events);
+
+    /// Presses a terminal's button.
+    public static bool Press(GameObject terminal, int buttonID = 0) =>
+        Use(terminal.GetComponentsInChildren<TerminalButton>().Single(b => b.buttonID == buttonID));
+
+    /// Starts a hack on the object's hack panel.
+    public static bool Hack(GameObject owner) => Use(owner.GetComponentInChildren<HackPanelButton>());
+
+    public static int Merits => Events.Merits.Get();
+
+    /// Gives the player nanobots (the merits that terminals and hack panels charge).
+    public static void GiveMerits(int count) => Inventory.TryGiveUnits(Content.Nanobot, count);
+
+    /// What the player's log shows from now on (the HUD's LogMessage).
+    public static List<string> CatchLog()
+    {
+        var catcher = new LogCatcher();
+        Events.Register(catcher);
+        return catcher.lines;
+    }
+
+    class LogCatcher
+    {
+        public readonly List<string> lines = new List<string>();
+        void OnMessage_LogMessage(FL_NewHUD.LogInfo info) => lines.Add(info.actionMsg + " " + info.objectMsg);
+    }
+
+    public static bool Posted(string audioEvent) => AkSoundEngine.posted.ContainsKey(audioEvent);
+
+    public static GameObject[] Named(string name) =>
+        Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).Where(g => g.name == name).ToArray();
+}

@@ -1,0 +1,168 @@
+// The mission's jobs: terminals, hack panels, doors, containers, the player's health, oxygen and
+// weapons, hazards, projectiles and the NPCs, on the prefabs of host/MissionPrefabs.cs.
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class CombatJobTests
+{
+    [Fact]
+    public void J69_HealthTerminalHealsFromItsPoolAndRefusesAtFullHealth()
+    {
+        using (var game = Combat.Boot())
+        {
+            GameObject go = Combat.Place(game, "HealthTerminal", new Vector3(0f, 0f, 2f));
+            var terminal = go.GetComponent<HealthTerminal>();
+            float pool = terminal.healthAvailable;
+            Combat.Events.Health.Set(450f);
+
+            Combat.Press(go);
+            Assert.Equal(500f, Combat.Health.CurrentHealth);
+            Assert.Equal(pool - 50f, terminal.healthAvailable);
+            Combat.Press(go);
+            Assert.Equal(pool - 50f, terminal.healthAvailable);
+            Assert.True(Combat.Posted("Play_Door_Cant_Open"));
+        }
+    }
+
+    [Fact]
+    public void J68_OxygenRunsDownAndTheTerminalRefillsItFromItsPool()
+    {
+        using (var game = Combat.Boot())
+        {
+            var oxygen = Combat.Player.GetComponent<OxygenSupply>();
+            GameObject go = Combat.Place(game, "OxygenTerminal", new Vector3(0f, 0f, 2f));
+            oxygen.oxygen = 0.25f;
+            game.Host.Frames(60);
+            Assert.Equal(0.25f - 1f / oxygen.defaultTimeSeconds, oxygen.oxygen, 4);
+
+            Combat.Press(go);
+            Assert.Equal(1f, oxygen.oxygen);
+            oxygen.oxygen = 0.5f;
+            Combat.Press(go);
+            // The pool held one tank: the first refill took 0.75 and a frame's worth, the second the rest.
+            Assert.Equal(0.75f - 1f / oxygen.defaultTimeSeconds, oxygen.oxygen, 4);
+            Assert.False(go.GetComponent<OxygenTerminal>().isUsable());
+        }
+    }
+
+    [Fact]
+    public void J42_BuyTerminalSpendsMeritsOnAPickupAndRefusesWithoutThem()
+    {
+        using (var game = Combat.Boot())
+        {
+            GameObject go = Combat.Place(game, "BuyTerminal", new Vector3(0f, 0f, 2f));
+            var terminal = go.GetComponent<BuyTerminal>();
+            Combat.GiveMerits(4);
+
+            Combat.Press(go, 1);
+            Assert.Equal(1, Combat.Merits);
+            InteractivePickup bought = Object.FindObjectsOfType<InteractivePickup>().Single();
+            Assert.Equal(Content.ShotgunShell, bought.ItemTypeObject);
+            Assert.Equal(4, bought.Amount);
+            Assert.Equal(2, terminal.usesRemaining);
+
+            Combat.Press(go, 0);
+            Assert.Equal(1, Combat.Merits);
+            Assert.Single(Object.FindObjectsOfType<InteractivePickup>());
+            Assert.Equal(2, terminal.usesRemaining);
+        }
+    }
+
+    [Fact]
+    public void J42_BuyMaterialsTerminalGivesMaterialsScaledByDepthAndLogsThePurchase()
+    {
+        using (var game = Combat.Boot())
+        {
+            GameObject go = Combat.Place(game, "BuyMaterialsTerminal", new Vector3(0f, 0f, 2f));
+            var log = Combat.CatchLog();
+            Combat.GiveMerits(3);
+            int plastic = Combat.Inventory.GetUnitCount(Content.Plastic);
+
+            Combat.Press(go, 0);
+            int scale = 1 << Campaign.instance.getCurrentDepth();
+            Assert.Equal(plastic + 5 * scale, Combat.Inventory.GetUnitCount(Content.Plastic));
+            Assert.Equal(0, Combat.Merits);
+            Assert.Contains(log, l => l.StartsWith("Bought " + 5 * scale));
+        }
+    }
+
+    [Fact]
+    public void J77_HackPanelChargesNanobotsAndUnlocksTheDoorWhenTheHackEnds()
+    {
+        using (var game = Combat.Boot())
+        {
+            Combat.Place(game, "Navigation", Vector3.zero);
+            var door = Combat.Place(game, "Door", new Vector3(0f, 0f, 3f)).GetComponent<Door>();
+            door.setIsLocked(true);
+            Combat.Player.GetComponent<Stats>().baseCritChance = 0f;
+            Combat.GiveMerits(5);
+            var log = Combat.CatchLog();
+
+            Assert.True(Combat.Hack(door.gameObject));
+            Assert.Equal(3, Combat.Merits);
+            Assert.True(door.getIsLocked());
+            game.Host.Frames(80);
+            Assert.Equal(Door.State.OPEN, door.state);
+            Assert.Contains("Unlocked Door", log);
+        }
+    }
+
+    [Fact]
+    public void J79_DoorPanelTogglesTheDoorAndTheLeafSlidesOpen()
+    {
+        using (var game = Combat.Boot())
+        {
+            Combat.Place(game, "Navigation", Vector3.zero);
+            var door = Combat.Place(game, "Door", new Vector3(0f, 0f, 3f)).GetComponent<Door>();
+            Transform leaf = door.transform.Find("Leaf");
+
+            Assert.True(Combat.Use(door.GetComponentInChildren<DoorPanel>()));
+            Assert.Equal(Door.State.OPEN, door.state);
+            game.Host.Frames(60);
+            Assert.Equal(2.8f, leaf.localPosition.y, 3);
+            Assert.False(door.GetComponentInChildren<Portal>().locked);
+        }
+    }
+
+    [Fact]
+    public void J80_ContainerGivesItsContentsAsItemsAndMerits()
+    {
+        using (var game = Combat.Boot())
+        {
+            var locker = Combat.Place(game, "Locker", new Vector3(0f, 0f, 2f)).GetComponent<Container>();
+            locker.GetComponent<vp_Inventory>().TryGiveUnits(Content.Nanobot, 3);
+            locker.GetComponent<vp_Inventory>().TryGiveUnits(Content.Spring, 1);
+            locker.init(null);
+            var log = Combat.CatchLog();
+
+            Assert.True(Combat.Use(locker.GetComponentInChildren<ContainerButton>()));
+            Assert.True(locker.getIsOpen());
+            Assert.Equal(3, Combat.Merits);
+            Assert.Equal(1, Combat.Inventory.GetUnitCount(Content.Spring));
+            Assert.Contains("Salvaged Spring", log);
+        }
+    }
+
+    [Fact]
+    public void J82_TorpedoTerminalSpawnsATorpedoAndAnotherOnlyAfterPickupAndHack()
+    {
+        using (var game = Combat.Boot())
+        {
+            GameObject go = Combat.Place(game, "TorpedoTerminal", new Vector3(0f, 0f, 2f));
+            Combat.Player.GetComponent<Stats>().baseCritChance = 0f;
+            Combat.GiveMerits(10);
+            InteractivePickup torpedo = Object.FindObjectsOfType<InteractivePickup>().Single();
+            Assert.Equal(Content.Torpedo, torpedo.ItemTypeObject);
+            Assert.False(Combat.Hack(go));
+
+            Assert.True(Combat.Use(torpedo));
+            game.Host.Frames(1);
+            Assert.Equal(1, Combat.Inventory.GetUnitCount(Content.Torpedo));
+            Assert.Empty(Object.FindObjectsOfType<InteractivePickup>());
+            Assert.True(Combat.Hack(go));
+            game.Host.Frames(80);
+            Assert.Equal(Content.Torpedo, Object.FindObjectsOfType<InteractivePickup>().Single().ItemTypeObject);
+        }
+    }
+}

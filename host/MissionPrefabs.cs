@@ -34,6 +34,9 @@ static class MissionPrefabs
         UnpoweredMaterial = new Material { name = "Unpowered" };
         SelectedMaterial = new Material { name = "Selected" };
         GiveHackSkills(PlayerPrefab.Prefab.GetComponent<Upgrades>());
+        // The map downloaded or hacked this mission (MapTerminal) is the player's MissionState.
+        if (PlayerPrefab.Prefab.GetComponent<MissionState>() == null)
+            Inspector.Fill(EngineLoop.Asset(() => { PlayerPrefab.Prefab.AddComponent<MissionState>(); return PlayerPrefab.Prefab; }));
 
         prefabs = new Dictionary<string, GameObject>();
         Pickups = new Dictionary<string, GameObject>();
@@ -94,6 +97,29 @@ static class MissionPrefabs
         Add("Mission/CharacterTerminal", () => MakeTerminal<CharacterTerminal>("CharacterTerminal", 3, null));
         Add("Mission/WarpEffect", () => Effect("WarpEffect", 1f));
         Add("Mission/WarpRoom", BuildWarpRoom);
+
+        // Hazards (the names a depth's prefab lookups use).
+        Add("Mission/Radiation", () => DamageZone("Radiation", vp_DamageInfo.DamageType.Radiation, 3f, 10f, 5f, "Play_Radiation_Zone_Enter", "Play_Radiation_Zone_Exit"));
+        Add("Mission/SmallRadiation", () => DamageZone("SmallRadiation", vp_DamageInfo.DamageType.Radiation, 1.5f, 5f, 3f, "Play_Radiation_Zone_Enter", "Play_Radiation_Zone_Exit"));
+        Add("Mission/FloorRadiation", () => DamageZone("FloorRadiation", vp_DamageInfo.DamageType.Radiation, 4f, 5f, 3f, "Play_Radiation_Zone_Enter", "Play_Radiation_Zone_Exit"));
+        Add("Mission/Fire", () => DamageZone("Fire", vp_DamageInfo.DamageType.Fire, 1.5f, 20f, 10f, "Play_Fire_Enter", "Play_Fire_Exit"));
+        Add("Mission/Electrical", () => DamageZone("Electrical", vp_DamageInfo.DamageType.Electrical, 1.5f, 25f, 10f, "Play_Sparks_Enter", "Play_Sparks_Exit"));
+        Add("Mission/Toxic", () =>
+        {
+            var go = new GameObject("Toxic");
+            go.AddComponent<SphereCollider>().radius = 3f;
+            ToxicZone zone = go.AddComponent<ToxicZone>();
+            zone.audioEnterEvent = "Play_Toxic_Enter";
+            zone.audioExitEvent = "Play_Toxic_Exit";
+            return go;
+        });
+        Add("Mission/Oil", () =>
+        {
+            var go = new GameObject("Oil");
+            go.AddComponent<SphereCollider>().radius = 2f;
+            go.AddComponent<OilZone>();
+            return go;
+        });
 
         Add("Mission/Door", () => BuildDoor("Door", false));
         Add("Mission/SecureDoor", () => BuildDoor("SecureDoor", true));
@@ -225,6 +251,22 @@ static class MissionPrefabs
         button.hackingMaterial = UnpoweredMaterial;
         panel.hackButton = button;
         return panel;
+    }
+
+    /// A hazard zone: damage (or, for radiation, a dose) on entering and every second inside.
+    static GameObject DamageZone(string name, vp_DamageInfo.DamageType type, float radius, float initial, float damage, string enter, string exit)
+    {
+        var go = new GameObject(name);
+        go.AddComponent<SphereCollider>().radius = radius;
+        PeriodicDamageZone zone = go.AddComponent<PeriodicDamageZone>();
+        zone.damageType = type;
+        zone.initialDamage = initial;
+        zone.damage = damage;
+        zone.damagePeriod = 1f;
+        zone.maxRadiation = type == vp_DamageInfo.DamageType.Radiation ? 10f : -1f;
+        zone.audioEnterEvent = enter;
+        zone.audioExitEvent = exit;
+        return go;
     }
 
     /// A one-off visual effect: particles for a while, then the object removes itself.

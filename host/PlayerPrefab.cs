@@ -55,7 +55,9 @@ static class PlayerPrefab
         slots.slots.Add(Slot(player, "tool", -1, Content.GrenadeThrower));
         slots.foon = Content.Foon;
 
-        player.AddComponent<Character>();
+        // The camera's grading: toxic gas (Nausea) grades a copy of it, the character restores it.
+        var grading = new PostProcessingProfile { name = "Normal" };
+        player.AddComponent<Character>().normalProfile = grading;
         player.AddComponent<Upgrades>().upgrades = Content.MakeUpgrades();
         FL_PlayerDamageHandler health = player.AddComponent<FL_PlayerDamageHandler>();
         health.MaxHealth = health.CurrentHealth = 500f;
@@ -85,7 +87,7 @@ static class PlayerPrefab
         camera.transform.localPosition = new Vector3(0f, 1.6f, 0f);
         camera.AddComponent<Camera>();
         camera.AddComponent<FL_FPCamera>();
-        camera.AddComponent<PostProcessingBehaviour>();
+        camera.AddComponent<PostProcessingBehaviour>().profile = grading;
         camera.AddComponent<MotionBlur>();
 
         foreach (FL_UnitBankType type in Content.Weapons)

@@ -6,12 +6,22 @@ using UnityEngine;
 
 static class Combat
 {
-    /// Boots the start menu, whose scene holds the player and the campaign, and lets it start.
+    /// Boots the start menu, whose scene holds the player and the campaign, and lets it start. The
+    /// campaign gets a depth to be at if it has none yet (terminals read the depth's amounts).
     public static GameBoot Boot()
     {
         var game = new GameBoot();
         game.Host.Frames(2);
+        if (Campaign.instance.depths.Count == 0)
+            Campaign.instance.depths.Add(new Campaign.DepthInfo { healthTerminalAmount = 400f, enemyGroups = new List<Campaign.DepthInfo.EnemyGroup>() });
         return game;
+    }
+
+    /// Fails on any exception the game logged (the engine loop logs what a component throws).
+    public static void NoErrors(GameBoot game)
+    {
+        string error = game.Log.FirstOrDefault(line => line.StartsWith("System.") || line.Contains("Exception:"));
+        if (error != null) Xunit.Assert.Fail(error);
     }
 
     public static GameObject Player => PlayerPersistence.instance.gameObject;
@@ -20,11 +30,12 @@ static class Combat
     public static FL_PlayerDamageHandler Health => PlayerPersistence.instance.GetComponent<FL_PlayerDamageHandler>();
 
     /// Places a mission prefab as a scene load does, and runs a frame so that it has started.
-    public static GameObject Place(GameBoot game, string name, Vector3 position)
+    public static GameObject Place(GameBoot game, string name, Vector3 position, System.Action<GameObject> setup = null)
     {
         GameObject go = null;
-        game.Build(() => go = MissionPrefabs.Place(name, position));
+        game.Build(() => { go = MissionPrefabs.Place(name, position); setup?.Invoke(go); });
         game.Host.Frames(1);
+        NoErrors(game);
         return go;
     }
 

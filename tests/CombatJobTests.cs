@@ -165,4 +165,161 @@ public class CombatJobTests
             Assert.Equal(Content.Torpedo, Object.FindObjectsOfType<InteractivePickup>().Single().ItemTypeObject);
         }
     }
+
+    [Fact]
+    public void J67_HeartStarterFromItsTerminalRevivesThePlayerAfterALethalHit()
+    {
+        using (var game = Combat.Boot())
+        {
+            GameObject go = Combat.Place(game, "HeartstarterTerminal", new Vector3(0f, 0f, 2f));
+            Assert.True(Combat.Use(Object.FindObjectsOfType<InteractivePickup>().Single()));
+            Assert.Equal(1, Combat.Inventory.GetUnitCount(Content.Resurrect));
+
+            Combat.Health.Damage(new vp_DamageInfo(1000f, go.transform, vp_DamageInfo.DamageType.Explosion));
+            Assert.True(Combat.Events.Dead.Active);
+            Assert.Equal(0, Combat.Inventory.GetUnitCount(Content.Resurrect));
+            game.Host.Frames(320);
+            Assert.False(Combat.Events.Dead.Active);
+            Assert.Equal(Combat.Health.MaxHealth, Combat.Health.CurrentHealth);
+        }
+    }
+
+    [Fact]
+    public void DeathWithoutAHeartStarterClearsTheHaulAndReturnsToTheCampaignFlow()
+    {
+        using (var game = Combat.Boot())
+        {
+            Combat.Health.MinDeathDelay = Combat.Health.MaxDeathDelay = 0.5f;
+            Combat.Inventory.missionInventory.Add(Content.Spring);
+            GameObject enemy = null;
+            game.Build(() => enemy = new GameObject("Enemy"));
+            Combat.Health.Damage(new vp_DamageInfo(1000f, enemy.transform, vp_DamageInfo.DamageType.Bullet));
+            Assert.Equal(0f, Combat.Health.CurrentHealth);
+            game.Host.Frames(40);
+            Assert.Empty(Combat.Inventory.missionInventory);
+            game.Host.Frames(200);
+            Assert.True(Campaign.instance.respawning);
+            Assert.False(Campaign.instance.isSafe);
+        }
+    }
+
+    [Fact]
+    public void PlayerDamageIsScaledByDifficultyAndRoundedUpButOwnBulletsDoNoHarm()
+    {
+        using (var game = Combat.Boot())
+        {
+            GameObject enemy = null;
+            game.Build(() => enemy = new GameObject("Enemy"));
+            Campaign.instance.difficulty = Campaign.Difficulty.CAKEWALK;
+            Combat.Health.Damage(new vp_DamageInfo(10.2f, enemy.transform, vp_DamageInfo.DamageType.Bullet));
+            Assert.Equal(500f - 3f, Combat.Health.CurrentHealth);
+
+            Combat.Health.Damage(new vp_DamageInfo(50f, Combat.Player.transform, vp_DamageInfo.DamageType.Bullet));
+            Assert.Equal(497f, Combat.Health.CurrentHealth);
+        }
+    }
+
+    [Fact]
+    public void J78_MapTerminalButtonOffersTheDownloadThenSaysItIsDone()
+    {
+        using (var game = Combat.Boot())
+        {
+            GameObject go = Combat.Place(game, "MapTerminal", new Vector3(0f, 0f, 2f));
+            Assert.Contains(go.GetComponent<Terminal>(), Terminal.all);
+            TerminalButton button = go.GetComponentInChildren<TerminalButton>();
+            InteractInfo offer = button.getInteractInfo(Combat.Events);
+            Assert.Equal("Download map", offer.interactText);
+            Assert.Equal(FL_Crosshair.MODE.USE, offer.crosshairMode);
+
+            Assert.True(Combat.Press(go));
+            Assert.True(Combat.Events.HasFullMap.Get());
+            Assert.True(Combat.Posted("Play_Terminal_Use"));
+            InteractInfo done = button.getInteractInfo(Combat.Events);
+            Assert.Equal("Map downloaded", done.interactText);
+            Assert.Equal(InteractInfo.INTERACT_TYPE.NOT_POSSIBLE, done.interactType);
+        }
+    }
+
+    [Fact]
+    public void J81_LowPowerOpensDoorsAndStopsTerminalsUntilThePlayerSwitchesItBackOn()
+    {
+        using (var game = Combat.Boot())
+        {
+            Combat.Place(game, "Navigation", Vector3.zero);
+            var door = Combat.Place(game, "Door", new Vector3(0f, 0f, 3f)).GetComponent<Door>();
+            GameObject health = Combat.Place(game, "HealthTerminal", new Vector3(2f, 0f, 0f));
+            GameObject power = Combat.Place(game, "PowerTerminal", new Vector3(-2f, 0f, 0f),
+                go => go.GetComponent<PowerTerminal>().initialPowerState = PowerTerminal.PowerState.LOW);
+            Assert.Equal(PowerTerminal.PowerState.LOW, PowerTerminal.powerState);
+            Assert.Equal(Door.State.OPEN, door.state);
+            Assert.False(health.GetComponentInChildren<Light>().enabled);
+            Assert.Equal(MissionPrefabs.UnpoweredMaterial, health.GetComponentInChildren<TerminalButton>().GetComponent<MeshRenderer>().material);
+            Combat.Events.Health.Set(100f);
+            Combat.Press(health);
+            Assert.Equal(100f, Combat.Health.CurrentHealth);
+
+            Assert.True(Combat.Press(power));
+            Assert.Equal(PowerTerminal.PowerState.NORMAL, PowerTerminal.powerState);
+            Assert.Equal(Door.State.CLOSED, door.state);
+            Assert.True(health.GetComponentInChildren<Light>().enabled);
+            Assert.True(Combat.Posted("Play_Power_On"));
+        }
+    }
+
+    [Fact]
+    public void J70_FireBurnsThePlayerOnEntryThenEverySecondInside()
+    {
+        using (var game = Combat.Boot())
+        {
+            Campaign.instance.difficulty = Campaign.Difficulty.NORMAL;
+            Combat.Place(game, "Navigation", Vector3.zero);
+            GameObject fire = Combat.Place(game, "Fire", Vector3.zero);
+            Collider body = Combat.Player.GetComponent<CharacterController>();
+
+            fire.SendMessage("OnTriggerEnter", body);
+            Assert.Equal(480f, Combat.Health.CurrentHealth);
+            game.Host.Frames(61);
+            Assert.Equal(470f, Combat.Health.CurrentHealth);
+            fire.SendMessage("OnTriggerExit", body);
+            game.Host.Frames(120);
+            Assert.Equal(470f, Combat.Health.CurrentHealth);
+            Combat.NoErrors(game);
+        }
+    }
+
+    [Fact]
+    public void RadiationKeepsHurtingAfterLeavingAndGasAndOilMarkThePlayerUnlessSanitised()
+    {
+        using (var game = Combat.Boot())
+        {
+            Campaign.instance.difficulty = Campaign.Difficulty.NORMAL;
+            Combat.Place(game, "Navigation", Vector3.zero);
+            GameObject radiation = Combat.Place(game, "Radiation", Vector3.zero);
+            GameObject gas = Combat.Place(game, "Toxic", Vector3.zero);
+            GameObject oil = Combat.Place(game, "Oil", Vector3.zero);
+            Collider body = Combat.Player.GetComponent<CharacterController>();
+
+            radiation.SendMessage("OnTriggerEnter", body);
+            radiation.SendMessage("OnTriggerExit", body);
+            game.Host.Frames(200);
+            Assert.True(Combat.Health.CurrentHealth < 500f);
+            gas.SendMessage("OnTriggerStay", body);
+            oil.SendMessage("OnTriggerStay", body);
+            Assert.True(Combat.Events.IsNauseous.Get());
+            Assert.True(Combat.Events.IsInOil.Get());
+            oil.SendMessage("OnTriggerExit", body);
+            Assert.False(Combat.Events.IsInOil.Get());
+
+            GameObject sanitation = Combat.Place(game, "SanitationTerminal", new Vector3(0f, 0f, 2f));
+            Assert.True(Combat.Press(sanitation));
+            Assert.False(Combat.Events.IsNauseous.Get());
+            float health = Combat.Health.CurrentHealth;
+            radiation.SendMessage("OnTriggerEnter", body);
+            gas.SendMessage("OnTriggerStay", body);
+            game.Host.Frames(120);
+            Assert.Equal(health, Combat.Health.CurrentHealth);
+            Assert.False(Combat.Events.IsNauseous.Get());
+            Combat.NoErrors(game);
+        }
+    }
 }

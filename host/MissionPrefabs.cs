@@ -121,6 +121,125 @@ static class MissionPrefabs
             return go;
         });
 
+        // Explosions, projectiles, mines and bombs.
+        Add("Mission/ExplosionSmoke", () => Effect("ExplosionSmoke", 1f));
+        Add("Mission/Explosion", () =>
+        {
+            var go = new GameObject("Explosion");
+            FL_Explosion boom = go.AddComponent<FL_Explosion>();
+            boom.Radius = 4f;
+            boom.Damage = 100f;
+            boom.Force = 200f;
+            boom.audioEvent = "Play_Explosion";
+            boom.FXPrefabs = new[] { prefabs["ExplosionSmoke"] };
+            go.AddComponent<WiseAudioPropagator>();
+            return go;
+        });
+        Add("Mission/NPCBullet", () => Projectile<Projectile>("NPCBullet", 30f, 20f, p => p.LifeTime = 2f));
+        Add("Mission/Grenade", () => Projectile<Projectile>("Grenade", 15f, 0f, p =>
+        {
+            p.gravityAcceleration = -9.8f;
+            p.bounce = 3;
+            p.LifeTime = 2f;
+            p.spawnOnDestroy = prefabs["Explosion"];
+            p.spawnUpright = true;
+        }));
+        Add("Mission/PoisonDart", () => Projectile<PoisonProjectile>("PoisonDart", 40f, 5f, p =>
+        {
+            p.type = vp_DamageInfo.DamageType.Poison;
+            p.periodicDamage = 5f;
+            p.damageInterval = 1f;
+            p.damageIterations = 5;
+        }));
+        Add("Mission/RadDart", () => Projectile<RadiationProjectile>("RadDart", 40f, 5f, p => p.radiationAttachmentDuration = 10f));
+        Add("Mission/OxygenReturn", () => Projectile<OxygenProjectile>("OxygenReturn", 8f, 0f, p =>
+        {
+            p.homingDegreesPerSecond = 360f;
+            p.LifeTime = 5f;
+            p.restoreOxygenAudio = "Play_Oxygen_Restore";
+        }));
+        Add("Mission/OxygenSucker", () =>
+        {
+            var go = new GameObject("OxygenSucker");
+            OxygenSucker sucker = go.AddComponent<OxygenSucker>();
+            sucker.oxygenProjectilePrefab = prefabs["OxygenReturn"];
+            sucker.suckAudioEvent = "Play_Oxygen_Suck";
+            return go;
+        });
+        Add("Mission/ArmedMine", () =>
+        {
+            var go = new GameObject("ArmedMine");
+            go.AddComponent<SphereCollider>().radius = 1.5f;
+            FL_DamageHandler health = go.AddComponent<FL_DamageHandler>();
+            health.MaxHealth = health.CurrentHealth = 1f;
+            health.DeathSpawnObjects = new[] { prefabs["Explosion"] };
+            MineArmed mine = go.AddComponent<MineArmed>();
+            mine.armTime = 2f;
+            mine.triggerLayers = (1 << FL_Layer.Entity) | (1 << FL_Layer.LocalPlayer);
+            mine.armingAudioEvent = "Play_Mine_Arming";
+            mine.armedAudioEvent = "Play_Mine_Armed";
+            go.AddComponent<WiseAudioPropagator>();
+            Child(go.transform, "Light").AddComponent<ParticleSystem>();
+            return go;
+        });
+        Add("Mission/Mine", () =>
+        {
+            var go = new GameObject("Mine");
+            go.AddComponent<SphereCollider>().radius = 0.2f;
+            go.AddComponent<Rigidbody>();
+            MineProjectile mine = go.AddComponent<MineProjectile>();
+            mine.armedMinePrefab = prefabs["ArmedMine"];
+            mine.directExplosionPrefab = prefabs["Explosion"].GetComponent<FL_Explosion>();
+            mine.dontAttachTo = 1 << FL_Layer.LocalPlayer;
+            return go;
+        });
+        Add("Mission/TimedBomb", () =>
+        {
+            var go = new GameObject("TimedBomb");
+            FL_DamageHandler health = go.AddComponent<FL_DamageHandler>();
+            health.MaxHealth = health.CurrentHealth = 1f;
+            health.DeathSpawnObjects = new[] { prefabs["Explosion"] };
+            go.AddComponent<TimedBomb>().createAudioEvent = "Play_Bomb_Tick";
+            go.AddComponent<WiseAudioPropagator>();
+            return go;
+        });
+        Add("Mission/StunSparks", () => { var go = new GameObject("StunSparks"); go.AddComponent<StunDamageState>(); return go; });
+
+        ArmPlayer(PlayerPrefab.Prefab);
+        // NPCs read the room the player is in (RoomTracker), as they do their own.
+        if (PlayerPrefab.Prefab.GetComponent<RoomTracker>() == null)
+            EngineLoop.Asset(() => { PlayerPrefab.Prefab.AddComponent<RoomTracker>(); return PlayerPrefab.Prefab; });
+
+        // NPCs ("NPCs/<name>", as the console spawns them): the ship's security machines, then the
+        // crew that roams it.
+        Add("NPCs/SecurityRobot", () => Npc<SecurityRobotController>("SecurityRobot", 150f, true, c =>
+        {
+            c.walkSpeed = 1.5f;
+            c.runSpeed = 3f;
+        }));
+        Add("NPCs/Turret", () => Npc<TurretController>("Turret", 100f, true, c =>
+        {
+            c.walkSpeed = c.runSpeed = 0f;
+            c.scanState.arc = 90f;
+            c.attackState.firstShotDelay = 0.5f;
+        }));
+        Add("NPCs/Camera", () => Npc<CameraController>("Camera", 50f, false, c =>
+        {
+            c.walkSpeed = c.runSpeed = 0f;
+            c.alarmAudioEvent = "Play_Camera_Alarm";
+        }));
+        Add("NPCs/Gremlin", () => Npc<GremlinController>("Gremlin", 80f, true, c => { c.walkSpeed = 2f; c.runSpeed = 5f; }));
+        Add("NPCs/Grub", () => Npc<GrubController>("Grub", 60f, true, c => { c.walkSpeed = 1f; c.runSpeed = 3f; }));
+        Add("NPCs/Head", () => Npc<HeadController>("Head", 120f, true, c => { c.walkSpeed = 1.5f; c.runSpeed = 3f; }));
+        Add("NPCs/Pirate", () => Npc<PirateController>("Pirate", 100f, true, c => { c.walkSpeed = 2f; c.runSpeed = 4f; }));
+        Add("NPCs/BombSlug", () => Npc<BombSlugController>("BombSlug", 40f, false, c =>
+        {
+            c.walkSpeed = 1f;
+            c.runSpeed = 3f;
+            c.explosionPrefab = prefabs["Explosion"];
+            c.fuseAudioEvent = "Play_BombSlug_Fuse";
+        }));
+
         Add("Mission/Door", () => BuildDoor("Door", false));
         Add("Mission/SecureDoor", () => BuildDoor("SecureDoor", true));
         Add("Mission/Locker", BuildLocker);
@@ -266,6 +385,121 @@ static class MissionPrefabs
         zone.maxRadiation = type == vp_DamageInfo.DamageType.Radiation ? 10f : -1f;
         zone.audioEnterEvent = enter;
         zone.audioExitEvent = exit;
+        return go;
+    }
+
+    /// The rifter and the shield: the weapon types that are not firearms of Content.
+    public static FL_UnitBankType Rifter, Shield;
+
+    /// The player's weapons get what they shoot (the dart gun darts, the grenade thrower grenades),
+    /// the sound source the shooters look for, and the two special weapons: the rifter (it takes
+    /// an NPC away and puts it back where the player looks) and the shield (it reflects shots).
+    static void ArmPlayer(GameObject player) => EngineLoop.Asset(() =>
+    {
+        Transform camera = player.GetComponentInChildren<FL_FPCamera>().transform;
+        if (!player.GetComponentsInChildren<WiseAudioPropagator>(true).Any(p => p.environmentBusPrefix == "Weapons_"))
+            Child(camera, "WeaponAudio").AddComponent<WiseAudioPropagator>().environmentBusPrefix = "Weapons_";
+        foreach (FL_FPWeaponShooter shooter in camera.GetComponentsInChildren<FL_FPWeaponShooter>(true))
+        {
+            if (shooter.name == Content.DartGun.name) shooter.ProjectilePrefab = prefabs["PoisonDart"];
+            if (shooter.name == Content.GrenadeThrower.name) shooter.ProjectilePrefab = prefabs["Grenade"];
+        }
+
+        Rifter = new FL_UnitBankType { name = "Rifter", DisplayName = "Rifter", Unit = Content.TeleporterCharge, Capacity = 3, HUDIcon = Content.BlankSprite };
+        Shield = new FL_UnitBankType { name = "Shield", DisplayName = "Shield", Unit = Content.PowerPack, Capacity = 10, HUDIcon = Content.BlankSprite };
+        FL_PlayerInventory inventory = player.GetComponent<FL_PlayerInventory>();
+        inventory.weaponTypes = inventory.weaponTypes.Concat(new[] { Rifter, Shield }).ToArray();
+
+        GameObject rifter = PlayerWeapon(camera, Rifter);
+        WeaponRifter rift = rifter.AddComponent<WeaponRifter>();
+        rift.ProjectilePrefab = Add("Mission/RifterShot", () => { var go = new GameObject("RifterShot"); go.AddComponent<RifterRemover>(); return go; });
+        rift.previewPrefab = Add("Mission/RiftPreview", () => { var go = new GameObject("RiftPreview"); go.AddComponent<SpriteRenderer>(); return go; });
+        rift.ProjectileFiringRate = 0.5f;
+        GameObject model = Child(rifter.transform, "Model");
+        model.AddComponent<SpriteRenderer>();
+        model.AddComponent<RifterAnimator>();
+        rifter.GetComponent<FL_FPWeapon>().WeaponModel = model;
+
+        GameObject shield = PlayerWeapon(camera, Shield);
+        FL_FPWeaponShield guard = shield.AddComponent<FL_FPWeaponShield>();
+        guard.shieldMeshObject = Child(shield.transform, "ShieldMesh");
+        guard.shieldColliderObject = Child(shield.transform, "ShieldCollider");
+        guard.shieldColliderObject.transform.localPosition = new Vector3(0f, 0f, 0.8f);
+        guard.shieldColliderObject.AddComponent<SphereCollider>().radius = 0.8f;
+        guard.shieldColliderObject.AddComponent<ShieldDamageHandler>();
+        guard.fireAudioEvent = "Play_Shield_Start";
+        guard.stopFireAudioEvent = "Play_Shield_Stop";
+        Inspector.Fill(player);
+        return player;
+    });
+
+    static GameObject PlayerWeapon(Transform camera, FL_UnitBankType type)
+    {
+        GameObject go = Child(camera, type.name);
+        go.layer = FL_Layer.Weapon;
+        go.AddComponent<vp_ItemIdentifier>().Type = type;
+        go.AddComponent<FL_FPWeapon>().WeaponType = FL_FPWeapon.Type.Custom;
+        return go;
+    }
+
+    /// An NPC: its brain (the controller, with a fresh copy of each state it declares), the
+    /// pathfinding mover, its health, sound, room tracking, the door opener and its sprite; a
+    /// shooter on its root (NPCController.Shoot sends Fire to its own object) for those that shoot.
+    static GameObject Npc<T>(string name, float health, bool shoots, Action<T> setup) where T : NPCController
+    {
+        var go = new GameObject(name);
+        go.tag = "Enemy";
+        go.layer = FL_Layer.Entity;
+        go.AddComponent<CapsuleCollider>().center = new Vector3(0f, 1f, 0f);
+        go.AddComponent<Seeker>();
+        RVOController mover = go.AddComponent<RVOController>();
+        mover.center = new Vector3(0f, 1f, 0f);
+        mover.height = 2f;
+        go.AddComponent<WiseAudioPropagator>();
+        go.AddComponent<RoomTracker>();
+        go.AddComponent<DoorOpener>();
+        go.AddComponent<RadiationHandler>().radiationSourcePrefab = prefabs["SmallRadiation"].GetComponent<PeriodicDamageZone>();
+        NPCDamageHandler damage = go.AddComponent<NPCDamageHandler>();
+        damage.MaxHealth = damage.CurrentHealth = health;
+        GameObject sprite = Child(go.transform, "Sprite");
+        sprite.transform.localPosition = new Vector3(0f, 1f, 0f);
+        sprite.AddComponent<SpriteRenderer>().sprite = Content.BlankSprite;
+        sprite.AddComponent<FL_Animator>();
+        if (shoots)
+        {
+            GameObject muzzle = Child(go.transform, "Muzzle");
+            muzzle.transform.localPosition = new Vector3(0f, 1.2f, 0.5f);
+            NPCShooter shooter = go.AddComponent<NPCShooter>();
+            shooter.ProjectilePrefab = prefabs["NPCBullet"];
+            shooter.ProjectileSpawnPoint = muzzle;
+            shooter.ProjectileSpread = 2f;
+            shooter.ProjectileFiringRate = 0.5f;
+            shooter.fireAudioEvent = "Play_NPC_Fire";
+        }
+        T controller = go.AddComponent<T>();
+        if (controller.idleState == null) controller.idleState = new IdleState();
+        foreach (System.Reflection.FieldInfo f in typeof(T).GetFields())
+            if (typeof(NPCState).IsAssignableFrom(f.FieldType) && f.GetValue(controller) == null)
+                f.SetValue(controller, Activator.CreateInstance(f.FieldType));
+        foreach (System.Reflection.FieldInfo f in typeof(T).GetFields())
+            if (f.GetValue(controller) is StunState stun) stun.stunDamageStatePrefab = prefabs["StunSparks"].GetComponent<StunDamageState>();
+        controller.rotationSpeed = 360f;
+        controller.damageAudioEvent = "Play_" + name + "_Damage";
+        controller.deathAudioEvent = "Play_" + name + "_Death";
+        setup(controller);
+        return go;
+    }
+
+    /// A moving projectile: speed in units a second, damage on a hit.
+    static GameObject Projectile<T>(string name, float speed, float damage, Action<T> setup) where T : Projectile
+    {
+        var go = new GameObject(name);
+        T projectile = go.AddComponent<T>();
+        projectile.speed = speed;
+        projectile.damage = damage;
+        projectile.radius = 0.1f;
+        projectile.hitFeedbackAudioEvent = "Play_Player_Hit_Feedback";
+        setup(projectile);
         return go;
     }
 

@@ -12,6 +12,18 @@ static class Combat
     {
         var game = new GameBoot();
         game.Host.Frames(2);
+        // A bare room of a ship, as a mission's scene follows the menu: its own player (the kept
+        // one stays), the mission (the plain one: every hook lets play go on), one room around the
+        // player and the pathfinding objects.
+        UnityEngine.SceneManagement.SceneManager.Register("CombatRoom", Inspector.Scene(() =>
+        {
+            PlayerPrefab.Place();
+            new GameObject("Mission").AddComponent<Mission>();
+            new GameObject("Room").AddComponent<Room>().size = new Vector3(40f, 6f, 40f);
+            MissionPrefabs.Place("Navigation", Vector3.zero);
+        }));
+        UnityEngine.SceneManagement.SceneManager.LoadScene("CombatRoom");
+        game.Host.Frames(2);
         if (Campaign.instance.depths.Count == 0)
             Campaign.instance.depths.Add(new Campaign.DepthInfo { healthTerminalAmount = 400f, enemyGroups = new List<Campaign.DepthInfo.EnemyGroup>() });
         return game;
@@ -73,4 +85,41 @@ static class Combat
 
     public static GameObject[] Named(string name) =>
         Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).Where(g => g.name == name).ToArray();
+
+    /// A plain NPC brain (no species) in front of the player, looking at it from 10 units away,
+    /// with the states given registered as a species registers its own in Awake.
+    public static NPCController Brute(GameBoot game, params NPCState[] states)
+    {
+        NPCController npc = null;
+        game.Build(() =>
+        {
+            var go = new GameObject("Brute");
+            go.transform.position = new Vector3(0f, 0f, -10f);
+            go.AddComponent<Pathfinding.Seeker>();
+            go.AddComponent<Pathfinding.RVO.RVOController>();
+            go.AddComponent<WiseAudioPropagator>();
+            npc = go.AddComponent<NPCController>();
+            npc.idleState = new IdleState();
+            npc.walkSpeed = 2f;
+            npc.runSpeed = 4f;
+            Inspector.Fill(go);
+        });
+        foreach (NPCState state in states)
+        {
+            // A state's unset sounds are empty, as the serialiser leaves them.
+            foreach (var f in state.GetType().GetFields())
+                if (f.FieldType == typeof(string) && !f.IsStatic && f.GetValue(state) == null) f.SetValue(state, string.Empty);
+            state.Init(npc);
+            npc.addState(state);
+        }
+        return npc;
+    }
+
+    /// Calls a projectile's hit as its sphere cast would on touching the collider.
+    public static void Hit(Projectile projectile, Collider collider)
+    {
+        var hit = new RaycastHit(collider, collider.transform.position, -projectile.transform.forward, 0f);
+        typeof(Projectile).GetMethod("OnHit", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+            .Invoke(projectile, new object[] { hit, projectile.transform.forward });
+    }
 }

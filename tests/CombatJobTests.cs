@@ -322,4 +322,118 @@ public class CombatJobTests
             Combat.NoErrors(game);
         }
     }
+
+    [Fact]
+    public void J74_NpcThatSeesThePlayerEnragesThenPursuesIt()
+    {
+        using (var game = Combat.Boot())
+        {
+            NPCController npc = Combat.Brute(game, new EnrageState(), new PursueState());
+            var seen = new System.Collections.Generic.List<string>();
+            for (int i = 0; i < 180; i++)
+            {
+                game.Host.Frames(1);
+                string state = npc.currentState?.GetName();
+                if (state != null && (seen.Count == 0 || seen[seen.Count - 1] != state)) seen.Add(state);
+            }
+            Assert.Equal(new[] { "Idle", "Enrage", "Pursue" }, seen);
+            Assert.True(npc.enraged);
+            Assert.True(npc.transform.position.z > -8f, "at " + npc.transform.position);
+            Combat.NoErrors(game);
+        }
+    }
+
+    [Fact]
+    public void CampaignVisionRangeOverrideBlindsOnlyNpcsBelowMediumAlertness()
+    {
+        using (var game = Combat.Boot())
+        {
+            var mode = new CampaignMode { internalName = "ShortSight", modifiers = new System.Collections.Generic.List<CampaignMode.Modifier>
+                { new CampaignMode.Modifier { key = CampaignMode.Modifier.Key.MONSTER_VISION_RANGE_OVERRIDE, value = 5f } } };
+            Campaign.instance.setMode(mode);
+            var investigate = new InvestigateState();
+            var enrage = new EnrageState();
+            NPCController npc = Combat.Brute(game, investigate, enrage);
+            game.Host.Frames(1);
+            NPCTarget player = npc.playerTarget;
+
+            Assert.Equal(0f, npc.getRotationIndependentVisibility(player));
+            npc.currentState = investigate;
+            Assert.Equal(100f, npc.getRotationIndependentVisibility(player));
+            npc.currentState = enrage;
+            Assert.Equal(100f, npc.getRotationIndependentVisibility(player));
+        }
+    }
+
+    [Fact]
+    public void J75_TurretShootsAtThePlayerAndItsShotHurtsThePlayer()
+    {
+        using (var game = Combat.Boot())
+        {
+            Campaign.instance.difficulty = Campaign.Difficulty.NORMAL;
+            GameObject turret = Combat.Place(game, "Turret", new Vector3(0f, 0f, 8f), go => go.transform.rotation = Quaternion.Euler(0f, 180f, 0f));
+            Projectile shot = null;
+            for (int i = 0; i < 180 && shot == null; i++)
+            {
+                game.Host.Frames(1);
+                shot = Object.FindObjectsOfType<Projectile>().FirstOrDefault();
+            }
+            Assert.NotNull(shot);
+            Vector3 toPlayer = (Combat.Player.transform.position + Vector3.up - shot.transform.position).normalized;
+            Assert.True(Vector3.Dot(shot.transform.forward, toPlayer) > 0.99f);
+
+            Combat.Hit(shot, Combat.Player.GetComponent<CharacterController>());
+            Assert.Equal(480f, Combat.Health.CurrentHealth);
+            Assert.Equal(turret.transform, Combat.Health.OriginalSource);
+            Combat.NoErrors(game);
+        }
+    }
+
+    [Fact]
+    public void ShotNpcTurnsOnItsAttackerAndDiesWhenItsHealthRunsOut()
+    {
+        using (var game = Combat.Boot())
+        {
+            GameObject robot = Combat.Place(game, "SecurityRobot", new Vector3(0f, 0f, 8f));
+            var npc = robot.GetComponent<NPCController>();
+            var health = robot.GetComponent<NPCDamageHandler>();
+            game.Host.Frames(2);
+            Assert.True(npc.alertness < 50f);
+
+            health.Damage(new FL_DamageInfo(100f, Combat.Player.transform, Combat.Player.transform, vp_DamageInfo.DamageType.Bullet, null, true));
+            Assert.True(npc.alertness >= NPCController.ALERT_DAMAGE);
+            Assert.Equal(50f, health.CurrentHealth);
+            health.Damage(new FL_DamageInfo(60f, Combat.Player.transform, Combat.Player.transform, vp_DamageInfo.DamageType.Bullet, null, true));
+            Assert.Equal("Dying", npc.currentState.GetName());
+            game.Host.Frames(120);
+            Assert.True(robot == null);
+            Assert.DoesNotContain(npc, NPCController.all);
+            Combat.NoErrors(game);
+        }
+    }
+
+    [Fact]
+    public void RestoredPowerSwitchesBackOnlyTheSecurityTeamsRobots()
+    {
+        using (var game = Combat.Boot())
+        {
+            var guard = Combat.Place(game, "SecurityRobot", new Vector3(5f, 0f, 5f)).GetComponent<SecurityRobotController>();
+            var turned = Combat.Place(game, "SecurityRobot", new Vector3(-5f, 0f, 5f), go => go.GetComponent<SecurityRobotController>().startSubverted = true)
+                .GetComponent<SecurityRobotController>();
+            var power = Combat.Place(game, "PowerTerminal", new Vector3(0f, 0f, 2f)).GetComponent<PowerTerminal>();
+            Assert.Equal(NPCController.Team.SECURITY, guard.team);
+            Assert.Equal(NPCController.Team.PLAYER, turned.team);
+
+            power.setState(PowerTerminal.PowerState.LOW);
+            game.Host.Frames(90);
+            Assert.Equal(NPCController.ActivationState.DEACTIVATED, guard.activationState);
+            Assert.Equal(NPCController.ActivationState.DEACTIVATED, turned.activationState);
+
+            Assert.True(Combat.Press(power.gameObject));
+            game.Host.Frames(90);
+            Assert.Equal(NPCController.ActivationState.ACTIVE, guard.activationState);
+            Assert.Equal(NPCController.ActivationState.DEACTIVATED, turned.activationState);
+            Combat.NoErrors(game);
+        }
+    }
 }

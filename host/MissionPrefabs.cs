@@ -29,16 +29,17 @@ static class MissionPrefabs
 
     public static void Register()
     {
+        prefabs = new Dictionary<string, GameObject>();
         LitMaterial = new Material { name = "Lit" };
         UnlitMaterial = new Material { name = "Unlit" };
         UnpoweredMaterial = new Material { name = "Unpowered" };
         SelectedMaterial = new Material { name = "Selected" };
+        BuildSurfaces();
         GiveHackSkills(PlayerPrefab.Prefab.GetComponent<Upgrades>());
         // The map downloaded or hacked this mission (MapTerminal) is the player's MissionState.
         if (PlayerPrefab.Prefab.GetComponent<MissionState>() == null)
             Inspector.Fill(EngineLoop.Asset(() => { PlayerPrefab.Prefab.AddComponent<MissionState>(); return PlayerPrefab.Prefab; }));
 
-        prefabs = new Dictionary<string, GameObject>();
         Pickups = new Dictionary<string, GameObject>();
         foreach (FL_UnitType type in Content.Units.Concat(Content.Components).Concat(Content.Ammo).Concat(Content.Parts))
             Pickups[type.name] = Add("Pickups/" + type.name, () => Pickup(type, 1));
@@ -206,9 +207,18 @@ static class MissionPrefabs
         Add("Mission/StunSparks", () => { var go = new GameObject("StunSparks"); go.AddComponent<StunDamageState>(); return go; });
 
         ArmPlayer(PlayerPrefab.Prefab);
-        // NPCs read the room the player is in (RoomTracker), as they do their own.
-        if (PlayerPrefab.Prefab.GetComponent<RoomTracker>() == null)
-            EngineLoop.Asset(() => { PlayerPrefab.Prefab.AddComponent<RoomTracker>(); return PlayerPrefab.Prefab; });
+        // NPCs read the room the player is in (RoomTracker), as they do their own; bumping into
+        // one tells it (PlayerCollisionAlerter); footsteps sound by the floor's surface.
+        EngineLoop.Asset(() =>
+        {
+            GameObject player = PlayerPrefab.Prefab;
+            if (player.GetComponent<RoomTracker>() == null) player.AddComponent<RoomTracker>();
+            if (player.GetComponent<PlayerCollisionAlerter>() == null) player.AddComponent<PlayerCollisionAlerter>();
+            player.GetComponent<FL_PlayerFootFXHandler>().FootstepImpactEvent = Footstep;
+            if (PlayerPrefab.Bullet.GetComponent<FL_FXBullet>().ImpactEvent == null)
+                PlayerPrefab.Bullet.GetComponent<FL_FXBullet>().ImpactEvent = BulletImpact;
+            return player;
+        });
 
         // NPCs ("NPCs/<name>", as the console spawns them): the ship's security machines, then the
         // crew that roams it.
@@ -388,6 +398,46 @@ static class MissionPrefabs
         return go;
     }
 
+    // Surfaces: what hits and footsteps make of them. Metal is the default of every surface;
+    // grating takes no mines.
+    public static vp_ImpactEvent BulletImpact, Footstep;
+    public static FL_SurfaceType Metal, Grate;
+
+    static void BuildSurfaces()
+    {
+        BulletImpact = new vp_ImpactEvent { name = "BulletImpact" };
+        Footstep = new vp_ImpactEvent { name = "Footstep" };
+        GameObject sparks = Add("Mission/Sparks", () => Effect("Sparks", 0.2f));
+        Metal = new FL_SurfaceType { name = "Metal" };
+        Metal.ImpactFXs.Add(Impact(BulletImpact, "Play_Impact_Metal", sparks));
+        Metal.ImpactFXs.Add(Impact(Footstep, "Play_Footstep_Metal", null));
+        Grate = new FL_SurfaceType { name = "Grate", canAttachMines = false };
+        Grate.ImpactFXs.Add(Impact(BulletImpact, "Play_Impact_Grate", sparks));
+        Grate.ImpactFXs.Add(Impact(Footstep, "Play_Footstep_Grate", null));
+        Add("Mission/SurfaceManager", () =>
+        {
+            var go = new GameObject("SurfaceManager");
+            go.AddComponent<FL_SurfaceManager>().DefaultSurfaceType = Metal;
+            return go;
+        });
+        Add("Mission/Grate", () =>
+        {
+            var go = new GameObject("Grate");
+            go.AddComponent<SphereCollider>().radius = 1f;
+            FL_SurfaceIdentifier surface = go.AddComponent<FL_SurfaceIdentifier>();
+            surface.SurfaceType = Grate;
+            surface.canAttachMines = false;
+            return go;
+        });
+    }
+
+    static FL_SurfaceType.ImpactFX Impact(vp_ImpactEvent impact, string audioEvent, GameObject spawned)
+    {
+        var effect = new FL_Effect { name = impact.name + "_" + audioEvent, audioEvent = audioEvent };
+        if (spawned != null) effect.Objects.m_Objects.Add(new vp_Effect.SpawnedObject { Prefab = spawned });
+        return new FL_SurfaceType.ImpactFX { ImpactEvent = impact, Effect = effect };
+    }
+
     /// The rifter and the shield: the weapon types that are not firearms of Content.
     public static FL_UnitBankType Rifter, Shield;
 
@@ -398,7 +448,7 @@ static class MissionPrefabs
     {
         Transform camera = player.GetComponentInChildren<FL_FPCamera>().transform;
         if (!player.GetComponentsInChildren<WiseAudioPropagator>(true).Any(p => p.environmentBusPrefix == "Weapons_"))
-            Child(camera, "WeaponAudio").AddComponent<WiseAudioPropagator>().environmentBusPrefix = "Weapons_";
+            camera.gameObject.AddComponent<WiseAudioPropagator>().environmentBusPrefix = "Weapons_";
         foreach (FL_FPWeaponShooter shooter in camera.GetComponentsInChildren<FL_FPWeaponShooter>(true))
         {
             if (shooter.name == Content.DartGun.name) shooter.ProjectilePrefab = prefabs["PoisonDart"];
@@ -499,6 +549,7 @@ static class MissionPrefabs
         projectile.damage = damage;
         projectile.radius = 0.1f;
         projectile.hitFeedbackAudioEvent = "Play_Player_Hit_Feedback";
+        projectile.ImpactEvent = BulletImpact;
         setup(projectile);
         return go;
     }

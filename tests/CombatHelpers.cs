@@ -21,6 +21,7 @@ static class Combat
             new GameObject("Mission").AddComponent<Mission>();
             new GameObject("Room").AddComponent<Room>().size = new Vector3(40f, 6f, 40f);
             MissionPrefabs.Place("Navigation", Vector3.zero);
+            MissionPrefabs.Place("SurfaceManager", Vector3.zero);
         }));
         UnityEngine.SceneManagement.SceneManager.LoadScene("CombatRoom");
         game.Host.Frames(2);
@@ -121,5 +122,31 @@ static class Combat
         var hit = new RaycastHit(collider, collider.transform.position, -projectile.transform.forward, 0f);
         typeof(Projectile).GetMethod("OnHit", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
             .Invoke(projectile, new object[] { hit, projectile.transform.forward });
+    }
+
+    /// Wields a weapon (any, whatever the loadout) with a full load, as after a reload.
+    public static void Wield(GameBoot game, FL_UnitBankType weapon, int spare)
+    {
+        Player.GetComponent<FL_WeaponHandler>().ignoreSlots = true;
+        game.Host.Frames(1);
+        Xunit.Assert.True(Events.SetWeaponByType.Try(weapon));
+        Inventory.TryGiveUnits(weapon.Unit, spare);
+        Events.Reload.TryStart();
+        game.Host.Frames(70);
+    }
+
+    /// Holds the fire button for some frames; what the weapon spawned meanwhile.
+    public static HashSet<T> HoldFire<T>(GameBoot game, int frames) where T : Component
+    {
+        var spawned = new HashSet<T>();
+        Input.Hold("Attack");
+        for (int i = 0; i < frames; i++)
+        {
+            game.Host.Frames(1);
+            spawned.UnionWith(Object.FindObjectsOfType<T>());
+        }
+        Input.Release("Attack");
+        game.Host.Frames(1);
+        return spawned;
     }
 }

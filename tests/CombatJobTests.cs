@@ -436,4 +436,208 @@ public class CombatJobTests
             Combat.NoErrors(game);
         }
     }
+
+    [Fact]
+    public void J63_HeldTriggerFiresThePistolAtItsFiringRateFromTheCamera()
+    {
+        using (var game = Combat.Boot())
+        {
+            Combat.Wield(game, Content.Pistol, 12);
+            Assert.Equal(6, Combat.Events.CurrentWeaponAmmoCount.Get());
+            Transform eye = Combat.Player.GetComponentInChildren<FL_FPCamera>().transform;
+
+            var bullets = Combat.HoldFire<FL_FXBullet>(game, 60);
+            Assert.Equal(4, bullets.Count);
+            Assert.Equal(2, Combat.Events.CurrentWeaponAmmoCount.Get());
+            Assert.All(bullets, b => Assert.True(b == null || Vector3.Dot(b.transform.forward, eye.forward) > 0.999f));
+            Combat.NoErrors(game);
+        }
+    }
+
+    [Fact]
+    public void DartGunShootsAMovingDartThatPoisonsAndExpiresOnAHit()
+    {
+        using (var game = Combat.Boot())
+        {
+            var robot = Combat.Place(game, "SecurityRobot", new Vector3(0f, 0f, 20f)).GetComponent<NPCDamageHandler>();
+            Combat.Wield(game, Content.DartGun, 3);
+            PoisonProjectile dart = Combat.HoldFire<PoisonProjectile>(game, 1).Single();
+            Vector3 start = dart.transform.position;
+            game.Host.Frames(6);
+            Assert.Equal(4f, (dart.transform.position - start).magnitude, 1);
+
+            Combat.Hit(dart, robot.GetComponent<Collider>());
+            game.Host.Frames(1);
+            Assert.Equal(145f, robot.CurrentHealth);
+            Assert.True(dart == null);
+            Combat.NoErrors(game);
+        }
+    }
+
+    [Fact]
+    public void J64_ShieldRisesWhileHeldUsingAmmoAndReflectsShots()
+    {
+        using (var game = Combat.Boot())
+        {
+            Combat.Wield(game, MissionPrefabs.Shield, 5);
+            var shield = Combat.Player.GetComponentInChildren<FL_FPWeaponShield>();
+            int ammo = Combat.Events.CurrentWeaponAmmoCount.Get();
+            Input.Hold("Attack");
+            game.Host.Frames(20);
+            Assert.True(shield.shieldMeshObject.activeSelf);
+            Assert.Equal(ammo - 1, Combat.Events.CurrentWeaponAmmoCount.Get());
+
+            Projectile shot = null;
+            game.Build(() => shot = MissionPrefabs.Place("NPCBullet", new Vector3(0f, 1.6f, 1f), Quaternion.Euler(0f, 180f, 0f)).GetComponent<Projectile>());
+            game.Host.Frames(1);
+            Combat.Hit(shot, shield.shieldColliderObject.GetComponent<Collider>());
+            game.Host.Frames(1);
+            Assert.True(shot != null);
+            Assert.True(Vector3.Dot(shot.transform.forward, shield.transform.forward) > 0.99f);
+            Assert.Equal(500f, Combat.Health.CurrentHealth);
+
+            Input.Release("Attack");
+            game.Host.Frames(2);
+            Assert.False(shield.shieldMeshObject.activeSelf);
+            Combat.NoErrors(game);
+        }
+    }
+
+    [Fact]
+    public void J65_RifterTakesAnNpcAwayAndPutsItBackAheadOfThePlayer()
+    {
+        using (var game = Combat.Boot())
+        {
+            GameObject robot = Combat.Place(game, "SecurityRobot", new Vector3(3f, 0f, 12f));
+            Combat.Wield(game, MissionPrefabs.Rifter, 2);
+            var rifter = Combat.Player.GetComponentInChildren<WeaponRifter>();
+
+            RifterRemover shot = Combat.HoldFire<RifterRemover>(game, 1).Single();
+            typeof(FL_FXBullet).GetField("m_Hit", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(shot, new RaycastHit(robot.GetComponent<Collider>(), robot.transform.position, Vector3.back, 12f));
+            typeof(RifterRemover).GetMethod("DoHit", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(shot, null);
+            Assert.False(robot.activeSelf);
+            Assert.Equal(robot.GetComponent<NPCController>(), rifter.riftedNPC);
+
+            game.Host.Frames(40);
+            Combat.HoldFire<RifterRemover>(game, 1);
+            Assert.True(robot.activeSelf);
+            Assert.Null(rifter.riftedNPC);
+            Assert.Equal(new Vector3(0f, 2f, 5f), robot.transform.position);
+            Combat.NoErrors(game);
+        }
+    }
+
+    [Fact]
+    public void J66_ThrownMineArmsThenBlowsUpUnderAMovingPlayer()
+    {
+        using (var game = Combat.Boot())
+        {
+            Campaign.instance.difficulty = Campaign.Difficulty.NORMAL;
+            Combat.Place(game, "Mine", new Vector3(0f, 0f, 2f));
+            game.Host.Frames(100);
+            MineArmed mine = Object.FindObjectsOfType<MineArmed>().Single();
+            Assert.Empty(Object.FindObjectsOfType<MineProjectile>());
+            var body = Combat.Player.GetComponent<CharacterController>();
+
+            mine.SendMessage("OnTriggerEnter", (Collider)body);
+            game.Host.Frames(1);
+            Assert.True(mine != null);
+            game.Host.Frames(130);
+            body.Move(new Vector3(0f, 0f, 0.05f));
+            mine.SendMessage("OnTriggerEnter", (Collider)body);
+            game.Host.Frames(2);
+            Assert.True(mine == null || !mine.gameObject.activeSelf);
+            Assert.True(Combat.Posted("Play_Explosion"));
+            // 100 damage falling off over the 4 units of the blast: 1.95 units away takes 52.
+            Assert.Equal(500f - 52f, Combat.Health.CurrentHealth);
+            Combat.NoErrors(game);
+        }
+    }
+
+    [Fact]
+    public void TimedBombBlowsUpAfterItsFuseHurtingOnlyWhatIsNear()
+    {
+        using (var game = Combat.Boot())
+        {
+            var robot = Combat.Place(game, "SecurityRobot", new Vector3(0f, 0f, 11f)).GetComponent<NPCDamageHandler>();
+            Combat.Place(game, "TimedBomb", new Vector3(0f, 0f, 10f));
+            game.Host.Frames(170);
+            Assert.Equal(150f, robot.CurrentHealth);
+            game.Host.Frames(20);
+            Assert.Equal(150f - 75f, robot.CurrentHealth);
+            Assert.Equal(500f, Combat.Health.CurrentHealth);
+            Combat.NoErrors(game);
+        }
+    }
+
+    [Fact]
+    public void OxygenSuckerDrainsThePlayerAndSendsTheOxygenBackToTheShooter()
+    {
+        using (var game = Combat.Boot())
+        {
+            var oxygen = Combat.Player.GetComponent<OxygenSupply>();
+            GameObject shooter = null;
+            OxygenSucker shot = null;
+            game.Build(() =>
+            {
+                shooter = new GameObject("Sucker");
+                shooter.transform.position = new Vector3(0f, 1f, 10f);
+                shot = MissionPrefabs.Place("OxygenSucker", new Vector3(0f, 1f, 1f)).GetComponent<OxygenSucker>();
+                shot.SetSource(shooter.transform);
+            });
+            float before = oxygen.oxygen * oxygen.defaultTimeSeconds;
+            typeof(FL_FXBullet).GetField("m_Hit", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(shot, new RaycastHit(Combat.Player.GetComponent<CharacterController>(), new Vector3(0f, 1f, 0.5f), Vector3.forward, 0.5f));
+            typeof(OxygenSucker).GetMethod("TryDamage", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(shot, null);
+
+            Assert.Equal(before - 10f, oxygen.oxygen * oxygen.defaultTimeSeconds, 2);
+            OxygenProjectile back = Object.FindObjectsOfType<OxygenProjectile>().Single();
+            Assert.Equal(10f, back.oxygenSeconds, 2);
+            Assert.Equal(shooter, back.targetObject);
+        }
+    }
+
+    [Fact]
+    public void J73_ShotsSparkOnTheSurfaceTheyHitAndMinesDoNotStickToGrating()
+    {
+        using (var game = Combat.Boot())
+        {
+            GameObject grate = Combat.Place(game, "Grate", new Vector3(0f, 0f, 5f));
+            GameObject wall = null;
+            game.Build(() => { wall = new GameObject("Wall"); wall.AddComponent<SphereCollider>(); wall.transform.position = new Vector3(5f, 0f, 0f); });
+            Projectile shot = null;
+            game.Build(() => shot = MissionPrefabs.Place("NPCBullet", new Vector3(0f, 0f, 3f)).GetComponent<Projectile>());
+            game.Host.Frames(1);
+
+            Combat.Hit(shot, grate.GetComponent<Collider>());
+            Assert.True(Combat.Posted("Play_Impact_Grate"));
+            Assert.Single(Combat.Named("Sparks(Clone)"));
+            Assert.False(Combat.Posted("Play_Impact_Metal"));
+
+            MineProjectile mine = null;
+            game.Build(() => mine = MissionPrefabs.Place("Mine", new Vector3(0f, 0f, 4.5f)).GetComponent<MineProjectile>());
+            mine.SendMessage("OnCollisionEnter", new Collision(grate.GetComponent<Collider>(), new[] { new ContactPoint(new Vector3(0f, 0f, 4.5f), Vector3.back) }));
+            Assert.Empty(Object.FindObjectsOfType<MineArmed>());
+            mine.SendMessage("OnCollisionEnter", new Collision(wall.GetComponent<Collider>(), new[] { new ContactPoint(new Vector3(4.5f, 0f, 0f), Vector3.left) }));
+            game.Host.Frames(1);
+            Assert.Equal(wall.transform, Object.FindObjectsOfType<MineArmed>().Single().transform.parent);
+            Combat.NoErrors(game);
+        }
+    }
+
+    [Fact]
+    public void PlayerBumpingIntoAnNpcThatCannotSeeItMakesItSuspicious()
+    {
+        using (var game = Combat.Boot())
+        {
+            var robot = Combat.Place(game, "SecurityRobot", new Vector3(0f, 0f, 1f)).GetComponent<NPCController>();
+            game.Host.Frames(1);
+            Assert.Null(robot.playerTarget.suspectedPosition);
+
+            Combat.Player.SendMessage("OnControllerColliderHit", new ControllerColliderHit(robot.GetComponent<Collider>()));
+            Assert.Equal(Combat.Player.transform.position, robot.playerTarget.suspectedPosition);
+            Assert.True(robot.alertness >= PursueState.DEFAULT_ALERT_ENTER - 1);
+        }
+    }
 }

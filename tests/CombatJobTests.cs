@@ -640,4 +640,143 @@ public class CombatJobTests
             Assert.True(robot.alertness >= PursueState.DEFAULT_ALERT_ENTER - 1);
         }
     }
+
+    [Fact]
+    public void HackRefusedWithoutEnoughNanobotsOrSkillAndChargedNothing()
+    {
+        using (var game = Combat.Boot())
+        {
+            var door = Combat.Place(game, "Door", new Vector3(0f, 0f, 3f)).GetComponent<Door>();
+            door.setIsLocked(true);
+            Combat.GiveMerits(1);
+            HackPanelButton button = door.GetComponentInChildren<HackPanelButton>();
+            Assert.Equal(InteractInfo.INTERACT_TYPE.NOT_POSSIBLE, button.getInteractInfo(Combat.Events).interactType);
+            Assert.False(Combat.Hack(door.gameObject));
+            Assert.Equal(1, Combat.Merits);
+            Assert.True(Combat.Posted("Play_Hack_Failure"));
+
+            Combat.GiveMerits(5);
+            Combat.Events.SpoofHackSkill.Send(0);
+            Assert.Equal("Unskilled", button.getInteractInfo(Combat.Events).interactText);
+            Assert.False(Combat.Hack(door.gameObject));
+            Assert.Equal(6, Combat.Merits);
+            game.Host.Frames(80);
+            Assert.True(door.getIsLocked());
+        }
+    }
+
+    [Fact]
+    public void LockedDoorsRefuseTheirPanelsAndOnlyOrdinaryOnesUnlockForOpeners()
+    {
+        using (var game = Combat.Boot())
+        {
+            var door = Combat.Place(game, "Door", new Vector3(0f, 0f, 3f)).GetComponent<Door>();
+            var secure = Combat.Place(game, "SecureDoor", new Vector3(6f, 0f, 3f)).GetComponent<Door>();
+            door.setIsLocked(true);
+            secure.setIsLocked(true);
+            DoorPanel panel = door.GetComponentInChildren<DoorPanel>();
+            Assert.Equal("Locked", panel.getInteractInfo(Combat.Events).interactText);
+            Assert.False(Combat.Use(panel));
+            Assert.True(door.getIsLocked());
+            Assert.True(Combat.Posted("Play_Door_Cant_Open"));
+
+            GameObject keyholder = null;
+            game.Build(() => { keyholder = new GameObject("Keyholder"); keyholder.AddComponent<SphereCollider>(); keyholder.AddComponent<DoorOpener>().unlocksDoors = true; });
+            door.SendMessage("OnTriggerStay", keyholder.GetComponent<Collider>());
+            secure.SendMessage("OnTriggerStay", keyholder.GetComponent<Collider>());
+            Assert.Equal(Door.State.OPEN, door.state);
+            Assert.True(secure.getIsLocked());
+
+            door.SendMessage("OnTriggerExit", keyholder.GetComponent<Collider>());
+            Assert.Equal(Door.State.CLOSED, door.state);
+        }
+    }
+
+    [Fact]
+    public void LockedContainerRefusesUntilHackedAndNoContainerOpensWithoutPower()
+    {
+        using (var game = Combat.Boot())
+        {
+            var locker = Combat.Place(game, "Locker", new Vector3(0f, 0f, 2f)).GetComponent<Container>();
+            locker.GetComponent<vp_Inventory>().TryGiveUnits(Content.Nanobot, 4);
+            locker.init(new LevelInstance.ContainerState { locked = true, contents = new System.Collections.Generic.List<LevelInstance.ContainerItem>() });
+            ContainerButton button = locker.GetComponentInChildren<ContainerButton>();
+            Combat.Player.GetComponent<Stats>().baseCritChance = 0f;
+            Combat.GiveMerits(2);
+
+            Assert.False(Combat.Use(button));
+            Assert.True(locker.getIsLocked());
+            Assert.True(Combat.Posted("Play_Container_Open_Fail_Locked_Default"));
+            Assert.True(Combat.Hack(locker.gameObject));
+            game.Host.Frames(80);
+            Assert.Equal(Container.State.CLOSED, locker.state);
+
+            var power = Combat.Place(game, "PowerTerminal", new Vector3(0f, 0f, -2f)).GetComponent<PowerTerminal>();
+            power.setState(PowerTerminal.PowerState.LOW);
+            Assert.False(Combat.Use(button));
+            Assert.Equal("No power", button.getInteractInfo(Combat.Events).interactText);
+            power.setState(PowerTerminal.PowerState.NORMAL);
+            Assert.True(Combat.Use(button));
+            Assert.Equal(4, Combat.Merits);
+        }
+    }
+
+    [Fact]
+    public void EmptyOxygenChokesThePlayerOnlyAfterTheGracePeriod()
+    {
+        using (var game = Combat.Boot())
+        {
+            Campaign.instance.difficulty = Campaign.Difficulty.NORMAL;
+            var oxygen = Combat.Player.GetComponent<OxygenSupply>();
+            oxygen.oxygen = 0.5f / oxygen.defaultTimeSeconds;
+            game.Host.Frames(60);
+            Assert.True(oxygen.isEmpty());
+            Assert.Equal("Critical", AkSoundEngine.states["O2"]);
+            game.Host.Frames(9 * 60);
+            Assert.Equal(500f, Combat.Health.CurrentHealth);
+            game.Host.Frames(3 * 60);
+            Assert.Equal(500f - 3f, Combat.Health.CurrentHealth);
+            Assert.Equal("Choking", AkSoundEngine.states["O2"]);
+        }
+    }
+
+    [Fact]
+    public void HackedHealthTerminalGivesExtraHealthOnlyOnce()
+    {
+        using (var game = Combat.Boot())
+        {
+            GameObject go = Combat.Place(game, "HealthTerminal", new Vector3(0f, 0f, 2f));
+            Combat.Player.GetComponent<Stats>().baseCritChance = 0f;
+            Combat.GiveMerits(10);
+            Assert.True(Combat.Hack(go));
+            game.Host.Frames(80);
+            Assert.Equal(500f + 400f, Combat.Health.CurrentHealth);
+            Assert.False(Combat.Hack(go));
+            Assert.Equal(8, Combat.Merits);
+        }
+    }
+
+    [Fact]
+    public void BuyTerminalCanBeHackedOnlyWhenSoldOutAndThenRestocksOnce()
+    {
+        using (var game = Combat.Boot())
+        {
+            GameObject go = Combat.Place(game, "BuyTerminal", new Vector3(0f, 0f, 2f));
+            var terminal = go.GetComponent<BuyTerminal>();
+            Combat.Player.GetComponent<Stats>().baseCritChance = 0f;
+            Combat.GiveMerits(20);
+            Assert.False(Combat.Hack(go));
+            for (int i = 0; i < 3; i++) Assert.True(Combat.Press(go, 0));
+            Assert.Equal(0, terminal.usesRemaining);
+            game.Host.Frames(1);
+            Assert.False(Combat.Press(go, 0));
+            Assert.Equal(14, Combat.Merits);
+
+            Assert.True(Combat.Hack(go));
+            game.Host.Frames(80);
+            Assert.Equal(3, terminal.usesRemaining);
+            Assert.True(Combat.Press(go, 0));
+            Assert.Equal(10, Combat.Merits);
+        }
+    }
 }

@@ -1,8 +1,8 @@
 // The prefabs a mission holds, with the inspector values their components need: pickups, terminals
 // and their buttons, hack panels, doors, containers, hazards, projectiles, mines and bombs,
-// explosions and the NPCs. Registered as Resources ("Pickups/..." and "NPCs/..." as the console and
-// Module load them; the rest under "Mission/...") and kept as static members for the level builders,
-// which place them with Object.Instantiate.
+// explosions, surfaces and the NPCs. Registered as Resources ("Pickups/..." and "NPCs/..." as the
+// console and Module load them; the rest under "Mission/..."); the level builders put them in their
+// scenes with Place(name, position). Register also gives the player prefab its mission parts.
 using System;
 using System.Collections.Generic;
 using System.Linq;

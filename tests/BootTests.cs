@@ -49,7 +49,7 @@ public class BootTests
     {
         using (var game = Combat.Boot())
         {
-            int shells = Combat.Inventory.GetUnitCount(Content.Ammo[1]);
+            int shells = Combat.Inventory.GetUnitCount(Content.ShotgunShell);
             game.Build(() =>
             {
                 var go = new GameObject("TestScene");
@@ -59,7 +59,7 @@ public class BootTests
             game.Host.Frames(1);
             try
             {
-                Assert.Equal(shells + 900, Combat.Inventory.GetUnitCount(Content.Ammo[1]));
+                Assert.Equal(shells + 900, Combat.Inventory.GetUnitCount(Content.ShotgunShell));
                 Assert.False(Combat.Player.GetComponent<OxygenSupply>().enabled);
                 Assert.True(Combat.Player.GetComponent<FL_WeaponHandler>().ignoreSlots);
                 float health = Combat.Health.CurrentHealth;

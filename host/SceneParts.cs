@@ -95,7 +95,7 @@ static class SceneParts
         fui.buttonLabelFont = Content.ButtonFont;
         fui.buttonLabelLargeFont = Content.LargeButtonFont;
         fui.keyInputFont = fui.sliderLabelFont = fui.sliderValueFont = fui.eventTextFont = fui.tooltipFont = Content.SmallFont;
-        fui.buttonHeight = 80f;
+        fui.buttonHeight = 70f;
         fui.minButtonWidth = 200f;
         fui.buttonDrop = new Vector2(6f, 6f);
         fui.buttonDepress = 0.5f;
@@ -105,7 +105,7 @@ static class SceneParts
         fui.buttonLabelMarginLeft = 30f;
         fui.buttonLabelMarginRight = 30f;
         fui.keyInputHeight = 60f;
-        fui.sliderHeight = 60f;
+        fui.sliderHeight = 50f;
         fui.sliderBarInset = 8f;
         fui.sliderDrop = new Vector2(4f, 4f);
         fui.defaultSliderColor = ButtonColor;
@@ -159,7 +159,10 @@ static class SceneParts
         options.controllerScreen = controller;
         main.optionsScreen = options;
         main.languageScreen = Page<LanguageScreen>(go);
-        main.difficultyScreen = Page<DifficultyScreen>(go);
+        DifficultyScreen difficulty = Page<DifficultyScreen>(go);
+        // As wide as the options' sliders: the new-run page's weapon restriction names need it.
+        difficulty.sliderWidth = global::OptionsScreen.defaultSliderWidth;
+        main.difficultyScreen = difficulty;
         main.restartScreen = Page<RestartConfirmScreen>(go);
         main.quitScreen = Page<QuitConfirmScreen>(go);
         ControllerDisconnectScreen disconnected = Page<ControllerDisconnectScreen>(go);

@@ -35,7 +35,7 @@ static class StartMenuScene
         menu.DLCFont = Content.SmallFont;
         menu.buttonColor = SceneParts.ButtonColor;
         menu.lockedButtonColor = Color.gray;
-        menu.dialogButtonHeight = 80f;
+        menu.dialogButtonHeight = 900f; // the y (from the top) of a dialog's buttons
         menu.backgroundTexture = Content.BlankSprite;
         menu.leftButtonBackground = menu.rightButtonBackground = Content.BlankTexture;
         menu.foonUnlockTexture = menu.tydyStickerAvailable = menu.tydyStickerPurchased = Content.BlankTexture;

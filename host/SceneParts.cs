@@ -122,7 +122,24 @@ static class SceneParts
         fui.defaultSliderInactiveHoverSound = fui.defaultSliderInactiveUnhoverSound = fui.defaultSliderInactiveInteractSound = "";
         fui.positiveTraitAudio = "Play_Trait_Positive";
         fui.negativeTraitAudio = "Play_Trait_Negative";
+        fui.controllerPromptsPrefab = ControllerPrompts();
         return fui;
+    }
+
+    /// The pad button glyphs drawn beside buttons bound to an input (a blank glyph a button of a
+    /// plain pad, each naming the action it stands for); any pad uses the default layout.
+    static ControllerPrompts ControllerPrompts()
+    {
+        var elements = new List<ControllerPrompts.ControllerType.Element>();
+        foreach (var (button, action) in new[] { ("A", "Accept1"), ("B", "Cancel"), ("X", "Interact"), ("Y", "Reload"),
+            ("Start", "Menu"), ("LB", "Scroll Left"), ("RB", "Scroll Right") })
+            elements.Add(new ControllerPrompts.ControllerType.Element { elementIdentifierName = button, action = action, texture = new Texture2D(64, 64) { name = "Prompt " + button } });
+        GameObject go = EngineLoop.Asset(() => new GameObject("ControllerPrompts", typeof(ControllerPrompts)));
+        ControllerPrompts prompts = go.GetComponent<ControllerPrompts>();
+        prompts.defaultController = new ControllerPrompts.ControllerType { name = "Gamepad", elements = elements };
+        prompts.controllerTypes = new List<ControllerPrompts.ControllerType>();
+        Inspector.Fill(go);
+        return prompts;
     }
 
     static Material Material(string name) => new Material { name = name };

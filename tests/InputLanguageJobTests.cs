@@ -92,8 +92,6 @@ public class InputLanguageJobTests
         using (GameBoot game = StartMenuHelpers.Boot())
         using (var pad = new MenuJobHelpers.Pad(game))
         {
-            // The menu's new player finds the pad in use when it is enabled.
-            StartMenuHelpers.ReturnToMainMenu(game);
             MenuJobHelpers.LoadMission(game);
             FL_PlayerDamageHandler health = PlayerPersistence.instance.GetComponent<FL_PlayerDamageHandler>();
             Transform shooter = new GameObject("Shooter").transform;

@@ -60,6 +60,7 @@ static class MenuJobHelpers
 
     /// A mission-like scene: a player, the pause menu, the demo dialog, the controller watcher and
     /// the UI camera, and no page manager (so the pause menu may open). The kept managers carry on.
+    /// It is loaded as the game loads a mission, through the load screen.
     public static void LoadMission(GameBoot game)
     {
         SceneManager.Register(Mission, Inspector.Scene(() =>
@@ -71,7 +72,10 @@ static class MenuJobHelpers
             SceneParts.UICamera();
         }));
         Campaign.instance.inMission = true;
-        StartMenuHelpers.Load(game, Mission);
+        LoadScreen.instance.loadScene(Mission);
+        for (int i = 0; i < 10 && LoadScreen.instance.isLoading; i++)
+            game.Host.Frames(1);
+        game.Host.Frames(1);
     }
 
     /// A gamepad plugged into player 0 and used last (one of its buttons pressed); unplugged again

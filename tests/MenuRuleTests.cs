@@ -201,3 +201,165 @@ public class MenuRuleTests
         }
     }
 }
+
+public class PauseAndPadRuleTests
+{
+    [Fact]
+    public void ThePauseMenuOpensOnlyWhereAllowedAndIsClosedByALoad()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            // The start menu's page denies it.
+            game.Host.Press("Menu");
+            game.Host.Frames(1);
+            Assert.False(PauseMenu.instance.isShowing());
+
+            MenuJobHelpers.LoadMission(game);
+            game.Host.Press("Menu");
+            Assert.True(PauseMenu.instance.isShowing());
+            MenuJobHelpers.StandIn("Extra");
+            LoadScreen.instance.loadScene("Extra", LoadScreen.POST_LOAD_BEHAVIOUR.NONE, UnityEngine.SceneManagement.LoadSceneMode.Additive);
+            game.Host.Frames(1);
+            Assert.False(PauseMenu.instance.isShowing());
+
+            // Out of a mission, quitting is worded as leaving for the menu.
+            game.Host.Frames(3);
+            Campaign.instance.inMission = false;
+            game.Host.Press("Menu");
+            MenuJobHelpers.Click(game, "Quit");
+            Assert.True(StartMenuHelpers.Shows(game, "Quit to the main menu?"));
+            MenuJobHelpers.Click(game, "Cancel");
+            Assert.True(StartMenuHelpers.Shows(game, "Paused"));
+        }
+    }
+
+    [Fact]
+    public void OnlyLosingTheLastPadPausesAndNotDuringALoad()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            var first = new MenuJobHelpers.Pad(game);
+            var second = new MenuJobHelpers.Pad(game);
+            first.Dispose();
+            Assert.False(PauseMenu.instance.isShowing());
+            Assert.False(ControllerWatcher.Instance.WantsPause());
+
+            MenuJobHelpers.StandIn("Extra");
+            LoadScreen.instance.loadScene("Extra", LoadScreen.POST_LOAD_BEHAVIOUR.NONE, UnityEngine.SceneManagement.LoadSceneMode.Additive);
+            second.Dispose();
+            Assert.False(ControllerWatcher.Instance.WantsPause());
+
+            // A check when things settle finds no pad and shows the notice.
+            game.Host.Frames(4);
+            ControllerWatcher.Instance.DoControllerConnectionCheck();
+            game.Host.Frames(1);
+            Assert.True(StartMenuHelpers.Shows(game, "Controller Disconnected."));
+        }
+    }
+
+    [Fact]
+    public void RumbleFollowsTheOptionAndAChargeRampsUpUntilTheShot()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        using (var pad = new MenuJobHelpers.Pad(game))
+        {
+            MenuJobHelpers.LoadMission(game);
+            Rumble rumble = PlayerPersistence.instance.rumble;
+            Options.instance.rumble = false;
+            rumble.onDamage(50f, vp_DamageInfo.DamageType.Explosion);
+            Assert.Equal(0f, pad.Joystick.GetVibration(0));
+
+            Options.instance.rumble = true;
+            rumble.onWeaponCharge(0f, 1f, 1f);
+            game.Host.Frames(30);
+            Assert.Equal(0.5f, pad.Joystick.GetVibration(1), 1);
+            rumble.onWeaponFire(0.8f, 0.25f);
+            game.Host.Frames(5);
+            Assert.Equal(0.8f, pad.Joystick.GetVibration(1));
+            game.Host.Frames(15);
+            Assert.Equal(0f, pad.Joystick.GetVibration(1));
+        }
+    }
+
+    [Fact]
+    public void APadStepsDownThePausePageAndConfirmsWithTheDialogsShortcut()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        using (new MenuJobHelpers.Pad(game))
+        {
+            MenuJobHelpers.LoadMission(game);
+            game.Host.Press("Menu");
+            game.Host.Frames(2);
+            // Down to the last button of the column, Quit; a step past the end stays there.
+            for (int i = 0; i < 7; i++)
+            {
+                game.Host.Press("-Vertical Menu");
+                game.Host.Frames(1);
+                }
+            game.Host.Press("Accept1");
+            game.Host.Frames(2);
+            Assert.True(StartMenuHelpers.Shows(game, "Quit the mission? Progress in this mission will be lost."));
+
+            // The dialog's buttons answer their own inputs wherever the cursor is.
+            game.Host.Press("Accept1");
+            game.Host.Frames(2);
+            Assert.True(game.Host.QuitRequested);
+        }
+    }
+}
+
+public class DemoAndLegacyRuleTests
+{
+    [Fact]
+    public void AnIdleDemoAsksIfAnyoneIsThereAndAnUnansweredDeathRestartsFromTheMenu()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            Campaign.instance.demoMode = true;
+            MenuJobHelpers.LoadMission(game);
+            game.Host.Frames(240);
+            Assert.False(DemoRestartDialog.instance.isShowing);
+            game.Host.Frames(70);
+            Assert.True(StartMenuHelpers.Shows(game, "Are you still there?"));
+            MenuJobHelpers.Click(game, "Continue");
+            Assert.False(DemoRestartDialog.instance.isShowing);
+            Assert.Equal(MenuJobHelpers.Mission, MenuJobHelpers.ActiveScene);
+
+            Campaign.instance.inMission = false;
+            Campaign.instance.handleOutOfMissionDeath("test", "cheat");
+            Assert.True(File.Exists(MenuJobHelpers.SaveFile(game)));
+            game.Host.Frames(320);
+            Assert.Equal(StartMenuScene.Name, MenuJobHelpers.ActiveScene);
+            Assert.False(File.Exists(MenuJobHelpers.SaveFile(game)));
+        }
+    }
+
+    [Fact]
+    public void TheOlderMenusNewGameStartsTheRunAtTheDifficultyPickedAfterTheComic()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            MenuJobHelpers.LoadLegacyMenu(game);
+            MenuJobHelpers.StandIn("ColdOpen_Ship");
+            MenuJobHelpers.Click(game, "New Game");
+            MenuJobHelpers.Click(game, "Hard");
+            Assert.False(StartMenuHelpers.Shows(game, "Hard"));
+            game.Host.Frames(130);
+            Assert.Equal(Campaign.Difficulty.HARD, Campaign.instance.difficulty);
+            Assert.Equal("ColdOpen_Ship", MenuJobHelpers.ActiveScene);
+        }
+    }
+
+    [Fact]
+    public void TheConsolesDifficultyTakesOnlyTheFiveLevelsAndVolumeIsSaved()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            game.Host.Run("console difficulty 7");
+            Assert.Equal(Campaign.Difficulty.NORMAL, Campaign.instance.difficulty);
+            Assert.Contains("difficulty = NORMAL (2)", DevConsole.Console.lines);
+            game.Host.Run("console volume 30");
+            Assert.Equal(30f, SaveData.Load(Path.Combine(game.DataDir, "options.xml")).GetValue<float>("volume"));
+        }
+    }
+}

@@ -306,6 +306,26 @@ public class PauseAndPadRuleTests
             Assert.True(game.Host.QuitRequested);
         }
     }
+
+    [Fact]
+    public void ASlotKeyWieldsItsWeaponExceptWhileTheConsoleIsOpen()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            MenuJobHelpers.LoadMission(game);
+            Transform weapons = PlayerPersistence.instance.transform.Find("FPSCamera");
+            game.Host.Press("SetWeapon2");
+            Assert.True(weapons.Find("DartGun").gameObject.activeSelf);
+            Assert.False(weapons.Find("Pistol").gameObject.activeSelf);
+
+            DevConsole.Console.Open();
+            game.Host.Press("SetWeapon1");
+            Assert.True(weapons.Find("DartGun").gameObject.activeSelf);
+            DevConsole.Console.Close();
+            game.Host.Press("SetWeapon1");
+            Assert.True(weapons.Find("Pistol").gameObject.activeSelf);
+        }
+    }
 }
 
 public class DemoAndLegacyRuleTests
@@ -360,6 +380,79 @@ public class DemoAndLegacyRuleTests
             Assert.Contains("difficulty = NORMAL (2)", DevConsole.Console.lines);
             game.Host.Run("console volume 30");
             Assert.Equal(30f, SaveData.Load(Path.Combine(game.DataDir, "options.xml")).GetValue<float>("volume"));
+        }
+    }
+
+    [Fact]
+    public void TheCheatSequenceHeldWithCheatOpensTheConsoleOnlyWhenWhole()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            Input.Hold("Cheat");
+            foreach (string button in new[] { "SetWeapon2", "SetWeapon2", "SetWeapon4", "SetWeapon1" })
+                game.Host.Press(button);
+            foreach (string button in ConsoleCommands.CHEAT_SEQUENCE.Take(7))
+                game.Host.Press(button);
+            Assert.False(DevConsole.Console.isOpen);
+            game.Host.Press(ConsoleCommands.CHEAT_SEQUENCE[7]);
+            Assert.True(DevConsole.Console.isOpen);
+            Input.Release("Cheat");
+        }
+    }
+}
+
+public class ChallengeRuleTests
+{
+    static GameBoot BootWithACompletion()
+    {
+        GameBoot game = StartMenuHelpers.Boot();
+        Campaign.instance.completions = 1;
+        Campaign.instance.challengeUnlockShown = true;
+        game.Host.Frames(1);
+        return game;
+    }
+
+    [Fact]
+    public void OpeningTheChallengesPlaysEachNewUnlockOnceAndRemembersIt()
+    {
+        using (GameBoot game = BootWithACompletion())
+        {
+            MenuJobHelpers.Click(game, "Challenges");
+            Assert.True(AkSoundEngine.posted.ContainsKey("Play_Challenge_Unlock"));
+            SaveData progress = MenuJobHelpers.ReadSave(game, "VB_Persist");
+            Assert.True(progress.GetValue<bool>("campaign.challenge.Brittle.unlockSequenceShown"));
+            Assert.False(progress.GetValue<bool>("campaign.challenge.Slippery.unlockSequenceShown"));
+
+            MenuJobHelpers.Click(game, "Back");
+            AkSoundEngine.posted.Remove("Play_Challenge_Unlock");
+            MenuJobHelpers.Click(game, "Challenges");
+            game.Host.Frames(70);
+            Assert.False(AkSoundEngine.posted.ContainsKey("Play_Challenge_Unlock"));
+        }
+    }
+
+    [Fact]
+    public void TheNewRunPageTellsWhatAChallengesSettingsAreWorth()
+    {
+        using (GameBoot game = BootWithACompletion())
+        {
+            CampaignMode brittle = Campaign.instance.challengeModes[0];
+            MenuJobHelpers.Click(game, "Challenges");
+            MenuJobHelpers.Click(game, "Brittle");
+            MenuJobHelpers.Click(game, "Next");
+            Assert.True(StartMenuHelpers.Shows(game, "These settings are worth 2"));
+            Assert.True(StartMenuHelpers.Shows(game, "Choose harder settings to score up to 5"));
+
+            brittle.score = 2;
+            MenuJobHelpers.Slide(game, "Difficulty", true);
+            Assert.True(StartMenuHelpers.Shows(game, "Additional points: 1"));
+            MenuJobHelpers.Slide(game, "Ironman", true);
+            MenuJobHelpers.Slide(game, "Time pressure", true);
+            Assert.True(StartMenuHelpers.Shows(game, "Maximum selected"));
+
+            brittle.score = 5;
+            game.Host.Frames(1);
+            Assert.True(StartMenuHelpers.Shows(game, "Complete"));
         }
     }
 }

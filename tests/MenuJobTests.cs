@@ -13,6 +13,8 @@ public class MenuJobTests
             MenuJobHelpers.Click(game, "New Game");
             MenuJobHelpers.Slide(game, "Difficulty", true);
             Assert.Equal("Insane", MenuJobHelpers.SliderValue(game, "Difficulty"));
+            // The add-on isn't owned, so its switch isn't offered.
+            Assert.False(StartMenuHelpers.Shows(game, "Add-on content"));
             Assert.True(AkSoundEngine.posted.ContainsKey("Play_Hard_Bastard_Selected"));
 
             MenuJobHelpers.Click(game, "Next");
@@ -22,6 +24,7 @@ public class MenuJobTests
             Assert.Equal(Campaign.Difficulty.INSANE, campaign.difficulty);
             Assert.Equal(Campaign.Difficulty.INSANE, campaign.minDifficulty);
             Assert.True(campaign.inMission);
+            Assert.False(campaign.enableTydy);
             Assert.Equal(4, MenuJobHelpers.ReadSave(game).GetValue<int>("campaign.difficulty"));
             Assert.Equal("ColdOpen_Ship", MenuJobHelpers.ActiveScene);
         }

@@ -95,7 +95,7 @@ static class SceneParts
         fui.buttonLabelFont = Content.ButtonFont;
         fui.buttonLabelLargeFont = Content.LargeButtonFont;
         fui.keyInputFont = fui.sliderLabelFont = fui.sliderValueFont = fui.eventTextFont = fui.tooltipFont = Content.SmallFont;
-        fui.buttonHeight = 80f;
+        fui.buttonHeight = 70f;
         fui.minButtonWidth = 200f;
         fui.buttonDrop = new Vector2(6f, 6f);
         fui.buttonDepress = 0.5f;
@@ -105,7 +105,7 @@ static class SceneParts
         fui.buttonLabelMarginLeft = 30f;
         fui.buttonLabelMarginRight = 30f;
         fui.keyInputHeight = 60f;
-        fui.sliderHeight = 60f;
+        fui.sliderHeight = 50f;
         fui.sliderBarInset = 8f;
         fui.sliderDrop = new Vector2(4f, 4f);
         fui.defaultSliderColor = ButtonColor;
@@ -122,7 +122,24 @@ static class SceneParts
         fui.defaultSliderInactiveHoverSound = fui.defaultSliderInactiveUnhoverSound = fui.defaultSliderInactiveInteractSound = "";
         fui.positiveTraitAudio = "Play_Trait_Positive";
         fui.negativeTraitAudio = "Play_Trait_Negative";
+        fui.controllerPromptsPrefab = ControllerPrompts();
         return fui;
+    }
+
+    /// The pad button glyphs drawn beside buttons bound to an input (a blank glyph a button of a
+    /// plain pad, each naming the action it stands for); any pad uses the default layout.
+    static ControllerPrompts ControllerPrompts()
+    {
+        var elements = new List<ControllerPrompts.ControllerType.Element>();
+        foreach (var (button, action) in new[] { ("A", "Accept1"), ("B", "Cancel"), ("X", "Interact"), ("Y", "Reload"),
+            ("Start", "Menu"), ("LB", "Scroll Left"), ("RB", "Scroll Right") })
+            elements.Add(new ControllerPrompts.ControllerType.Element { elementIdentifierName = button, action = action, texture = new Texture2D(64, 64) { name = "Prompt " + button } });
+        GameObject go = EngineLoop.Asset(() => new GameObject("ControllerPrompts", typeof(ControllerPrompts)));
+        ControllerPrompts prompts = go.GetComponent<ControllerPrompts>();
+        prompts.defaultController = new ControllerPrompts.ControllerType { name = "Gamepad", elements = elements };
+        prompts.controllerTypes = new List<ControllerPrompts.ControllerType>();
+        Inspector.Fill(go);
+        return prompts;
     }
 
     static Material Material(string name) => new Material { name = name };
@@ -159,7 +176,10 @@ static class SceneParts
         options.controllerScreen = controller;
         main.optionsScreen = options;
         main.languageScreen = Page<LanguageScreen>(go);
-        main.difficultyScreen = Page<DifficultyScreen>(go);
+        DifficultyScreen difficulty = Page<DifficultyScreen>(go);
+        // As wide as the options' sliders: the new-run page's weapon restriction names need it.
+        difficulty.sliderWidth = global::OptionsScreen.defaultSliderWidth;
+        main.difficultyScreen = difficulty;
         main.restartScreen = Page<RestartConfirmScreen>(go);
         main.quitScreen = Page<QuitConfirmScreen>(go);
         ControllerDisconnectScreen disconnected = Page<ControllerDisconnectScreen>(go);

@@ -9,7 +9,9 @@ static class Scenes
     {
         Content.Build();
         Resources.Register(PlayerPrefab.ResourcePath, PlayerPrefab.Make());
+        MapContent.Register();
         // Each builder is wrapped so that its objects get the serialiser's defaults (Inspector.cs).
         SceneManager.Register(StartMenuScene.Name, Inspector.Scene(StartMenuScene.Build));
+        SceneManager.Register(StarMapScene.Name, Inspector.Scene(StarMapScene.Build));
     }
 }

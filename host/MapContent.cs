@@ -1,0 +1,343 @@
+// The campaign's map content in its plainest working form: three ship levels (their summaries in
+// the "AllLevelSummaries" prefab and the loot rates in "LootDropRates"), the non-ship locations
+// (empty space, trade stops, the hermit, a minefield and a wormhole), the roaming star-map entities,
+// a few ship traits, and the five depths with the other Campaign fields that generate the map
+// (Apply, called on the Campaign that SceneParts.Campaign builds). Made once a boot by Register.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using TMPro;
+using UnityEngine;
+
+static class MapContent
+{
+    // Ship levels: the scene each boards, and whether it has a Powerplant module (its power may be low).
+    public const string FreighterScene = "Ship_Freighter", LinerScene = "Ship_Liner", LabScene = "Ship_Lab";
+
+    public static StarMapInterruptionDisplayConfig EventConfig;
+    /// The picture of a star-map event's popup.
+    public static Texture2D EventArt;
+    public static EmptyCampaignLocation Empty;
+    public static SimpleTransactionCampaignLocation FuelStop, Medic, Asteroids;
+    public static HermitCampaignLocation Hermit;
+    public static BombCampaignLocation Minefield;
+    public static WormholeCampaignLocation Wormhole;
+    public static PirateStarMapEntity Pirate;
+    public static WhaleStarMapEntity Whale;
+    public static TwisterStarMapEntity Twister;
+    public static WhirlpoolStarMapEntity Whirlpool;
+    public static TreasureStarMapEntity Treasure;
+    public static SupplyStarMapEntity Supply;
+    public static TydyStarMapEntity Tydy;
+    public static AnimationStarMapEntity Explosion;
+    /// Enemy prefabs of the depths' groups, and the mission prefabs a level instance names.
+    public static GameObject Gremlin, Alien, PirateSpawner, TreasureBot, CleaningBot, FuelPickup;
+
+    public static void Register()
+    {
+        EventArt = new Texture2D(400, 300) { name = "EventIllustration" };
+        EventConfig = Prefab<StarMapInterruptionDisplayConfig>("EventConfig", c =>
+        {
+            c.titleFont = Content.TitleFont;
+            c.titleTopPadding = 3f; c.titleBottomPadding = 3f;
+            c.flavourTextBackground = new Color(0.9f, 0.9f, 0.8f);
+            c.gameplayTextBackground = new Color(0.8f, 0.9f, 0.8f);
+        });
+        Gremlin = Npc("Gremlin"); Alien = Npc("Alien");
+        PirateSpawner = Plain("PirateSpawner"); TreasureBot = Plain("TreasureBot");
+        CleaningBot = Plain("CleaningBot"); FuelPickup = Plain("FuelPickup");
+
+        RegisterOnce("LootDropRates", EngineLoop.Asset(() =>
+        {
+            var go = new GameObject("LootDropRates");
+            LootDropRates rates = go.AddComponent<LootDropRates>();
+            foreach (FL_UnitType unit in Content.Units.Concat(Content.Components).Concat(Content.Ammo).Concat(Content.Parts))
+                foreach (LootDropRates.Frequency frequency in new[] { LootDropRates.Frequency.Normal, LootDropRates.Frequency.Plentiful })
+                    rates.rates.Add(new LootDropRates.Entry
+                    {
+                        unitType = unit, frequency = frequency,
+                        byDepth = new[] { new LootDropRates.DropRate { chance = frequency == LootDropRates.Frequency.Normal ? 0.5f : 1f, maxInstances = 2, maxCountPerInstance = 2 } },
+                    });
+            return go;
+        }));
+        RegisterOnce("AllLevelSummaries", EngineLoop.Asset(() =>
+        {
+            var go = new GameObject("AllLevelSummaries");
+            LevelSummaryCollection collection = go.AddComponent<LevelSummaryCollection>();
+            var summaries = new List<LevelSummary>
+            {
+                Summary(FreighterScene, "Freighter", ShipOrganization.CNT, new[] { Content.Fuel }, "Bridge", "Crew", "Cargo", "Powerplant"),
+                Summary(LinerScene, "Liner", ShipOrganization.LUX, new[] { Content.Food }, "Bridge", "Cabins", "Surgery"),
+                Summary(LabScene, "Lab", ShipOrganization.OTO, new FL_UnitType[0], "Bridge", "Lab", "Powerplant"),
+            };
+            SceneParts.SetField(collection, "summaries", summaries);
+            return go;
+        }));
+
+        Empty = Location<EmptyCampaignLocation>("EmptyLocation", CampaignLocation.LocationSelectionType.EMPTY, l => { });
+        FuelStop = Trade("FuelStop", CampaignLocation.LocationSelectionType.FUEL, (Content.Food, 1, 2), (Content.Fuel, 2, 3), 0, 0, 0, 0);
+        Medic = Trade("Medic", CampaignLocation.LocationSelectionType.HEALTH, (Content.Food, 1, 1), null, 0, 0, 20, 30);
+        Asteroids = Trade("Asteroids", CampaignLocation.LocationSelectionType.HAZARD, null, (Content.Duranium, 2, 4), 10, 20, 0, 0);
+        Hermit = Location<HermitCampaignLocation>("Hermit", CampaignLocation.LocationSelectionType.HERMIT, l =>
+        {
+            l.costType = Content.Food; l.title = "Hermit";
+            l.eventDisplayConfig = EventConfig; l.eventIllustration = EventArt; l.eventAudioEvent = "Play_Starmap_Hermit";
+        });
+        Minefield = Location<BombCampaignLocation>("Minefield", CampaignLocation.LocationSelectionType.BOMB, l => { });
+        Wormhole = Location<WormholeCampaignLocation>("WormholeLocation", CampaignLocation.LocationSelectionType.WORMHOLE, l => { });
+
+        Explosion = Prefab<AnimationStarMapEntity>("Explosion", e => e.frames = new List<AnimationStarMapEntity.Frame>
+        {
+            new AnimationStarMapEntity.Frame { texture = Content.BlankTexture, duration = 0.1f },
+            new AnimationStarMapEntity.Frame { texture = Content.BlankTexture, duration = 0.1f, additive = true },
+        });
+        Pirate = Ship<PirateStarMapEntity>("Pirate", e =>
+        {
+            e.startFollowingDisplayConfig = e.torpedoDisplayConfig = EventConfig;
+            e.startFollowingIllustration = e.torpedoIllustration = EventArt;
+            e.startFollowingAudioEvent = "Play_Starmap_Pirate_Follow"; e.torpedoAudioEvent = "Play_Starmap_Torpedo";
+        });
+        Whale = Ship<WhaleStarMapEntity>("Whale", e =>
+        {
+            e.lootType = Content.Food; e.lootAmount = 5;
+            e.attackDisplayConfig = e.torpedoDisplayConfig = EventConfig;
+            e.attackIllustration = e.torpedoIllustration = EventArt;
+            e.attackAudioEvent = "Play_Starmap_Whale_Attack"; e.torpedoAudioEvent = "Play_Starmap_Torpedo";
+        });
+        Twister = Ship<TwisterStarMapEntity>("Twister", e =>
+        {
+            e.spinSpeeds = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 2f));
+            e.positiveInterruptDisplayConfig = e.negativeInterruptDisplayConfig = EventConfig;
+            e.illustration = EventArt;
+            e.audioEvent = "Play_Starmap_Twister";
+        });
+        Whirlpool = Ship<WhirlpoolStarMapEntity>("Whirlpool", e =>
+        {
+            e.vulnerableToBomb = false;
+            e.destructionAnim = Explosion;
+            e.destructionAnimFirstFrameDurations = new AnimationCurve(new Keyframe(0f, 0.2f), new Keyframe(1f, 0.2f));
+        });
+        Treasure = Ship<TreasureStarMapEntity>("Treasure", e =>
+        {
+            e.wakeDistance = 1; e.moveChances = new[] { 0.5f, 0.5f };
+            e.deliverDisplayConfig = EventConfig; e.deliverIllustration = EventArt; e.deliverAudioEvent = "Play_Starmap_Treasure";
+        });
+        Supply = Ship<SupplyStarMapEntity>("Supply", e =>
+        {
+            e.supplies = new List<SupplyStarMapEntity.SupplyUnit> { new SupplyStarMapEntity.SupplyUnit(Content.Fuel, 2), new SupplyStarMapEntity.SupplyUnit(Content.Food, 2) };
+            e.deliverDisplayConfig = EventConfig; e.deliverIllustration = EventArt; e.deliverAudioEvent = "Play_Starmap_Supply";
+        });
+        Tydy = Ship<TydyStarMapEntity>("Tydy", e => e.botCount = 2);
+    }
+
+    /// The Campaign fields that generate the map, as its inspector held them.
+    public static void Apply(Campaign campaign)
+    {
+        campaign.depths = Enumerable.Range(0, Campaign.DEPTH_COUNT).Select(Depth).ToList();
+        // One or two enemy groups a ship.
+        campaign.enemyGroupCountWeights = new List<float> { 0f, 2f, 1f };
+        campaign.nonLevelLocations = new List<CampaignLocation> { Empty, FuelStop, Medic, Asteroids, Hermit, Minefield, Wormhole };
+        campaign.shipTraits = new ShipTraits
+        {
+            traits = new[]
+            {
+                Trait(ShipTrait.Tag.FOOD_CACHE, ShipTrait.Alignment.POSITIVE, ShipTrait.TagGroup.NONE),
+                Trait(ShipTrait.Tag.FUEL_CACHE, ShipTrait.Alignment.POSITIVE, ShipTrait.TagGroup.NONE),
+                Trait(ShipTrait.Tag.WARP_CACHE, ShipTrait.Alignment.POSITIVE, ShipTrait.TagGroup.NONE),
+                Trait(ShipTrait.Tag.SECURITY_ALERT, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.NONE),
+                Trait(ShipTrait.Tag.IRRADIATED, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.NONE),
+                Trait(ShipTrait.Tag.SHUFFLED_LOOT, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.NONE),
+            },
+        };
+        campaign.supplyShipPrefab = Supply;
+        campaign.starveDisplayConfig = EventConfig;
+        campaign.starveIllustration = EventArt;
+        campaign.starveAudioEvent = "Play_Starmap_Starve_Death";
+        campaign.pirateLoot = new[]
+        {
+            new Campaign.PirateLoot { type = Content.Fuel, count = 2, scaleByDepth = true },
+            new Campaign.PirateLoot { type = Content.Food, count = 3 },
+        };
+        // The editor builds the prefab lookup from the levels and depths (Campaign.OnValidate).
+        campaign.OnValidate();
+    }
+
+    static Campaign.DepthInfo Depth(int depth) => new Campaign.DepthInfo
+    {
+        size = 3,
+        progressMinX = 4, progressMaxX = 6,
+        shipLocationChance = 0.65f,
+        debugColour = Color.white,
+        enemyGroups = new List<Campaign.DepthInfo.EnemyGroup>
+        {
+            new Campaign.DepthInfo.EnemyGroup { prefab = Gremlin, min = 1 + depth, max = 3 + depth * 2 },
+            new Campaign.DepthInfo.EnemyGroup { prefab = Alien, min = 1, max = 2 + depth },
+        },
+        cameraAndBotChance = 1f,
+        pirateSpawnerPrefab = PirateSpawner,
+        treasureBotPrefab = TreasureBot,
+        cleaningBotPrefab = CleaningBot,
+        nonLevelSelectionWeights = new List<Campaign.DepthInfo.NonLevelSelectionWeight>
+        {
+            Weight(CampaignLocation.LocationSelectionType.EMPTY, Campaign.EffectType.NEUTRAL),
+            Weight(CampaignLocation.LocationSelectionType.FUEL, Campaign.EffectType.BENEFICIAL),
+            Weight(CampaignLocation.LocationSelectionType.HEALTH, Campaign.EffectType.BENEFICIAL),
+            Weight(CampaignLocation.LocationSelectionType.HAZARD, Campaign.EffectType.HARMFUL),
+            Weight(CampaignLocation.LocationSelectionType.HERMIT, Campaign.EffectType.NEUTRAL),
+            Weight(CampaignLocation.LocationSelectionType.BOMB, Campaign.EffectType.NEUTRAL),
+        },
+        starMapEntities = new List<Campaign.DepthInfo.StarMapEntitySpawn>
+        {
+            Spawn(Pirate, 0.06f, Campaign.EffectType.HARMFUL),
+            Spawn(Whale, 0.03f, Campaign.EffectType.HARMFUL),
+            Spawn(Twister, 0.03f, Campaign.EffectType.NEUTRAL),
+            Spawn(Whirlpool, 0.02f, Campaign.EffectType.HARMFUL),
+            Spawn(Treasure, 0.03f, Campaign.EffectType.BENEFICIAL),
+            Spawn(Supply, 0.03f, Campaign.EffectType.BENEFICIAL),
+            Spawn(Tydy, 0.03f, Campaign.EffectType.NEUTRAL, PlatformManager.DLC.TYDY),
+        },
+        healthTerminalAmount = 25f,
+    };
+
+    static Campaign.DepthInfo.NonLevelSelectionWeight Weight(CampaignLocation.LocationSelectionType type, Campaign.EffectType effect) =>
+        new Campaign.DepthInfo.NonLevelSelectionWeight { selectionType = type, weight = 1f, effectType = effect };
+
+    static Campaign.DepthInfo.StarMapEntitySpawn Spawn(StarMapEntity prefab, float chance, Campaign.EffectType effect, PlatformManager.DLC dlc = PlatformManager.DLC.BASE) =>
+        new Campaign.DepthInfo.StarMapEntitySpawn { prefab = prefab, chance = chance, minHorizontalDistance = 3, effectType = effect, dlc = dlc };
+
+    static ShipTrait Trait(ShipTrait.Tag tag, ShipTrait.Alignment alignment, ShipTrait.TagGroup group) =>
+        new ShipTrait { tag = tag, alignment = alignment, tagGroups = group == ShipTrait.TagGroup.NONE ? new List<ShipTrait.TagGroup>() : new List<ShipTrait.TagGroup> { group } };
+
+    /// A ship level: its modules, each with a container and a loot table of the common items; the
+    /// cargo-like second module also holds every depth's progress parts, so each can be placed.
+    static LevelSummary Summary(string scene, string shipClass, ShipOrganization org, FL_UnitType[] featured, params string[] modules)
+    {
+        FL_UnitType[] common = { Content.Food, Content.Fuel, Content.PistolBullet, Content.ShotgunShell, Content.Spring, Content.CircuitBoard, Content.Lens, Content.Battery, Content.Gearbox, Content.Scrap };
+        var summary = new LevelSummary
+        {
+            scene = scene,
+            levelInfoData = new LevelInfo.Data
+            {
+                shipClass = shipClass, defaultShipName = shipClass, shipOrganization = org,
+                locationSprite = Content.BlankSprite, inaccessibleLocationSprite = Content.BlankSprite, explodingSprite = Content.BlankSprite,
+                minEnemyGroups = 1, maxEnemyGroups = 2, maxSpawners = 1, maxTurrets = 2, maxCameras = 1, maxSecurityBots = 1, maxRadiation = 2,
+                featuredLoot = featured, lotsOfLoot = featured.Select(_ => true).ToArray(),
+            },
+            itemsAnyDepth = new LevelSummary.ItemDictionary(),
+            itemsAtDepth = Enumerable.Range(0, Campaign.DEPTH_COUNT).Select(_ => new LevelSummary.ItemDictionary()).ToArray(),
+            majorPartsAnyDepth = new LevelSummary.PartList { list = Content.Parts.Where(p => !(p is JunkItem) && p.isMajor()).ToList() },
+            // A depth's list holds the major parts found at that depth or shallower.
+            majorPartsAtDepth = Enumerable.Range(0, Campaign.DEPTH_COUNT)
+                .Select(d => new LevelSummary.PartList { list = Content.Parts.Where(p => !(p is JunkItem) && p.isMajor() && p.foundAtDepth <= d).ToList() }).ToArray(),
+            moduleCount = modules.Length,
+            levelGeneratorSpawnGroups = new List<LevelGenerator.SpawnGroup>
+            {
+                new LevelGenerator.SpawnGroup { category = SpawnPoint.Category.Consumable, prefab = FuelPickup, alts = new UnityEngine.Object[0], minCount = 1, maxCount = 2 },
+            },
+            moduleSummaries = new LevelSummary.ModuleSummaryDictionary(),
+        };
+        for (int i = 0; i < modules.Length; i++)
+        {
+            IEnumerable<FL_UnitType> loot = i == 1 ? common.Concat(Content.ProgressParts.SelectMany(p => p)) : common;
+            summary.moduleSummaries.Add(i, new LevelSummary.ModuleSummary
+            {
+                name = modules[i], internalName = modules[i], containerCount = 1, lootSpawnCount = 2,
+                lootTable = loot.Select(u => new Module.LootTableEntry { unitType = u, frequency = LootDropRates.Frequency.Normal }).ToList(),
+                moduleLevelGeneratorSpawnGroups = new List<LevelGenerator.SpawnGroup>(),
+            });
+        }
+        foreach (FL_UnitType unit in common)
+        {
+            var entry = new LevelSummary.ItemEntry { minimum = 0, maximum = 2, expected = 1f };
+            summary.itemsAnyDepth[unit] = entry;
+            foreach (LevelSummary.ItemDictionary atDepth in summary.itemsAtDepth) atDepth[unit] = entry;
+        }
+        return summary;
+    }
+
+    /// A fixed-price stop: costs and benefits as (unit, min, max), and health ranges.
+    static SimpleTransactionCampaignLocation Trade(string title, CampaignLocation.LocationSelectionType type,
+        (FL_UnitType unit, int min, int max)? cost, (FL_UnitType unit, int min, int max)? benefit, int minHealthCost, int maxHealthCost, int minHealthGain, int maxHealthGain) =>
+        Location<SimpleTransactionCampaignLocation>(title, type, l =>
+        {
+            l.title = title;
+            l.cost = Payload(cost, minHealthCost, maxHealthCost);
+            l.benefit = Payload(benefit, minHealthGain, maxHealthGain);
+            l.eventDisplayConfig = l.acePilotEventDisplayConfig = EventConfig;
+            l.eventIllustration = EventArt; l.acePilotEventIllustration = EventArt;
+            l.eventAudioEvent = "Play_Starmap_" + title;
+        });
+
+    static SimpleTransactionCampaignLocation.Payload Payload((FL_UnitType unit, int min, int max)? units, int minHealth, int maxHealth) => new SimpleTransactionCampaignLocation.Payload
+    {
+        units = units == null ? new List<SimpleTransactionCampaignLocation.Payload.UnitGroup>() : new List<SimpleTransactionCampaignLocation.Payload.UnitGroup>
+        {
+            new SimpleTransactionCampaignLocation.Payload.UnitGroup { type = units.Value.unit, minCount = units.Value.min, maxCount = units.Value.max },
+        },
+        minHealth = minHealth, maxHealth = maxHealth,
+    };
+
+    static T Location<T>(string name, CampaignLocation.LocationSelectionType type, Action<T> setup) where T : CampaignLocation =>
+        Prefab<T>(name, l => { l.selectionType = type; setup(l); });
+
+    static T Ship<T>(string name, Action<T> setup) where T : ShipStarMapEntity => Prefab<T>(name, e =>
+    {
+        e.entityName = name; e.RTPC = "Starmap_" + name + "_Distance";
+        e.travelCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+        setup(e);
+    });
+
+    static GameObject Npc(string name) => EngineLoop.Asset(() =>
+    {
+        var go = new GameObject(name);
+        go.AddComponent<NPCController>();
+        return go;
+    });
+
+    static GameObject Plain(string name) => EngineLoop.Asset(() => new GameObject(name));
+
+    /// A prefab with one component: blank art where it holds textures, sprites, fonts or materials,
+    /// then its own values, then the serialiser's defaults.
+    public static T Prefab<T>(string name, Action<T> setup) where T : MonoBehaviour => EngineLoop.Asset(() =>
+    {
+        var go = new GameObject(name);
+        T component = go.AddComponent<T>();
+        Art(component);
+        setup(component);
+        return Inspector.Fill(go);
+    }).GetComponent<T>();
+
+    /// Gives every unset art field of a component (texture, sprite, font, material) a blank
+    /// placeholder; an unset field of a serialisable class of the game gets an instance, as the
+    /// serialiser gives it, with its art filled the same way.
+    public static void Art(object target, int depth = 0)
+    {
+        for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsInitOnly || f.IsNotSerialized) continue;
+                object value = f.GetValue(target);
+                Type ft = f.FieldType;
+                if (value is UnityEngine.Object o && o != null) continue;
+                object art = ft == typeof(Sprite) ? Content.BlankSprite
+                    : typeof(Texture).IsAssignableFrom(ft) ? Content.BlankTexture
+                    : ft == typeof(TextMeshPro) ? Content.SmallFont
+                    : ft == typeof(Material) ? new Material { name = f.Name }
+                    : (object)null;
+                if (art != null) { f.SetValue(target, art); continue; }
+                if (depth < 3 && ft.IsClass && ft.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && ft != typeof(string)
+                    && !ft.IsArray && !ft.IsGenericType && ft.Namespace == null && ft.GetConstructor(Type.EmptyTypes) != null)
+                {
+                    if (value == null) f.SetValue(target, value = Activator.CreateInstance(ft));
+                    Art(value, depth + 1);
+                }
+            }
+    }
+
+    /// Registers a Resources prefab unless one is already there under that path.
+    static void RegisterOnce(string path, GameObject prefab)
+    {
+        if (Resources.Load<GameObject>(path) == null) Resources.Register(path, prefab);
+    }
+}

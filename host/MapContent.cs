@@ -82,6 +82,9 @@ static class MapContent
         Hermit = Location<HermitCampaignLocation>("Hermit", CampaignLocation.LocationSelectionType.HERMIT, l =>
         {
             l.costType = Content.Food; l.title = "Hermit";
+            l.illustration = new Texture2D(280, 260) { name = "HermitIllustration" };
+            // The hermit trades a part found at its depth: only the depths that have such parts.
+            l.depthOccurrance = new[] { true, true, false, false, false };
             l.eventDisplayConfig = EventConfig; l.eventIllustration = EventArt; l.eventAudioEvent = "Play_Starmap_Hermit";
         });
         Minefield = Location<BombCampaignLocation>("Minefield", CampaignLocation.LocationSelectionType.BOMB, l => { });

@@ -63,7 +63,8 @@ static class StarMapScene
         // The action illustrations sit at the foot of the details column with their button over
         // them; the rest panel sits above.
         var action = new Texture2D(300, 240) { name = "ActionIllustration" };
-        map.jumpIllustration = map.warpIllustration = map.driftIllustration = map.boardIllustration = action;
+        map.jumpIllustration = map.warpIllustration = map.driftIllustration = action;
+        map.boardIllustration = new Texture2D(300, 250) { name = "BoardIllustration" };
         map.unreachableTooFarIlllustration = map.unreachableBehindIlllustration = map.previouslyBoardedIllustration = action;
         map.voidArkActionIllustration = map.completedLocationIllustration = action;
         map.unreachableTooFarBlank = map.unreachableBehindBlank = map.previouslyBoardedBlank = map.voidArkActionBlank = map.completedLocationBlank = action;

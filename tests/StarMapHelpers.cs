@@ -19,6 +19,9 @@ static class StarMapHelpers
         SetCount(Content.Food, food);
         SetCount(Content.Warp, warp);
         SceneManager.LoadScene(StarMapScene.Name);
+        // The UI only follows the mouse when it moves, and remembers the last place across boots:
+        // a move away makes the first click land wherever it is.
+        Input.mousePosition = new Vector3(1f, 1f, 0f);
         game.Host.Frames(3);
         Quiet(game);
         return game;
@@ -65,6 +68,7 @@ static class StarMapHelpers
 
     public static bool Click(GameBoot game, string text)
     {
+        Quiet(game);
         bool shown = game.Host.Click(text);
         game.Host.Frames(1);
         return shown;
@@ -116,6 +120,14 @@ static class StarMapHelpers
         Run.replaceLocation(at, location);
         location.type = type;
         return location;
+    }
+
+    /// Where and how big the last frame drew a texture: (x, y, width, height) in the UI's units.
+    public static List<Rect> DrawsOf(Texture texture)
+    {
+        var buffer = (UnityEngine.Rendering.CommandBuffer)typeof(FUI).GetField("commandBuffer", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        return buffer.draws.Where(d => d.properties != null && d.properties.values.Values.Contains(texture))
+            .Select(d => new Rect(d.matrix.m03, d.matrix.m13, d.matrix.m00, -d.matrix.m11)).ToList();
     }
 
     /// Selects a location and presses its travel button, then runs the trip until the map settles.

@@ -59,4 +59,192 @@ public class StarMapJobTests
         // The rest day is a resting day: it is the one that plays the eating sound.
         Assert.Equal(1, Posted("Play_Eat"));
     }
+
+    [Fact]
+    public void J33_StarvingToDeathStopsTheMapWithAnEventAndRestartsTheRun()
+    {
+        using GameBoot game = Boot(food: 0);
+        Health.CurrentHealth = 10f;
+
+        Click(game, "Rest");
+        Settle(game);
+
+        Assert.Equal(StarMap.State.INTERRUPTED, Map.getState());
+        Assert.True(Shows(game, "Starving") && Shows(game, "There is no food left.") && Shows(game, "• You die."));
+        Assert.Equal(1, Posted("Play_Starmap_Starve_Death"));
+        Assert.False(Run.isSafe);
+
+        Assert.True(Click(game, "Continue"));
+
+        // The map is cleared, the clone healed, and the run goes on with a new clone.
+        Assert.Null(Run.currentLocation);
+        Assert.Equal(Health.MaxHealth, Health.CurrentHealth);
+        Assert.True(Run.respawning && LoadScreen.instance.isLoading);
+    }
+
+    // The travel rules: what a trip costs by its kind, and the trips refused.
+
+    [Fact]
+    public void Travel_AWarpCoreReachesTwoRoadsAwayWithoutBurningFuel()
+    {
+        using GameBoot game = Boot(fuel: 3, food: 3, warp: 1);
+        CampaignLocation far = Ahead().SelectMany(l => l.outRoads).First(l => l.distanceFromPlayer == 2);
+
+        TravelTo(game, far, "Warp");
+
+        Assert.Equal(far, Run.currentLocation);
+        Assert.Equal((0, 3, 2), (Count(Content.Warp), Count(Content.Fuel), Count(Content.Food)));
+    }
+
+    [Fact]
+    public void Travel_WithoutFuelThePodDriftsTenDaysEatingThenStarving()
+    {
+        using GameBoot game = Boot(fuel: 0, food: 3);
+        CampaignLocation target = AheadOf<CampaignLocation>();
+
+        // The first drift is taken up by the ship's computer explaining it.
+        Select(game, target);
+        Click(game, "Drift");
+        Assert.Equal(StarMap.State.IDLE, Map.getState());
+        Click(game, "Drift");
+        Settle(game);
+
+        Assert.Equal(target, Run.currentLocation);
+        Assert.Equal((10, 0), (Run.days, Count(Content.Food)));
+        Assert.Equal(Health.MaxHealth - 7 * Run.getHealthLossPerDay(Health.MaxHealth), Health.CurrentHealth);
+    }
+
+    [Fact]
+    public void Travel_PlacesTooFarOrBehindAreRefused()
+    {
+        using GameBoot game = Boot(fuel: 3);
+        CampaignLocation start = Run.currentLocation;
+        CampaignLocation far = Ahead().SelectMany(l => l.outRoads).First(l => l.distanceFromPlayer == 2);
+
+        Select(game, far);
+        Assert.True(Shows(game, "Jump"));
+        Click(game, "Jump");
+        Assert.Equal((start, StarMap.State.IDLE, 3), (Run.currentLocation, Map.getState(), Count(Content.Fuel)));
+
+        Onward(game);
+        CampaignLocation here = Run.currentLocation;
+        Select(game, start);
+        Click(game, "Jump");
+        Assert.Equal((here, StarMap.State.IDLE, 2), (Run.currentLocation, Map.getState(), Count(Content.Fuel)));
+    }
+
+    [Fact]
+    public void Travel_ADisorientedCloneMayJumpToAnotherNeighbour()
+    {
+        using GameBoot game = Boot();
+        PlayerPersistence.instance.GetComponent<Character>().addTrait(new CharacterTrait { tag = CharacterTrait.Tag.DISORIENTED, alignment = CharacterTrait.Alignment.NEGATIVE });
+        Map.disorientedChance = 1f;
+        var jumpable = Ahead().Where(l => l.getRouteType() == CampaignLocation.RouteType.JUMP).ToList();
+        Assert.True(jumpable.Count > 1);
+
+        TravelTo(game, jumpable[0], "Jump");
+
+        Assert.Contains(Run.currentLocation, jumpable.Skip(1));
+        Assert.Equal(1, Posted("Play_Starmap_Thrust_Disoriented"));
+    }
+
+    [Fact]
+    public void Rest_WithoutFoodTheCloneStarves()
+    {
+        using GameBoot game = Boot(food: 0);
+
+        Click(game, "Rest");
+        Settle(game);
+
+        Assert.Equal(Health.MaxHealth - Run.getHealthLossPerDay(Health.MaxHealth), Health.CurrentHealth);
+        Assert.Equal(StarMap.State.IDLE, Map.getState());
+        Assert.Equal((1, 0), (Posted("Play_Starve"), Posted("Play_Eat")));
+    }
+
+    [Fact]
+    public void StarvingOnAnIronmanRunAfterARespawnEndsIt()
+    {
+        using GameBoot game = Boot(food: 0);
+        Campaign run = Run;
+        run.ironman = true;
+        run.respawns = 1;
+        Health.CurrentHealth = 10f;
+        Click(game, "Rest");
+        Settle(game);
+
+        Click(game, "Continue");
+        game.Host.Frames(5);
+
+        Assert.True(run == null, "the run's campaign is gone");
+        Assert.Equal("startmenuV2", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+    }
+
+    // The map's input: a location is chosen with the mouse; hovering shows what it is.
+
+    [Fact]
+    public void Select_ALocationIsChosenWhenTheMouseButtonIsLetGo()
+    {
+        using GameBoot game = Boot();
+        CampaignLocation target = AheadOf<LevelCampaignLocation>();
+        PointAt(game, target);
+
+        Input.Hold("Mouse0");
+        game.Host.Frames(2);
+        Assert.Equal(Run.currentLocation, Map.getSelectedLocation());
+        Input.Release("Mouse0");
+        game.Host.Frames(1);
+
+        Assert.Equal(target, Map.getSelectedLocation());
+    }
+
+    [Fact]
+    public void Hover_ALocationShowsItsClassAndNameWithTheMouse()
+    {
+        using GameBoot game = Boot();
+        LevelCampaignLocation target = AheadOf<LevelCampaignLocation>();
+
+        PointAt(game, target);
+        game.Host.Frames(1);
+
+        string tip = target.getDisplayShipClass() + " " + target.getTitle();
+        Assert.Contains(game.Host.Texts(), t => t.text.StartsWith(tip));
+    }
+
+    [Fact]
+    public void Hover_AShipOnTheMapHasItsTooltipAboveItUnlessNearTheTop()
+    {
+        using GameBoot game = Boot();
+        CampaignLocation at = Ahead().OrderByDescending(l => Map.getLocationDisplayY(l, Map.getMapArea())).First();
+        StarMapEntity pirate = Run.addStarMapEntity(MapContent.Pirate, at);
+        game.Host.Frames(1);
+        Rect area = Map.getMapArea();
+        float x = Map.getLocationDisplayX(at, area) + pirate.getOffsetFromLocationX(), y = Map.getLocationDisplayY(at, area) + pirate.getOffsetFromLocationY();
+        Assert.True(y > FUI.height * 0.25f);
+
+        PointAt(game, x, y);
+        game.Host.Frames(1);
+
+        var tip = game.Host.Texts().Last(t => t.text.StartsWith("Pirates"));
+        Vector3 ship = Input.mousePosition;
+        Assert.True(tip.point.y > ship.y, "the tooltip is above the ship");
+    }
+
+    [Fact]
+    public void Generation_ShipsRunAtNormalPowerUnlessAPowerplantRunsLow()
+    {
+        using GameBoot game = Boot();
+        foreach (float lowPowerChance in new[] { 0f, 1f })
+        {
+            Run.lowPowerChance = lowPowerChance;
+            Run.clearMap();
+            Run.populateMap();
+            var ships = Enumerable.Range(0, 8).SelectMany(x => Enumerable.Range(0, 15).Select(y => Run.getLocation(x, y))).OfType<LevelCampaignLocation>()
+                .Select(l => l.levelInstance).Where(l => l.traitTags.Count < 3).ToList();
+            var withPlant = ships.Where(l => l.getSummary().getModuleNames().Contains("Powerplant")).ToList();
+            Assert.NotEmpty(withPlant);
+            Assert.NotEmpty(ships.Except(withPlant));
+            Assert.All(ships.Except(withPlant), l => Assert.Equal(PowerTerminal.PowerState.NORMAL, l.powerState));
+            Assert.All(withPlant, l => Assert.Equal(lowPowerChance > 0f ? PowerTerminal.PowerState.LOW : PowerTerminal.PowerState.NORMAL, l.powerState));
+        }
+    }
 }

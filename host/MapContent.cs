@@ -162,6 +162,17 @@ static class MapContent
             new Campaign.PirateLoot { type = Content.Fuel, count = 2, scaleByDepth = true },
             new Campaign.PirateLoot { type = Content.Food, count = 3 },
         };
+        // Loot rolls lean toward what the player holds little of, against these amounts.
+        DifficultyManager bias = campaign.gameObject.AddComponent<DifficultyManager>();
+        bias.minimumMultiple = 0.5f;
+        bias.maximumMultiple = 2f;
+        bias.referenceAmounts = new List<DifficultyManager.ReferenceAmount>
+        {
+            new DifficultyManager.ReferenceAmount { unitType = Content.Food, amount = 5 },
+            new DifficultyManager.ReferenceAmount { unitType = Content.Fuel, amount = 3 },
+            new DifficultyManager.ReferenceAmount { unitType = Content.PistolBullet, amount = 24 },
+            new DifficultyManager.ReferenceAmount { unitType = Content.PoisonDart, amount = 8 },
+        };
         // The editor builds the prefab lookup from the levels and depths (Campaign.OnValidate).
         campaign.OnValidate();
     }

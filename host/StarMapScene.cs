@@ -51,7 +51,7 @@ static class StarMapScene
         map.locationInaccessiblePartOverlayColor = Color.gray;
         map.selectionRings = new List<StarMap.SelectionRingParams> { new StarMap.SelectionRingParams { texture = Content.BlankTexture, color = Color.white, size = 1.5f, speed = 1f } };
         map.selectionAnim = map.overlayInAnim = map.overlayOutAnim = Curve(0f, 0f, 1f, 1f);
-        map.progressArrowFrames = new List<Texture> { Content.BlankTexture };
+        map.progressArrowFrames = new List<Texture> { new Texture2D(64, 32) { name = "PartArrow" } };
         map.arrowIconWidth = map.arrowIconHeight = 48f;
         map.arrowBounce = Curve(0f, 0f, 0.5f, 0f);
 

@@ -103,9 +103,18 @@ static class StarMapHelpers
     public static T AheadOf<T>() where T : CampaignLocation => Ahead().OfType<T>().OrderByDescending(l => l.x).FirstOrDefault();
 
     /// Jumps on to the next column, clearing any event on the way.
-    public static void Onward(GameBoot game)
+    public static void Onward(GameBoot game) => Arrive(game, Ahead().OrderByDescending(l => l.x).First());
+
+    /// Jumps to a location and clears any event there.
+    public static void Arrive(GameBoot game, CampaignLocation location)
     {
-        TravelTo(game, Ahead().OrderByDescending(l => l.x).First(), "Jump");
+        TravelTo(game, location, "Jump");
+        Proceed(game);
+    }
+
+    /// Continues past the events showing until the map is idle.
+    public static void Proceed(GameBoot game)
+    {
         while (Map.getState() == StarMap.State.INTERRUPTED && Click(game, "Continue"))
             Settle(game);
     }

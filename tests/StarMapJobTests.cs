@@ -247,4 +247,172 @@ public class StarMapJobTests
             Assert.All(withPlant, l => Assert.Equal(lowPowerChance > 0f ? PowerTerminal.PowerState.LOW : PowerTerminal.PowerState.NORMAL, l.powerState));
         }
     }
+
+    [Fact]
+    public void J34_APirateFollowsThePodOnceMetAndRaidsTheShipBoardedWithIt()
+    {
+        using GameBoot game = Boot();
+        LevelCampaignLocation ship = AheadOf<LevelCampaignLocation>();
+        var pirate = (PirateStarMapEntity)Run.addStarMapEntity(MapContent.Pirate, ship);
+
+        TravelTo(game, ship, "Jump");
+        Assert.True(Shows(game, "Pirates following") && Shows(game, "• The pirates keep following."));
+        Proceed(game);
+        LevelCampaignLocation next = AheadOf<LevelCampaignLocation>();
+        Arrive(game, next);
+
+        Assert.Equal(next, pirate.getLocation());
+        int raiders = Run.currentStarMapEntities.OfType<PirateStarMapEntity>().Count(p => p.getLocation() == next);
+        next.onBoard();
+        Assert.Equal(raiders, next.levelInstance.pirateSpawnerCount);
+        Assert.True(pirate.untethered);
+    }
+
+    [Fact]
+    public void J35_TheDetailPanelShowsWhatASelectedShipHolds()
+    {
+        using GameBoot game = Boot();
+        LevelCampaignLocation ship = AheadOf<LevelCampaignLocation>();
+        LevelInstance level = ship.levelInstance;
+        LevelInfo.Data data = level.getSummary().levelInfoData;
+
+        Select(game, ship);
+
+        Assert.True(Shows(game, data.shipClass) && Shows(game, "\"" + level.getTitle() + "\""));
+        Assert.Contains(game.Host.Texts(), t => t.text.StartsWith("Source of"));
+        foreach (LevelInstance.Population group in level.getEnemyPopulation().Where(p => p.count > 0).Take(3))
+            Assert.True(Shows(game, group.hidden ? "Unknown" : group.getDisplayName()));
+        foreach (ShipTrait.Tag trait in level.traitTags)
+            Assert.True(Shows(game, I2.Loc.ScriptLocalization.Get("Ship Trait/" + trait)));
+        if (level.getFeaturedPart() != null)
+            Assert.True(Shows(game, level.getFeaturedPart().singularName + " detected"));
+    }
+
+    [Fact]
+    public void J36_BoardingTheShipHereStartsItsMission()
+    {
+        using GameBoot game = Boot();
+        LevelCampaignLocation ship = AheadOf<LevelCampaignLocation>();
+        Arrive(game, ship);
+        string scene = ship.levelInstance.getSummary().scene;
+        // The ship's own scene is not this page's business: an empty one stands for it.
+        UnityEngine.SceneManagement.SceneManager.Register(scene, () => { });
+        // The page after the star map (the loadout's place), which starts the mission when shown.
+        game.Build(() => new GameObject("StartMission", typeof(RectTransform)).AddComponent<StartMissionPage>());
+
+        Assert.True(Click(game, "Board"));
+        game.Host.Frames(90);
+
+        Assert.True(ship.exhausted && Run.inMission && !Run.isSafe);
+        Assert.Equal(1, Run.levelAttempts);
+        Assert.Equal(1, Posted("Boarding"));
+        Assert.Equal(scene, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void J38_AShipBoardedIsSavedWithItsLevelAndCannotBeBoardedAgain()
+    {
+        using GameBoot game = Boot();
+        LevelCampaignLocation ship = AheadOf<LevelCampaignLocation>();
+        Arrive(game, ship);
+        var (x, y, title, parts) = (ship.x, ship.y, ship.levelInstance.getTitle(), ship.levelInstance.majorParts.ToList());
+
+        ship.onBoard();
+        Assert.NotEmpty(ship.levelInstance.moduleStates);
+        Run.Save();
+        byte[] saved = null;
+        PlatformManager.Instance.LoadData("VB", data => saved = data);
+        Run.LoadInternal(SaveData.Load(new System.IO.MemoryStream(saved)));
+        game.Host.Frames(2);
+
+        var loaded = (LevelCampaignLocation)Run.getLocation(x, y);
+        Assert.NotSame(ship, loaded);
+        Assert.Equal(loaded, Run.currentLocation);
+        Assert.Equal(title, loaded.levelInstance.getTitle());
+        Assert.Equal(parts, loaded.levelInstance.majorParts);
+        Assert.False(loaded.canBoard());
+        Click(game, "Board");
+        Assert.Equal(0, Run.levelAttempts);
+    }
+
+    [Fact]
+    public void J39_AFuelStopTradesFoodForFuelOnArrival()
+    {
+        using GameBoot game = Boot(fuel: 3, food: 3);
+        var stop = Place(MapContent.FuelStop, AheadOf<CampaignLocation>());
+        int price = stop.cost.units[0].getRolledCount(stop), fuel = stop.benefit.units[0].getRolledCount(stop);
+
+        TravelTo(game, stop, "Jump");
+        Assert.True(Shows(game, "Fuel stop") && Shows(game, "A fuel stop sells fuel for food."));
+        Assert.True(Shows(game, "• " + price + " " + Content.Food.getNameForCount(price) + " lost • " + fuel + " " + Content.Fuel.getNameForCount(fuel) + " gained"));
+        Assert.Equal(1, Posted("Play_Starmap_FuelStop"));
+        Proceed(game);
+
+        Assert.Equal((2 - price, 2 + fuel), (Count(Content.Food), Count(Content.Fuel)));
+        Assert.Equal(StarMap.State.IDLE, Map.getState());
+    }
+
+    [Fact]
+    public void J40_AHermitTakesAllOfOneThingForAPartFoundAtItsDepth()
+    {
+        using GameBoot game = Boot(food: 4);
+        var hermit = Place(MapContent.Hermit, AheadOf<CampaignLocation>());
+
+        TravelTo(game, hermit, "Jump");
+        Assert.True(Shows(game, "Hermit") && Shows(game, "A hermit offers a trade."));
+        Proceed(game);
+
+        Assert.Equal(0, Count(Content.Food));
+        PartItem part = Content.Parts.Single(p => Count(p) > 0);
+        Assert.Equal((hermit.depth, 1), (part.foundAtDepth, Count(part)));
+        Assert.DoesNotContain(part, Content.ProgressParts.SelectMany(p => p));
+    }
+
+    [Fact]
+    public void J41_TheStartCannotBeBoardedAndEmptySpaceHoldsNoEvent()
+    {
+        using GameBoot game = Boot();
+        Assert.True(Shows(game, "Void Ark") && Shows(game, "Board"));
+        Click(game, "Board");
+        Assert.Equal((0f, 0), (Map.pageManager.scroll, Run.levelAttempts));
+
+        var empty = Place(MapContent.Empty, AheadOf<CampaignLocation>());
+        TravelTo(game, empty, "Jump");
+
+        Assert.Equal((empty, StarMap.State.IDLE), (Run.currentLocation, Map.getState()));
+        Assert.True(Shows(game, "Empty space"));
+    }
+
+    [Fact]
+    public void J50_ALocateTargetPutsAShipWithItsPartOnTheMapAndAnArrowToIt()
+    {
+        using GameBoot game = Boot();
+        Texture arrow = Map.progressArrowFrames[0];
+        Assert.Single(DrawsOf(arrow));
+        Upgrades upgrades = PlayerPersistence.instance.GetComponent<Upgrades>();
+        upgrades.locateTarget = upgrades.upgrades.First(u => u.internalName == "Shotgun_L1");
+
+        Map.onNavigateTo();
+        game.Host.Frames(1);
+
+        Campaign.PartPlacementInfo info = Run.getLocatePartInfo();
+        Assert.Contains(info.partItem, upgrades.locateTarget.parts);
+        Assert.Equal(2, DrawsOf(arrow).Count);
+        while (Run.getLocation(info.x, info.y) == null)
+            Onward(game);
+        var ship = (LevelCampaignLocation)Run.getLocation(info.x, info.y);
+        Assert.Equal(info.partItem, ship.levelInstance.getFeaturedPart());
+    }
+
+    [Fact]
+    public void J54_LootRollsLeanTowardWhatThePlayerLacks()
+    {
+        using GameBoot game = Boot(food: 0);
+        float[] lacking = Enumerable.Range(0, 20).Select(_ => DifficultyManager.getBiasedRandomValue(Content.Food)).ToArray();
+        SetCount(Content.Food, 20);
+        float[] plenty = Enumerable.Range(0, 20).Select(_ => DifficultyManager.getBiasedRandomValue(Content.Food)).ToArray();
+
+        Assert.All(lacking, roll => Assert.InRange(roll, 0.9f, 1f));
+        Assert.All(plenty, roll => Assert.InRange(roll, 0f, 0.1f));
+    }
 }

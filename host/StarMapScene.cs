@@ -118,7 +118,7 @@ static class StarMapScene
     });
 
     /// The profile the page shows at its left: the clone's photo and the bio, status and inventory tabs.
-    static ProfileDisplay ProfilePrefab() => MapContent.Prefab<ProfileDisplay>("Profile", p =>
+    public static ProfileDisplay ProfilePrefab() => MapContent.Prefab<ProfileDisplay>("Profile", p =>
     {
         p.drawsSelf = false;
         p.photoFont = p.tabButtonFont = p.tabButtonInactiveFont = Content.SmallFont;

@@ -146,4 +146,50 @@ static class StarMapHelpers
         Click(game, button);
         Settle(game);
     }
+
+    /// The older star-map screen (uGUI), as its scene held it: the map area the location buttons
+    /// go in, the description texts and the action buttons. Built in the scene showing.
+    public static CampaignMapScreen BuildLegacyMap(GameBoot game)
+    {
+        CampaignMapScreen screen = null;
+        game.Build(() =>
+        {
+            var root = new GameObject("CampaignMap", typeof(RectTransform));
+            screen = root.AddComponent<CampaignMapScreen>();
+            screen.mapArea = Child(root, "MapArea");
+            screen.locationButtonPrefab = EngineLoop.Asset(() =>
+            {
+                var button = new GameObject("LocationButton", typeof(RectTransform));
+                button.AddComponent<UnityEngine.UI.Image>();
+                button.AddComponent<LocationButton>();
+                return button;
+            });
+            screen.roadMarkerPrefab = EngineLoop.Asset(() => new GameObject("RoadMarker", typeof(RectTransform), typeof(UnityEngine.UI.Image)));
+            screen.progressPanel = Child(root, "ProgressPanel");
+            screen.progressArrow = Child(root, "ProgressArrow");
+            screen.shipClassText = Text(root, "ShipClass"); screen.majorPartText = Text(root, "MajorPart");
+            screen.majorPartOutOfRangeText = Text(root, "MajorPartOutOfRange");
+            screen.traitText = new[] { Text(root, "Trait1"), Text(root, "Trait2"), Text(root, "Trait3") };
+            screen.traitOutOfRangeText = Text(root, "TraitOutOfRange"); screen.descriptionText = Text(root, "Description");
+            screen.npcOutOfRangeText = Text(root, "NpcOutOfRange"); screen.npcText = Text(root, "Npcs"); screen.npcCountText = Text(root, "NpcCounts");
+            screen.healthStatusText = Text(root, "Health"); screen.foodStatusText = Text(root, "Food"); screen.fuelStatusText = Text(root, "Fuel");
+            screen.travelButton = Button(root, "Travel"); screen.boardButton = Button(root, "Board");
+            screen.unreachableButton = Button(root, "Unreachable"); screen.insufficientFuelButton = Button(root, "InsufficientFuel");
+            screen.descriptionToggle = Button(root, "DescriptionToggle");
+            Text(screen.descriptionToggle.gameObject, "Label");
+            screen.profilePrefab = StarMapScene.ProfilePrefab();
+        });
+        game.Host.Frames(1);
+        return screen;
+    }
+
+    static GameObject Child(GameObject parent, string name)
+    {
+        var go = new GameObject(name, typeof(RectTransform));
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    static UnityEngine.UI.Text Text(GameObject parent, string name) => Child(parent, name).AddComponent<UnityEngine.UI.Text>();
+    static UnityEngine.UI.Button Button(GameObject parent, string name) => Child(parent, name).AddComponent<UnityEngine.UI.Button>();
 }

@@ -415,4 +415,207 @@ public class StarMapJobTests
         Assert.All(lacking, roll => Assert.InRange(roll, 0.9f, 1f));
         Assert.All(plenty, roll => Assert.InRange(roll, 0f, 0.1f));
     }
+
+    [Fact]
+    public void J37_TheOlderMapScreenMovesTheShipAlongARoad()
+    {
+        using var game = new GameBoot();
+        game.Host.Frames(2);
+        Run.getUpgrades().init();
+        SetCount(Content.Fuel, 3); SetCount(Content.Food, 3);
+        CampaignMapScreen screen = BuildLegacyMap(game);
+        LocationButton button = screen.mapArea.GetComponentsInChildren<LocationButton>().First(b => b.getLocation().distanceFromPlayer == 1);
+        CampaignLocation target = button.getLocation();
+
+        button.onClick();
+        Assert.True(screen.travelButton.gameObject.activeSelf);
+        screen.moveToSelectedLocation();
+
+        Assert.Equal(target, Run.currentLocation);
+        Assert.Equal("Fuel: 2", screen.fuelStatusText.text);
+        Assert.Equal("Food: 2", screen.foodStatusText.text);
+    }
+
+    [Fact]
+    public void ActionPanels_DrawTheirIllustrationsAtTheirOwnSize()
+    {
+        using GameBoot game = Boot(food: 4);
+        Arrive(game, AheadOf<LevelCampaignLocation>());
+        Texture board = Map.boardIllustration;
+        Rect drawn = DrawsOf(board).Single();
+        Assert.Equal((board.width, board.height), ((int)drawn.width, (int)drawn.height));
+
+        var hermit = Place(MapContent.Hermit, AheadOf<CampaignLocation>());
+        Arrive(game, hermit);
+        drawn = DrawsOf(hermit.illustration).Single();
+        Assert.Equal((hermit.illustration.width, hermit.illustration.height), ((int)drawn.width, (int)drawn.height));
+    }
+
+    // The entities' rules: what each does when the pod meets it.
+
+    [Fact]
+    public void Entities_AFollowingPirateIsTorpedoedForItsLoot()
+    {
+        using GameBoot game = Boot();
+        SetCount(Content.Torpedo, 1);
+        CampaignLocation at = AheadOf<CampaignLocation>();
+        var pirate = (PirateStarMapEntity)Run.addStarMapEntity(MapContent.Pirate, at);
+        pirate.ensureLootGenerated();
+        int fuel = Count(Content.Fuel) - 1, food = Count(Content.Food) - 1;
+
+        TravelTo(game, at, "Jump");
+        Click(game, "Continue");
+        Settle(game);
+        Assert.True(Shows(game, "Pirate torpedo"));
+        Click(game, "Continue");
+
+        Assert.True(pirate.destroyed);
+        Assert.Equal(0, Count(Content.Torpedo));
+        Assert.Equal(pirate.lootCount, Count(Content.Fuel) - fuel + Count(Content.Food) - food);
+    }
+
+    [Fact]
+    public void Entities_AWhaleKillsAPodWithoutATorpedo()
+    {
+        using GameBoot game = Boot();
+        CampaignLocation at = AheadOf<CampaignLocation>();
+        Run.addStarMapEntity(MapContent.Whale, at);
+
+        TravelTo(game, at, "Jump");
+        Assert.True(Shows(game, "Whale attack") && Shows(game, "• You die."));
+        Click(game, "Continue");
+
+        Assert.Null(Run.currentLocation);
+        Assert.True(Run.respawning && LoadScreen.instance.isLoading);
+    }
+
+    [Fact]
+    public void Entities_ATwisterSwapsOneOfTheClonesTraits()
+    {
+        using GameBoot game = Boot();
+        Character clone = PlayerPersistence.instance.GetComponent<Character>();
+        CharacterTrait puny = Run.characterTraits.traits.First(t => t.tag == CharacterTrait.Tag.PUNY);
+        clone.addTrait(puny);
+        CampaignLocation at = AheadOf<CampaignLocation>();
+        Run.addStarMapEntity(MapContent.Twister, at);
+
+        TravelTo(game, at, "Jump");
+        Assert.True(Shows(game, "Twister"));
+        Proceed(game);
+
+        Assert.Single(clone.data.traits);
+        Assert.NotEqual(puny, clone.data.traits[0]);
+    }
+
+    [Fact]
+    public void Entities_AWhirlpoolEmptiesTheLocationsItPasses()
+    {
+        using GameBoot game = Boot();
+        CampaignLocation next = AheadOf<CampaignLocation>();
+        CampaignLocation beyond = next.outRoads.First(l => l.inRoads.Count > 0);
+        var whirlpool = (WhirlpoolStarMapEntity)Run.addStarMapEntity(MapContent.Whirlpool, beyond);
+        Assert.IsType<EmptyCampaignLocation>(Run.getLocation(beyond.x, beyond.y));
+        whirlpool.moveChance = 1f;
+
+        Click(game, "Rest");
+        Settle(game);
+
+        CampaignLocation passed = whirlpool.getLocation();
+        Assert.NotEqual(beyond.x * 100 + beyond.y, passed.x * 100 + passed.y);
+        Assert.IsType<EmptyCampaignLocation>(passed);
+        Assert.Same(passed, Run.getLocation(passed.x, passed.y));
+    }
+
+    [Fact]
+    public void Entities_TreasureAndSupplyShipsHandOverTheirCargo()
+    {
+        using GameBoot game = Boot(fuel: 3, food: 3);
+        CampaignLocation first = AheadOf<CampaignLocation>();
+        var treasure = Run.addStarMapEntity(MapContent.Treasure, first);
+        Arrive(game, first);
+        Assert.Equal(1, Content.Parts.Sum(p => Count(p)));
+        Assert.True(treasure.done());
+
+        CampaignLocation second = AheadOf<CampaignLocation>();
+        Run.addStarMapEntity(MapContent.Supply, second);
+        Arrive(game, second);
+        Assert.Equal((1 + 2, 1 + 2), (Count(Content.Fuel), Count(Content.Food)));
+    }
+
+    // The trade stops' rules: what they take when the clone is short, and what they cost in health.
+
+    [Fact]
+    public void Trade_ACostTheCloneCannotPayTakesWhatThereIs()
+    {
+        using GameBoot game = Boot(fuel: 3, food: 1);
+        var stop = Place(MapContent.FuelStop, AheadOf<CampaignLocation>());
+        int fuel = stop.benefit.units[0].getRolledCount(stop);
+
+        Arrive(game, stop);
+
+        Assert.Equal((0, 2 + fuel), (Count(Content.Food), Count(Content.Fuel)));
+    }
+
+    [Fact]
+    public void Trade_AHazardCostingTheLastHealthKillsTheClone()
+    {
+        using GameBoot game = Boot();
+        var rocks = Place(MapContent.Asteroids, AheadOf<CampaignLocation>());
+        rocks.cost.minHealth = rocks.cost.maxHealth = 60;
+        // The day's food on the way heals some of it back.
+        Health.CurrentHealth = 20f;
+
+        TravelTo(game, rocks, "Jump");
+        Assert.True(Shows(game, "Asteroids"));
+        Assert.Contains(game.Host.Texts(), t => t.text.StartsWith("• Lose 60 health • You die."));
+        Click(game, "Continue");
+
+        Assert.Null(Run.currentLocation);
+        Assert.True(Run.respawning && LoadScreen.instance.isLoading);
+    }
+
+    [Fact]
+    public void Trade_AnAcePilotTakesNoHarmFromAHazard()
+    {
+        using GameBoot game = Boot();
+        PlayerPersistence.instance.GetComponent<Character>().addTrait(new CharacterTrait { tag = CharacterTrait.Tag.ACE_PILOT, alignment = CharacterTrait.Alignment.POSITIVE });
+        var rocks = Place(MapContent.Asteroids, AheadOf<CampaignLocation>());
+        int gain = rocks.benefit.units[0].getRolledCount(rocks);
+
+        TravelTo(game, rocks, "Jump");
+        Assert.True(Shows(game, "You weave through the rocks and pick some up."));
+        Proceed(game);
+
+        Assert.Equal(Health.MaxHealth, Health.CurrentHealth);
+        Assert.Equal(gain, Count(Content.Duranium));
+    }
+
+    // The map's generation rules.
+
+    [Fact]
+    public void Generation_TheFirstColumnsAreAllShips()
+    {
+        using GameBoot game = Boot();
+        var early = Enumerable.Range(1, 2).SelectMany(x => Enumerable.Range(0, 15).Select(y => Run.getLocation(x, y)))
+            .Where(l => l != null && !(l is StartCampaignLocation)).ToList();
+        Assert.NotEmpty(early);
+        Assert.All(early, l => Assert.IsType<LevelCampaignLocation>(l));
+    }
+
+    [Fact]
+    public void Generation_DlcEntitiesAppearOnlyWhenTheDlcIsOn()
+    {
+        using GameBoot game = Boot();
+        foreach (Campaign.DepthInfo depth in Run.depths)
+            foreach (Campaign.DepthInfo.StarMapEntitySpawn spawn in depth.starMapEntities)
+                spawn.chance = spawn.dlc == PlatformManager.DLC.TYDY ? 1f : 0f;
+        foreach (bool enabled in new[] { false, true })
+        {
+            Run.enableTydy = enabled;
+            Run.clearMap();
+            Run.populateMap();
+            Assert.Equal(enabled, Run.currentStarMapEntities.Count > 0);
+            Assert.All(Run.currentStarMapEntities, e => Assert.IsType<TydyStarMapEntity>(e));
+        }
+    }
 }

@@ -1,8 +1,11 @@
 // The campaign's map content in its plainest working form: three ship levels (their summaries in
 // the "AllLevelSummaries" prefab and the loot rates in "LootDropRates"), the non-ship locations
 // (empty space, trade stops, the hermit, a minefield and a wormhole), the roaming star-map entities,
-// a few ship traits, and the five depths with the other Campaign fields that generate the map
-// (Apply, called on the Campaign that SceneParts.Campaign builds). Made once a boot by Register.
+// a few ship traits, and the five depths with the other Campaign fields that generate the map,
+// with the loot-bias manager's reference amounts (Apply, called on the Campaign that
+// SceneParts.Campaign builds). Made once a boot by Register. The depths' enemy prefabs and the
+// mission prefabs a level names (pirate spawner, treasure and cleaning bots, fuel pickup) are
+// named placeholders here, for the mission's own prefabs to take their place.
 using System;
 using System.Collections.Generic;
 using System.Linq;

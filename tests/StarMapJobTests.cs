@@ -50,6 +50,9 @@ public class StarMapJobTests
         using GameBoot game = Boot(food: 2);
         Health.CurrentHealth = Health.MaxHealth - 100f;
         float before = Health.CurrentHealth;
+        // With a mouse the rest panel shows its own picture, not the controller's.
+        Assert.Single(DrawsOf(Map.restAndEat.illustration));
+        Assert.Empty(DrawsOf(Map.restAndEat.controllerIllustration));
 
         Assert.True(Click(game, "Rest"));
         Settle(game);

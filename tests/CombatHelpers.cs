@@ -26,7 +26,9 @@ static class Combat
         UnityEngine.SceneManagement.SceneManager.LoadScene("CombatRoom");
         game.Host.Frames(2);
         if (Campaign.instance.depths.Count == 0)
-            Campaign.instance.depths.Add(new Campaign.DepthInfo { healthTerminalAmount = 400f, enemyGroups = new List<Campaign.DepthInfo.EnemyGroup>() });
+            Campaign.instance.depths.Add(new Campaign.DepthInfo { enemyGroups = new List<Campaign.DepthInfo.EnemyGroup>() });
+        // The health terminals' pools in these tests.
+        Campaign.instance.depths[0].healthTerminalAmount = 400f;
         return game;
     }
 

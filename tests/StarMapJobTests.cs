@@ -1,0 +1,624 @@
+// The star-map jobs (J30-J41, J50, J54) and the rules they rest on. Each boots the start menu,
+// starts a run and opens the star-map page (StarMapHelpers.Boot), then clicks what the map draws.
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static StarMapHelpers;
+
+public class StarMapJobTests
+{
+    [Fact]
+    public void J30_TheMapIsGeneratedAheadAndDropsWhatFallsBehind()
+    {
+        using GameBoot game = Boot();
+        CampaignLocation start = Run.currentLocation;
+        Assert.IsType<StartCampaignLocation>(start);
+        // Six columns from the start's, each with a location in every row of the view.
+        for (int x = 1; x < 6; x++)
+            Assert.NotNull(Run.getLocation(x, 1));
+        Assert.Null(Run.getLocation(6, 1));
+        Campaign.PartPlacementInfo progress = Run.getProgressPartInfo();
+        Assert.Contains(progress.partItem, Content.ProgressParts[0]);
+
+        Onward(game);
+        Onward(game);
+
+        int x0 = Run.currentLocation.x;
+        Assert.True(x0 >= 3);
+        Assert.NotNull(Run.getLocation(x0 + 4, 1));
+        Assert.True(start == null, "the start, two columns behind, is dropped");
+        Assert.Null(Run.getLocation(x0 - 2, 0));
+    }
+
+    [Fact]
+    public void J31_AJumpToANeighbourBurnsAFuelAndADaysFood()
+    {
+        using GameBoot game = Boot(fuel: 3, food: 3);
+        CampaignLocation target = AheadOf<LevelCampaignLocation>();
+
+        TravelTo(game, target, "Jump");
+
+        Assert.Equal(target, Run.currentLocation);
+        Assert.Equal(StarMap.State.IDLE, Map.getState());
+        Assert.Equal((2, 2, 1), (Count(Content.Fuel), Count(Content.Food), Run.days));
+        Assert.Equal(1, Posted("Play_Starmap_Jump"));
+    }
+
+    [Fact]
+    public void J32_RestingADayEatsAndHeals()
+    {
+        using GameBoot game = Boot(food: 2);
+        Health.CurrentHealth = Health.MaxHealth - 100f;
+        float before = Health.CurrentHealth;
+        // With a mouse the rest panel shows its own picture, not the controller's.
+        Assert.Single(DrawsOf(Map.restAndEat.illustration));
+        Assert.Empty(DrawsOf(Map.restAndEat.controllerIllustration));
+
+        Assert.True(Click(game, "Rest"));
+        Settle(game);
+
+        Assert.Equal((1, 1), (Count(Content.Food), Run.days));
+        Assert.Equal(before + Run.getHealthRecoveryPerDay(Health.MaxHealth, false), Health.CurrentHealth);
+        // The rest day is a resting day: it is the one that plays the eating sound.
+        Assert.Equal(1, Posted("Play_Eat"));
+    }
+
+    [Fact]
+    public void J33_StarvingToDeathStopsTheMapWithAnEventAndRestartsTheRun()
+    {
+        using GameBoot game = Boot(food: 0);
+        Health.CurrentHealth = 10f;
+
+        Click(game, "Rest");
+        Settle(game);
+
+        Assert.Equal(StarMap.State.INTERRUPTED, Map.getState());
+        Assert.True(Shows(game, "Starving") && Shows(game, "There is no food left.") && Shows(game, "• You die."));
+        Assert.Equal(1, Posted("Play_Starmap_Starve_Death"));
+        Assert.False(Run.isSafe);
+
+        Assert.True(Click(game, "Continue"));
+
+        // The map is cleared, the clone healed, and the run goes on with a new clone.
+        Assert.Null(Run.currentLocation);
+        Assert.Equal(Health.MaxHealth, Health.CurrentHealth);
+        Assert.True(Run.respawning && LoadScreen.instance.isLoading);
+    }
+
+    // The travel rules: what a trip costs by its kind, and the trips refused.
+
+    [Fact]
+    public void Travel_AWarpCoreReachesTwoRoadsAwayWithoutBurningFuel()
+    {
+        using GameBoot game = Boot(fuel: 3, food: 3, warp: 1);
+        CampaignLocation far = Ahead().SelectMany(l => l.outRoads).First(l => l.distanceFromPlayer == 2);
+
+        TravelTo(game, far, "Warp");
+
+        Assert.Equal(far, Run.currentLocation);
+        Assert.Equal((0, 3, 2), (Count(Content.Warp), Count(Content.Fuel), Count(Content.Food)));
+    }
+
+    [Fact]
+    public void Travel_WithoutFuelThePodDriftsTenDaysEatingThenStarving()
+    {
+        using GameBoot game = Boot(fuel: 0, food: 3);
+        CampaignLocation target = AheadOf<CampaignLocation>();
+
+        // The first drift is taken up by the ship's computer explaining it.
+        Select(game, target);
+        Click(game, "Drift");
+        Assert.Equal(StarMap.State.IDLE, Map.getState());
+        Click(game, "Drift");
+        Settle(game);
+
+        Assert.Equal(target, Run.currentLocation);
+        Assert.Equal((10, 0), (Run.days, Count(Content.Food)));
+        Assert.Equal(Health.MaxHealth - 7 * Run.getHealthLossPerDay(Health.MaxHealth), Health.CurrentHealth);
+    }
+
+    [Fact]
+    public void Travel_PlacesTooFarOrBehindAreRefused()
+    {
+        using GameBoot game = Boot(fuel: 3);
+        CampaignLocation start = Run.currentLocation;
+        CampaignLocation far = Ahead().SelectMany(l => l.outRoads).First(l => l.distanceFromPlayer == 2);
+
+        Select(game, far);
+        Assert.True(Shows(game, "Jump"));
+        Click(game, "Jump");
+        Assert.Equal((start, StarMap.State.IDLE, 3), (Run.currentLocation, Map.getState(), Count(Content.Fuel)));
+
+        Onward(game);
+        CampaignLocation here = Run.currentLocation;
+        Select(game, start);
+        Click(game, "Jump");
+        Assert.Equal((here, StarMap.State.IDLE, 2), (Run.currentLocation, Map.getState(), Count(Content.Fuel)));
+    }
+
+    [Fact]
+    public void Travel_ADisorientedCloneMayJumpToAnotherNeighbour()
+    {
+        using GameBoot game = Boot();
+        PlayerPersistence.instance.GetComponent<Character>().addTrait(new CharacterTrait { tag = CharacterTrait.Tag.DISORIENTED, alignment = CharacterTrait.Alignment.NEGATIVE });
+        Map.disorientedChance = 1f;
+        var jumpable = Ahead().Where(l => l.getRouteType() == CampaignLocation.RouteType.JUMP).ToList();
+        Assert.True(jumpable.Count > 1);
+
+        TravelTo(game, jumpable[0], "Jump");
+
+        Assert.Contains(Run.currentLocation, jumpable.Skip(1));
+        Assert.Equal(1, Posted("Play_Starmap_Thrust_Disoriented"));
+    }
+
+    [Fact]
+    public void Rest_WithoutFoodTheCloneStarves()
+    {
+        using GameBoot game = Boot(food: 0);
+
+        Click(game, "Rest");
+        Settle(game);
+
+        Assert.Equal(Health.MaxHealth - Run.getHealthLossPerDay(Health.MaxHealth), Health.CurrentHealth);
+        Assert.Equal(StarMap.State.IDLE, Map.getState());
+        Assert.Equal((1, 0), (Posted("Play_Starve"), Posted("Play_Eat")));
+    }
+
+    [Fact]
+    public void StarvingOnAnIronmanRunAfterARespawnEndsIt()
+    {
+        using GameBoot game = Boot(food: 0);
+        Campaign run = Run;
+        run.ironman = true;
+        run.respawns = 1;
+        Health.CurrentHealth = 10f;
+        Click(game, "Rest");
+        Settle(game);
+
+        Click(game, "Continue");
+        game.Host.Frames(5);
+
+        Assert.True(run == null, "the run's campaign is gone");
+        Assert.Equal("startmenuV2", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+    }
+
+    // The map's input: a location is chosen with the mouse; hovering shows what it is.
+
+    [Fact]
+    public void Select_ALocationIsChosenWhenTheMouseButtonIsLetGo()
+    {
+        using GameBoot game = Boot();
+        CampaignLocation target = AheadOf<LevelCampaignLocation>();
+        PointAt(game, target);
+
+        Input.Hold("Mouse0");
+        game.Host.Frames(2);
+        Assert.Equal(Run.currentLocation, Map.getSelectedLocation());
+        Input.Release("Mouse0");
+        game.Host.Frames(1);
+
+        Assert.Equal(target, Map.getSelectedLocation());
+    }
+
+    [Fact]
+    public void Hover_ALocationShowsItsClassAndNameWithTheMouse()
+    {
+        using GameBoot game = Boot();
+        LevelCampaignLocation target = AheadOf<LevelCampaignLocation>();
+
+        PointAt(game, target);
+        game.Host.Frames(1);
+
+        string tip = target.getDisplayShipClass() + " " + target.getTitle();
+        Assert.Contains(game.Host.Texts(), t => t.text.StartsWith(tip));
+    }
+
+    [Fact]
+    public void Hover_AShipOnTheMapHasItsTooltipAboveItUnlessNearTheTop()
+    {
+        using GameBoot game = Boot();
+        CampaignLocation at = Ahead().OrderByDescending(l => Map.getLocationDisplayY(l, Map.getMapArea())).First();
+        StarMapEntity pirate = Run.addStarMapEntity(MapContent.Pirate, at);
+        game.Host.Frames(1);
+        Rect area = Map.getMapArea();
+        float x = Map.getLocationDisplayX(at, area) + pirate.getOffsetFromLocationX(), y = Map.getLocationDisplayY(at, area) + pirate.getOffsetFromLocationY();
+        Assert.True(y > FUI.height * 0.25f);
+
+        PointAt(game, x, y);
+        game.Host.Frames(1);
+
+        var tip = game.Host.Texts().Last(t => t.text.StartsWith("Pirates"));
+        Vector3 ship = Input.mousePosition;
+        Assert.True(tip.point.y > ship.y, "the tooltip is above the ship");
+    }
+
+    [Fact]
+    public void Generation_ShipsRunAtNormalPowerUnlessAPowerplantRunsLow()
+    {
+        using GameBoot game = Boot();
+        foreach (float lowPowerChance in new[] { 0f, 1f })
+        {
+            Run.lowPowerChance = lowPowerChance;
+            Run.clearMap();
+            Run.populateMap();
+            var ships = Enumerable.Range(0, 8).SelectMany(x => Enumerable.Range(0, 15).Select(y => Run.getLocation(x, y))).OfType<LevelCampaignLocation>()
+                .Select(l => l.levelInstance).Where(l => l.traitTags.Count < 3).ToList();
+            var withPlant = ships.Where(l => l.getSummary().getModuleNames().Contains("Powerplant")).ToList();
+            Assert.NotEmpty(withPlant);
+            Assert.NotEmpty(ships.Except(withPlant));
+            Assert.All(ships.Except(withPlant), l => Assert.Equal(PowerTerminal.PowerState.NORMAL, l.powerState));
+            Assert.All(withPlant, l => Assert.Equal(lowPowerChance > 0f ? PowerTerminal.PowerState.LOW : PowerTerminal.PowerState.NORMAL, l.powerState));
+        }
+    }
+
+    [Fact]
+    public void J34_APirateFollowsThePodOnceMetAndRaidsTheShipBoardedWithIt()
+    {
+        using GameBoot game = Boot();
+        LevelCampaignLocation ship = AheadOf<LevelCampaignLocation>();
+        var pirate = (PirateStarMapEntity)Run.addStarMapEntity(MapContent.Pirate, ship);
+
+        TravelTo(game, ship, "Jump");
+        Assert.True(Shows(game, "Pirates following") && Shows(game, "• The pirates keep following."));
+        Proceed(game);
+        LevelCampaignLocation next = AheadOf<LevelCampaignLocation>();
+        Arrive(game, next);
+
+        Assert.Equal(next, pirate.getLocation());
+        int raiders = Run.currentStarMapEntities.OfType<PirateStarMapEntity>().Count(p => p.getLocation() == next);
+        next.onBoard();
+        Assert.Equal(raiders, next.levelInstance.pirateSpawnerCount);
+        Assert.True(pirate.untethered);
+    }
+
+    [Fact]
+    public void J35_TheDetailPanelShowsWhatASelectedShipHolds()
+    {
+        using GameBoot game = Boot();
+        LevelCampaignLocation ship = AheadOf<LevelCampaignLocation>();
+        LevelInstance level = ship.levelInstance;
+        LevelInfo.Data data = level.getSummary().levelInfoData;
+
+        Select(game, ship);
+
+        Assert.True(Shows(game, data.shipClass) && Shows(game, "\"" + level.getTitle() + "\""));
+        Assert.Contains(game.Host.Texts(), t => t.text.StartsWith("Source of"));
+        foreach (LevelInstance.Population group in level.getEnemyPopulation().Where(p => p.count > 0).Take(3))
+            Assert.True(Shows(game, group.hidden ? "Unknown" : group.getDisplayName()));
+        foreach (ShipTrait.Tag trait in level.traitTags)
+            Assert.True(Shows(game, I2.Loc.ScriptLocalization.Get("Ship Trait/" + trait)));
+        if (level.getFeaturedPart() != null)
+            Assert.True(Shows(game, level.getFeaturedPart().singularName + " detected"));
+    }
+
+    [Fact]
+    public void J36_BoardingTheShipHereStartsItsMission()
+    {
+        using GameBoot game = Boot();
+        LevelCampaignLocation ship = AheadOf<LevelCampaignLocation>();
+        Arrive(game, ship);
+        string scene = ship.levelInstance.getSummary().scene;
+        // The ship's own scene is not this page's business: an empty one stands for it.
+        UnityEngine.SceneManagement.SceneManager.Register(scene, () => { });
+        // The page after the star map (the loadout's place), which starts the mission when shown.
+        game.Build(() => new GameObject("StartMission", typeof(RectTransform)).AddComponent<StartMissionPage>());
+
+        Assert.True(Click(game, "Board"));
+        game.Host.Frames(90);
+
+        Assert.True(ship.exhausted && Run.inMission && !Run.isSafe);
+        Assert.Equal(1, Run.levelAttempts);
+        Assert.Equal(1, Posted("Boarding"));
+        Assert.Equal(scene, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void J38_AShipBoardedIsSavedWithItsLevelAndCannotBeBoardedAgain()
+    {
+        using GameBoot game = Boot();
+        LevelCampaignLocation ship = AheadOf<LevelCampaignLocation>();
+        Arrive(game, ship);
+        var (x, y, title, parts) = (ship.x, ship.y, ship.levelInstance.getTitle(), ship.levelInstance.majorParts.ToList());
+
+        ship.onBoard();
+        Assert.NotEmpty(ship.levelInstance.moduleStates);
+        Run.Save();
+        byte[] saved = null;
+        PlatformManager.Instance.LoadData("VB", data => saved = data);
+        Run.LoadInternal(SaveData.Load(new System.IO.MemoryStream(saved)));
+        game.Host.Frames(2);
+
+        var loaded = (LevelCampaignLocation)Run.getLocation(x, y);
+        Assert.NotSame(ship, loaded);
+        Assert.Equal(loaded, Run.currentLocation);
+        Assert.Equal(title, loaded.levelInstance.getTitle());
+        Assert.Equal(parts, loaded.levelInstance.majorParts);
+        Assert.False(loaded.canBoard());
+        Click(game, "Board");
+        Assert.Equal(0, Run.levelAttempts);
+    }
+
+    [Fact]
+    public void J39_AFuelStopTradesFoodForFuelOnArrival()
+    {
+        using GameBoot game = Boot(fuel: 3, food: 3);
+        var stop = Place(MapContent.FuelStop, AheadOf<CampaignLocation>());
+        int price = stop.cost.units[0].getRolledCount(stop), fuel = stop.benefit.units[0].getRolledCount(stop);
+
+        TravelTo(game, stop, "Jump");
+        Assert.True(Shows(game, "Fuel stop") && Shows(game, "A fuel stop sells fuel for food."));
+        Assert.True(Shows(game, "• " + price + " " + Content.Food.getNameForCount(price) + " lost • " + fuel + " " + Content.Fuel.getNameForCount(fuel) + " gained"));
+        Assert.Equal(1, Posted("Play_Starmap_FuelStop"));
+        Proceed(game);
+
+        Assert.Equal((2 - price, 2 + fuel), (Count(Content.Food), Count(Content.Fuel)));
+        Assert.Equal(StarMap.State.IDLE, Map.getState());
+    }
+
+    [Fact]
+    public void J40_AHermitTakesAllOfOneThingForAPartFoundAtItsDepth()
+    {
+        using GameBoot game = Boot(food: 4);
+        var hermit = Place(MapContent.Hermit, AheadOf<CampaignLocation>());
+
+        TravelTo(game, hermit, "Jump");
+        Assert.True(Shows(game, "Hermit") && Shows(game, "A hermit offers a trade."));
+        Proceed(game);
+
+        Assert.Equal(0, Count(Content.Food));
+        PartItem part = Content.Parts.Single(p => Count(p) > 0);
+        Assert.Equal((hermit.depth, 1), (part.foundAtDepth, Count(part)));
+        Assert.DoesNotContain(part, Content.ProgressParts.SelectMany(p => p));
+    }
+
+    [Fact]
+    public void J41_TheStartCannotBeBoardedAndEmptySpaceHoldsNoEvent()
+    {
+        using GameBoot game = Boot();
+        Assert.True(Shows(game, "Void Ark") && Shows(game, "Board"));
+        Click(game, "Board");
+        Assert.Equal((0f, 0), (Map.pageManager.scroll, Run.levelAttempts));
+
+        var empty = Place(MapContent.Empty, AheadOf<CampaignLocation>());
+        TravelTo(game, empty, "Jump");
+
+        Assert.Equal((empty, StarMap.State.IDLE), (Run.currentLocation, Map.getState()));
+        Assert.True(Shows(game, "Empty space"));
+    }
+
+    [Fact]
+    public void J50_ALocateTargetPutsAShipWithItsPartOnTheMapAndAnArrowToIt()
+    {
+        using GameBoot game = Boot();
+        Texture arrow = Map.progressArrowFrames[0];
+        Assert.Single(DrawsOf(arrow));
+        Upgrades upgrades = PlayerPersistence.instance.GetComponent<Upgrades>();
+        upgrades.locateTarget = upgrades.upgrades.First(u => u.internalName == "Shotgun_L1");
+
+        Map.onNavigateTo();
+        game.Host.Frames(1);
+
+        Campaign.PartPlacementInfo info = Run.getLocatePartInfo();
+        Assert.Contains(info.partItem, upgrades.locateTarget.parts);
+        Assert.Equal(2, DrawsOf(arrow).Count);
+        while (Run.getLocation(info.x, info.y) == null)
+            Onward(game);
+        var ship = (LevelCampaignLocation)Run.getLocation(info.x, info.y);
+        Assert.Equal(info.partItem, ship.levelInstance.getFeaturedPart());
+    }
+
+    [Fact]
+    public void J54_LootRollsLeanTowardWhatThePlayerLacks()
+    {
+        using GameBoot game = Boot(food: 0);
+        float[] lacking = Enumerable.Range(0, 20).Select(_ => DifficultyManager.getBiasedRandomValue(Content.Food)).ToArray();
+        SetCount(Content.Food, 20);
+        float[] plenty = Enumerable.Range(0, 20).Select(_ => DifficultyManager.getBiasedRandomValue(Content.Food)).ToArray();
+
+        Assert.All(lacking, roll => Assert.InRange(roll, 0.9f, 1f));
+        Assert.All(plenty, roll => Assert.InRange(roll, 0f, 0.1f));
+    }
+
+    [Fact]
+    public void J37_TheOlderMapScreenMovesTheShipAlongARoad()
+    {
+        using var game = new GameBoot();
+        game.Host.Frames(2);
+        Run.getUpgrades().init();
+        SetCount(Content.Fuel, 3); SetCount(Content.Food, 3);
+        CampaignMapScreen screen = BuildLegacyMap(game);
+        LocationButton button = screen.mapArea.GetComponentsInChildren<LocationButton>().First(b => b.getLocation().distanceFromPlayer == 1);
+        CampaignLocation target = button.getLocation();
+
+        button.onClick();
+        Assert.True(screen.travelButton.gameObject.activeSelf);
+        screen.moveToSelectedLocation();
+
+        Assert.Equal(target, Run.currentLocation);
+        Assert.Equal("Fuel: 2", screen.fuelStatusText.text);
+        Assert.Equal("Food: 2", screen.foodStatusText.text);
+    }
+
+    [Fact]
+    public void ActionPanels_DrawTheirIllustrationsAtTheirOwnSize()
+    {
+        using GameBoot game = Boot(food: 4);
+        Arrive(game, AheadOf<LevelCampaignLocation>());
+        Texture board = Map.boardIllustration;
+        Rect drawn = DrawsOf(board).Single();
+        Assert.Equal((board.width, board.height), ((int)drawn.width, (int)drawn.height));
+
+        var hermit = Place(MapContent.Hermit, AheadOf<CampaignLocation>());
+        Arrive(game, hermit);
+        drawn = DrawsOf(hermit.illustration).Single();
+        Assert.Equal((hermit.illustration.width, hermit.illustration.height), ((int)drawn.width, (int)drawn.height));
+    }
+
+    // The entities' rules: what each does when the pod meets it.
+
+    [Fact]
+    public void Entities_AFollowingPirateIsTorpedoedForItsLoot()
+    {
+        using GameBoot game = Boot();
+        SetCount(Content.Torpedo, 1);
+        CampaignLocation at = AheadOf<CampaignLocation>();
+        var pirate = (PirateStarMapEntity)Run.addStarMapEntity(MapContent.Pirate, at);
+        pirate.ensureLootGenerated();
+        int fuel = Count(Content.Fuel) - 1, food = Count(Content.Food) - 1;
+
+        TravelTo(game, at, "Jump");
+        Click(game, "Continue");
+        Settle(game);
+        Assert.True(Shows(game, "Pirate torpedo"));
+        Click(game, "Continue");
+
+        Assert.True(pirate.destroyed);
+        Assert.Equal(0, Count(Content.Torpedo));
+        Assert.Equal(pirate.lootCount, Count(Content.Fuel) - fuel + Count(Content.Food) - food);
+    }
+
+    [Fact]
+    public void Entities_AWhaleKillsAPodWithoutATorpedo()
+    {
+        using GameBoot game = Boot();
+        CampaignLocation at = AheadOf<CampaignLocation>();
+        Run.addStarMapEntity(MapContent.Whale, at);
+
+        TravelTo(game, at, "Jump");
+        Assert.True(Shows(game, "Whale attack") && Shows(game, "• You die."));
+        Click(game, "Continue");
+
+        Assert.Null(Run.currentLocation);
+        Assert.True(Run.respawning && LoadScreen.instance.isLoading);
+    }
+
+    [Fact]
+    public void Entities_ATwisterSwapsOneOfTheClonesTraits()
+    {
+        using GameBoot game = Boot();
+        Character clone = PlayerPersistence.instance.GetComponent<Character>();
+        CharacterTrait puny = Run.characterTraits.traits.First(t => t.tag == CharacterTrait.Tag.PUNY);
+        clone.addTrait(puny);
+        CampaignLocation at = AheadOf<CampaignLocation>();
+        Run.addStarMapEntity(MapContent.Twister, at);
+
+        TravelTo(game, at, "Jump");
+        Assert.True(Shows(game, "Twister"));
+        Proceed(game);
+
+        Assert.Single(clone.data.traits);
+        Assert.NotEqual(puny, clone.data.traits[0]);
+    }
+
+    [Fact]
+    public void Entities_AWhirlpoolEmptiesTheLocationsItPasses()
+    {
+        using GameBoot game = Boot();
+        CampaignLocation next = AheadOf<CampaignLocation>();
+        CampaignLocation beyond = next.outRoads.First(l => l.inRoads.Count > 0);
+        var whirlpool = (WhirlpoolStarMapEntity)Run.addStarMapEntity(MapContent.Whirlpool, beyond);
+        Assert.IsType<EmptyCampaignLocation>(Run.getLocation(beyond.x, beyond.y));
+        whirlpool.moveChance = 1f;
+
+        Click(game, "Rest");
+        Settle(game);
+
+        CampaignLocation passed = whirlpool.getLocation();
+        Assert.NotEqual(beyond.x * 100 + beyond.y, passed.x * 100 + passed.y);
+        Assert.IsType<EmptyCampaignLocation>(passed);
+        Assert.Same(passed, Run.getLocation(passed.x, passed.y));
+    }
+
+    [Fact]
+    public void Entities_TreasureAndSupplyShipsHandOverTheirCargo()
+    {
+        using GameBoot game = Boot(fuel: 3, food: 3);
+        CampaignLocation first = AheadOf<CampaignLocation>();
+        var treasure = Run.addStarMapEntity(MapContent.Treasure, first);
+        Arrive(game, first);
+        Assert.Equal(1, Content.Parts.Sum(p => Count(p)));
+        Assert.True(treasure.done());
+
+        CampaignLocation second = AheadOf<CampaignLocation>();
+        Run.addStarMapEntity(MapContent.Supply, second);
+        Arrive(game, second);
+        Assert.Equal((1 + 2, 1 + 2), (Count(Content.Fuel), Count(Content.Food)));
+    }
+
+    // The trade stops' rules: what they take when the clone is short, and what they cost in health.
+
+    [Fact]
+    public void Trade_ACostTheCloneCannotPayTakesWhatThereIs()
+    {
+        using GameBoot game = Boot(fuel: 3, food: 1);
+        var stop = Place(MapContent.FuelStop, AheadOf<CampaignLocation>());
+        int fuel = stop.benefit.units[0].getRolledCount(stop);
+
+        Arrive(game, stop);
+
+        Assert.Equal((0, 2 + fuel), (Count(Content.Food), Count(Content.Fuel)));
+    }
+
+    [Fact]
+    public void Trade_AHazardCostingTheLastHealthKillsTheClone()
+    {
+        using GameBoot game = Boot();
+        var rocks = Place(MapContent.Asteroids, AheadOf<CampaignLocation>());
+        rocks.cost.minHealth = rocks.cost.maxHealth = 60;
+        // The day's food on the way heals some of it back.
+        Health.CurrentHealth = 20f;
+
+        TravelTo(game, rocks, "Jump");
+        Assert.True(Shows(game, "Asteroids"));
+        Assert.Contains(game.Host.Texts(), t => t.text.StartsWith("• Lose 60 health • You die."));
+        Click(game, "Continue");
+
+        Assert.Null(Run.currentLocation);
+        Assert.True(Run.respawning && LoadScreen.instance.isLoading);
+    }
+
+    [Fact]
+    public void Trade_AnAcePilotTakesNoHarmFromAHazard()
+    {
+        using GameBoot game = Boot();
+        PlayerPersistence.instance.GetComponent<Character>().addTrait(new CharacterTrait { tag = CharacterTrait.Tag.ACE_PILOT, alignment = CharacterTrait.Alignment.POSITIVE });
+        var rocks = Place(MapContent.Asteroids, AheadOf<CampaignLocation>());
+        int gain = rocks.benefit.units[0].getRolledCount(rocks);
+
+        TravelTo(game, rocks, "Jump");
+        Assert.True(Shows(game, "You weave through the rocks and pick some up."));
+        Proceed(game);
+
+        Assert.Equal(Health.MaxHealth, Health.CurrentHealth);
+        Assert.Equal(gain, Count(Content.Duranium));
+    }
+
+    // The map's generation rules.
+
+    [Fact]
+    public void Generation_TheFirstColumnsAreAllShips()
+    {
+        using GameBoot game = Boot();
+        var early = Enumerable.Range(1, 2).SelectMany(x => Enumerable.Range(0, 15).Select(y => Run.getLocation(x, y)))
+            .Where(l => l != null && !(l is StartCampaignLocation)).ToList();
+        Assert.NotEmpty(early);
+        Assert.All(early, l => Assert.IsType<LevelCampaignLocation>(l));
+    }
+
+    [Fact]
+    public void Generation_DlcEntitiesAppearOnlyWhenTheDlcIsOn()
+    {
+        using GameBoot game = Boot();
+        foreach (Campaign.DepthInfo depth in Run.depths)
+            foreach (Campaign.DepthInfo.StarMapEntitySpawn spawn in depth.starMapEntities)
+                spawn.chance = spawn.dlc == PlatformManager.DLC.TYDY ? 1f : 0f;
+        foreach (bool enabled in new[] { false, true })
+        {
+            Run.enableTydy = enabled;
+            Run.clearMap();
+            Run.populateMap();
+            Assert.Equal(enabled, Run.currentStarMapEntities.Count > 0);
+            Assert.All(Run.currentStarMapEntities, e => Assert.IsType<TydyStarMapEntity>(e));
+        }
+    }
+}

@@ -96,7 +96,11 @@ namespace UnityEngine
                 foreach (Component comp in go.components)
                     if (type.IsInstanceOfType(comp)) found.Add(comp);
             }
-            return found.ToArray();
+            // As the engine does, the array's element type is the type asked for (so "as T[]" works).
+            if (!typeof(Object).IsAssignableFrom(type)) return found.ToArray();
+            var typed = (Object[])Array.CreateInstance(type, found.Count);
+            found.CopyTo(typed);
+            return typed;
         }
     }
 }

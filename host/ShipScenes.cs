@@ -1,0 +1,217 @@
+// The mission scenes: ColdOpen_Ship (the first run's tutorial that New Game ends in), the derelict
+// ship level (populated by its level generator from the campaign's level instance), and the Void
+// Ark (the hub between runs). Each holds the kept managers (a later copy removes itself), a player,
+// the pause menu, the console, the immediate-mode UI camera, the map and the pathfinding graph, the
+// ship's dressing (lighting, colours, tableaux, level info) and its mission; the player they run
+// with gets the HUD (ShipHUD).
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+static class ShipScenes
+{
+    public const string ColdOpen = "ColdOpen_Ship";
+    public const string VoidArk = "VoidArk";
+
+    public static GameObject PiratePrefab, SecurityBotPrefab;
+    /// The hull material the ship's renderers share; the colour selector paints it.
+    public static Material Hull;
+
+    public static void Register()
+    {
+        LevelContent.Build();
+        Hull = new Material { name = "Hull" };
+        PiratePrefab = EngineLoop.Asset(() => Inspector.Fill(Npc<PirateController>("Pirate")));
+        SecurityBotPrefab = EngineLoop.Asset(() => Inspector.Fill(Npc<SecurityRobotController>("SecurityRobot")));
+        SceneManager.Register(ColdOpen, Inspector.Scene(BuildColdOpen));
+        SceneManager.Register(LevelContent.DerelictScene, Inspector.Scene(BuildDerelict));
+        SceneManager.Register(VoidArk, Inspector.Scene(BuildVoidArk));
+    }
+
+    /// The plainest NPC of a kind: its controller, its room tracker, sight and hearing.
+    public static GameObject Npc<T>(string name) where T : NPCController
+    {
+        var go = new GameObject(name);
+        go.layer = FL_Layer.Entity;
+        go.AddComponent<CapsuleCollider>();
+        go.AddComponent<Pathfinding.RVO.RVOController>();
+        go.AddComponent<Pathfinding.Seeker>();
+        go.AddComponent<RoomTracker>();
+        go.AddComponent<VisionState>();
+        go.AddComponent<NPCDamageHandler>();
+        go.AddComponent<T>();
+        return go;
+    }
+
+    /// What every mission scene holds; returns the player the mission runs with.
+    static GameObject MissionBase(Vector3 playerPosition, LevelInfo.Data info)
+    {
+        SceneParts.Options();
+        SceneParts.PlatformManager();
+        PlayerPersistence copy = PlayerPrefab.Place(playerPosition);
+        SceneParts.Campaign();
+        SceneParts.PauseMenu();
+        SceneParts.ConsoleCommands();
+        SceneParts.UICamera();
+
+        GameObject graph = ShipParts.Make("Astar");
+        graph.AddComponent<AstarPath>();
+        graph.AddComponent<Pathfinding.TileHandlerHelper>();
+        ShipParts.Make("Map").AddComponent<TORVATRA.DMMap>().canvas = ShipParts.Make("MapCanvas").AddComponent<Canvas>();
+
+        ShipParts.Make("LevelInfo").AddComponent<LevelInfo>().data = info;
+        Dressing();
+
+        // The kept player when there is one (this scene's copy then hands it its place and goes).
+        GameObject player = PlayerPersistence.instance != null ? PlayerPersistence.instance.gameObject : copy.gameObject;
+        ShipHUD.Equip(player);
+        return player;
+    }
+
+    /// The ship's dressing: lighting modes over the rooms' light volumes, the organisation's colours
+    /// on the shared ship materials, and the tableau sets.
+    static void Dressing()
+    {
+        GameObject go = ShipParts.Make("ShipDressing");
+        ShipLightingManager lighting = go.AddComponent<ShipLightingManager>();
+        lighting.lightMeshMaterials = new ShipLightingLightMeshMaterials
+        {
+            On = new Material { name = "LightOn" }, Dim = new Material { name = "LightDim" },
+            Off = new Material { name = "LightOff" }, Emergecy = new Material { name = "LightEmergency" },
+        };
+        lighting.flickerOnAudio = "Play_Light_Flicker_On";
+        lighting.flickerOffAudio = "Play_Light_Flicker_Off";
+
+        ShipMaterialSelector colours = go.AddComponent<ShipMaterialSelector>();
+        colours.ships = new List<ShipMaterialSelector.ShipMaterial>();
+        foreach (string colour in new[] { "Alpha", "Bravo", "Charlie", "Delta", "Echo", "Foxtrot", "Golf", "Hotel", "India" })
+            colours.ships.Add(new ShipMaterialSelector.ShipMaterial
+            {
+                name = colour,
+                materialSwaps = new List<ShipMaterialSelector.MaterialSwap>
+                {
+                    new ShipMaterialSelector.MaterialSwap { source = Paint("Hull" + colour, (colour[0] - 'A') / 9f), dest = Hull },
+                },
+            });
+
+        ShipTableauManager tableaux = go.AddComponent<ShipTableauManager>();
+        tableaux.totalTableauSets = new List<ShipTableauManager.totalTableauSet>
+        {
+            new ShipTableauManager.totalTableauSet
+            {
+                name = "Party", tableauSpawnPrefabs = new List<GameObject> { Prop("Balloons") },
+                enemySpawnPrefabs = new List<GameObject> { Prop("PartyHat") }, lootSpawnPrefabs = new List<GameObject> { Prop("Cake") },
+            },
+        };
+    }
+
+    /// A faction's paint: a material whose hue is its colour.
+    static Material Paint(string name, float hue)
+    {
+        var material = new Material { name = name };
+        material.SetFloat("_Hue", hue);
+        return material;
+    }
+
+    static GameObject Prop(string name) => EngineLoop.Asset(() => ShipParts.Make(name));
+
+    /// A module of a ship: its rooms (one lit volume each), its containers, spawn points and a door.
+    static Module Module(Transform ship, LevelContent.ModuleSpec spec)
+    {
+        GameObject go = ShipParts.Make(spec.name, ship, spec.position);
+        Module module = go.AddComponent<Module>();
+        module.id = spec.id;
+        module.moduleName = spec.name;
+        module.lootTable = spec.loot;
+        module.org = ShipOrganization.WCG;
+        ShipParts.Room(go.transform, spec.name + "Room", Vector3.zero, new Vector3(10f, 4f, 10f), entry: spec.id == 0);
+        for (int i = 0; i < spec.containers; i++)
+            ShipParts.Container(go.transform, "Container" + i, new Vector3(-3f + 3f * i, 0f, 3f));
+        for (int i = 0; i < spec.lootSpawns; i++)
+            ShipParts.SpawnPoint(go.transform, new Vector3(-3f + 2f * i, 0f, -3f), SpawnPoint.Category.Loot, SpawnPoint.Category.Tableau);
+        ShipParts.SpawnPoint(go.transform, new Vector3(3f, 0f, -3f), SpawnPoint.Category.Enemy);
+        ShipParts.SpawnPoint(go.transform, new Vector3(3f, 0f, 0f), SpawnPoint.Category.Consumable);
+        ShipParts.Door(go.transform, spec.name + "Door", new Vector3(5f, 0f, 0f));
+        return module;
+    }
+
+    /// The derelict: its modules from the level content, the player's arrival and the exit in the
+    /// first, and the level generator with the level's spawn groups; the guide-dialog mission.
+    static void BuildDerelict()
+    {
+        MissionBase(Vector3.zero, LevelContent.DerelictInfo);
+        GameObject ship = ShipParts.Make("Ship");
+        foreach (LevelContent.ModuleSpec spec in LevelContent.DerelictModules)
+            Module(ship.transform, spec);
+        Transform first = ship.transform.GetChild(0);
+        ShipParts.SpawnPoint(first, new Vector3(0f, 0f, -1f), SpawnPoint.Category.Player);
+        ShipParts.SpawnPoint(first, new Vector3(-4f, 0f, -4f), SpawnPoint.Category.Exit);
+
+        LevelGenerator generator = ShipParts.Make("LevelGenerator").AddComponent<LevelGenerator>();
+        generator.spawnGroups = LevelContent.DerelictSpawnGroups;
+
+        GenericMission mission = ShipParts.Make("Mission").AddComponent<GenericMission>();
+        mission.pistolType = Content.Pistol;
+    }
+
+    static LevelInfo.Data ColdOpenInfo() => new LevelInfo.Data
+    {
+        shipClass = "Freighter", defaultShipName = "Cold Comfort", shipOrganization = ShipOrganization.WCG, noFuelObjective = true,
+    };
+
+    /// The cold open: a short freighter of three rooms along a corridor. The player wakes in the
+    /// first, learns doors and the map at a terminal in the second, finds the printer in the third
+    /// and is ambushed on the way back to the exit, behind the secure door.
+    static void BuildColdOpen()
+    {
+        MissionBase(Vector3.zero, ColdOpenInfo());
+        GameObject ship = ShipParts.Make("Ship");
+        Transform crew = ShipParts.Make("Crew", ship.transform).transform;
+        crew.gameObject.AddComponent<Module>().moduleName = "Crew";
+        ShipParts.Room(crew, "Cryo", Vector3.zero, new Vector3(8f, 4f, 8f), entry: true);
+        ShipParts.Door(crew, "CryoDoor", new Vector3(4f, 0f, 0f));
+        ShipParts.Room(crew, "Corridor", new Vector3(10f, 0f, 0f), new Vector3(12f, 3f, 4f));
+        MapTerminal terminal = ShipParts.MapTerminal(crew, new Vector3(10f, 0f, 1.5f));
+
+        Transform cargo = ShipParts.Make("Cargo", ship.transform, new Vector3(22f, 0f, 0f)).transform;
+        cargo.gameObject.AddComponent<Module>().moduleName = "Cargo";
+        ShipParts.Room(cargo, "Hold", Vector3.zero, new Vector3(12f, 5f, 12f));
+        Container printer = ShipParts.Container(cargo, "PrinterContainer", new Vector3(4f, 0f, 4f), "PrinterContainerButton");
+        printer.excludeFromModuleState = true;
+        printer.GetComponent<vp_Inventory>().TryGiveUnits(Content.ProgressParts[0][0], 1);
+        ShipParts.Container(cargo, "Locker", new Vector3(-4f, 0f, 4f)).excludeFromModuleState = true;
+
+        Transform dock = ShipParts.Make("Dock", ship.transform, new Vector3(-12f, 0f, 0f)).transform;
+        dock.gameObject.AddComponent<Module>().moduleName = "Airlock";
+        ShipParts.Room(dock, "Airlock", Vector3.zero, new Vector3(8f, 4f, 8f));
+        Door secure = ShipParts.Door(dock, "SecureDoor", new Vector3(4f, 0f, 0f), secure: true);
+        GameObject stev = ShipParts.Exit("STEV", dock, new Vector3(-3f, 0f, 0f));
+
+        Transform zones = ShipParts.Make("Zones").transform;
+        ShipParts.Zone(zones, "OpenPromptZone", new Vector3(2f, 0f, 0f));
+        ShipParts.Zone(zones, "UnlockPromptZone", new Vector3(-8f, 0f, 0f));
+        ShipParts.Zone(zones, "MapPromptZone", new Vector3(8f, 0f, 0f));
+        ShipParts.Zone(zones, "CombatWarningPromptZone", new Vector3(14f, 0f, 0f));
+        ShipParts.Zone(zones, "MinimapPromptZone", new Vector3(18f, 0f, 0f));
+        ShipParts.Zone(zones, "ContainerPromptZone", new Vector3(24f, 0f, 2f));
+        ShipParts.Zone(zones, "DangerPromptZone", new Vector3(12f, 0f, 0f));
+        ShipParts.Zone(zones, "DockedPromptZone", new Vector3(2f, 0f, 0f));
+        ShipParts.Zone(zones, "AmbushPromptZone", new Vector3(-6f, 0f, 0f));
+        ShipParts.Zone(zones, "ExitPromptZone", new Vector3(-10f, 0f, 0f));
+
+        ColdOpenMission mission = ShipParts.Make("Mission").AddComponent<ColdOpenMission>();
+        mission.objectivePart = Content.ProgressParts[0][0];
+        mission.playerArrowIcon = ShipParts.Icon(mission.transform, "PlayerArrow");
+        mission.cubesArrowIcon = ShipParts.Icon(cargo, "CubesArrow");
+        mission.exitArrowIcon = ShipParts.Icon(dock, "ExitArrow");
+        mission.secureDoor = secure;
+        mission.piratePrefab = PiratePrefab.GetComponent<PirateController>();
+        mission.pirate1Spawn = ShipParts.Make("Pirate1Spawn", dock, new Vector3(-2f, 0f, 2f));
+        mission.pirate2Spawn = ShipParts.Make("Pirate2Spawn", dock, new Vector3(-2f, 0f, -2f));
+        mission.stev = stev;
+    }
+
+    static void BuildVoidArk()
+    {
+    }
+}

@@ -1,0 +1,77 @@
+// Boots the mission scenes the ways the game reaches them (New Game into the cold open, a level
+// location boarded from the campaign) and drives what physics would: trigger zones entered and
+// interactables used, as the interact manager does.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+static class ShipTestHelpers
+{
+    public static FL_FPPlayerEventHandler Player => PlayerPersistence.instance.GetComponent<FL_FPPlayerEventHandler>();
+    public static FL_PlayerInventory Inventory => PlayerPersistence.instance.GetComponent<FL_PlayerInventory>();
+    public static FL_NewHUD Hud => PlayerPersistence.instance.GetComponent<FL_NewHUD>();
+    /// The prompt the HUD shows (null for none).
+    public static string Prompt => Hud.currentPrompt?.text;
+
+    public static void Seconds(GameBoot game, float seconds) => game.Host.Frames(Mathf.CeilToInt(seconds * 60f));
+
+    /// New Game as the difficulty page starts it, up to the first frame of play in the cold open
+    /// (past the load screen's Continue).
+    public static GameBoot NewGame()
+    {
+        GameBoot game = StartMenuHelpers.Boot();
+        Campaign.instance.onDifficulty(Campaign.Difficulty.NORMAL);
+        Continue(game);
+        return game;
+    }
+
+    /// Runs frames until the load screen waits, then clicks Continue.
+    public static void Continue(GameBoot game)
+    {
+        for (int i = 0; i < 10 && !game.Host.Texts().Any(t => t.text == "Continue"); i++) game.Host.Frames(1);
+        game.Host.Click("Continue");
+        game.Host.Frames(2);
+    }
+
+    /// A level location of the derelict at depth 0, with its level generator populations, the
+    /// given enemies and major parts; the campaign's current location.
+    public static LevelInstance Location(GameObject enemy = null, int enemies = 0, params PartItem[] parts)
+    {
+        LevelInstance level = new LevelInstance(LevelSummaryCollection.getSummary(LevelContent.DerelictScene), 0);
+        level.levelGeneratorSpawnGroupPopulations = LevelGenerator.generateSpawnGroupPopulations(level.getSummary().levelGeneratorSpawnGroups, false, 0);
+        if (enemy != null) level.addEnemyPopulation(enemy, enemies, false, SpawnPoint.Category.Enemy);
+        foreach (PartItem part in parts) level.majorParts.Add(part.name);
+        level.featuredPartName = parts.Length > 0 ? parts[0].name : null;
+        LevelCampaignLocation location = new GameObject("Location").AddComponent<LevelCampaignLocation>();
+        location.init(level, 0, 0);
+        Object.DontDestroyOnLoad(location.gameObject);
+        Campaign.instance.currentLocation = location;
+        // What the editor's validation fills: the prefabs the levels and depths name.
+        Campaign.instance.OnValidate();
+        return level;
+    }
+
+    /// Boards the current location (the star map's Board) and runs frames until the ship is up.
+    public static void Board(GameBoot game)
+    {
+        Campaign.instance.startMission();
+        for (int i = 0; i < 10 && LoadScreen.instance.isLoading; i++) game.Host.Frames(1);
+        game.Host.Frames(2);
+    }
+
+    /// The player enters a trigger zone of the mission.
+    public static void Enter(string zone) =>
+        Object.FindObjectsOfType<MissionTrigger>().First(z => z.name == zone).OnTriggerEnter(PlayerPersistence.instance.GetComponent<CharacterController>());
+
+    /// Uses an interactable as the interact manager does: the mission hears of it when it took place.
+    public static bool Use(FL_Interactable target)
+    {
+        if (!target.TryInteract(Player)) return false;
+        if (Mission.instance != null) Mission.instance.onInteraction(target);
+        return true;
+    }
+
+    public static T Find<T>(string name) where T : Component => Object.FindObjectsOfType<T>().First(c => c.name == name);
+
+    public static int Count(vp_Inventory inventory, vp_UnitType type) => inventory.GetUnitCount(type);
+}

@@ -2,8 +2,9 @@
 // canvas and camera; the normal mode's weapon, health, oxygen, radiation, log, objectives,
 // security, interaction, merits, prompt and flash parts; the map mode's ship name, traits, legend
 // and popup), and the player parts a mission reads beside it: the mission state (map downloads),
-// the fog controller that modules set and the player's map icon. Mission scenes add it to the
-// player they run with (Equip); it then stays with the kept player.
+// the fog controller that modules set and the player's map icon. The player prefab carries them
+// (so the player's input finds the HUD); the HUD is switched on by the mission scenes, as the
+// menu has no level for it to show.
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
@@ -11,8 +12,7 @@ using UnityEngine.UI;
 
 static class ShipHUD
 {
-    /// Gives the player the HUD and its mission parts unless it has them. Called while a scene is
-    /// being built, so the new components wake once their fields are set.
+    /// Gives a player (the prefab, at registration) the HUD, switched off, and its mission parts.
     public static FL_NewHUD Equip(GameObject player)
     {
         if (player.GetComponent<MissionState>() == null) player.AddComponent<MissionState>().forwardThinkerChance = 0.3f;
@@ -21,12 +21,17 @@ static class ShipHUD
         FL_NewHUD hud = player.GetComponent<FL_NewHUD>();
         if (hud != null) return hud;
         hud = player.AddComponent<FL_NewHUD>();
+        hud.enabled = false;
         Build(hud, player.transform);
         Inspector.Fill(player);
         return hud;
     }
 
-    static GameObject UI(string name, Transform parent, bool active = true)
+    /// Switches the HUD on for a mission: called while the mission's scene is built, so it wakes
+    /// (and hears of the scene) once the scene is up.
+    public static void SwitchOn(GameObject player) => Equip(player).enabled = true;
+
+static GameObject UI(string name, Transform parent, bool active = true)
     {
         var go = new GameObject(name, typeof(RectTransform));
         go.transform.SetParent(parent, false);
@@ -192,7 +197,7 @@ static class ShipHUD
         hud.mapPopup = UI("MapPopup", layout.transform, false);
         Txt("Text", hud.mapPopup.transform);
         hud.mapOpenPlayerBounce = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(0.25f, 1.5f), new Keyframe(0.5f, 1f));
-        // The profile beside the map; the map page draws it, not itself.
+        // The profile beside the map, drawn by nothing in this plain HUD.
         ProfileDisplay profile = UI("Profile", layout.transform).AddComponent<ProfileDisplay>();
         profile.drawsSelf = false;
     }

@@ -3,7 +3,7 @@
 // Ark (the hub between runs). Each holds the kept managers (a later copy removes itself), a player,
 // the pause menu, the console, the immediate-mode UI camera, the map and the pathfinding graph, the
 // ship's dressing (lighting, colours, tableaux, level info) and its mission; the player they run
-// with gets the HUD (ShipHUD).
+// with has its HUD switched on (ShipHUD).
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -20,6 +20,7 @@ static class ShipScenes
     public static void Register()
     {
         LevelContent.Build();
+        ShipHUD.Equip(PlayerPrefab.Prefab);
         Hull = new Material { name = "Hull" };
         PiratePrefab = EngineLoop.Asset(() => Inspector.Fill(Npc<PirateController>("Pirate")));
         SecurityBotPrefab = EngineLoop.Asset(() => Inspector.Fill(Npc<SecurityRobotController>("SecurityRobot")));
@@ -64,7 +65,7 @@ static class ShipScenes
 
         // The kept player when there is one (this scene's copy then hands it its place and goes).
         GameObject player = PlayerPersistence.instance != null ? PlayerPersistence.instance.gameObject : copy.gameObject;
-        ShipHUD.Equip(player);
+        ShipHUD.SwitchOn(player);
         return player;
     }
 
@@ -211,7 +212,72 @@ static class ShipScenes
         mission.stev = stev;
     }
 
+    static LevelInfo.Data VoidArkInfo() => new LevelInfo.Data
+    {
+        shipClass = "Void Ark", defaultShipName = "Void Ark", shipOrganization = ShipOrganization.NONE, noFuelObjective = true,
+    };
+
+    /// The Void Ark, the hub between runs: the cryo bay the clone thaws in, the property room with
+    /// the PAL that hands the loadout back, the bridge (BACS, the FTL drive, the HR socket) and the
+    /// STEV bay the runs launch from. Its mission's own inventory is the loadout a clone is given.
     static void BuildVoidArk()
     {
+        MissionBase(Vector3.zero, VoidArkInfo());
+        GameObject ship = ShipParts.Make("Ship");
+        Transform cryo = ShipParts.Make("Cryo", ship.transform).transform;
+        cryo.gameObject.AddComponent<Module>().moduleName = "Cryo";
+        ShipParts.Room(cryo, "CryoBay", Vector3.zero, new Vector3(8f, 4f, 8f), entry: true);
+        SpawnPoint cryoSpawn = ShipParts.SpawnPoint(cryo, new Vector3(0f, 0f, -2f));
+
+        Transform property = ShipParts.Make("Property", ship.transform, new Vector3(10f, 0f, 0f)).transform;
+        Module propertyModule = property.gameObject.AddComponent<Module>();
+        propertyModule.moduleName = "Property";
+        ShipParts.Room(property, "PropertyRoom", Vector3.zero, new Vector3(8f, 4f, 8f));
+        ShipParts.Container(property, "PropertyLocker", new Vector3(2f, 0f, 3f));
+        GameObject pal = ShipParts.Make("PAL", property, new Vector3(-2f, 0f, 3f));
+        ShipParts.Button(pal.transform, "PALButton", new Vector3(0f, 1.2f, 0f));
+        ShipParts.Zone(property, "PALPromptZone", Vector3.zero);
+
+        Transform bridge = ShipParts.Make("Bridge", ship.transform, new Vector3(20f, 0f, 0f)).transform;
+        bridge.gameObject.AddComponent<Module>().moduleName = "Bridge";
+        ShipParts.Room(bridge, "BridgeRoom", Vector3.zero, new Vector3(10f, 4f, 10f));
+        Door bridgeDoor = ShipParts.Door(bridge, "BridgeDoor", new Vector3(-5f, 0f, 0f));
+        ShipParts.Button(bridge, "BACSButton", new Vector3(0f, 1.2f, 4f));
+        ShipParts.Button(bridge, "FTLButton", new Vector3(3f, 1.2f, 4f));
+        Door hrDoor = ShipParts.Door(bridge, "HRDoor", new Vector3(5f, 0f, 0f));
+        ShipParts.Button(bridge, "HRButton", new Vector3(4f, 1.2f, -4f));
+        GameObject hrUnit = ShipParts.Make("HRUnit", bridge, new Vector3(7f, 0f, 0f));
+        ShipParts.Button(hrUnit.transform, "HRUnitButton", new Vector3(0f, 1.2f, 0f));
+        hrUnit.SetActive(false);
+        GameObject hrExplosion = ShipParts.Make("HRExplosion", bridge, new Vector3(7f, 0f, 0f));
+        hrExplosion.SetActive(false);
+
+        Transform stevBay = ShipParts.Make("STEVBay", ship.transform, new Vector3(-10f, 0f, 0f)).transform;
+        stevBay.gameObject.AddComponent<Module>().moduleName = "STEV Bay";
+        ShipParts.Room(stevBay, "Launch", Vector3.zero, new Vector3(8f, 4f, 8f));
+        Door stevDoor = ShipParts.Door(stevBay, "STEVDoor", new Vector3(4f, 0f, 0f));
+        SpawnPoint stevSpawn = ShipParts.SpawnPoint(stevBay, new Vector3(-2f, 0f, 0f));
+        ShipParts.Button(stevBay, "STEVButton", new Vector3(-3f, 1.2f, 2f));
+
+        GameObject go = ShipParts.Make("Mission");
+        VoidArkMission mission = go.AddComponent<VoidArkMission>();
+        vp_Inventory loadout = go.AddComponent<vp_Inventory>();
+        loadout.InternalUnitBanks.AddRange(new[]
+        {
+            new vp_UnitBankInstance(Content.Fuel, 1), new vp_UnitBankInstance(Content.Food, 2), new vp_UnitBankInstance(Content.Nanobot, 5),
+            new vp_UnitBankInstance(Content.PistolBullet, 12), new vp_UnitBankInstance(Content.ShotgunShell, 4), new vp_UnitBankInstance(Content.PoisonDart, 4),
+        });
+        mission.cryoSpawn = cryoSpawn;
+        mission.STEVSpawn = stevSpawn;
+        mission.playerArrowIcon = ShipParts.Icon(go.transform, "PlayerArrow");
+        mission.ftlArrowIcon = ShipParts.Icon(bridge, "FTLArrow");
+        mission.PAL = pal;
+        mission.STEVDoor = stevDoor;
+        mission.HRDoor = hrDoor;
+        mission.BridgeDoor = bridgeDoor;
+        mission.propertyModule = propertyModule;
+        mission.HRUnit = hrUnit;
+        mission.HRExplosion = hrExplosion;
+        mission.FTLIcon = mission.BACSIcon = mission.HRIcon = mission.PALIcon = mission.STEVIcon = Content.BlankSprite;
     }
 }

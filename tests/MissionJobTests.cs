@@ -98,4 +98,47 @@ public class MissionJobTests
             Assert.Contains(game.Log, l => l.Contains("campaignflow"));
         }
     }
+
+    [Fact]
+    public void J61_TheVoidArkThawsTheCloneHandsBackItsLoadoutAndLaunchesTheSTEV()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            StartMenuHelpers.Load(game, ShipScenes.VoidArk);
+            var mission = Assert.IsType<VoidArkMission>(Mission.instance);
+            EquipmentSlots slots = PlayerPersistence.instance.GetComponent<EquipmentSlots>();
+            Assert.Equal(VoidArkMission.State.Initial, mission.state);
+            Assert.Equal(mission.cryoSpawn.transform.position, PlayerPersistence.instance.transform.position);
+            // The clone's loadout waits in the property locker; the slots are empty till the PAL.
+            Assert.All(slots.slots, slot => Assert.Equal(-1, slot.selectedIndex));
+            var locker = Find<Container>("PropertyLocker");
+            Assert.Equal(12, locker.GetComponent<vp_Inventory>().GetUnitCount(Content.PistolBullet));
+
+            // The thaw's lines, then the prompt to open the door.
+            Seconds(game, 1.1f);
+            UntilQuiet(game);
+            Assert.StartsWith("Press", Prompt);
+
+            Assert.True(Use(Find<FL_Interactable>("PALButton")));
+            Assert.Equal(0, slots.slots[0].selectedIndex);
+            Assert.Equal(1, Inventory.getUnitCount(Content.STEVKey));
+            game.Host.Frames(1);
+            Assert.True(mission.PAL == null);
+
+            // BACS sends the clone to the FTL drive, which fails, and then to the STEV.
+            Assert.True(Use(Find<FL_Interactable>("BACSButton")));
+            UntilQuiet(game);
+            Assert.True(Use(Find<FL_Interactable>("FTLButton")));
+            UntilQuiet(game);
+            Assert.True(Use(Find<FL_Interactable>("BACSButton")));
+            UntilQuiet(game);
+            Assert.Equal(Door.State.OPEN, mission.STEVDoor.state);
+
+            Assert.True(Use(Find<FL_Interactable>("STEVButton")));
+            game.Host.Frames(3);
+            Assert.True(Campaign.instance.isSafe);
+            Assert.False(Campaign.instance.pendingProgress);
+            Assert.Contains(game.Log, l => l.Contains("campaignflow"));
+        }
+    }
 }

@@ -15,6 +15,12 @@ static class ShipTestHelpers
 
     public static void Seconds(GameBoot game, float seconds) => game.Host.Frames(Mathf.CeilToInt(seconds * 60f));
 
+    /// Runs frames until no dialog line is showing or waiting (at most a minute).
+    public static void UntilQuiet(GameBoot game)
+    {
+        for (int i = 0; i < 3600 && DialogManager.instance.isBusy(); i++) game.Host.Frames(1);
+    }
+
     /// New Game as the difficulty page starts it, up to the first frame of play in the cold open
     /// (past the load screen's Continue).
     public static GameBoot NewGame()

@@ -58,6 +58,8 @@ static class ShipParts
         GameObject go = Make(name, parent, position);
         Door door = go.AddComponent<Door>();
         door.secure = secure;
+        door.startOpen = 0f;
+        door.startLocked = 0f;
         go.AddComponent<Portal>();
         // The leaf slides up from its closed waypoint to its open one.
         Transform waypoints = Make("Waypoints", go.transform).transform;

@@ -29,7 +29,7 @@ static class ShipScenes
         SceneManager.Register(VoidArk, Inspector.Scene(BuildVoidArk));
     }
 
-    /// The plainest NPC of a kind: its controller, its room tracker, sight and hearing.
+    /// The plainest NPC of a kind: its controller, its room tracker, sight, hearing and voice.
     public static GameObject Npc<T>(string name) where T : NPCController
     {
         var go = new GameObject(name);
@@ -40,6 +40,7 @@ static class ShipScenes
         go.AddComponent<RoomTracker>();
         go.AddComponent<VisionState>();
         go.AddComponent<NPCDamageHandler>();
+        go.AddComponent<WiseAudioPropagator>();
         go.AddComponent<T>();
         return go;
     }
@@ -132,7 +133,8 @@ static class ShipScenes
             ShipParts.SpawnPoint(go.transform, new Vector3(-3f + 2f * i, 0f, -3f), SpawnPoint.Category.Loot, SpawnPoint.Category.Tableau);
         ShipParts.SpawnPoint(go.transform, new Vector3(3f, 0f, -3f), SpawnPoint.Category.Enemy);
         ShipParts.SpawnPoint(go.transform, new Vector3(3f, 0f, 0f), SpawnPoint.Category.Consumable);
-        ShipParts.Door(go.transform, spec.name + "Door", new Vector3(5f, 0f, 0f));
+        // The door out to the next module, between the two rooms.
+        ShipParts.Door(go.transform, spec.name + "Door", new Vector3(6f, 0f, 0f));
         return module;
     }
 

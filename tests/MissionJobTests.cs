@@ -31,6 +31,7 @@ public class MissionJobTests
             // A WCG ship is named after a town.
             Assert.False(string.IsNullOrEmpty(level.getTitle()));
             Assert.Equal("SS " + level.getTitle(), level.getFullTitle());
+            NoExceptions(game);
         }
     }
 
@@ -56,6 +57,7 @@ public class MissionJobTests
             Assert.Contains(Container.all, c => c.GetComponent<vp_Inventory>().GetUnitCount(Content.Lens) == 1 && c.state == Container.State.CLOSED);
             int planned = level.getDropCounts(true).Sum(d => d.count);
             Assert.Equal(planned, Container.all.Sum(c => c.GetComponent<vp_Inventory>().InternalUnitBanks.Sum(b => b.Count)));
+            NoExceptions(game);
         }
     }
 
@@ -96,6 +98,7 @@ public class MissionJobTests
             Assert.Equal(ColdOpenMission.Phase.End, mission.currentPhase);
             Assert.True(Campaign.instance.respawning);
             Assert.Contains(game.Log, l => l.Contains("campaignflow"));
+            NoExceptions(game);
         }
     }
 
@@ -139,6 +142,260 @@ public class MissionJobTests
             Assert.True(Campaign.instance.isSafe);
             Assert.False(Campaign.instance.pendingProgress);
             Assert.Contains(game.Log, l => l.Contains("campaignflow"));
+            NoExceptions(game);
+        }
+    }
+
+    [Fact]
+    public void J57_TheDerelictIsLitAndPaintedForItsOrganisation()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            Location();
+            BoardAndPlay(game);
+            ShipLightingManager lighting = ShipLightingManager.instance;
+            // A WCG ship wears Foxtrot; each room takes one mode, the entry by the exit stays lit.
+            Assert.Equal(5f / 9f, ShipScenes.Hull.GetFloat("_Hue"), 4);
+            Assert.Equal(3, lighting.lightVolumes.Count);
+            Assert.Equal(3, lighting.normalRooms.Count + lighting.darkRooms.Count + lighting.flickeringRooms.Count);
+            AmbientLightVolume entry = lighting.lightVolumes.First(v => v.isEntry);
+            Assert.Contains(entry, lighting.normalRooms);
+
+            game.Host.Run("console lights 3");
+            Assert.All(lighting.lightVolumes, v => Assert.Equal(AmbientLightVolume.Mode.RED, v.mode));
+            Assert.False(entry.GetComponentInChildren<Light>().enabled);
+            game.Host.Run("console colors C");
+            Assert.Equal(2f / 9f, ShipScenes.Hull.GetFloat("_Hue"), 4);
+            NoExceptions(game);
+        }
+    }
+
+    [Fact]
+    public void J58_LeavingTheShipPostsTheMissionsEndWithWhatWasCollected()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            Analytics.enabled = true;
+            try
+            {
+                Location(null, 0, Content.Lens);
+                BoardAndPlay(game);
+                Container box = Container.all.First(c => c.GetComponent<vp_Inventory>().GetUnitCount(Content.Lens) > 0);
+                Assert.True(Use(box.GetComponentInChildren<ContainerButton>()));
+                Assert.True(Use(Object.FindObjectsOfType<InteractivePickup>().First(p => p.ItemTypeObject == Content.Fuel)));
+
+                Assert.True(Use(Object.FindObjectsOfType<ExitButton>()[0]));
+                string end = game.Log.Last(l => l.StartsWith("Analytics event level_end"));
+                Assert.Contains("reason=LEFT", end);
+                Assert.Contains("major_parts_collected=1", end);
+                Assert.Contains("feature_part_collected=1", end);
+                Assert.False(Campaign.instance.inMission);
+            }
+            finally { Analytics.enabled = false; }
+            NoExceptions(game);
+        }
+    }
+
+    [Fact]
+    public void J59_TheGuideGreetsOnceAndHoldsTheExitUntilFuelIsFound()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            Location();
+            BoardAndPlay(game);
+            var mission = Assert.IsType<GenericMission>(Mission.instance);
+            Seconds(game, 1.1f);
+            Assert.Equal(GenericMission.Phase.Sentinels_1, mission.currentPhase);
+            Assert.True(CampaignDialog.isFlagSet("Sentinels"));
+            UntilQuiet(game);
+
+            // No fuel: the first try at the exit is refused with the low-fuel line, the second goes.
+            ExitButton exit = Object.FindObjectsOfType<ExitButton>()[0];
+            Assert.False(Use(exit));
+            Assert.Equal(GenericMission.Phase.LowFuel_1, mission.currentPhase);
+            Assert.True(DialogManager.instance.isBusy());
+            Assert.True(Use(exit));
+            NoExceptions(game);
+        }
+    }
+
+    [Fact]
+    public void J62_APirateButtonHoldsTheExitsUntilItIsUsed()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            Location();
+            BoardAndPlay(game);
+            PirateButton button = null;
+            game.Build(() =>
+            {
+                GameObject tether = ShipParts.Make("PirateTether");
+                ShipParts.Icon(tether.transform);
+                GameObject go = ShipParts.Make("PirateButton", tether.transform);
+                go.AddComponent<Animation>();
+                button = go.AddComponent<PirateButton>();
+                button.useAnimation = go.GetComponent<Animation>();
+                button.useAudioEvent = "Play_Pirate_Radio_Disabled";
+                button.radioStartAudioEvent = "Play_Radio_Start";
+                button.radioStopAudioEvent = "Play_Radio_Stop";
+            });
+            game.Host.Frames(2);
+            ExitButton exit = Object.FindObjectsOfType<ExitButton>()[0];
+            Assert.Equal(1, exit.blockedByPirates);
+            Assert.False(Use(exit));
+
+            Assert.True(Use(button));
+            Assert.Equal(0, exit.blockedByPirates);
+            Assert.True(AkSoundEngine.posted.ContainsKey("Play_Radio_Start"));
+            game.Host.Frames(2);
+            // The radio stops when the speech has ended.
+            Assert.True(AkSoundEngine.posted.ContainsKey("Play_Radio_Stop"));
+            NoExceptions(game);
+        }
+    }
+
+    [Fact]
+    public void J71_TheHUDShowsTheShipLogsAndPromptsAndPausesForTheMap()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            LevelInstance level = Location();
+            Board(game);
+            // Boarding shows the ship's map, which holds the game till it is closed.
+            FL_NewHUD hud = Hud;
+            Assert.Equal(FL_NewHUD.MODE.MODE_FULLSCREEN_MAP, hud.getMode());
+            Assert.True(vp_Gameplay.IsPaused);
+            Assert.True(game.Host.Texts().Any(t => t.text == "\"" + level.getTitle().ToUpper() + "\""));
+            game.Host.Press("Map");
+            game.Host.Frames(1);
+            Assert.Equal(FL_NewHUD.MODE.MODE_NORMAL, hud.getMode());
+            Assert.False(vp_Gameplay.IsPaused);
+
+            // The ship's class and name, then a log line and a prompt.
+            Seconds(game, 1f);
+            Assert.Equal("Tug " + level.getTitle(), hud.moduleNameText.text);
+            Player.LogMessage.Send(new FL_NewHUD.LogInfo("Salvaged", "Teapot"));
+            Player.Prompt.Send("Hello");
+            game.Host.Frames(2);
+            Assert.True(game.Host.Texts().Any(t => t.text == "SALVAGED"));
+            Assert.True(game.Host.Texts().Any(t => t.text == "Hello"));
+            NoExceptions(game);
+        }
+    }
+
+    [Fact]
+    public void J72_TheHackSkillFollowsTheUpgradesUnlessTheConsoleSpoofsIt()
+    {
+        using (GameBoot game = new GameBoot(LevelContent.DerelictScene))
+        {
+            game.Host.Frames(1);
+            Assert.Equal(0, Player.HackSkill.Send(HackPanel.HackClass.DOOR));
+            Assert.Equal(0, Player.MinHack.Send(HackPanel.HackClass.DOOR));
+            Assert.Equal(2, Player.MaxHack.Send(HackPanel.HackClass.DOOR));
+            Assert.Equal(0.05f, Player.HackCritChance.Send(HackPanel.HackClass.DOOR), 4);
+
+            game.Host.Run("console hackskill 3");
+            Assert.Equal(3, Player.HackSkill.Send(HackPanel.HackClass.TURRET));
+            Assert.Equal(3, Player.MinHack.Send(HackPanel.HackClass.DOOR));
+            Assert.Equal(5, Player.MaxHack.Send(HackPanel.HackClass.DOOR));
+            NoExceptions(game);
+        }
+    }
+
+    [Fact]
+    public void J76_ASecurityTriggerWakesTheRobotsAndAnAmbushVolumeNarrowsSight()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            Location();
+            BoardAndPlay(game);
+            SecurityRobotController robot = Object.Instantiate(ShipScenes.SecurityBotPrefab, new Vector3(12f, 0f, 0f), Quaternion.identity).GetComponent<SecurityRobotController>();
+            robot.setSpawnStateInactive();
+            GameObject trigger = null, blocker = null;
+            game.Build(() =>
+            {
+                trigger = ShipParts.Make("SecurityTrigger");
+                trigger.AddComponent<SecurityTrigger>().Delay = 1f;
+                blocker = ShipParts.Make("Ambush", null, new Vector3(12f, 0f, 0f));
+                blocker.AddComponent<SphereCollider>().radius = 3f;
+                blocker.AddComponent<VisionBlocker>();
+            });
+            game.Host.Frames(2);
+            Assert.False(robot.isActive());
+
+            trigger.SendMessage("OnTriggerEnter", PlayerPersistence.instance.GetComponent<CharacterController>());
+            Seconds(game, 2.5f);
+            Assert.False(trigger.activeSelf);
+            Assert.True(robot.isActive());
+            Assert.Equal(robot.maxAlertness, robot.alertness);
+
+            blocker.SendMessage("OnTriggerEnter", robot.GetComponent<Collider>());
+            game.Host.Frames(1);
+            Assert.True(robot.GetComponent<VisionState>().isVisionBlocked());
+            robot.transform.position = new Vector3(30f, 0f, 0f);
+            game.Host.Frames(1);
+            Assert.False(robot.GetComponent<VisionState>().isVisionBlocked());
+            NoExceptions(game);
+        }
+    }
+
+    [Fact]
+    public void J93_TheColdOpensPiratesTakeTheMusicUntilTheCampaignMovesOn()
+    {
+        using (GameBoot game = NewGame())
+        {
+            WiseMusic music = WiseGlobal.instance.GetComponent<WiseMusic>();
+            Assert.Equal("MISSION", AkSoundEngine.states["Music_Page"]);
+            Seconds(game, 1.1f);
+            Enter("ContainerPromptZone");
+            Assert.True(Use(Find<ContainerButton>("PrinterContainerButton")));
+            Enter("DangerPromptZone");
+            Assert.Equal(ColdOpenMission.Phase.Danger_1, ((ColdOpenMission)Mission.instance).currentPhase);
+            Assert.Equal("Present", AkSoundEngine.states["Music_Pirates"]);
+            Assert.Equal("ENGAGED", AkSoundEngine.states["Music_Combat"]);
+            Seconds(game, 6f);
+            Assert.Equal("ENGAGED", AkSoundEngine.states["Music_Combat"]);
+            Assert.True(music.disableStateUpdate);
+
+            Campaign.instance.loadFlowSequence();
+            Assert.False(music.disableStateUpdate);
+            NoExceptions(game);
+        }
+    }
+
+    [Fact]
+    public void J94_APirateHearsGunfireThroughAnOpenDoorButNotAShutOne()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            Location();
+            BoardAndPlay(game);
+            Module crew = Object.FindObjectsOfType<Module>().First(m => m.id == 0);
+            // In the next room, its back to the player.
+            PirateController pirate = Object.Instantiate(ShipScenes.PiratePrefab, new Vector3(12f, 0f, 0f), Quaternion.Euler(0f, 90f, 0f)).GetComponent<PirateController>();
+            WiseAudioPropagator gun = null;
+            game.Build(() =>
+            {
+                GameObject go = ShipParts.Make("Gun", null, new Vector3(2f, 1f, 0f));
+                gun = go.AddComponent<WiseAudioPropagator>();
+                go.AddComponent<RoomTracker>();
+            });
+            game.Host.Frames(2);
+            Door door = crew.GetComponentInChildren<Door>();
+            Assert.Equal(Door.State.CLOSED, door.state);
+            gun.Play("Play_Pistol_Fire", "weaponfire", false, true);
+            // Heard gunfire brings the pirate to just short of pursuit.
+            float heard = PursueState.DEFAULT_ALERT_ENTER - 1f;
+            Seconds(game, 0.3f);
+            Assert.True(pirate.alertness < 1f);
+
+            Assert.True(door.requestOpenState(true, false, null));
+            game.Host.Frames(2);
+            gun.Play("Play_Pistol_Fire", "weaponfire", false, true);
+            Assert.True(AkSoundEngine.posted.ContainsKey("Play_Pistol_Fire"));
+            Seconds(game, 0.3f);
+            Assert.True(pirate.alertness > heard - 1f);
+            NoExceptions(game);
         }
     }
 }

@@ -4,6 +4,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 static class ShipTestHelpers
 {
@@ -27,16 +28,15 @@ static class ShipTestHelpers
     {
         GameBoot game = StartMenuHelpers.Boot();
         Campaign.instance.onDifficulty(Campaign.Difficulty.NORMAL);
-        Continue(game);
-        return game;
-    }
-
-    /// Runs frames until the load screen waits, then clicks Continue.
-    public static void Continue(GameBoot game)
-    {
-        for (int i = 0; i < 10 && !game.Host.Texts().Any(t => t.text == "Continue"); i++) game.Host.Frames(1);
-        game.Host.Click("Continue");
+        for (int i = 0; i < 10 && SceneManager.GetActiveScene().name != ShipScenes.ColdOpen; i++) game.Host.Frames(1);
         game.Host.Frames(2);
+        // The load screen waits for the player before the mission starts. (The mouse comes from
+        // elsewhere first: the immediate-mode UI only follows a mouse that moved.)
+        Input.mousePosition = Vector3.zero;
+        game.Host.Frames(1);
+        game.Host.Click("Continue");
+        for (int i = 0; i < 10 && (Time.timeScale == 0f || LoadScreen.instance.showLoadScreen); i++) game.Host.Frames(1);
+        return game;
     }
 
     /// A level location of the derelict at depth 0, with its level generator populations, the
@@ -57,12 +57,21 @@ static class ShipTestHelpers
         return level;
     }
 
-    /// Boards the current location (the star map's Board) and runs frames until the ship is up.
+    /// Boards the current location (the star map's Board) and runs frames until the ship is up,
+    /// with its map open (the game paused) as boarding shows it.
     public static void Board(GameBoot game)
     {
         Campaign.instance.startMission();
         for (int i = 0; i < 10 && LoadScreen.instance.isLoading; i++) game.Host.Frames(1);
         game.Host.Frames(2);
+    }
+
+    /// Boards, then closes the map that boarding opened, as the player does to start playing.
+    public static void BoardAndPlay(GameBoot game)
+    {
+        Board(game);
+        game.Host.Press("Map");
+        game.Host.Frames(1);
     }
 
     /// The player enters a trigger zone of the mission.
@@ -76,6 +85,9 @@ static class ShipTestHelpers
         if (Mission.instance != null) Mission.instance.onInteraction(target);
         return true;
     }
+
+    /// Nothing the game ran threw.
+    public static void NoExceptions(GameBoot game) => Xunit.Assert.DoesNotContain(game.Log, l => l.Contains("Exception:"));
 
     public static T Find<T>(string name) where T : Component => Object.FindObjectsOfType<T>().First(c => c.name == name);
 

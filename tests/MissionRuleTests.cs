@@ -1,0 +1,401 @@
+// The rules and error paths the mission jobs rest on, grouped by what they belong to: the mends
+// of the first commit, the cold open, the mission's end, the level's generation and loot, the
+// guide, the HUD, the Void Ark and the level scripts.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static ShipTestHelpers;
+
+public class MissionRuleTests
+{
+    // ---- Mends in first-commit files ----
+
+    [Fact]
+    public void Mend_ClosetHackPanelsTakeTheDepthsHackWeight()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            GameObject closet = EngineLoop.Asset(() =>
+            {
+                var go = new GameObject("Closet");
+                HackPanel panel = go.AddComponent<HackPanel>();
+                panel.hackClass = HackPanel.HackClass.CLOSET;
+                panel.hackDifficulty = HackPanel.HackDifficulty.NORMAL;
+                return go;
+            });
+            // The closet's own weight is nothing; the depth's weight for a normal hack picks it.
+            InstantiateRandomPrefab slot = null;
+            game.Build(() =>
+            {
+                slot = new GameObject("ClosetSlot").AddComponent<InstantiateRandomPrefab>();
+                slot.prefabs.Add(new InstantiateRandomPrefab.PrefabOption { prefab = closet, weight = 0f });
+            });
+            Assert.NotNull(slot.instance);
+            Assert.Equal(Campaign.instance.normalHackWeightByDepth[0], Campaign.instance.modifyInstantiateRandomWeight(slot.prefabs[0]));
+            closet.GetComponent<HackPanel>().hackDifficulty = HackPanel.HackDifficulty.HARD;
+            Assert.Equal(Campaign.instance.hardHackWeightByDepth[0], Campaign.instance.modifyInstantiateRandomWeight(slot.prefabs[0]));
+        }
+    }
+
+    [Fact]
+    public void Mend_LootEstimatesScaleAmmoAsOnEasyWhateverTheDifficulty()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            Campaign.instance.difficulty = Campaign.Difficulty.HARD;
+            float easy = Campaign.instance.difficultyAmmoCountMultipliers[(int)Campaign.Difficulty.EASY];
+            var bullets = new Module.LootTableEntry { unitType = Content.PistolBullet, frequency = LootDropRates.Frequency.Plentiful };
+            LootDropRates.DropRate rate = LootDropRates.getInstance().getDropRate(Content.PistolBullet, LootDropRates.Frequency.Plentiful, 0);
+            Assert.Equal(rate.maxInstances * Mathf.RoundToInt(rate.maxCountPerInstance * easy), bullets.getMaxPossible(0));
+            Assert.Equal(rate.minInstances * Mathf.RoundToInt(rate.minCountPerInstance * easy), bullets.getMinPossible(0));
+            // Not ammo: the rate's own counts.
+            var food = new Module.LootTableEntry { unitType = Content.Food, frequency = LootDropRates.Frequency.Plentiful };
+            Assert.Equal(2, food.getMaxPossible(0));
+        }
+    }
+
+    [Fact]
+    public void Mend_ThePALHandsBackTheSlotsSelectedOnThawOnlyForOwnedItems()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            EquipmentSlots slots = PlayerPersistence.instance.GetComponent<EquipmentSlots>();
+            slots.slots[0].selectedIndex = 1; // the shotgun, not built yet
+            StartMenuHelpers.Load(game, ShipScenes.VoidArk);
+            Assert.Equal(new[] { -1, -1, -1 }, slots.slots.Select(s => s.selectedIndex));
+            Assert.True(Use(Find<FL_Interactable>("PALButton")));
+            Assert.Equal(new[] { -1, 0, -1 }, slots.slots.Select(s => s.selectedIndex));
+        }
+    }
+
+    // ---- The cold open ----
+
+    [Fact]
+    public void ColdOpen_ZonesWaitForTheOpeningAndTheDangerForTheContainer()
+    {
+        using (GameBoot game = NewGame())
+        {
+            var mission = (ColdOpenMission)Mission.instance;
+            Enter("MapPromptZone");
+            Assert.Equal(ColdOpenMission.Phase.Start_Delay, mission.currentPhase);
+            Seconds(game, 1.1f);
+            Enter("DangerPromptZone");
+            Enter("DockedPromptZone");
+            Assert.Equal(ColdOpenMission.Phase.Start_1, mission.currentPhase);
+            // The exit's hint repeats after the container until the secure door is used.
+            Enter("ExitPromptZone");
+            Assert.Null(Prompt);
+        }
+    }
+
+    [Fact]
+    public void ColdOpen_AHintIsClearedOnlyByWhatItAskedFor()
+    {
+        using (GameBoot game = NewGame())
+        {
+            Seconds(game, 1.1f);
+            Enter("OpenPromptZone");
+            string open = Prompt;
+            Assert.NotNull(open);
+            Enter("UnlockPromptZone");
+            string unlock = Prompt;
+            Assert.NotEqual(open, unlock);
+            // Using a door clears the door hint, which is no longer the one showing.
+            Assert.True(Use(Find<DoorPanel>("DoorPanel")));
+            Assert.Equal(unlock, Prompt);
+            // The map hint goes when the map is opened.
+            Enter("MapPromptZone");
+            Seconds(game, 6.1f);
+            Assert.NotEqual(unlock, Prompt);
+            game.Host.Press("Map");
+            Assert.Null(Prompt);
+        }
+    }
+
+    // ---- The mission's end ----
+
+    [Fact]
+    public void Mission_DyingOnAShipEndsTheMissionAndMovesTheCampaignOnLater()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            Analytics.enabled = true;
+            try
+            {
+                Location(ShipScenes.PiratePrefab, 1);
+                BoardAndPlay(game);
+                Inventory.TryGiveUnits(Content.Teapot, 1);
+                Assert.NotEmpty(Inventory.missionInventory);
+                PirateController pirate = Object.FindObjectOfType<PirateController>();
+                PlayerPersistence.instance.GetComponent<FL_PlayerDamageHandler>().Damage(new vp_DamageInfo(10000f, pirate.transform, vp_DamageInfo.DamageType.Bullet));
+                Seconds(game, 1f);
+                Assert.Contains(game.Log, l => l.StartsWith("Analytics event level_end") && l.Contains("reason=DIED"));
+                Assert.Empty(Inventory.missionInventory);
+                Assert.DoesNotContain(game.Log, l => l.Contains("campaignflow"));
+                Seconds(game, 3f);
+                Assert.Contains(game.Log, l => l.Contains("campaignflow"));
+                Assert.True(Campaign.instance.respawning);
+            }
+            finally { Analytics.enabled = false; }
+        }
+    }
+
+    [Fact]
+    public void Mission_KillsCountUnderTheEnemysKindWhetherCopiedOrPlaced()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            var stats = new Mission.Stats();
+            GameObject copy = Object.Instantiate(ShipScenes.PiratePrefab);
+            copy.name = "Heavy Ogre(Clone)";
+            stats.onEnemyKilled(copy.GetComponent<NPCController>());
+            copy.name = "Heavy Ogre";
+            stats.onEnemyKilled(copy.GetComponent<NPCController>());
+            Assert.Equal(2, stats.enemiesKilled["heavy_ogre_killed"]);
+        }
+    }
+
+    // ---- The level: its generation and loot ----
+
+    [Fact]
+    public void Level_AConsoleSeedServesTheNextLevelOnly()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            game.Host.Run("console setseed 42");
+            Location();
+            Board(game);
+            Assert.Equal(42, LevelGenerator.getCurrent().seed);
+            Assert.Equal(-1, ConsoleCommands.levelSeed);
+        }
+    }
+
+    [Fact]
+    public void Level_EnemiesBeyondTheSpawnPointsAreLeftOutWithAWarning()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            Location(ShipScenes.PiratePrefab, 10);
+            Board(game);
+            // One enemy point a module.
+            Assert.Equal(LevelContent.DerelictModules.Length, Object.FindObjectsOfType<PirateController>().Length);
+            Assert.Contains(game.Log, l => l.Contains("could not find spawn points for 7x Pirate"));
+        }
+    }
+
+    [Fact]
+    public void Level_UnknownSummariesAndDropsFallBack()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            LevelSummary missing = LevelSummaryCollection.getSummary("NoSuchShip");
+            Assert.Null(missing.scene);
+            Assert.Contains(game.Log, l => l.Contains("LevelSummary not found: NoSuchShip"));
+            // No level drops a STEV key: the player's inventory knows it.
+            Assert.Same(Content.STEVKey, LevelSummaryCollection.getDrop("STEVKey"));
+        }
+    }
+
+    [Fact]
+    public void Level_DropRatesFollowDifficultyDepthAndCertainty()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            LootDropRates rates = LootDropRates.getInstance();
+            Campaign.instance.difficulty = Campaign.Difficulty.HARD;
+            Assert.Same(Campaign.instance.difficultyNormalFoodDropRate[(int)Campaign.Difficulty.HARD], rates.getDropRate(Content.Food, LootDropRates.Frequency.Normal, 2));
+            // Depths past the table take its last; a certain drop is a copy, the table keeps its chance.
+            Assert.Same(rates.getDropRate(Content.Lens, LootDropRates.Frequency.Normal, LevelContent.Depths - 1), rates.getDropRate(Content.Lens, LootDropRates.Frequency.Normal, 99));
+            LootDropRates.DropRate certain = rates.getDropRate(Content.Lens, LootDropRates.Frequency.Normal, 0, true);
+            Assert.Equal(1f, certain.chance);
+            Assert.True(rates.getDropRate(Content.Lens, LootDropRates.Frequency.Normal, 0).chance < 1f);
+            Assert.Null(rates.getDropRate(Content.Lens, LootDropRates.Frequency.Plentiful, 0));
+        }
+    }
+
+    [Fact]
+    public void Level_LockedContentsGatherInOneLockedContainer()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            Location();
+            BoardAndPlay(game);
+            Module cargo = Object.FindObjectsOfType<Module>().First(m => m.moduleName == "Cargo");
+            foreach (Container c in cargo.GetComponentsInChildren<Container>()) c.removeItems();
+            LevelInstance.ContainerState Holding(vp_UnitType type, bool locked) => new LevelInstance.ContainerState
+            {
+                locked = locked, contents = new List<LevelInstance.ContainerItem> { new LevelInstance.ContainerItem { unitType = type.name, count = 1 } },
+            };
+            cargo.populateContainers(new LevelInstance.ModuleState
+            {
+                containerStates = new List<LevelInstance.ContainerState> { Holding(Content.Lens, true), Holding(Content.Battery, true), Holding(Content.Scrap, false) },
+            });
+            Container[] locked = cargo.GetComponentsInChildren<Container>().Where(c => c.getIsLocked()).ToArray();
+            Container box = Assert.Single(locked);
+            Assert.Equal(1, box.GetComponent<vp_Inventory>().GetUnitCount(Content.Lens));
+            Assert.Equal(1, box.GetComponent<vp_Inventory>().GetUnitCount(Content.Battery));
+            // The locked one refuses to open.
+            Assert.False(Use(box.GetComponentInChildren<ContainerButton>()));
+        }
+    }
+
+    // ---- The guide ----
+
+    [Fact]
+    public void Guide_LinesAboutOxygenAndPiratesPlayOnce()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            CampaignDialog.setFlag("Sentinels");
+            Location();
+            BoardAndPlay(game);
+            Mission.instance.onOxygenState(OxygenSupply.STATE.HALF);
+            Assert.True(CampaignDialog.isFlagSet("LowOxygen"));
+            Assert.True(DialogManager.instance.isBusy());
+            UntilQuiet(game);
+            Mission.instance.onOxygenState(OxygenSupply.STATE.HALF);
+            Assert.False(DialogManager.instance.isBusy());
+        }
+    }
+
+    // ---- The HUD ----
+
+    [Fact]
+    public void HUD_LogLinesComeInTurnAndTheOldestGivesWayWhenTheBoxesRunOut()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            Location();
+            BoardAndPlay(game);
+            FL_NewHUD hud = Hud;
+            for (int i = 0; i < 5; i++) Player.LogMessage.Send(new FL_NewHUD.LogInfo("Salvaged", "Item" + i));
+            game.Host.Frames(2);
+            Assert.Equal(new[] { "ITEM0" }, Shown(hud));
+            Seconds(game, 0.6f);
+            Assert.Equal(new[] { "ITEM0", "ITEM1" }, Shown(hud));
+            Seconds(game, 1.8f);
+            // Four boxes: the fifth line takes the box of the first, still within its time.
+            Assert.Equal(new[] { "ITEM1", "ITEM2", "ITEM3", "ITEM4" }, Shown(hud).OrderBy(t => t));
+        }
+    }
+
+    static string[] Shown(FL_NewHUD hud) => hud.GetComponentsInChildren<TMPro.TextMeshProUGUI>()
+        .Where(t => t.name == "Object" && t.gameObject.activeInHierarchy && t.text.StartsWith("ITEM")).Select(t => t.text).ToArray();
+
+    [Fact]
+    public void HUD_ObjectivesFillTheSlotsAndSecurityCountsDown()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            Location();
+            BoardAndPlay(game);
+            FL_NewHUD hud = Hud;
+            for (int i = 0; i < 6; i++) Player.AddObjective.Send(new FL_NewHUD.ObjectiveInfo("Goal" + i, null));
+            game.Host.Frames(1);
+            // The fuel objective came first; the slots hold the first goals, the rest wait.
+            Assert.Equal(hud.objectiveObjects.Length, hud.objectiveObjects.Count(o => o.activeSelf));
+            Player.RemoveObjective.Send("Goal0");
+            game.Host.Frames(1);
+            Assert.DoesNotContain(hud.objectiveTexts, t => t.text == "Goal0" && t.gameObject.activeInHierarchy);
+
+            Player.SecurityDeactivate.Send(2f);
+            game.Host.Frames(1);
+            Assert.True(hud.securityDown.activeSelf);
+            Assert.Equal("2", hud.securityCountText.text);
+            Seconds(game, 2.1f);
+            Assert.False(hud.securityDown.activeSelf);
+        }
+    }
+
+    // ---- The Void Ark ----
+
+    [Fact]
+    public void VoidArk_TheLaunchConsoleWantsAKeyAndBACSsGoAhead()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            StartMenuHelpers.Load(game, ShipScenes.VoidArk);
+            FL_Interactable stev = Find<FL_Interactable>("STEVButton");
+            Assert.False(Mission.instance.interactIsActive(stev));
+            Assert.Null(stev.getInteractInfo(Player));
+            Inventory.TryGiveUnits(Content.STEVKey, 1);
+            Assert.NotNull(stev.getInteractInfo(Player));
+            Assert.True(Use(stev));
+            game.Host.Frames(2);
+            // Not sent yet: BACS asks the clone to stay.
+            Assert.True(DialogManager.instance.isBusy());
+            Assert.DoesNotContain(game.Log, l => l.Contains("campaignflow"));
+        }
+    }
+
+    // ---- Level scripts ----
+
+    [Fact]
+    public void Scripts_TheFurnaceKeyHidesInAClosedContainerOrTheDoorOpens()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            Location();
+            BoardAndPlay(game);
+            Door furnace = Object.FindObjectsOfType<Door>().First();
+            furnace.setIsLocked(true);
+            FurnaceKeyScript Script() => FurnaceKey(game, furnace);
+
+            Script();
+            Assert.Single(Container.all, c => c.GetComponent<vp_Inventory>().GetUnitCount(Content.FurnaceKey) == 1);
+            Assert.Contains(Hud.customObjectives, o => o.text == I2.Loc.ScriptLocalization.Get("Item/FurnaceKey"));
+            Assert.True(furnace.getIsLocked());
+
+            foreach (Container c in Container.all) c.setState(Container.State.OPEN);
+            Script();
+            Assert.False(furnace.getIsLocked());
+        }
+    }
+
+    static FurnaceKeyScript FurnaceKey(GameBoot game, Door door)
+    {
+        FurnaceKeyScript script = null;
+        game.Build(() =>
+        {
+            script = new GameObject("FurnaceKey").AddComponent<FurnaceKeyScript>();
+            script.furnaceKey = Content.FurnaceKey;
+            script.FurnaceDoor = door;
+            script.HackPanels = new List<HackPanel>();
+        });
+        game.Host.Frames(1);
+        return script;
+    }
+
+    [Fact]
+    public void Scripts_PromptZonesAnswerOnlyThePlayer()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            Location();
+            BoardAndPlay(game);
+            GameObject zone = null, once = null;
+            game.Build(() =>
+            {
+                zone = ShipParts.Make("PromptZone");
+                zone.AddComponent<PromptTrigger>().PromptToSend = "Mind the gap";
+                once = ShipParts.Make("OncePrompt");
+                TriggeredPrompt prompt = once.AddComponent<TriggeredPrompt>();
+                prompt.message = "TabMap";
+                prompt.action = "Map";
+            });
+            Collider player = PlayerPersistence.instance.GetComponent<CharacterController>();
+            Collider other = Object.FindObjectOfType<ContainerButton>().GetComponent<Collider>();
+            zone.SendMessage("OnTriggerEnter", other);
+            Assert.Null(Prompt);
+            zone.SendMessage("OnTriggerEnter", player);
+            Assert.Equal("Mind the gap", Prompt);
+            zone.SendMessage("OnTriggerExit", player);
+            Assert.Null(Prompt);
+
+            once.SendMessage("OnTriggerStay", player);
+            Assert.Equal("Map", Hud.currentPrompt.action);
+            Assert.False(once.activeSelf);
+        }
+    }
+}

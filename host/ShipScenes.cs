@@ -117,7 +117,8 @@ static class ShipScenes
 
     static GameObject Prop(string name) => EngineLoop.Asset(() => ShipParts.Make(name));
 
-    /// A module of a ship: its rooms (one lit volume each), its containers, spawn points and a door.
+    /// A module of a ship: its room (a lit volume), its containers, spawn points, machinery and the
+    /// door to the next.
     static Module Module(Transform ship, LevelContent.ModuleSpec spec)
     {
         GameObject go = ShipParts.Make(spec.name, ship, spec.position);
@@ -133,13 +134,18 @@ static class ShipScenes
             ShipParts.SpawnPoint(go.transform, new Vector3(-3f + 2f * i, 0f, -3f), SpawnPoint.Category.Loot, SpawnPoint.Category.Tableau);
         ShipParts.SpawnPoint(go.transform, new Vector3(3f, 0f, -3f), SpawnPoint.Category.Enemy);
         ShipParts.SpawnPoint(go.transform, new Vector3(3f, 0f, 0f), SpawnPoint.Category.Consumable);
+        // The module's machinery, moving at the higher quality levels.
+        ShipQualitySelector machinery = ShipParts.Make("Machinery", go.transform, new Vector3(-4f, 0f, 0f)).AddComponent<ShipQualitySelector>();
+        machinery.StaticAsset = ShipParts.Make("StaticMachinery", machinery.transform);
+        machinery.DynamicAsset = ShipParts.Make("DynamicMachinery", machinery.transform);
         // The door out to the next module, between the two rooms.
         ShipParts.Door(go.transform, spec.name + "Door", new Vector3(6f, 0f, 0f));
         return module;
     }
 
-    /// The derelict: its modules from the level content, the player's arrival and the exit in the
-    /// first, and the level generator with the level's spawn groups; the guide-dialog mission.
+    /// The derelict: its modules from the level content, the player's arrival, the exit and the
+    /// van bay in the first, and the level generator with the level's spawn groups; the
+    /// guide-dialog mission.
     static void BuildDerelict()
     {
         MissionBase(Vector3.zero, LevelContent.DerelictInfo);
@@ -149,6 +155,9 @@ static class ShipScenes
         Transform first = ship.transform.GetChild(0);
         ShipParts.SpawnPoint(first, new Vector3(0f, 0f, -1f), SpawnPoint.Category.Player);
         ShipParts.SpawnPoint(first, new Vector3(-4f, 0f, -4f), SpawnPoint.Category.Exit);
+
+        // Where the cleaners park their van when the ship has cleaning bots.
+        ShipParts.Make("VanBay", first, new Vector3(-4f, 0f, 4f)).AddComponent<TydyVanSpawner>().tydyVanPrefab = Prop("TydyVan");
 
         LevelGenerator generator = ShipParts.Make("LevelGenerator").AddComponent<LevelGenerator>();
         generator.spawnGroups = LevelContent.DerelictSpawnGroups;

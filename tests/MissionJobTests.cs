@@ -160,6 +160,8 @@ public class MissionJobTests
             Assert.Equal(3, lighting.normalRooms.Count + lighting.darkRooms.Count + lighting.flickeringRooms.Count);
             AmbientLightVolume entry = lighting.lightVolumes.First(v => v.isEntry);
             Assert.Contains(entry, lighting.normalRooms);
+            // At the highest quality the machinery moves.
+            Assert.All(Object.FindObjectsOfType<ShipQualitySelector>(), m => Assert.True(m.DynamicAsset.activeSelf && !m.StaticAsset.activeSelf));
 
             game.Host.Run("console lights 3");
             Assert.All(lighting.lightVolumes, v => Assert.Equal(AmbientLightVolume.Mode.RED, v.mode));

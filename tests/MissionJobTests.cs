@@ -41,7 +41,7 @@ public class MissionJobTests
         using (GameBoot game = StartMenuHelpers.Boot())
         {
             LevelInstance level = Location(ShipScenes.PiratePrefab, 2, Content.Lens);
-            Board(game);
+            BoardAndPlay(game);
 
             Assert.Equal(LevelContent.DerelictScene, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             Assert.Equal(level.seed < 0 ? LevelGenerator.getCurrent().seed : level.seed, LevelGenerator.getCurrent().seed);
@@ -57,6 +57,9 @@ public class MissionJobTests
             Assert.Contains(Container.all, c => c.GetComponent<vp_Inventory>().GetUnitCount(Content.Lens) == 1 && c.state == Container.State.CLOSED);
             int planned = level.getDropCounts(true).Sum(d => d.count);
             Assert.Equal(planned, Container.all.Sum(c => c.GetComponent<vp_Inventory>().InternalUnitBanks.Sum(b => b.Count)));
+            // The module the player stands in sets the fog.
+            Seconds(game, 1.1f);
+            Assert.Equal(Object.FindObjectsOfType<Module>().First(m => m.id == 0).fogValue, RenderSettings.fogDensity, 4);
             NoExceptions(game);
         }
     }

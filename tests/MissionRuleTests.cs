@@ -280,6 +280,19 @@ public class MissionRuleTests
         }
     }
 
+    [Fact]
+    public void HUD_ADownloadedMapOpensAsTheMapMachine()
+    {
+        using (GameBoot game = NewGame())
+        {
+            Assert.True(Use(Object.FindObjectOfType<TerminalButton>()));
+            Assert.True(Player.HasFullMap.Get());
+            Assert.Equal(ColdOpenMission.Phase.Supply_Delay, ((ColdOpenMission)Mission.instance).currentPhase);
+            game.Host.Press("Map");
+            Assert.Equal(FL_NewHUD.MODE.MODE_MAP_MACHINE, Hud.getMode());
+        }
+    }
+
     static string[] Shown(FL_NewHUD hud) => hud.GetComponentsInChildren<TMPro.TextMeshProUGUI>()
         .Where(t => t.name == "Object" && t.gameObject.activeInHierarchy && t.text.StartsWith("ITEM")).Select(t => t.text).ToArray();
 

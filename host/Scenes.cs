@@ -14,5 +14,6 @@ static class Scenes
         // Each builder is wrapped so that its objects get the serialiser's defaults (Inspector.cs).
         SceneManager.Register(StartMenuScene.Name, Inspector.Scene(StartMenuScene.Build));
         SceneManager.Register(StarMapScene.Name, Inspector.Scene(StarMapScene.Build));
+        ShipScenes.Register();
     }
 }

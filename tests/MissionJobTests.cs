@@ -1,0 +1,406 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static ShipTestHelpers;
+
+public class MissionJobTests
+{
+    [Fact]
+    public void J55_ALevelInstancePlansTheShipsLootFromItsSummary()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            LevelSummary summary = LevelSummaryCollection.getSummary(LevelContent.DerelictScene);
+            Assert.Equal(new[] { "Crew", "Cargo", "Bridge" }, summary.getModuleNames());
+            Assert.Same(Content.Lens, LevelSummaryCollection.getDrop("Lens"));
+
+            var level = new LevelInstance(summary, 0);
+            level.majorParts.Add("Lens");
+            level.featuredPartName = "Lens";
+            level.moduleStates = Module.generateStates(level, 0, level.majorParts);
+
+            // Every module has its containers; the forced major part sits in one, unlocked as the
+            // featured part, and the star map counts it.
+            Assert.Equal(new[] { 2, 3, 2 }, level.moduleStates.Values.Select(m => m.containerStates.Count));
+            LevelInstance.ContainerState lens = level.findItemContainer(Content.Lens);
+            Assert.False(lens.locked);
+            Assert.Equal(1, level.countMajorParts());
+            Assert.Contains(level.getMajorPartDropCounts(), d => d.unitType == Content.Lens && d.count == 1);
+            Assert.Same(Content.Lens, level.getFeaturedPart());
+            // A WCG ship is named after a town.
+            Assert.False(string.IsNullOrEmpty(level.getTitle()));
+            Assert.Equal("SS " + level.getTitle(), level.getFullTitle());
+            NoExceptions(game);
+        }
+    }
+
+    [Fact]
+    public void J56_BoardingADerelictPopulatesItFromTheLevelInstance()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            LevelInstance level = Location(ShipScenes.PiratePrefab, 2, Content.Lens);
+            BoardAndPlay(game);
+
+            Assert.Equal(LevelContent.DerelictScene, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.Equal(level.seed < 0 ? LevelGenerator.getCurrent().seed : level.seed, LevelGenerator.getCurrent().seed);
+            Assert.False(LevelGenerator.getCurrent().enabled);
+            // The enemies of the plan, the fuel and the exit are at their spawn points, the kept
+            // player at its arrival point.
+            Assert.Equal(2, Object.FindObjectsOfType<PirateController>().Length);
+            Assert.Equal(level.getFuelCount(), Object.FindObjectsOfType<InteractivePickup>().Count(p => p.ItemTypeObject == Content.Fuel));
+            Assert.Single(Object.FindObjectsOfType<ExitButton>());
+            SpawnPoint arrival = Object.FindObjectsOfType<Module>().First(m => m.id == 0).GetComponentsInChildren<SpawnPoint>(true).First(p => p.categories.Contains(SpawnPoint.Category.Player));
+            Assert.Equal(arrival.transform.position, PlayerPersistence.instance.transform.position);
+            // The containers hold the module states saved on boarding: the featured part in one.
+            Assert.Contains(Container.all, c => c.GetComponent<vp_Inventory>().GetUnitCount(Content.Lens) == 1 && c.state == Container.State.CLOSED);
+            int planned = level.getDropCounts(true).Sum(d => d.count);
+            Assert.Equal(planned, Container.all.Sum(c => c.GetComponent<vp_Inventory>().InternalUnitBanks.Sum(b => b.Count)));
+            // The module the player stands in sets the fog.
+            Seconds(game, 1.1f);
+            Assert.Equal(Object.FindObjectsOfType<Module>().First(m => m.id == 0).fogValue, RenderSettings.fogDensity, 4);
+            NoExceptions(game);
+        }
+    }
+
+    [Fact]
+    public void J60_NewGameStartsTheColdOpenAndItsScriptedDeathHandsOnToTheCampaign()
+    {
+        using (GameBoot game = NewGame())
+        {
+            var mission = Assert.IsType<ColdOpenMission>(Mission.instance);
+            Assert.Equal(ShipScenes.ColdOpen, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Seconds(game, 1.1f);
+            Assert.Equal(ColdOpenMission.Phase.Start_1, mission.currentPhase);
+            Assert.True(DialogManager.instance.isDisplaying());
+
+            // The map zone briefs the map 6 seconds on, with the key to press.
+            Enter("MapPromptZone");
+            Assert.Equal(ColdOpenMission.Phase.MapInstruct_Delay, mission.currentPhase);
+            Seconds(game, 6.1f);
+            Assert.Equal(ColdOpenMission.Phase.MapInstruct, mission.currentPhase);
+            Assert.StartsWith("Press", Prompt);
+
+            // The printer is found and taken; the ambush spawns the pirates and makes death possible.
+            Enter("ContainerPromptZone");
+            Assert.True(Use(Find<ContainerButton>("PrinterContainerButton")));
+            Assert.Equal(ColdOpenMission.Phase.ContainerOpened, mission.currentPhase);
+            Assert.Contains(Content.ProgressParts[0][0], Inventory.missionInventory);
+            Enter("AmbushPromptZone");
+            Assert.Equal(2, Object.FindObjectsOfType<PirateController>().Length);
+            Assert.True(mission.secureDoor.getIsLocked());
+
+            PirateController pirate = Object.FindObjectsOfType<PirateController>()[0];
+            PlayerPersistence.instance.GetComponent<FL_PlayerDamageHandler>().Damage(new vp_DamageInfo(10000f, pirate.transform, vp_DamageInfo.DamageType.Bullet));
+            Seconds(game, 1f);
+            Assert.Equal(ColdOpenMission.Phase.Death_Delay, mission.currentPhase);
+            Assert.False(mission.allowGameplayInput());
+            Assert.True(Hud.death.activeSelf);
+            Seconds(game, 20f);
+            Assert.Equal(ColdOpenMission.Phase.End, mission.currentPhase);
+            Assert.True(Campaign.instance.respawning);
+            Assert.Contains(game.Log, l => l.Contains("campaignflow"));
+            NoExceptions(game);
+        }
+    }
+
+    [Fact]
+    public void J61_TheVoidArkThawsTheCloneHandsBackItsLoadoutAndLaunchesTheSTEV()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            StartMenuHelpers.Load(game, ShipScenes.VoidArk);
+            var mission = Assert.IsType<VoidArkMission>(Mission.instance);
+            EquipmentSlots slots = PlayerPersistence.instance.GetComponent<EquipmentSlots>();
+            Assert.Equal(VoidArkMission.State.Initial, mission.state);
+            Assert.Equal(mission.cryoSpawn.transform.position, PlayerPersistence.instance.transform.position);
+            // The clone's loadout waits in the property locker; the slots are empty till the PAL.
+            Assert.All(slots.slots, slot => Assert.Equal(-1, slot.selectedIndex));
+            var locker = Find<Container>("PropertyLocker");
+            Assert.Equal(12, locker.GetComponent<vp_Inventory>().GetUnitCount(Content.PistolBullet));
+
+            // The thaw's lines, then the prompt to open the door.
+            Seconds(game, 1.1f);
+            UntilQuiet(game);
+            Assert.StartsWith("Press", Prompt);
+
+            Assert.True(Use(Find<FL_Interactable>("PALButton")));
+            Assert.Equal(0, slots.slots[0].selectedIndex);
+            Assert.Equal(1, Inventory.getUnitCount(Content.STEVKey));
+            game.Host.Frames(1);
+            Assert.True(mission.PAL == null);
+
+            // BACS sends the clone to the FTL drive, which fails, and then to the STEV.
+            Assert.True(Use(Find<FL_Interactable>("BACSButton")));
+            UntilQuiet(game);
+            Assert.True(Use(Find<FL_Interactable>("FTLButton")));
+            UntilQuiet(game);
+            Assert.True(Use(Find<FL_Interactable>("BACSButton")));
+            UntilQuiet(game);
+            Assert.Equal(Door.State.OPEN, mission.STEVDoor.state);
+
+            Assert.True(Use(Find<FL_Interactable>("STEVButton")));
+            game.Host.Frames(3);
+            Assert.True(Campaign.instance.isSafe);
+            Assert.False(Campaign.instance.pendingProgress);
+            Assert.Contains(game.Log, l => l.Contains("campaignflow"));
+            NoExceptions(game);
+        }
+    }
+
+    [Fact]
+    public void J57_TheDerelictIsLitAndPaintedForItsOrganisation()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            Location();
+            BoardAndPlay(game);
+            ShipLightingManager lighting = ShipLightingManager.instance;
+            // A WCG ship wears Foxtrot; each room takes one mode, the entry by the exit stays lit.
+            Assert.Equal(5f / 9f, ShipScenes.Hull.GetFloat("_Hue"), 4);
+            Assert.Equal(3, lighting.lightVolumes.Count);
+            Assert.Equal(3, lighting.normalRooms.Count + lighting.darkRooms.Count + lighting.flickeringRooms.Count);
+            AmbientLightVolume entry = lighting.lightVolumes.First(v => v.isEntry);
+            Assert.Contains(entry, lighting.normalRooms);
+            // At the highest quality the machinery moves.
+            Assert.All(Object.FindObjectsOfType<ShipQualitySelector>(), m => Assert.True(m.DynamicAsset.activeSelf && !m.StaticAsset.activeSelf));
+
+            game.Host.Run("console lights 3");
+            Assert.All(lighting.lightVolumes, v => Assert.Equal(AmbientLightVolume.Mode.RED, v.mode));
+            Assert.False(entry.GetComponentInChildren<Light>().enabled);
+            game.Host.Run("console colors C");
+            Assert.Equal(2f / 9f, ShipScenes.Hull.GetFloat("_Hue"), 4);
+            NoExceptions(game);
+        }
+    }
+
+    [Fact]
+    public void J58_LeavingTheShipPostsTheMissionsEndWithWhatWasCollected()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            Analytics.enabled = true;
+            try
+            {
+                Location(null, 0, Content.Lens);
+                BoardAndPlay(game);
+                Container box = Container.all.First(c => c.GetComponent<vp_Inventory>().GetUnitCount(Content.Lens) > 0);
+                Assert.True(Use(box.GetComponentInChildren<ContainerButton>()));
+                Assert.True(Use(Object.FindObjectsOfType<InteractivePickup>().First(p => p.ItemTypeObject == Content.Fuel)));
+
+                Assert.True(Use(Object.FindObjectsOfType<ExitButton>()[0]));
+                string end = game.Log.Last(l => l.StartsWith("Analytics event level_end"));
+                Assert.Contains("reason=LEFT", end);
+                Assert.Contains("major_parts_collected=1", end);
+                Assert.Contains("feature_part_collected=1", end);
+                Assert.False(Campaign.instance.inMission);
+            }
+            finally { Analytics.enabled = false; }
+            NoExceptions(game);
+        }
+    }
+
+    [Fact]
+    public void J59_TheGuideGreetsOnceAndHoldsTheExitUntilFuelIsFound()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            Location();
+            BoardAndPlay(game);
+            var mission = Assert.IsType<GenericMission>(Mission.instance);
+            Seconds(game, 1.1f);
+            Assert.Equal(GenericMission.Phase.Sentinels_1, mission.currentPhase);
+            Assert.True(CampaignDialog.isFlagSet("Sentinels"));
+            UntilQuiet(game);
+
+            // No fuel: the first try at the exit is refused with the low-fuel line, the second goes.
+            ExitButton exit = Object.FindObjectsOfType<ExitButton>()[0];
+            Assert.False(Use(exit));
+            Assert.Equal(GenericMission.Phase.LowFuel_1, mission.currentPhase);
+            Assert.True(DialogManager.instance.isBusy());
+            Assert.True(Use(exit));
+            NoExceptions(game);
+        }
+    }
+
+    [Fact]
+    public void J62_APirateButtonHoldsTheExitsUntilItIsUsed()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            Location();
+            BoardAndPlay(game);
+            PirateButton button = null;
+            game.Build(() =>
+            {
+                GameObject tether = ShipParts.Make("PirateTether");
+                ShipParts.Icon(tether.transform);
+                GameObject go = ShipParts.Make("PirateButton", tether.transform);
+                go.AddComponent<Animation>();
+                button = go.AddComponent<PirateButton>();
+                button.useAnimation = go.GetComponent<Animation>();
+                button.useAudioEvent = "Play_Pirate_Radio_Disabled";
+                button.radioStartAudioEvent = "Play_Radio_Start";
+                button.radioStopAudioEvent = "Play_Radio_Stop";
+            });
+            game.Host.Frames(2);
+            ExitButton exit = Object.FindObjectsOfType<ExitButton>()[0];
+            Assert.Equal(1, exit.blockedByPirates);
+            Assert.False(Use(exit));
+
+            Assert.True(Use(button));
+            Assert.Equal(0, exit.blockedByPirates);
+            Assert.True(AkSoundEngine.posted.ContainsKey("Play_Radio_Start"));
+            game.Host.Frames(2);
+            // The radio stops when the speech has ended.
+            Assert.True(AkSoundEngine.posted.ContainsKey("Play_Radio_Stop"));
+            NoExceptions(game);
+        }
+    }
+
+    [Fact]
+    public void J71_TheHUDShowsTheShipLogsAndPromptsAndPausesForTheMap()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            LevelInstance level = Location();
+            Board(game);
+            // Boarding shows the ship's map, which holds the game till it is closed.
+            FL_NewHUD hud = Hud;
+            Assert.Equal(FL_NewHUD.MODE.MODE_FULLSCREEN_MAP, hud.getMode());
+            Assert.True(vp_Gameplay.IsPaused);
+            Assert.True(game.Host.Texts().Any(t => t.text == "\"" + level.getTitle().ToUpper() + "\""));
+            game.Host.Press("Map");
+            game.Host.Frames(1);
+            Assert.Equal(FL_NewHUD.MODE.MODE_NORMAL, hud.getMode());
+            Assert.False(vp_Gameplay.IsPaused);
+
+            // The ship's class and name, then a log line and a prompt.
+            Seconds(game, 1f);
+            Assert.Equal("Tug " + level.getTitle(), hud.moduleNameText.text);
+            Player.LogMessage.Send(new FL_NewHUD.LogInfo("Salvaged", "Teapot"));
+            Player.Prompt.Send("Hello");
+            game.Host.Frames(2);
+            Assert.True(game.Host.Texts().Any(t => t.text == "SALVAGED"));
+            Assert.True(game.Host.Texts().Any(t => t.text == "Hello"));
+            NoExceptions(game);
+        }
+    }
+
+    [Fact]
+    public void J72_TheHackSkillFollowsTheUpgradesUnlessTheConsoleSpoofsIt()
+    {
+        using (GameBoot game = new GameBoot(LevelContent.DerelictScene))
+        {
+            game.Host.Frames(1);
+            Assert.Equal(0, Player.HackSkill.Send(HackPanel.HackClass.DOOR));
+            Assert.Equal(0, Player.MinHack.Send(HackPanel.HackClass.DOOR));
+            Assert.Equal(2, Player.MaxHack.Send(HackPanel.HackClass.DOOR));
+            Assert.Equal(0.05f, Player.HackCritChance.Send(HackPanel.HackClass.DOOR), 4);
+
+            game.Host.Run("console hackskill 3");
+            Assert.Equal(3, Player.HackSkill.Send(HackPanel.HackClass.TURRET));
+            Assert.Equal(3, Player.MinHack.Send(HackPanel.HackClass.DOOR));
+            Assert.Equal(5, Player.MaxHack.Send(HackPanel.HackClass.DOOR));
+            NoExceptions(game);
+        }
+    }
+
+    [Fact]
+    public void J76_ASecurityTriggerWakesTheRobotsAndAnAmbushVolumeNarrowsSight()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            Location();
+            BoardAndPlay(game);
+            SecurityRobotController robot = Object.Instantiate(ShipScenes.SecurityBotPrefab, new Vector3(12f, 0f, 0f), Quaternion.identity).GetComponent<SecurityRobotController>();
+            robot.setSpawnStateInactive();
+            GameObject trigger = null, blocker = null;
+            game.Build(() =>
+            {
+                trigger = ShipParts.Make("SecurityTrigger");
+                trigger.AddComponent<SecurityTrigger>().Delay = 1f;
+                blocker = ShipParts.Make("Ambush", null, new Vector3(12f, 0f, 0f));
+                blocker.AddComponent<SphereCollider>().radius = 3f;
+                blocker.AddComponent<VisionBlocker>();
+            });
+            game.Host.Frames(2);
+            Assert.False(robot.isActive());
+
+            trigger.SendMessage("OnTriggerEnter", PlayerPersistence.instance.GetComponent<CharacterController>());
+            Seconds(game, 2.5f);
+            Assert.False(trigger.activeSelf);
+            Assert.True(robot.isActive());
+            Assert.Equal(robot.maxAlertness, robot.alertness);
+
+            blocker.SendMessage("OnTriggerEnter", robot.GetComponent<Collider>());
+            game.Host.Frames(1);
+            Assert.True(robot.GetComponent<VisionState>().isVisionBlocked());
+            robot.transform.position = new Vector3(30f, 0f, 0f);
+            game.Host.Frames(1);
+            Assert.False(robot.GetComponent<VisionState>().isVisionBlocked());
+            NoExceptions(game);
+        }
+    }
+
+    [Fact]
+    public void J93_TheColdOpensPiratesTakeTheMusicUntilTheCampaignMovesOn()
+    {
+        using (GameBoot game = NewGame())
+        {
+            WiseMusic music = WiseGlobal.instance.GetComponent<WiseMusic>();
+            Assert.Equal("MISSION", AkSoundEngine.states["Music_Page"]);
+            Seconds(game, 1.1f);
+            Enter("ContainerPromptZone");
+            Assert.True(Use(Find<ContainerButton>("PrinterContainerButton")));
+            Enter("DangerPromptZone");
+            Assert.Equal(ColdOpenMission.Phase.Danger_1, ((ColdOpenMission)Mission.instance).currentPhase);
+            Assert.Equal("Present", AkSoundEngine.states["Music_Pirates"]);
+            Assert.Equal("ENGAGED", AkSoundEngine.states["Music_Combat"]);
+            Seconds(game, 6f);
+            Assert.Equal("ENGAGED", AkSoundEngine.states["Music_Combat"]);
+            Assert.True(music.disableStateUpdate);
+
+            Campaign.instance.loadFlowSequence();
+            Assert.False(music.disableStateUpdate);
+            NoExceptions(game);
+        }
+    }
+
+    [Fact]
+    public void J94_APirateHearsGunfireThroughAnOpenDoorButNotAShutOne()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            Location();
+            BoardAndPlay(game);
+            Module crew = Object.FindObjectsOfType<Module>().First(m => m.id == 0);
+            // In the next room, its back to the player.
+            PirateController pirate = Object.Instantiate(ShipScenes.PiratePrefab, new Vector3(12f, 0f, 0f), Quaternion.Euler(0f, 90f, 0f)).GetComponent<PirateController>();
+            WiseAudioPropagator gun = null;
+            game.Build(() =>
+            {
+                GameObject go = ShipParts.Make("Gun", null, new Vector3(2f, 1f, 0f));
+                gun = go.AddComponent<WiseAudioPropagator>();
+                go.AddComponent<RoomTracker>();
+            });
+            game.Host.Frames(2);
+            Door door = crew.GetComponentInChildren<Door>();
+            Assert.Equal(Door.State.CLOSED, door.state);
+            gun.Play("Play_Pistol_Fire", "weaponfire", false, true);
+            // Heard gunfire brings the pirate to just short of pursuit.
+            float heard = PursueState.DEFAULT_ALERT_ENTER - 1f;
+            Seconds(game, 0.3f);
+            Assert.True(pirate.alertness < 1f);
+
+            Assert.True(door.requestOpenState(true, false, null));
+            game.Host.Frames(2);
+            gun.Play("Play_Pistol_Fire", "weaponfire", false, true);
+            Assert.True(AkSoundEngine.posted.ContainsKey("Play_Pistol_Fire"));
+            Seconds(game, 0.3f);
+            Assert.True(pirate.alertness > heard - 1f);
+            NoExceptions(game);
+        }
+    }
+}

@@ -72,6 +72,7 @@ static class SceneParts
         // Depths 1 to 5.
         campaign.normalHackWeightByDepth = new[] { 1f, 1f, 1f, 1f, 1f };
         campaign.hardHackWeightByDepth = new[] { 0.5f, 0.5f, 0.5f, 0.5f, 0.5f };
+        FlowContent.Apply(campaign);
         return campaign;
     }
 

@@ -11,5 +11,6 @@ static class Scenes
         Resources.Register(PlayerPrefab.ResourcePath, PlayerPrefab.Make());
         // Each builder is wrapped so that its objects get the serialiser's defaults (Inspector.cs).
         SceneManager.Register(StartMenuScene.Name, Inspector.Scene(StartMenuScene.Build));
+        CampaignFlowScenes.Register();
     }
 }

@@ -110,6 +110,9 @@ static class CampaignFlowScenes
         };
         foreach (AmmoItem ammo in Content.Ammo)
             crate.InternalUnitBanks.Add(new vp_UnitBankInstance(ammo, ammo == Content.PistolBullet ? 12 : 4));
+        // A progress reward also holds a part.
+        if (!newCharacter)
+            crate.InternalUnitBanks.Add(new vp_UnitBankInstance(Content.Spring, 1));
         screen.mainBackground = Child(page, "Background").AddComponent<Image>();
         screen.newCharacterStartClip = "NewCharacter";
         screen.carePackageClip = "CarePackage";

@@ -47,8 +47,12 @@ public class RecycleEffect : MonoBehaviour
 			targetY = y;
 		}
 
+		/// <summary>Starts the flight once; asked again while under way (the debrief asks each frame
+		/// until the part moves), it keeps flying.</summary>
 		public void start()
 		{
+			if (startTime >= 0f)
+				return;
 			startTime = Time.time;
 			progress = 0f;
 			playSound(effect.startAudioEvent);

@@ -151,4 +151,225 @@ public class CampaignFlowJobTests
             Assert.True(Turn(game, "Workbench"));
         }
     }
+
+    [Fact]
+    public void J44_AfterAProgressCutsceneTheCarePackageTopsUpTheSameCloneWithAUsefulPart()
+    {
+        using (GameBoot game = Boot())
+        {
+            Campaign campaign = Campaign.instance;
+            FL_PlayerInventory inventory = campaign.getInventory();
+            string name = campaign.getPlayer().GetComponent<Character>().getName();
+            int fuel = inventory.GetUnitCount("Fuel"), food = inventory.GetUnitCount("Food");
+            Enter(game, () => CampaignDialog.instance.flags.Add("want_cutscene_one"));
+
+            // No new clone: the same one gets 2 more fuel and food, the crate's spring, and one
+            // part towards the cheapest upgrades it can still build from parts of its depth.
+            Assert.Equal(1, campaign.respawns);
+            Assert.Equal(name, campaign.getPlayer().GetComponent<Character>().getName());
+            Assert.Equal(fuel + 2, inventory.GetUnitCount("Fuel"));
+            Assert.Equal(food + 2, inventory.GetUnitCount("Food"));
+            List<PartItem> parts = inventory.getAllParts();
+            Assert.Equal(2, parts.Count);
+            parts.Remove(Content.Spring);
+            Assert.Contains(parts[0], new[] { Content.Spring, Content.Lens, Content.Battery });
+
+            // Each part flies to its own line of the profile, the line of its place in the package.
+            Assert.True(Turn(game, "New Clone"));
+            CharacterScreenV2 screen = CharacterScreenV2.instance;
+            Assert.True(WaitFor(game, () => screen.getState() == CharacterScreenV2.State.CARE_PACKAGE_CLICKBREAK));
+            Assert.True(Click(game, "Receive"));
+            var items = (List<CarePackageItem>)typeof(CharacterScreenV2).GetField("carePackageItems", Private).GetValue(screen);
+            ProfileDisplay profile = Page("care_one").getProfileDisplay();
+            float[] targets = items.Where(i => i.unit is PartItem)
+                .Select(i => (float)typeof(CarePackageItem).GetField("processTargetY", Private).GetValue(i)).ToArray();
+            Assert.Equal(new[] { profile.getItemTargetY(Content.Spring, 0), profile.getItemTargetY(Content.Spring, 1) }, targets);
+            Assert.True(targets[1] > targets[0]);
+        }
+    }
+
+    const System.Reflection.BindingFlags Private = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+
+    [Fact]
+    public void J45_TheProfileTabsShowTheCloneItsStatusAndItsInventory()
+    {
+        using (GameBoot game = Boot())
+        {
+            Character clone = Campaign.instance.getPlayer().GetComponent<Character>();
+            Enter(game);
+            ProfileDisplay profile = Page("workbenchV2").getProfileDisplay();
+            Assert.Equal(ProfileDisplay.Tab.INV, profile.currentTab);
+            Assert.True(Shows(game, "Junk"));
+
+            Assert.True(Click(game, "Bio"));
+            Assert.Equal(ProfileDisplay.Tab.BIO, profile.currentTab);
+            Assert.True(Shows(game, clone.getName()));
+            Assert.True(Shows(game, "Prisoner: " + clone.data.ID));
+
+            Assert.True(Click(game, "Status"));
+            Assert.Equal(ProfileDisplay.Tab.STATUS, profile.currentTab);
+            Assert.True(Shows(game, "500/500"));
+            Assert.True(Shows(game, "2 fuel"));
+        }
+    }
+
+    [Fact]
+    public void J45_TheInventoryListScrollsByItsArrowsAndShortcutsAndTheBackButtonExplainsItself()
+    {
+        using (GameBoot game = Boot())
+        {
+            FL_PlayerInventory inventory = Campaign.instance.getInventory();
+            foreach (PartItem part in Content.ProgressParts.SelectMany(p => p))
+                inventory.TryGiveUnits(part, 1);
+            Enter(game);
+            ProfileDisplay profile = Page("workbenchV2").getProfileDisplay();
+            float Row(string text) => Shown(game).Find(t => t.text == text).point.y;
+            float first = Row("Atomic clock");
+
+            // The down arrow at the foot of the list scrolls it up by most of a view when pressed.
+            ClickAt(game, profile.tabsRight - profile.inventoryDetailRightMargin * 0.5f, profile.tabsBottom - profile.podPartsPanel.bottomMargin);
+            game.Host.Frames(60);
+            Assert.True(Row("Atomic clock") > first + 100f);
+
+            // The back button of the next page says what it does.
+            Assert.True(Turn(game, "Star Map"));
+            var back = Shown(game).Find(t => t.text == "Workbench");
+            Input.mousePosition = new Vector3(back.point.x, back.point.y, 0f);
+            game.Host.Frames(2);
+            Assert.True(Shows(game, "Back to the previous page"));
+            Assert.True(Turn(game, "Workbench", -1));
+
+            // With a pad, the shortcuts scroll the list back and turn the tabs.
+            var pad = Rewired.ReInput.controllers.Connect("Pad", System.Guid.NewGuid(), false, "A");
+            try
+            {
+                Rewired.ReInput.players.GetPlayer(0).controllers.maps.Bind(pad, "Accept1", "A");
+                game.Host.Press("Pad/A");
+                game.Host.Press("Scroll Up");
+                game.Host.Frames(60);
+                Assert.Equal(first, Row("Atomic clock"));
+                game.Host.Press("Scroll Left");
+                game.Host.Frames(2);
+                Assert.Equal(ProfileDisplay.Tab.STATUS, profile.currentTab);
+            }
+            finally { Rewired.ReInput.controllers.Disconnect(pad); }
+        }
+    }
+
+    [Fact]
+    public void J46_ACharacterTerminalSwapsATraitOnceUntilItIsHackedAgain()
+    {
+        using (GameBoot game = Boot())
+        {
+            Character clone = Campaign.instance.getPlayer().GetComponent<Character>();
+            CharacterTraits traits = Campaign.instance.characterTraits;
+            clone.clearTraits();
+            clone.addTrait(traits.getFromTag(CharacterTrait.Tag.DEADEYE));
+            clone.addTrait(traits.getFromTag(CharacterTrait.Tag.PUNY));
+            var buttons = new TerminalButton[3];
+            CharacterTerminal terminal = null;
+            game.Build(() =>
+            {
+                terminal = new GameObject("CharacterTerminal").AddComponent<CharacterTerminal>();
+                terminal.testTraits = new[] { CharacterTrait.Tag.FLEET_FOOT };
+                new GameObject("Ambience").AddComponent<AmbientAudio>().transform.SetParent(terminal.transform);
+                for (int i = 0; i < 3; i++)
+                {
+                    buttons[i] = new GameObject("Button" + i).AddComponent<TerminalButton>();
+                    buttons[i].buttonID = i;
+                    buttons[i].transform.SetParent(terminal.transform);
+                }
+                Inspector.Fill(terminal.gameObject);
+            });
+            game.Host.Frames(2);
+            FL_FPPlayerEventHandler player = Campaign.instance.getPlayer().GetComponent<FL_FPPlayerEventHandler>();
+            FL_PlayerDamageHandler health = Campaign.instance.getPlayer().GetComponent<FL_PlayerDamageHandler>();
+
+            // The first button replaces the first trait with the offered one.
+            Assert.Equal("Replace Deadeye with Fleet Foot", terminal.getUseText(0));
+            Assert.True(buttons[0].TryInteract(player));
+            Assert.Equal(new[] { CharacterTrait.Tag.FLEET_FOOT, CharacterTrait.Tag.PUNY }, clone.data.traits.Select(t => t.tag));
+            float punyHealth = health.MaxHealth;
+
+            // Used once, it is locked; a hack opens it again and the second button removes the
+            // negative trait, which the clone's health feels at once.
+            buttons[1].TryInteract(player);
+            Assert.Equal(2, clone.data.traits.Count);
+            terminal.onHackSuccess(new HackEventData(null, player, 0, 1));
+            Assert.True(buttons[1].TryInteract(player));
+            Assert.Equal(new[] { CharacterTrait.Tag.FLEET_FOOT }, clone.data.traits.Select(t => t.tag));
+            Assert.True(health.MaxHealth > punyHealth);
+        }
+    }
+
+    [Fact]
+    public void J85_TheDebriefStowsTheHaulThenRecyclesTheJunkIntoMaterialsAndSaves()
+    {
+        using (GameBoot game = Boot())
+        {
+            Campaign.instance.getPlayer().GetComponent<Character>().clearTraits();
+            FL_PlayerInventory inventory = Campaign.instance.getInventory();
+            int fuel = inventory.GetUnitCount("Fuel");
+            Enter(game, () =>
+            {
+                inventory.missionInventory.AddRange(new FL_UnitType[] { Content.Battery, Content.Fuel, Content.Scrap, Content.Teapot });
+                CampaignDialog.instance.flags.Add("CampaignDebrief"); // the debrief's first-time line was heard
+            });
+            PlatformManager.Instance.DeleteData("VB");
+            DebriefV2 debrief = DebriefV2.instance;
+            Assert.Equal(DebriefV2.State.POPULATING, debrief.getState());
+
+            // The button shows the phase to come: inactive while the haul flies in, then it stows.
+            Assert.True(Click(game, "Stow"));
+            Assert.Equal(DebriefV2.State.POPULATING, debrief.getState());
+            Assert.True(WaitFor(game, () => debrief.getState() == DebriefV2.State.POPULATED));
+            int presses = AkSoundEngine.posted.TryGetValue("Accept1", out var accept) ? accept.count : 0;
+            Assert.True(Click(game, "Stow"));
+            Assert.Equal(presses + 1, AkSoundEngine.posted["Accept1"].count);
+            Assert.True(WaitFor(game, () => debrief.getState() == DebriefV2.State.STOWED));
+            Assert.Equal(1, inventory.GetUnitCount("Battery"));
+            Assert.Equal(fuel + 1, inventory.GetUnitCount("Fuel"));
+
+            Assert.True(Click(game, "Recycle"));
+            Assert.True(WaitFor(game, () => debrief.getState() == DebriefV2.State.FINISHED));
+            Assert.Equal(1, inventory.GetUnitCount("Duranium"));
+            Assert.Equal(1, inventory.GetUnitCount("BioMass"));
+            Assert.Equal(0, inventory.GetUnitCount("Scrap"));
+            Assert.Empty(inventory.missionInventory);
+            Assert.True(PlatformManager.Instance.SaveExists());
+            Assert.True(Turn(game, "Workbench"));
+        }
+    }
+
+    [Fact]
+    public void J87_BuildingTheLastProgressUpgradeCompletesTheCampaignAndPlaysTheEnd()
+    {
+        using (GameBoot game = Boot())
+        {
+            Campaign campaign = Campaign.instance;
+            Upgrades upgrades = campaign.getUpgrades();
+            for (int level = 1; level <= 4; level++)
+                upgrades.craft(upgrades.findUpgrade("DepthProgress_L" + level), campaign.getPlayer(), campaign);
+            foreach (PartItem part in Content.ProgressParts[4])
+                campaign.getInventory().TryGiveUnits(part, 1);
+            campaign.ironman = true;
+            campaign.minDifficulty = Campaign.Difficulty.INSANE;
+            Enter(game);
+
+            Assert.True(Click(game, "Progress 4"));
+            Assert.True(Shows(game, "Complete the run?"));
+            Assert.True(Click(game, "Return"));
+            Assert.Equal(1, campaign.completions);
+            Assert.Equal(1, campaign.ironmanHardBastardCompletions);
+            Assert.True(campaign.showFoonUnlock);
+            byte[] persisted = null;
+            PlatformManager.Instance.LoadData("VB_Persist", data => persisted = data);
+            Assert.Equal(1, SaveData.Load(new System.IO.MemoryStream(persisted)).GetValue<int>("campaign.completions"));
+
+            // The flow comes back with the end cutscene and nothing after it.
+            game.Host.Frames(2);
+            Settle(game);
+            Assert.Equal(new[] { "cutscene_end_1", "cutscene_end_2" }, Pages());
+        }
+    }
 }

@@ -208,7 +208,8 @@ public class CampaignFlowJobTests
 
             Assert.True(Click(game, "Status"));
             Assert.Equal(ProfileDisplay.Tab.STATUS, profile.currentTab);
-            Assert.True(Shows(game, "500/500"));
+            FL_PlayerDamageHandler health = clone.GetComponent<FL_PlayerDamageHandler>();
+            Assert.True(Shows(game, Mathf.CeilToInt(health.CurrentHealth) + "/" + Mathf.FloorToInt(health.MaxHealth)));
             Assert.True(Shows(game, "2 fuel"));
         }
     }

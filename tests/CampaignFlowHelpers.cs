@@ -66,9 +66,35 @@ static class CampaignFlowHelpers
     public static void ClickAt(GameBoot game, float x, float y)
     {
         Quiet(game);
+        Press(game, ScreenPoint(x, y));
+    }
+
+    /// The screen point of a point of the page in view.
+    public static Vector2 ScreenPoint(float x, float y)
+    {
         float scale = PageManager.master.scale;
-        var point = new Vector2((x - 960f) * scale + 960f, 1080f - 1f - ((y - 540f) * scale + 540f));
-        Press(game, point);
+        return new Vector2((x - 960f) * scale + 960f, 1080f - 1f - ((y - 540f) * scale + 540f));
+    }
+
+    /// Puts the mouse on an on-screen text and holds the button down (for a frame and the next),
+    /// without letting go.
+    public static bool HoldOn(GameBoot game, string text)
+    {
+        Quiet(game);
+        var shown = Shown(game);
+        int i = shown.FindLastIndex(t => t.text == text);
+        if (i < 0) return false;
+        Input.mousePosition = new Vector3(shown[i].point.x, shown[i].point.y, 0f);
+        game.Host.Frames(1);
+        Input.Hold("Mouse0");
+        game.Host.Frames(2);
+        return true;
+    }
+
+    public static void LetGo(GameBoot game)
+    {
+        Input.Release("Mouse0");
+        game.Host.Frames(2);
     }
 
     static void Press(GameBoot game, Vector2 point)

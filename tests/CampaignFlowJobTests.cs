@@ -201,8 +201,10 @@ public class CampaignFlowJobTests
             Assert.Equal(ProfileDisplay.Tab.INV, profile.currentTab);
             Assert.True(Shows(game, "Junk"));
 
-            Assert.True(Click(game, "Bio"));
+            // A tab opens as soon as it is pressed.
+            Assert.True(HoldOn(game, "Bio"));
             Assert.Equal(ProfileDisplay.Tab.BIO, profile.currentTab);
+            LetGo(game);
             Assert.True(Shows(game, clone.getName()));
             Assert.True(Shows(game, "Prisoner: " + clone.data.ID));
 
@@ -227,10 +229,15 @@ public class CampaignFlowJobTests
             float Row(string text) => Shown(game).Find(t => t.text == text).point.y;
             float first = Row("Atomic clock");
 
-            // The down arrow at the foot of the list scrolls it up by most of a view when pressed.
-            ClickAt(game, profile.tabsRight - profile.inventoryDetailRightMargin * 0.5f, profile.tabsBottom - profile.podPartsPanel.bottomMargin);
+            // The down arrow at the foot of the list scrolls it up by most of a view once pressed.
+            Vector2 arrow = ScreenPoint(profile.tabsRight - profile.inventoryDetailRightMargin * 0.5f, profile.tabsBottom - profile.podPartsPanel.bottomMargin);
+            Quiet(game);
+            Input.mousePosition = new Vector3(arrow.x, arrow.y, 0f);
+            game.Host.Frames(1);
+            Input.Hold("Mouse0");
             game.Host.Frames(60);
             Assert.True(Row("Atomic clock") > first + 100f);
+            LetGo(game);
 
             // The back button of the next page says what it does.
             Assert.True(Turn(game, "Star Map"));

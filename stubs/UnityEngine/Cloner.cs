@@ -59,8 +59,18 @@ namespace UnityEngine
         static void CopyFields(object from, object to, Type type, Dictionary<object, object> map)
         {
             foreach (FieldInfo f in Fields(type))
-                f.SetValue(to, Copy(f.GetValue(from), map));
+            {
+                object value = f.GetValue(from);
+                // An object of a class the serialiser can't write isn't copied: the copy keeps what
+                // its own constructor gave it (e.g. a fresh table of its own), as in the engine.
+                if (value != null && f.DeclaringType.Assembly != engine && NotSerialised(value.GetType())) continue;
+                f.SetValue(to, Copy(value, map));
+            }
         }
+
+        static bool NotSerialised(Type type) => type.IsClass && !type.IsSerializable && !type.IsArray
+            && !typeof(Object).IsAssignableFrom(type) && !typeof(Delegate).IsAssignableFrom(type)
+            && !(type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>));
 
         static object Copy(object value, Dictionary<object, object> map)
         {

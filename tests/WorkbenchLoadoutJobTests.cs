@@ -1,0 +1,221 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+using static CampaignFlowHelpers;
+
+public class WorkbenchLoadoutJobTests
+{
+    /// Enters the flow at the workbench with these items, the clone traitless, once the workbench
+    /// has settled.
+    static WorkbenchScreenV2 AtWorkbench(GameBoot game, params (FL_UnitType unit, int count)[] items)
+    {
+        Campaign.instance.getPlayer().GetComponent<Character>().clearTraits();
+        Enter(game, () =>
+        {
+            foreach (var (unit, count) in items)
+                Campaign.instance.getInventory().TryGiveUnits(unit, count);
+        });
+        WorkbenchScreenV2 workbench = WorkbenchScreenV2.instance;
+        Assert.True(WaitFor(game, () => !workbench.isAnimating()));
+        Quiet(game);
+        return workbench;
+    }
+
+    static SaveData Saved()
+    {
+        byte[] bytes = null;
+        PlatformManager.Instance.LoadData("VB", data => bytes = data);
+        return SaveData.Load(new MemoryStream(bytes));
+    }
+
+    /// How many of a unit the saved inventory holds.
+    static int SavedCount(string unit)
+    {
+        SaveData save = Saved();
+        for (int i = 0; i < save.GetValue<int>("inventory.units", 0); i++)
+            if (save.GetValue<string>("inventory.unit." + i + ".type", null) == unit)
+                return save.GetValue<int>("inventory.unit." + i + ".count", 0);
+        return 0;
+    }
+
+    [Fact]
+    public void J48_ClickingAnUpgradeWithAllItsPartsBuildsItFromThemAndSaves()
+    {
+        using (GameBoot game = Boot())
+        {
+            FL_PlayerInventory inventory = Campaign.instance.getInventory();
+            WorkbenchScreenV2 workbench = AtWorkbench(game, (Content.Spring, 1), (Content.Lens, 1));
+            Assert.Equal(WorkbenchScreenV2.State.WORKBENCH, workbench.getState());
+            Upgrade shotgun = Campaign.instance.getUpgrades().findUpgrade("Shotgun_L1");
+            Assert.Equal(Upgrade.State.Phase.DISCOVERED_BUT_UNBUILT, shotgun.state.phase);
+
+            Assert.True(Click(game, "Shotgun"));
+            Assert.True(shotgun.crafted);
+            Assert.Equal(1, Campaign.instance.getUpgrades().getLevel("Shotgun"));
+            Assert.Equal(0, inventory.GetUnitCount("Spring"));
+            Assert.Equal(0, inventory.GetUnitCount("Lens"));
+            Assert.True(Saved().TryGetValue("Upgrade.Shotgun_L1.state.phase", out Upgrade.State.Phase saved));
+            Assert.Equal(Upgrade.State.Phase.BUILT, saved);
+            // The build plays its animation, then the workbench takes input again.
+            Assert.True(workbench.isAnimating());
+            Assert.True(WaitFor(game, () => !workbench.isAnimating()));
+        }
+    }
+
+    [Fact]
+    public void J48_AnUpgradeMissingPartsIsNotBuiltAndAProgressUpgradeAsksBeforeReturningToTheArk()
+    {
+        using (GameBoot game = Boot())
+        {
+            Campaign campaign = Campaign.instance;
+            FL_PlayerInventory inventory = campaign.getInventory();
+            AtWorkbench(game, (Content.Battery, 1), (Content.ProgressParts[0][0], 1), (Content.ProgressParts[0][1], 1));
+            Upgrades upgrades = campaign.getUpgrades();
+
+            Assert.True(Click(game, "Health 1"));
+            Assert.False(upgrades.findUpgrade("Health_L1").crafted);
+            Assert.Equal(1, inventory.GetUnitCount("Battery"));
+
+            Assert.True(Click(game, "Progress 1"));
+            Assert.Equal(WorkbenchScreenV2.State.WORKBENCH_CONFIRM, WorkbenchScreenV2.instance.getState());
+            Assert.True(Click(game, "Cancel"));
+            Assert.Equal(WorkbenchScreenV2.State.WORKBENCH, WorkbenchScreenV2.instance.getState());
+            Assert.False(upgrades.findUpgrade("DepthProgress_L1").crafted);
+
+            Assert.True(Click(game, "Progress 1"));
+            Assert.True(Click(game, "Return"));
+            Assert.True(upgrades.findUpgrade("DepthProgress_L1").crafted);
+            Assert.Equal(1, campaign.startDepth);
+            Assert.Equal(0, inventory.getAllParts().Count(p => Content.ProgressParts[0].Contains(p)));
+            Assert.Equal(0, campaign.completions);
+            Settle(game);
+            Assert.Equal(new[] { "cutscene_one", "care_one", "workbenchV2", "starmap", "loadoutV2" }, Pages());
+        }
+    }
+
+    [Fact]
+    public void J49_ThePartsLockerBuildsAPartFromMaterialsAndRecyclesOneIntoThem()
+    {
+        using (GameBoot game = Boot())
+        {
+            FL_PlayerInventory inventory = Campaign.instance.getInventory();
+            WorkbenchScreenV2 workbench = AtWorkbench(game, (Content.Plastic, 2), (Content.CPU, 1), (Content.Gearbox, 1));
+            Assert.True(Click(game, "Open"));
+            Assert.Equal(WorkbenchScreenV2.State.PARTS, workbench.getState());
+            // Parts of upgrades found so far show; those of upgrades still undiscovered don't.
+            Assert.True(Shows(game, "Dot matrix printer"));
+            Assert.False(Shows(game, "Wiring diagram"));
+
+            Assert.True(Click(game, "Lens"));
+            Assert.Equal(1, inventory.GetUnitCount("Lens"));
+            Assert.Equal(0, inventory.GetUnitCount("Plastic"));
+            Assert.Equal(0, inventory.GetUnitCount("CPU"));
+            Assert.Equal(1, SavedCount("Lens"));
+
+            Assert.True(Click(game, "Activate"));
+            Assert.Equal(WorkbenchScreenV2.State.RECYCLING, workbench.getState());
+            Assert.True(Click(game, "Gearbox"));
+            Assert.Equal(0, inventory.GetUnitCount("Gearbox"));
+            Assert.True(WaitFor(game, () => inventory.GetUnitCount("Duranium") > 0));
+            Assert.Equal(1, inventory.GetUnitCount("Duranium"));
+            Assert.Equal(1, SavedCount("Duranium"));
+
+            Assert.True(Click(game, "Exit"));
+            Assert.True(Click(game, "Return to"));
+            Assert.Equal(WorkbenchScreenV2.State.WORKBENCH, workbench.getState());
+        }
+    }
+
+    [Fact]
+    public void J49_APartMissingMaterialsIsNotBuiltAndARecyclerGetsMoreBack()
+    {
+        using (GameBoot game = Boot())
+        {
+            FL_PlayerInventory inventory = Campaign.instance.getInventory();
+            WorkbenchScreenV2 workbench = AtWorkbench(game, (Content.EnergyCell, 1), (Content.Gearbox, 1));
+            Character clone = Campaign.instance.getPlayer().GetComponent<Character>();
+            clone.addTrait(Campaign.instance.characterTraits.getFromTag(CharacterTrait.Tag.RECYCLER));
+            Assert.True(Click(game, "Open"));
+            Assert.True(Click(game, "Battery"));
+            Assert.Equal(0, inventory.GetUnitCount("Battery"));
+            Assert.Equal(1, inventory.GetUnitCount("EnergyCell"));
+
+            Assert.True(Click(game, "Activate"));
+            Assert.True(Click(game, "Gearbox"));
+            Assert.True(WaitFor(game, () => inventory.GetUnitCount("Duranium") > 0));
+            Assert.Equal(2, inventory.GetUnitCount("Duranium"));
+        }
+    }
+
+    /// A ship to board: a level stop whose level is known without the level list.
+    static LevelCampaignLocation MissionStop()
+    {
+        var summary = new LevelSummary
+        {
+            scene = "TestShip", levelInfoData = new LevelInfo.Data { shipClass = "Freighter" },
+            moduleSummaries = new LevelSummary.ModuleSummaryDictionary(),
+        };
+        var level = new LevelInstance(summary, 0) { traitTags = new List<ShipTrait.Tag>(), majorParts = new List<string>() };
+        const BindingFlags fields = BindingFlags.Instance | BindingFlags.NonPublic;
+        typeof(LevelInstance).GetField("_summary", fields).SetValue(level, summary);
+        typeof(LevelInstance).GetField("foundSummary", fields).SetValue(level, true);
+        LevelCampaignLocation stop = new GameObject("Stop").AddComponent<LevelCampaignLocation>();
+        stop.levelInstance = level;
+        return stop;
+    }
+
+    /// The widths a texture was drawn at in the last frame.
+    static float[] DrawnWidths(Texture texture) =>
+        FUI.getInstance().GetComponent<Camera>().commandBuffers.SelectMany(c => c.buffer.draws)
+            .Where(d => d.properties != null && d.properties.values.ContainsValue(texture))
+            .Select(d => Mathf.Abs(d.matrix.m00)).ToArray();
+
+    [Fact]
+    public void J52_TheLoadoutEquipsTheChosenWeaponOfEachShownSlotAndStartsTheMission()
+    {
+        using (GameBoot game = Boot())
+        {
+            Campaign campaign = Campaign.instance;
+            EquipmentSlots slots = campaign.getPlayer().GetComponent<EquipmentSlots>();
+            Upgrades upgrades = campaign.getUpgrades();
+            upgrades.craft(upgrades.findUpgrade("Shotgun_L1"), campaign.getPlayer(), campaign);
+            Texture shotgun = upgrades.findUpgrade("Shotgun_L1").workbenchTexture = new Texture2D(64, 64);
+            // A run restricted to primary weapons shows the primary slot only.
+            campaign.weaponRestriction = Campaign.WeaponRestriction.PRIMARY;
+            Enter(game);
+            campaign.currentLocation = MissionStop();
+            PageManager.master.scrollBy(2f);
+            Assert.True(WaitFor(game, () => PageManager.master.scroll == 2f));
+            Assert.Equal("LOADOUT", WiseMusic.getLastPageState());
+            Assert.All(slots.slots, s => Assert.Equal(-1, s.selectedIndex));
+            Assert.True(Click(game, "Start"));
+            Assert.False(campaign.inMission);
+
+            // The shotgun, second of the primary slot, sits at the right end of its row; held down
+            // it shows at its equipped size.
+            float row = 5f + 200f, pistolX = 376f + 150f + 250f, shotgunX = 1544f - 150f;
+            Input.mousePosition = new Vector3((shotgunX - 960f) * 0.95f + 960f, 1079f - ((row - 540f) * 0.95f + 540f), 0f);
+            game.Host.Frames(2);
+            Assert.Contains(64f, DrawnWidths(shotgun));
+            Input.Hold("Mouse0");
+            game.Host.Frames(2);
+            Assert.Contains(80f, DrawnWidths(shotgun));
+            Input.Release("Mouse0");
+            game.Host.Frames(2);
+            Assert.Equal(1, slots.slots[0].selectedIndex);
+
+            // Picking the pistol instead swaps the two.
+            ClickAt(game, pistolX, row);
+            Assert.Equal(0, slots.slots[0].selectedIndex);
+            game.Host.Frames(30);
+            Assert.True(Click(game, "Start"));
+            Assert.True(campaign.inMission);
+            Assert.False(campaign.isSafe);
+            Assert.Equal(1, campaign.levelAttempts);
+            Assert.True(LoadScreen.instance.isLoading);
+        }
+    }
+}

@@ -261,7 +261,8 @@ public class PartElementV2 : MonoBehaviour {
 			// saved.
 			if (instance.getProgress() >= 1f) {
 				PlayerPersistence character = Campaign.instance.getPlayer();
-				instance.part.recycleFor(character.GetComponent<FL_PlayerInventory>(), character.GetComponent<Character>());
+				// The part itself was taken when the recycling began (doRecycle).
+				instance.part.recycleFor(character.GetComponent<FL_PlayerInventory>(), character.GetComponent<Character>(), false);
 				WorkbenchScreenV2.instance.refreshPartsState();
 
 				if (Analytics.enabled) {

@@ -130,12 +130,12 @@ public class WorkbenchLoadoutJobTests
     }
 
     [Fact]
-    public void J49_APartMissingMaterialsIsNotBuiltAndARecyclerGetsMoreBack()
+    public void J49_APartMissingMaterialsIsNotBuiltAndARecyclerGetsMoreBackFromTheOnePartRecycled()
     {
         using (GameBoot game = Boot())
         {
             FL_PlayerInventory inventory = Campaign.instance.getInventory();
-            WorkbenchScreenV2 workbench = AtWorkbench(game, (Content.EnergyCell, 1), (Content.Gearbox, 1));
+            WorkbenchScreenV2 workbench = AtWorkbench(game, (Content.EnergyCell, 1), (Content.Gearbox, 2));
             Character clone = Campaign.instance.getPlayer().GetComponent<Character>();
             clone.addTrait(Campaign.instance.characterTraits.getFromTag(CharacterTrait.Tag.RECYCLER));
             Assert.True(Click(game, "Open"));
@@ -147,6 +147,7 @@ public class WorkbenchLoadoutJobTests
             Assert.True(Click(game, "Gearbox"));
             Assert.True(WaitFor(game, () => inventory.GetUnitCount("Duranium") > 0));
             Assert.Equal(2, inventory.GetUnitCount("Duranium"));
+            Assert.Equal(1, inventory.GetUnitCount("Gearbox"));
         }
     }
 

@@ -19,7 +19,7 @@ namespace UnityEngine
         internal static void Hold(string name) { if (held.Add(name)) down.Add(name); }
         internal static void Release(string name) { if (held.Remove(name)) up.Add(name); }
         internal static void EndFrame() { down.Clear(); up.Clear(); }
-        internal static void Clear() { held.Clear(); EndFrame(); }
+        internal static void Clear() { held.Clear(); EndFrame(); mousePosition = Vector3.zero; }
         internal static bool IsHeld(string name) => held.Contains(name);
         internal static bool WentDown(string name) => down.Contains(name);
         internal static bool WentUp(string name) => up.Contains(name);

@@ -1,0 +1,237 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static CampaignFlowHelpers;
+
+/// A desktop platform that also keeps what the game hands the platform's services.
+public class RecordingPlatform : DesktopPlatform
+{
+    public readonly List<string> presence = new List<string>(), achievements = new List<string>();
+    public int cleared;
+    public override void SetPresence(string location) => presence.Add(location);
+    public override void UnlockAchievement(string id) => achievements.Add(id);
+    public override void ClearAchievements() => cleared++;
+}
+
+public class CampaignSaveJobTests
+{
+    /// Puts a platform manager bound to a recording platform in place of the running one.
+    static RecordingPlatform Record(GameBoot game)
+    {
+        Object.Destroy(PlatformManager.Instance.gameObject);
+        game.Host.Frames(1);
+        GameObject prefab = EngineLoop.Asset(() => new GameObject("Recording", typeof(RecordingPlatform)));
+        PlatformManager manager = null;
+        game.Build(() =>
+        {
+            manager = new GameObject("Platform").AddComponent<PlatformManager>();
+            manager.platforms.Add(new PlatformBinding { platform = PlatformManager.PlatformType.DESKTOP, platformPrefab = prefab.GetComponent<Platform>() });
+        });
+        return manager.GetComponentInChildren<RecordingPlatform>();
+    }
+
+    /// Back to the main menu keeping the save, then Continue, until the flow is up.
+    static void ContinueFromMenu(GameBoot game)
+    {
+        StartMenuHelpers.ReturnToMainMenu(game);
+        Assert.True(StartMenuHelpers.Click(game, "Continue"));
+        game.Host.Frames(2);
+        Settle(game);
+    }
+
+    [Fact]
+    public void J89_TheSavedRunComesBackWithItsCloneInventoryUpgradesAndHaul()
+    {
+        using (GameBoot game = Boot())
+        {
+            Campaign campaign = Campaign.instance;
+            Upgrades upgrades = campaign.getUpgrades();
+            upgrades.craft(upgrades.findUpgrade("Shotgun_L1"), campaign.getPlayer(), campaign);
+            FL_PlayerInventory inventory = campaign.getInventory();
+            inventory.TryGiveUnits(Content.Lens, 2);
+            inventory.TryGiveUnits(Content.Plastic, 3);
+            inventory.missionInventory.Add(Content.Scrap);
+            campaign.days = 7;
+            Character.CharacterData clone = campaign.getPlayer().GetComponent<Character>().data;
+            string guid = campaign.guid;
+            campaign.Save();
+
+            ContinueFromMenu(game);
+            Campaign loaded = Campaign.instance;
+            Assert.NotSame(campaign, loaded);
+            Assert.Equal(guid, loaded.guid);
+            Assert.Equal(7, loaded.days);
+            Character.CharacterData back = loaded.getPlayer().GetComponent<Character>().data;
+            Assert.Equal((clone.firstName, clone.surname, clone.ID, clone.photo, clone.gender), (back.firstName, back.surname, back.ID, back.photo, back.gender));
+            Assert.Equal(clone.traits.Select(t => t.tag), back.traits.Select(t => t.tag));
+            FL_PlayerInventory inventoryBack = loaded.getInventory();
+            Assert.Equal(2, inventoryBack.GetUnitCount("Lens"));
+            Assert.Equal(3, inventoryBack.GetUnitCount("Plastic"));
+            Assert.Equal(2, inventoryBack.GetUnitCount("Fuel"));
+            Assert.Equal(1, loaded.getUpgrades().getLevel("Shotgun"));
+            // The haul kept in a safe save is debriefed first.
+            Assert.Equal(new FL_UnitType[] { Content.Scrap }, inventoryBack.missionInventory);
+            Assert.Equal("debriefV2", Pages()[0]);
+        }
+    }
+
+    [Fact]
+    public void J89_AnUnsafeSaveResumesAsADeathAndASaveIsSkippedOnceSavesAreOff()
+    {
+        using (GameBoot game = Boot())
+        {
+            Campaign campaign = Campaign.instance;
+            campaign.getInventory().missionInventory.Add(Content.Scrap);
+            campaign.isSafe = false;
+            campaign.Save();
+            ContinueFromMenu(game);
+            Assert.Empty(Campaign.instance.getInventory().missionInventory);
+            Assert.Equal(new[] { "cutscene_death_1", "characterV2", "cutscene_death_2" }, Pages().Take(3));
+            Assert.Equal(2, Campaign.instance.respawns);
+
+            PlatformManager.Instance.DeleteData("VB");
+            Campaign.instance.noSaves = true;
+            Campaign.instance.Save();
+            Assert.False(PlatformManager.Instance.SaveExists());
+        }
+    }
+
+    [Fact]
+    public void J90_AccountProgressIsReadBackByTheNextRunsCampaign()
+    {
+        using (GameBoot game = Boot())
+        {
+            Campaign campaign = Campaign.instance;
+            campaign.ironman = true;
+            campaign.minDifficulty = Campaign.Difficulty.INSANE;
+            campaign.complete();
+            campaign.challengeModes[1].score = 2;
+            campaign.savePersistentData();
+
+            StartMenuHelpers.ReturnToMainMenu(game);
+            Campaign next = Campaign.instance;
+            Assert.NotSame(campaign, next);
+            Assert.Equal(1, next.completions);
+            Assert.Equal(1, next.ironmanHardBastardCompletions);
+            Assert.True(next.showFoonUnlock);
+            Assert.Equal(2, next.challengeModes[1].score);
+            Assert.Equal(StartMenuLanding.State.UNLOCK_FOON, StartMenuLanding.instance.state);
+        }
+    }
+
+    [Fact]
+    public void J91_ADeveloperSaveIsReadFromStreamingAssetsIntoTheFlow()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            Campaign.instance.devLoad("TestDepth3");
+            game.Host.Frames(2);
+            Settle(game);
+            Campaign campaign = Campaign.instance;
+            Assert.Equal("dev-save-depth3", campaign.guid);
+            Assert.Equal(2, campaign.startDepth);
+            Assert.Equal(12, campaign.days);
+            Assert.True(campaign.getUpgrades().findUpgrade("DepthProgress_L2").crafted);
+            Assert.Equal(1, campaign.getUpgrades().getLevel("Shotgun"));
+            Assert.Equal(4, campaign.getInventory().GetUnitCount("Duranium"));
+            // Loaded as a respawn: the short death and a new clone of the save's depth.
+            Assert.Equal(new[] { "cutscene_short_death", "character_2" }, Pages().Take(2));
+            Assert.Equal(4, campaign.respawns);
+        }
+    }
+
+    [Fact]
+    public void J92_AnIronmanRunThatDiedIsAbandonedAndItsSaveDeleted()
+    {
+        using (GameBoot game = Boot())
+        {
+            Campaign.instance.ironman = true;
+            Campaign.instance.isSafe = false;
+            Campaign.instance.Save();
+            StartMenuHelpers.ReturnToMainMenu(game);
+            Assert.True(StartMenuHelpers.Click(game, "Continue"));
+            WaitFor(game, () => !LoadScreen.instance.isLoading);
+            game.Host.Frames(2);
+            Assert.Equal(StartMenuScene.Name, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.False(PlatformManager.Instance.SaveExists());
+            Assert.False(StartMenuHelpers.Shows(game, "Continue"));
+        }
+    }
+
+    [Fact]
+    public void J95_NewClonesAndBuiltUpgradesCountTowardsAchievementsAndTheConsoleClearsThem()
+    {
+        using (GameBoot game = Boot())
+        {
+            RecordingPlatform platform = Record(game);
+            Campaign campaign = Campaign.instance;
+            campaign.getInventory().TryGiveUnits(Content.Spring, 1);
+            campaign.getInventory().TryGiveUnits(Content.Lens, 1);
+            Enter(game, () => campaign.respawning = true);
+            Assert.True(Turn(game, "New Clone"));
+            Assert.True(WaitFor(game, () => CharacterScreenV2.instance.getState() >= CharacterScreenV2.State.CARE_PACKAGE_ANIM));
+            Assert.Equal(1, PlayerPrefs.GetInt("achievements.clients"));
+
+            PageManager.master.scrollBy(2f);
+            Assert.True(WaitFor(game, () => PageManager.master.scroll == 3f && !WorkbenchScreenV2.instance.isAnimating()));
+            Assert.True(Click(game, "Shotgun"));
+            Assert.Equal(1, PlayerPrefs.GetInt("achievements.upgrades"));
+            Assert.Equal(new[] { "FIRST_UPGRADE" }, platform.achievements);
+
+            game.Host.Run("console clearachs");
+            Assert.Equal(0, PlayerPrefs.GetInt("achievements.upgrades"));
+            Assert.Equal(1, platform.cleared);
+        }
+    }
+
+    [Fact]
+    public void J96_SigningInFromTheEngagementScreenSetsThePresence()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            RecordingPlatform platform = Record(game);
+            StartMenuLanding.instance.state = StartMenuLanding.State.USER_ENGAGEMENT;
+            game.Host.Frames(2);
+            Assert.True(StartMenuHelpers.Click(game, "Start"));
+            Assert.Equal(StartMenuLanding.State.MAIN_MENU, StartMenuLanding.instance.state);
+            Assert.Equal(new[] { "star_map" }, platform.presence);
+        }
+    }
+
+    [Fact]
+    public void J97_WithAnalyticsOnTheWorkbenchAndTheSessionPostTheirEvents()
+    {
+        using (GameBoot game = Boot())
+        {
+            Analytics.enableTestAnalytics();
+            try
+            {
+                FL_PlayerInventory inventory = Campaign.instance.getInventory();
+                inventory.TryGiveUnits(Content.Plastic, 2);
+                inventory.TryGiveUnits(Content.CPU, 1);
+                inventory.TryGiveUnits(Content.Spring, 2);
+                Enter(game);
+                Assert.True(WaitFor(game, () => !WorkbenchScreenV2.instance.isAnimating()));
+                Assert.True(Click(game, "Open"));
+                Assert.True(Click(game, "Lens"));
+                Assert.True(Click(game, "Activate"));
+                Assert.True(Click(game, "Spring"));
+                Assert.True(WaitFor(game, () => game.Log.Any(l => l.StartsWith("Analytics event part_recycle"))));
+                Assert.True(Click(game, "Exit"));
+                Assert.True(Click(game, "Return to"));
+                Assert.True(WaitFor(game, () => !WorkbenchScreenV2.instance.isAnimating()));
+                Assert.True(Click(game, "Shotgun"));
+                ContinueFromMenu(game);
+
+                string Event(string name) => game.Log.First(l => l.StartsWith("Analytics event " + name + ":"));
+                Assert.Contains("part=Lens, part_count=1", Event("part_build"));
+                Assert.Contains("part=Spring, part_count=1", Event("part_recycle"));
+                Assert.Contains("upgrade=Shotgun_L1", Event("upgrade_build"));
+                Assert.Contains("type=resume", Event("session"));
+                Assert.Contains("player=" + Analytics.playerGUID, Event("session"));
+            }
+            finally { Analytics.enabled = false; }
+        }
+    }
+}

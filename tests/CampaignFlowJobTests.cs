@@ -224,7 +224,11 @@ public class CampaignFlowJobTests
             FL_PlayerInventory inventory = Campaign.instance.getInventory();
             foreach (PartItem part in Content.ProgressParts.SelectMany(p => p))
                 inventory.TryGiveUnits(part, 1);
-            Enter(game);
+            // A haul puts the debrief before the workbench; the workbench is reached past it.
+            Enter(game, () => inventory.missionInventory.Add(Content.Scrap));
+            PageManager.master.scrollBy(1f);
+            Assert.True(WaitFor(game, () => PageManager.master.scroll == 1f));
+            game.Host.Frames(2);
             ProfileDisplay profile = Page("workbenchV2").getProfileDisplay();
             float Row(string text) => Shown(game).Find(t => t.text == text).point.y;
             float first = Row("Atomic clock");
@@ -239,13 +243,11 @@ public class CampaignFlowJobTests
             Assert.True(Row("Atomic clock") > first + 100f);
             LetGo(game);
 
-            // The back button of the next page says what it does.
-            Assert.True(Turn(game, "Star Map"));
-            var back = Shown(game).Find(t => t.text == "Workbench");
+            // The back button to the debrief says what it does.
+            var back = Shown(game).Find(t => t.text == "Debrief");
             Input.mousePosition = new Vector3(back.point.x, back.point.y, 0f);
             game.Host.Frames(2);
             Assert.True(Shows(game, "Back to the previous page"));
-            Assert.True(Turn(game, "Workbench", -1));
 
             // With a pad, the shortcuts scroll the list back and turn the tabs.
             var pad = Rewired.ReInput.controllers.Connect("Pad", System.Guid.NewGuid(), false, "A");
@@ -378,6 +380,18 @@ public class CampaignFlowJobTests
             game.Host.Frames(2);
             Settle(game);
             Assert.Equal(new[] { "cutscene_end_1", "cutscene_end_2" }, Pages());
+
+            // The older victory screen counts the clones it took.
+            UnityEngine.UI.Text label = null;
+            game.Build(() =>
+            {
+                var canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas));
+                label = new GameObject("Victory", typeof(RectTransform)).AddComponent<UnityEngine.UI.Text>();
+                label.transform.SetParent(canvas.transform, false);
+                label.gameObject.AddComponent<Victory>();
+            });
+            game.Host.Frames(1);
+            Assert.Equal("Victory!\n\nClone Generation: 1", label.text);
         }
     }
 }

@@ -73,6 +73,7 @@ static class SceneParts
         campaign.normalHackWeightByDepth = new[] { 1f, 1f, 1f, 1f, 1f };
         campaign.hardHackWeightByDepth = new[] { 0.5f, 0.5f, 0.5f, 0.5f, 0.5f };
         MapContent.Apply(campaign);
+        FlowContent.Apply(campaign);
         return campaign;
     }
 

@@ -15,5 +15,6 @@ static class Scenes
         SceneManager.Register(StartMenuScene.Name, Inspector.Scene(StartMenuScene.Build));
         SceneManager.Register(StarMapScene.Name, Inspector.Scene(StarMapScene.Build));
         ShipScenes.Register();
+        CampaignFlowScenes.Register();
     }
 }

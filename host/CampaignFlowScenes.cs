@@ -44,7 +44,7 @@ static class CampaignFlowScenes
         SceneParts.Options();
         SceneParts.PlatformManager();
         LoadScreen loadScreen = SceneParts.LoadScreen();
-        PlayerPrefab.Place();
+        ShipHUD.SwitchFor(PlayerPrefab.Place(), false);
         SceneParts.Campaign();
         SceneParts.PauseMenu();
         SceneParts.DemoRestartDialog();

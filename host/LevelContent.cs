@@ -1,18 +1,19 @@
-// The level content in its plainest working form, made once a boot by Build (ShipScenes.Register):
-// the loot rates (Resources "LootDropRates"), one derelict ship described twice from the same
-// specification (its scene's modules, and its summary among "AllLevelSummaries" that the campaign
-// reads), the level's spawn groups (the player's arrival, fuel, the ship's exit) and the plainest
-// fuel pickup and exit prefabs those groups spawn.
+// The level content in its plainest working form, made once a boot by Build (Scenes.Register): the
+// loot rates (Resources "LootDropRates"), the ship levels the campaign boards, each described once
+// (its scene's modules, built by ShipScenes, and its summary among "AllLevelSummaries" that the
+// campaign reads, both from the same specification), and the level's spawn groups (the player's
+// arrival, fuel, the ship's exit). The derelict tug has no Powerplant module (its power is always
+// on); the freighter and the lab have one (their power may run low).
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
 static class LevelContent
 {
-    public const string DerelictScene = "Derelict_Tug";
+    public const string DerelictScene = "Derelict_Tug", FreighterScene = "Derelict_Freighter", LabScene = "Derelict_Lab";
     public const int Depths = 5;
 
-    /// A module of the derelict: what its scene object holds and what its summary says.
+    /// A module of a ship: what its scene object holds and what its summary says.
     public class ModuleSpec
     {
         public int id;
@@ -23,27 +24,33 @@ static class LevelContent
         public List<Module.LootTableEntry> loot;
     }
 
-    public static ModuleSpec[] DerelictModules;
-    public static LevelInfo.Data DerelictInfo;
-    /// The level generator's groups; the summary holds the same list.
-    public static List<LevelGenerator.SpawnGroup> DerelictSpawnGroups;
-    public static GameObject FuelPickup, STEV;
+    /// A ship level: its scene, its level info and its modules.
+    public class ShipSpec
+    {
+        public string scene;
+        public LevelInfo.Data info;
+        public ModuleSpec[] modules;
+    }
+
+    public static ShipSpec Derelict, Freighter, Lab;
+    public static ShipSpec[] Ships;
+    public static ModuleSpec[] DerelictModules => Derelict.modules;
+    /// The level generator's groups, the same in every ship; each summary holds the list.
+    public static List<LevelGenerator.SpawnGroup> SpawnGroups;
+    public static GameObject STEV;
 
     public static void Build()
     {
         Resources.Register("LootDropRates", EngineLoop.Asset(DropRates));
-        FuelPickup = EngineLoop.Asset(() => Inspector.Fill(ShipParts.Pickup("FuelPickup", Content.Fuel, 1)));
         STEV = EngineLoop.Asset(() => Inspector.Fill(ShipParts.Exit("STEV")));
-
-        DerelictInfo = new LevelInfo.Data
+        SpawnGroups = new List<LevelGenerator.SpawnGroup>
         {
-            shipClass = "Tug", defaultShipName = "Bucket", shipOrganization = ShipOrganization.WCG,
-            size = LevelInfoData.LevelSize.SMALL, selectionWeight = 1, occurrenceByDepth = new[] { 1f },
-            minEnemyGroups = 1, maxEnemyGroups = 2,
-            locationSprite = Content.BlankSprite, inaccessibleLocationSprite = Content.BlankSprite, explodingSprite = Content.BlankSprite,
+            Group(SpawnPoint.Category.Player, PlayerPrefab.Prefab, 1, 1),
+            Group(SpawnPoint.Category.Consumable, MissionPrefabs.Get("FuelPickup"), 1, 2),
+            Group(SpawnPoint.Category.Exit, STEV, 1, 1),
         };
-        DerelictModules = new[]
-        {
+
+        Derelict = Ship(DerelictScene, Info("Tug", "Bucket", ShipOrganization.WCG, LevelInfoData.LevelSize.SMALL),
             Module(0, "Crew", new Vector3(0f, 0f, 0f), 2, 1,
                 Loot(Content.Food), Loot(Content.PistolBullet), Loot(Content.Spring), Loot(Content.Teapot)),
             Module(1, "Cargo", new Vector3(12f, 0f, 0f), 3, 1,
@@ -51,24 +58,46 @@ static class LevelContent
                 Loot(Content.ProgressParts[0][0]), Loot(Content.ProgressParts[1][0]), Loot(Content.ProgressParts[2][0])),
             Module(2, "Bridge", new Vector3(24f, 0f, 0f), 2, 1,
                 Loot(Content.Fuel), Loot(Content.CircuitBoard), Loot(Content.Gearbox),
-                Loot(Content.ProgressParts[3][0]), Loot(Content.ProgressParts[4][0])),
-        };
-        DerelictSpawnGroups = new List<LevelGenerator.SpawnGroup>
-        {
-            Group(SpawnPoint.Category.Player, PlayerPrefab.Prefab, 1, 1),
-            Group(SpawnPoint.Category.Consumable, FuelPickup, 1, 2),
-            Group(SpawnPoint.Category.Exit, STEV, 1, 1),
-        };
+                Loot(Content.ProgressParts[3][0]), Loot(Content.ProgressParts[4][0])));
+        Freighter = Ship(FreighterScene, Info("Freighter", "Freighter", ShipOrganization.CNT, LevelInfoData.LevelSize.MED, Content.Fuel),
+            Module(0, "Bridge", new Vector3(0f, 0f, 0f), 1, 1,
+                Loot(Content.Food), Loot(Content.Fuel), Loot(Content.CircuitBoard)),
+            Module(1, "Cargo", new Vector3(12f, 0f, 0f), 3, 2,
+                Loot(Content.Fuel), Loot(Content.ShotgunShell), Loot(Content.Scrap), Loot(Content.Battery),
+                Loot(Content.ProgressParts[0][0]), Loot(Content.ProgressParts[1][0]), Loot(Content.ProgressParts[2][0])),
+            Module(2, "Powerplant", new Vector3(24f, 0f, 0f), 1, 1,
+                Loot(Content.PistolBullet), Loot(Content.Gearbox), Loot(Content.ProgressParts[3][0]), Loot(Content.ProgressParts[4][0])));
+        Lab = Ship(LabScene, Info("Lab", "Lab", ShipOrganization.OTO, LevelInfoData.LevelSize.MED),
+            Module(0, "Lab", new Vector3(0f, 0f, 0f), 2, 1,
+                Loot(Content.PoisonDart), Loot(Content.Lens), Loot(Content.Spring),
+                Loot(Content.ProgressParts[0][0]), Loot(Content.ProgressParts[1][0]), Loot(Content.ProgressParts[2][0])),
+            Module(1, "Powerplant", new Vector3(12f, 0f, 0f), 1, 1,
+                Loot(Content.Food), Loot(Content.Fuel), Loot(Content.Battery), Loot(Content.ProgressParts[3][0]), Loot(Content.ProgressParts[4][0])));
+        Ships = new[] { Derelict, Freighter, Lab };
+
         Resources.Register("AllLevelSummaries", EngineLoop.Asset(() =>
         {
             var go = new GameObject("AllLevelSummaries");
             LevelSummaryCollection collection = go.AddComponent<LevelSummaryCollection>();
-            SceneParts.SetField(collection, "summaries", new List<LevelSummary> { Summary(DerelictScene, DerelictInfo, DerelictModules, DerelictSpawnGroups) });
+            SceneParts.SetField(collection, "summaries", Ships.Select(Summary).ToList());
             return go;
         }));
         // The editor built the drop lookup when it wrote the summaries.
         LevelSummaryCollection.buildDropLookupForAll();
     }
+
+    static ShipSpec Ship(string scene, LevelInfo.Data info, params ModuleSpec[] modules) =>
+        new ShipSpec { scene = scene, info = info, modules = modules };
+
+    /// A ship's level info: one or two enemy groups, its featured loot plentiful.
+    static LevelInfo.Data Info(string shipClass, string name, ShipOrganization org, LevelInfoData.LevelSize size, params FL_UnitType[] featured) => new LevelInfo.Data
+    {
+        shipClass = shipClass, defaultShipName = name, shipOrganization = org,
+        size = size, selectionWeight = 1, occurrenceByDepth = new[] { 1f },
+        minEnemyGroups = 1, maxEnemyGroups = 2,
+        locationSprite = Content.BlankSprite, inaccessibleLocationSprite = Content.BlankSprite, explodingSprite = Content.BlankSprite,
+        featuredLoot = featured, lotsOfLoot = featured.Select(_ => true).ToArray(),
+    };
 
     /// The loot rates: everything a loot table names, at the normal frequency; ammo and junk also
     /// plentiful. Deeper depths are richer in units; parts are as rare at every depth.
@@ -116,11 +145,12 @@ static class LevelContent
     /// What the editor wrote for a level: its modules' loot tables and counts, and, from the loot
     /// rates, the least, most and expected of each item over the ship (at any depth and at each),
     /// and the major parts found at each depth.
-    static LevelSummary Summary(string scene, LevelInfo.Data info, ModuleSpec[] modules, List<LevelGenerator.SpawnGroup> groups)
+    static LevelSummary Summary(ShipSpec ship)
     {
+        ModuleSpec[] modules = ship.modules;
         var summary = new LevelSummary
         {
-            scene = scene, levelInfoData = info, moduleCount = modules.Length, levelGeneratorSpawnGroups = groups,
+            scene = ship.scene, levelInfoData = ship.info, moduleCount = modules.Length, levelGeneratorSpawnGroups = SpawnGroups,
             moduleSummaries = new LevelSummary.ModuleSummaryDictionary(),
             itemsAnyDepth = new LevelSummary.ItemDictionary(),
             itemsAtDepth = Enumerable.Range(0, Depths).Select(_ => new LevelSummary.ItemDictionary()).ToArray(),

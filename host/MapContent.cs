@@ -1,11 +1,9 @@
-// The campaign's map content in its plainest working form: three ship levels (their summaries in
-// the "AllLevelSummaries" prefab and the loot rates in "LootDropRates"), the non-ship locations
-// (empty space, trade stops, the hermit, a minefield and a wormhole), the roaming star-map entities,
-// a few ship traits, and the five depths with the other Campaign fields that generate the map,
-// with the loot-bias manager's reference amounts (Apply, called on the Campaign that
-// SceneParts.Campaign builds). Made once a boot by Register. The depths' enemy prefabs and the
-// mission prefabs a level names (pirate spawner, treasure and cleaning bots, fuel pickup) are
-// named placeholders here, for the mission's own prefabs to take their place.
+// The campaign's map content in its plainest working form: the non-ship locations (empty space,
+// trade stops, the hermit, a minefield and a wormhole), the roaming star-map entities, a few ship
+// traits, and the five depths with the other Campaign fields that generate the map, with the
+// loot-bias manager's reference amounts (Apply, called on the Campaign that SceneParts.Campaign
+// builds). The ship levels and their loot rates are LevelContent's; the depths' enemies and the
+// prefabs a level instance names are MissionPrefabs'. Made once a boot by Register.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,9 +13,6 @@ using UnityEngine;
 
 static class MapContent
 {
-    // Ship levels: the scene each boards, and whether it has a Powerplant module (its power may be low).
-    public const string FreighterScene = "Ship_Freighter", LinerScene = "Ship_Liner", LabScene = "Ship_Lab";
-
     public static StarMapInterruptionDisplayConfig EventConfig;
     /// The picture of a star-map event's popup.
     public static Texture2D EventArt;
@@ -35,7 +30,7 @@ static class MapContent
     public static TydyStarMapEntity Tydy;
     public static AnimationStarMapEntity Explosion;
     /// Enemy prefabs of the depths' groups, and the mission prefabs a level instance names.
-    public static GameObject Gremlin, Alien, PirateSpawner, TreasureBot, CleaningBot, FuelPickup;
+    public static GameObject Gremlin, Grub, PirateSpawner, TreasureBot, CleaningBot;
 
     public static void Register()
     {
@@ -47,36 +42,11 @@ static class MapContent
             c.flavourTextBackground = new Color(0.9f, 0.9f, 0.8f);
             c.gameplayTextBackground = new Color(0.8f, 0.9f, 0.8f);
         });
-        Gremlin = Npc("Gremlin"); Alien = Npc("Alien");
-        PirateSpawner = Plain("PirateSpawner"); TreasureBot = Plain("TreasureBot");
-        CleaningBot = Plain("CleaningBot"); FuelPickup = Plain("FuelPickup");
-
-        RegisterOnce("LootDropRates", EngineLoop.Asset(() =>
-        {
-            var go = new GameObject("LootDropRates");
-            LootDropRates rates = go.AddComponent<LootDropRates>();
-            foreach (FL_UnitType unit in Content.Units.Concat(Content.Components).Concat(Content.Ammo).Concat(Content.Parts))
-                foreach (LootDropRates.Frequency frequency in new[] { LootDropRates.Frequency.Normal, LootDropRates.Frequency.Plentiful })
-                    rates.rates.Add(new LootDropRates.Entry
-                    {
-                        unitType = unit, frequency = frequency,
-                        byDepth = new[] { new LootDropRates.DropRate { chance = frequency == LootDropRates.Frequency.Normal ? 0.5f : 1f, maxInstances = 2, maxCountPerInstance = 2 } },
-                    });
-            return go;
-        }));
-        RegisterOnce("AllLevelSummaries", EngineLoop.Asset(() =>
-        {
-            var go = new GameObject("AllLevelSummaries");
-            LevelSummaryCollection collection = go.AddComponent<LevelSummaryCollection>();
-            var summaries = new List<LevelSummary>
-            {
-                Summary(FreighterScene, "Freighter", ShipOrganization.CNT, new[] { Content.Fuel }, "Bridge", "Crew", "Cargo", "Powerplant"),
-                Summary(LinerScene, "Liner", ShipOrganization.LUX, new[] { Content.Food }, "Bridge", "Cabins", "Surgery"),
-                Summary(LabScene, "Lab", ShipOrganization.OTO, new FL_UnitType[0], "Bridge", "Lab", "Powerplant"),
-            };
-            SceneParts.SetField(collection, "summaries", summaries);
-            return go;
-        }));
+        Gremlin = MissionPrefabs.Get("Gremlin"); Grub = MissionPrefabs.Get("Grub");
+        PirateSpawner = MissionPrefabs.Get("PirateSpawner");
+        // Treasure and cleaning bots come only with a trait and an add-on this content doesn't
+        // hand out; the plainest robot stands for both.
+        TreasureBot = CleaningBot = MissionPrefabs.Get("SecurityRobot");
 
         Empty = Location<EmptyCampaignLocation>("EmptyLocation", CampaignLocation.LocationSelectionType.EMPTY, l => { });
         FuelStop = Trade("FuelStop", CampaignLocation.LocationSelectionType.FUEL, (Content.Food, 1, 2), (Content.Fuel, 2, 3), 0, 0, 0, 0);
@@ -189,7 +159,7 @@ static class MapContent
         enemyGroups = new List<Campaign.DepthInfo.EnemyGroup>
         {
             new Campaign.DepthInfo.EnemyGroup { prefab = Gremlin, min = 1 + depth, max = 3 + depth * 2 },
-            new Campaign.DepthInfo.EnemyGroup { prefab = Alien, min = 1, max = 2 + depth },
+            new Campaign.DepthInfo.EnemyGroup { prefab = Grub, min = 1, max = 2 + depth },
         },
         cameraAndBotChance = 1f,
         pirateSpawnerPrefab = PirateSpawner,
@@ -226,53 +196,6 @@ static class MapContent
     static ShipTrait Trait(ShipTrait.Tag tag, ShipTrait.Alignment alignment, ShipTrait.TagGroup group) =>
         new ShipTrait { tag = tag, alignment = alignment, tagGroups = group == ShipTrait.TagGroup.NONE ? new List<ShipTrait.TagGroup>() : new List<ShipTrait.TagGroup> { group } };
 
-    /// A ship level: its modules, each with a container and a loot table of the common items; the
-    /// cargo-like second module also holds every depth's progress parts, so each can be placed.
-    static LevelSummary Summary(string scene, string shipClass, ShipOrganization org, FL_UnitType[] featured, params string[] modules)
-    {
-        FL_UnitType[] common = { Content.Food, Content.Fuel, Content.PistolBullet, Content.ShotgunShell, Content.Spring, Content.CircuitBoard, Content.Lens, Content.Battery, Content.Gearbox, Content.Scrap };
-        var summary = new LevelSummary
-        {
-            scene = scene,
-            levelInfoData = new LevelInfo.Data
-            {
-                shipClass = shipClass, defaultShipName = shipClass, shipOrganization = org,
-                locationSprite = Content.BlankSprite, inaccessibleLocationSprite = Content.BlankSprite, explodingSprite = Content.BlankSprite,
-                minEnemyGroups = 1, maxEnemyGroups = 2, maxSpawners = 1, maxTurrets = 2, maxCameras = 1, maxSecurityBots = 1, maxRadiation = 2,
-                featuredLoot = featured, lotsOfLoot = featured.Select(_ => true).ToArray(),
-            },
-            itemsAnyDepth = new LevelSummary.ItemDictionary(),
-            itemsAtDepth = Enumerable.Range(0, Campaign.DEPTH_COUNT).Select(_ => new LevelSummary.ItemDictionary()).ToArray(),
-            majorPartsAnyDepth = new LevelSummary.PartList { list = Content.Parts.Where(p => !(p is JunkItem) && p.isMajor()).ToList() },
-            // A depth's list holds the major parts found at that depth or shallower.
-            majorPartsAtDepth = Enumerable.Range(0, Campaign.DEPTH_COUNT)
-                .Select(d => new LevelSummary.PartList { list = Content.Parts.Where(p => !(p is JunkItem) && p.isMajor() && p.foundAtDepth <= d).ToList() }).ToArray(),
-            moduleCount = modules.Length,
-            levelGeneratorSpawnGroups = new List<LevelGenerator.SpawnGroup>
-            {
-                new LevelGenerator.SpawnGroup { category = SpawnPoint.Category.Consumable, prefab = FuelPickup, alts = new UnityEngine.Object[0], minCount = 1, maxCount = 2 },
-            },
-            moduleSummaries = new LevelSummary.ModuleSummaryDictionary(),
-        };
-        for (int i = 0; i < modules.Length; i++)
-        {
-            IEnumerable<FL_UnitType> loot = i == 1 ? common.Concat(Content.ProgressParts.SelectMany(p => p)) : common;
-            summary.moduleSummaries.Add(i, new LevelSummary.ModuleSummary
-            {
-                name = modules[i], internalName = modules[i], containerCount = 1, lootSpawnCount = 2,
-                lootTable = loot.Select(u => new Module.LootTableEntry { unitType = u, frequency = LootDropRates.Frequency.Normal }).ToList(),
-                moduleLevelGeneratorSpawnGroups = new List<LevelGenerator.SpawnGroup>(),
-            });
-        }
-        foreach (FL_UnitType unit in common)
-        {
-            var entry = new LevelSummary.ItemEntry { minimum = 0, maximum = 2, expected = 1f };
-            summary.itemsAnyDepth[unit] = entry;
-            foreach (LevelSummary.ItemDictionary atDepth in summary.itemsAtDepth) atDepth[unit] = entry;
-        }
-        return summary;
-    }
-
     /// A fixed-price stop: costs and benefits as (unit, min, max), and health ranges.
     static SimpleTransactionCampaignLocation Trade(string title, CampaignLocation.LocationSelectionType type,
         (FL_UnitType unit, int min, int max)? cost, (FL_UnitType unit, int min, int max)? benefit, int minHealthCost, int maxHealthCost, int minHealthGain, int maxHealthGain) =>
@@ -304,15 +227,6 @@ static class MapContent
         e.travelCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
         setup(e);
     });
-
-    static GameObject Npc(string name) => EngineLoop.Asset(() =>
-    {
-        var go = new GameObject(name);
-        go.AddComponent<NPCController>();
-        return go;
-    });
-
-    static GameObject Plain(string name) => EngineLoop.Asset(() => new GameObject(name));
 
     /// A prefab with one component: blank art where it holds textures, sprites, fonts or materials,
     /// then its own values, then the serialiser's defaults.
@@ -350,11 +264,5 @@ static class MapContent
                     Art(value, depth + 1);
                 }
             }
-    }
-
-    /// Registers a Resources prefab unless one is already there under that path.
-    static void RegisterOnce(string path, GameObject prefab)
-    {
-        if (Resources.Load<GameObject>(path) == null) Resources.Register(path, prefab);
     }
 }

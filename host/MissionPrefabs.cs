@@ -36,15 +36,14 @@ static class MissionPrefabs
         SelectedMaterial = new Material { name = "Selected" };
         BuildSurfaces();
         GiveHackSkills(PlayerPrefab.Prefab.GetComponent<Upgrades>());
-        // The map downloaded or hacked this mission (MapTerminal) is the player's MissionState.
-        if (PlayerPrefab.Prefab.GetComponent<MissionState>() == null)
-            Inspector.Fill(EngineLoop.Asset(() => { PlayerPrefab.Prefab.AddComponent<MissionState>(); return PlayerPrefab.Prefab; }));
 
         Pickups = new Dictionary<string, GameObject>();
         foreach (FL_UnitType type in Content.Units.Concat(Content.Components).Concat(Content.Ammo).Concat(Content.Parts))
             Pickups[type.name] = Add("Pickups/" + type.name, () => Pickup(type, 1));
         // Module.spawnLoot places loot from the player's list of pickup prefabs.
         PlayerPrefab.Prefab.GetComponent<FL_PlayerInventory>().pickups = Pickups.Values.ToArray();
+        // The fuel a level generator's group spawns, by the name the level instance counts it.
+        Add("Mission/FuelPickup", () => { GameObject go = Pickup(Content.Fuel, 1); go.name = "FuelPickup"; return go; });
 
         Add("Mission/Navigation", () =>
         {
@@ -250,6 +249,24 @@ static class MissionPrefabs
             c.fuseAudioEvent = "Play_BombSlug_Fuse";
         }));
 
+        // The raiders' spawner that pirates following the pod leave on the ship they board: a
+        // pirate now and then, up to three.
+        Add("Mission/PirateSpawner", () =>
+        {
+            var go = new GameObject("PirateSpawner");
+            go.AddComponent<WiseAudioPropagator>();
+            NPCSpawner spawner = go.AddComponent<NPCSpawner>();
+            spawner.respawnItems = new List<NPCSpawner.RespawnItem> { new NPCSpawner.RespawnItem { spawnObject = prefabs["Pirate"], weight = 1f } };
+            spawner.initialSpawnDelay = 5f;
+            spawner.minSpawnInterval = 20f;
+            spawner.maxSpawnInterval = 40f;
+            spawner.respawnMax = 3;
+            spawner.spawnEffect = prefabs["ExplosionSmoke"];
+            spawner.spawnEffectDuration = 0.5f;
+            spawner.spawnAudioEvent = "Play_Pirate_Spawn";
+            return go;
+        });
+
         Add("Mission/Door", () => BuildDoor("Door", false));
         Add("Mission/SecureDoor", () => BuildDoor("SecureDoor", true));
         Add("Mission/Locker", BuildLocker);
@@ -321,6 +338,7 @@ static class MissionPrefabs
         var go = new GameObject(name);
         T terminal = go.AddComponent<T>();
         terminal.useAudioEvent = "Play_Terminal_Use";
+        go.AddComponent<TORVATRA.DMMapIcon>();
         Child(go.transform, "Light").AddComponent<Light>();
         GameObject hum = Child(go.transform, "Hum");
         AmbientAudio ambient = hum.AddComponent<AmbientAudio>();
@@ -493,7 +511,7 @@ static class MissionPrefabs
     }
 
     /// An NPC: its brain (the controller, with a fresh copy of each state it declares), the
-    /// pathfinding mover, its health, sound, room tracking, the door opener and its sprite; a
+    /// pathfinding mover, its health, sound, room tracking, sight, the door opener and its sprite; a
     /// shooter on its root (NPCController.Shoot sends Fire to its own object) for those that shoot.
     static GameObject Npc<T>(string name, float health, bool shoots, Action<T> setup) where T : NPCController
     {
@@ -507,6 +525,7 @@ static class MissionPrefabs
         mover.height = 2f;
         go.AddComponent<WiseAudioPropagator>();
         go.AddComponent<RoomTracker>();
+        go.AddComponent<VisionState>();
         go.AddComponent<DoorOpener>();
         go.AddComponent<RadiationHandler>().radiationSourcePrefab = prefabs["SmallRadiation"].GetComponent<PeriodicDamageZone>();
         NPCDamageHandler damage = go.AddComponent<NPCDamageHandler>();
@@ -616,6 +635,7 @@ static class MissionPrefabs
         go.AddComponent<vp_Inventory>();
         go.AddComponent<Container>().state = Container.State.CLOSED;
         go.AddComponent<WiseAudioPropagator>();
+        go.AddComponent<TORVATRA.DMMapIcon>();
         GameObject b = Child(go.transform, "Button");
         b.transform.localPosition = new Vector3(0f, 1f, -0.35f);
         b.AddComponent<ContainerButton>();

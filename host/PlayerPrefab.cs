@@ -39,7 +39,8 @@ static class PlayerPrefab
         var player = new GameObject("Player");
         player.tag = "Player";
         player.layer = FL_Layer.LocalPlayer;
-        player.AddComponent<CharacterController>();
+        // A capsule two units tall standing on the player's feet (the camera is at eye height).
+        player.AddComponent<CharacterController>().center = new Vector3(0f, 1f, 0f);
         player.AddComponent<PlayerPersistence>();
         player.AddComponent<FL_FPPlayerEventHandler>();
 

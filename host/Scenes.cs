@@ -10,6 +10,7 @@ static class Scenes
         Content.Build();
         Resources.Register(PlayerPrefab.ResourcePath, PlayerPrefab.Make());
         MissionPrefabs.Register();
+        LevelContent.Build();
         MapContent.Register();
         // Each builder is wrapped so that its objects get the serialiser's defaults (Inspector.cs).
         SceneManager.Register(StartMenuScene.Name, Inspector.Scene(StartMenuScene.Build));

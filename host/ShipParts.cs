@@ -1,7 +1,7 @@
 // The pieces the ship scenes are made of, in their plainest working form: rooms lit by an ambient
-// light volume, spawn points, containers with their button, doors with a panel, a map terminal with
-// its button, the exit button, trigger zones that report to the mission, map icons, and a pickup.
-// (The mission props writer owns the game's proper props; these stand until theirs arrive.)
+// light volume, spawn points, the exit button, trigger zones that report to the mission, a
+// mission's plain buttons and map icons; and MissionPrefabs' containers, doors and map terminal
+// placed under a module with the names the missions know them by.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -38,57 +38,31 @@ static class ShipParts
         return point;
     }
 
-    /// A closed container (its contents come from the module state) with the button that opens it.
+    /// A copy of a mission prefab (MissionPrefabs) under a parent, named.
+    public static GameObject Place(string prefab, Transform parent, string name, Vector3 position)
+    {
+        GameObject go = MissionPrefabs.Place(prefab, position);
+        go.name = name;
+        if (parent != null) go.transform.SetParent(parent, false);
+        go.transform.localPosition = position;
+        return go;
+    }
+
+    /// A closed locker (its contents come from the module state) with the button that opens it.
     public static Container Container(Transform parent, string name, Vector3 position, string buttonName = "ContainerButton")
     {
-        GameObject go = Make(name, parent, position);
-        go.AddComponent<vp_Inventory>();
-        Container container = go.AddComponent<Container>();
-        container.state = global::Container.State.CLOSED;
-        Icon(go.transform);
-        GameObject button = Make(buttonName, go.transform, new Vector3(0f, 1f, 0f));
-        button.AddComponent<SphereCollider>();
-        button.AddComponent<ContainerButton>();
+        Container container = Place("Locker", parent, name, position).GetComponent<Container>();
+        container.GetComponentInChildren<ContainerButton>().name = buttonName;
         return container;
     }
 
-    /// A door between rooms (its portal joins them), closed, with the panel that toggles it.
-    public static Door Door(Transform parent, string name, Vector3 position, bool secure = false)
-    {
-        GameObject go = Make(name, parent, position);
-        Door door = go.AddComponent<Door>();
-        door.secure = secure;
-        door.startOpen = 0f;
-        door.startLocked = 0f;
-        go.AddComponent<Portal>();
-        // The leaf slides up from its closed waypoint to its open one.
-        Transform waypoints = Make("Waypoints", go.transform).transform;
-        Make("Closed", waypoints);
-        Make("Open", waypoints, new Vector3(0f, 3f, 0f));
-        GameObject leaf = Make("Leaf", go.transform);
-        leaf.AddComponent<CapsuleCollider>();
-        FL_Mover mover = leaf.AddComponent<FL_Mover>();
-        mover.PathWaypoints = waypoints;
-        mover.MoveSpeed = 6f;
-        GameObject panel = Make("DoorPanel", go.transform, new Vector3(1f, 1.2f, 0f));
-        panel.AddComponent<SphereCollider>();
-        panel.AddComponent<DoorPanel>();
-        return door;
-    }
+    /// A closed door between rooms (its portal joins them) with its panels.
+    public static Door Door(Transform parent, string name, Vector3 position, bool secure = false) =>
+        Place(secure ? "SecureDoor" : "Door", parent, name, position).GetComponent<Door>();
 
     /// A map terminal with its button.
-    public static MapTerminal MapTerminal(Transform parent, Vector3 position)
-    {
-        GameObject go = Make("MapTerminal", parent, position);
-        MapTerminal terminal = go.AddComponent<MapTerminal>();
-        AmbientAudio hum = go.AddComponent<AmbientAudio>();
-        hum.startAudioEvent = "Play_Terminal_Hum";
-        hum.stopAudioEvent = "Stop_Terminal_Hum";
-        GameObject button = Make("TerminalButton", go.transform, new Vector3(0f, 1.2f, 0f));
-        button.AddComponent<SphereCollider>();
-        button.AddComponent<TerminalButton>();
-        return terminal;
-    }
+    public static MapTerminal MapTerminal(Transform parent, Vector3 position) =>
+        Place("MapTerminal", parent, "MapTerminal", position).GetComponent<MapTerminal>();
 
     /// The ship's exit: the button (tagged as the game looks it up) that leaves the ship.
     public static GameObject Exit(string name, Transform parent = null, Vector3 position = default(Vector3))
@@ -123,16 +97,5 @@ static class ShipParts
     {
         GameObject go = name == null ? parent.gameObject : Make(name, parent);
         return go.AddComponent<TORVATRA.DMMapIcon>();
-    }
-
-    /// A pickup of an item.
-    public static GameObject Pickup(string name, vp_ItemType item, int amount)
-    {
-        GameObject go = Make(name);
-        go.AddComponent<SphereCollider>();
-        InteractivePickup pickup = go.AddComponent<InteractivePickup>();
-        pickup.ItemTypeObject = item;
-        pickup.Amount = amount;
-        return go;
     }
 }

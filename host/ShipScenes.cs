@@ -1,9 +1,10 @@
-// The mission scenes: ColdOpen_Ship (the first run's tutorial that New Game ends in), the derelict
-// ship level (populated by its level generator from the campaign's level instance), and the Void
-// Ark (the hub between runs). Each holds the kept managers (a later copy removes itself), a player,
-// the pause menu, the console, the immediate-mode UI camera, the map and the pathfinding graph, the
-// ship's dressing (lighting, colours, tableaux, level info) and its mission; the player they run
-// with has its HUD switched on (ShipHUD).
+// The mission scenes: ColdOpen_Ship (the first run's tutorial that New Game ends in), the ship
+// levels of LevelContent (each populated by its level generator from the campaign's level instance
+// when boarded), and the Void Ark (the hub between runs). Each holds the kept managers (a later
+// copy removes itself), a player, the pause menu, the console, the immediate-mode UI camera, the
+// map, the pathfinding graph and the surface manager, the ship's dressing (lighting, colours,
+// tableaux, level info) and its mission; the player they run with has its HUD switched on
+// (ShipHUD). Their props and NPCs are MissionPrefabs'.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -13,40 +14,21 @@ static class ShipScenes
     public const string ColdOpen = "ColdOpen_Ship";
     public const string VoidArk = "VoidArk";
 
-    public static GameObject PiratePrefab, SecurityBotPrefab;
     /// The hull material the ship's renderers share; the colour selector paints it.
     public static Material Hull;
 
     public static void Register()
     {
-        LevelContent.Build();
         ShipHUD.Equip(PlayerPrefab.Prefab);
         Hull = new Material { name = "Hull" };
-        PiratePrefab = EngineLoop.Asset(() => Inspector.Fill(Npc<PirateController>("Pirate")));
-        SecurityBotPrefab = EngineLoop.Asset(() => Inspector.Fill(Npc<SecurityRobotController>("SecurityRobot")));
         SceneManager.Register(ColdOpen, Inspector.Scene(BuildColdOpen));
-        SceneManager.Register(LevelContent.DerelictScene, Inspector.Scene(BuildDerelict));
+        foreach (LevelContent.ShipSpec ship in LevelContent.Ships)
+            SceneManager.Register(ship.scene, Inspector.Scene(() => BuildShip(ship)));
         SceneManager.Register(VoidArk, Inspector.Scene(BuildVoidArk));
     }
 
-    /// The plainest NPC of a kind: its controller, its room tracker, sight, hearing and voice.
-    public static GameObject Npc<T>(string name) where T : NPCController
-    {
-        var go = new GameObject(name);
-        go.layer = FL_Layer.Entity;
-        go.AddComponent<CapsuleCollider>();
-        go.AddComponent<Pathfinding.RVO.RVOController>();
-        go.AddComponent<Pathfinding.Seeker>();
-        go.AddComponent<RoomTracker>();
-        go.AddComponent<VisionState>();
-        go.AddComponent<NPCDamageHandler>();
-        go.AddComponent<WiseAudioPropagator>();
-        go.AddComponent<T>();
-        return go;
-    }
-
-    /// What every mission scene holds; returns the player the mission runs with.
-    static GameObject MissionBase(Vector3 playerPosition, LevelInfo.Data info)
+    /// What every mission scene holds.
+    static void MissionBase(Vector3 playerPosition, LevelInfo.Data info)
     {
         SceneParts.Options();
         SceneParts.PlatformManager();
@@ -56,18 +38,14 @@ static class ShipScenes
         SceneParts.ConsoleCommands();
         SceneParts.UICamera();
 
-        GameObject graph = ShipParts.Make("Astar");
-        graph.AddComponent<AstarPath>();
-        graph.AddComponent<Pathfinding.TileHandlerHelper>();
+        MissionPrefabs.Place("Navigation", Vector3.zero);
+        MissionPrefabs.Place("SurfaceManager", Vector3.zero);
         ShipParts.Make("Map").AddComponent<TORVATRA.DMMap>().canvas = ShipParts.Make("MapCanvas").AddComponent<Canvas>();
 
         ShipParts.Make("LevelInfo").AddComponent<LevelInfo>().data = info;
         Dressing();
 
-        // The kept player when there is one (this scene's copy then hands it its place and goes).
-        GameObject player = PlayerPersistence.instance != null ? PlayerPersistence.instance.gameObject : copy.gameObject;
-        ShipHUD.SwitchOn(player);
-        return player;
+        ShipHUD.SwitchFor(copy, true);
     }
 
     /// The ship's dressing: lighting modes over the rooms' light volumes, the organisation's colours
@@ -119,14 +97,14 @@ static class ShipScenes
 
     /// A module of a ship: its room (a lit volume), its containers, spawn points, machinery and the
     /// door to the next.
-    static Module Module(Transform ship, LevelContent.ModuleSpec spec)
+    static Module Module(Transform ship, LevelContent.ModuleSpec spec, ShipOrganization org)
     {
         GameObject go = ShipParts.Make(spec.name, ship, spec.position);
         Module module = go.AddComponent<Module>();
         module.id = spec.id;
         module.moduleName = spec.name;
         module.lootTable = spec.loot;
-        module.org = ShipOrganization.WCG;
+        module.org = org;
         ShipParts.Room(go.transform, spec.name + "Room", Vector3.zero, new Vector3(10f, 4f, 10f), entry: spec.id == 0);
         for (int i = 0; i < spec.containers; i++)
             ShipParts.Container(go.transform, "Container" + i, new Vector3(-3f + 3f * i, 0f, 3f));
@@ -143,15 +121,15 @@ static class ShipScenes
         return module;
     }
 
-    /// The derelict: its modules from the level content, the player's arrival, the exit and the
+    /// A ship level: its modules from the level content, the player's arrival, the exit and the
     /// van bay in the first, and the level generator with the level's spawn groups; the
     /// guide-dialog mission.
-    static void BuildDerelict()
+    static void BuildShip(LevelContent.ShipSpec spec)
     {
-        MissionBase(Vector3.zero, LevelContent.DerelictInfo);
+        MissionBase(Vector3.zero, spec.info);
         GameObject ship = ShipParts.Make("Ship");
-        foreach (LevelContent.ModuleSpec spec in LevelContent.DerelictModules)
-            Module(ship.transform, spec);
+        foreach (LevelContent.ModuleSpec module in spec.modules)
+            Module(ship.transform, module, spec.info.shipOrganization);
         Transform first = ship.transform.GetChild(0);
         ShipParts.SpawnPoint(first, new Vector3(0f, 0f, -1f), SpawnPoint.Category.Player);
         ShipParts.SpawnPoint(first, new Vector3(-4f, 0f, -4f), SpawnPoint.Category.Exit);
@@ -160,7 +138,7 @@ static class ShipScenes
         ShipParts.Make("VanBay", first, new Vector3(-4f, 0f, 4f)).AddComponent<TydyVanSpawner>().tydyVanPrefab = Prop("TydyVan");
 
         LevelGenerator generator = ShipParts.Make("LevelGenerator").AddComponent<LevelGenerator>();
-        generator.spawnGroups = LevelContent.DerelictSpawnGroups;
+        generator.spawnGroups = LevelContent.SpawnGroups;
 
         GenericMission mission = ShipParts.Make("Mission").AddComponent<GenericMission>();
         mission.pistolType = Content.Pistol;
@@ -217,7 +195,7 @@ static class ShipScenes
         mission.cubesArrowIcon = ShipParts.Icon(cargo, "CubesArrow");
         mission.exitArrowIcon = ShipParts.Icon(dock, "ExitArrow");
         mission.secureDoor = secure;
-        mission.piratePrefab = PiratePrefab.GetComponent<PirateController>();
+        mission.piratePrefab = MissionPrefabs.Get("Pirate").GetComponent<PirateController>();
         mission.pirate1Spawn = ShipParts.Make("Pirate1Spawn", dock, new Vector3(-2f, 0f, 2f));
         mission.pirate2Spawn = ShipParts.Make("Pirate2Spawn", dock, new Vector3(-2f, 0f, -2f));
         mission.stev = stev;

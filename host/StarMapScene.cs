@@ -111,7 +111,7 @@ static class StarMapScene
         {
             new CampaignLocationDetailDisplay.MonsterPortait { monsterName = "Unknown", sprite = Content.BlankSprite },
             new CampaignLocationDetailDisplay.MonsterPortait { monsterName = MapContent.Gremlin.name, sprite = Content.BlankSprite },
-            new CampaignLocationDetailDisplay.MonsterPortait { monsterName = MapContent.Alien.name, sprite = Content.BlankSprite },
+            new CampaignLocationDetailDisplay.MonsterPortait { monsterName = MapContent.Grub.name, sprite = Content.BlankSprite },
         };
         d.locationPartOverlays = new List<Texture> { Content.BlankTexture, Content.BlankTexture, Content.BlankTexture, Content.BlankTexture, Content.BlankTexture };
         d.locationPartOverlayColor = Color.white;

@@ -13,7 +13,7 @@ static class StartMenuScene
         SceneParts.Options();
         SceneParts.PlatformManager();
         LoadScreen loadScreen = SceneParts.LoadScreen();
-        PlayerPrefab.Place();
+        ShipHUD.SwitchFor(PlayerPrefab.Place(), false);
         SceneParts.Campaign();
         SceneParts.PauseMenu();
         SceneParts.DemoRestartDialog();

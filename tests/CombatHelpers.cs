@@ -13,11 +13,13 @@ static class Combat
         var game = new GameBoot();
         game.Host.Frames(2);
         // A bare room of a ship, as a mission's scene follows the menu: its own player (the kept
-        // one stays), the mission (the plain one: every hook lets play go on), one room around the
-        // player and the pathfinding objects.
+        // one stays, its HUD switched on as a mission scene does), the ship's level info, the
+        // mission (the plain one: every hook lets play go on), one room around the player and the
+        // pathfinding objects.
         UnityEngine.SceneManagement.SceneManager.Register("CombatRoom", Inspector.Scene(() =>
         {
-            PlayerPrefab.Place();
+            ShipHUD.SwitchFor(PlayerPrefab.Place(), true);
+            new GameObject("LevelInfo").AddComponent<LevelInfo>().data.noFuelObjective = true;
             new GameObject("Mission").AddComponent<Mission>();
             new GameObject("Room").AddComponent<Room>().size = new Vector3(40f, 6f, 40f);
             MissionPrefabs.Place("Navigation", Vector3.zero);

@@ -197,9 +197,11 @@ public class CombatJobTests
             Assert.Equal(0f, Combat.Health.CurrentHealth);
             game.Host.Frames(40);
             Assert.Empty(Combat.Inventory.missionInventory);
-            game.Host.Frames(200);
+            // The death delay over, the run is saved unsafe as the campaign flow loads.
+            Assert.True(CampaignFlowHelpers.WaitFor(game, () => LoadScreen.instance.isLoading, 200));
             Assert.True(Campaign.instance.respawning);
             Assert.False(Campaign.instance.isSafe);
+            Assert.True(ShipTestHelpers.UntilFlow(game, 1f));
         }
     }
 

@@ -40,7 +40,7 @@ public class MissionJobTests
     {
         using (GameBoot game = StartMenuHelpers.Boot())
         {
-            LevelInstance level = Location(ShipScenes.PiratePrefab, 2, Content.Lens);
+            LevelInstance level = Location(MissionPrefabs.Get("Pirate"), 2, Content.Lens);
             BoardAndPlay(game);
 
             Assert.Equal(LevelContent.DerelictScene, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
@@ -49,7 +49,8 @@ public class MissionJobTests
             // The enemies of the plan, the fuel and the exit are at their spawn points, the kept
             // player at its arrival point.
             Assert.Equal(2, Object.FindObjectsOfType<PirateController>().Length);
-            Assert.Equal(level.getFuelCount(), Object.FindObjectsOfType<InteractivePickup>().Count(p => p.ItemTypeObject == Content.Fuel));
+            // (Fuel may also lie about as a module's loot: the generator's are its fuel pickups.)
+            Assert.Equal(level.getFuelCount(), Object.FindObjectsOfType<InteractivePickup>().Count(p => p.name.StartsWith("FuelPickup")));
             Assert.Single(Object.FindObjectsOfType<ExitButton>());
             SpawnPoint arrival = Object.FindObjectsOfType<Module>().First(m => m.id == 0).GetComponentsInChildren<SpawnPoint>(true).First(p => p.categories.Contains(SpawnPoint.Category.Player));
             Assert.Equal(arrival.transform.position, PlayerPersistence.instance.transform.position);
@@ -97,10 +98,9 @@ public class MissionJobTests
             Assert.Equal(ColdOpenMission.Phase.Death_Delay, mission.currentPhase);
             Assert.False(mission.allowGameplayInput());
             Assert.True(Hud.death.activeSelf);
-            Seconds(game, 20f);
+            Assert.True(UntilFlow(game, 20f));
             Assert.Equal(ColdOpenMission.Phase.End, mission.currentPhase);
             Assert.True(Campaign.instance.respawning);
-            Assert.Contains(game.Log, l => l.Contains("campaignflow"));
             NoExceptions(game);
         }
     }
@@ -144,7 +144,7 @@ public class MissionJobTests
             game.Host.Frames(3);
             Assert.True(Campaign.instance.isSafe);
             Assert.False(Campaign.instance.pendingProgress);
-            Assert.Contains(game.Log, l => l.Contains("campaignflow"));
+            Assert.True(UntilFlow(game, 1f));
             NoExceptions(game);
         }
     }
@@ -294,9 +294,10 @@ public class MissionJobTests
         using (GameBoot game = new GameBoot(LevelContent.DerelictScene))
         {
             game.Host.Frames(1);
-            Assert.Equal(0, Player.HackSkill.Send(HackPanel.HackClass.DOOR));
-            Assert.Equal(0, Player.MinHack.Send(HackPanel.HackClass.DOOR));
-            Assert.Equal(2, Player.MaxHack.Send(HackPanel.HackClass.DOOR));
+            // A new clone has level 1 of each hack class (its upgrades are built without parts).
+            Assert.Equal(1, Player.HackSkill.Send(HackPanel.HackClass.DOOR));
+            Assert.Equal(1, Player.MinHack.Send(HackPanel.HackClass.DOOR));
+            Assert.Equal(3, Player.MaxHack.Send(HackPanel.HackClass.DOOR));
             Assert.Equal(0.05f, Player.HackCritChance.Send(HackPanel.HackClass.DOOR), 4);
 
             game.Host.Run("console hackskill 3");
@@ -314,7 +315,7 @@ public class MissionJobTests
         {
             Location();
             BoardAndPlay(game);
-            SecurityRobotController robot = Object.Instantiate(ShipScenes.SecurityBotPrefab, new Vector3(12f, 0f, 0f), Quaternion.identity).GetComponent<SecurityRobotController>();
+            SecurityRobotController robot = Object.Instantiate(MissionPrefabs.Get("SecurityRobot"), new Vector3(12f, 0f, 0f), Quaternion.identity).GetComponent<SecurityRobotController>();
             robot.setSpawnStateInactive();
             GameObject trigger = null, blocker = null;
             game.Build(() =>
@@ -377,7 +378,7 @@ public class MissionJobTests
             BoardAndPlay(game);
             Module crew = Object.FindObjectsOfType<Module>().First(m => m.id == 0);
             // In the next room, its back to the player.
-            PirateController pirate = Object.Instantiate(ShipScenes.PiratePrefab, new Vector3(12f, 0f, 0f), Quaternion.Euler(0f, 90f, 0f)).GetComponent<PirateController>();
+            PirateController pirate = Object.Instantiate(MissionPrefabs.Get("Pirate"), new Vector3(12f, 0f, 0f), Quaternion.Euler(0f, 90f, 0f)).GetComponent<PirateController>();
             WiseAudioPropagator gun = null;
             game.Build(() =>
             {

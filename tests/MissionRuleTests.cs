@@ -102,7 +102,7 @@ public class MissionRuleTests
             string unlock = Prompt;
             Assert.NotEqual(open, unlock);
             // Using a door clears the door hint, which is no longer the one showing.
-            Assert.True(Use(Find<DoorPanel>("DoorPanel")));
+            Assert.True(Use(Find<DoorPanel>("PanelFront")));
             Assert.Equal(unlock, Prompt);
             // The map hint goes when the map is opened.
             Enter("MapPromptZone");
@@ -123,7 +123,7 @@ public class MissionRuleTests
             Analytics.enabled = true;
             try
             {
-                Location(ShipScenes.PiratePrefab, 1);
+                Location(MissionPrefabs.Get("Pirate"), 1);
                 BoardAndPlay(game);
                 Inventory.TryGiveUnits(Content.Teapot, 1);
                 Assert.NotEmpty(Inventory.missionInventory);
@@ -132,9 +132,8 @@ public class MissionRuleTests
                 Seconds(game, 1f);
                 Assert.Contains(game.Log, l => l.StartsWith("Analytics event level_end") && l.Contains("reason=DIED"));
                 Assert.Empty(Inventory.missionInventory);
-                Assert.DoesNotContain(game.Log, l => l.Contains("campaignflow"));
-                Seconds(game, 3f);
-                Assert.Contains(game.Log, l => l.Contains("campaignflow"));
+                Assert.False(UntilFlow(game, 0f));
+                Assert.True(UntilFlow(game, 3f));
                 Assert.True(Campaign.instance.respawning);
             }
             finally { Analytics.enabled = false; }
@@ -147,7 +146,7 @@ public class MissionRuleTests
         using (GameBoot game = StartMenuHelpers.Boot())
         {
             var stats = new Mission.Stats();
-            GameObject copy = Object.Instantiate(ShipScenes.PiratePrefab);
+            GameObject copy = Object.Instantiate(MissionPrefabs.Get("Pirate"));
             copy.name = "Heavy Ogre(Clone)";
             stats.onEnemyKilled(copy.GetComponent<NPCController>());
             copy.name = "Heavy Ogre";
@@ -176,7 +175,7 @@ public class MissionRuleTests
     {
         using (GameBoot game = StartMenuHelpers.Boot())
         {
-            Location(ShipScenes.PiratePrefab, 10);
+            Location(MissionPrefabs.Get("Pirate"), 10);
             Board(game);
             // One enemy point a module.
             Assert.Equal(LevelContent.DerelictModules.Length, Object.FindObjectsOfType<PirateController>().Length);

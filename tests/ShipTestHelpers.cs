@@ -86,6 +86,11 @@ static class ShipTestHelpers
         return true;
     }
 
+    /// Runs frames (for at most the seconds given) until the campaign flow is the scene in play, as
+    /// a mission hands on to it; whether it came.
+    public static bool UntilFlow(GameBoot game, float seconds) =>
+        CampaignFlowHelpers.WaitFor(game, () => SceneManager.GetActiveScene().name == CampaignFlowScenes.Name, Mathf.CeilToInt(seconds * 60f));
+
     /// Nothing the game ran threw.
     public static void NoExceptions(GameBoot game) => Xunit.Assert.DoesNotContain(game.Log, l => l.Contains("Exception:"));
 

@@ -3,8 +3,7 @@
 // stretch additively, one screen below the other) and those pages, each a scene of its own holding
 // a PageManager and its screen: the new crew member with the care package (characterV2, character_N,
 // care_<cutscene>), the debrief, the workbench with the parts locker, the loadout, and the comic
-// pages of each cutscene. The star map page is its own writer's; a plain page stands in for it when
-// it is not registered.
+// pages of each cutscene; the star map page is StarMapScene's.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -14,11 +13,9 @@ using UnityEngine.UI;
 static class CampaignFlowScenes
 {
     public const string Name = "campaignflow";
-    public const string StarMapPage = "starmap";
 
     public static void Register()
     {
-        FlowContent.Build();
         Add(Name, Flow);
         Add("characterV2", () => Character(true));
         for (int depth = 0; depth < Campaign.DEPTH_COUNT; depth++)
@@ -33,8 +30,6 @@ static class CampaignFlowScenes
             if (cutscene.care)
                 Add("care_" + cutscene.name, () => Character(false));
         }
-        if (!SceneManager.Registered.Contains(StarMapPage))
-            Add(StarMapPage, StarMapStandIn);
     }
 
     static void Add(string name, System.Action builder) => SceneManager.Register(name, Inspector.Scene(builder));
@@ -138,7 +133,7 @@ static class CampaignFlowScenes
     {
         PageManager page = Page("Debrief", ProfileDisplay.Tab.STATUS);
         DebriefV2 d = page.gameObject.AddComponent<DebriefV2>();
-        FlowContent.Art(d);
+        Content.Art(d);
         d.regularFont = Content.BodyFont; d.emphasisFont = d.titleFont = d.salvageTitleFont = Content.TitleFont;
         d.profileHighlight = Color.white; d.profileShadow = Color.gray;
         d.titleBackground = new Texture2D(1200, 100) { name = "DebriefTitle" };
@@ -166,7 +161,7 @@ static class CampaignFlowScenes
     {
         PageManager page = Page("Workbench", ProfileDisplay.Tab.INV);
         WorkbenchScreenV2 w = page.gameObject.AddComponent<WorkbenchScreenV2>();
-        FlowContent.Art(w);
+        Content.Art(w);
         w.workbenchTitleFont = w.workbenchTitleLocateFont = w.partsLockerTitleFont = w.partsLockerRecycleTitleFont = Content.TitleFont;
         w.showWorkbenchAudio = "Play_Workbench_Show"; w.showLocateAudio = "Play_Locate_Show"; w.showPartsLockerAudio = "Play_PartsLocker_Show";
         w.recycleModeStart = "Play_Recycle_Mode"; w.recycleModeEnd = "Stop_Recycle_Mode";
@@ -212,17 +207,12 @@ static class CampaignFlowScenes
     {
         PageManager page = Page("Loadout", ProfileDisplay.Tab.STATUS);
         LoadoutScreenV2 l = page.gameObject.AddComponent<LoadoutScreenV2>();
-        FlowContent.Art(l);
+        Content.Art(l);
         l.titleFont = Content.TitleFont;
         l.titleDrop = 450f;
         l.nextPageIllustration = new Texture2D(400, 250) { name = "LoadoutNext" };
         l.nextPageButtonOffset = new Vector2(-10f, -10f);
-        l.locationDetailPrefab = EngineLoop.Asset(() =>
-        {
-            var go = new GameObject("LocationDetail");
-            FlowContent.Art(go.AddComponent<CampaignLocationDetailDisplay>());
-            return Inspector.Fill(go);
-        }).GetComponent<CampaignLocationDetailDisplay>();
+        l.locationDetailPrefab = MapContent.LocationDetail;
         l.elementsMargin = new FUI.BoxMargin { left = 150f, right = 150f, top = 200f, bottom = 200f };
         l.equippedToUnequippedOffset = new Vector2(250f, 0f);
         l.equippedHitboxSize = new Vector2(200f, 150f);
@@ -246,12 +236,5 @@ static class CampaignFlowScenes
         screen.prevPageButtonOffset = new Vector2(10f, 10f);
         page.drawsGutter = true;
         Comic(page, "Comic", ("Page", 1f));
-    }
-
-    /// A plain page in the star map's place (its profile and gutter only), for builds without the map.
-    static void StarMapStandIn()
-    {
-        PageManager page = Page("StarMap", ProfileDisplay.Tab.STATUS);
-        page.drawsSelf = true;
     }
 }

@@ -5,6 +5,7 @@
 // terms in src/I2/Loc/Terms.csv.
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using TMPro;
 using UnityEngine;
 
@@ -193,4 +194,44 @@ static class Content
             modifiers = new List<CampaignMode.Modifier> { new CampaignMode.Modifier { key = CampaignMode.Modifier.Key.PERMANENTLY_SLIPPERY_PLAYER, value = 1f } },
         },
     };
+
+    /// A prefab with one component: placeholder art where it holds art, then its own values, then
+    /// the serialiser's defaults.
+    public static T Prefab<T>(string name, System.Action<T> setup) where T : MonoBehaviour => Inspector.Fill(EngineLoop.Asset(() =>
+    {
+        T component = new GameObject(name).AddComponent<T>();
+        Art(component);
+        setup(component);
+        return component.gameObject;
+    })).GetComponent<T>();
+
+    const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+    /// Placeholder art for the serialised fields an inspector would have art in, where unset: blank
+    /// textures and sprites, the body font, curves rising from 0 to 1 over a second, and the same
+    /// inside the serialisable objects and structs the component holds.
+    public static void Art(object target, int depth = 0)
+    {
+        if (depth > 4) return;
+        for (System.Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+            foreach (FieldInfo f in t.GetFields(Fields | BindingFlags.DeclaredOnly))
+            {
+                if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
+                System.Type ft = f.FieldType;
+                object value = f.GetValue(target);
+                if (ft == typeof(Texture) || ft == typeof(Texture2D)) { if (value == null) f.SetValue(target, BlankTexture); }
+                else if (ft == typeof(Sprite)) { if (value == null) f.SetValue(target, BlankSprite); }
+                else if (ft == typeof(TextMeshPro)) { if (value == null) f.SetValue(target, BodyFont); }
+                else if (ft == typeof(Material)) { if (value == null) f.SetValue(target, new Material { name = f.Name }); }
+                else if (ft == typeof(AnimationCurve)) { if (value == null || ((AnimationCurve)value).length == 0) f.SetValue(target, new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f))); }
+                else if (ft.IsSerializable && !ft.IsPrimitive && !ft.IsEnum && ft.Namespace == null && !typeof(UnityEngine.Object).IsAssignableFrom(ft))
+                {
+                    // The game's own serialisable classes and structs (a struct is filled as a copy, then put back).
+                    if (value == null && !ft.IsValueType && ft.GetConstructor(System.Type.EmptyTypes) != null) value = System.Activator.CreateInstance(ft);
+                    if (value == null) continue;
+                    Art(value, depth + 1);
+                    f.SetValue(target, value);
+                }
+            }
+    }
 }

@@ -1,13 +1,11 @@
 // The campaign flow's content in its plainest working form: the cutscenes the flow plays (by name,
 // each a list of page scenes, the progress ones followed by a care package, the last one ending the
 // game), the load screen hints by depth, where the player's upgrades sit on the workbench, and the
-// prefabs the flow's pages copy (the crew profile panel, the workbench's upgrade and part tiles, the
-// recycle effect), with blank placeholder art. Built once a boot by Build (CampaignFlowScenes).
-using System;
+// prefabs the flow's pages copy (the crew profile panel, which the star map page shows too, the
+// workbench's upgrade and part tiles, the recycle effect), with blank placeholder art. Built once a
+// boot by Build (Scenes.Register).
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
-using TMPro;
 using UnityEngine;
 
 static class FlowContent
@@ -42,21 +40,12 @@ static class FlowContent
         Recycle.trailTexture = Content.BlankTexture;
         Recycle.startAudioEvent = "Play_Recycle_Start";
         Recycle.endAudioEvent = "Play_Recycle_End";
-        Profile = Prefab<ProfileDisplay>("Profile", MakeProfile);
-        UpgradeTile = Prefab<UpgradeElementV2>("UpgradeTile", MakeUpgradeTile);
-        ProgressTile = Prefab<UpgradeElementV2>("ProgressTile", MakeUpgradeTile);
-        PartTile = Prefab<PartElementV2>("PartTile", MakePartTile);
+        Profile = Content.Prefab<ProfileDisplay>("Profile", MakeProfile);
+        UpgradeTile = Content.Prefab<UpgradeElementV2>("UpgradeTile", MakeUpgradeTile);
+        ProgressTile = Content.Prefab<UpgradeElementV2>("ProgressTile", MakeUpgradeTile);
+        PartTile = Content.Prefab<PartElementV2>("PartTile", MakePartTile);
         LayOut(PlayerPrefab.Prefab.GetComponent<Upgrades>().upgrades);
     }
-
-    static T Prefab<T>(string name, Action<T> setUp) where T : MonoBehaviour =>
-        Inspector.Fill(EngineLoop.Asset(() =>
-        {
-            T component = new GameObject(name).AddComponent<T>();
-            Art(component);
-            setUp(component);
-            return component.gameObject;
-        })).GetComponent<T>();
 
     /// The Campaign's flow fields: its cutscenes and the hints of each depth.
     public static void Apply(Campaign campaign)
@@ -182,41 +171,11 @@ static class FlowContent
         t.unbuiltInRecyclerDisplay = t.recyclableDisplay = t.recycleClickDisplay = state;
         t.depthOverlays = Enumerable.Repeat((Texture)Content.BlankTexture, Campaign.DEPTH_COUNT).ToList();
         t.materialsWidth = 300; t.descriptionWidth = 300;
-        Art(t);
+        Content.Art(t);
     }
 
     static FUI.BoxMargin Margin(float m) => new FUI.BoxMargin { top = m, bottom = m, left = m, right = m };
 
     public static AnimationCurve Curve(float start, float end, float length = 1f) =>
         new AnimationCurve(new Keyframe(0f, start), new Keyframe(length, end));
-
-    const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
-    /// Placeholder art for the serialised fields an inspector would have art in, where unset: blank
-    /// textures and sprites, the body font, curves rising from 0 to 1 over a second, and the same
-    /// inside the serialisable objects and structs the component holds.
-    public static void Art(object target, int depth = 0)
-    {
-        if (depth > 4) return;
-        for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
-            foreach (FieldInfo f in t.GetFields(Fields | BindingFlags.DeclaredOnly))
-            {
-                if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
-                Type ft = f.FieldType;
-                object value = f.GetValue(target);
-                if (ft == typeof(Texture) || ft == typeof(Texture2D)) { if (value == null) f.SetValue(target, Content.BlankTexture); }
-                else if (ft == typeof(Sprite)) { if (value == null) f.SetValue(target, Content.BlankSprite); }
-                else if (ft == typeof(TextMeshPro)) { if (value == null) f.SetValue(target, Content.BodyFont); }
-                else if (ft == typeof(Material)) { if (value == null) f.SetValue(target, new Material { name = f.Name }); }
-                else if (ft == typeof(AnimationCurve)) { if (value == null || ((AnimationCurve)value).length == 0) f.SetValue(target, Curve(0f, 1f)); }
-                else if (ft.IsSerializable && !ft.IsPrimitive && !ft.IsEnum && ft.Namespace == null && !typeof(UnityEngine.Object).IsAssignableFrom(ft))
-                {
-                    // The game's own serialisable classes and structs (a struct is filled as a copy, then put back).
-                    if (value == null && !ft.IsValueType && ft.GetConstructor(Type.EmptyTypes) != null) value = Activator.CreateInstance(ft);
-                    if (value == null) continue;
-                    Art(value, depth + 1);
-                    f.SetValue(target, value);
-                }
-            }
-    }
 }

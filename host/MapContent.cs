@@ -7,13 +7,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
-using TMPro;
 using UnityEngine;
 
 static class MapContent
 {
     public static StarMapInterruptionDisplayConfig EventConfig;
+    /// The destination detail panel the star map and the loadout draw a location's details through.
+    public static CampaignLocationDetailDisplay LocationDetail;
     /// The picture of a star-map event's popup.
     public static Texture2D EventArt;
     public static EmptyCampaignLocation Empty;
@@ -35,12 +35,24 @@ static class MapContent
     public static void Register()
     {
         EventArt = new Texture2D(400, 300) { name = "EventIllustration" };
-        EventConfig = Prefab<StarMapInterruptionDisplayConfig>("EventConfig", c =>
+        EventConfig = Content.Prefab<StarMapInterruptionDisplayConfig>("EventConfig", c =>
         {
             c.titleFont = Content.TitleFont;
             c.titleTopPadding = 3f; c.titleBottomPadding = 3f;
             c.flavourTextBackground = new Color(0.9f, 0.9f, 0.8f);
             c.gameplayTextBackground = new Color(0.8f, 0.9f, 0.8f);
+        });
+        LocationDetail = Content.Prefab<CampaignLocationDetailDisplay>("LocationDetail", d =>
+        {
+            d.detailClassFont = d.detailNameFont = Content.BodyFont;
+            d.detailTitleBackground = d.detailMonsterTitleBackground = Color.black;
+            d.detailSourceBackground = d.detailSourceNoneBackground = d.detailPartBackground = d.detailUsesBackground = d.detailNoPartBackground = d.detailsBackground = Color.gray;
+            d.orgAppearances = new List<CampaignLocationDetailDisplay.OrgAppearance>();
+            // A portrait for each enemy a depth's groups name, and for the unknown ones.
+            d.monsterPortraits = new[] { "Unknown", "Gremlin", "Grub" }
+                .Select(n => new CampaignLocationDetailDisplay.MonsterPortait { monsterName = n, sprite = Content.BlankSprite }).ToList();
+            d.locationPartOverlays = Enumerable.Repeat((Texture)Content.BlankTexture, Campaign.DEPTH_COUNT).ToList();
+            d.locationPartOverlayColor = Color.white;
         });
         Gremlin = MissionPrefabs.Get("Gremlin"); Grub = MissionPrefabs.Get("Grub");
         PirateSpawner = MissionPrefabs.Get("PirateSpawner");
@@ -63,7 +75,7 @@ static class MapContent
         Minefield = Location<BombCampaignLocation>("Minefield", CampaignLocation.LocationSelectionType.BOMB, l => { });
         Wormhole = Location<WormholeCampaignLocation>("WormholeLocation", CampaignLocation.LocationSelectionType.WORMHOLE, l => { });
 
-        Explosion = Prefab<AnimationStarMapEntity>("Explosion", e => e.frames = new List<AnimationStarMapEntity.Frame>
+        Explosion = Content.Prefab<AnimationStarMapEntity>("Explosion", e => e.frames = new List<AnimationStarMapEntity.Frame>
         {
             new AnimationStarMapEntity.Frame { texture = Content.BlankTexture, duration = 0.1f },
             new AnimationStarMapEntity.Frame { texture = Content.BlankTexture, duration = 0.1f, additive = true },
@@ -219,50 +231,12 @@ static class MapContent
     };
 
     static T Location<T>(string name, CampaignLocation.LocationSelectionType type, Action<T> setup) where T : CampaignLocation =>
-        Prefab<T>(name, l => { l.selectionType = type; setup(l); });
+        Content.Prefab<T>(name, l => { l.selectionType = type; setup(l); });
 
-    static T Ship<T>(string name, Action<T> setup) where T : ShipStarMapEntity => Prefab<T>(name, e =>
+    static T Ship<T>(string name, Action<T> setup) where T : ShipStarMapEntity => Content.Prefab<T>(name, e =>
     {
         e.entityName = name; e.RTPC = "Starmap_" + name + "_Distance";
         e.travelCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
         setup(e);
     });
-
-    /// A prefab with one component: blank art where it holds textures, sprites, fonts or materials,
-    /// then its own values, then the serialiser's defaults.
-    public static T Prefab<T>(string name, Action<T> setup) where T : MonoBehaviour => EngineLoop.Asset(() =>
-    {
-        var go = new GameObject(name);
-        T component = go.AddComponent<T>();
-        Art(component);
-        setup(component);
-        return Inspector.Fill(go);
-    }).GetComponent<T>();
-
-    /// Gives every unset art field of a component (texture, sprite, font, material) a blank
-    /// placeholder; an unset field of a serialisable class of the game gets an instance, as the
-    /// serialiser gives it, with its art filled the same way.
-    public static void Art(object target, int depth = 0)
-    {
-        for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsInitOnly || f.IsNotSerialized) continue;
-                object value = f.GetValue(target);
-                Type ft = f.FieldType;
-                if (value is UnityEngine.Object o && o != null) continue;
-                object art = ft == typeof(Sprite) ? Content.BlankSprite
-                    : typeof(Texture).IsAssignableFrom(ft) ? Content.BlankTexture
-                    : ft == typeof(TextMeshPro) ? Content.SmallFont
-                    : ft == typeof(Material) ? new Material { name = f.Name }
-                    : (object)null;
-                if (art != null) { f.SetValue(target, art); continue; }
-                if (depth < 3 && ft.IsClass && ft.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && ft != typeof(string)
-                    && !ft.IsArray && !ft.IsGenericType && ft.Namespace == null && ft.GetConstructor(Type.EmptyTypes) != null)
-                {
-                    if (value == null) f.SetValue(target, value = Activator.CreateInstance(ft));
-                    Art(value, depth + 1);
-                }
-            }
-    }
 }

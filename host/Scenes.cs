@@ -12,6 +12,7 @@ static class Scenes
         MissionPrefabs.Register();
         LevelContent.Build();
         MapContent.Register();
+        FlowContent.Build();
         // Each builder is wrapped so that its objects get the serialiser's defaults (Inspector.cs).
         SceneManager.Register(StartMenuScene.Name, Inspector.Scene(StartMenuScene.Build));
         SceneManager.Register(StarMapScene.Name, Inspector.Scene(StarMapScene.Build));

@@ -20,13 +20,13 @@ static class StarMapScene
         pages.pageName = "StarMap";
         pages.sceneCamera = fui.GetComponent<Camera>();
         pages.gamepadMode = FUI.GamepadCursorMode.STARMAP;
-        pages.profilePrefab = ProfilePrefab();
+        pages.profilePrefab = FlowContent.Profile;
         pages.defaultProfileTab = ProfileDisplay.Tab.STATUS;
 
         var go = new GameObject("StarMap");
         go.transform.SetParent(page.transform, false);
         StarMap map = go.AddComponent<StarMap>();
-        MapContent.Art(map);
+        Content.Art(map);
         map.titleFont = map.titleFlashFont = Content.TitleFont;
         map.dateFont = map.dateFlashFont = Content.BodyFont;
         map.titleDrop = 380f;
@@ -55,7 +55,7 @@ static class StarMapScene
         map.arrowIconWidth = map.arrowIconHeight = 48f;
         map.arrowBounce = Curve(0f, 0f, 0.5f, 0f);
 
-        map.locationDetailPrefab = DetailPrefab();
+        map.locationDetailPrefab = MapContent.LocationDetail;
         map.jumpScrollCurve = map.warpScrollCurve = map.driftScrollCurve = Curve(0f, 0f, 1f, 1f);
         // Drifting shows ten days go by, at half the speed of a jump.
         map.driftDisplaySpeed = 0.5f;
@@ -99,34 +99,4 @@ static class StarMapScene
     };
 
     static AnimationCurve Curve(float t0, float v0, float t1, float v1) => new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1));
-
-    /// The destination detail panel's values; the star map draws through this prefab's component.
-    static CampaignLocationDetailDisplay DetailPrefab() => MapContent.Prefab<CampaignLocationDetailDisplay>("LocationDetail", d =>
-    {
-        d.detailClassFont = d.detailNameFont = Content.BodyFont;
-        d.detailTitleBackground = d.detailMonsterTitleBackground = Color.black;
-        d.detailSourceBackground = d.detailSourceNoneBackground = d.detailPartBackground = d.detailUsesBackground = d.detailNoPartBackground = d.detailsBackground = Color.gray;
-        d.orgAppearances = new List<CampaignLocationDetailDisplay.OrgAppearance>();
-        d.monsterPortraits = new List<CampaignLocationDetailDisplay.MonsterPortait>
-        {
-            new CampaignLocationDetailDisplay.MonsterPortait { monsterName = "Unknown", sprite = Content.BlankSprite },
-            new CampaignLocationDetailDisplay.MonsterPortait { monsterName = MapContent.Gremlin.name, sprite = Content.BlankSprite },
-            new CampaignLocationDetailDisplay.MonsterPortait { monsterName = MapContent.Grub.name, sprite = Content.BlankSprite },
-        };
-        d.locationPartOverlays = new List<Texture> { Content.BlankTexture, Content.BlankTexture, Content.BlankTexture, Content.BlankTexture, Content.BlankTexture };
-        d.locationPartOverlayColor = Color.white;
-    });
-
-    /// The profile the page shows at its left: the clone's photo and the bio, status and inventory tabs.
-    public static ProfileDisplay ProfilePrefab() => MapContent.Prefab<ProfileDisplay>("Profile", p =>
-    {
-        p.drawsSelf = false;
-        p.photoFont = p.tabButtonFont = p.tabButtonInactiveFont = Content.SmallFont;
-        p.tabButtonTextActiveColor = Color.white;
-        p.tabButtonTextInactiveColor = Color.gray;
-        p.photoAnimation = p.traitArriveAnimation = p.traitApplyXAnimation = p.traitApplyYAnimation = p.tabPressRaise = Curve(0f, 0f, 1f, 1f);
-        p.photoAnimationDuration = p.traitArriveDuration = p.traitApplyDuration = p.tabPressRaiseDuration = 0.5f;
-        p.listElementHeight = 40f;
-        p.currentTab = ProfileDisplay.Tab.STATUS;
-    });
 }

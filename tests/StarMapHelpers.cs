@@ -19,9 +19,6 @@ static class StarMapHelpers
         SetCount(Content.Food, food);
         SetCount(Content.Warp, warp);
         SceneManager.LoadScene(StarMapScene.Name);
-        // The UI only follows the mouse when it moves, and remembers the last place across boots:
-        // a move away makes the first click land wherever it is.
-        Input.mousePosition = new Vector3(1f, 1f, 0f);
         game.Host.Frames(3);
         Quiet(game);
         return game;
@@ -177,7 +174,7 @@ static class StarMapHelpers
             screen.unreachableButton = Button(root, "Unreachable"); screen.insufficientFuelButton = Button(root, "InsufficientFuel");
             screen.descriptionToggle = Button(root, "DescriptionToggle");
             Text(screen.descriptionToggle.gameObject, "Label");
-            screen.profilePrefab = StarMapScene.ProfilePrefab();
+            screen.profilePrefab = FlowContent.Profile;
         });
         game.Host.Frames(1);
         return screen;

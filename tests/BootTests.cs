@@ -57,17 +57,13 @@ public class BootTests
                 go.AddComponent<ScreenshotStartScript>();
             });
             game.Host.Frames(1);
-            try
-            {
-                Assert.Equal(shells + 900, Combat.Inventory.GetUnitCount(Content.ShotgunShell));
-                Assert.False(Combat.Player.GetComponent<OxygenSupply>().enabled);
-                Assert.True(Combat.Player.GetComponent<FL_WeaponHandler>().ignoreSlots);
-                float health = Combat.Health.CurrentHealth;
-                Combat.Health.Damage(new vp_DamageInfo(100f, Combat.Player.transform, vp_DamageInfo.DamageType.Explosion));
-                Assert.Equal(health, Combat.Health.CurrentHealth);
-                Assert.True(FL_NewHUD.hideCheat);
-            }
-            finally { FL_NewHUD.hideCheat = false; }
+            Assert.Equal(shells + 900, Combat.Inventory.GetUnitCount(Content.ShotgunShell));
+            Assert.False(Combat.Player.GetComponent<OxygenSupply>().enabled);
+            Assert.True(Combat.Player.GetComponent<FL_WeaponHandler>().ignoreSlots);
+            float health = Combat.Health.CurrentHealth;
+            Combat.Health.Damage(new vp_DamageInfo(100f, Combat.Player.transform, vp_DamageInfo.DamageType.Explosion));
+            Assert.Equal(health, Combat.Health.CurrentHealth);
+            Assert.True(FL_NewHUD.hideCheat);
         }
     }
 }

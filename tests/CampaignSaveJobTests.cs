@@ -205,33 +205,29 @@ public class CampaignSaveJobTests
         using (GameBoot game = Boot())
         {
             Analytics.enableTestAnalytics();
-            try
-            {
-                FL_PlayerInventory inventory = Campaign.instance.getInventory();
-                inventory.TryGiveUnits(Content.Plastic, 2);
-                inventory.TryGiveUnits(Content.CPU, 1);
-                inventory.TryGiveUnits(Content.Spring, 2);
-                Enter(game);
-                Assert.True(WaitFor(game, () => !WorkbenchScreenV2.instance.isAnimating()));
-                Assert.True(Click(game, "Open"));
-                Assert.True(Click(game, "Lens"));
-                Assert.True(Click(game, "Activate"));
-                Assert.True(Click(game, "Spring"));
-                Assert.True(WaitFor(game, () => game.Log.Any(l => l.StartsWith("Analytics event part_recycle"))));
-                Assert.True(Click(game, "Exit"));
-                Assert.True(Click(game, "Return to"));
-                Assert.True(WaitFor(game, () => !WorkbenchScreenV2.instance.isAnimating()));
-                Assert.True(Click(game, "Shotgun"));
-                ContinueFromMenu(game);
+            FL_PlayerInventory inventory = Campaign.instance.getInventory();
+            inventory.TryGiveUnits(Content.Plastic, 2);
+            inventory.TryGiveUnits(Content.CPU, 1);
+            inventory.TryGiveUnits(Content.Spring, 2);
+            Enter(game);
+            Assert.True(WaitFor(game, () => !WorkbenchScreenV2.instance.isAnimating()));
+            Assert.True(Click(game, "Open"));
+            Assert.True(Click(game, "Lens"));
+            Assert.True(Click(game, "Activate"));
+            Assert.True(Click(game, "Spring"));
+            Assert.True(WaitFor(game, () => game.Log.Any(l => l.StartsWith("Analytics event part_recycle"))));
+            Assert.True(Click(game, "Exit"));
+            Assert.True(Click(game, "Return to"));
+            Assert.True(WaitFor(game, () => !WorkbenchScreenV2.instance.isAnimating()));
+            Assert.True(Click(game, "Shotgun"));
+            ContinueFromMenu(game);
 
-                string Event(string name) => game.Log.First(l => l.StartsWith("Analytics event " + name + ":"));
-                Assert.Contains("part=Lens, part_count=1", Event("part_build"));
-                Assert.Contains("part=Spring, part_count=1", Event("part_recycle"));
-                Assert.Contains("upgrade=Shotgun_L1", Event("upgrade_build"));
-                Assert.Contains("type=resume", Event("session"));
-                Assert.Contains("player=" + Analytics.playerGUID, Event("session"));
-            }
-            finally { Analytics.enabled = false; }
+            string Event(string name) => game.Log.First(l => l.StartsWith("Analytics event " + name + ":"));
+            Assert.Contains("part=Lens, part_count=1", Event("part_build"));
+            Assert.Contains("part=Spring, part_count=1", Event("part_recycle"));
+            Assert.Contains("upgrade=Shotgun_L1", Event("upgrade_build"));
+            Assert.Contains("type=resume", Event("session"));
+            Assert.Contains("player=" + Analytics.playerGUID, Event("session"));
         }
     }
 }

@@ -3,6 +3,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -18,9 +20,23 @@ public sealed class GameBoot : IDisposable
     {
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
         EngineLoop.Reset();
+        foreach (var (field, value) in freshStatics.Value) field.SetValue(null, value);
+        // The same random numbers every run (the maps, rolls and seeds a test meets are the same).
+        UnityEngine.Random.InitState(1);
         Debug.Logged += OnLog;
         Host.Boot(scene);
     }
+
+    /// Each boot is a fresh start of the game: its own static values (numbers, flags, names, the
+    /// objects and callbacks it remembers; not its collections) go back to what they were before
+    /// the first boot, as a new process finds them (the remembered mouse of the immediate-mode UI,
+    /// the power state, the analytics switch...).
+    static readonly Lazy<List<(FieldInfo, object)>> freshStatics = new Lazy<List<(FieldInfo, object)>>(() =>
+        typeof(Campaign).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition)
+            .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            .Where(f => !f.IsInitOnly && !f.IsLiteral && (f.FieldType.IsValueType || f.FieldType == typeof(string)
+                || typeof(Delegate).IsAssignableFrom(f.FieldType) || typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType)))
+            .Select(f => (f, f.GetValue(null))).ToList());
 
     void OnLog(LogType type, string message) => Log.Add(message);
 

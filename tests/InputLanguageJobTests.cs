@@ -12,24 +12,17 @@ public class InputLanguageJobTests
     {
         using (GameBoot game = StartMenuHelpers.Boot())
         {
-            try
-            {
-                MenuJobHelpers.Click(game, "Language");
-                MenuJobHelpers.Click(game, "French");
-                Assert.Equal("French", LocalizationManager.CurrentLanguage);
-                Assert.True(StartMenuHelpers.Shows(game, "Nouvelle partie"));
-                Assert.Equal("French", SaveData.Load(Path.Combine(game.DataDir, "options.xml")).GetValue<string>("language"));
+            MenuJobHelpers.Click(game, "Language");
+            MenuJobHelpers.Click(game, "French");
+            Assert.Equal("French", LocalizationManager.CurrentLanguage);
+            Assert.True(StartMenuHelpers.Shows(game, "Nouvelle partie"));
+            Assert.Equal("French", SaveData.Load(Path.Combine(game.DataDir, "options.xml")).GetValue<string>("language"));
 
-                Dropdown dropdown = null;
-                game.Build(() => dropdown = new GameObject("Languages", typeof(Dropdown), typeof(SetLanguageDropdown)).GetComponent<Dropdown>());
-                Assert.Equal("French", dropdown.options[dropdown.value].text);
-                dropdown.value = dropdown.options.FindIndex(o => o.text == "English");
-                Assert.Equal("New Game", ScriptLocalization.Get("PauseMenu/NewGame"));
-            }
-            finally
-            {
-                LocalizationManager.CurrentLanguage = "English";
-            }
+            Dropdown dropdown = null;
+            game.Build(() => dropdown = new GameObject("Languages", typeof(Dropdown), typeof(SetLanguageDropdown)).GetComponent<Dropdown>());
+            Assert.Equal("French", dropdown.options[dropdown.value].text);
+            dropdown.value = dropdown.options.FindIndex(o => o.text == "English");
+            Assert.Equal("New Game", ScriptLocalization.Get("PauseMenu/NewGame"));
         }
     }
 

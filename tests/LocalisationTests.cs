@@ -11,12 +11,8 @@ public class LocalisationTests
             var trait = new CharacterTrait { tag = CharacterTrait.Tag.DEADEYE };
             Assert.Equal("English", LocalizationManager.CurrentLanguage);
             Assert.Equal("Deadeye", trait.getName());
-            try
-            {
-                LocalizationManager.CurrentLanguage = "French";
-                Assert.Equal("Œil de lynx", trait.getName());
-            }
-            finally { LocalizationManager.CurrentLanguage = "English"; }
+            LocalizationManager.CurrentLanguage = "French";
+            Assert.Equal("Œil de lynx", trait.getName());
         }
     }
 }

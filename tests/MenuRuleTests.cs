@@ -73,20 +73,13 @@ public class MenuRuleTests
     {
         using (GameBoot game = StartMenuHelpers.Boot())
         {
-            try
-            {
-                MenuJobHelpers.Click(game, "Language");
-                MenuJobHelpers.Click(game, "French");
-                I2.Loc.LocalizationManager.CurrentLanguage = "English";
-                UnityEngine.Object.Destroy(Options.instance.gameObject);
-                game.Host.Frames(1);
-                game.Build(() => SceneParts.Options());
-                Assert.Equal("French", I2.Loc.LocalizationManager.CurrentLanguage);
-            }
-            finally
-            {
-                I2.Loc.LocalizationManager.CurrentLanguage = "English";
-            }
+            MenuJobHelpers.Click(game, "Language");
+            MenuJobHelpers.Click(game, "French");
+            I2.Loc.LocalizationManager.CurrentLanguage = "English";
+            UnityEngine.Object.Destroy(Options.instance.gameObject);
+            game.Host.Frames(1);
+            game.Build(() => SceneParts.Options());
+            Assert.Equal("French", I2.Loc.LocalizationManager.CurrentLanguage);
         }
     }
 

@@ -181,22 +181,18 @@ public class MissionJobTests
         using (GameBoot game = StartMenuHelpers.Boot())
         {
             Analytics.enabled = true;
-            try
-            {
-                Location(null, 0, Content.Lens);
-                BoardAndPlay(game);
-                Container box = Container.all.First(c => c.GetComponent<vp_Inventory>().GetUnitCount(Content.Lens) > 0);
-                Assert.True(Use(box.GetComponentInChildren<ContainerButton>()));
-                Assert.True(Use(Object.FindObjectsOfType<InteractivePickup>().First(p => p.ItemTypeObject == Content.Fuel)));
+            Location(null, 0, Content.Lens);
+            BoardAndPlay(game);
+            Container box = Container.all.First(c => c.GetComponent<vp_Inventory>().GetUnitCount(Content.Lens) > 0);
+            Assert.True(Use(box.GetComponentInChildren<ContainerButton>()));
+            Assert.True(Use(Object.FindObjectsOfType<InteractivePickup>().First(p => p.ItemTypeObject == Content.Fuel)));
 
-                Assert.True(Use(Object.FindObjectsOfType<ExitButton>()[0]));
-                string end = game.Log.Last(l => l.StartsWith("Analytics event level_end"));
-                Assert.Contains("reason=LEFT", end);
-                Assert.Contains("major_parts_collected=1", end);
-                Assert.Contains("feature_part_collected=1", end);
-                Assert.False(Campaign.instance.inMission);
-            }
-            finally { Analytics.enabled = false; }
+            Assert.True(Use(Object.FindObjectsOfType<ExitButton>()[0]));
+            string end = game.Log.Last(l => l.StartsWith("Analytics event level_end"));
+            Assert.Contains("reason=LEFT", end);
+            Assert.Contains("major_parts_collected=1", end);
+            Assert.Contains("feature_part_collected=1", end);
+            Assert.False(Campaign.instance.inMission);
             NoExceptions(game);
         }
     }

@@ -121,22 +121,18 @@ public class MissionRuleTests
         using (GameBoot game = StartMenuHelpers.Boot())
         {
             Analytics.enabled = true;
-            try
-            {
-                Location(MissionPrefabs.Get("Pirate"), 1);
-                BoardAndPlay(game);
-                Inventory.TryGiveUnits(Content.Teapot, 1);
-                Assert.NotEmpty(Inventory.missionInventory);
-                PirateController pirate = Object.FindObjectOfType<PirateController>();
-                PlayerPersistence.instance.GetComponent<FL_PlayerDamageHandler>().Damage(new vp_DamageInfo(10000f, pirate.transform, vp_DamageInfo.DamageType.Bullet));
-                Seconds(game, 1f);
-                Assert.Contains(game.Log, l => l.StartsWith("Analytics event level_end") && l.Contains("reason=DIED"));
-                Assert.Empty(Inventory.missionInventory);
-                Assert.False(UntilFlow(game, 0f));
-                Assert.True(UntilFlow(game, 3f));
-                Assert.True(Campaign.instance.respawning);
-            }
-            finally { Analytics.enabled = false; }
+            Location(MissionPrefabs.Get("Pirate"), 1);
+            BoardAndPlay(game);
+            Inventory.TryGiveUnits(Content.Teapot, 1);
+            Assert.NotEmpty(Inventory.missionInventory);
+            PirateController pirate = Object.FindObjectOfType<PirateController>();
+            PlayerPersistence.instance.GetComponent<FL_PlayerDamageHandler>().Damage(new vp_DamageInfo(10000f, pirate.transform, vp_DamageInfo.DamageType.Bullet));
+            Seconds(game, 1f);
+            Assert.Contains(game.Log, l => l.StartsWith("Analytics event level_end") && l.Contains("reason=DIED"));
+            Assert.Empty(Inventory.missionInventory);
+            Assert.False(UntilFlow(game, 0f));
+            Assert.True(UntilFlow(game, 3f));
+            Assert.True(Campaign.instance.respawning);
         }
     }
 

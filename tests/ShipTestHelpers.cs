@@ -30,10 +30,7 @@ static class ShipTestHelpers
         Campaign.instance.onDifficulty(Campaign.Difficulty.NORMAL);
         for (int i = 0; i < 10 && SceneManager.GetActiveScene().name != ShipScenes.ColdOpen; i++) game.Host.Frames(1);
         game.Host.Frames(2);
-        // The load screen waits for the player before the mission starts. (The mouse comes from
-        // elsewhere first: the immediate-mode UI only follows a mouse that moved.)
-        Input.mousePosition = Vector3.zero;
-        game.Host.Frames(1);
+        // The load screen waits for the player before the mission starts.
         game.Host.Click("Continue");
         for (int i = 0; i < 10 && (Time.timeScale == 0f || LoadScreen.instance.showLoadScreen); i++) game.Host.Frames(1);
         return game;

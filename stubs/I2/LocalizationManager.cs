@@ -37,6 +37,9 @@ namespace I2.Loc
             }
         }
 
+        /// A new start: the language is chosen again on first use.
+        internal static void Reset() => current = null;
+
         public static void UpdateSources()
         {
             Sources.Clear();

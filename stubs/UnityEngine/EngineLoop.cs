@@ -210,11 +210,12 @@ namespace UnityEngine
             activeScene = new SceneData { name = "" };
             Resources.Clear();
             Input.Clear();
-            Time.timeScale = 1f;
+            Time.Reset();
             // The plug-ins' state is the player's too.
             AkSoundEngine.Reset();
             DevConsole.Console.Reset();
             vp_Gameplay.Reset();
+            I2.Loc.LocalizationManager.Reset();
             Screen.Reset(); QualitySettings.Reset(); Cursor.Reset();
         }
 

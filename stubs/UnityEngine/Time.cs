@@ -26,5 +26,12 @@ namespace UnityEngine
         }
 
         internal static void OnLevelLoaded() => levelLoadTime = time;
+        /// A new start's clock: no frame run yet.
+        internal static void Reset()
+        {
+            frameCount = 0;
+            deltaTime = unscaledDeltaTime = time = unscaledTime = levelLoadTime = 0f;
+            timeScale = 1f;
+        }
     }
 }

@@ -9,7 +9,9 @@ static class Scenes
     {
         Content.Build();
         Resources.Register(PlayerPrefab.ResourcePath, PlayerPrefab.Make());
+        // MissionPrefabs also arms the player prefab; ShipHUD gives it the HUD, switched off.
         MissionPrefabs.Register();
+        ShipHUD.Equip(PlayerPrefab.Prefab);
         LevelContent.Build();
         MapContent.Register();
         FlowContent.Build();

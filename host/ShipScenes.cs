@@ -19,7 +19,6 @@ static class ShipScenes
 
     public static void Register()
     {
-        ShipHUD.Equip(PlayerPrefab.Prefab);
         Hull = new Material { name = "Hull" };
         SceneManager.Register(ColdOpen, Inspector.Scene(BuildColdOpen));
         foreach (LevelContent.ShipSpec ship in LevelContent.Ships)

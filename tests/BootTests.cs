@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static ThePlayer;
 
 public class BootTests
 {
@@ -49,7 +50,7 @@ public class BootTests
     {
         using (var game = Combat.Boot())
         {
-            int shells = Combat.Inventory.GetUnitCount(Content.ShotgunShell);
+            int shells = Inventory.GetUnitCount(Content.ShotgunShell);
             game.Build(() =>
             {
                 var go = new GameObject("TestScene");
@@ -57,12 +58,12 @@ public class BootTests
                 go.AddComponent<ScreenshotStartScript>();
             });
             game.Host.Frames(1);
-            Assert.Equal(shells + 900, Combat.Inventory.GetUnitCount(Content.ShotgunShell));
+            Assert.Equal(shells + 900, Inventory.GetUnitCount(Content.ShotgunShell));
             Assert.False(Combat.Player.GetComponent<OxygenSupply>().enabled);
             Assert.True(Combat.Player.GetComponent<FL_WeaponHandler>().ignoreSlots);
-            float health = Combat.Health.CurrentHealth;
-            Combat.Health.Damage(new vp_DamageInfo(100f, Combat.Player.transform, vp_DamageInfo.DamageType.Explosion));
-            Assert.Equal(health, Combat.Health.CurrentHealth);
+            float health = Health.CurrentHealth;
+            Health.Damage(new vp_DamageInfo(100f, Combat.Player.transform, vp_DamageInfo.DamageType.Explosion));
+            Assert.Equal(health, Health.CurrentHealth);
             Assert.True(FL_NewHUD.hideCheat);
         }
     }

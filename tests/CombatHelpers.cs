@@ -3,6 +3,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using static ThePlayer;
 
 static class Combat
 {
@@ -10,8 +11,7 @@ static class Combat
     /// campaign gets a depth to be at if it has none yet (terminals read the depth's amounts).
     public static GameBoot Boot()
     {
-        var game = new GameBoot();
-        game.Host.Frames(2);
+        GameBoot game = StartMenuHelpers.Boot();
         // A bare room of a ship, as a mission's scene follows the menu: its own player (the kept
         // one stays, its HUD switched on as a mission scene does), the ship's level info, the
         // mission (the plain one: every hook lets play go on), one room around the player and the
@@ -34,17 +34,7 @@ static class Combat
         return game;
     }
 
-    /// Fails on any exception the game logged (the engine loop logs what a component throws).
-    public static void NoErrors(GameBoot game)
-    {
-        string error = game.Log.FirstOrDefault(line => line.StartsWith("System.") || line.Contains("Exception:"));
-        if (error != null) Xunit.Assert.Fail(error);
-    }
-
     public static GameObject Player => PlayerPersistence.instance.gameObject;
-    public static FL_FPPlayerEventHandler Events => PlayerPersistence.instance.GetComponent<FL_FPPlayerEventHandler>();
-    public static FL_PlayerInventory Inventory => PlayerPersistence.instance.GetComponent<FL_PlayerInventory>();
-    public static FL_PlayerDamageHandler Health => PlayerPersistence.instance.GetComponent<FL_PlayerDamageHandler>();
 
     /// Places a mission prefab as a scene load does, and runs a frame so that it has started.
     public static GameObject Place(GameBoot game, string name, Vector3 position, System.Action<GameObject> setup = null)
@@ -52,7 +42,7 @@ static class Combat
         GameObject go = null;
         game.Build(() => { go = MissionPrefabs.Place(name, position); setup?.Invoke(go); });
         game.Host.Frames(1);
-        NoErrors(game);
+        game.NoExceptions();
         return go;
     }
 
@@ -85,8 +75,6 @@ static class Combat
         public readonly List<string> lines = new List<string>();
         void OnMessage_LogMessage(FL_NewHUD.LogInfo info) => lines.Add(info.actionMsg + " " + info.objectMsg);
     }
-
-    public static bool Posted(string audioEvent) => AkSoundEngine.posted.ContainsKey(audioEvent);
 
     public static GameObject[] Named(string name) =>
         Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).Where(g => g.name == name).ToArray();

@@ -3,6 +3,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static ThePlayer;
 
 public class CombatJobTests
 {
@@ -14,14 +15,14 @@ public class CombatJobTests
             GameObject go = Combat.Place(game, "HealthTerminal", new Vector3(0f, 0f, 2f));
             var terminal = go.GetComponent<HealthTerminal>();
             float pool = terminal.healthAvailable;
-            Combat.Events.Health.Set(450f);
+            Events.Health.Set(450f);
 
             Combat.Press(go);
-            Assert.Equal(500f, Combat.Health.CurrentHealth);
+            Assert.Equal(500f, Health.CurrentHealth);
             Assert.Equal(pool - 50f, terminal.healthAvailable);
             Combat.Press(go);
             Assert.Equal(pool - 50f, terminal.healthAvailable);
-            Assert.True(Combat.Posted("Play_Door_Cant_Open"));
+            Assert.True(StarMapHelpers.Posted("Play_Door_Cant_Open") > 0);
         }
     }
 
@@ -77,11 +78,11 @@ public class CombatJobTests
             GameObject go = Combat.Place(game, "BuyMaterialsTerminal", new Vector3(0f, 0f, 2f));
             var log = Combat.CatchLog();
             Combat.GiveMerits(3);
-            int plastic = Combat.Inventory.GetUnitCount(Content.Plastic);
+            int plastic = Inventory.GetUnitCount(Content.Plastic);
 
             Combat.Press(go, 0);
             int scale = 1 << Campaign.instance.getCurrentDepth();
-            Assert.Equal(plastic + 5 * scale, Combat.Inventory.GetUnitCount(Content.Plastic));
+            Assert.Equal(plastic + 5 * scale, Inventory.GetUnitCount(Content.Plastic));
             Assert.Equal(0, Combat.Merits);
             Assert.Contains(log, l => l.StartsWith("Bought " + 5 * scale));
         }
@@ -139,7 +140,7 @@ public class CombatJobTests
             Assert.True(Combat.Use(locker.GetComponentInChildren<ContainerButton>()));
             Assert.True(locker.getIsOpen());
             Assert.Equal(3, Combat.Merits);
-            Assert.Equal(1, Combat.Inventory.GetUnitCount(Content.Spring));
+            Assert.Equal(1, Inventory.GetUnitCount(Content.Spring));
             Assert.Contains("Salvaged Spring", log);
         }
     }
@@ -158,7 +159,7 @@ public class CombatJobTests
 
             Assert.True(Combat.Use(torpedo));
             game.Host.Frames(1);
-            Assert.Equal(1, Combat.Inventory.GetUnitCount(Content.Torpedo));
+            Assert.Equal(1, Inventory.GetUnitCount(Content.Torpedo));
             Assert.Empty(Object.FindObjectsOfType<InteractivePickup>());
             Assert.True(Combat.Hack(go));
             game.Host.Frames(80);
@@ -173,14 +174,14 @@ public class CombatJobTests
         {
             GameObject go = Combat.Place(game, "HeartstarterTerminal", new Vector3(0f, 0f, 2f));
             Assert.True(Combat.Use(Object.FindObjectsOfType<InteractivePickup>().Single()));
-            Assert.Equal(1, Combat.Inventory.GetUnitCount(Content.Resurrect));
+            Assert.Equal(1, Inventory.GetUnitCount(Content.Resurrect));
 
-            Combat.Health.Damage(new vp_DamageInfo(1000f, go.transform, vp_DamageInfo.DamageType.Explosion));
-            Assert.True(Combat.Events.Dead.Active);
-            Assert.Equal(0, Combat.Inventory.GetUnitCount(Content.Resurrect));
+            Health.Damage(new vp_DamageInfo(1000f, go.transform, vp_DamageInfo.DamageType.Explosion));
+            Assert.True(Events.Dead.Active);
+            Assert.Equal(0, Inventory.GetUnitCount(Content.Resurrect));
             game.Host.Frames(320);
-            Assert.False(Combat.Events.Dead.Active);
-            Assert.Equal(Combat.Health.MaxHealth, Combat.Health.CurrentHealth);
+            Assert.False(Events.Dead.Active);
+            Assert.Equal(Health.MaxHealth, Health.CurrentHealth);
         }
     }
 
@@ -189,14 +190,14 @@ public class CombatJobTests
     {
         using (var game = Combat.Boot())
         {
-            Combat.Health.MinDeathDelay = Combat.Health.MaxDeathDelay = 0.5f;
-            Combat.Inventory.missionInventory.Add(Content.Spring);
+            Health.MinDeathDelay = Health.MaxDeathDelay = 0.5f;
+            Inventory.missionInventory.Add(Content.Spring);
             GameObject enemy = null;
             game.Build(() => enemy = new GameObject("Enemy"));
-            Combat.Health.Damage(new vp_DamageInfo(1000f, enemy.transform, vp_DamageInfo.DamageType.Bullet));
-            Assert.Equal(0f, Combat.Health.CurrentHealth);
+            Health.Damage(new vp_DamageInfo(1000f, enemy.transform, vp_DamageInfo.DamageType.Bullet));
+            Assert.Equal(0f, Health.CurrentHealth);
             game.Host.Frames(40);
-            Assert.Empty(Combat.Inventory.missionInventory);
+            Assert.Empty(Inventory.missionInventory);
             // The death delay over, the run is saved unsafe as the campaign flow loads.
             Assert.True(CampaignFlowHelpers.WaitFor(game, () => LoadScreen.instance.isLoading, 200));
             Assert.True(Campaign.instance.respawning);
@@ -213,11 +214,11 @@ public class CombatJobTests
             GameObject enemy = null;
             game.Build(() => enemy = new GameObject("Enemy"));
             Campaign.instance.difficulty = Campaign.Difficulty.CAKEWALK;
-            Combat.Health.Damage(new vp_DamageInfo(10.2f, enemy.transform, vp_DamageInfo.DamageType.Bullet));
-            Assert.Equal(500f - 3f, Combat.Health.CurrentHealth);
+            Health.Damage(new vp_DamageInfo(10.2f, enemy.transform, vp_DamageInfo.DamageType.Bullet));
+            Assert.Equal(500f - 3f, Health.CurrentHealth);
 
-            Combat.Health.Damage(new vp_DamageInfo(50f, Combat.Player.transform, vp_DamageInfo.DamageType.Bullet));
-            Assert.Equal(497f, Combat.Health.CurrentHealth);
+            Health.Damage(new vp_DamageInfo(50f, Combat.Player.transform, vp_DamageInfo.DamageType.Bullet));
+            Assert.Equal(497f, Health.CurrentHealth);
         }
     }
 
@@ -229,14 +230,14 @@ public class CombatJobTests
             GameObject go = Combat.Place(game, "MapTerminal", new Vector3(0f, 0f, 2f));
             Assert.Contains(go.GetComponent<Terminal>(), Terminal.all);
             TerminalButton button = go.GetComponentInChildren<TerminalButton>();
-            InteractInfo offer = button.getInteractInfo(Combat.Events);
+            InteractInfo offer = button.getInteractInfo(Events);
             Assert.Equal("Download map", offer.interactText);
             Assert.Equal(FL_Crosshair.MODE.USE, offer.crosshairMode);
 
             Assert.True(Combat.Press(go));
-            Assert.True(Combat.Events.HasFullMap.Get());
-            Assert.True(Combat.Posted("Play_Terminal_Use"));
-            InteractInfo done = button.getInteractInfo(Combat.Events);
+            Assert.True(Events.HasFullMap.Get());
+            Assert.True(StarMapHelpers.Posted("Play_Terminal_Use") > 0);
+            InteractInfo done = button.getInteractInfo(Events);
             Assert.Equal("Map downloaded", done.interactText);
             Assert.Equal(InteractInfo.INTERACT_TYPE.NOT_POSSIBLE, done.interactType);
         }
@@ -256,15 +257,15 @@ public class CombatJobTests
             Assert.Equal(Door.State.OPEN, door.state);
             Assert.False(health.GetComponentInChildren<Light>().enabled);
             Assert.Equal(MissionPrefabs.UnpoweredMaterial, health.GetComponentInChildren<TerminalButton>().GetComponent<MeshRenderer>().material);
-            Combat.Events.Health.Set(100f);
+            Events.Health.Set(100f);
             Combat.Press(health);
-            Assert.Equal(100f, Combat.Health.CurrentHealth);
+            Assert.Equal(100f, Health.CurrentHealth);
 
             Assert.True(Combat.Press(power));
             Assert.Equal(PowerTerminal.PowerState.NORMAL, PowerTerminal.powerState);
             Assert.Equal(Door.State.CLOSED, door.state);
             Assert.True(health.GetComponentInChildren<Light>().enabled);
-            Assert.True(Combat.Posted("Play_Power_On"));
+            Assert.True(StarMapHelpers.Posted("Play_Power_On") > 0);
         }
     }
 
@@ -279,13 +280,13 @@ public class CombatJobTests
             Collider body = Combat.Player.GetComponent<CharacterController>();
 
             fire.SendMessage("OnTriggerEnter", body);
-            Assert.Equal(480f, Combat.Health.CurrentHealth);
+            Assert.Equal(480f, Health.CurrentHealth);
             game.Host.Frames(61);
-            Assert.Equal(470f, Combat.Health.CurrentHealth);
+            Assert.Equal(470f, Health.CurrentHealth);
             fire.SendMessage("OnTriggerExit", body);
             game.Host.Frames(120);
-            Assert.Equal(470f, Combat.Health.CurrentHealth);
-            Combat.NoErrors(game);
+            Assert.Equal(470f, Health.CurrentHealth);
+            game.NoExceptions();
         }
     }
 
@@ -304,24 +305,24 @@ public class CombatJobTests
             radiation.SendMessage("OnTriggerEnter", body);
             radiation.SendMessage("OnTriggerExit", body);
             game.Host.Frames(200);
-            Assert.True(Combat.Health.CurrentHealth < 500f);
+            Assert.True(Health.CurrentHealth < 500f);
             gas.SendMessage("OnTriggerStay", body);
             oil.SendMessage("OnTriggerStay", body);
-            Assert.True(Combat.Events.IsNauseous.Get());
-            Assert.True(Combat.Events.IsInOil.Get());
+            Assert.True(Events.IsNauseous.Get());
+            Assert.True(Events.IsInOil.Get());
             oil.SendMessage("OnTriggerExit", body);
-            Assert.False(Combat.Events.IsInOil.Get());
+            Assert.False(Events.IsInOil.Get());
 
             GameObject sanitation = Combat.Place(game, "SanitationTerminal", new Vector3(0f, 0f, 2f));
             Assert.True(Combat.Press(sanitation));
-            Assert.False(Combat.Events.IsNauseous.Get());
-            float health = Combat.Health.CurrentHealth;
+            Assert.False(Events.IsNauseous.Get());
+            float health = Health.CurrentHealth;
             radiation.SendMessage("OnTriggerEnter", body);
             gas.SendMessage("OnTriggerStay", body);
             game.Host.Frames(120);
-            Assert.Equal(health, Combat.Health.CurrentHealth);
-            Assert.False(Combat.Events.IsNauseous.Get());
-            Combat.NoErrors(game);
+            Assert.Equal(health, Health.CurrentHealth);
+            Assert.False(Events.IsNauseous.Get());
+            game.NoExceptions();
         }
     }
 
@@ -341,7 +342,7 @@ public class CombatJobTests
             Assert.Equal(new[] { "Idle", "Enrage", "Pursue" }, seen);
             Assert.True(npc.enraged);
             Assert.True(npc.transform.position.z > -8f, "at " + npc.transform.position);
-            Combat.NoErrors(game);
+            game.NoExceptions();
         }
     }
 
@@ -385,9 +386,9 @@ public class CombatJobTests
             Assert.True(Vector3.Dot(shot.transform.forward, toPlayer) > 0.99f);
 
             Combat.Hit(shot, Combat.Player.GetComponent<CharacterController>());
-            Assert.Equal(480f, Combat.Health.CurrentHealth);
-            Assert.Equal(turret.transform, Combat.Health.OriginalSource);
-            Combat.NoErrors(game);
+            Assert.Equal(480f, Health.CurrentHealth);
+            Assert.Equal(turret.transform, Health.OriginalSource);
+            game.NoExceptions();
         }
     }
 
@@ -410,7 +411,7 @@ public class CombatJobTests
             game.Host.Frames(120);
             Assert.True(robot == null);
             Assert.DoesNotContain(npc, NPCController.all);
-            Combat.NoErrors(game);
+            game.NoExceptions();
         }
     }
 
@@ -435,7 +436,7 @@ public class CombatJobTests
             game.Host.Frames(90);
             Assert.Equal(NPCController.ActivationState.ACTIVE, guard.activationState);
             Assert.Equal(NPCController.ActivationState.DEACTIVATED, turned.activationState);
-            Combat.NoErrors(game);
+            game.NoExceptions();
         }
     }
 
@@ -445,14 +446,14 @@ public class CombatJobTests
         using (var game = Combat.Boot())
         {
             Combat.Wield(game, Content.Pistol, 12);
-            Assert.Equal(6, Combat.Events.CurrentWeaponAmmoCount.Get());
+            Assert.Equal(6, Events.CurrentWeaponAmmoCount.Get());
             Transform eye = Combat.Player.GetComponentInChildren<FL_FPCamera>().transform;
 
             var bullets = Combat.HoldFire<FL_FXBullet>(game, 60);
             Assert.Equal(4, bullets.Count);
-            Assert.Equal(2, Combat.Events.CurrentWeaponAmmoCount.Get());
+            Assert.Equal(2, Events.CurrentWeaponAmmoCount.Get());
             Assert.All(bullets, b => Assert.True(b == null || Vector3.Dot(b.transform.forward, eye.forward) > 0.999f));
-            Combat.NoErrors(game);
+            game.NoExceptions();
         }
     }
 
@@ -472,7 +473,7 @@ public class CombatJobTests
             game.Host.Frames(1);
             Assert.Equal(145f, robot.CurrentHealth);
             Assert.True(dart == null);
-            Combat.NoErrors(game);
+            game.NoExceptions();
         }
     }
 
@@ -483,11 +484,11 @@ public class CombatJobTests
         {
             Combat.Wield(game, MissionPrefabs.Shield, 5);
             var shield = Combat.Player.GetComponentInChildren<FL_FPWeaponShield>();
-            int ammo = Combat.Events.CurrentWeaponAmmoCount.Get();
+            int ammo = Events.CurrentWeaponAmmoCount.Get();
             Input.Hold("Attack");
             game.Host.Frames(20);
             Assert.True(shield.shieldMeshObject.activeSelf);
-            Assert.Equal(ammo - 1, Combat.Events.CurrentWeaponAmmoCount.Get());
+            Assert.Equal(ammo - 1, Events.CurrentWeaponAmmoCount.Get());
 
             Projectile shot = null;
             game.Build(() => shot = MissionPrefabs.Place("NPCBullet", new Vector3(0f, 1.6f, 1f), Quaternion.Euler(0f, 180f, 0f)).GetComponent<Projectile>());
@@ -496,12 +497,12 @@ public class CombatJobTests
             game.Host.Frames(1);
             Assert.True(shot != null);
             Assert.True(Vector3.Dot(shot.transform.forward, shield.transform.forward) > 0.99f);
-            Assert.Equal(500f, Combat.Health.CurrentHealth);
+            Assert.Equal(500f, Health.CurrentHealth);
 
             Input.Release("Attack");
             game.Host.Frames(2);
             Assert.False(shield.shieldMeshObject.activeSelf);
-            Combat.NoErrors(game);
+            game.NoExceptions();
         }
     }
 
@@ -526,7 +527,7 @@ public class CombatJobTests
             Assert.True(robot.activeSelf);
             Assert.Null(rifter.riftedNPC);
             Assert.Equal(new Vector3(0f, 2f, 5f), robot.transform.position);
-            Combat.NoErrors(game);
+            game.NoExceptions();
         }
     }
 
@@ -550,10 +551,10 @@ public class CombatJobTests
             mine.SendMessage("OnTriggerEnter", (Collider)body);
             game.Host.Frames(2);
             Assert.True(mine == null || !mine.gameObject.activeSelf);
-            Assert.True(Combat.Posted("Play_Explosion"));
+            Assert.True(StarMapHelpers.Posted("Play_Explosion") > 0);
             // 100 damage falling off over the 4 units of the blast: 1.95 units away takes 52.
-            Assert.Equal(500f - 52f, Combat.Health.CurrentHealth);
-            Combat.NoErrors(game);
+            Assert.Equal(500f - 52f, Health.CurrentHealth);
+            game.NoExceptions();
         }
     }
 
@@ -568,8 +569,8 @@ public class CombatJobTests
             Assert.Equal(150f, robot.CurrentHealth);
             game.Host.Frames(20);
             Assert.Equal(150f - 75f, robot.CurrentHealth);
-            Assert.Equal(500f, Combat.Health.CurrentHealth);
-            Combat.NoErrors(game);
+            Assert.Equal(500f, Health.CurrentHealth);
+            game.NoExceptions();
         }
     }
 
@@ -613,9 +614,9 @@ public class CombatJobTests
             game.Host.Frames(1);
 
             Combat.Hit(shot, grate.GetComponent<Collider>());
-            Assert.True(Combat.Posted("Play_Impact_Grate"));
+            Assert.True(StarMapHelpers.Posted("Play_Impact_Grate") > 0);
             Assert.Single(Combat.Named("Sparks(Clone)"));
-            Assert.False(Combat.Posted("Play_Impact_Metal"));
+            Assert.False(StarMapHelpers.Posted("Play_Impact_Metal") > 0);
 
             MineProjectile mine = null;
             game.Build(() => mine = MissionPrefabs.Place("Mine", new Vector3(0f, 0f, 4.5f)).GetComponent<MineProjectile>());
@@ -624,7 +625,7 @@ public class CombatJobTests
             mine.SendMessage("OnCollisionEnter", new Collision(wall.GetComponent<Collider>(), new[] { new ContactPoint(new Vector3(4.5f, 0f, 0f), Vector3.left) }));
             game.Host.Frames(1);
             Assert.Equal(wall.transform, Object.FindObjectsOfType<MineArmed>().Single().transform.parent);
-            Combat.NoErrors(game);
+            game.NoExceptions();
         }
     }
 
@@ -652,14 +653,14 @@ public class CombatJobTests
             door.setIsLocked(true);
             Combat.GiveMerits(1);
             HackPanelButton button = door.GetComponentInChildren<HackPanelButton>();
-            Assert.Equal(InteractInfo.INTERACT_TYPE.NOT_POSSIBLE, button.getInteractInfo(Combat.Events).interactType);
+            Assert.Equal(InteractInfo.INTERACT_TYPE.NOT_POSSIBLE, button.getInteractInfo(Events).interactType);
             Assert.False(Combat.Hack(door.gameObject));
             Assert.Equal(1, Combat.Merits);
-            Assert.True(Combat.Posted("Play_Hack_Failure"));
+            Assert.True(StarMapHelpers.Posted("Play_Hack_Failure") > 0);
 
             Combat.GiveMerits(5);
-            Combat.Events.SpoofHackSkill.Send(0);
-            Assert.Equal("Unskilled", button.getInteractInfo(Combat.Events).interactText);
+            Events.SpoofHackSkill.Send(0);
+            Assert.Equal("Unskilled", button.getInteractInfo(Events).interactText);
             Assert.False(Combat.Hack(door.gameObject));
             Assert.Equal(6, Combat.Merits);
             game.Host.Frames(80);
@@ -677,10 +678,10 @@ public class CombatJobTests
             door.setIsLocked(true);
             secure.setIsLocked(true);
             DoorPanel panel = door.GetComponentInChildren<DoorPanel>();
-            Assert.Equal("Locked", panel.getInteractInfo(Combat.Events).interactText);
+            Assert.Equal("Locked", panel.getInteractInfo(Events).interactText);
             Assert.False(Combat.Use(panel));
             Assert.True(door.getIsLocked());
-            Assert.True(Combat.Posted("Play_Door_Cant_Open"));
+            Assert.True(StarMapHelpers.Posted("Play_Door_Cant_Open") > 0);
 
             GameObject keyholder = null;
             game.Build(() => { keyholder = new GameObject("Keyholder"); keyholder.AddComponent<SphereCollider>(); keyholder.AddComponent<DoorOpener>().unlocksDoors = true; });
@@ -708,7 +709,7 @@ public class CombatJobTests
 
             Assert.False(Combat.Use(button));
             Assert.True(locker.getIsLocked());
-            Assert.True(Combat.Posted("Play_Container_Open_Fail_Locked_Default"));
+            Assert.True(StarMapHelpers.Posted("Play_Container_Open_Fail_Locked_Default") > 0);
             Assert.True(Combat.Hack(locker.gameObject));
             game.Host.Frames(80);
             Assert.Equal(Container.State.CLOSED, locker.state);
@@ -716,7 +717,7 @@ public class CombatJobTests
             var power = Combat.Place(game, "PowerTerminal", new Vector3(0f, 0f, -2f)).GetComponent<PowerTerminal>();
             power.setState(PowerTerminal.PowerState.LOW);
             Assert.False(Combat.Use(button));
-            Assert.Equal("No power", button.getInteractInfo(Combat.Events).interactText);
+            Assert.Equal("No power", button.getInteractInfo(Events).interactText);
             power.setState(PowerTerminal.PowerState.NORMAL);
             Assert.True(Combat.Use(button));
             Assert.Equal(4, Combat.Merits);
@@ -735,9 +736,9 @@ public class CombatJobTests
             Assert.True(oxygen.isEmpty());
             Assert.Equal("Critical", AkSoundEngine.states["O2"]);
             game.Host.Frames(9 * 60);
-            Assert.Equal(500f, Combat.Health.CurrentHealth);
+            Assert.Equal(500f, Health.CurrentHealth);
             game.Host.Frames(3 * 60);
-            Assert.Equal(500f - 3f, Combat.Health.CurrentHealth);
+            Assert.Equal(500f - 3f, Health.CurrentHealth);
             Assert.Equal("Choking", AkSoundEngine.states["O2"]);
         }
     }
@@ -752,7 +753,7 @@ public class CombatJobTests
             Combat.GiveMerits(10);
             Assert.True(Combat.Hack(go));
             game.Host.Frames(80);
-            Assert.Equal(500f + 400f, Combat.Health.CurrentHealth);
+            Assert.Equal(500f + 400f, Health.CurrentHealth);
             Assert.False(Combat.Hack(go));
             Assert.Equal(8, Combat.Merits);
         }

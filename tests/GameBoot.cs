@@ -1,5 +1,5 @@
 // Boots the game the way the host does, with GAME_DATA_DIR set to a fresh temporary folder, and
-// keeps what the game logs.
+// keeps what the game logs; and what the tests read of the kept player.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -40,6 +40,13 @@ public sealed class GameBoot : IDisposable
 
     void OnLog(LogType type, string message) => Log.Add(message);
 
+    /// Fails on the first exception the game logged (the engine loop logs what a component throws).
+    public void NoExceptions()
+    {
+        string error = Log.FirstOrDefault(line => line.StartsWith("System.") || line.Contains("Exception:"));
+        if (error != null) Assert.Fail(error);
+    }
+
     /// Makes objects as a scene load does: their Awake runs once all of them are set up.
     public void Build(Action builder) => EngineLoop.Build(builder);
 
@@ -49,4 +56,13 @@ public sealed class GameBoot : IDisposable
         EngineLoop.Reset();
         try { Directory.Delete(DataDir, true); } catch (IOException) { }
     }
+}
+
+/// What the tests read of the kept player (the one PlayerPersistence keeps across scenes).
+static class ThePlayer
+{
+    public static FL_FPPlayerEventHandler Events => PlayerPersistence.instance.GetComponent<FL_FPPlayerEventHandler>();
+    public static FL_PlayerInventory Inventory => PlayerPersistence.instance.GetComponent<FL_PlayerInventory>();
+    public static FL_PlayerDamageHandler Health => PlayerPersistence.instance.GetComponent<FL_PlayerDamageHandler>();
+    public static FL_NewHUD Hud => PlayerPersistence.instance.GetComponent<FL_NewHUD>();
 }

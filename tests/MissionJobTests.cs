@@ -3,6 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 using static ShipTestHelpers;
+using static ThePlayer;
 
 public class MissionJobTests
 {
@@ -31,7 +32,7 @@ public class MissionJobTests
             // A WCG ship is named after a town.
             Assert.False(string.IsNullOrEmpty(level.getTitle()));
             Assert.Equal("SS " + level.getTitle(), level.getFullTitle());
-            NoExceptions(game);
+            game.NoExceptions();
         }
     }
 
@@ -61,7 +62,7 @@ public class MissionJobTests
             // The module the player stands in sets the fog.
             Seconds(game, 1.1f);
             Assert.Equal(Object.FindObjectsOfType<Module>().First(m => m.id == 0).fogValue, RenderSettings.fogDensity, 4);
-            NoExceptions(game);
+            game.NoExceptions();
         }
     }
 
@@ -101,7 +102,7 @@ public class MissionJobTests
             Assert.True(UntilFlow(game, 20f));
             Assert.Equal(ColdOpenMission.Phase.End, mission.currentPhase);
             Assert.True(Campaign.instance.respawning);
-            NoExceptions(game);
+            game.NoExceptions();
         }
     }
 
@@ -122,7 +123,7 @@ public class MissionJobTests
 
             // The thaw's lines, then the prompt to open the door.
             Seconds(game, 1.1f);
-            UntilQuiet(game);
+            StarMapHelpers.Quiet(game);
             Assert.StartsWith("Press", Prompt);
 
             Assert.True(Use(Find<FL_Interactable>("PALButton")));
@@ -133,11 +134,11 @@ public class MissionJobTests
 
             // BACS sends the clone to the FTL drive, which fails, and then to the STEV.
             Assert.True(Use(Find<FL_Interactable>("BACSButton")));
-            UntilQuiet(game);
+            StarMapHelpers.Quiet(game);
             Assert.True(Use(Find<FL_Interactable>("FTLButton")));
-            UntilQuiet(game);
+            StarMapHelpers.Quiet(game);
             Assert.True(Use(Find<FL_Interactable>("BACSButton")));
-            UntilQuiet(game);
+            StarMapHelpers.Quiet(game);
             Assert.Equal(Door.State.OPEN, mission.STEVDoor.state);
 
             Assert.True(Use(Find<FL_Interactable>("STEVButton")));
@@ -145,7 +146,7 @@ public class MissionJobTests
             Assert.True(Campaign.instance.isSafe);
             Assert.False(Campaign.instance.pendingProgress);
             Assert.True(UntilFlow(game, 1f));
-            NoExceptions(game);
+            game.NoExceptions();
         }
     }
 
@@ -171,7 +172,7 @@ public class MissionJobTests
             Assert.False(entry.GetComponentInChildren<Light>().enabled);
             game.Host.Run("console colors C");
             Assert.Equal(2f / 9f, ShipScenes.Hull.GetFloat("_Hue"), 4);
-            NoExceptions(game);
+            game.NoExceptions();
         }
     }
 
@@ -193,7 +194,7 @@ public class MissionJobTests
             Assert.Contains("major_parts_collected=1", end);
             Assert.Contains("feature_part_collected=1", end);
             Assert.False(Campaign.instance.inMission);
-            NoExceptions(game);
+            game.NoExceptions();
         }
     }
 
@@ -208,7 +209,7 @@ public class MissionJobTests
             Seconds(game, 1.1f);
             Assert.Equal(GenericMission.Phase.Sentinels_1, mission.currentPhase);
             Assert.True(CampaignDialog.isFlagSet("Sentinels"));
-            UntilQuiet(game);
+            StarMapHelpers.Quiet(game);
 
             // No fuel: the first try at the exit is refused with the low-fuel line, the second goes.
             ExitButton exit = Object.FindObjectsOfType<ExitButton>()[0];
@@ -216,7 +217,7 @@ public class MissionJobTests
             Assert.Equal(GenericMission.Phase.LowFuel_1, mission.currentPhase);
             Assert.True(DialogManager.instance.isBusy());
             Assert.True(Use(exit));
-            NoExceptions(game);
+            game.NoExceptions();
         }
     }
 
@@ -251,7 +252,7 @@ public class MissionJobTests
             game.Host.Frames(2);
             // The radio stops when the speech has ended.
             Assert.True(AkSoundEngine.posted.ContainsKey("Play_Radio_Stop"));
-            NoExceptions(game);
+            game.NoExceptions();
         }
     }
 
@@ -275,12 +276,12 @@ public class MissionJobTests
             // The ship's class and name, then a log line and a prompt.
             Seconds(game, 1f);
             Assert.Equal("Tug " + level.getTitle(), hud.moduleNameText.text);
-            Player.LogMessage.Send(new FL_NewHUD.LogInfo("Salvaged", "Teapot"));
-            Player.Prompt.Send("Hello");
+            Events.LogMessage.Send(new FL_NewHUD.LogInfo("Salvaged", "Teapot"));
+            Events.Prompt.Send("Hello");
             game.Host.Frames(2);
             Assert.True(game.Host.Texts().Any(t => t.text == "SALVAGED"));
             Assert.True(game.Host.Texts().Any(t => t.text == "Hello"));
-            NoExceptions(game);
+            game.NoExceptions();
         }
     }
 
@@ -291,16 +292,16 @@ public class MissionJobTests
         {
             game.Host.Frames(1);
             // A new clone has level 1 of each hack class (its upgrades are built without parts).
-            Assert.Equal(1, Player.HackSkill.Send(HackPanel.HackClass.DOOR));
-            Assert.Equal(1, Player.MinHack.Send(HackPanel.HackClass.DOOR));
-            Assert.Equal(3, Player.MaxHack.Send(HackPanel.HackClass.DOOR));
-            Assert.Equal(0.05f, Player.HackCritChance.Send(HackPanel.HackClass.DOOR), 4);
+            Assert.Equal(1, Events.HackSkill.Send(HackPanel.HackClass.DOOR));
+            Assert.Equal(1, Events.MinHack.Send(HackPanel.HackClass.DOOR));
+            Assert.Equal(3, Events.MaxHack.Send(HackPanel.HackClass.DOOR));
+            Assert.Equal(0.05f, Events.HackCritChance.Send(HackPanel.HackClass.DOOR), 4);
 
             game.Host.Run("console hackskill 3");
-            Assert.Equal(3, Player.HackSkill.Send(HackPanel.HackClass.TURRET));
-            Assert.Equal(3, Player.MinHack.Send(HackPanel.HackClass.DOOR));
-            Assert.Equal(5, Player.MaxHack.Send(HackPanel.HackClass.DOOR));
-            NoExceptions(game);
+            Assert.Equal(3, Events.HackSkill.Send(HackPanel.HackClass.TURRET));
+            Assert.Equal(3, Events.MinHack.Send(HackPanel.HackClass.DOOR));
+            Assert.Equal(5, Events.MaxHack.Send(HackPanel.HackClass.DOOR));
+            game.NoExceptions();
         }
     }
 
@@ -337,7 +338,7 @@ public class MissionJobTests
             robot.transform.position = new Vector3(30f, 0f, 0f);
             game.Host.Frames(1);
             Assert.False(robot.GetComponent<VisionState>().isVisionBlocked());
-            NoExceptions(game);
+            game.NoExceptions();
         }
     }
 
@@ -361,7 +362,7 @@ public class MissionJobTests
 
             Campaign.instance.loadFlowSequence();
             Assert.False(music.disableStateUpdate);
-            NoExceptions(game);
+            game.NoExceptions();
         }
     }
 
@@ -397,7 +398,7 @@ public class MissionJobTests
             Assert.True(AkSoundEngine.posted.ContainsKey("Play_Pistol_Fire"));
             Seconds(game, 0.3f);
             Assert.True(pirate.alertness > heard - 1f);
-            NoExceptions(game);
+            game.NoExceptions();
         }
     }
 }

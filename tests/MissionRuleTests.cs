@@ -6,6 +6,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 using static ShipTestHelpers;
+using static ThePlayer;
 
 public class MissionRuleTests
 {
@@ -248,7 +249,7 @@ public class MissionRuleTests
             Mission.instance.onOxygenState(OxygenSupply.STATE.HALF);
             Assert.True(CampaignDialog.isFlagSet("LowOxygen"));
             Assert.True(DialogManager.instance.isBusy());
-            UntilQuiet(game);
+            StarMapHelpers.Quiet(game);
             Mission.instance.onOxygenState(OxygenSupply.STATE.HALF);
             Assert.False(DialogManager.instance.isBusy());
         }
@@ -264,7 +265,7 @@ public class MissionRuleTests
             Location();
             BoardAndPlay(game);
             FL_NewHUD hud = Hud;
-            for (int i = 0; i < 5; i++) Player.LogMessage.Send(new FL_NewHUD.LogInfo("Salvaged", "Item" + i));
+            for (int i = 0; i < 5; i++) Events.LogMessage.Send(new FL_NewHUD.LogInfo("Salvaged", "Item" + i));
             game.Host.Frames(2);
             Assert.Equal(new[] { "ITEM0" }, Shown(hud));
             Seconds(game, 0.6f);
@@ -281,7 +282,7 @@ public class MissionRuleTests
         using (GameBoot game = NewGame())
         {
             Assert.True(Use(Object.FindObjectOfType<TerminalButton>()));
-            Assert.True(Player.HasFullMap.Get());
+            Assert.True(Events.HasFullMap.Get());
             Assert.Equal(ColdOpenMission.Phase.Supply_Delay, ((ColdOpenMission)Mission.instance).currentPhase);
             game.Host.Press("Map");
             Assert.Equal(FL_NewHUD.MODE.MODE_MAP_MACHINE, Hud.getMode());
@@ -299,15 +300,15 @@ public class MissionRuleTests
             Location();
             BoardAndPlay(game);
             FL_NewHUD hud = Hud;
-            for (int i = 0; i < 6; i++) Player.AddObjective.Send(new FL_NewHUD.ObjectiveInfo("Goal" + i, null));
+            for (int i = 0; i < 6; i++) Events.AddObjective.Send(new FL_NewHUD.ObjectiveInfo("Goal" + i, null));
             game.Host.Frames(1);
             // The fuel objective came first; the slots hold the first goals, the rest wait.
             Assert.Equal(hud.objectiveObjects.Length, hud.objectiveObjects.Count(o => o.activeSelf));
-            Player.RemoveObjective.Send("Goal0");
+            Events.RemoveObjective.Send("Goal0");
             game.Host.Frames(1);
             Assert.DoesNotContain(hud.objectiveTexts, t => t.text == "Goal0" && t.gameObject.activeInHierarchy);
 
-            Player.SecurityDeactivate.Send(2f);
+            Events.SecurityDeactivate.Send(2f);
             game.Host.Frames(1);
             Assert.True(hud.securityDown.activeSelf);
             Assert.Equal("2", hud.securityCountText.text);
@@ -326,9 +327,9 @@ public class MissionRuleTests
             StartMenuHelpers.Load(game, ShipScenes.VoidArk);
             FL_Interactable stev = Find<FL_Interactable>("STEVButton");
             Assert.False(Mission.instance.interactIsActive(stev));
-            Assert.Null(stev.getInteractInfo(Player));
+            Assert.Null(stev.getInteractInfo(Events));
             Inventory.TryGiveUnits(Content.STEVKey, 1);
-            Assert.NotNull(stev.getInteractInfo(Player));
+            Assert.NotNull(stev.getInteractInfo(Events));
             Assert.True(Use(stev));
             game.Host.Frames(2);
             // Not sent yet: BACS asks the clone to stay.

@@ -8,19 +8,10 @@ using UnityEngine.SceneManagement;
 
 static class ShipTestHelpers
 {
-    public static FL_FPPlayerEventHandler Player => PlayerPersistence.instance.GetComponent<FL_FPPlayerEventHandler>();
-    public static FL_PlayerInventory Inventory => PlayerPersistence.instance.GetComponent<FL_PlayerInventory>();
-    public static FL_NewHUD Hud => PlayerPersistence.instance.GetComponent<FL_NewHUD>();
     /// The prompt the HUD shows (null for none).
-    public static string Prompt => Hud.currentPrompt?.text;
+    public static string Prompt => ThePlayer.Hud.currentPrompt?.text;
 
     public static void Seconds(GameBoot game, float seconds) => game.Host.Frames(Mathf.CeilToInt(seconds * 60f));
-
-    /// Runs frames until no dialog line is showing or waiting (at most a minute).
-    public static void UntilQuiet(GameBoot game)
-    {
-        for (int i = 0; i < 3600 && DialogManager.instance.isBusy(); i++) game.Host.Frames(1);
-    }
 
     /// New Game as the difficulty page starts it, up to the first frame of play in the cold open
     /// (past the load screen's Continue).
@@ -78,7 +69,7 @@ static class ShipTestHelpers
     /// Uses an interactable as the interact manager does: the mission hears of it when it took place.
     public static bool Use(FL_Interactable target)
     {
-        if (!target.TryInteract(Player)) return false;
+        if (!target.TryInteract(ThePlayer.Events)) return false;
         if (Mission.instance != null) Mission.instance.onInteraction(target);
         return true;
     }
@@ -87,9 +78,6 @@ static class ShipTestHelpers
     /// a mission hands on to it; whether it came.
     public static bool UntilFlow(GameBoot game, float seconds) =>
         CampaignFlowHelpers.WaitFor(game, () => SceneManager.GetActiveScene().name == CampaignFlowScenes.Name, Mathf.CeilToInt(seconds * 60f));
-
-    /// Nothing the game ran threw.
-    public static void NoExceptions(GameBoot game) => Xunit.Assert.DoesNotContain(game.Log, l => l.Contains("Exception:"));
 
     public static T Find<T>(string name) where T : Component => Object.FindObjectsOfType<T>().First(c => c.name == name);
 

@@ -11,8 +11,7 @@ static class StarMapHelpers
 {
     public static GameBoot Boot(int fuel = 3, int food = 3, int warp = 0, int seed = 7)
     {
-        var game = new GameBoot();
-        game.Host.Frames(2);
+        GameBoot game = StartMenuHelpers.Boot();
         Random.InitState(seed);
         Campaign.instance.getUpgrades().init();
         SetCount(Content.Fuel, fuel);
@@ -24,13 +23,10 @@ static class StarMapHelpers
         return game;
     }
 
-    public static FL_PlayerInventory Inventory => PlayerPersistence.instance.GetComponent<FL_PlayerInventory>();
-    public static FL_PlayerDamageHandler Health => PlayerPersistence.instance.GetComponent<FL_PlayerDamageHandler>();
     public static StarMap Map => StarMap.getInstance();
     public static Campaign Run => global::Campaign.instance;
-    public static int Count(FL_UnitType unit) => Inventory.GetUnitCount(unit);
-    public static void SetCount(FL_UnitType unit, int count) => Inventory.TrySetUnitCount(unit, count);
-    public static bool Shows(GameBoot game, string text) => game.Host.Texts().Any(t => t.text == text);
+    public static int Count(FL_UnitType unit) => ThePlayer.Inventory.GetUnitCount(unit);
+    public static void SetCount(FL_UnitType unit, int count) => ThePlayer.Inventory.TrySetUnitCount(unit, count);
     public static int Posted(string audioEvent) => AkSoundEngine.posted.TryGetValue(audioEvent, out var p) ? p.count : 0;
 
     /// The locations one road ahead of the pod.

@@ -4,6 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 using static StarMapHelpers;
+using static ThePlayer;
 
 public class StarMapJobTests
 {
@@ -73,7 +74,7 @@ public class StarMapJobTests
         Settle(game);
 
         Assert.Equal(StarMap.State.INTERRUPTED, Map.getState());
-        Assert.True(Shows(game, "Starving") && Shows(game, "There is no food left.") && Shows(game, "• You die."));
+        Assert.True(StartMenuHelpers.Shows(game, "Starving") && StartMenuHelpers.Shows(game, "There is no food left.") && StartMenuHelpers.Shows(game, "• You die."));
         Assert.Equal(1, Posted("Play_Starmap_Starve_Death"));
         Assert.False(Run.isSafe);
 
@@ -125,7 +126,7 @@ public class StarMapJobTests
         CampaignLocation far = Ahead().SelectMany(l => l.outRoads).First(l => l.distanceFromPlayer == 2);
 
         Select(game, far);
-        Assert.True(Shows(game, "Jump"));
+        Assert.True(StartMenuHelpers.Shows(game, "Jump"));
         Click(game, "Jump");
         Assert.Equal((start, StarMap.State.IDLE, 3), (Run.currentLocation, Map.getState(), Count(Content.Fuel)));
 
@@ -259,7 +260,7 @@ public class StarMapJobTests
         var pirate = (PirateStarMapEntity)Run.addStarMapEntity(MapContent.Pirate, ship);
 
         TravelTo(game, ship, "Jump");
-        Assert.True(Shows(game, "Pirates following") && Shows(game, "• The pirates keep following."));
+        Assert.True(StartMenuHelpers.Shows(game, "Pirates following") && StartMenuHelpers.Shows(game, "• The pirates keep following."));
         Proceed(game);
         LevelCampaignLocation next = AheadOf<LevelCampaignLocation>();
         Arrive(game, next);
@@ -281,14 +282,14 @@ public class StarMapJobTests
 
         Select(game, ship);
 
-        Assert.True(Shows(game, data.shipClass) && Shows(game, "\"" + level.getTitle() + "\""));
+        Assert.True(StartMenuHelpers.Shows(game, data.shipClass) && StartMenuHelpers.Shows(game, "\"" + level.getTitle() + "\""));
         Assert.Contains(game.Host.Texts(), t => t.text.StartsWith("Source of"));
         foreach (LevelInstance.Population group in level.getEnemyPopulation().Where(p => p.count > 0).Take(3))
-            Assert.True(Shows(game, group.hidden ? "Unknown" : group.getDisplayName()));
+            Assert.True(StartMenuHelpers.Shows(game, group.hidden ? "Unknown" : group.getDisplayName()));
         foreach (ShipTrait.Tag trait in level.traitTags)
-            Assert.True(Shows(game, I2.Loc.ScriptLocalization.Get("Ship Trait/" + trait)));
+            Assert.True(StartMenuHelpers.Shows(game, I2.Loc.ScriptLocalization.Get("Ship Trait/" + trait)));
         if (level.getFeaturedPart() != null)
-            Assert.True(Shows(game, level.getFeaturedPart().singularName + " detected"));
+            Assert.True(StartMenuHelpers.Shows(game, level.getFeaturedPart().singularName + " detected"));
     }
 
     [Fact]
@@ -346,8 +347,8 @@ public class StarMapJobTests
         int price = stop.cost.units[0].getRolledCount(stop), fuel = stop.benefit.units[0].getRolledCount(stop);
 
         TravelTo(game, stop, "Jump");
-        Assert.True(Shows(game, "Fuel stop") && Shows(game, "A fuel stop sells fuel for food."));
-        Assert.True(Shows(game, "• " + price + " " + Content.Food.getNameForCount(price) + " lost • " + fuel + " " + Content.Fuel.getNameForCount(fuel) + " gained"));
+        Assert.True(StartMenuHelpers.Shows(game, "Fuel stop") && StartMenuHelpers.Shows(game, "A fuel stop sells fuel for food."));
+        Assert.True(StartMenuHelpers.Shows(game, "• " + price + " " + Content.Food.getNameForCount(price) + " lost • " + fuel + " " + Content.Fuel.getNameForCount(fuel) + " gained"));
         Assert.Equal(1, Posted("Play_Starmap_FuelStop"));
         Proceed(game);
 
@@ -362,7 +363,7 @@ public class StarMapJobTests
         var hermit = Place(MapContent.Hermit, AheadOf<CampaignLocation>());
 
         TravelTo(game, hermit, "Jump");
-        Assert.True(Shows(game, "Hermit") && Shows(game, "A hermit offers a trade."));
+        Assert.True(StartMenuHelpers.Shows(game, "Hermit") && StartMenuHelpers.Shows(game, "A hermit offers a trade."));
         Proceed(game);
 
         Assert.Equal(0, Count(Content.Food));
@@ -375,7 +376,7 @@ public class StarMapJobTests
     public void J41_TheStartCannotBeBoardedAndEmptySpaceHoldsNoEvent()
     {
         using GameBoot game = Boot();
-        Assert.True(Shows(game, "Void Ark") && Shows(game, "Board"));
+        Assert.True(StartMenuHelpers.Shows(game, "Void Ark") && StartMenuHelpers.Shows(game, "Board"));
         Click(game, "Board");
         Assert.Equal((0f, 0), (Map.pageManager.scroll, Run.levelAttempts));
 
@@ -383,7 +384,7 @@ public class StarMapJobTests
         TravelTo(game, empty, "Jump");
 
         Assert.Equal((empty, StarMap.State.IDLE), (Run.currentLocation, Map.getState()));
-        Assert.True(Shows(game, "Empty space"));
+        Assert.True(StartMenuHelpers.Shows(game, "Empty space"));
     }
 
     [Fact]
@@ -469,7 +470,7 @@ public class StarMapJobTests
         TravelTo(game, at, "Jump");
         Click(game, "Continue");
         Settle(game);
-        Assert.True(Shows(game, "Pirate torpedo"));
+        Assert.True(StartMenuHelpers.Shows(game, "Pirate torpedo"));
         Click(game, "Continue");
 
         Assert.True(pirate.destroyed);
@@ -485,7 +486,7 @@ public class StarMapJobTests
         Run.addStarMapEntity(MapContent.Whale, at);
 
         TravelTo(game, at, "Jump");
-        Assert.True(Shows(game, "Whale attack") && Shows(game, "• You die."));
+        Assert.True(StartMenuHelpers.Shows(game, "Whale attack") && StartMenuHelpers.Shows(game, "• You die."));
         Click(game, "Continue");
 
         Assert.Null(Run.currentLocation);
@@ -503,7 +504,7 @@ public class StarMapJobTests
         Run.addStarMapEntity(MapContent.Twister, at);
 
         TravelTo(game, at, "Jump");
-        Assert.True(Shows(game, "Twister"));
+        Assert.True(StartMenuHelpers.Shows(game, "Twister"));
         Proceed(game);
 
         Assert.Single(clone.data.traits);
@@ -569,7 +570,7 @@ public class StarMapJobTests
         Health.CurrentHealth = 20f;
 
         TravelTo(game, rocks, "Jump");
-        Assert.True(Shows(game, "Asteroids"));
+        Assert.True(StartMenuHelpers.Shows(game, "Asteroids"));
         Assert.Contains(game.Host.Texts(), t => t.text.StartsWith("• Lose 60 health • You die."));
         Click(game, "Continue");
 
@@ -586,7 +587,7 @@ public class StarMapJobTests
         int gain = rocks.benefit.units[0].getRolledCount(rocks);
 
         TravelTo(game, rocks, "Jump");
-        Assert.True(Shows(game, "You weave through the rocks and pick some up."));
+        Assert.True(StartMenuHelpers.Shows(game, "You weave through the rocks and pick some up."));
         Proceed(game);
 
         Assert.Equal(Health.MaxHealth, Health.CurrentHealth);

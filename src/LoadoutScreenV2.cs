@@ -261,9 +261,9 @@ public class LoadoutScreenV2 : MonoBehaviour, IPageNavigateListener
 					element.unequippedAnchor = new LoadoutAnchor();
 					// Items sit evenly from the offset start to maxX. For more than five types the
 					// divisor is max(unlocked - 1, 4): with 7 types and 3 unlocked, items land at
-					// 0, 1/4 and 2/4 of the span. Otherwise it is types - 1, so a slot with
-					// exactly one type divides by zero.
-					element.unequippedAnchor.x = minX + equippedToUnequippedOffset.x + (maxX - minX - equippedToUnequippedOffset.x) * itemCount / (slot.itemTypes.Count > 5 ? Mathf.Max(itemLimit - 1, 4) : slot.itemTypes.Count - 1);
+					// 0, 1/4 and 2/4 of the span. Otherwise it is types - 1 (at least 1: the one
+					// type of a slot sits at the start).
+					element.unequippedAnchor.x = minX + equippedToUnequippedOffset.x + (maxX - minX - equippedToUnequippedOffset.x) * itemCount / (slot.itemTypes.Count > 5 ? Mathf.Max(itemLimit - 1, 4) : Mathf.Max(slot.itemTypes.Count - 1, 1));
 					element.unequippedAnchor.y = anchorY + equippedToUnequippedOffset.y;
 					element.unequippedAnchor.width = unequippedHitboxSize.x;
 					element.unequippedAnchor.height = unequippedHitboxSize.y;

@@ -174,6 +174,12 @@ public class WorkbenchLoadoutJobTests
             .Where(d => d.properties != null && d.properties.values.ContainsValue(texture))
             .Select(d => Mathf.Abs(d.matrix.m00)).ToArray();
 
+    /// Where a texture was drawn, in the page's units.
+    static Vector2[] DrawnAt(Texture texture) =>
+        FUI.getInstance().GetComponent<Camera>().commandBuffers.SelectMany(c => c.buffer.draws)
+            .Where(d => d.properties != null && d.properties.values.ContainsValue(texture))
+            .Select(d => new Vector2(d.matrix.m03, d.matrix.m13)).ToArray();
+
     [Fact]
     public void J52_TheLoadoutEquipsTheChosenWeaponOfEachShownSlotAndStartsTheMission()
     {
@@ -217,6 +223,35 @@ public class WorkbenchLoadoutJobTests
             Assert.False(campaign.isSafe);
             Assert.Equal(1, campaign.levelAttempts);
             Assert.True(LoadScreen.instance.isLoading);
+        }
+    }
+
+    [Fact]
+    public void Mend_TheOneWeaponOfASlotSitsAtTheStartOfItsRowAndIsEquippedByAClick()
+    {
+        using (GameBoot game = Boot())
+        {
+            Campaign campaign = Campaign.instance;
+            EquipmentSlots slots = campaign.getPlayer().GetComponent<EquipmentSlots>();
+            Texture dartGun = campaign.getUpgrades().findUpgrade("DartGun_L1").workbenchTexture = new Texture2D(64, 64);
+            Enter(game);
+            campaign.currentLocation = MissionStop();
+            PageManager.master.scrollBy(2f);
+            Assert.True(WaitFor(game, () => PageManager.master.scroll == 2f));
+
+            // The primary slot (the pistol) and the secondary (the dart gun alone) are the first
+            // and second of the three rows; an item's place in its row starts past the offset,
+            // where the unequipped dart gun is drawn.
+            float x = 376f + 150f + 250f;
+            Assert.All(slots.slots, s => Assert.Equal(-1, s.selectedIndex));
+            Assert.Contains(new Vector2(x, 540f), DrawnAt(dartGun));
+            ClickAt(game, x, 205f);
+            ClickAt(game, x, 540f);
+            Assert.Equal(0, slots.slots[0].selectedIndex);
+            Assert.Equal(0, slots.slots[1].selectedIndex);
+            game.Host.Frames(30);
+            Assert.True(Click(game, "Start"));
+            Assert.True(campaign.inMission);
         }
     }
 }

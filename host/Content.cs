@@ -83,7 +83,8 @@ static class Content
             new[] { "RouletteWheel", "AtomicClock", "Handset" },
             new[] { "Ink", "CNTStamp", "Laminator" },
         };
-        ProgressParts = progress.Select((names, depth) => names.Select(n => Part<PartItem>(n, depth, null)).ToArray()).ToArray();
+        // Progress parts are major parts (built from components, never recycled as junk).
+        ProgressParts = progress.Select((names, depth) => names.Select(n => Part<PartItem>(n, depth, new[] { (CPU, 2) }, (CPU, 1))).ToArray()).ToArray();
         Parts = new[] { Spring, CircuitBoard, Lens, Battery, Gearbox, Scrap, Teapot }.Concat(ProgressParts.SelectMany(p => p)).ToArray();
     }
 

@@ -35,7 +35,10 @@ static class ShipHUD
     {
         GameObject player = PlayerPersistence.instance != null ? PlayerPersistence.instance.gameObject : copy.gameObject;
         FL_NewHUD hud = on ? Equip(player) : player.GetComponent<FL_NewHUD>();
-        if (hud != null) hud.enabled = on;
+        if (hud == null) return;
+        hud.enabled = on;
+        // Its canvas goes with it (what it showed last stays off the pages).
+        hud.HUDCanvas.enabled = on;
     }
 
 static GameObject UI(string name, Transform parent, bool active = true)
@@ -84,7 +87,8 @@ static GameObject UI(string name, Transform parent, bool active = true)
         hud.oxygenSecondsText = Txt("OxygenSeconds", normal.transform);
         hud.oxygenBar = Img("OxygenBar", normal.transform);
         hud.chokingTextMesh = Tmp("Choking", normal.transform);
-        hud.chokingTextMesh.text = "HUD/Choking";
+        hud.chokingTextMesh.text = "Choking";
+        hud.chokingTextMesh.gameObject.SetActive(false);
         hud.chokingBlinkControl = Blink(hud.chokingTextMesh.gameObject);
 
         hud.radiationParent = UI("Radiation", normal.transform);

@@ -299,8 +299,6 @@ public class StarMapJobTests
         LevelCampaignLocation ship = AheadOf<LevelCampaignLocation>();
         Arrive(game, ship);
         string scene = ship.levelInstance.getSummary().scene;
-        // The ship's own scene is not this page's business: an empty one stands for it.
-        UnityEngine.SceneManagement.SceneManager.Register(scene, () => { });
         // The page after the star map (the loadout's place), which starts the mission when shown.
         game.Build(() => new GameObject("StartMission", typeof(RectTransform)).AddComponent<StartMissionPage>());
 

@@ -151,23 +151,6 @@ public class WorkbenchLoadoutJobTests
         }
     }
 
-    /// A ship to board: a level stop whose level is known without the level list.
-    static LevelCampaignLocation MissionStop()
-    {
-        var summary = new LevelSummary
-        {
-            scene = "TestShip", levelInfoData = new LevelInfo.Data { shipClass = "Freighter" },
-            moduleSummaries = new LevelSummary.ModuleSummaryDictionary(),
-        };
-        var level = new LevelInstance(summary, 0) { traitTags = new List<ShipTrait.Tag>(), majorParts = new List<string>() };
-        const BindingFlags fields = BindingFlags.Instance | BindingFlags.NonPublic;
-        typeof(LevelInstance).GetField("_summary", fields).SetValue(level, summary);
-        typeof(LevelInstance).GetField("foundSummary", fields).SetValue(level, true);
-        LevelCampaignLocation stop = new GameObject("Stop").AddComponent<LevelCampaignLocation>();
-        stop.levelInstance = level;
-        return stop;
-    }
-
     /// The widths a texture was drawn at in the last frame.
     static float[] DrawnWidths(Texture texture) =>
         FUI.getInstance().GetComponent<Camera>().commandBuffers.SelectMany(c => c.buffer.draws)
@@ -193,7 +176,7 @@ public class WorkbenchLoadoutJobTests
             // A run restricted to primary weapons shows the primary slot only.
             campaign.weaponRestriction = Campaign.WeaponRestriction.PRIMARY;
             Enter(game);
-            campaign.currentLocation = MissionStop();
+            ShipTestHelpers.Location();
             PageManager.master.scrollBy(2f);
             Assert.True(WaitFor(game, () => PageManager.master.scroll == 2f));
             Assert.Equal("LOADOUT", WiseMusic.getLastPageState());
@@ -235,7 +218,7 @@ public class WorkbenchLoadoutJobTests
             EquipmentSlots slots = campaign.getPlayer().GetComponent<EquipmentSlots>();
             Texture dartGun = campaign.getUpgrades().findUpgrade("DartGun_L1").workbenchTexture = new Texture2D(64, 64);
             Enter(game);
-            campaign.currentLocation = MissionStop();
+            ShipTestHelpers.Location();
             PageManager.master.scrollBy(2f);
             Assert.True(WaitFor(game, () => PageManager.master.scroll == 2f));
 

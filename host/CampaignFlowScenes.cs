@@ -113,7 +113,7 @@ static class CampaignFlowScenes
         screen.carePackageClip = "CarePackage";
         screen.middlePanelAnimation = Comic(page, "MiddlePanel", ("NewCharacter", 0.5f), ("CarePackage", 0.5f));
         screen.stevAnimation = Comic(page, "STEV", ("STEV", 0.5f));
-        screen.carePackageArrival = FlowContent.Curve(0f, 1f);
+        screen.carePackageArrival = Content.Curve(0f, 1f);
         screen.carePackageArrivalDuration = 0.3f;
         screen.carePackageArrivalDelay = 0.05f;
         screen.carePackageDeliveryDuration = 0.3f;

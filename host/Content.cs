@@ -196,6 +196,10 @@ static class Content
         },
     };
 
+    /// A curve from start to end over length seconds.
+    public static AnimationCurve Curve(float start, float end, float length = 1f) =>
+        new AnimationCurve(new Keyframe(0f, start), new Keyframe(length, end));
+
     /// A prefab with one component: placeholder art where it holds art, then its own values, then
     /// the serialiser's defaults.
     public static T Prefab<T>(string name, System.Action<T> setup) where T : MonoBehaviour => Inspector.Fill(EngineLoop.Asset(() =>
@@ -224,7 +228,7 @@ static class Content
                 else if (ft == typeof(Sprite)) { if (value == null) f.SetValue(target, BlankSprite); }
                 else if (ft == typeof(TextMeshPro)) { if (value == null) f.SetValue(target, BodyFont); }
                 else if (ft == typeof(Material)) { if (value == null) f.SetValue(target, new Material { name = f.Name }); }
-                else if (ft == typeof(AnimationCurve)) { if (value == null || ((AnimationCurve)value).length == 0) f.SetValue(target, new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f))); }
+                else if (ft == typeof(AnimationCurve)) { if (value == null || ((AnimationCurve)value).length == 0) f.SetValue(target, Curve(0f, 1f)); }
                 else if (ft.IsSerializable && !ft.IsPrimitive && !ft.IsEnum && ft.Namespace == null && !typeof(UnityEngine.Object).IsAssignableFrom(ft))
                 {
                     // The game's own serialisable classes and structs (a struct is filled as a copy, then put back).

@@ -99,11 +99,11 @@ static class FlowContent
         p.podPartsPanel = Panel("PodParts", 60f, 260f);
         p.backpackPanel = Panel("Backpack", 60f, 20f);
         p.hoverInvScroll = "Play_UI_Hover"; p.unhoverInvScroll = ""; p.pressInvScroll = "Play_UI_Click";
-        p.photoAnimation = Curve(1f, 0f); p.photoAnimationDuration = 0.5f;
-        p.traitArriveAnimation = Curve(-100f, 0f); p.traitArriveDuration = 0.3f; p.traitArriveDelay = 0.3f;
-        p.traitApplyXAnimation = Curve(0f, 0f); p.traitApplyYAnimation = Curve(0f, 0f); p.traitApplyDuration = 0.3f; p.traitApplyDelay = 0.3f;
+        p.photoAnimation = Content.Curve(1f, 0f); p.photoAnimationDuration = 0.5f;
+        p.traitArriveAnimation = Content.Curve(-100f, 0f); p.traitArriveDuration = 0.3f; p.traitArriveDelay = 0.3f;
+        p.traitApplyXAnimation = Content.Curve(0f, 0f); p.traitApplyYAnimation = Content.Curve(0f, 0f); p.traitApplyDuration = 0.3f; p.traitApplyDelay = 0.3f;
         p.newCharacterBackground = Color.gray; p.newCharacterBackgroundPositive = Color.green; p.newCharacterBackgroundNegative = Color.red;
-        p.tabPressRaise = Curve(10f, 0f); p.tabPressRaiseDuration = 0.25f;
+        p.tabPressRaise = Content.Curve(10f, 0f); p.tabPressRaiseDuration = 0.25f;
         p.toolTipSound = "Play_UI_Tooltip";
     }
 
@@ -176,6 +176,4 @@ static class FlowContent
 
     static FUI.BoxMargin Margin(float m) => new FUI.BoxMargin { top = m, bottom = m, left = m, right = m };
 
-    public static AnimationCurve Curve(float start, float end, float length = 1f) =>
-        new AnimationCurve(new Keyframe(0f, start), new Keyframe(length, end));
 }

@@ -30,10 +30,10 @@ static class StarMapScene
         map.titleFont = map.titleFlashFont = Content.TitleFont;
         map.dateFont = map.dateFlashFont = Content.BodyFont;
         map.titleDrop = 380f;
-        var flat = Curve(0f, 0f, 0.5f, 0f);
+        var flat = Content.Curve(0f, 0f, 0.5f);
         map.titleTravelDeeperAnim = TitleAnim(flat);
         map.titleTravelShallowerAnim = TitleAnim(flat);
-        map.titleArriveDepthAnim = TitleAnim(Curve(0f, 0f, 0.5f, 0f));
+        map.titleArriveDepthAnim = TitleAnim(Content.Curve(0f, 0f, 0.5f));
         map.placeholderBackgroundColor = new Color(0.05f, 0.05f, 0.15f);
         map.backgroundMaterials = new List<Material>();
         map.starFields = new List<StarMap.StarField>();
@@ -41,22 +41,22 @@ static class StarMapScene
             map.roadInaccessibleDisplay = map.roadWarpHintDisplay = new StarMap.RoadDisplayParams { brightness = 1f, opacity = 1f, drawIterations = 1, scale = 1f };
         map.depthBoundaryWidth = 4f;
 
-        map.podJetsGlowAnim = map.podOrbitStart = map.podPreJumpOffset = map.podJumpOffset = map.podDriftStart = Curve(0f, 0f, 1f, 1f);
-        map.podTargetTween = map.podWarpOutScale = map.podWarpInScale = Curve(0f, 0f, 1f, 1f);
-        map.podIdleBallLifespanDistribution = map.podIdleBallEjectSpeedDistribution = map.podIdleBallEjectAngleDistribution = Curve(0f, 1f, 1f, 1f);
-        map.podIdleBallGlowBrightness = map.podIdleBallGlowRadius = map.podIdleBallOuterRadius = map.podIdleBallInnerRadius = Curve(0f, 1f, 1f, 0f);
+        map.podJetsGlowAnim = map.podOrbitStart = map.podPreJumpOffset = map.podJumpOffset = map.podDriftStart = Content.Curve(0f, 1f);
+        map.podTargetTween = map.podWarpOutScale = map.podWarpInScale = Content.Curve(0f, 1f);
+        map.podIdleBallLifespanDistribution = map.podIdleBallEjectSpeedDistribution = map.podIdleBallEjectAngleDistribution = Content.Curve(1f, 1f);
+        map.podIdleBallGlowBrightness = map.podIdleBallGlowRadius = map.podIdleBallOuterRadius = map.podIdleBallInnerRadius = Content.Curve(1f, 0f);
 
         map.locationPartOverlays = new List<Texture> { Content.BlankTexture, Content.BlankTexture, Content.BlankTexture, Content.BlankTexture, Content.BlankTexture };
         map.locationPartOverlayColor = Color.white;
         map.locationInaccessiblePartOverlayColor = Color.gray;
         map.selectionRings = new List<StarMap.SelectionRingParams> { new StarMap.SelectionRingParams { texture = Content.BlankTexture, color = Color.white, size = 1.5f, speed = 1f } };
-        map.selectionAnim = map.overlayInAnim = map.overlayOutAnim = Curve(0f, 0f, 1f, 1f);
+        map.selectionAnim = map.overlayInAnim = map.overlayOutAnim = Content.Curve(0f, 1f);
         map.progressArrowFrames = new List<Texture> { new Texture2D(64, 32) { name = "PartArrow" } };
         map.arrowIconWidth = map.arrowIconHeight = 48f;
-        map.arrowBounce = Curve(0f, 0f, 0.5f, 0f);
+        map.arrowBounce = Content.Curve(0f, 0f, 0.5f);
 
         map.locationDetailPrefab = MapContent.LocationDetail;
-        map.jumpScrollCurve = map.warpScrollCurve = map.driftScrollCurve = Curve(0f, 0f, 1f, 1f);
+        map.jumpScrollCurve = map.warpScrollCurve = map.driftScrollCurve = Content.Curve(0f, 1f);
         // Drifting shows ten days go by, at half the speed of a jump.
         map.driftDisplaySpeed = 0.5f;
 
@@ -77,12 +77,12 @@ static class StarMapScene
         map.restDetailOffset = new Vector2(0f, -20f);
         map.travelDetailFont = map.travelDetailBacsFont = map.travelDetailBacsFSFont = Content.SmallFont;
 
-        map.eventArriveSpread = Curve(0f, 0f, 1f, 1f);
+        map.eventArriveSpread = Content.Curve(0f, 1f);
         map.eventButtonOffset = new Vector2(0f, 80f);
         map.eventTextPadding = new FUI.BoxMargin { top = 10f, bottom = 10f, left = 10f, right = 10f };
         map.eventTextFont = Content.BodyFont;
         map.entityExplosion = MapContent.Explosion;
-        map.entityExplosionFirstFrameDurations = Curve(0f, 0.2f, 1f, 0.2f);
+        map.entityExplosionFirstFrameDurations = Content.Curve(0.2f, 0.2f);
         map.hoverLocationEvent = "Play_Starmap_Hover";
         map.clickLocationEvent = "Play_Starmap_Select";
     }
@@ -95,8 +95,7 @@ static class StarMapScene
 
     static StarMap.TitleAnim TitleAnim(AnimationCurve yOffset) => new StarMap.TitleAnim
     {
-        opacity = Curve(0f, 1f, 0.5f, 1f), flash = Curve(0f, 0f, 0.5f, 0f), yOffset = yOffset, yOffsetToDepth = Curve(0f, 0f, 0.5f, 0f),
+        opacity = Content.Curve(1f, 1f, 0.5f), flash = Content.Curve(0f, 0f, 0.5f), yOffset = yOffset, yOffsetToDepth = Content.Curve(0f, 0f, 0.5f),
     };
 
-    static AnimationCurve Curve(float t0, float v0, float t1, float v1) => new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1));
 }

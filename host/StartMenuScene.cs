@@ -44,9 +44,9 @@ static class StartMenuScene
         menu.challengesBackground = menu.challengesUnlockedIllustration = menu.browniePointIcon = Content.BlankTexture;
         menu.challengeLockClosed = menu.challengeLockOpen = Content.BlankTexture;
         menu.newChallengeAlertAnim = new List<Texture> { Content.BlankTexture, Content.BlankTexture };
-        menu.unlockSequenceScale = Curve(1f, 1f);
-        menu.unlockSequenceFrame = Curve(0f, 1f);
-        menu.unlockSequenceOpacity = Curve(1f, 0f);
+        menu.unlockSequenceScale = Content.Curve(1f, 1f);
+        menu.unlockSequenceFrame = Content.Curve(0f, 1f);
+        menu.unlockSequenceOpacity = Content.Curve(1f, 0f);
 
         // The comic plays when a new run is confirmed; its end starts the run with the menu's choices.
         menu.cutsceneGutter = Child(page, "CutsceneGutter", false);
@@ -66,6 +66,4 @@ static class StartMenuScene
         go.SetActive(active);
         return go;
     }
-
-    static AnimationCurve Curve(float start, float end) => new AnimationCurve(new Keyframe(0f, start), new Keyframe(1f, end));
 }

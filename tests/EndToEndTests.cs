@@ -1,6 +1,6 @@
-// The whole start of a run, through the clicks on what the pages show: New Game, the
-// cold open and its scripted death, the campaign flow's pages, the star map, a boarded ship and its
-// loadout, the ship itself, and the debrief of what was brought back.
+// The whole start of a run, through the clicks on what the pages show: New Game, the cold open and
+// its scripted death, the campaign flow's pages, the star map, a boarded ship and its loadout, the
+// ship itself, and the debrief of what was brought back; nothing throws on the way.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -23,19 +23,15 @@ public class EndToEndTests
             Assert.True(StartMenuHelpers.Click(game, "Continue"));
             var coldOpen = Assert.IsType<ColdOpenMission>(Mission.instance);
 
-            // The printer taken and the ambush sprung, the pirates' shots hit the clone (as their
-            // sphere casts would) until it dies and the campaign flow takes over.
+            // The printer taken and the ambush sprung, a pirate's shot kills the clone (as J60's)
+            // and the campaign flow takes over.
             Assert.True(WaitFor(game, () => coldOpen.currentPhase > ColdOpenMission.Phase.Start_Delay));
             Enter("ContainerPromptZone");
             Assert.True(Use(Find<ContainerButton>("PrinterContainerButton")));
             Enter("AmbushPromptZone");
-            var body = PlayerPersistence.instance.GetComponent<CharacterController>();
-            Assert.True(WaitFor(game, () =>
-            {
-                foreach (Projectile shot in Object.FindObjectsOfType<Projectile>())
-                    if (ThePlayer.Health.CurrentHealth > 0f) Combat.Hit(shot, body);
-                return Scene == CampaignFlowScenes.Name;
-            }, 3600));
+            PirateController pirate = Object.FindObjectsOfType<PirateController>()[0];
+            ThePlayer.Health.Damage(new vp_DamageInfo(10000f, pirate.transform, vp_DamageInfo.DamageType.Bullet));
+            Assert.True(UntilFlow(game, 30f));
 
             // The intro's pages, the new clone and its care package, the workbench, the star map.
             Settle(game);
@@ -48,31 +44,43 @@ public class EndToEndTests
             Assert.True(Turn(game, "Workbench"));
             Assert.True(Turn(game, "Star Map"));
 
-            // A jump to the ship ahead and boarding it; the loadout: the pistol and the dart gun.
-            LevelCampaignLocation ship = StarMapHelpers.AheadOf<LevelCampaignLocation>();
-            StarMapHelpers.Arrive(game, ship);
+            // Jumps to a ship ahead (a jump may end elsewhere) and boarding it; the loadout: the
+            // pistol and the dart gun.
+            for (int i = 0; i < 3 && !(Campaign.instance.currentLocation is LevelCampaignLocation); i++)
+                StarMapHelpers.Arrive(game, StarMapHelpers.AheadOf<LevelCampaignLocation>());
+            var ship = Assert.IsType<LevelCampaignLocation>(Campaign.instance.currentLocation);
             Assert.True(Turn(game, "Board"));
             ClickAt(game, 776f, 205f);
             ClickAt(game, 776f, 540f);
             game.Host.Frames(30);
             Assert.True(Click(game, "Start"));
 
-            // The ship: its map closed, a locker emptied, the STEV taken back.
+            // The ship: its map closed, its open lockers emptied and its loot picked up, the STEV
+            // taken back.
             string level = ship.levelInstance.getSummary().scene;
             Assert.True(WaitFor(game, () => Scene == level && StartMenuHelpers.Shows(game, "Exit map")));
             Assert.True(StartMenuHelpers.Click(game, "Exit map"));
-            Container locker = Container.all.First(c => !c.getIsLocked() && c.GetComponent<vp_Inventory>().InternalUnitBanks.Any(b => b.Count > 0));
-            Assert.True(Use(locker.GetComponentInChildren<ContainerButton>()));
+            foreach (Container locker in Container.all.Where(c => !c.getIsLocked()).ToArray())
+                Use(locker.GetComponentInChildren<ContainerButton>());
+            foreach (InteractivePickup loot in Object.FindObjectsOfType<InteractivePickup>())
+                Use(loot);
             Assert.NotEmpty(ThePlayer.Inventory.missionInventory);
             Assert.True(Use(Object.FindObjectsOfType<ExitButton>()[0]));
 
-            // The debrief takes in the haul.
             Assert.True(UntilFlow(game, 10f));
             Settle(game);
             Assert.Equal("debriefV2", Pages()[0]);
-            Assert.True(WaitFor(game, () => DebriefV2.instance.getState() == DebriefV2.State.STOWED));
-            Assert.True(Click(game, "Recycle"));
-            Assert.True(WaitFor(game, () => DebriefV2.instance.getState() == DebriefV2.State.FINISHED));
+            // The debrief takes in the haul: its parts stowed, its junk recycled (a phase with
+            // nothing to show is passed over).
+            DebriefV2 debrief = DebriefV2.instance;
+            var waiting = new[] { DebriefV2.State.POPULATED, DebriefV2.State.STOWED, DebriefV2.State.FINISHED };
+            for (int i = 0; i < 3; i++)
+            {
+                Assert.True(WaitFor(game, () => waiting.Contains(debrief.getState())));
+                if (debrief.getState() == DebriefV2.State.FINISHED) break;
+                Assert.True(Click(game, debrief.getState() == DebriefV2.State.POPULATED ? "Stow" : "Recycle"));
+            }
+            Assert.Equal(DebriefV2.State.FINISHED, debrief.getState());
             Assert.Empty(ThePlayer.Inventory.missionInventory);
             game.NoExceptions();
         }

@@ -36,17 +36,7 @@ static class CampaignFlowScenes
 
     static void Flow()
     {
-        SceneParts.Options();
-        SceneParts.PlatformManager();
-        LoadScreen loadScreen = SceneParts.LoadScreen();
-        ShipHUD.SwitchFor(PlayerPrefab.Place(), false);
-        SceneParts.Campaign();
-        SceneParts.PauseMenu();
-        SceneParts.DemoRestartDialog();
-        SceneParts.ControllerWatcher();
-        SceneParts.ConsoleCommands();
-        FUI fui = SceneParts.UICamera();
-        fui.gameObject.AddComponent<ComicGutters>();
+        FUI fui = SceneParts.PageSceneParts(out LoadScreen loadScreen);
 
         var go = new GameObject("CampaignFlow", typeof(RectTransform));
         CampaignPageManager pages = go.AddComponent<CampaignPageManager>();

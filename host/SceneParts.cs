@@ -77,6 +77,24 @@ static class SceneParts
         return campaign;
     }
 
+    /// What the start menu and the campaign flow both hold: the kept managers, a player with its HUD
+    /// off, the pause menu and its dialogs, the console, and the UI camera with the comic gutters.
+    public static FUI PageSceneParts(out LoadScreen loadScreen)
+    {
+        Options();
+        PlatformManager();
+        loadScreen = LoadScreen();
+        ShipHUD.SwitchFor(PlayerPrefab.Place(), false);
+        Campaign();
+        PauseMenu();
+        DemoRestartDialog();
+        ControllerWatcher();
+        ConsoleCommands();
+        FUI fui = UICamera();
+        fui.gameObject.AddComponent<ComicGutters>();
+        return fui;
+    }
+
     /// The camera the immediate-mode UI draws on (it works in OnPreRender), tagged MainCamera.
     public static FUI UICamera()
     {

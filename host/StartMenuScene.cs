@@ -10,17 +10,7 @@ static class StartMenuScene
 
     public static void Build()
     {
-        SceneParts.Options();
-        SceneParts.PlatformManager();
-        LoadScreen loadScreen = SceneParts.LoadScreen();
-        ShipHUD.SwitchFor(PlayerPrefab.Place(), false);
-        SceneParts.Campaign();
-        SceneParts.PauseMenu();
-        SceneParts.DemoRestartDialog();
-        SceneParts.ControllerWatcher();
-        SceneParts.ConsoleCommands();
-        FUI fui = SceneParts.UICamera();
-        fui.gameObject.AddComponent<ComicGutters>();
+        FUI fui = SceneParts.PageSceneParts(out LoadScreen loadScreen);
 
         var page = new GameObject("StartMenu", typeof(RectTransform));
         PageManager pages = page.AddComponent<PageManager>();

@@ -1,5 +1,7 @@
-// Values the NPCs' pathfinding shares: the radius of an NPC and the tags written onto the
-// pathfinding graph (doors by their state, hazard zones that only pursuing NPCs cross).
+/// <summary>
+/// Values the NPCs' pathfinding shares: the radius of an NPC and the tags written onto the
+/// pathfinding graph (doors by their state, hazard zones that only pursuing NPCs cross).
+/// </summary>
 public static class AIData
 {
     public const float DEFAULT_AI_RADIUS = 0.5f;

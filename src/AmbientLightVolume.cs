@@ -1,10 +1,12 @@
-// A room's lighting as ShipLightingManager switches it: normal, dark (lights dimmed), super dark
-// (lights off), red (only the emergency lights) or full bright. The room's lights change intensity,
-// the light meshes linked to it take the matching material, and linked volumes follow it. A flicker
-// change plays the manager's flicker sound when the player is near.
 using System.Collections.Generic;
 using UnityEngine;
 
+/// <summary>
+/// A room's lighting as ShipLightingManager switches it: normal, dark (lights dimmed), super dark
+/// (lights off), red (only the emergency lights) or full bright. The room's lights change intensity,
+/// the light meshes linked to it take the matching material, and linked volumes follow it. A flicker
+/// change plays the manager's flicker sound when the player is near.
+/// </summary>
 public class AmbientLightVolume : MonoBehaviour
 {
     public enum Mode { NONE, NORMAL, DARK, SUPER_DARK, RED, FULL_BRIGHT }
@@ -13,11 +15,17 @@ public class AmbientLightVolume : MonoBehaviour
     public bool isEntry;
     public List<AmbientLightVolume> LinkedLightVolumes = new List<AmbientLightVolume>();
     public List<InstantiateRandomPrefab> LinkedMeshes = new List<InstantiateRandomPrefab>();
+    /// <summary>
     /// The room's lights; when left empty, the lights under the volume that are not emergency lights.
+    /// </summary>
     public List<Light> lights = new List<Light>();
+    /// <summary>
     /// Lit only in red mode.
+    /// </summary>
     public List<Light> emergencyLights = new List<Light>();
+    /// <summary>
     /// Share of their own intensity the lights keep in dark and full-bright modes.
+    /// </summary>
     public float darkIntensity = 0.25f;
     public float fullBrightIntensity = 2f;
 

@@ -1,5 +1,7 @@
-// The animation states an NPC, container or terminal can be in; FL_Animator plays the animation
-// made for each.
+/// <summary>
+/// The animation states an NPC, container or terminal can be in; FL_Animator plays the animation
+/// made for each.
+/// </summary>
 public enum AnimState
 {
     None,

@@ -1,10 +1,12 @@
-// Shooting at the current target: taken while the NPC is alert enough and has a clear shot at a
-// target it sees, and kept for at least the controller's minAttackTime. The NPC stands, turns (or
-// turns its aim) to the aim point and fires whenever its aim is within aimMargin and the shot
-// interval has passed. The first shot after the NPC became enraged is the one meant to miss.
 using System;
 using UnityEngine;
 
+/// <summary>
+/// Shooting at the current target: taken while the NPC is alert enough and has a clear shot at a
+/// target it sees, and kept for at least the controller's minAttackTime. The NPC stands, turns (or
+/// turns its aim) to the aim point and fires whenever its aim is within aimMargin and the shot
+/// interval has passed. The first shot after the NPC became enraged is the one meant to miss.
+/// </summary>
 [Serializable]
 public class AttackState : NPCState
 {
@@ -80,7 +82,9 @@ public class AttackState : NPCState
         }
     }
 
+    /// <summary>
     /// Degrees between where the NPC aims and the aim point (heading only when the whole body turns).
+    /// </summary>
     float aimError(Vector3 aimPoint)
     {
         Vector3 from = firePoint != null ? firePoint.position : npcController.getEyePosition();
@@ -105,8 +109,10 @@ public class AttackState : NPCState
     override public AlertnessLevel GetAlertnessLevel() { return AlertnessLevel.High; }
     override public bool isCombatState() { return true; }
 
+    /// <summary>
     /// Turns an NPC that is not following a path towards a point: its aim when it aims on its own
     /// (turrets), else its body about the vertical, at the speed the current state allows.
+    /// </summary>
     internal static void face(NPCController npc, Vector3 point)
     {
         if (npc.independentAimRotation)

@@ -1,7 +1,9 @@
-// Follows which room, and so which module, its object is in, by position; entering a module tells
-// the module (which sets the fog for the player). Between rooms the last room is kept.
 using UnityEngine;
 
+/// <summary>
+/// Follows which room, and so which module, its object is in, by position; entering a module tells
+/// the module (which sets the fog for the player). Between rooms the last room is kept.
+/// </summary>
 public class BaseRoomTracker : MonoBehaviour
 {
     protected Room m_room;

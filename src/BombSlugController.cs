@@ -1,8 +1,10 @@
-// A bomb slug: a creature carrying a bomb. It roams and, once fully alert with its target in sight
-// and close (SuicideState), sets its bomb off: a fuse sound that sends other NPCs running, then after
-// fuseTime the explosion, and the slug is gone in pieces.
 using UnityEngine;
 
+/// <summary>
+/// A bomb slug: a creature carrying a bomb. It roams and, once fully alert with its target in sight
+/// and close (SuicideState), sets its bomb off: a fuse sound that sends other NPCs running, then after
+/// fuseTime the explosion, and the slug is gone in pieces.
+/// </summary>
 public class BombSlugController : NPCController
 {
     [Header("States")]

@@ -1,10 +1,12 @@
-// A security camera: it sweeps its arc (ScanState) and, when it has the player fully in view, raises
-// the alarm: the hostile security robots switch on and learn where the player is (at most once every
-// alarmInterval seconds). It goes off when security or power is shut down; one the level left off
-// stays off when the rest come back on.
 using System.Collections.Generic;
 using UnityEngine;
 
+/// <summary>
+/// A security camera: it sweeps its arc (ScanState) and, when it has the player fully in view, raises
+/// the alarm: the hostile security robots switch on and learn where the player is (at most once every
+/// alarmInterval seconds). It goes off when security or power is shut down; one the level left off
+/// stays off when the rest come back on.
+/// </summary>
 public class CameraController : SecurityController
 {
     [Header("States")]

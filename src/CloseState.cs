@@ -1,9 +1,11 @@
-// Shutting up tight when hurt: a hit makes the NPC close (it stops where it is, sees nothing and cannot
-// be stunned) for minDuration to maxDuration seconds; after reopening it will not close again for
-// cooldown seconds.
 using System;
 using UnityEngine;
 
+/// <summary>
+/// Shutting up tight when hurt: a hit makes the NPC close (it stops where it is, sees nothing and cannot
+/// be stunned) for minDuration to maxDuration seconds; after reopening it will not close again for
+/// cooldown seconds.
+/// </summary>
 [Serializable]
 public class CloseState : NPCState
 {

@@ -1,9 +1,11 @@
-// Dying: entered when the NPC's health runs out and never left. The NPC stops and plays its dying
-// animation; when that has played out (or after duration seconds when it has none) it lies dead,
-// breaks into gibs if it has them, and is removed.
 using System;
 using UnityEngine;
 
+/// <summary>
+/// Dying: entered when the NPC's health runs out and never left. The NPC stops and plays its dying
+/// animation; when that has played out (or after duration seconds when it has none) it lies dead,
+/// breaks into gibs if it has them, and is removed.
+/// </summary>
 [Serializable]
 public class DyingState : NPCState
 {
@@ -25,7 +27,9 @@ public class DyingState : NPCState
     override public Priority GetContinuePriority() { return Priority.Die; }
     override public Priority GetNextPriority(NPCState currentState) { return Priority.None; }
 
+    /// <summary>
     /// Does what NPCState.Enter does but says nothing: no alert call over the death sound.
+    /// </summary>
     override public void Enter(NPCState previousState)
     {
         entryTime = Time.time;
@@ -36,7 +40,9 @@ public class DyingState : NPCState
         npcController.SetAnimState(AnimState.Dying);
     }
 
+    /// <summary>
     /// No periodic sounds either, so NPCState.Update is not called.
+    /// </summary>
     override public void Update()
     {
         npcController.currentPathType = NPCController.PathType.NONE;

@@ -1,9 +1,11 @@
-// The moment an NPC flies into a rage on its way into pursuit (pursuit passes through it when the NPC
-// was not yet at high alert): it stops, turns to where it suspects its target and becomes enraged
-// for duration seconds, then pursuit takes over.
 using System;
 using UnityEngine;
 
+/// <summary>
+/// The moment an NPC flies into a rage on its way into pursuit (pursuit passes through it when the NPC
+/// was not yet at high alert): it stops, turns to where it suspects its target and becomes enraged
+/// for duration seconds, then pursuit takes over.
+/// </summary>
 [Serializable]
 public class EnrageState : NPCState
 {
@@ -13,13 +15,17 @@ public class EnrageState : NPCState
 
     override public string GetName() { return NAME; }
 
+    /// <summary>
     /// Held against pursuit (Aim) until the rage has played out.
+    /// </summary>
     override public Priority GetContinuePriority()
     {
         return Time.time - entryTime < duration ? Priority.Aim : Priority.None;
     }
 
+    /// <summary>
     /// Only entered on the way into pursuit.
+    /// </summary>
     override public Priority GetNextPriority(NPCState currentState) { return Priority.None; }
 
     override public void Enter(NPCState previousState)

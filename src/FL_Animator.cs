@@ -1,11 +1,13 @@
-// Plays the sprite animations of an NPC, container or terminal by animation state: an OnStateChange
-// message (broadcast by its owner) starts the clip made for that state (and button, when the clip
-// names one); frames advance at the clip's rate; the owner hears AnimStart when a clip begins and
-// AnimEnd when a clip that does not loop has played out. Flinch shows the hurt frame for a moment.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 
+/// <summary>
+/// Plays the sprite animations of an NPC, container or terminal by animation state: an OnStateChange
+/// message (broadcast by its owner) starts the clip made for that state (and button, when the clip
+/// names one); frames advance at the clip's rate; the owner hears AnimStart when a clip begins and
+/// AnimEnd when a clip that does not loop has played out. Flinch shows the hurt frame for a moment.
+/// </summary>
 public class FL_Animator : MonoBehaviour
 {
     public class AnimStateMessage
@@ -26,7 +28,9 @@ public class FL_Animator : MonoBehaviour
     public class Clip
     {
         public AnimState state;
+        /// <summary>
         /// The button the clip is for (a terminal's); -1 fits any.
+        /// </summary>
         public int id = -1;
         public Sprite[] frames = new Sprite[0];
         public float framesPerSecond = 10f;

@@ -1,8 +1,10 @@
-// Running from a bomb: while the NPC knows of a bomb near it (fleeFromObj, set when it hears one),
-// it runs along paths leading away from it, until the bomb goes off or is gone.
 using System;
 using UnityEngine;
 
+/// <summary>
+/// Running from a bomb: while the NPC knows of a bomb near it (fleeFromObj, set when it hears one),
+/// it runs along paths leading away from it, until the bomb goes off or is gone.
+/// </summary>
 [Serializable]
 public class FleeState : NPCState
 {
@@ -29,7 +31,9 @@ public class FleeState : NPCState
         npcController.SetAnimState(AnimState.Running);
     }
 
+    /// <summary>
     /// Each path's end starts the next leg away from the bomb.
+    /// </summary>
     override public void OnReachedDestination()
     {
         base.OnReachedDestination();

@@ -1,6 +1,8 @@
-// The player's fog: setFog fades the scene's fog density to a module's value over fadeTime seconds.
 using UnityEngine;
 
+/// <summary>
+/// The player's fog: setFog fades the scene's fog density to a module's value over fadeTime seconds.
+/// </summary>
 public class FogController : MonoBehaviour
 {
     public float fadeTime = 1f;

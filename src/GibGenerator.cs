@@ -1,7 +1,9 @@
-// Breaks an NPC into pieces when it dies: count pieces picked from the gib prefabs, scattered around
-// the NPC and thrown outwards and upwards.
 using UnityEngine;
 
+/// <summary>
+/// Breaks an NPC into pieces when it dies: count pieces picked from the gib prefabs, scattered around
+/// the NPC and thrown outwards and upwards.
+/// </summary>
 public class GibGenerator : MonoBehaviour
 {
     public GameObject[] gibPrefabs = new GameObject[0];

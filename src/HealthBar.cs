@@ -1,12 +1,16 @@
-// An NPC's health bar: the fill shows the share of health left; the label names the NPC (a boss by
-// its own name) in the colour of its side to the player. Hidden while disabled.
 using TMPro;
 using UnityEngine;
 
+/// <summary>
+/// An NPC's health bar: the fill shows the share of health left; the label names the NPC (a boss by
+/// its own name) in the colour of its side to the player. Hidden while disabled.
+/// </summary>
 public class HealthBar : MonoBehaviour
 {
     public bool isBoss;
+    /// <summary>
     /// Scaled along x to the share of health left.
+    /// </summary>
     public Transform fill;
     public TMP_Text nameText;
     public Color hostileColor = Color.red;

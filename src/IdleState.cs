@@ -1,8 +1,10 @@
-// The state an NPC rests in: standing still, aim back to rest. It is where every NPC starts and what
-// it falls back to when no other state wants to run, and it gives way to any state that does.
 using System;
 using UnityEngine;
 
+/// <summary>
+/// The state an NPC rests in: standing still, aim back to rest. It is where every NPC starts and what
+/// it falls back to when no other state wants to run, and it gives way to any state that does.
+/// </summary>
 [Serializable]
 public class IdleState : NPCState
 {

@@ -1,9 +1,11 @@
-// Switched off: while its controller's activation state is off or switching (DEACTIVATING,
-// DEACTIVATED, ACTIVATING) the NPC holds still with its aim at rest, and counts as inactive, so it
-// neither sees nor hears.
 using System;
 using UnityEngine;
 
+/// <summary>
+/// Switched off: while its controller's activation state is off or switching (DEACTIVATING,
+/// DEACTIVATED, ACTIVATING) the NPC holds still with its aim at rest, and counts as inactive, so it
+/// neither sees nor hears.
+/// </summary>
 [Serializable]
 public class InactiveState : NPCState
 {

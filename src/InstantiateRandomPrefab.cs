@@ -1,9 +1,11 @@
-// Places one of several prefabs, picked by weight, as a child where it stands (an option without a
-// prefab places nothing); in a campaign the campaign may re-weight options (hack panels by depth).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 
+/// <summary>
+/// Places one of several prefabs, picked by weight, as a child where it stands (an option without a
+/// prefab places nothing); in a campaign the campaign may re-weight options (hack panels by depth).
+/// </summary>
 public class InstantiateRandomPrefab : MonoBehaviour
 {
     [Serializable]
@@ -15,7 +17,9 @@ public class InstantiateRandomPrefab : MonoBehaviour
 
     public List<PrefabOption> prefabs = new List<PrefabOption>();
 
+    /// <summary>
     /// The copy placed, if any.
+    /// </summary>
     public GameObject instance { get; private set; }
 
     void Awake()

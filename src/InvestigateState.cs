@@ -1,9 +1,11 @@
-// Going to look: once the NPC is somewhat alert (a noise, a glimpse) and suspects where its target
-// is, it walks there. Reaching the place clears the suspicion, which ends the investigation (a
-// search follows); it also ends when alertness falls to alertExit.
 using System;
 using UnityEngine;
 
+/// <summary>
+/// Going to look: once the NPC is somewhat alert (a noise, a glimpse) and suspects where its target
+/// is, it walks there. Reaching the place clears the suspicion, which ends the investigation (a
+/// search follows); it also ends when alertness falls to alertExit.
+/// </summary>
 [Serializable]
 public class InvestigateState : NPCState
 {

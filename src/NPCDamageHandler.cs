@@ -1,12 +1,16 @@
-// An NPC's health. Damage is scaled by the global multiplier (how materialised the NPC is) and by the
-// enraged multiplier while the NPC is enraged; every hit is reported to the NPC (OnDamage, with the
-// health left) and running out of health reports OnDie, after which the NPC's own death plays out.
 using UnityEngine;
 
+/// <summary>
+/// An NPC's health. Damage is scaled by the global multiplier (how materialised the NPC is) and by the
+/// enraged multiplier while the NPC is enraged; every hit is reported to the NPC (OnDamage, with the
+/// health left) and running out of health reports OnDie, after which the NPC's own death plays out.
+/// </summary>
 public class NPCDamageHandler : FL_DamageHandler
 {
     public float globalDamageMultiplier = 1f;
+    /// <summary>
     /// Applied on top while the NPC is enraged.
+    /// </summary>
     public float enragedDamageMultiplier = 1f;
 
     bool enraged;

@@ -1,8 +1,10 @@
-// Keeps the NPCs' managed speech (alert calls and mutters) from piling up: one line plays at a time
-// across all NPCs, a more urgent line (high alert over medium over low over a mutter) cuts off the one
-// playing, and a mutter waits until minGap seconds after the last line ended.
 using UnityEngine;
 
+/// <summary>
+/// Keeps the NPCs' managed speech (alert calls and mutters) from piling up: one line plays at a time
+/// across all NPCs, a more urgent line (high alert over medium over low over a mutter) cuts off the one
+/// playing, and a mutter waits until minGap seconds after the last line ended.
+/// </summary>
 public class NPCSpeechManager : MonoBehaviour
 {
     public static NPCSpeechManager instance;
@@ -35,7 +37,9 @@ public class NPCSpeechManager : MonoBehaviour
         }
     }
 
+    /// <summary>
     /// Plays the line through the speaking NPC's propagator, or returns null when it must wait.
+    /// </summary>
     public WiseAudioPropagator.AudioInstance playAudio(WiseAudioPropagator source, string audioEvent, string tag, bool loop, bool propagateToAI, float pitch, WiseAudioPropagator.AudioCallback callback)
     {
         int lineUrgency = urgency(tag);

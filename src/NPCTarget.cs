@@ -1,9 +1,11 @@
-// A target as one NPC perceives it (the player, another NPC or a mine): where it is and how it is
-// built, and what the NPC last worked out about it (visibility, suspected position, aim point) with
-// its targeting priority; compareTo orders targets best first for the NPC's choice.
 using UnityEngine;
 using Pathfinding.RVO;
 
+/// <summary>
+/// A target as one NPC perceives it (the player, another NPC or a mine): where it is and how it is
+/// built, and what the NPC last worked out about it (visibility, suspected position, aim point) with
+/// its targeting priority; compareTo orders targets best first for the NPC's choice.
+/// </summary>
 public class NPCTarget
 {
     public enum PRIORITY { LOW, NORMAL, HIGH, VERY_HIGH }
@@ -47,7 +49,9 @@ public class NPCTarget
         priority = targetController != null ? targetController.targetingPriority : PRIORITY.NORMAL;
     }
 
+    /// <summary>
     /// Where the target stands (its last known place once it is gone).
+    /// </summary>
     public Vector3 position
     {
         get
@@ -57,7 +61,9 @@ public class NPCTarget
         }
     }
 
+    /// <summary>
     /// From position to the middle of the target's body.
+    /// </summary>
     public Vector3 center
     {
         get
@@ -97,13 +103,17 @@ public class NPCTarget
         }
     }
 
+    /// <summary>
     /// Can be shot at now: seen, in front of the NPC and with a clear line to an aim point.
+    /// </summary>
     public bool isTargetable()
     {
         return visibility > 0f && inLookArc && rotationIndependentTargetable && aimTarget.HasValue;
     }
 
+    /// <summary>
     /// Worth choosing: still there, not an NPC that is out of action, and wanted by the chooser.
+    /// </summary>
     public bool isViable(NPCController npc)
     {
         if (targetObject == null || !targetObject.activeInHierarchy) return false;
@@ -111,8 +121,10 @@ public class NPCTarget
         return npc.wantsToTarget(this);
     }
 
+    /// <summary>
     /// Negative when this target is the better choice for npc: higher priority first, then seen
     /// before unseen, then one with a suspected position, then the nearer.
+    /// </summary>
     public int compareTo(NPCTarget other, NPCController npc)
     {
         if (priority != other.priority) return priority > other.priority ? -1 : 1;

@@ -1,8 +1,10 @@
-// A pirate boarder: a human enemy of the player's that wanders, investigates, pursues and shoots,
-// runs from bombs and can be stunned. One set to ignore the difficulty grows alert at its own base
-// rate whatever the difficulty.
 using UnityEngine;
 
+/// <summary>
+/// A pirate boarder: a human enemy of the player's that wanders, investigates, pursues and shoots,
+/// runs from bombs and can be stunned. One set to ignore the difficulty grows alert at its own base
+/// rate whatever the difficulty.
+/// </summary>
 public class PirateController : NPCController
 {
     [Header("States")]

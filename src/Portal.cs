@@ -1,8 +1,10 @@
-// The opening between two rooms (a door's or a doorway's): which rooms it joins, whether it is locked
-// and whether sound passes it. Unset rooms are found as the rooms around the portal's position.
 using System.Collections.Generic;
 using UnityEngine;
 
+/// <summary>
+/// The opening between two rooms (a door's or a doorway's): which rooms it joins, whether it is locked
+/// and whether sound passes it. Unset rooms are found as the rooms around the portal's position.
+/// </summary>
 public class Portal : MonoBehaviour
 {
     static readonly List<Portal> pending = new List<Portal>();
@@ -11,10 +13,14 @@ public class Portal : MonoBehaviour
     public Room roomB;
     public bool locked;
     public bool propagatesAudio = true;
+    /// <summary>
     /// How far beyond a room's box the portal may stand and still join it.
+    /// </summary>
     public float linkMargin = 1f;
 
+    /// <summary>
     /// The room on the far side from room; null when the portal does not touch room.
+    /// </summary>
     public Room getOther(Room room)
     {
         if (room == null) return null;
@@ -35,8 +41,10 @@ public class Portal : MonoBehaviour
         if (roomB != null) roomB.removePortal(this);
     }
 
+    /// <summary>
     /// Fills unset ends from the rooms around the portal and registers with both rooms; a portal
     /// missing a room waits for rooms placed later.
+    /// </summary>
     void link()
     {
         foreach (Room room in Room.all)

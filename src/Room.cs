@@ -1,9 +1,11 @@
-// A room of a ship module: a box of space (centre and size, in the room's own frame), joined to its
-// neighbours by portals, on the pathfinding graphs graphBitfield names; trackers look rooms up by
-// position.
 using System.Collections.Generic;
 using UnityEngine;
 
+/// <summary>
+/// A room of a ship module: a box of space (centre and size, in the room's own frame), joined to its
+/// neighbours by portals, on the pathfinding graphs graphBitfield names; trackers look rooms up by
+/// position.
+/// </summary>
 public class Room : MonoBehaviour
 {
     static readonly List<Room> rooms = new List<Room>();
@@ -15,7 +17,9 @@ public class Room : MonoBehaviour
     public Portal[] portals = new Portal[0];
 
     Module m_module;
+    /// <summary>
     /// The module set by setModule, else the module the room lies in.
+    /// </summary>
     public Module module { get { return m_module != null ? m_module : GetComponentInParent<Module>(); } }
 
     public void setModule(Module module)
@@ -40,7 +44,9 @@ public class Room : MonoBehaviour
         return transform.TransformPoint(center);
     }
 
+    /// <summary>
     /// Whether a world point lies in the room's box grown by margin on every side.
+    /// </summary>
     public bool contains(Vector3 point, float margin = 0f)
     {
         Vector3 local = transform.InverseTransformPoint(point) - center;
@@ -64,7 +70,9 @@ public class Room : MonoBehaviour
         portals = System.Array.FindAll(portals, p => p != portal);
     }
 
+    /// <summary>
     /// The room holding a point: the hint when it still does, else the first that does, else null.
+    /// </summary>
     public static Room at(Vector3 point, Room hint = null)
     {
         if (hint != null && hint.isActiveAndEnabled && hint.contains(point)) return hint;

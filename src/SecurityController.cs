@@ -1,9 +1,11 @@
-// Base of the ship's security machines (turrets, cameras, security robots): an NPC of the security
-// team that can be switched off and on. It runs only while switched on and powered; switching takes
-// deactivationTime / activationTime seconds, and meanwhile (and while off) its InactiveState holds.
-// The level sets whether it starts on; a subverted one starts on the player's side.
 using UnityEngine;
 
+/// <summary>
+/// Base of the ship's security machines (turrets, cameras, security robots): an NPC of the security
+/// team that can be switched off and on. It runs only while switched on and powered; switching takes
+/// deactivationTime / activationTime seconds, and meanwhile (and while off) its InactiveState holds.
+/// The level sets whether it starts on; a subverted one starts on the player's side.
+/// </summary>
 public class SecurityController : NPCController
 {
     [Header("Security")]
@@ -13,7 +15,9 @@ public class SecurityController : NPCController
 
     bool switchedOn = true;
     bool powered = true;
+    /// <summary>
     /// False once the level has set this machine to start switched off.
+    /// </summary>
     protected bool spawnActive = true;
     float reactivateTime = -1f;
     float transitionEnd;
@@ -80,8 +84,10 @@ public class SecurityController : NPCController
         reactivateTime = -1f;
     }
 
+    /// <summary>
     /// Switches off for duration seconds, or until activate when duration is negative. A machine
     /// already off for good stays so.
+    /// </summary>
     public void deactivate(float duration)
     {
         bool offForGood = !switchedOn && reactivateTime < 0f;

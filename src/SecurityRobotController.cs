@@ -1,8 +1,10 @@
-// A security robot: switched off until the level, a security trigger or a camera's alarm switches it
-// on, then it roams the ship hunting the player (investigating, pursuing, shooting, searching) until
-// security or power is shut down.
 using UnityEngine;
 
+/// <summary>
+/// A security robot: switched off until the level, a security trigger or a camera's alarm switches it
+/// on, then it roams the ship hunting the player (investigating, pursuing, shooting, searching) until
+/// security or power is shut down.
+/// </summary>
 public class SecurityRobotController : SecurityController
 {
     [Header("States")]

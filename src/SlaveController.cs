@@ -1,9 +1,11 @@
-// A part of a larger NPC (a limb of a boss, say) run by the NPCController above it: woken when the
-// master is enabled, updated from the master's Update, watching for the master's target (a clear line
-// within the master's look range), and telling the master when it dies, so the master can fall
-// apart once no part is left.
 using UnityEngine;
 
+/// <summary>
+/// A part of a larger NPC (a limb of a boss, say) run by the NPCController above it: woken when the
+/// master is enabled, updated from the master's Update, watching for the master's target (a clear line
+/// within the master's look range), and telling the master when it dies, so the master can fall
+/// apart once no part is left.
+/// </summary>
 public class SlaveController : MonoBehaviour
 {
     NPCController master;
@@ -41,7 +43,9 @@ public class SlaveController : MonoBehaviour
         return visible && isActiveAndEnabled;
     }
 
+    /// <summary>
     /// Sent by the part's damage handler when its health runs out.
+    /// </summary>
     void Die()
     {
         if (!enabled) return;

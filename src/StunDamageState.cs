@@ -1,10 +1,14 @@
-// The effect carried by a stunned NPC (its sparks): made when the stun starts, fixed to the NPC, and
-// destroyed when the stun ends.
 using UnityEngine;
 
+/// <summary>
+/// The effect carried by a stunned NPC (its sparks): made when the stun starts, fixed to the NPC, and
+/// destroyed when the stun ends.
+/// </summary>
 public class StunDamageState : MonoBehaviour
 {
+    /// <summary>
     /// Fixes the effect to target, keeping its own offset as a local one.
+    /// </summary>
     public void attachTo(Transform target)
     {
         transform.SetParent(target, false);

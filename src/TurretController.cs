@@ -1,9 +1,11 @@
-// A ship's gun turret: fixed in place, it sweeps its arc while nothing is in sight (ScanState) and
-// shoots at what it sees (AttackState), turning its gun rather than itself. It goes off with the
-// ship's power and when security is shut down; one the level left off stays off when the rest come
-// back on.
 using UnityEngine;
 
+/// <summary>
+/// A ship's gun turret: fixed in place, it sweeps its arc while nothing is in sight (ScanState) and
+/// shoots at what it sees (AttackState), turning its gun rather than itself. It goes off with the
+/// ship's power and when security is shut down; one the level left off stays off when the rest come
+/// back on.
+/// </summary>
 public class TurretController : SecurityController
 {
     [Header("States")]

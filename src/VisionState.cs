@@ -1,7 +1,9 @@
-// Whether an NPC's sight is blocked (VisionBlocker volumes say so as the NPC moves in and out);
-// while blocked it sees nothing at obscuredVisionMin or further.
 using UnityEngine;
 
+/// <summary>
+/// Whether an NPC's sight is blocked (VisionBlocker volumes say so as the NPC moves in and out);
+/// while blocked it sees nothing at obscuredVisionMin or further.
+/// </summary>
 public class VisionState : MonoBehaviour
 {
     public float obscuredVisionMin = 3f;

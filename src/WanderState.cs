@@ -1,8 +1,10 @@
-// Idle wandering: some seconds after the NPC goes idle it walks a short random path, and goes back to
-// idle when it arrives or its time is up. While wandering it keeps going over roaming and idling.
 using System;
 using UnityEngine;
 
+/// <summary>
+/// Idle wandering: some seconds after the NPC goes idle it walks a short random path, and goes back to
+/// idle when it arrives or its time is up. While wandering it keeps going over roaming and idling.
+/// </summary>
 [Serializable]
 public class WanderState : NPCState
 {
@@ -10,12 +12,16 @@ public class WanderState : NPCState
 
     public float idleMin = 5f;
     public float idleMax = 10f;
+    /// <summary>
     /// How far the random path may lead, in path cost (1000 a unit, as the other states use).
+    /// </summary>
     public int wanderSearchLength = 5000;
     public float minDuration = 3f;
     public float maxDuration = 6f;
 
+    /// <summary>
     /// When wandering is offered next; -1 while not scheduled.
+    /// </summary>
     float nextEntryTime = -1f;
     float duration;
     bool arrived;

@@ -1,8 +1,10 @@
-// Backing off: when the target it sees comes closer than withdrawDistance, the NPC retreats from it,
-// still facing it, until it is safeDistance away or maxDuration has passed.
 using System;
 using UnityEngine;
 
+/// <summary>
+/// Backing off: when the target it sees comes closer than withdrawDistance, the NPC retreats from it,
+/// still facing it, until it is safeDistance away or maxDuration has passed.
+/// </summary>
 [Serializable]
 public class WithdrawState : NPCState
 {

@@ -1,7 +1,9 @@
-// The game's generated term accessor: terms are looked up through LocalizationManager in the current
-// language. Callers test the result against string.Empty, so a missing term gives an empty string.
 namespace I2.Loc
 {
+	/// <summary>
+	/// The game's generated term accessor: terms are looked up through LocalizationManager in the current
+	/// language. Callers test the result against string.Empty, so a missing term gives an empty string.
+	/// </summary>
 	public static class ScriptLocalization
 	{
 		public static string Get(string Term) => LocalizationManager.GetTranslation(Term) ?? string.Empty;

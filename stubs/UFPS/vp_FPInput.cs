@@ -1,6 +1,6 @@
-// Stand-in for the FPS framework's first-person input: each frame reads the named buttons and axes
-// (vp_Input) and turns them into the player's events (Attack, Run, Jump, InputMoveVector, ...);
-// mouse look is read as the InputSmoothLook value.
+// Stand-in for the FPS framework's first-person input: its input steps read the named buttons and
+// axes (vp_Input) and turn them into the player's events (Attack, Run, Jump, InputMoveVector, ...);
+// mouse look is read as the InputSmoothLook value. The game's input runs the steps each frame.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -28,28 +28,10 @@ public class vp_FPInput : vp_Component
     /// This frame's time as a share of a 60 fps frame.
     protected float Delta => Time.deltaTime * 60f;
 
-    protected virtual void Update()
-    {
-        UpdateCursorLock();
-        UpdatePause();
-        if (FPPlayer == null || FPPlayer.Pause.Get() || !m_AllowGameplayInput || FPPlayer.Dead.Active) return;
-        InputInteract();
-        InputMove();
-        InputRun();
-        InputJump();
-        InputCrouch();
-        InputAttack();
-        InputReload();
-        InputSetWeapon();
-        InputCamera();
-    }
-
-    protected virtual void UpdateCursorLock() => vp_Utility.LockCursor = !FPPlayer.Pause.Get();
-
-    protected virtual void UpdatePause()
-    {
-        if (vp_Input.GetButtonDown("Pause")) FPPlayer.Pause.Set(!FPPlayer.Pause.Get());
-    }
+    // The game's input (FL_Input) does its own frame, cursor lock and pause.
+    protected virtual void Update() { }
+    protected virtual void UpdateCursorLock() { }
+    protected virtual void UpdatePause() { }
 
     protected virtual void InputMove() =>
         FPPlayer.InputMoveVector.Set(new Vector2(vp_Input.GetAxisRaw("Horizontal"), vp_Input.GetAxisRaw("Vertical")));

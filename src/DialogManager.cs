@@ -6,10 +6,11 @@ using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Speaks the story's lines one at a time: each line's voice event plays and its text is shown
-/// (drawn by the page that calls Draw) until the voice has ended and the line's hold time has
-/// passed; then the line's callback gets the line's tag and the next queued line starts. Lines
-/// wait in order of priority, then of arrival. The manager lives for the whole session; a scene
-/// loaded in place of the others drops the lines still waiting, whose callers are gone.
+/// (drawn by the page that calls Draw, else by the manager itself) until the voice has ended and
+/// the line's hold time has passed; then the line's callback gets the line's tag and the next
+/// queued line starts. Lines wait in order of priority, then of arrival. The manager lives for
+/// the whole session; a scene loaded in place of the others drops the lines still waiting, whose
+/// callers are gone.
 /// </summary>
 public class DialogManager : MonoBehaviour
 {
@@ -50,6 +51,7 @@ public class DialogManager : MonoBehaviour
 	private static DialogManager _instance;
 	private readonly List<Line> queue = new List<Line>();
 	private Line current;
+	private int pageDrawFrame = -1;
 
 	public static DialogManager instance
 	{
@@ -198,10 +200,29 @@ public class DialogManager : MonoBehaviour
 	}
 
 	/// <summary>
+	/// Where no page drew the line in the last frame (missions, the star map, the workbench...),
+	/// the manager draws it itself, over the whole screen.
+	/// </summary>
+	void LateUpdate()
+	{
+		if (current != null && FUI.getInstance() != null && pageDrawFrame < Time.frameCount - 1)
+		{
+			FUI.setProjection(1f, 1f, 0f, 0f, false, false);
+			drawLine();
+		}
+	}
+
+	/// <summary>
 	/// Draws the showing line over the page: the speaker's name above the text, in a dark band
 	/// across the bottom of the screen.
 	/// </summary>
 	public void Draw()
+	{
+		pageDrawFrame = Time.frameCount;
+		drawLine();
+	}
+
+	private void drawLine()
 	{
 		FUI fui = FUI.getInstance();
 		if (current == null || fui == null)

@@ -5,7 +5,8 @@ using UnityEngine;
 /// (Pitch, positive looks down, held within RotationPitchLimit). On top of the view it sways while
 /// ShakeSpeed is above zero (by up to ShakeAmplitude degrees per axis; nausea sets both), rolls
 /// from head impacts (HeadImpact) and shakes after a nearby bomb (CameraBombShake). Yaw and Pitch
-/// can be set to face the player somewhere (a spawn point).
+/// can be set to face the player somewhere (a spawn point). Its field of view is the one chosen in
+/// the options (Options.fov).
 /// </summary>
 public class FL_FPCamera : vp_FPCamera
 {
@@ -78,6 +79,7 @@ public class FL_FPCamera : vp_FPCamera
 		impactRoll = impactRoll > 0f ? Mathf.Max(0f, impactRoll - recovery) : Mathf.Min(0f, impactRoll + recovery);
 
 		Quaternion view = Quaternion.Euler(Pitch + shake.x, shake.y, impactRoll + shake.z);
+		Camera.fieldOfView = Options.instance.fov;
 		transform.localRotation = Player != null && Player.transform != transform ? view : Quaternion.Euler(0f, Yaw, 0f) * view;
 	}
 

@@ -4,11 +4,11 @@ using UnityEngine;
 
 /// <summary>
 /// Gameplay telemetry. There is no analytics server in this build, so an event is written to the
-/// log instead of being sent. Events are only built while enabled.
+/// log instead of being sent. Events are only built while enabled, as the game is from its start.
 /// </summary>
 public static class Analytics
 {
-    public static bool enabled = false;
+    public static bool enabled = true;
 
     public static string playerGUID = makeGUID();
 

@@ -26,7 +26,7 @@ static class CampaignFlowScenes
         foreach (var cutscene in FlowContent.Cutscenes)
         {
             foreach (string scene in cutscene.scenes)
-                Add(scene, Cutscene);
+                Add(scene, () => Cutscene(cutscene.end && scene == cutscene.scenes[^1]));
             if (cutscene.care)
                 Add("care_" + cutscene.name, () => Character(false));
         }
@@ -214,8 +214,9 @@ static class CampaignFlowScenes
         l.actionButtonSize = 40f;
     }
 
-    /// One comic page of a cutscene: its animation plays once when the page is reached.
-    static void Cutscene()
+    /// One comic page of a cutscene: its animation plays once when the page is reached; the end
+    /// cutscene's last page ends the run when it has played.
+    static void Cutscene(bool endsRun)
     {
         PageManager page = Page("Cutscene", ProfileDisplay.Tab.NONE, false);
         page.isCutscene = true;
@@ -225,6 +226,6 @@ static class CampaignFlowScenes
         screen.nextPageButtonOffset = new Vector2(-10f, -10f);
         screen.prevPageButtonOffset = new Vector2(10f, 10f);
         page.drawsGutter = true;
-        Comic(page, "Comic", ("Page", 1f));
+        Comic(page, "Comic", ("Page", 1f)).endsRun = endsRun;
     }
 }

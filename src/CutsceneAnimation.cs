@@ -7,11 +7,13 @@ using UnityEngine;
 /// pages let the reader move on. Animation events also post its audio: effects, speech lines (a new
 /// line cuts the one before) and manual events, which are stopped when the cutscene plays again or
 /// is switched off. The start menu's intro comic is marked startsNewGame: when it stops, the new
-/// run starts with the choices made on the menu.
+/// run starts with the choices made on the menu. The end cutscene's last comic is marked endsRun:
+/// when it stops, the finished run is over and the game goes back to the main menu.
 /// </summary>
 public class CutsceneAnimation : MonoBehaviour
 {
 	public bool startsNewGame;
+	public bool endsRun;
 
 	[HideInInspector]
 	public bool hasPlayed;
@@ -74,6 +76,8 @@ public class CutsceneAnimation : MonoBehaviour
 			running = false;
 			if (startsNewGame)
 				startNewGame();
+			if (endsRun)
+				Campaign.instance.loadMainMenu(true);
 		}
 	}
 

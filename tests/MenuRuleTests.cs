@@ -215,12 +215,12 @@ public class PauseAndPadRuleTests
             game.Host.Frames(1);
             Assert.False(PauseMenu.instance.isShowing());
 
-            // Out of a mission, quitting is worded as leaving for the menu.
+            // Out of a mission, quitting is worded as quitting the game, which it does.
             game.Host.Frames(3);
             Campaign.instance.inMission = false;
             game.Host.Press("Menu");
             MenuJobHelpers.Click(game, "Quit");
-            Assert.True(StartMenuHelpers.Shows(game, "Quit to the main menu?"));
+            Assert.True(StartMenuHelpers.Shows(game, "Quit the game?"));
             MenuJobHelpers.Click(game, "Cancel");
             Assert.True(StartMenuHelpers.Shows(game, "Paused"));
         }

@@ -124,7 +124,7 @@ public class MissionJobTests
             // The thaw's lines, then the prompt to open the door.
             Seconds(game, 1.1f);
             StarMapHelpers.Quiet(game);
-            Assert.StartsWith("Press", Prompt);
+            Assert.Equal("Right-click to open", Prompt);
 
             Assert.True(Use(Find<FL_Interactable>("PALButton")));
             Assert.Equal(0, slots.slots[0].selectedIndex);

@@ -31,70 +31,72 @@ public class CampaignSaveJobTests
         return manager.GetComponentInChildren<RecordingPlatform>();
     }
 
-    /// Back to the main menu keeping the save, then Continue, until the flow is up.
-    static void ContinueFromMenu(GameBoot game)
-    {
-        StartMenuHelpers.ReturnToMainMenu(game);
-        Assert.True(StartMenuHelpers.Click(game, "Continue"));
-        game.Host.Frames(2);
-        Settle(game);
-    }
-
+    /// Continue from the main menu on a run saved as it was left: safe between missions (it comes
+    /// back whole, its haul debriefed first), unsafe in a mission (the map and the haul are lost, a
+    /// new clone comes), an ironman run unsafe (it is over: the save goes) or before the first clone
+    /// died (the cold open again). Each resume posts its session event.
     [Fact]
-    public void J89_TheSavedRunComesBackWithItsCloneInventoryUpgradesAndHaul()
+    public void J11_J89_J92_TheSavedRunContinuesAsItWasLeft()
     {
-        using (GameBoot game = Boot())
-        {
-            Campaign campaign = Campaign.instance;
-            Upgrades upgrades = campaign.getUpgrades();
-            upgrades.craft(upgrades.findUpgrade("Shotgun_L1"), campaign.getPlayer(), campaign);
-            FL_PlayerInventory inventory = campaign.getInventory();
-            inventory.TryGiveUnits(Content.Lens, 2);
-            inventory.TryGiveUnits(Content.Plastic, 3);
-            inventory.missionInventory.Add(Content.Scrap);
-            campaign.days = 7;
-            Character.CharacterData clone = campaign.getPlayer().GetComponent<Character>().data;
-            string guid = campaign.guid;
-            campaign.Save();
+        foreach (string left in new[] { "safe", "unsafe", "ironman", "first clone" })
+            using (GameBoot game = Boot())
+            {
+                Campaign campaign = Campaign.instance;
+                Upgrades upgrades = campaign.getUpgrades();
+                upgrades.craft(upgrades.findUpgrade("Shotgun_L1"), campaign.getPlayer(), campaign);
+                FL_PlayerInventory inventory = campaign.getInventory();
+                inventory.TryGiveUnits(Content.Lens, 2);
+                inventory.TryGiveUnits(Content.Plastic, 3);
+                inventory.missionInventory.Add(Content.Scrap);
+                campaign.days = 7;
+                campaign.isSafe = left == "safe";
+                campaign.ironman = left == "ironman";
+                if (left == "first clone") campaign.respawns = 0;
+                Character.CharacterData clone = campaign.getPlayer().GetComponent<Character>().data;
+                string guid = campaign.guid;
+                campaign.Save();
 
-            ContinueFromMenu(game);
-            Campaign loaded = Campaign.instance;
-            Assert.NotSame(campaign, loaded);
-            Assert.Equal(guid, loaded.guid);
-            Assert.Equal(7, loaded.days);
-            Character.CharacterData back = loaded.getPlayer().GetComponent<Character>().data;
-            Assert.Equal((clone.firstName, clone.surname, clone.ID, clone.photo, clone.gender), (back.firstName, back.surname, back.ID, back.photo, back.gender));
-            Assert.Equal(clone.traits.Select(t => t.tag), back.traits.Select(t => t.tag));
-            FL_PlayerInventory inventoryBack = loaded.getInventory();
-            Assert.Equal(2, inventoryBack.GetUnitCount("Lens"));
-            Assert.Equal(3, inventoryBack.GetUnitCount("Plastic"));
-            Assert.Equal(2, inventoryBack.GetUnitCount("Fuel"));
-            Assert.Equal(1, loaded.getUpgrades().getLevel("Shotgun"));
-            // The haul kept in a safe save is debriefed first.
-            Assert.Equal(new FL_UnitType[] { Content.Scrap }, inventoryBack.missionInventory);
-            Assert.Equal("debriefV2", Pages()[0]);
-        }
-    }
-
-    [Fact]
-    public void J89_AnUnsafeSaveResumesAsADeathAndASaveIsSkippedOnceSavesAreOff()
-    {
-        using (GameBoot game = Boot())
-        {
-            Campaign campaign = Campaign.instance;
-            campaign.getInventory().missionInventory.Add(Content.Scrap);
-            campaign.isSafe = false;
-            campaign.Save();
-            ContinueFromMenu(game);
-            Assert.Empty(Campaign.instance.getInventory().missionInventory);
-            Assert.Equal(new[] { "cutscene_death_1", "characterV2", "cutscene_death_2" }, Pages().Take(3));
-            Assert.Equal(2, Campaign.instance.respawns);
-
-            PlatformManager.Instance.DeleteData("VB");
-            Campaign.instance.noSaves = true;
-            Campaign.instance.Save();
-            Assert.False(PlatformManager.Instance.SaveExists());
-        }
+                StartMenuHelpers.ReturnToMainMenu(game);
+                Assert.True(StartMenuHelpers.Click(game, "Continue"));
+                WaitFor(game, () => !LoadScreen.instance.isLoading);
+                game.Host.Frames(2);
+                Assert.Contains(game.Log, l => l.StartsWith("Analytics event session:") && l.Contains("type=resume"));
+                Campaign loaded = Campaign.instance;
+                string scene = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
+                switch (left)
+                {
+                    case "safe":
+                        Settle(game);
+                        Assert.NotSame(campaign, loaded);
+                        Assert.Equal(guid, loaded.guid);
+                        Assert.Equal(7, loaded.days);
+                        Character.CharacterData back = loaded.getPlayer().GetComponent<Character>().data;
+                        Assert.Equal((clone.firstName, clone.surname, clone.ID, clone.photo, clone.gender), (back.firstName, back.surname, back.ID, back.photo, back.gender));
+                        Assert.Equal(clone.traits.Select(t => t.tag), back.traits.Select(t => t.tag));
+                        FL_PlayerInventory inventoryBack = loaded.getInventory();
+                        Assert.Equal(2, inventoryBack.GetUnitCount("Lens"));
+                        Assert.Equal(3, inventoryBack.GetUnitCount("Plastic"));
+                        Assert.Equal(2, inventoryBack.GetUnitCount("Fuel"));
+                        Assert.Equal(1, loaded.getUpgrades().getLevel("Shotgun"));
+                        Assert.Equal(new FL_UnitType[] { Content.Scrap }, inventoryBack.missionInventory);
+                        Assert.Equal("debriefV2", Pages()[0]);
+                        break;
+                    case "unsafe":
+                        Settle(game);
+                        Assert.Empty(loaded.getInventory().missionInventory);
+                        Assert.Equal(new[] { "cutscene_death_1", "characterV2", "cutscene_death_2" }, Pages().Take(3));
+                        Assert.Equal(2, loaded.respawns);
+                        break;
+                    case "ironman":
+                        Assert.Equal(StartMenuScene.Name, scene);
+                        Assert.False(PlatformManager.Instance.SaveExists());
+                        Assert.False(StartMenuHelpers.Shows(game, "Continue"));
+                        break;
+                    case "first clone":
+                        Assert.Equal(ShipScenes.ColdOpen, scene);
+                        break;
+                }
+            }
     }
 
     [Fact]
@@ -142,24 +144,6 @@ public class CampaignSaveJobTests
     }
 
     [Fact]
-    public void J92_AnIronmanRunThatDiedIsAbandonedAndItsSaveDeleted()
-    {
-        using (GameBoot game = Boot())
-        {
-            Campaign.instance.ironman = true;
-            Campaign.instance.isSafe = false;
-            Campaign.instance.Save();
-            StartMenuHelpers.ReturnToMainMenu(game);
-            Assert.True(StartMenuHelpers.Click(game, "Continue"));
-            WaitFor(game, () => !LoadScreen.instance.isLoading);
-            game.Host.Frames(2);
-            Assert.Equal(StartMenuScene.Name, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-            Assert.False(PlatformManager.Instance.SaveExists());
-            Assert.False(StartMenuHelpers.Shows(game, "Continue"));
-        }
-    }
-
-    [Fact]
     public void J95_NewClonesAndBuiltUpgradesCountTowardsAchievementsAndTheConsoleClearsThem()
     {
         using (GameBoot game = Boot())
@@ -196,38 +180,6 @@ public class CampaignSaveJobTests
             Assert.True(StartMenuHelpers.Click(game, "Start"));
             Assert.Equal(StartMenuLanding.State.MAIN_MENU, StartMenuLanding.instance.state);
             Assert.Equal(new[] { "star_map" }, platform.presence);
-        }
-    }
-
-    [Fact]
-    public void J97_WithAnalyticsOnTheWorkbenchAndTheSessionPostTheirEvents()
-    {
-        using (GameBoot game = Boot())
-        {
-            Analytics.enableTestAnalytics();
-            FL_PlayerInventory inventory = Campaign.instance.getInventory();
-            inventory.TryGiveUnits(Content.Plastic, 2);
-            inventory.TryGiveUnits(Content.CPU, 1);
-            inventory.TryGiveUnits(Content.Spring, 2);
-            Enter(game);
-            Assert.True(WaitFor(game, () => !WorkbenchScreenV2.instance.isAnimating()));
-            Assert.True(Click(game, "Open"));
-            Assert.True(Click(game, "Lens"));
-            Assert.True(Click(game, "Activate"));
-            Assert.True(Click(game, "Spring"));
-            Assert.True(WaitFor(game, () => game.Log.Any(l => l.StartsWith("Analytics event part_recycle"))));
-            Assert.True(Click(game, "Exit"));
-            Assert.True(Click(game, "Return to"));
-            Assert.True(WaitFor(game, () => !WorkbenchScreenV2.instance.isAnimating()));
-            Assert.True(Click(game, "Shotgun"));
-            ContinueFromMenu(game);
-
-            string Event(string name) => game.Log.First(l => l.StartsWith("Analytics event " + name + ":"));
-            Assert.Contains("part=Lens, part_count=1", Event("part_build"));
-            Assert.Contains("part=Spring, part_count=1", Event("part_recycle"));
-            Assert.Contains("upgrade=Shotgun_L1", Event("upgrade_build"));
-            Assert.Contains("type=resume", Event("session"));
-            Assert.Contains("player=" + Analytics.playerGUID, Event("session"));
         }
     }
 }

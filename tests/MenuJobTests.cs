@@ -31,32 +31,6 @@ public class MenuJobTests
     }
 
     [Fact]
-    public void J11_ContinueReadsTheSavedRunAndResumesAtTheCampaignFlow()
-    {
-        using (GameBoot game = StartMenuHelpers.Boot())
-        {
-            Campaign run = Campaign.instance;
-            run.respawns = 2;
-            run.isSafe = true;
-            run.difficulty = Campaign.Difficulty.HARD;
-            run.Save();
-            StartMenuHelpers.ReturnToMainMenu(game);
-            MenuJobHelpers.StandIn("campaignflow");
-            Assert.Equal(0, Campaign.instance.respawns);
-
-            MenuJobHelpers.Click(game, "Continue");
-            game.Host.Frames(3);
-
-            Campaign resumed = Campaign.instance;
-            Assert.Equal(2, resumed.respawns);
-            Assert.Equal(Campaign.Difficulty.HARD, resumed.difficulty);
-            Assert.Equal(run.guid, resumed.guid);
-            Assert.False(resumed.respawning);
-            Assert.Equal("campaignflow", MenuJobHelpers.ActiveScene);
-        }
-    }
-
-    [Fact]
     public void J09_AChallengeIsPickedOnlyOnceUnlockedAndBecomesTheRunsMode()
     {
         using (GameBoot game = StartMenuHelpers.Boot())

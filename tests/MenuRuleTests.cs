@@ -1,5 +1,4 @@
 // The rules and error paths that the start menu's and the pause menu's jobs rest on.
-using System;
 using System.IO;
 using System.Linq;
 using Rewired;
@@ -80,49 +79,6 @@ public class MenuRuleTests
             game.Host.Frames(1);
             game.Build(() => SceneParts.Options());
             Assert.Equal("French", I2.Loc.LocalizationManager.CurrentLanguage);
-        }
-    }
-
-    /// Saves a run left as set, then continues it from the menu.
-    static GameBoot ContinueRun(Action<Campaign> leave)
-    {
-        GameBoot game = StartMenuHelpers.Boot();
-        Campaign run = Campaign.instance;
-        leave(run);
-        run.Save();
-        StartMenuHelpers.ReturnToMainMenu(game);
-        MenuJobHelpers.StandIn("campaignflow");
-        MenuJobHelpers.StandIn("ColdOpen_Ship");
-        MenuJobHelpers.Click(game, "Continue");
-        game.Host.Frames(4);
-        return game;
-    }
-
-    [Fact]
-    public void ContinueResumesAsTheRunWasLeft()
-    {
-        // No clone has died yet: the cold open again.
-        using (GameBoot game = ContinueRun(run => run.respawns = 0))
-            Assert.Equal("ColdOpen_Ship", MenuJobHelpers.ActiveScene);
-
-        // Left in a mission: the map and the mission's haul are lost, a new clone comes.
-        using (GameBoot game = ContinueRun(run =>
-        {
-            run.respawns = 1;
-            run.getInventory().missionInventory.Add(Content.Scrap);
-        }))
-        {
-            Assert.Equal("campaignflow", MenuJobHelpers.ActiveScene);
-            Assert.True(Campaign.instance.respawning);
-            Assert.Empty(Campaign.instance.getInventory().missionInventory);
-        }
-
-        // An ironman run left in a mission is over: the save goes and the menu comes back.
-        using (GameBoot game = ContinueRun(run => { run.respawns = 1; run.ironman = true; }))
-        {
-            Assert.Equal(StartMenuScene.Name, MenuJobHelpers.ActiveScene);
-            Assert.False(File.Exists(MenuJobHelpers.SaveFile(game)));
-            Assert.False(StartMenuHelpers.Shows(game, "Continue"));
         }
     }
 

@@ -181,7 +181,6 @@ public class MissionJobTests
     {
         using (GameBoot game = StartMenuHelpers.Boot())
         {
-            Analytics.enabled = true;
             Location(null, 0, Content.Lens);
             BoardAndPlay(game);
             Container box = Container.all.First(c => c.GetComponent<vp_Inventory>().GetUnitCount(Content.Lens) > 0);

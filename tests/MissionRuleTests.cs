@@ -121,7 +121,6 @@ public class MissionRuleTests
     {
         using (GameBoot game = StartMenuHelpers.Boot())
         {
-            Analytics.enabled = true;
             Location(MissionPrefabs.Get("Pirate"), 1);
             BoardAndPlay(game);
             Inventory.TryGiveUnits(Content.Teapot, 1);

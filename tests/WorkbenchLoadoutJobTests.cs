@@ -59,6 +59,7 @@ public class WorkbenchLoadoutJobTests
             Assert.Equal(0, inventory.GetUnitCount("Lens"));
             Assert.True(Saved().TryGetValue("Upgrade.Shotgun_L1.state.phase", out Upgrade.State.Phase saved));
             Assert.Equal(Upgrade.State.Phase.BUILT, saved);
+            Assert.Contains(game.Log, l => l.StartsWith("Analytics event upgrade_build:") && l.Contains("upgrade=Shotgun_L1"));
             // The build plays its animation, then the workbench takes input again.
             Assert.True(workbench.isAnimating());
             Assert.True(WaitFor(game, () => !workbench.isAnimating()));
@@ -97,12 +98,12 @@ public class WorkbenchLoadoutJobTests
     }
 
     [Fact]
-    public void J49_ThePartsLockerBuildsAPartFromMaterialsAndRecyclesOneIntoThem()
+    public void J49_ThePartsLockerBuildsAPartFromMaterialsAndRecyclesPartsIntoThem()
     {
         using (GameBoot game = Boot())
         {
             FL_PlayerInventory inventory = Campaign.instance.getInventory();
-            WorkbenchScreenV2 workbench = AtWorkbench(game, (Content.Plastic, 2), (Content.CPU, 1), (Content.Gearbox, 1));
+            WorkbenchScreenV2 workbench = AtWorkbench(game, (Content.Plastic, 2), (Content.CPU, 1), (Content.EnergyCell, 1), (Content.Gearbox, 2));
             Assert.True(Click(game, "Open"));
             Assert.Equal(WorkbenchScreenV2.State.PARTS, workbench.getState());
             // Parts of upgrades found so far show; those of upgrades still undiscovered don't.
@@ -114,40 +115,29 @@ public class WorkbenchLoadoutJobTests
             Assert.Equal(0, inventory.GetUnitCount("Plastic"));
             Assert.Equal(0, inventory.GetUnitCount("CPU"));
             Assert.Equal(1, SavedCount("Lens"));
-
-            Assert.True(Click(game, "Activate"));
-            Assert.Equal(WorkbenchScreenV2.State.RECYCLING, workbench.getState());
-            Assert.True(Click(game, "Gearbox"));
-            Assert.Equal(0, inventory.GetUnitCount("Gearbox"));
-            Assert.True(WaitFor(game, () => inventory.GetUnitCount("Duranium") > 0));
-            Assert.Equal(1, inventory.GetUnitCount("Duranium"));
-            Assert.Equal(1, SavedCount("Duranium"));
-
-            Assert.True(Click(game, "Exit"));
-            Assert.True(Click(game, "Return to"));
-            Assert.Equal(WorkbenchScreenV2.State.WORKBENCH, workbench.getState());
-        }
-    }
-
-    [Fact]
-    public void J49_APartMissingMaterialsIsNotBuiltAndARecyclerGetsMoreBackFromTheOnePartRecycled()
-    {
-        using (GameBoot game = Boot())
-        {
-            FL_PlayerInventory inventory = Campaign.instance.getInventory();
-            WorkbenchScreenV2 workbench = AtWorkbench(game, (Content.EnergyCell, 1), (Content.Gearbox, 2));
-            Character clone = Campaign.instance.getPlayer().GetComponent<Character>();
-            clone.addTrait(Campaign.instance.characterTraits.getFromTag(CharacterTrait.Tag.RECYCLER));
-            Assert.True(Click(game, "Open"));
+            Assert.Contains(game.Log, l => l.StartsWith("Analytics event part_build:") && l.Contains("part=Lens, part_count=1"));
+            // A part missing materials isn't built.
             Assert.True(Click(game, "Battery"));
             Assert.Equal(0, inventory.GetUnitCount("Battery"));
             Assert.Equal(1, inventory.GetUnitCount("EnergyCell"));
 
             Assert.True(Click(game, "Activate"));
+            Assert.Equal(WorkbenchScreenV2.State.RECYCLING, workbench.getState());
             Assert.True(Click(game, "Gearbox"));
-            Assert.True(WaitFor(game, () => inventory.GetUnitCount("Duranium") > 0));
-            Assert.Equal(2, inventory.GetUnitCount("Duranium"));
             Assert.Equal(1, inventory.GetUnitCount("Gearbox"));
+            Assert.True(WaitFor(game, () => inventory.GetUnitCount("Duranium") > 0));
+            Assert.Equal(1, inventory.GetUnitCount("Duranium"));
+            Assert.Equal(1, SavedCount("Duranium"));
+            Assert.Contains(game.Log, l => l.StartsWith("Analytics event part_recycle:") && l.Contains("part=Gearbox, part_count=1"));
+            // A recycler gets more back.
+            Campaign.instance.getPlayer().GetComponent<Character>().addTrait(Campaign.instance.characterTraits.getFromTag(CharacterTrait.Tag.RECYCLER));
+            Assert.True(Click(game, "Gearbox"));
+            Assert.True(WaitFor(game, () => inventory.GetUnitCount("Duranium") > 1));
+            Assert.Equal(3, inventory.GetUnitCount("Duranium"));
+
+            Assert.True(Click(game, "Exit"));
+            Assert.True(Click(game, "Return to"));
+            Assert.Equal(WorkbenchScreenV2.State.WORKBENCH, workbench.getState());
         }
     }
 

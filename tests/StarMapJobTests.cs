@@ -65,25 +65,44 @@ public class StarMapJobTests
     }
 
     [Fact]
-    public void J33_StarvingToDeathStopsTheMapWithAnEventAndRestartsTheRun()
+    public void J33_StarvingCostsHealthAndToDeathStopsTheMapWithAnEventThenRestartsOrEndsTheRun()
     {
-        using GameBoot game = Boot(food: 0);
-        Health.CurrentHealth = 10f;
+        using (GameBoot game = Boot(food: 0))
+        {
+            Click(game, "Rest");
+            Settle(game);
+            Assert.Equal(Health.MaxHealth - Run.getHealthLossPerDay(Health.MaxHealth), Health.CurrentHealth);
+            Assert.Equal(StarMap.State.IDLE, Map.getState());
+            Assert.Equal((1, 0), (Posted("Play_Starve"), Posted("Play_Eat")));
 
-        Click(game, "Rest");
-        Settle(game);
+            Health.CurrentHealth = 10f;
+            Click(game, "Rest");
+            Settle(game);
+            Assert.Equal(StarMap.State.INTERRUPTED, Map.getState());
+            Assert.True(StartMenuHelpers.Shows(game, "Starving") && StartMenuHelpers.Shows(game, "There is no food left.") && StartMenuHelpers.Shows(game, "• You die."));
+            Assert.Equal(1, Posted("Play_Starmap_Starve_Death"));
+            Assert.False(Run.isSafe);
 
-        Assert.Equal(StarMap.State.INTERRUPTED, Map.getState());
-        Assert.True(StartMenuHelpers.Shows(game, "Starving") && StartMenuHelpers.Shows(game, "There is no food left.") && StartMenuHelpers.Shows(game, "• You die."));
-        Assert.Equal(1, Posted("Play_Starmap_Starve_Death"));
-        Assert.False(Run.isSafe);
+            Assert.True(Click(game, "Continue"));
+            // The map is cleared, the clone healed, and the run goes on with a new clone.
+            Assert.Null(Run.currentLocation);
+            Assert.Equal(Health.MaxHealth, Health.CurrentHealth);
+            Assert.True(Run.respawning && LoadScreen.instance.isLoading);
+        }
 
-        Assert.True(Click(game, "Continue"));
-
-        // The map is cleared, the clone healed, and the run goes on with a new clone.
-        Assert.Null(Run.currentLocation);
-        Assert.Equal(Health.MaxHealth, Health.CurrentHealth);
-        Assert.True(Run.respawning && LoadScreen.instance.isLoading);
+        // An ironman run that starves after a respawn is over.
+        using (GameBoot game = Boot(food: 0))
+        {
+            Campaign run = Run;
+            (run.ironman, run.respawns) = (true, 1);
+            Health.CurrentHealth = 10f;
+            Click(game, "Rest");
+            Settle(game);
+            Assert.True(Click(game, "Continue"));
+            game.Host.Frames(5);
+            Assert.True(run == null, "the run's campaign is gone");
+            Assert.Equal("startmenuV2", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        }
     }
 
     // The travel rules: what a trip costs by its kind, and the trips refused.
@@ -150,37 +169,6 @@ public class StarMapJobTests
 
         Assert.Contains(Run.currentLocation, jumpable.Skip(1));
         Assert.Equal(1, Posted("Play_Starmap_Thrust_Disoriented"));
-    }
-
-    [Fact]
-    public void Rest_WithoutFoodTheCloneStarves()
-    {
-        using GameBoot game = Boot(food: 0);
-
-        Click(game, "Rest");
-        Settle(game);
-
-        Assert.Equal(Health.MaxHealth - Run.getHealthLossPerDay(Health.MaxHealth), Health.CurrentHealth);
-        Assert.Equal(StarMap.State.IDLE, Map.getState());
-        Assert.Equal((1, 0), (Posted("Play_Starve"), Posted("Play_Eat")));
-    }
-
-    [Fact]
-    public void StarvingOnAnIronmanRunAfterARespawnEndsIt()
-    {
-        using GameBoot game = Boot(food: 0);
-        Campaign run = Run;
-        run.ironman = true;
-        run.respawns = 1;
-        Health.CurrentHealth = 10f;
-        Click(game, "Rest");
-        Settle(game);
-
-        Click(game, "Continue");
-        game.Host.Frames(5);
-
-        Assert.True(run == null, "the run's campaign is gone");
-        Assert.Equal("startmenuV2", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
     }
 
     // The map's input: a location is chosen with the mouse; hovering shows what it is.

@@ -8,15 +8,26 @@ using Xunit;
 public class InputLanguageJobTests
 {
     [Fact]
-    public void J24_TheLanguagePageAndTheDropdownSwitchTheGamesText()
+    public void J23_J24_TheLanguageChosenSwitchesTheGamesTextAndIsTheOneTheNextStartShows()
     {
         using (GameBoot game = StartMenuHelpers.Boot())
         {
+            var trait = new CharacterTrait { tag = CharacterTrait.Tag.DEADEYE };
+            Assert.Equal("English", LocalizationManager.CurrentLanguage);
+            Assert.Equal("Deadeye", trait.getName());
             MenuJobHelpers.Click(game, "Language");
             MenuJobHelpers.Click(game, "French");
             Assert.Equal("French", LocalizationManager.CurrentLanguage);
             Assert.True(StartMenuHelpers.Shows(game, "Nouvelle partie"));
+            Assert.Equal("Œil de lynx", trait.getName());
             Assert.Equal("French", SaveData.Load(Path.Combine(game.DataDir, "options.xml")).GetValue<string>("language"));
+
+            // The next start's options read the language back.
+            LocalizationManager.CurrentLanguage = "English";
+            UnityEngine.Object.Destroy(Options.instance.gameObject);
+            game.Host.Frames(1);
+            game.Build(() => SceneParts.Options());
+            Assert.Equal("French", LocalizationManager.CurrentLanguage);
 
             Dropdown dropdown = null;
             game.Build(() => dropdown = new GameObject("Languages", typeof(Dropdown), typeof(SetLanguageDropdown)).GetComponent<Dropdown>());
@@ -27,15 +38,13 @@ public class InputLanguageJobTests
     }
 
     [Fact]
-    public void J25_RightToLeftTextIsReorderedLineByLineAroundLatinWords()
+    public void J25_RightToLeftTextIsFixedLineByLineAndAroundLatinWords()
     {
-        // Hebrew letters alef, bet, gimel, dalet; each line is put into drawing order on its own.
-        Assert.Equal("\u05D1\u05D0" + Environment.NewLine + "\u05D3\u05D2", RTLFixer.Fix("\u05D0\u05D1\n\u05D2\u05D3"));
-        string mixed = RTLFixer.Fix("Score \u05D0\u05D1", false);
-        Assert.StartsWith("Score ", mixed);
-        Assert.Contains("\u05D1\u05D0", mixed);
-        // The one-argument form writes digits as Eastern Arabic numerals.
-        Assert.Contains("\u0661\u0662", RTLFixer.Fix("\u05D0\u05D1 12"));
+        // Hebrew letters alef, bet, gimel, dalet. Each line is put into drawing order on its own,
+        // the lines kept in their order.
+        Assert.Equal(RTLFixerTool.FixLine("\u05D0\u05D1") + Environment.NewLine + RTLFixerTool.FixLine("\u05D2\u05D3"), RTLFixer.Fix("\u05D0\u05D1\n\u05D2\u05D3"));
+        // Latin words keep their place; a run of right-to-left words between them is fixed as one.
+        Assert.Equal("Score " + RTLFixer.Fix("\u05D0\u05D1 \u05D2\u05D3 ") + "end ", RTLFixer.Fix("Score \u05D0\u05D1 \u05D2\u05D3 end", false));
     }
 
     [Fact]

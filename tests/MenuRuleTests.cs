@@ -68,21 +68,6 @@ public class MenuRuleTests
     }
 
     [Fact]
-    public void TheLanguageChosenIsTheOneTheNextStartShows()
-    {
-        using (GameBoot game = StartMenuHelpers.Boot())
-        {
-            MenuJobHelpers.Click(game, "Language");
-            MenuJobHelpers.Click(game, "French");
-            I2.Loc.LocalizationManager.CurrentLanguage = "English";
-            UnityEngine.Object.Destroy(Options.instance.gameObject);
-            game.Host.Frames(1);
-            game.Build(() => SceneParts.Options());
-            Assert.Equal("French", I2.Loc.LocalizationManager.CurrentLanguage);
-        }
-    }
-
-    [Fact]
     public void ContinueOnASaveThatCantBeReadLeavesTheMenuAsItWas()
     {
         using (GameBoot game = StartMenuHelpers.Boot())

@@ -602,7 +602,7 @@ public class CombatJobTests
     }
 
     [Fact]
-    public void J73_ShotsSparkOnTheSurfaceTheyHitAndMinesDoNotStickToGrating()
+    public void J66_ShotsSparkOnTheSurfaceTheyHitAndMinesDoNotStickToGrating()
     {
         using (var game = Combat.Boot())
         {

@@ -52,7 +52,7 @@ public class PlugInJobTests
     }
 
     [Fact]
-    public void J94_AnimationAudioEventStopsThePreviousEventOfItsObject()
+    public void J84_AnimationAudioEventStopsThePreviousEventOfItsObject()
     {
         using (var game = new GameBoot())
         {

@@ -392,6 +392,15 @@ public class CampaignFlowJobTests
             });
             game.Host.Frames(1);
             Assert.Equal("Victory!\n\nClone Generation: 1", label.text);
+
+            // Once the end cutscene has played, the run is over: the main menu, without Continue.
+            Assert.True(Turn(game, "Continue"));
+            // The menu first announces what the win unlocked.
+            Assert.True(WaitFor(game, () => StartMenuHelpers.Shows(game, "Foon unlocked")));
+            Assert.True(Click(game, "Next") && Click(game, "Next"));
+            Assert.True(StartMenuHelpers.Shows(game, "New Game"));
+            Assert.False(StartMenuHelpers.Shows(game, "Continue"));
+            Assert.Equal(1, Campaign.instance.completions);
         }
     }
 }

@@ -75,7 +75,7 @@ public class MissionJobTests
             Assert.Equal(ShipScenes.ColdOpen, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             Seconds(game, 1.1f);
             Assert.Equal(ColdOpenMission.Phase.Start_1, mission.currentPhase);
-            Assert.True(DialogManager.instance.isDisplaying());
+            Assert.True(StartMenuHelpers.Shows(game, "You're awake. Good."));
 
             // The map zone briefs the map 6 seconds on, with the key to press.
             Enter("MapPromptZone");

@@ -64,6 +64,7 @@ public class PauseMenuJobTests
             MenuJobHelpers.Click(game, "Keep");
             Assert.True(StartMenuHelpers.Shows(game, "Field of view"));
             Assert.Equal(45f, SaveData.Load(Path.Combine(game.DataDir, "options.xml")).GetValue<float>("fov"));
+            Assert.Equal(45f, PlayerPersistence.instance.GetComponentInChildren<FL_FPCamera>().Camera.fieldOfView);
         }
     }
 

@@ -129,6 +129,8 @@ public class StarMapJobTests
         Select(game, target);
         Click(game, "Drift");
         Assert.Equal(StarMap.State.IDLE, Map.getState());
+        game.Host.Frames(2);
+        Assert.True(StartMenuHelpers.Shows(game, "Without fuel we can only drift. Press again to drift."));
         Click(game, "Drift");
         Settle(game);
 

@@ -15,17 +15,8 @@ public class AmbientLightVolume : MonoBehaviour
     public bool isEntry;
     public List<AmbientLightVolume> LinkedLightVolumes = new List<AmbientLightVolume>();
     public List<InstantiateRandomPrefab> LinkedMeshes = new List<InstantiateRandomPrefab>();
-    /// <summary>
-    /// The room's lights; when left empty, the lights under the volume that are not emergency lights.
-    /// </summary>
     public List<Light> lights = new List<Light>();
-    /// <summary>
-    /// Lit only in red mode.
-    /// </summary>
     public List<Light> emergencyLights = new List<Light>();
-    /// <summary>
-    /// Share of their own intensity the lights keep in dark and full-bright modes.
-    /// </summary>
     public float darkIntensity = 0.25f;
     public float fullBrightIntensity = 2f;
 

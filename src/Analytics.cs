@@ -12,9 +12,6 @@ public static class Analytics
 
     public static string playerGUID = makeGUID();
 
-    /// <summary>
-    /// Counters of the current mission, while one is being tracked.
-    /// </summary>
     public static MissionStats missionStats;
 
     public class MissionStats
@@ -30,9 +27,6 @@ public static class Analytics
         }
     }
 
-    /// <summary>
-    /// Identifies this build of the game's scripts.
-    /// </summary>
     public static string getBuildID()
     {
         return typeof(Analytics).Assembly.ManifestModule.ModuleVersionId.ToString("N").Substring(0, 8);
@@ -43,9 +37,6 @@ public static class Analytics
         return Guid.NewGuid().ToString();
     }
 
-    /// <summary>
-    /// The demo build's campaigns are told apart from real ones by their id.
-    /// </summary>
     public static string makeDemoGUID(string guid)
     {
         return "demo-" + guid;

@@ -82,9 +82,6 @@ public class AttackState : NPCState
         }
     }
 
-    /// <summary>
-    /// Degrees between where the NPC aims and the aim point (heading only when the whole body turns).
-    /// </summary>
     float aimError(Vector3 aimPoint)
     {
         Vector3 from = firePoint != null ? firePoint.position : npcController.getEyePosition();
@@ -109,10 +106,6 @@ public class AttackState : NPCState
     override public AlertnessLevel GetAlertnessLevel() { return AlertnessLevel.High; }
     override public bool isCombatState() { return true; }
 
-    /// <summary>
-    /// Turns an NPC that is not following a path towards a point: its aim when it aims on its own
-    /// (turrets), else its body about the vertical, at the speed the current state allows.
-    /// </summary>
     internal static void face(NPCController npc, Vector3 point)
     {
         if (npc.independentAimRotation)

@@ -11,9 +11,6 @@ public class DoorOpener : MonoBehaviour
     public bool unlocksDoors;
     public bool closesBehind = true;
 
-    /// <summary>
-    /// Only a bearer that opens doors closes them behind it.
-    /// </summary>
     public bool closesDoors()
     {
         return opensDoors && closesBehind;

@@ -27,9 +27,6 @@ public class DyingState : NPCState
     override public Priority GetContinuePriority() { return Priority.Die; }
     override public Priority GetNextPriority(NPCState currentState) { return Priority.None; }
 
-    /// <summary>
-    /// Does what NPCState.Enter does but says nothing: no alert call over the death sound.
-    /// </summary>
     override public void Enter(NPCState previousState)
     {
         entryTime = Time.time;
@@ -40,9 +37,6 @@ public class DyingState : NPCState
         npcController.SetAnimState(AnimState.Dying);
     }
 
-    /// <summary>
-    /// No periodic sounds either, so NPCState.Update is not called.
-    /// </summary>
     override public void Update()
     {
         npcController.currentPathType = NPCController.PathType.NONE;

@@ -15,17 +15,11 @@ public class EnrageState : NPCState
 
     override public string GetName() { return NAME; }
 
-    /// <summary>
-    /// Held against pursuit (Aim) until the rage has played out.
-    /// </summary>
     override public Priority GetContinuePriority()
     {
         return Time.time - entryTime < duration ? Priority.Aim : Priority.None;
     }
 
-    /// <summary>
-    /// Only entered on the way into pursuit.
-    /// </summary>
     override public Priority GetNextPriority(NPCState currentState) { return Priority.None; }
 
     override public void Enter(NPCState previousState)

@@ -28,9 +28,6 @@ public class FL_Animator : MonoBehaviour
     public class Clip
     {
         public AnimState state;
-        /// <summary>
-        /// The button the clip is for (a terminal's); -1 fits any.
-        /// </summary>
         public int id = -1;
         public Sprite[] frames = new Sprite[0];
         public float framesPerSecond = 10f;

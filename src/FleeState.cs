@@ -31,9 +31,6 @@ public class FleeState : NPCState
         npcController.SetAnimState(AnimState.Running);
     }
 
-    /// <summary>
-    /// Each path's end starts the next leg away from the bomb.
-    /// </summary>
     override public void OnReachedDestination()
     {
         base.OnReachedDestination();

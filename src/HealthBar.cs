@@ -8,9 +8,6 @@ using UnityEngine;
 public class HealthBar : MonoBehaviour
 {
     public bool isBoss;
-    /// <summary>
-    /// Scaled along x to the share of health left.
-    /// </summary>
     public Transform fill;
     public TMP_Text nameText;
     public Color hostileColor = Color.red;

@@ -17,9 +17,6 @@ public class InstantiateRandomPrefab : MonoBehaviour
 
     public List<PrefabOption> prefabs = new List<PrefabOption>();
 
-    /// <summary>
-    /// The copy placed, if any.
-    /// </summary>
     public GameObject instance { get; private set; }
 
     void Awake()

@@ -8,9 +8,6 @@ using UnityEngine;
 public class NPCDamageHandler : FL_DamageHandler
 {
     public float globalDamageMultiplier = 1f;
-    /// <summary>
-    /// Applied on top while the NPC is enraged.
-    /// </summary>
     public float enragedDamageMultiplier = 1f;
 
     bool enraged;

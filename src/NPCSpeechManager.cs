@@ -37,9 +37,6 @@ public class NPCSpeechManager : MonoBehaviour
         }
     }
 
-    /// <summary>
-    /// Plays the line through the speaking NPC's propagator, or returns null when it must wait.
-    /// </summary>
     public WiseAudioPropagator.AudioInstance playAudio(WiseAudioPropagator source, string audioEvent, string tag, bool loop, bool propagateToAI, float pitch, WiseAudioPropagator.AudioCallback callback)
     {
         int lineUrgency = urgency(tag);

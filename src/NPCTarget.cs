@@ -49,9 +49,6 @@ public class NPCTarget
         priority = targetController != null ? targetController.targetingPriority : PRIORITY.NORMAL;
     }
 
-    /// <summary>
-    /// Where the target stands (its last known place once it is gone).
-    /// </summary>
     public Vector3 position
     {
         get
@@ -61,9 +58,6 @@ public class NPCTarget
         }
     }
 
-    /// <summary>
-    /// From position to the middle of the target's body.
-    /// </summary>
     public Vector3 center
     {
         get
@@ -103,17 +97,11 @@ public class NPCTarget
         }
     }
 
-    /// <summary>
-    /// Can be shot at now: seen, in front of the NPC and with a clear line to an aim point.
-    /// </summary>
     public bool isTargetable()
     {
         return visibility > 0f && inLookArc && rotationIndependentTargetable && aimTarget.HasValue;
     }
 
-    /// <summary>
-    /// Worth choosing: still there, not an NPC that is out of action, and wanted by the chooser.
-    /// </summary>
     public bool isViable(NPCController npc)
     {
         if (targetObject == null || !targetObject.activeInHierarchy) return false;
@@ -121,10 +109,6 @@ public class NPCTarget
         return npc.wantsToTarget(this);
     }
 
-    /// <summary>
-    /// Negative when this target is the better choice for npc: higher priority first, then seen
-    /// before unseen, then one with a suspected position, then the nearer.
-    /// </summary>
     public int compareTo(NPCTarget other, NPCController npc)
     {
         if (priority != other.priority) return priority > other.priority ? -1 : 1;

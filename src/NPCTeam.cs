@@ -3,8 +3,5 @@
 /// </summary>
 public static class NPCTeam
 {
-    /// <summary>
-    /// NPCs on the player's side are on the player's team.
-    /// </summary>
     public const NPCController.Team FRIENDLY = NPCController.Team.PLAYER;
 }

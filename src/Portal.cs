@@ -13,14 +13,8 @@ public class Portal : MonoBehaviour
     public Room roomB;
     public bool locked;
     public bool propagatesAudio = true;
-    /// <summary>
-    /// How far beyond a room's box the portal may stand and still join it.
-    /// </summary>
     public float linkMargin = 1f;
 
-    /// <summary>
-    /// The room on the far side from room; null when the portal does not touch room.
-    /// </summary>
     public Room getOther(Room room)
     {
         if (room == null) return null;
@@ -41,10 +35,6 @@ public class Portal : MonoBehaviour
         if (roomB != null) roomB.removePortal(this);
     }
 
-    /// <summary>
-    /// Fills unset ends from the rooms around the portal and registers with both rooms; a portal
-    /// missing a room waits for rooms placed later.
-    /// </summary>
     void link()
     {
         foreach (Room room in Room.all)

@@ -5,9 +5,6 @@ using UnityEngine;
 /// </summary>
 public static class PrefabBase
 {
-    /// <summary>
-    /// Marks a node static (never moving), and its whole subtree when includeChildren is set.
-    /// </summary>
     public static void makeStatic(GameObject node, bool includeChildren)
     {
         if (node == null) return;

@@ -17,9 +17,6 @@ public class Room : MonoBehaviour
     public Portal[] portals = new Portal[0];
 
     Module m_module;
-    /// <summary>
-    /// The module set by setModule, else the module the room lies in.
-    /// </summary>
     public Module module { get { return m_module != null ? m_module : GetComponentInParent<Module>(); } }
 
     public void setModule(Module module)
@@ -44,9 +41,6 @@ public class Room : MonoBehaviour
         return transform.TransformPoint(center);
     }
 
-    /// <summary>
-    /// Whether a world point lies in the room's box grown by margin on every side.
-    /// </summary>
     public bool contains(Vector3 point, float margin = 0f)
     {
         Vector3 local = transform.InverseTransformPoint(point) - center;
@@ -70,9 +64,6 @@ public class Room : MonoBehaviour
         portals = System.Array.FindAll(portals, p => p != portal);
     }
 
-    /// <summary>
-    /// The room holding a point: the hint when it still does, else the first that does, else null.
-    /// </summary>
     public static Room at(Vector3 point, Room hint = null)
     {
         if (hint != null && hint.isActiveAndEnabled && hint.contains(point)) return hint;

@@ -15,9 +15,6 @@ public class SecurityController : NPCController
 
     bool switchedOn = true;
     bool powered = true;
-    /// <summary>
-    /// False once the level has set this machine to start switched off.
-    /// </summary>
     protected bool spawnActive = true;
     float reactivateTime = -1f;
     float transitionEnd;
@@ -84,10 +81,6 @@ public class SecurityController : NPCController
         reactivateTime = -1f;
     }
 
-    /// <summary>
-    /// Switches off for duration seconds, or until activate when duration is negative. A machine
-    /// already off for good stays so.
-    /// </summary>
     public void deactivate(float duration)
     {
         bool offForGood = !switchedOn && reactivateTime < 0f;

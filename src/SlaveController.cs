@@ -43,9 +43,6 @@ public class SlaveController : MonoBehaviour
         return visible && isActiveAndEnabled;
     }
 
-    /// <summary>
-    /// Sent by the part's damage handler when its health runs out.
-    /// </summary>
     void Die()
     {
         if (!enabled) return;

@@ -6,9 +6,6 @@ using UnityEngine;
 /// </summary>
 public class StunDamageState : MonoBehaviour
 {
-    /// <summary>
-    /// Fixes the effect to target, keeping its own offset as a local one.
-    /// </summary>
     public void attachTo(Transform target)
     {
         transform.SetParent(target, false);

@@ -12,16 +12,10 @@ public class WanderState : NPCState
 
     public float idleMin = 5f;
     public float idleMax = 10f;
-    /// <summary>
-    /// How far the random path may lead, in path cost (1000 a unit, as the other states use).
-    /// </summary>
     public int wanderSearchLength = 5000;
     public float minDuration = 3f;
     public float maxDuration = 6f;
 
-    /// <summary>
-    /// When wandering is offered next; -1 while not scheduled.
-    /// </summary>
     float nextEntryTime = -1f;
     float duration;
     bool arrived;

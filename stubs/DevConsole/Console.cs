@@ -1,5 +1,6 @@
 // Stand-in for the DevConsole plug-in: commands registered by name run from a typed line (the rest
-// of the line is their argument, parsed to the command's type); what is logged is printed and kept
+// of the line is their argument, parsed to the command's type); what a command throws is logged, as
+// the engine logs what a script throws, and the console goes on; what is logged is printed and kept
 // until "clear".
 using System;
 using System.Collections.Generic;
@@ -55,7 +56,11 @@ namespace DevConsole
             string name = space < 0 ? line : line.Substring(0, space);
             string argument = space < 0 ? "" : line.Substring(space + 1).Trim();
             if (name.Equals("clear", StringComparison.OrdinalIgnoreCase) && !commands.ContainsKey(name)) lines.Clear();
-            else if (commands.TryGetValue(name, out CommandBase command)) command.Run(argument);
+            else if (commands.TryGetValue(name, out CommandBase command))
+            {
+                try { command.Run(argument); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
             else LogError("Command " + name + " not found");
         }
 

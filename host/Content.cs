@@ -28,14 +28,14 @@ static class Content
     public static FL_UnitBankType[] Weapons;
     public static PartItem[] Parts;
 
-    // Placeholder art.
+    // Placeholder art (the blank one has no name: the screen lists no picture of it).
     public static Texture2D BlankTexture, PhotoTexture;
     public static Sprite BlankSprite;
     public static TextMeshPro TitleFont, BodyFont, ButtonFont, LargeButtonFont, SmallFont;
 
     public static void Build()
     {
-        BlankTexture = new Texture2D(64, 64) { name = "Blank" };
+        BlankTexture = new Texture2D(64, 64);
         PhotoTexture = new Texture2D(256, 320) { name = "Photo" };
         BlankSprite = Sprite.Create(BlankTexture, new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f));
         TitleFont = Font("TitleFont", 64f);
@@ -137,7 +137,7 @@ static class Content
 
     static Upgrade MakeUpgrade(string name, Upgrade.Slot slot, string prerequisite, params PartItem[] parts) => new Upgrade
     {
-        internalName = name, slot = slot, workbenchTexture = BlankTexture,
+        internalName = name, slot = slot, workbenchTexture = Picture(name).texture,
         parts = new List<PartItem>(parts),
         prerequisites = prerequisite == null ? new List<string>() : new List<string> { prerequisite },
     };
@@ -196,16 +196,19 @@ static class Content
         },
     };
 
+    /// Placeholder art that the screen lists by its name (a picture a player points at).
+    public static Sprite Picture(string name) => Sprite.Create(new Texture2D(64, 64) { name = name }, new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f));
+
     /// A curve from start to end over length seconds.
     public static AnimationCurve Curve(float start, float end, float length = 1f) =>
         new AnimationCurve(new Keyframe(0f, start), new Keyframe(length, end));
 
-    /// A prefab with one component: placeholder art where it holds art, then its own values, then
-    /// the serialiser's defaults.
-    public static T Prefab<T>(string name, System.Action<T> setup) where T : MonoBehaviour => Inspector.Fill(EngineLoop.Asset(() =>
+    /// A prefab with one component: placeholder art where it holds art (the picture when given),
+    /// then its own values, then the serialiser's defaults.
+    public static T Prefab<T>(string name, System.Action<T> setup, Sprite picture = null) where T : MonoBehaviour => Inspector.Fill(EngineLoop.Asset(() =>
     {
         T component = new GameObject(name).AddComponent<T>();
-        Art(component);
+        Art(component, picture);
         setup(component);
         return component.gameObject;
     })).GetComponent<T>();
@@ -215,7 +218,7 @@ static class Content
     /// Placeholder art for the serialised fields an inspector would have art in, where unset: blank
     /// textures and sprites, the body font, curves rising from 0 to 1 over a second, and the same
     /// inside the serialisable objects and structs the component holds.
-    public static void Art(object target, int depth = 0)
+    public static void Art(object target, Sprite picture = null, int depth = 0)
     {
         if (depth > 4) return;
         for (System.Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
@@ -224,8 +227,8 @@ static class Content
                 if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
                 System.Type ft = f.FieldType;
                 object value = f.GetValue(target);
-                if (ft == typeof(Texture) || ft == typeof(Texture2D)) { if (value == null) f.SetValue(target, BlankTexture); }
-                else if (ft == typeof(Sprite)) { if (value == null) f.SetValue(target, BlankSprite); }
+                if (ft == typeof(Texture) || ft == typeof(Texture2D)) { if (value == null) f.SetValue(target, picture != null ? picture.texture : BlankTexture); }
+                else if (ft == typeof(Sprite)) { if (value == null) f.SetValue(target, picture ?? BlankSprite); }
                 else if (ft == typeof(TextMeshPro)) { if (value == null) f.SetValue(target, BodyFont); }
                 else if (ft == typeof(Material)) { if (value == null) f.SetValue(target, new Material { name = f.Name }); }
                 else if (ft == typeof(AnimationCurve)) { if (value == null || ((AnimationCurve)value).length == 0) f.SetValue(target, Curve(0f, 1f)); }
@@ -234,7 +237,7 @@ static class Content
                     // The game's own serialisable classes and structs (a struct is filled as a copy, then put back).
                     if (value == null && !ft.IsValueType && ft.GetConstructor(System.Type.EmptyTypes) != null) value = System.Activator.CreateInstance(ft);
                     if (value == null) continue;
-                    Art(value, depth + 1);
+                    Art(value, picture, depth + 1);
                     f.SetValue(target, value);
                 }
             }

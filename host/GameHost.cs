@@ -49,18 +49,53 @@ public class GameHost
     /// The texts shown in the last frame, each with the screen point at its centre.
     public List<(string text, Vector2 point)> Texts() => ScreenTexts.Current();
 
-    /// Puts the mouse on a text shown in the last frame (the topmost of that name), lets a frame
-    /// see it there, then presses the left button for one frame; false when no such text is shown.
+    /// What the last frame showed on the screen: its texts, then its pictures (named in brackets),
+    /// each with the screen point at its centre.
+    public List<(string text, Vector2 point)> Shown() =>
+        Texts().Concat(ScreenTexts.Pictures().Select(p => ("[" + p.name + "]", p.point)))
+            .Where(t => t.point.x >= 0f && t.point.x <= Screen.width && t.point.y >= 0f && t.point.y <= Screen.height).ToList();
+
+    /// Puts the mouse on a screen point and runs a frame; a mouse already there is moved off it
+    /// for a frame first (the UI follows the mouse as it moves).
+    public void Point(float x, float y)
+    {
+        var at = new Vector3(x, y, 0f);
+        if (Input.mousePosition == at)
+        {
+            Input.mousePosition = at + Vector3.right;
+            Frames(1);
+        }
+        Input.mousePosition = at;
+        Frames(1);
+    }
+
+    /// Points at a screen point, then presses the left button for one frame.
+    public void Click(float x, float y)
+    {
+        Point(x, y);
+        Press("Mouse0");
+    }
+
+    /// Clicks the topmost text of that name on the screen, or else the topmost picture; false when
+    /// neither is shown.
     public bool Click(string text)
     {
-        var shown = Texts();
-        int i = shown.FindLastIndex(t => t.text == text);
-        if (i < 0) i = shown.FindLastIndex(t => string.Equals(t.text, text, StringComparison.OrdinalIgnoreCase));
+        var shown = Shown();
+        int i = -1;
+        foreach (StringComparison match in new[] { StringComparison.Ordinal, StringComparison.OrdinalIgnoreCase })
+            foreach (string name in new[] { text, "[" + text + "]" })
+                if (i < 0) i = shown.FindLastIndex(t => string.Equals(t.text, name, match));
         if (i < 0) return false;
-        Input.mousePosition = new Vector3(shown[i].point.x, shown[i].point.y, 0f);
-        Frames(1);
-        Press("Mouse0");
+        Click(shown[i].point.x, shown[i].point.y);
         return true;
+    }
+
+    static bool IsPoint(string argument, out float x, out float y)
+    {
+        string[] parts = argument.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        x = y = 0f;
+        return parts.Length == 2 && float.TryParse(parts[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x)
+            && float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
     }
 
     /// Carries out one typed command; false once the game should stop.
@@ -78,14 +113,19 @@ public class GameHost
             case "key": Press(argument); break;
             case "hold": Input.Hold(argument); break;
             case "release": Input.Release(argument); break;
+            case "mouse":
+                if (IsPoint(argument, out float mx, out float my)) Point(mx, my);
+                else Console.WriteLine("mouse: X Y");
+                break;
             case "screen":
-                var shown = Texts();
-                if (shown.Count == 0) Console.WriteLine("screen: no text");
+                var shown = Shown();
+                if (shown.Count == 0) Console.WriteLine("screen: nothing shown");
                 foreach (var (text, point) in shown)
                     Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0,5:0} {1,5:0}  {2}", point.x, point.y, text));
                 break;
             case "click":
-                if (!Click(argument)) Console.WriteLine("click: no text \"" + argument + "\" on the screen");
+                if (IsPoint(argument, out float cx, out float cy)) Click(cx, cy);
+                else if (!Click(argument)) Console.WriteLine("click: no text or picture \"" + argument + "\" on the screen");
                 break;
             case "console": DevConsole.Console.ExecuteCommand(argument); break;
             default: Console.WriteLine("unknown command: " + command); break;

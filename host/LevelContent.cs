@@ -95,7 +95,7 @@ static class LevelContent
         shipClass = shipClass, defaultShipName = name, shipOrganization = org,
         size = size, selectionWeight = 1, occurrenceByDepth = new[] { 1f },
         minEnemyGroups = 1, maxEnemyGroups = 2,
-        locationSprite = Content.BlankSprite, inaccessibleLocationSprite = Content.BlankSprite, explodingSprite = Content.BlankSprite,
+        locationSprite = Content.Picture(shipClass), inaccessibleLocationSprite = Content.Picture(shipClass), explodingSprite = Content.BlankSprite,
         featuredLoot = featured, lotsOfLoot = featured.Select(_ => true).ToArray(),
     };
 

@@ -231,12 +231,12 @@ static class MapContent
     };
 
     static T Location<T>(string name, CampaignLocation.LocationSelectionType type, Action<T> setup) where T : CampaignLocation =>
-        Content.Prefab<T>(name, l => { l.selectionType = type; setup(l); });
+        Content.Prefab<T>(name, l => { l.selectionType = type; setup(l); }, Content.Picture(name));
 
     static T Ship<T>(string name, Action<T> setup) where T : ShipStarMapEntity => Content.Prefab<T>(name, e =>
     {
         e.entityName = name; e.RTPC = "Starmap_" + name + "_Distance";
         e.travelCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
         setup(e);
-    });
+    }, Content.Picture(name));
 }

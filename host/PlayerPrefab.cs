@@ -77,9 +77,10 @@ static class PlayerPrefab
         player.AddComponent<RadiationHandler>();
         player.AddComponent<AudioTextManager>();
         FL_PainHUD pain = player.AddComponent<FL_PainHUD>();
-        pain.PainTexture = pain.DeathTexture = pain.ArrowTexture = pain.PreResurrectTexture = Content.BlankTexture;
-        pain.beep1Texture = pain.beep2Texture = pain.beep3Texture = pain.beep4Texture = pain.beep5Texture = Content.BlankTexture;
-        pain.HeartStartTexture = pain.PostResurrectTexture = pain.textBackground = Content.BlankTexture;
+        pain.PainTexture = Overlay("Pain"); pain.DeathTexture = Overlay("Death"); pain.ArrowTexture = Overlay("PainArrow");
+        pain.PreResurrectTexture = Overlay("PreResurrect"); pain.HeartStartTexture = Overlay("HeartStart"); pain.PostResurrectTexture = Overlay("PostResurrect");
+        pain.beep1Texture = pain.beep2Texture = pain.beep3Texture = pain.beep4Texture = pain.beep5Texture = Overlay("Beep");
+        pain.textBackground = Content.BlankTexture;
         pain.heartStarterTextStyle = new GUIStyle();
 
         var camera = new GameObject("FPSCamera");
@@ -118,6 +119,9 @@ static class PlayerPrefab
         shooter.ProjectilePrefab = type.Unit != null ? Bullet : null;
         shooter.ProjectileFiringRate = 0.3f;
     }
+
+    /// A pain HUD overlay: placeholder art named for the screen.
+    static Texture Overlay(string name) => Content.Picture(name).texture;
 
     static FL_UnitType[] Concat(FL_UnitType[] a, FL_UnitType[] b)
     {

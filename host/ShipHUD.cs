@@ -63,6 +63,7 @@ static GameObject UI(string name, Transform parent, bool active = true)
         hud.HUDCanvas = root.AddComponent<Canvas>();
         GameObject cameraObject = UI("HUDCamera", root.transform);
         hud.hudCamera = cameraObject.AddComponent<Camera>();
+        hud.HUDCanvas.worldCamera = hud.hudCamera;
         hud.worldCamera = player.GetComponentInChildren<Camera>();
 
         // Normal mode.

@@ -27,6 +27,8 @@ static class StarMapScene
         go.transform.SetParent(page.transform, false);
         StarMap map = go.AddComponent<StarMap>();
         Content.Art(map);
+        map.voidArkNormal = map.voidArkInaccessible = Content.Picture("VoidArk");
+        map.podIdle = map.podJets = Content.Picture("Pod").texture;
         map.titleFont = map.titleFlashFont = Content.TitleFont;
         map.dateFont = map.dateFlashFont = Content.BodyFont;
         map.titleDrop = 380f;

@@ -509,6 +509,14 @@ public class ConsoleCommands : MonoBehaviour
 	}
 
 
+	// The one GUI pass: the player's pain HUD, then the console's overlays over it.
+	void OnGUI()
+	{
+		if ( PlayerPersistence.instance != null )
+			PlayerPersistence.instance.GetComponent<FL_PainHUD>().OnGUIManual();
+		OnGUIManual();
+	}
+
 	//UNITY GUI HE
 	public void OnGUIManual()
 	{

@@ -1,13 +1,13 @@
-// Stand-in for the engine's Canvas: the root of a UI drawn over the screen. The screen is a fixed
-// 1920x1080; a root canvas's rect covers it, shrunk or grown by a canvas scaler on it. Works out
-// the screen point of a point in a canvas's world space.
+// Stand-in for the engine's Canvas: the root of a UI drawn over the screen (by its camera, when it
+// names one). A root canvas's rect covers the screen, shrunk or grown by a canvas scaler on it.
+// Works out the screen point of a point in a canvas's world space.
 using UnityEngine.UI;
 
 namespace UnityEngine
 {
     public class Canvas : Behaviour
     {
-        internal static readonly Vector2 screenSize = new Vector2(1920f, 1080f);
+        internal static Vector2 screenSize => new Vector2(Screen.width, Screen.height);
 
         public Camera worldCamera { get; set; }
 
@@ -15,7 +15,8 @@ namespace UnityEngine
         /// The size of a root canvas's rect.
         internal Vector2 size => screenSize / scaleFactor;
 
-        /// The root canvas that draws what is on t: null when there is none or a canvas on the way is off.
+        /// The root canvas that draws what is on t: null when there is none, a canvas on the way is
+        /// off, or the root's camera is.
         internal static Canvas RootOf(Transform t)
         {
             Canvas root = null;
@@ -25,7 +26,7 @@ namespace UnityEngine
                     if (!c.enabled) return null;
                     root = c;
                 }
-            return root;
+            return root != null && root.worldCamera != null && !root.worldCamera.isActiveAndEnabled ? null : root;
         }
 
         /// Screen pixels (origin bottom left, as the mouse position) of a world point drawn by this canvas.

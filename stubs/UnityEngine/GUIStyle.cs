@@ -2,6 +2,7 @@
 // length and the font size (no font is measured).
 namespace UnityEngine
 {
+    [System.Serializable]
     public class GUIStyle
     {
         const int DefaultFontSize = 13;

@@ -24,7 +24,7 @@ namespace UnityEngine.Rendering
 
         public void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int submeshIndex, int shaderPass, MaterialPropertyBlock properties)
         {
-            UI.ScreenTexts.MeshDrawn(mesh, projection * view * matrix);
+            UI.ScreenTexts.MeshDrawn(mesh, projection * view * matrix, properties);
             draws.Add(new Draw
             {
                 mesh = mesh, matrix = matrix, view = view, projection = projection, material = material,

@@ -1,7 +1,9 @@
-// Stand-in for what the player shows as text, for the start's `screen` and `click`: the texts that
-// canvases draw (enabled UI texts on active objects under an enabled canvas), and the text meshes
-// drawn in the last frame by a command buffer (the game's immediate-mode UI), each with the screen
-// point at its centre (pixels, origin bottom left, as the mouse position).
+// Stand-in for what the player shows, for the start's `screen` and `click`: the texts that canvases
+// draw (enabled UI texts on active objects under an enabled canvas whose camera, if it has one, is
+// on), the text meshes and textured quads drawn in the last frame by a command buffer (the game's
+// immediate-mode UI), and the labels and textures of the last GUI pass; each with the screen point
+// at its centre (pixels, origin bottom left, as the mouse position). Pictures are named by their
+// texture or sprite; unnamed or fully transparent ones are left out.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -13,42 +15,72 @@ namespace UnityEngine.UI
     {
         static readonly ConditionalWeakTable<Mesh, Func<string>> meshTexts = new ConditionalWeakTable<Mesh, Func<string>>();
         static readonly List<(string text, Vector2 point)> drawn = new List<(string, Vector2)>();
+        static readonly List<(string name, Vector2 point)> drawnPictures = new List<(string, Vector2)>();
         static int drawnFrame = -1;
 
         /// Names the text a mesh shows (null while it shows none).
         internal static void Label(Mesh mesh, Func<string> text) => meshTexts.AddOrUpdate(mesh, text);
 
-        /// For the command buffer: a mesh drawn with clip = projection * view * model.
-        internal static void MeshDrawn(Mesh mesh, Matrix4x4 clip)
+        /// For the command buffer: a mesh drawn with clip = projection * view * model, with its properties.
+        internal static void MeshDrawn(Mesh mesh, Matrix4x4 clip, MaterialPropertyBlock properties)
         {
-            if (mesh == null || !meshTexts.TryGetValue(mesh, out Func<string> text)) return;
             Vector3 ndc = clip.MultiplyPoint(Vector3.zero);
-            Drawn(text(), new Vector2((ndc.x + 1f) * 0.5f * Canvas.screenSize.x, (ndc.y + 1f) * 0.5f * Canvas.screenSize.y));
+            var point = new Vector2((ndc.x + 1f) * 0.5f * Screen.width, (ndc.y + 1f) * 0.5f * Screen.height);
+            if (mesh != null && meshTexts.TryGetValue(mesh, out Func<string> text)) Drawn(text(), point);
+            else if (properties != null && properties.values.TryGetValue(Shader.PropertyToID("_MainTex"), out object texture))
+                PictureDrawn(texture as Texture, properties.values.TryGetValue(Shader.PropertyToID("_Color"), out object c) ? (Color)c : Color.white, point);
+        }
+
+        /// For the GUI pass: a label or a texture over a rect of the GUI's space (origin top left).
+        internal static void GuiDrawn(string text, Texture texture, Rect rect)
+        {
+            var point = new Vector2(rect.center.x, Screen.height - rect.center.y);
+            if (texture != null) PictureDrawn(texture, GUI.color, point);
+            else Drawn(text, point);
+        }
+
+        static void NewFrame()
+        {
+            if (drawnFrame == Time.frameCount) return;
+            drawn.Clear(); drawnPictures.Clear();
+            drawnFrame = Time.frameCount;
         }
 
         static void Drawn(string text, Vector2 point)
         {
-            if (drawnFrame != Time.frameCount) { drawn.Clear(); drawnFrame = Time.frameCount; }
+            NewFrame();
             text = Plain(text);
             if (text.Length > 0) drawn.Add((text, point));
+        }
+
+        static void PictureDrawn(Texture texture, Color color, Vector2 point)
+        {
+            NewFrame();
+            if (texture != null && texture.name.Length > 0 && color.a > 0f) drawnPictures.Add((texture.name, point));
         }
 
         /// Rich-text tags dropped and lines joined, as the text reads on the screen.
         internal static string Plain(string text) =>
             text == null ? "" : Regex.Replace(Regex.Replace(text, "<[^>]*>", ""), @"\s*\n\s*", " ").Trim();
 
-        /// What the last frame showed, in drawing order.
-        internal static List<(string text, Vector2 point)> Current()
+        /// The texts the last frame showed, in drawing order.
+        internal static List<(string text, Vector2 point)> Current() => Shown(drawn, g => Plain(g.shownText));
+
+        /// The pictures the last frame showed, in drawing order.
+        internal static List<(string name, Vector2 point)> Pictures() =>
+            Shown(drawnPictures, g => g is Image image && image.sprite != null && image.color.a > 0f ? image.sprite.name : "");
+
+        static List<(string, Vector2)> Shown(List<(string, Vector2)> frame, Func<Graphic, string> shows)
         {
-            var shown = drawnFrame == Time.frameCount ? new List<(string, Vector2)>(drawn) : new List<(string, Vector2)>();
+            var shown = drawnFrame == Time.frameCount ? new List<(string, Vector2)>(frame) : new List<(string, Vector2)>();
             foreach (GameObject root in EngineLoop.LiveObjects())
             {
                 if (root.transform.parent != null) continue;
                 foreach (GameObject go in root.SelfAndDescendants(false))
                     foreach (Graphic g in go.GetComponents<Graphic>())
                     {
-                        string text = Plain(g.shownText);
-                        if (text.Length > 0 && g.ScreenRect(out Rect r)) shown.Add((text, r.center));
+                        string text = shows(g);
+                        if (!string.IsNullOrEmpty(text) && g.ScreenRect(out Rect r)) shown.Add((text, r.center));
                     }
             }
             return shown;

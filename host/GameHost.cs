@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using Rewired;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -14,11 +15,14 @@ public class GameHost
 {
     public const string FirstScene = "startmenuV2";
 
+    readonly List<Joystick> pads = new List<Joystick>();
+
     public bool QuitRequested => EngineLoop.quitRequested;
 
     public void Boot(string firstScene = FirstScene)
     {
         RunInitializers(RuntimeInitializeLoadType.BeforeSceneLoad);
+        InputMaps.BindKeyboard();
         Scenes.Register();
         SceneManager.LoadScene(firstScene);
         RunInitializers(RuntimeInitializeLoadType.AfterSceneLoad);
@@ -38,12 +42,27 @@ public class GameHost
         for (int i = 0; i < count && !QuitRequested; i++) EngineLoop.Step();
     }
 
-    /// Presses a key or input action for one frame.
-    public void Press(string name)
+    /// Holds a key, pad element ("Pad/A") or input action, and the actions its element is bound to.
+    public void Hold(string name)
     {
         Input.Hold(name);
-        Frames(1);
+        foreach (string action in Maps.ActionsOf(name)) Input.Hold(action);
+    }
+
+    public void Release(string name)
+    {
         Input.Release(name);
+        foreach (string action in Maps.ActionsOf(name)) Input.Release(action);
+    }
+
+    static Player.MapHelper Maps => ReInput.players.GetPlayer(0).controllers.maps;
+
+    /// Presses a key, pad element or input action for one frame.
+    public void Press(string name)
+    {
+        Hold(name);
+        Frames(1);
+        Release(name);
     }
 
     /// The texts shown in the last frame, each with the screen point at its centre.
@@ -98,6 +117,18 @@ public class GameHost
             && float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
     }
 
+    /// Plugs in a pad (and binds it) or unplugs the last one plugged in.
+    void Pad(string argument)
+    {
+        if (argument == "connect") pads.Add(InputMaps.PlugPad());
+        else if (argument == "disconnect" && pads.Count > 0)
+        {
+            ReInput.controllers.Disconnect(pads[pads.Count - 1]);
+            pads.RemoveAt(pads.Count - 1);
+        }
+        else Console.WriteLine(argument == "disconnect" ? "pad: no pad connected" : "pad: connect or disconnect");
+    }
+
     /// Carries out one typed command; false once the game should stop.
     public bool Run(string line)
     {
@@ -111,8 +142,9 @@ public class GameHost
             case "quit": return false;
             case "wait": Frames(int.TryParse(argument, out int n) ? n : 1); break;
             case "key": Press(argument); break;
-            case "hold": Input.Hold(argument); break;
-            case "release": Input.Release(argument); break;
+            case "hold": Hold(argument); break;
+            case "release": Release(argument); break;
+            case "pad": Pad(argument); break;
             case "mouse":
                 if (IsPoint(argument, out float mx, out float my)) Point(mx, my);
                 else Console.WriteLine("mouse: X Y");

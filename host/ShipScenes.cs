@@ -34,6 +34,7 @@ static class ShipScenes
         PlayerPersistence copy = PlayerPrefab.Place(playerPosition);
         SceneParts.Campaign();
         SceneParts.PauseMenu();
+        SceneParts.ControllerWatcher();
         SceneParts.ConsoleCommands();
         SceneParts.UICamera();
 

@@ -250,19 +250,13 @@ public class CampaignFlowJobTests
             Assert.True(Shows(game, "Back to the previous page"));
 
             // With a pad, the shortcuts scroll the list back and turn the tabs.
-            var pad = Rewired.ReInput.controllers.Connect("Pad", System.Guid.NewGuid(), false, "A");
-            try
-            {
-                Rewired.ReInput.players.GetPlayer(0).controllers.maps.Bind(pad, "Accept1", "A");
-                game.Host.Press("Pad/A");
-                game.Host.Press("Scroll Up");
-                game.Host.Frames(60);
-                Assert.Equal(first, Row("Atomic clock"));
-                game.Host.Press("Scroll Left");
-                game.Host.Frames(2);
-                Assert.Equal(ProfileDisplay.Tab.STATUS, profile.currentTab);
-            }
-            finally { Rewired.ReInput.controllers.Disconnect(pad); }
+            game.Host.Run("pad connect");
+            game.Host.Press("Pad/Right Stick Up");
+            game.Host.Frames(60);
+            Assert.Equal(first, Row("Atomic clock"));
+            game.Host.Press("Pad/LB");
+            game.Host.Frames(2);
+            Assert.Equal(ProfileDisplay.Tab.STATUS, profile.currentTab);
         }
     }
 

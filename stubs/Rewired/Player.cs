@@ -29,6 +29,14 @@ namespace Rewired
             internal ControllerHelper(Controller keyboard) => owned.Add(keyboard);
 
             internal void Add(Controller c) => owned.Add(c);
+            internal void Reset()
+            {
+                owned.RemoveAll(c => c.type != ControllerType.Keyboard);
+                maps.Clear();
+                lastActive = null;
+                lastActiveOfType.Clear();
+            }
+
             internal void Remove(Controller c)
             {
                 owned.Remove(c);
@@ -75,6 +83,10 @@ namespace Rewired
             }
 
             internal void Forget(Controller c) => bindings.RemoveAll(m => m.controller == c);
+            internal void Clear() => bindings.Clear();
+            /// The actions bound to an element (by its input name: a key's name, or "Pad/A").
+            internal IEnumerable<string> ActionsOf(string inputName) =>
+                bindings.FindAll(m => m.controller.InputName(m.elementIdentifierName) == inputName).ConvertAll(m => m.actionName);
             internal IEnumerable<ActionElementMap> All(string action) => bindings.FindAll(m => m.actionName == action);
             internal bool AnyHeld(Controller c) => bindings.Exists(m => m.controller == c && Input.IsHeld(c.InputName(m.elementIdentifierName)));
 

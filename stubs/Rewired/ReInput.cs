@@ -15,6 +15,13 @@ namespace Rewired
 
         static ReInput() => EngineLoop.Rendered += () => players.Poll();
 
+        /// A fresh start: no pads plugged in, no bindings, no controller used yet.
+        internal static void Reset()
+        {
+            controllers.Reset();
+            foreach (Player p in players.All) p.controllers.Reset();
+        }
+
         public sealed class PlayerHelper
         {
             readonly List<Player> all = new List<Player> { new Player(0) };
@@ -43,6 +50,8 @@ namespace Rewired
                 players.GetPlayer(0).controllers.Add(joystick);
                 return joystick;
             }
+
+            internal void Reset() => joysticks.Clear();
 
             /// Unplugs a joystick: players lose it and its maps, then the disconnect event is raised.
             internal void Disconnect(Joystick joystick)

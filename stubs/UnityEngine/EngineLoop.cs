@@ -214,6 +214,7 @@ namespace UnityEngine
             Time.Reset();
             // The plug-ins' state is the player's too.
             AkSoundEngine.Reset();
+            Rewired.ReInput.Reset();
             DevConsole.Console.Reset();
             vp_Gameplay.Reset();
             I2.Loc.LocalizationManager.Reset();

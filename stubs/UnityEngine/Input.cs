@@ -6,7 +6,8 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0, Minus = 45, Alpha1 = 49, Alpha2 = 50, Alpha3 = 51, Alpha4 = 52, Equals = 61, LeftBracket = 91, RightBracket = 93,
+        None = 0, Tab = 9, Return = 13, Escape = 27, Space = 32, Minus = 45, Alpha1 = 49, Alpha2 = 50, Alpha3 = 51, Alpha4 = 52, Equals = 61, LeftBracket = 91, RightBracket = 93,
+        A = 97, D = 100, R = 114, S = 115, W = 119, LeftShift = 304, LeftControl = 306,
         Mouse0 = 323, Mouse1 = 324, Mouse2 = 325
     }
 

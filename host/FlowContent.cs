@@ -99,6 +99,7 @@ static class FlowContent
         p.podPartsPanel = Panel("PodParts", 60f, 260f);
         p.backpackPanel = Panel("Backpack", 60f, 20f);
         p.hoverInvScroll = "Play_UI_Hover"; p.unhoverInvScroll = ""; p.pressInvScroll = "Play_UI_Click";
+        p.inventoryScrollArrow = Content.Picture("ScrollArrow").texture;
         p.photoAnimation = Content.Curve(1f, 0f); p.photoAnimationDuration = 0.5f;
         p.traitArriveAnimation = Content.Curve(-100f, 0f); p.traitArriveDuration = 0.3f; p.traitArriveDelay = 0.3f;
         p.traitApplyXAnimation = Content.Curve(0f, 0f); p.traitApplyYAnimation = Content.Curve(0f, 0f); p.traitApplyDuration = 0.3f; p.traitApplyDelay = 0.3f;

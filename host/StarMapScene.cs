@@ -91,7 +91,7 @@ static class StarMapScene
 
     static StarMap.RestDisplayParams Rest(string label, string subLabel) => new StarMap.RestDisplayParams
     {
-        illustration = new Texture2D(300, 180) { name = "RestIllustration" }, controllerIllustration = new Texture2D(300, 180) { name = "RestIllustration" },
+        illustration = new Texture2D(300, 180) { name = "RestIllustration" }, controllerIllustration = new Texture2D(300, 180) { name = "RestControllerIllustration" },
         buttonOffset = new Vector2(0f, -40f), buttonLabel = label, buttonSubLabel = subLabel,
     };
 

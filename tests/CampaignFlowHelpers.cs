@@ -45,28 +45,19 @@ static class CampaignFlowHelpers
         return done();
     }
 
-    /// The texts of the last frame that lie on the screen.
-    public static List<(string text, Vector2 point)> Shown(GameBoot game) =>
-        game.Host.Texts().Where(t => t.point.x >= 0 && t.point.x <= Screen.width && t.point.y >= 0 && t.point.y <= Screen.height).ToList();
+    /// The texts and pictures of the last frame that lie on the screen.
+    public static List<(string text, Vector2 point)> Shown(GameBoot game) => game.Host.Shown();
 
     public static bool Shows(GameBoot game, string text) => Shown(game).Any(t => t.text == text);
 
-    /// Clicks the topmost on-screen text of that name and runs the frames the click takes to land.
+    /// Clicks the topmost on-screen text (or picture) of that name and runs the frames the click
+    /// takes to land.
     public static bool Click(GameBoot game, string text)
     {
         Quiet(game);
-        var shown = Shown(game);
-        int i = shown.FindLastIndex(t => t.text == text);
-        if (i < 0) return false;
-        Press(game, shown[i].point);
+        if (!game.Host.Click(text)) return false;
+        game.Host.Frames(2);
         return true;
-    }
-
-    /// Clicks a point of the page in view, in the page's own layout units (1920 by 1080, y down).
-    public static void ClickAt(GameBoot game, float x, float y)
-    {
-        Quiet(game);
-        Press(game, ScreenPoint(x, y));
     }
 
     /// The screen point of a point of the page in view.
@@ -84,8 +75,7 @@ static class CampaignFlowHelpers
         var shown = Shown(game);
         int i = shown.FindLastIndex(t => t.text == text);
         if (i < 0) return false;
-        Input.mousePosition = new Vector3(shown[i].point.x, shown[i].point.y, 0f);
-        game.Host.Frames(1);
+        game.Host.Point(shown[i].point.x, shown[i].point.y);
         Input.Hold("Mouse0");
         game.Host.Frames(2);
         return true;
@@ -94,14 +84,6 @@ static class CampaignFlowHelpers
     public static void LetGo(GameBoot game)
     {
         Input.Release("Mouse0");
-        game.Host.Frames(2);
-    }
-
-    static void Press(GameBoot game, Vector2 point)
-    {
-        Input.mousePosition = new Vector3(point.x, point.y, 0f);
-        game.Host.Frames(1);
-        game.Host.Press("Mouse0");
         game.Host.Frames(2);
     }
 

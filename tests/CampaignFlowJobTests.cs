@@ -234,10 +234,9 @@ public class CampaignFlowJobTests
             float first = Row("Atomic clock");
 
             // The down arrow at the foot of the list scrolls it up by most of a view once pressed.
-            Vector2 arrow = ScreenPoint(profile.tabsRight - profile.inventoryDetailRightMargin * 0.5f, profile.tabsBottom - profile.podPartsPanel.bottomMargin);
+            Vector2 arrow = Shown(game).Where(t => t.text == "[ScrollArrow]").OrderBy(t => t.point.y).First().point;
             Quiet(game);
-            Input.mousePosition = new Vector3(arrow.x, arrow.y, 0f);
-            game.Host.Frames(1);
+            game.Host.Point(arrow.x, arrow.y);
             Input.Hold("Mouse0");
             game.Host.Frames(60);
             Assert.True(Row("Atomic clock") > first + 100f);
@@ -245,8 +244,8 @@ public class CampaignFlowJobTests
 
             // The back button to the debrief says what it does.
             var back = Shown(game).Find(t => t.text == "Debrief");
-            Input.mousePosition = new Vector3(back.point.x, back.point.y, 0f);
-            game.Host.Frames(2);
+            game.Host.Point(back.point.x, back.point.y);
+            game.Host.Frames(1);
             Assert.True(Shows(game, "Back to the previous page"));
 
             // With a pad, the shortcuts scroll the list back and turn the tabs.

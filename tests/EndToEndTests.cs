@@ -50,8 +50,8 @@ public class EndToEndTests
                 StarMapHelpers.Arrive(game, StarMapHelpers.AheadOf<LevelCampaignLocation>());
             var ship = Assert.IsType<LevelCampaignLocation>(Campaign.instance.currentLocation);
             Assert.True(Turn(game, "Board"));
-            ClickAt(game, 776f, 205f);
-            ClickAt(game, 776f, 540f);
+            Assert.True(Click(game, "Pistol_L1"));
+            Assert.True(Click(game, "DartGun_L1"));
             game.Host.Frames(30);
             Assert.True(Click(game, "Start"));
 

@@ -62,17 +62,18 @@ public class InputLanguageJobTests
     }
 
     [Fact]
-    public void J27_APadMovesTheMenuCursorBetweenButtonsAndPressesTheOneItIsOn()
+    public void J27_APadsStickMovesTheMenuCursorBetweenButtonsAndItsButtonPressesTheOneItIsOn()
     {
         using (GameBoot game = StartMenuHelpers.Boot())
-        using (new MenuJobHelpers.Pad(game))
         {
-            game.Host.Frames(2);
+            game.Host.Run("pad connect");
+            // The first push snaps the cursor to the nearest button (Quit, bottom left), the next steps right.
+            game.Host.Run("key Pad/Left Stick Right");
             Assert.Equal(FUI.CursorInputType.GAMEPAD, FUI.getCursorInputType());
-            // The cursor snaps to the nearest button (Quit, bottom left), then steps right.
-            game.Host.Press("Horizontal Menu");
-            game.Host.Frames(1);
-            game.Host.Press("Accept1");
+            game.Host.Run("wait 1");
+            game.Host.Run("key Pad/Left Stick Right");
+            game.Host.Run("wait 1");
+            game.Host.Run("key Pad/A");
             game.Host.Frames(2);
             Assert.True(PauseMenu.instance.isShowing());
             Assert.True(StartMenuHelpers.Shows(game, "Graphics"));
@@ -83,15 +84,15 @@ public class InputLanguageJobTests
     public void J29_DamageRumblesThePadForItsDuration()
     {
         using (GameBoot game = StartMenuHelpers.Boot())
-        using (var pad = new MenuJobHelpers.Pad(game))
         {
+            Rewired.Joystick pad = MenuJobHelpers.Pad(game);
             MenuJobHelpers.LoadMission(game);
             FL_PlayerDamageHandler health = PlayerPersistence.instance.GetComponent<FL_PlayerDamageHandler>();
             Transform shooter = new GameObject("Shooter").transform;
             health.Damage(new FL_DamageInfo(10f, shooter, shooter, vp_DamageInfo.DamageType.Bullet, null));
-            Assert.Equal(0.6f, pad.Joystick.GetVibration(0), 3);
+            Assert.Equal(0.6f, pad.GetVibration(0), 3);
             game.Host.Frames(61);
-            Assert.Equal(0f, pad.Joystick.GetVibration(0));
+            Assert.Equal(0f, pad.GetVibration(0));
         }
     }
 
@@ -100,11 +101,19 @@ public class InputLanguageJobTests
     {
         using (GameBoot game = StartMenuHelpers.Boot())
         {
+            // A command that throws is logged and the next one runs.
+            game.Host.Run("console volume abc");
+            Assert.Contains(game.Log, line => line.Contains("FormatException"));
             game.Host.Run("console god");
             game.Host.Run("console difficulty 4");
             Assert.True(PlayerPersistence.instance.GetComponent<FL_PlayerDamageHandler>().invulnerable);
             Assert.Equal(Campaign.Difficulty.INSANE, Campaign.instance.difficulty);
             Assert.Contains("difficulty = INSANE (4)", DevConsole.Console.lines);
+
+            // The frame-time display is drawn over the screen once switched on.
+            game.Host.Run("console fps");
+            game.Host.Run("wait 1");
+            Assert.Contains(game.Host.Shown(), t => t.text.StartsWith("RAW: 16.7 ms"));
         }
     }
 }

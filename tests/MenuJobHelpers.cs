@@ -1,6 +1,6 @@
 // Helpers for the tests of the start menu's and the pause menu's jobs: sliders dragged by the
-// mouse, a gamepad plugged in, the scenes a menu hands on to (an empty stand-in that records it
-// was loaded), a mission-like scene under the pause menu, and the older uGUI start menu.
+// mouse, a gamepad plugged in and used, the scenes a menu hands on to (an empty stand-in that
+// records it was loaded), a mission-like scene under the pause menu, and the older uGUI start menu.
 using System;
 using System.IO;
 using System.Linq;
@@ -78,22 +78,13 @@ static class MenuJobHelpers
         game.Host.Frames(1);
     }
 
-    /// A gamepad plugged into player 0 and used last (one of its buttons pressed); unplugged again
-    /// on Dispose.
-    public sealed class Pad : IDisposable
+    /// Plugs a pad in by the start's command and clicks its stick, so it is the controller used last.
+    public static Joystick Pad(GameBoot game)
     {
-        public readonly Joystick Joystick;
-
-        public Pad(GameBoot game, bool xboxOne = false)
-        {
-            Joystick = ReInput.controllers.Connect("Pad", Guid.NewGuid(), xboxOne, "A", "B");
-            Input.Hold("Pad/A");
-            game.Host.Frames(1);
-            Input.Release("Pad/A");
-            game.Host.Frames(1);
-        }
-
-        public void Dispose() => ReInput.controllers.Disconnect(Joystick);
+        game.Host.Run("pad connect");
+        game.Host.Press("Pad/Left Stick Click");
+        game.Host.Frames(1);
+        return (Joystick)ReInput.players.GetPlayer(0).controllers.GetLastActiveController(ControllerType.Joystick);
     }
 
     /// The older start menu as its scene would hold it: uGUI panels of buttons wired to StartMenu's

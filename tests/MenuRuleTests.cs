@@ -231,15 +231,15 @@ public class PauseAndPadRuleTests
     {
         using (GameBoot game = StartMenuHelpers.Boot())
         {
-            var first = new MenuJobHelpers.Pad(game);
-            var second = new MenuJobHelpers.Pad(game);
-            first.Dispose();
+            MenuJobHelpers.Pad(game);
+            MenuJobHelpers.Pad(game);
+            game.Host.Run("pad disconnect");
             Assert.False(PauseMenu.instance.isShowing());
             Assert.False(ControllerWatcher.Instance.WantsPause());
 
             MenuJobHelpers.StandIn("Extra");
             LoadScreen.instance.loadScene("Extra", LoadScreen.POST_LOAD_BEHAVIOUR.NONE, UnityEngine.SceneManagement.LoadSceneMode.Additive);
-            second.Dispose();
+            game.Host.Run("pad disconnect");
             Assert.False(ControllerWatcher.Instance.WantsPause());
 
             // A check when things settle finds no pad and shows the notice.
@@ -254,23 +254,23 @@ public class PauseAndPadRuleTests
     public void RumbleFollowsTheOptionAndAChargeRampsUpUntilTheShot()
     {
         using (GameBoot game = StartMenuHelpers.Boot())
-        using (var pad = new MenuJobHelpers.Pad(game))
         {
+            Rewired.Joystick pad = MenuJobHelpers.Pad(game);
             MenuJobHelpers.LoadMission(game);
             Rumble rumble = PlayerPersistence.instance.rumble;
             Options.instance.rumble = false;
             rumble.onDamage(50f, vp_DamageInfo.DamageType.Explosion);
-            Assert.Equal(0f, pad.Joystick.GetVibration(0));
+            Assert.Equal(0f, pad.GetVibration(0));
 
             Options.instance.rumble = true;
             rumble.onWeaponCharge(0f, 1f, 1f);
             game.Host.Frames(30);
-            Assert.Equal(0.5f, pad.Joystick.GetVibration(1), 1);
+            Assert.Equal(0.5f, pad.GetVibration(1), 1);
             rumble.onWeaponFire(0.8f, 0.25f);
             game.Host.Frames(5);
-            Assert.Equal(0.8f, pad.Joystick.GetVibration(1));
+            Assert.Equal(0.8f, pad.GetVibration(1));
             game.Host.Frames(15);
-            Assert.Equal(0f, pad.Joystick.GetVibration(1));
+            Assert.Equal(0f, pad.GetVibration(1));
         }
     }
 
@@ -278,8 +278,8 @@ public class PauseAndPadRuleTests
     public void APadStepsDownThePausePageAndConfirmsWithTheDialogsShortcut()
     {
         using (GameBoot game = StartMenuHelpers.Boot())
-        using (new MenuJobHelpers.Pad(game))
         {
+            MenuJobHelpers.Pad(game);
             MenuJobHelpers.LoadMission(game);
             game.Host.Press("Menu");
             game.Host.Frames(2);

@@ -356,6 +356,10 @@ public class MissionJobTests
             Assert.Equal(ColdOpenMission.Phase.Danger_1, ((ColdOpenMission)Mission.instance).currentPhase);
             Assert.Equal("Present", AkSoundEngine.states["Music_Pirates"]);
             Assert.Equal("ENGAGED", AkSoundEngine.states["Music_Combat"]);
+            // The console's music display shows the same over the screen.
+            game.Host.Run("console showmusic");
+            game.Host.Run("wait 1");
+            Assert.Contains(game.Host.Shown(), t => t.text.Contains("Pirates: Present"));
             Seconds(game, 6f);
             Assert.Equal("ENGAGED", AkSoundEngine.states["Music_Combat"]);
             Assert.True(music.disableStateUpdate);

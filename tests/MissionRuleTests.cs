@@ -289,6 +289,38 @@ public class MissionRuleTests
         }
     }
 
+    [Fact]
+    public void HUD_ADeathWithAHeartStarterShowsItBeingAppliedOverTheScreenUntilTheRevival()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            Location();
+            BoardAndPlay(game);
+            game.Host.Run("console heart");
+            game.Host.Run("console die");
+            game.Host.Run("wait 200");
+            Assert.Contains(game.Host.Shown(), t => t.text == "[PreResurrect]");
+            Assert.True(StartMenuHelpers.Shows(game, "Applying heart starter"));
+            game.Host.Run("wait 200");
+            Assert.False(Events.Dead.Active);
+            Assert.DoesNotContain(game.Host.Shown(), t => t.text == "[PreResurrect]");
+        }
+    }
+
+    [Fact]
+    public void HUD_TheConsolesToggleHidesTheHUDWithItsCamera()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            Location();
+            BoardAndPlay(game);
+            Assert.True(StartMenuHelpers.Shows(game, "PISTOL"));
+            game.Host.Run("console togglehud");
+            game.Host.Run("wait 1");
+            Assert.False(StartMenuHelpers.Shows(game, "PISTOL"));
+        }
+    }
+
     static string[] Shown(FL_NewHUD hud) => hud.GetComponentsInChildren<TMPro.TextMeshProUGUI>()
         .Where(t => t.name == "Object" && t.gameObject.activeInHierarchy && t.text.StartsWith("ITEM")).Select(t => t.text).ToArray();
 

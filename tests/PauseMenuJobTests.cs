@@ -141,15 +141,16 @@ public class PauseMenuJobTests
     [Fact]
     public void J22_LosingTheLastPadPausesUntilContinueIsChosen()
     {
-        using (GameBoot game = StartMenuHelpers.Boot())
+        using (GameBoot game = ShipTestHelpers.NewGame())
         {
-            new MenuJobHelpers.Pad(game).Dispose();
+            game.Host.Run("pad connect");
+            game.Host.Run("pad disconnect");
             game.Host.Frames(1);
             Assert.True(StartMenuHelpers.Shows(game, "Controller Disconnected."));
             Assert.True(ControllerWatcher.Instance.WantsPause());
 
-            // Back doesn't dismiss the notice; only its button does.
-            game.Host.Press("Cancel");
+            // Back (the keyboard's Escape) doesn't dismiss the notice; only its button does.
+            game.Host.Run("key Escape");
             game.Host.Frames(1);
             Assert.True(PauseMenu.instance.isShowing());
             MenuJobHelpers.Click(game, "Continue");

@@ -20,34 +20,22 @@ public class PlugInJobTests
     }
 
     [Fact]
-    public void J28_PromptFollowsTheLastUsedJoystickAndTheElementBoundToTheAction()
+    public void J28_ButtonsShowTheGlyphsOfTheLastUsedPadsElementsForTheirActions()
     {
-        using (var game = new GameBoot())
+        using (GameBoot game = ShipTestHelpers.NewGame())
         {
-            var guid = Guid.NewGuid();
-            Texture a = new Texture2D(1, 1), b = new Texture2D(1, 1), fallback = new Texture2D(1, 1);
-            ControllerPrompts prompts = null;
-            game.Build(() =>
-            {
-                prompts = new GameObject("Prompts").AddComponent<ControllerPrompts>();
-                prompts.defaultController = new ControllerPrompts.ControllerType { elements = new List<ControllerPrompts.ControllerType.Element>() };
-                prompts.controllerTypes = new List<ControllerPrompts.ControllerType> { new ControllerPrompts.ControllerType {
-                    name = "Pad", GUID = guid.ToString(), elements = new List<ControllerPrompts.ControllerType.Element> {
-                        new ControllerPrompts.ControllerType.Element { elementIdentifierName = "A", texture = a },
-                        new ControllerPrompts.ControllerType.Element { elementIdentifierName = "B", texture = b, action = "jump" },
-                        new ControllerPrompts.ControllerType.Element { elementIdentifierName = "X", texture = fallback, action = "Reload" } } } };
-            });
-            Joystick pad = ReInput.controllers.Connect("Pad", guid, false, "A", "B", "X");
-            try
-            {
-                Assert.Null(prompts.getPromptTexture("Jump")); // the pad is plugged in but not used yet
-                ReInput.players.GetPlayer(0).controllers.maps.Bind(pad, "Jump", "A");
-                game.Host.Press("Pad/B");
-                Assert.Same(a, prompts.getPromptTexture("Jump"));     // the bound element wins over the table
-                Assert.Same(fallback, prompts.getPromptTexture("reload")); // unbound: the table, case ignored
-            }
-            finally { ReInput.controllers.Disconnect(pad); }
-            Assert.Null(prompts.getPromptTexture("Jump"));
+            game.Host.Run("key Escape");
+            game.Host.Run("wait 2");
+            MenuJobHelpers.Click(game, "Quit");
+            game.Host.Run("pad connect");
+            game.Host.Run("wait 1");
+            Assert.DoesNotContain(game.Host.Shown(), t => t.text.StartsWith("[Prompt")); // plugged in, not used yet
+            game.Host.Run("key Pad/Left Stick Click");
+            game.Host.Run("wait 1");
+            // The dialog's Cancel and Quit name their actions, which the pad binds to B and A.
+            var shown = game.Host.Shown().Select(t => t.text).ToList();
+            Assert.Contains("[Prompt B]", shown);
+            Assert.Contains("[Prompt A]", shown);
         }
     }
 

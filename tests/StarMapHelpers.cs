@@ -3,7 +3,6 @@
 // "starmap" page; then drives the map by what it draws: clicks on locations and buttons.
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -32,16 +31,11 @@ static class StarMapHelpers
     /// The locations one road ahead of the pod.
     public static List<CampaignLocation> Ahead() => Run.currentLocation.outRoads.ToList();
 
-    /// Puts the mouse on a point of the immediate-mode UI (as the page projects it) and runs a frame.
+    /// Puts the mouse on a point of the map (in its page's units) and runs a frame.
     public static void PointAt(GameBoot game, float x, float y)
     {
-        Map.pageManager.setFUIProjection(true);
-        Vector3 scale = (Vector3)typeof(FUI).GetField("inputScale", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-        Vector3 offset = (Vector3)typeof(FUI).GetField("inputOffset", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-        float screenX = ((x - offset.x - FUI.width * 0.5f) / (scale.x * FUI.width) + 0.5f) * Screen.width;
-        float screenY = ((y - offset.y - FUI.height * 0.5f) / (scale.y * FUI.height) + 0.5f) * Screen.height;
-        Input.mousePosition = new Vector3(screenX, Screen.height - screenY - 1f, 0f);
-        game.Host.Frames(1);
+        Vector2 at = CampaignFlowHelpers.ScreenPoint(x, y);
+        game.Host.Point(at.x, at.y);
     }
 
     public static void PointAt(GameBoot game, CampaignLocation location)
@@ -50,12 +44,16 @@ static class StarMapHelpers
         PointAt(game, Map.getLocationDisplayX(location, area), Map.getLocationDisplayY(location, area));
     }
 
-    /// Clicks a location on the map: the mouse on it, the button pressed a frame and let go.
+    /// Clicks a location's picture on the map (the one of its name nearest to where the map puts it).
     public static void Select(GameBoot game, CampaignLocation location)
     {
         Quiet(game);
-        PointAt(game, location);
-        game.Host.Press("Mouse0");
+        game.Host.Frames(1);
+        Rect area = Map.getMapArea();
+        Vector2 at = CampaignFlowHelpers.ScreenPoint(Map.getLocationDisplayX(location, area), Map.getLocationDisplayY(location, area));
+        Vector2 picture = game.Host.Shown().Where(t => t.text == "[" + location.getSprite().texture.name + "]")
+            .OrderBy(t => (t.point - at).sqrMagnitude).First().point;
+        game.Host.Click(picture.x, picture.y);
         game.Host.Frames(1);
     }
 
@@ -125,12 +123,13 @@ static class StarMapHelpers
     }
 
     /// Where and how big the last frame drew a texture: (x, y, width, height) in the UI's units.
-    public static List<Rect> DrawsOf(Texture texture)
-    {
-        var buffer = (UnityEngine.Rendering.CommandBuffer)typeof(FUI).GetField("commandBuffer", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-        return buffer.draws.Where(d => d.properties != null && d.properties.values.Values.Contains(texture))
+    public static List<Rect> DrawsOf(Texture texture) =>
+        FUI.getInstance().GetComponent<Camera>().commandBuffers.SelectMany(c => c.buffer.draws)
+            .Where(d => d.properties != null && d.properties.values.Values.Contains(texture))
             .Select(d => new Rect(d.matrix.m03, d.matrix.m13, d.matrix.m00, -d.matrix.m11)).ToList();
-    }
+
+    /// How many of a picture the last frame showed on the screen.
+    public static int Pictures(GameBoot game, string name) => game.Host.Shown().Count(t => t.text == "[" + name + "]");
 
     /// Selects a location and presses its travel button, then runs the trip until the map settles.
     public static void TravelTo(GameBoot game, CampaignLocation location, string button)

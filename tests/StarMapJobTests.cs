@@ -52,8 +52,8 @@ public class StarMapJobTests
         Health.CurrentHealth = Health.MaxHealth - 100f;
         float before = Health.CurrentHealth;
         // With a mouse the rest panel shows its own picture, not the controller's.
-        Assert.Single(DrawsOf(Map.restAndEat.illustration));
-        Assert.Empty(DrawsOf(Map.restAndEat.controllerIllustration));
+        Assert.Equal(1, Pictures(game, "RestIllustration"));
+        Assert.Equal(0, Pictures(game, "RestControllerIllustration"));
 
         Assert.True(Click(game, "Rest"));
         Settle(game);
@@ -389,8 +389,7 @@ public class StarMapJobTests
     public void J50_ALocateTargetPutsAShipWithItsPartOnTheMapAndAnArrowToIt()
     {
         using GameBoot game = Boot();
-        Texture arrow = Map.progressArrowFrames[0];
-        Assert.Single(DrawsOf(arrow));
+        Assert.Equal(1, Pictures(game, "PartArrow"));
         Upgrades upgrades = PlayerPersistence.instance.GetComponent<Upgrades>();
         upgrades.locateTarget = upgrades.upgrades.First(u => u.internalName == "Shotgun_L1");
 
@@ -399,7 +398,7 @@ public class StarMapJobTests
 
         Campaign.PartPlacementInfo info = Run.getLocatePartInfo();
         Assert.Contains(info.partItem, upgrades.locateTarget.parts);
-        Assert.Equal(2, DrawsOf(arrow).Count);
+        Assert.Equal(2, Pictures(game, "PartArrow"));
         while (Run.getLocation(info.x, info.y) == null)
             Onward(game);
         var ship = (LevelCampaignLocation)Run.getLocation(info.x, info.y);

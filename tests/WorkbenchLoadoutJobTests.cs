@@ -172,7 +172,7 @@ public class WorkbenchLoadoutJobTests
             EquipmentSlots slots = campaign.getPlayer().GetComponent<EquipmentSlots>();
             Upgrades upgrades = campaign.getUpgrades();
             upgrades.craft(upgrades.findUpgrade("Shotgun_L1"), campaign.getPlayer(), campaign);
-            Texture shotgun = upgrades.findUpgrade("Shotgun_L1").workbenchTexture = new Texture2D(64, 64);
+            Texture shotgun = upgrades.findUpgrade("Shotgun_L1").workbenchTexture;
             // A run restricted to primary weapons shows the primary slot only.
             campaign.weaponRestriction = Campaign.WeaponRestriction.PRIMARY;
             Enter(game);
@@ -186,9 +186,11 @@ public class WorkbenchLoadoutJobTests
 
             // The shotgun, second of the primary slot, sits at the right end of its row; held down
             // it shows at its equipped size.
-            float row = 5f + 200f, pistolX = 376f + 150f + 250f, shotgunX = 1544f - 150f;
-            Input.mousePosition = new Vector3((shotgunX - 960f) * 0.95f + 960f, 1079f - ((row - 540f) * 0.95f + 540f), 0f);
-            game.Host.Frames(2);
+            var (_, at) = game.Host.Shown().Single(t => t.text == "[Shotgun_L1]");
+            var (_, pistolAt) = game.Host.Shown().Single(t => t.text == "[Pistol_L1]");
+            Assert.True(at.x > pistolAt.x && at.y == pistolAt.y);
+            game.Host.Point(at.x, at.y);
+            game.Host.Frames(1);
             Assert.Contains(64f, DrawnWidths(shotgun));
             Input.Hold("Mouse0");
             game.Host.Frames(2);
@@ -198,7 +200,7 @@ public class WorkbenchLoadoutJobTests
             Assert.Equal(1, slots.slots[0].selectedIndex);
 
             // Picking the pistol instead swaps the two.
-            ClickAt(game, pistolX, row);
+            Assert.True(Click(game, "Pistol_L1"));
             Assert.Equal(0, slots.slots[0].selectedIndex);
             game.Host.Frames(30);
             Assert.True(Click(game, "Start"));
@@ -216,7 +218,7 @@ public class WorkbenchLoadoutJobTests
         {
             Campaign campaign = Campaign.instance;
             EquipmentSlots slots = campaign.getPlayer().GetComponent<EquipmentSlots>();
-            Texture dartGun = campaign.getUpgrades().findUpgrade("DartGun_L1").workbenchTexture = new Texture2D(64, 64);
+            Texture dartGun = campaign.getUpgrades().findUpgrade("DartGun_L1").workbenchTexture;
             Enter(game);
             ShipTestHelpers.Location();
             PageManager.master.scrollBy(2f);
@@ -228,8 +230,8 @@ public class WorkbenchLoadoutJobTests
             float x = 376f + 150f + 250f;
             Assert.All(slots.slots, s => Assert.Equal(-1, s.selectedIndex));
             Assert.Contains(new Vector2(x, 540f), DrawnAt(dartGun));
-            ClickAt(game, x, 205f);
-            ClickAt(game, x, 540f);
+            Assert.True(Click(game, "Pistol_L1"));
+            Assert.True(Click(game, "DartGun_L1"));
             Assert.Equal(0, slots.slots[0].selectedIndex);
             Assert.Equal(0, slots.slots[1].selectedIndex);
             game.Host.Frames(30);

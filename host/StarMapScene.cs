@@ -27,6 +27,8 @@ static class StarMapScene
         go.transform.SetParent(page.transform, false);
         StarMap map = go.AddComponent<StarMap>();
         Content.Art(map);
+        map.voidArkNormal = map.voidArkInaccessible = Content.Picture("VoidArk");
+        map.podIdle = map.podJets = Content.Picture("Pod").texture;
         map.titleFont = map.titleFlashFont = Content.TitleFont;
         map.dateFont = map.dateFlashFont = Content.BodyFont;
         map.titleDrop = 380f;
@@ -89,7 +91,7 @@ static class StarMapScene
 
     static StarMap.RestDisplayParams Rest(string label, string subLabel) => new StarMap.RestDisplayParams
     {
-        illustration = new Texture2D(300, 180) { name = "RestIllustration" }, controllerIllustration = new Texture2D(300, 180) { name = "RestIllustration" },
+        illustration = new Texture2D(300, 180) { name = "RestIllustration" }, controllerIllustration = new Texture2D(300, 180) { name = "RestControllerIllustration" },
         buttonOffset = new Vector2(0f, -40f), buttonLabel = label, buttonSubLabel = subLabel,
     };
 

@@ -1,5 +1,9 @@
 // Stand-in for the engine's CharacterController: an upright capsule that Move carries through the
-// world; with no physics world nothing blocks it, and its velocity is that of its last move.
+// world; nothing blocks it (there is no solving), but each solid collider its box then touches
+// (its own object's and children's aside) is reported to its object by OnControllerColliderHit.
+// Its velocity is that of its last move.
+using System.Linq;
+
 namespace UnityEngine
 {
     public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
@@ -17,6 +21,9 @@ namespace UnityEngine
             Vector3 from = transform.position;
             transform.position = from + motion;
             velocity = Time.deltaTime > 0f ? (transform.position - from) / Time.deltaTime : Vector3.zero;
+            Bounds box = bounds;
+            foreach (Collider hit in Physics.Colliders().Where(c => !c.isTrigger && !c.transform.IsChildOf(transform) && Physics.Overlap(box, c.bounds)).ToArray())
+                gameObject.SendMessage("OnControllerColliderHit", new ControllerColliderHit(hit), SendMessageOptions.DontRequireReceiver);
             return CollisionFlags.None;
         }
 

@@ -1,10 +1,11 @@
-// Stand-in for the engine's Collider: a shape on a GameObject with its world bounds; there is no
-// physics world, so it never touches anything by itself.
+// Stand-in for the engine's Collider: a shape on a GameObject with its world bounds, solid or a
+// trigger volume; the casts (Physics) and the contact pass (PhysicsContacts) test it by its bounds.
 namespace UnityEngine
 {
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
+        public bool isTrigger { get; set; }
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
 
         /// World-space box around the shape; a collider of no known shape is a point at its object.

@@ -1,5 +1,5 @@
-// Stand-in for the engine's Collision: what a physics contact reports (with no physics world, only
-// code that makes one raises it).
+// Stand-in for the engine's Collision: what a contact between solid colliders reports (the other
+// collider and the contact points; PhysicsContacts makes them).
 namespace UnityEngine
 {
     public class Collision

@@ -125,6 +125,7 @@ namespace UnityEngine
                 foreach (MonoBehaviour mb in behaviours)
                     if (Runs(mb) && !mb.started) { mb.started = true; Call(mb, "Start"); }
                 CallAll(behaviours, "FixedUpdate", mb => mb.started);
+                PhysicsContacts.Step();
                 CallAll(behaviours, "Update", mb => mb.started);
                 Invocations.Run();
                 Coroutines.Run(false);

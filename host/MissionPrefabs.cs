@@ -3,6 +3,7 @@
 // explosions, surfaces and the NPCs. Registered as Resources ("Pickups/..." and "NPCs/..." as the
 // console and Module load them; the rest under "Mission/..."); the level builders put them in their
 // scenes with Place(name, position). Register also gives the player prefab its mission parts.
+// Everything the game's casts or zones look for gets its collider through Solid or Volume.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -26,6 +27,33 @@ static class MissionPrefabs
 
     public static T Place<T>(string name, Vector3 position, Quaternion rotation = default(Quaternion)) where T : Component =>
         Place(name, position, rotation).GetComponentInChildren<T>(true);
+
+    /// What content aims at, shoots or stands on: a solid box of the object's size (centred where
+    /// given, in the object's frame) on the object's layer: Default for props, floors, panels and
+    /// buttons (every cast of the game looks for it), Entity for NPCs, LocalPlayer for the player's
+    /// own (the game's casts from the player leave it out). The interaction view ray is at eye
+    /// height (1.6) when the player looks straight ahead, so panels and buttons stand at 1.5.
+    public static BoxCollider Solid(GameObject go, Vector3 size, Vector3 center = default(Vector3))
+    {
+        BoxCollider box = go.AddComponent<BoxCollider>();
+        box.size = size;
+        box.center = center;
+        return box;
+    }
+
+    /// What the player and NPCs walk into: a trigger sphere on the Ignore Raycast layer, which
+    /// every cast of the game leaves out.
+    public static SphereCollider Volume(GameObject go, float radius, Vector3 center = default(Vector3))
+    {
+        go.layer = FL_Layer.IgnoreRaycast;
+        SphereCollider sphere = go.AddComponent<SphereCollider>();
+        sphere.isTrigger = true;
+        sphere.radius = radius;
+        sphere.center = center;
+        return sphere;
+    }
+
+    static readonly Vector3 ButtonSize = new Vector3(0.25f, 0.25f, 0.1f);
 
     public static void Register()
     {
@@ -107,7 +135,7 @@ static class MissionPrefabs
         Add("Mission/Toxic", () =>
         {
             var go = new GameObject("Toxic");
-            go.AddComponent<SphereCollider>().radius = 3f;
+            Volume(go, 3f);
             ToxicZone zone = go.AddComponent<ToxicZone>();
             zone.audioEnterEvent = "Play_Toxic_Enter";
             zone.audioExitEvent = "Play_Toxic_Exit";
@@ -116,7 +144,7 @@ static class MissionPrefabs
         Add("Mission/Oil", () =>
         {
             var go = new GameObject("Oil");
-            go.AddComponent<SphereCollider>().radius = 2f;
+            Volume(go, 2f);
             go.AddComponent<OilZone>();
             return go;
         });
@@ -169,7 +197,7 @@ static class MissionPrefabs
         Add("Mission/ArmedMine", () =>
         {
             var go = new GameObject("ArmedMine");
-            go.AddComponent<SphereCollider>().radius = 1.5f;
+            Volume(go, 1.5f);
             FL_DamageHandler health = go.AddComponent<FL_DamageHandler>();
             health.MaxHealth = health.CurrentHealth = 1f;
             health.DeathSpawnObjects = new[] { prefabs["Explosion"] };
@@ -336,6 +364,7 @@ static class MissionPrefabs
     static GameObject MakeTerminal<T>(string name, int buttons, HackPanel.HackClass? hackClass, Action<T> setup = null) where T : Terminal
     {
         var go = new GameObject(name);
+        Solid(go, new Vector3(1.2f, 1.8f, 0.5f), new Vector3(0f, 0.9f, 0f));
         T terminal = go.AddComponent<T>();
         terminal.useAudioEvent = "Play_Terminal_Use";
         go.AddComponent<TORVATRA.DMMapIcon>();
@@ -348,7 +377,8 @@ static class MissionPrefabs
         for (int i = 0; i < buttons; i++)
         {
             GameObject b = Child(go.transform, "Button" + i);
-            b.transform.localPosition = new Vector3(0.3f * (i - (buttons - 1) / 2f), 1.2f, -0.3f);
+            b.transform.localPosition = new Vector3(0.3f * (i - (buttons - 1) / 2f), 1.5f, -0.3f);
+            Solid(b, ButtonSize);
             b.AddComponent<MeshRenderer>();
             TerminalButton button = b.AddComponent<TerminalButton>();
             button.buttonID = i;
@@ -359,7 +389,7 @@ static class MissionPrefabs
             button.buttonAudioEvent = "Play_Terminal_Button";
         }
         if (hackClass != null)
-            MakeHackPanel(go.transform, hackClass.Value, Level(1, 3, 2, "HackTerminal", 1, "Terminal"));
+            MakeHackPanel(go.transform, new Vector3(0.75f, 1.5f, -0.3f), hackClass.Value, Level(1, 3, 2, "HackTerminal", 1, "Terminal"));
         setup?.Invoke(terminal);
         return go;
     }
@@ -372,10 +402,10 @@ static class MissionPrefabs
         };
 
     /// A hack panel with its button and a row of MAX_DURATION lights; levels in hack-level order.
-    static HackPanel MakeHackPanel(Transform parent, HackPanel.HackClass hackClass, params HackPanel.HackLevelData[] levels)
+    static HackPanel MakeHackPanel(Transform parent, Vector3 position, HackPanel.HackClass hackClass, params HackPanel.HackLevelData[] levels)
     {
         GameObject go = Child(parent, "HackPanel");
-        go.transform.localPosition = new Vector3(0.5f, 1f, -0.3f);
+        go.transform.localPosition = position;
         HackPanel panel = go.AddComponent<HackPanel>();
         panel.hackClass = hackClass;
         panel.hackLevelData = levels;
@@ -389,6 +419,7 @@ static class MissionPrefabs
             Child(lights.transform, "Light" + i).AddComponent<MeshRenderer>();
         panel.hackLightsParent = lights;
         GameObject b = Child(go.transform, "Button");
+        Solid(b, ButtonSize);
         b.AddComponent<MeshRenderer>();
         HackPanelButton button = b.AddComponent<HackPanelButton>();
         button.hackPanel = panel;
@@ -404,7 +435,7 @@ static class MissionPrefabs
     static GameObject DamageZone(string name, vp_DamageInfo.DamageType type, float radius, float initial, float damage, string enter, string exit)
     {
         var go = new GameObject(name);
-        go.AddComponent<SphereCollider>().radius = radius;
+        Volume(go, radius);
         PeriodicDamageZone zone = go.AddComponent<PeriodicDamageZone>();
         zone.damageType = type;
         zone.initialDamage = initial;
@@ -494,6 +525,7 @@ static class MissionPrefabs
         guard.shieldColliderObject = Child(shield.transform, "ShieldCollider");
         guard.shieldColliderObject.transform.localPosition = new Vector3(0f, 0f, 0.8f);
         guard.shieldColliderObject.AddComponent<SphereCollider>().radius = 0.8f;
+        guard.shieldColliderObject.layer = FL_Layer.LocalPlayer;
         guard.shieldColliderObject.AddComponent<ShieldDamageHandler>();
         guard.fireAudioEvent = "Play_Shield_Start";
         guard.stopFireAudioEvent = "Play_Shield_Stop";
@@ -519,6 +551,10 @@ static class MissionPrefabs
         go.tag = "Enemy";
         go.layer = FL_Layer.Entity;
         go.AddComponent<CapsuleCollider>().center = new Vector3(0f, 1f, 0f);
+        // A body the pathfinding moves, not physics, as trigger volumes need to feel it.
+        Rigidbody body = go.AddComponent<Rigidbody>();
+        body.isKinematic = true;
+        body.useGravity = false;
         go.AddComponent<Seeker>();
         RVOController mover = go.AddComponent<RVOController>();
         mover.center = new Vector3(0f, 1f, 0f);
@@ -599,11 +635,14 @@ static class MissionPrefabs
         return room;
     }
 
-    /// A door: a sliding leaf (an FL_Mover between its closed and open waypoints), the portal
-    /// between the rooms it joins, a panel on each side and a hack panel (level 0 unlocks, 1 locks).
+    /// A door across a passage along its z: a sliding leaf two units wide (an FL_Mover between its
+    /// closed and open waypoints), the volume in which door openers open it, the portal between
+    /// the rooms it joins, a panel on each side to the right of the leaf and a hack panel on its
+    /// left at the front (level 0 unlocks, 1 locks).
     static GameObject BuildDoor(string name, bool secure)
     {
         var go = new GameObject(name);
+        Volume(go, 2f, new Vector3(0f, 1f, 0f));
         Door door = go.AddComponent<Door>();
         door.secure = secure;
         door.startOpen = 0f;
@@ -612,7 +651,7 @@ static class MissionPrefabs
         Child(path.transform, "Closed");
         Child(path.transform, "Open").transform.localPosition = new Vector3(0f, 2.8f, 0f);
         GameObject leaf = Child(go.transform, "Leaf");
-        leaf.AddComponent<SphereCollider>().radius = 1f;
+        Solid(leaf, new Vector3(2f, 2.8f, 0.2f), new Vector3(0f, 1.4f, 0f));
         FL_Mover mover = leaf.AddComponent<FL_Mover>();
         mover.PathWaypoints = path.transform;
         mover.MoveSpeed = 4f;
@@ -620,10 +659,11 @@ static class MissionPrefabs
         for (int side = -1; side <= 1; side += 2)
         {
             GameObject p = Child(go.transform, side < 0 ? "PanelFront" : "PanelBack");
-            p.transform.localPosition = new Vector3(1.3f, 1.2f, 0.3f * side);
+            p.transform.localPosition = new Vector3(1.3f, 1.5f, 0.3f * side);
+            Solid(p, ButtonSize);
             p.AddComponent<DoorPanel>().pressAudioEvent = "Play_Door_Button";
         }
-        MakeHackPanel(go.transform, HackPanel.HackClass.DOOR, Level(1, 3, 2, "Unlock", 1, name), Level(1, 2, 1, "Lock", 0, name));
+        MakeHackPanel(go.transform, new Vector3(-1.3f, 1.5f, -0.3f), HackPanel.HackClass.DOOR, Level(1, 3, 2, "Unlock", 1, name), Level(1, 2, 1, "Lock", 0, name));
         return go;
     }
 
@@ -632,14 +672,16 @@ static class MissionPrefabs
     static GameObject BuildLocker()
     {
         var go = new GameObject("Locker");
+        Solid(go, new Vector3(1f, 2f, 0.6f), new Vector3(0f, 1f, 0f));
         go.AddComponent<vp_Inventory>();
         go.AddComponent<Container>().state = Container.State.CLOSED;
         go.AddComponent<WiseAudioPropagator>();
         go.AddComponent<TORVATRA.DMMapIcon>();
         GameObject b = Child(go.transform, "Button");
-        b.transform.localPosition = new Vector3(0f, 1f, -0.35f);
+        b.transform.localPosition = new Vector3(0f, 1.5f, -0.35f);
+        Solid(b, ButtonSize);
         b.AddComponent<ContainerButton>();
-        MakeHackPanel(go.transform, HackPanel.HackClass.CONTAINER, Level(1, 3, 2, "Unlock", 1, "Locker"));
+        MakeHackPanel(go.transform, new Vector3(0.75f, 1.5f, -0.3f), HackPanel.HackClass.CONTAINER, Level(1, 3, 2, "Unlock", 1, "Locker"));
         return go;
     }
 }

@@ -1,5 +1,5 @@
 // The pieces the ship scenes are made of, in their plainest working form: rooms lit by an ambient
-// light volume, spawn points, the exit button, trigger zones that report to the mission, a
+// light volume and standing on a floor, spawn points, the exit button, trigger zones that report to the mission, a
 // mission's plain buttons and map icons; and MissionPrefabs' containers, doors and map terminal
 // placed under a module with the names the missions know them by.
 using System.Collections.Generic;
@@ -15,7 +15,8 @@ static class ShipParts
         return go;
     }
 
-    /// A room of a module: its box, its ambient light volume and a ceiling light.
+    /// A room of a module: its box, its ambient light volume, a ceiling light and the floor that
+    /// the player, the level generator and footsteps find (its top at the room's origin).
     public static Room Room(Transform module, string name, Vector3 position, Vector3 size, bool entry = false, bool crawlspace = false)
     {
         GameObject go = Make(name, module, position);
@@ -26,6 +27,7 @@ static class ShipParts
         volume.isCrawlspace = crawlspace;
         Light light = Make("Light", go.transform, new Vector3(0f, size.y * 0.5f - 0.2f, 0f)).AddComponent<Light>();
         light.intensity = 1f;
+        MissionPrefabs.Solid(Make("Floor", go.transform), new Vector3(size.x, 0.1f, size.z), new Vector3(0f, -0.05f, 0f));
         return room;
     }
 
@@ -56,9 +58,14 @@ static class ShipParts
         return container;
     }
 
-    /// A closed door between rooms (its portal joins them) with its panels.
-    public static Door Door(Transform parent, string name, Vector3 position, bool secure = false) =>
-        Place(secure ? "SecureDoor" : "Door", parent, name, position).GetComponent<Door>();
+    /// A closed door between rooms along x (its portal joins them) with its panels: the front ones
+    /// face -x, to the right (-z) of the leaf.
+    public static Door Door(Transform parent, string name, Vector3 position, bool secure = false)
+    {
+        GameObject go = Place(secure ? "SecureDoor" : "Door", parent, name, position);
+        go.transform.localRotation = Quaternion.Euler(0f, 90f, 0f);
+        return go.GetComponent<Door>();
+    }
 
     /// A map terminal with its button.
     public static MapTerminal MapTerminal(Transform parent, Vector3 position) =>
@@ -68,9 +75,9 @@ static class ShipParts
     public static GameObject Exit(string name, Transform parent = null, Vector3 position = default(Vector3))
     {
         GameObject go = Make(name, parent, position);
-        GameObject button = Make("ExitButton", go.transform, new Vector3(0f, 1.2f, 0f));
+        GameObject button = Make("ExitButton", go.transform, new Vector3(0f, 1.5f, 0f));
         button.tag = "Exit Button";
-        button.AddComponent<SphereCollider>();
+        MissionPrefabs.Solid(button, new Vector3(0.3f, 0.3f, 0.3f));
         button.AddComponent<ExitButton>();
         Icon(go.transform);
         return go;
@@ -80,7 +87,7 @@ static class ShipParts
     public static MissionTrigger Zone(Transform parent, string name, Vector3 position, float radius = 2f)
     {
         GameObject go = Make(name, parent, position);
-        go.AddComponent<SphereCollider>().radius = radius;
+        MissionPrefabs.Volume(go, radius);
         return go.AddComponent<MissionTrigger>();
     }
 
@@ -88,7 +95,7 @@ static class ShipParts
     public static FL_Interactable Button(Transform parent, string name, Vector3 position)
     {
         GameObject go = Make(name, parent, position);
-        go.AddComponent<SphereCollider>();
+        MissionPrefabs.Solid(go, new Vector3(0.3f, 0.3f, 0.3f));
         return go.AddComponent<FL_Interactable>();
     }
 

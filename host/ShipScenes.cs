@@ -177,14 +177,14 @@ static class ShipScenes
         GameObject stev = ShipParts.Exit("STEV", dock, new Vector3(-3f, 0f, 0f));
 
         Transform zones = ShipParts.Make("Zones").transform;
-        ShipParts.Zone(zones, "OpenPromptZone", new Vector3(2f, 0f, 0f));
+        ShipParts.Zone(zones, "OpenPromptZone", new Vector3(3f, 0f, 0f));
         ShipParts.Zone(zones, "UnlockPromptZone", new Vector3(-8f, 0f, 0f));
         ShipParts.Zone(zones, "MapPromptZone", new Vector3(8f, 0f, 0f));
         ShipParts.Zone(zones, "CombatWarningPromptZone", new Vector3(14f, 0f, 0f));
         ShipParts.Zone(zones, "MinimapPromptZone", new Vector3(18f, 0f, 0f));
         ShipParts.Zone(zones, "ContainerPromptZone", new Vector3(24f, 0f, 2f));
         ShipParts.Zone(zones, "DangerPromptZone", new Vector3(12f, 0f, 0f));
-        ShipParts.Zone(zones, "DockedPromptZone", new Vector3(2f, 0f, 0f));
+        ShipParts.Zone(zones, "DockedPromptZone", new Vector3(3f, 0f, 0f));
         ShipParts.Zone(zones, "AmbushPromptZone", new Vector3(-6f, 0f, 0f));
         ShipParts.Zone(zones, "ExitPromptZone", new Vector3(-10f, 0f, 0f));
 
@@ -223,19 +223,19 @@ static class ShipScenes
         ShipParts.Room(property, "PropertyRoom", Vector3.zero, new Vector3(8f, 4f, 8f));
         ShipParts.Container(property, "PropertyLocker", new Vector3(2f, 0f, 3f));
         GameObject pal = ShipParts.Make("PAL", property, new Vector3(-2f, 0f, 3f));
-        ShipParts.Button(pal.transform, "PALButton", new Vector3(0f, 1.2f, 0f));
+        ShipParts.Button(pal.transform, "PALButton", new Vector3(0f, 1.5f, 0f));
         ShipParts.Zone(property, "PALPromptZone", Vector3.zero);
 
         Transform bridge = ShipParts.Make("Bridge", ship.transform, new Vector3(20f, 0f, 0f)).transform;
         bridge.gameObject.AddComponent<Module>().moduleName = "Bridge";
         ShipParts.Room(bridge, "BridgeRoom", Vector3.zero, new Vector3(10f, 4f, 10f));
         Door bridgeDoor = ShipParts.Door(bridge, "BridgeDoor", new Vector3(-5f, 0f, 0f));
-        ShipParts.Button(bridge, "BACSButton", new Vector3(0f, 1.2f, 4f));
-        ShipParts.Button(bridge, "FTLButton", new Vector3(3f, 1.2f, 4f));
+        ShipParts.Button(bridge, "BACSButton", new Vector3(0f, 1.5f, 4f));
+        ShipParts.Button(bridge, "FTLButton", new Vector3(3f, 1.5f, 4f));
         Door hrDoor = ShipParts.Door(bridge, "HRDoor", new Vector3(5f, 0f, 0f));
-        ShipParts.Button(bridge, "HRButton", new Vector3(4f, 1.2f, -4f));
+        ShipParts.Button(bridge, "HRButton", new Vector3(4f, 1.5f, -4f));
         GameObject hrUnit = ShipParts.Make("HRUnit", bridge, new Vector3(7f, 0f, 0f));
-        ShipParts.Button(hrUnit.transform, "HRUnitButton", new Vector3(0f, 1.2f, 0f));
+        ShipParts.Button(hrUnit.transform, "HRUnitButton", new Vector3(0f, 1.5f, 0f));
         hrUnit.SetActive(false);
         GameObject hrExplosion = ShipParts.Make("HRExplosion", bridge, new Vector3(7f, 0f, 0f));
         hrExplosion.SetActive(false);
@@ -245,7 +245,7 @@ static class ShipScenes
         ShipParts.Room(stevBay, "Launch", Vector3.zero, new Vector3(8f, 4f, 8f));
         Door stevDoor = ShipParts.Door(stevBay, "STEVDoor", new Vector3(4f, 0f, 0f));
         SpawnPoint stevSpawn = ShipParts.SpawnPoint(stevBay, new Vector3(-2f, 0f, 0f));
-        ShipParts.Button(stevBay, "STEVButton", new Vector3(-3f, 1.2f, 2f));
+        ShipParts.Button(stevBay, "STEVButton", new Vector3(-3f, 1.5f, 2f));
 
         GameObject go = ShipParts.Make("Mission");
         VoidArkMission mission = go.AddComponent<VoidArkMission>();

@@ -122,7 +122,7 @@ static class MissionPrefabs
         Add("Mission/MapTerminal", () => MakeTerminal<MapTerminal>("MapTerminal", 1, HackPanel.HackClass.TERMINAL));
         Add("Mission/SanitationTerminal", () => MakeTerminal<SanitationTerminal>("SanitationTerminal", 1, null));
         Add("Mission/SecurityTerminal", () => MakeTerminal<SecurityTerminal>("SecurityTerminal", 1, null));
-        Add("Mission/CharacterTerminal", () => MakeTerminal<CharacterTerminal>("CharacterTerminal", 3, null));
+        Add("Mission/CharacterTerminal", () => MakeTerminal<CharacterTerminal>("CharacterTerminal", 3, HackPanel.HackClass.TERMINAL));
         Add("Mission/WarpEffect", () => Effect("WarpEffect", 1f));
         Add("Mission/WarpRoom", BuildWarpRoom);
 
@@ -340,7 +340,7 @@ static class MissionPrefabs
     static Transform SpawnPoint(Transform parent, string name)
     {
         Transform point = Child(parent, name).transform;
-        point.localPosition = new Vector3(0f, 1f, 0.5f);
+        point.localPosition = new Vector3(0f, 1f, -0.6f);
         return point;
     }
 

@@ -148,9 +148,10 @@ static class ShipScenes
         shipClass = "Freighter", defaultShipName = "Cold Comfort", shipOrganization = ShipOrganization.WCG, noFuelObjective = true,
     };
 
-    /// The cold open: a short freighter of three rooms along a corridor. The player wakes in the
-    /// first, learns doors and the map at a terminal in the second, finds the printer in the third
-    /// and is ambushed on the way back to the exit, behind the secure door.
+    /// The cold open: a short freighter of rooms along x. The player wakes in the cryo room, learns
+    /// doors and the map at a terminal in the corridor east of it, finds the printer in the hold
+    /// and is ambushed on the way back to the exit, behind the secure door west of the cryo room.
+    /// Each zone lies on that walk where its hint belongs, none where the player wakes.
     static void BuildColdOpen()
     {
         MissionBase(Vector3.zero, ColdOpenInfo());
@@ -170,7 +171,7 @@ static class ShipScenes
         printer.GetComponent<vp_Inventory>().TryGiveUnits(Content.ProgressParts[0][0], 1);
         ShipParts.Container(cargo, "Locker", new Vector3(-4f, 0f, 4f)).excludeFromModuleState = true;
 
-        Transform dock = ShipParts.Make("Dock", ship.transform, new Vector3(-12f, 0f, 0f)).transform;
+        Transform dock = ShipParts.Make("Dock", ship.transform, new Vector3(-8f, 0f, 0f)).transform;
         dock.gameObject.AddComponent<Module>().moduleName = "Airlock";
         ShipParts.Room(dock, "Airlock", Vector3.zero, new Vector3(8f, 4f, 8f));
         Door secure = ShipParts.Door(dock, "SecureDoor", new Vector3(4f, 0f, 0f), secure: true);
@@ -178,15 +179,15 @@ static class ShipScenes
 
         Transform zones = ShipParts.Make("Zones").transform;
         ShipParts.Zone(zones, "OpenPromptZone", new Vector3(3f, 0f, 0f));
-        ShipParts.Zone(zones, "UnlockPromptZone", new Vector3(-8f, 0f, 0f));
+        ShipParts.Zone(zones, "UnlockPromptZone", new Vector3(-2.5f, 0f, 0f), 1.5f);
         ShipParts.Zone(zones, "MapPromptZone", new Vector3(8f, 0f, 0f));
         ShipParts.Zone(zones, "CombatWarningPromptZone", new Vector3(14f, 0f, 0f));
         ShipParts.Zone(zones, "MinimapPromptZone", new Vector3(18f, 0f, 0f));
         ShipParts.Zone(zones, "ContainerPromptZone", new Vector3(24f, 0f, 2f));
         ShipParts.Zone(zones, "DangerPromptZone", new Vector3(12f, 0f, 0f));
         ShipParts.Zone(zones, "DockedPromptZone", new Vector3(3f, 0f, 0f));
-        ShipParts.Zone(zones, "AmbushPromptZone", new Vector3(-6f, 0f, 0f));
-        ShipParts.Zone(zones, "ExitPromptZone", new Vector3(-10f, 0f, 0f));
+        ShipParts.Zone(zones, "AmbushPromptZone", new Vector3(-7f, 0f, 0f));
+        ShipParts.Zone(zones, "ExitPromptZone", new Vector3(-2.5f, 0f, 0f), 1.5f);
 
         ColdOpenMission mission = ShipParts.Make("Mission").AddComponent<ColdOpenMission>();
         mission.objectivePart = Content.ProgressParts[0][0];

@@ -269,44 +269,32 @@ public class CampaignFlowJobTests
     [Fact]
     public void J46_ACharacterTerminalSwapsATraitOnceUntilItIsHackedAgain()
     {
-        using (GameBoot game = Boot())
+        using (GameBoot game = Combat.Boot())
         {
-            Character clone = Campaign.instance.getPlayer().GetComponent<Character>();
+            Character clone = Combat.Player.GetComponent<Character>();
             CharacterTraits traits = Campaign.instance.characterTraits;
             clone.clearTraits();
             clone.addTrait(traits.getFromTag(CharacterTrait.Tag.DEADEYE));
             clone.addTrait(traits.getFromTag(CharacterTrait.Tag.PUNY));
-            var buttons = new TerminalButton[3];
-            CharacterTerminal terminal = null;
-            game.Build(() =>
-            {
-                terminal = new GameObject("CharacterTerminal").AddComponent<CharacterTerminal>();
-                terminal.testTraits = new[] { CharacterTrait.Tag.FLEET_FOOT };
-                new GameObject("Ambience").AddComponent<AmbientAudio>().transform.SetParent(terminal.transform);
-                for (int i = 0; i < 3; i++)
-                {
-                    buttons[i] = new GameObject("Button" + i).AddComponent<TerminalButton>();
-                    buttons[i].buttonID = i;
-                    buttons[i].transform.SetParent(terminal.transform);
-                }
-                Inspector.Fill(terminal.gameObject);
-            });
-            game.Host.Frames(2);
-            FL_FPPlayerEventHandler player = Campaign.instance.getPlayer().GetComponent<FL_FPPlayerEventHandler>();
-            FL_PlayerDamageHandler health = Campaign.instance.getPlayer().GetComponent<FL_PlayerDamageHandler>();
+            GameObject go = Combat.Place(game, "CharacterTerminal", new Vector3(0f, 0f, 2f),
+                t => t.GetComponent<CharacterTerminal>().testTraits = new[] { CharacterTrait.Tag.FLEET_FOOT });
+            FL_PlayerDamageHandler health = ThePlayer.Health;
 
             // The first button replaces the first trait with the offered one.
-            Assert.Equal("Replace Deadeye with Fleet Foot", terminal.getUseText(0));
-            Assert.True(buttons[0].TryInteract(player));
+            Assert.Equal("Replace Deadeye with Fleet Foot", go.GetComponent<CharacterTerminal>().getUseText(0));
+            Combat.Press(game, go, 0);
             Assert.Equal(new[] { CharacterTrait.Tag.FLEET_FOOT, CharacterTrait.Tag.PUNY }, clone.data.traits.Select(t => t.tag));
             float punyHealth = health.MaxHealth;
 
             // Used once, it is locked; a hack opens it again and the second button removes the
             // negative trait, which the clone's health feels at once.
-            buttons[1].TryInteract(player);
+            Combat.Press(game, go, 1);
             Assert.Equal(2, clone.data.traits.Count);
-            terminal.onHackSuccess(new HackEventData(null, player, 0, 1));
-            Assert.True(buttons[1].TryInteract(player));
+            Combat.Player.GetComponent<Stats>().baseCritChance = 0f;
+            Combat.GiveMerits(2);
+            Combat.Hack(game, go);
+            game.Host.Frames(80);
+            Combat.Press(game, go, 1);
             Assert.Equal(new[] { CharacterTrait.Tag.FLEET_FOOT }, clone.data.traits.Select(t => t.tag));
             Assert.True(health.MaxHealth > punyHealth);
         }

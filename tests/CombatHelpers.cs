@@ -46,16 +46,12 @@ static class Combat
         return go;
     }
 
-    /// Interacts as the player's interact manager does once the view ray finds the target (the
-    /// stand-in's rays hit nothing): only when it can be interacted with now.
-    public static bool Use(FL_Interactable target) => target.canInteract() && target.TryInteract(Events);
+    /// Presses a terminal's button, as the player does (ShipTestHelpers.Use).
+    public static void Press(GameBoot game, GameObject terminal, int buttonID = 0) =>
+        ShipTestHelpers.Use(game, terminal.GetComponentsInChildren<TerminalButton>().Single(b => b.buttonID == buttonID));
 
-    /// Presses a terminal's button.
-    public static bool Press(GameObject terminal, int buttonID = 0) =>
-        Use(terminal.GetComponentsInChildren<TerminalButton>().Single(b => b.buttonID == buttonID));
-
-    /// Starts a hack on the object's hack panel.
-    public static bool Hack(GameObject owner) => Use(owner.GetComponentInChildren<HackPanelButton>());
+    /// Starts a hack on the object's hack panel, as the player does.
+    public static void Hack(GameBoot game, GameObject owner) => ShipTestHelpers.Use(game, owner.GetComponentInChildren<HackPanelButton>());
 
     public static int Merits => Events.Merits.Get();
 
@@ -106,14 +102,6 @@ static class Combat
             npc.addState(state);
         }
         return npc;
-    }
-
-    /// Calls a projectile's hit as its sphere cast would on touching the collider.
-    public static void Hit(Projectile projectile, Collider collider)
-    {
-        var hit = new RaycastHit(collider, collider.transform.position, -projectile.transform.forward, 0f);
-        typeof(Projectile).GetMethod("OnHit", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-            .Invoke(projectile, new object[] { hit, projectile.transform.forward });
     }
 
     /// Wields a weapon (any, whatever the loadout) with a full load, as after a reload.

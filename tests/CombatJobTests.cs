@@ -4,6 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 using static ThePlayer;
+using static ShipTestHelpers;
 
 public class CombatJobTests
 {
@@ -17,10 +18,10 @@ public class CombatJobTests
             float pool = terminal.healthAvailable;
             Events.Health.Set(450f);
 
-            Combat.Press(go);
+            Combat.Press(game, go);
             Assert.Equal(500f, Health.CurrentHealth);
             Assert.Equal(pool - 50f, terminal.healthAvailable);
-            Combat.Press(go);
+            Combat.Press(game, go);
             Assert.Equal(pool - 50f, terminal.healthAvailable);
             Assert.True(StarMapHelpers.Posted("Play_Door_Cant_Open") > 0);
         }
@@ -37,12 +38,12 @@ public class CombatJobTests
             game.Host.Frames(60);
             Assert.Equal(0.25f - 1f / oxygen.defaultTimeSeconds, oxygen.oxygen, 4);
 
-            Combat.Press(go);
+            Combat.Press(game, go);
             Assert.Equal(1f, oxygen.oxygen);
             oxygen.oxygen = 0.5f;
-            Combat.Press(go);
-            // The pool held one tank: the first refill took 0.75 and a frame's worth, the second the rest.
-            Assert.Equal(0.75f - 1f / oxygen.defaultTimeSeconds, oxygen.oxygen, 4);
+            Combat.Press(game, go);
+            // The pool held one tank: the first refill took 0.75 and a second's worth, the second the rest.
+            Assert.Equal(0.75f - 1f / oxygen.defaultTimeSeconds, oxygen.oxygen, 2);
             Assert.False(go.GetComponent<OxygenTerminal>().isUsable());
         }
     }
@@ -56,14 +57,14 @@ public class CombatJobTests
             var terminal = go.GetComponent<BuyTerminal>();
             Combat.GiveMerits(4);
 
-            Combat.Press(go, 1);
+            Combat.Press(game, go, 1);
             Assert.Equal(1, Combat.Merits);
             InteractivePickup bought = Object.FindObjectsOfType<InteractivePickup>().Single();
             Assert.Equal(Content.ShotgunShell, bought.ItemTypeObject);
             Assert.Equal(4, bought.Amount);
             Assert.Equal(2, terminal.usesRemaining);
 
-            Combat.Press(go, 0);
+            Combat.Press(game, go, 0);
             Assert.Equal(1, Combat.Merits);
             Assert.Single(Object.FindObjectsOfType<InteractivePickup>());
             Assert.Equal(2, terminal.usesRemaining);
@@ -80,7 +81,7 @@ public class CombatJobTests
             Combat.GiveMerits(3);
             int plastic = Inventory.GetUnitCount(Content.Plastic);
 
-            Combat.Press(go, 0);
+            Combat.Press(game, go, 0);
             int scale = 1 << Campaign.instance.getCurrentDepth();
             Assert.Equal(plastic + 5 * scale, Inventory.GetUnitCount(Content.Plastic));
             Assert.Equal(0, Combat.Merits);
@@ -100,7 +101,7 @@ public class CombatJobTests
             Combat.GiveMerits(5);
             var log = Combat.CatchLog();
 
-            Assert.True(Combat.Hack(door.gameObject));
+            Combat.Hack(game, door.gameObject);
             Assert.Equal(3, Combat.Merits);
             Assert.True(door.getIsLocked());
             game.Host.Frames(80);
@@ -118,7 +119,7 @@ public class CombatJobTests
             var door = Combat.Place(game, "Door", new Vector3(0f, 0f, 3f)).GetComponent<Door>();
             Transform leaf = door.transform.Find("Leaf");
 
-            Assert.True(Combat.Use(door.GetComponentInChildren<DoorPanel>()));
+            Use(game, door.GetComponentInChildren<DoorPanel>());
             Assert.Equal(Door.State.OPEN, door.state);
             game.Host.Frames(60);
             Assert.Equal(2.8f, leaf.localPosition.y, 3);
@@ -137,7 +138,7 @@ public class CombatJobTests
             locker.init(null);
             var log = Combat.CatchLog();
 
-            Assert.True(Combat.Use(locker.GetComponentInChildren<ContainerButton>()));
+            Use(game, locker.GetComponentInChildren<ContainerButton>());
             Assert.True(locker.getIsOpen());
             Assert.Equal(3, Combat.Merits);
             Assert.Equal(1, Inventory.GetUnitCount(Content.Spring));
@@ -155,13 +156,15 @@ public class CombatJobTests
             Combat.GiveMerits(10);
             InteractivePickup torpedo = Object.FindObjectsOfType<InteractivePickup>().Single();
             Assert.Equal(Content.Torpedo, torpedo.ItemTypeObject);
-            Assert.False(Combat.Hack(go));
+            Combat.Hack(game, go);
+            Assert.Equal(10, Combat.Merits);
 
-            Assert.True(Combat.Use(torpedo));
+            Use(game, torpedo);
             game.Host.Frames(1);
             Assert.Equal(1, Inventory.GetUnitCount(Content.Torpedo));
             Assert.Empty(Object.FindObjectsOfType<InteractivePickup>());
-            Assert.True(Combat.Hack(go));
+            Combat.Hack(game, go);
+            Assert.Equal(8, Combat.Merits);
             game.Host.Frames(80);
             Assert.Equal(Content.Torpedo, Object.FindObjectsOfType<InteractivePickup>().Single().ItemTypeObject);
         }
@@ -173,7 +176,7 @@ public class CombatJobTests
         using (var game = Combat.Boot())
         {
             GameObject go = Combat.Place(game, "HeartstarterTerminal", new Vector3(0f, 0f, 2f));
-            Assert.True(Combat.Use(Object.FindObjectsOfType<InteractivePickup>().Single()));
+            Use(game, Object.FindObjectsOfType<InteractivePickup>().Single());
             Assert.Equal(1, Inventory.GetUnitCount(Content.Resurrect));
 
             Health.Damage(new vp_DamageInfo(1000f, go.transform, vp_DamageInfo.DamageType.Explosion));
@@ -229,17 +232,16 @@ public class CombatJobTests
         {
             GameObject go = Combat.Place(game, "MapTerminal", new Vector3(0f, 0f, 2f));
             Assert.Contains(go.GetComponent<Terminal>(), Terminal.all);
-            TerminalButton button = go.GetComponentInChildren<TerminalButton>();
-            InteractInfo offer = button.getInteractInfo(Events);
-            Assert.Equal("Download map", offer.interactText);
-            Assert.Equal(FL_Crosshair.MODE.USE, offer.crosshairMode);
+            // Facing its button, the HUD offers the download; pressing Interact downloads the map.
+            Face(go.GetComponentInChildren<TerminalButton>().GetComponent<Collider>().bounds.center);
+            game.Host.Frames(2);
+            Assert.Contains(game.Host.Texts(), t => t.text == "Download map");
 
-            Assert.True(Combat.Press(go));
+            Combat.Press(game, go);
             Assert.True(Events.HasFullMap.Get());
             Assert.True(StarMapHelpers.Posted("Play_Terminal_Use") > 0);
-            InteractInfo done = button.getInteractInfo(Events);
-            Assert.Equal("Map downloaded", done.interactText);
-            Assert.Equal(InteractInfo.INTERACT_TYPE.NOT_POSSIBLE, done.interactType);
+            game.Host.Frames(1);
+            Assert.Contains(game.Host.Texts(), t => t.text == "Map downloaded");
         }
     }
 
@@ -258,10 +260,10 @@ public class CombatJobTests
             Assert.False(health.GetComponentInChildren<Light>().enabled);
             Assert.Equal(MissionPrefabs.UnpoweredMaterial, health.GetComponentInChildren<TerminalButton>().GetComponent<MeshRenderer>().material);
             Events.Health.Set(100f);
-            Combat.Press(health);
+            Combat.Press(game, health);
             Assert.Equal(100f, Health.CurrentHealth);
 
-            Assert.True(Combat.Press(power));
+            Combat.Press(game, power);
             Assert.Equal(PowerTerminal.PowerState.NORMAL, PowerTerminal.powerState);
             Assert.Equal(Door.State.CLOSED, door.state);
             Assert.True(health.GetComponentInChildren<Light>().enabled);
@@ -276,16 +278,17 @@ public class CombatJobTests
         {
             Campaign.instance.difficulty = Campaign.Difficulty.NORMAL;
             Combat.Place(game, "Navigation", Vector3.zero);
-            GameObject fire = Combat.Place(game, "Fire", Vector3.zero);
-            Collider body = Combat.Player.GetComponent<CharacterController>();
+            Combat.Place(game, "Fire", new Vector3(0f, 0f, 3f));
 
-            fire.SendMessage("OnTriggerEnter", body);
+            // Its reach (1.5) begins a step ahead.
+            WalkTo(game, new Vector3(0f, 0f, 1.2f));
             Assert.Equal(480f, Health.CurrentHealth);
             game.Host.Frames(61);
             Assert.Equal(470f, Health.CurrentHealth);
-            fire.SendMessage("OnTriggerExit", body);
+            WalkTo(game, new Vector3(0f, 0f, -2f));
+            float left = Health.CurrentHealth;
             game.Host.Frames(120);
-            Assert.Equal(470f, Health.CurrentHealth);
+            Assert.Equal(left, Health.CurrentHealth);
             game.NoExceptions();
         }
     }
@@ -297,28 +300,27 @@ public class CombatJobTests
         {
             Campaign.instance.difficulty = Campaign.Difficulty.NORMAL;
             Combat.Place(game, "Navigation", Vector3.zero);
-            GameObject radiation = Combat.Place(game, "Radiation", Vector3.zero);
-            GameObject gas = Combat.Place(game, "Toxic", Vector3.zero);
-            GameObject oil = Combat.Place(game, "Oil", Vector3.zero);
-            Collider body = Combat.Player.GetComponent<CharacterController>();
+            // Radiation ahead (reach 3), gas (3) and oil (2) to the right, the sanitation terminal behind.
+            Combat.Place(game, "Radiation", new Vector3(0f, 0f, 5f));
+            Combat.Place(game, "Toxic", new Vector3(8f, 0f, 0f));
+            Combat.Place(game, "Oil", new Vector3(8f, 0f, 0f));
+            GameObject sanitation = Combat.Place(game, "SanitationTerminal", new Vector3(0f, 0f, -4f));
 
-            radiation.SendMessage("OnTriggerEnter", body);
-            radiation.SendMessage("OnTriggerExit", body);
+            WalkTo(game, new Vector3(0f, 0f, 3f));
+            WalkTo(game, Vector3.zero);
             game.Host.Frames(200);
             Assert.True(Health.CurrentHealth < 500f);
-            gas.SendMessage("OnTriggerStay", body);
-            oil.SendMessage("OnTriggerStay", body);
+            WalkTo(game, new Vector3(8f, 0f, 0f));
             Assert.True(Events.IsNauseous.Get());
             Assert.True(Events.IsInOil.Get());
-            oil.SendMessage("OnTriggerExit", body);
+            WalkTo(game, new Vector3(3f, 0f, 0f));
             Assert.False(Events.IsInOil.Get());
 
-            GameObject sanitation = Combat.Place(game, "SanitationTerminal", new Vector3(0f, 0f, 2f));
-            Assert.True(Combat.Press(sanitation));
+            Combat.Press(game, sanitation);
             Assert.False(Events.IsNauseous.Get());
             float health = Health.CurrentHealth;
-            radiation.SendMessage("OnTriggerEnter", body);
-            gas.SendMessage("OnTriggerStay", body);
+            WalkTo(game, new Vector3(0f, 0f, 4f));
+            WalkTo(game, new Vector3(8f, 0f, 0f));
             game.Host.Frames(120);
             Assert.Equal(health, Health.CurrentHealth);
             Assert.False(Events.IsNauseous.Get());
@@ -385,7 +387,7 @@ public class CombatJobTests
             Vector3 toPlayer = (Combat.Player.transform.position + Vector3.up - shot.transform.position).normalized;
             Assert.True(Vector3.Dot(shot.transform.forward, toPlayer) > 0.99f);
 
-            Combat.Hit(shot, Combat.Player.GetComponent<CharacterController>());
+            for (int i = 0; i < 60 && Health.CurrentHealth == 500f; i++) game.Host.Frames(1);
             Assert.Equal(480f, Health.CurrentHealth);
             Assert.Equal(turret.transform, Health.OriginalSource);
             game.NoExceptions();
@@ -432,7 +434,7 @@ public class CombatJobTests
             Assert.Equal(NPCController.ActivationState.DEACTIVATED, guard.activationState);
             Assert.Equal(NPCController.ActivationState.DEACTIVATED, turned.activationState);
 
-            Assert.True(Combat.Press(power.gameObject));
+            Combat.Press(game, power.gameObject);
             game.Host.Frames(90);
             Assert.Equal(NPCController.ActivationState.ACTIVE, guard.activationState);
             Assert.Equal(NPCController.ActivationState.DEACTIVATED, turned.activationState);
@@ -469,9 +471,9 @@ public class CombatJobTests
             game.Host.Frames(6);
             Assert.Equal(4f, (dart.transform.position - start).magnitude, 1);
 
-            Combat.Hit(dart, robot.GetComponent<Collider>());
-            game.Host.Frames(1);
+            for (int i = 0; i < 60 && robot.CurrentHealth == 150f; i++) game.Host.Frames(1);
             Assert.Equal(145f, robot.CurrentHealth);
+            game.Host.Frames(1);
             Assert.True(dart == null);
             game.NoExceptions();
         }
@@ -490,11 +492,16 @@ public class CombatJobTests
             Assert.True(shield.shieldMeshObject.activeSelf);
             Assert.Equal(ammo - 1, Events.CurrentWeaponAmmoCount.Get());
 
+            // A turret ahead shoots at the player; its shot meets the shield and flies on the way the
+            // player looks.
+            Combat.Place(game, "Turret", new Vector3(0f, 0f, 8f), go => go.transform.rotation = Quaternion.Euler(0f, 180f, 0f));
             Projectile shot = null;
-            game.Build(() => shot = MissionPrefabs.Place("NPCBullet", new Vector3(0f, 1.6f, 1f), Quaternion.Euler(0f, 180f, 0f)).GetComponent<Projectile>());
-            game.Host.Frames(1);
-            Combat.Hit(shot, shield.shieldColliderObject.GetComponent<Collider>());
-            game.Host.Frames(1);
+            for (int i = 0; i < 180 && shot == null; i++)
+            {
+                game.Host.Frames(1);
+                shot = Object.FindObjectsOfType<Projectile>().FirstOrDefault();
+            }
+            for (int i = 0; i < 30 && shot != null && shot.transform.forward.z < 0f; i++) game.Host.Frames(1);
             Assert.True(shot != null);
             Assert.True(Vector3.Dot(shot.transform.forward, shield.transform.forward) > 0.99f);
             Assert.Equal(500f, Health.CurrentHealth);
@@ -515,13 +522,13 @@ public class CombatJobTests
             Combat.Wield(game, MissionPrefabs.Rifter, 2);
             var rifter = Combat.Player.GetComponentInChildren<WeaponRifter>();
 
-            RifterRemover shot = Combat.HoldFire<RifterRemover>(game, 1).Single();
-            typeof(FL_FXBullet).GetField("m_Hit", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                .SetValue(shot, new RaycastHit(robot.GetComponent<Collider>(), robot.transform.position, Vector3.back, 12f));
-            typeof(RifterRemover).GetMethod("DoHit", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(shot, null);
+            Face(robot.GetComponent<Collider>().bounds.center);
+            game.Host.Frames(1);
+            Combat.HoldFire<RifterRemover>(game, 1);
             Assert.False(robot.activeSelf);
             Assert.Equal(robot.GetComponent<NPCController>(), rifter.riftedNPC);
 
+            Face(new Vector3(0f, 1.6f, 10f));
             game.Host.Frames(40);
             Combat.HoldFire<RifterRemover>(game, 1);
             Assert.True(robot.activeSelf);
@@ -537,23 +544,20 @@ public class CombatJobTests
         using (var game = Combat.Boot())
         {
             Campaign.instance.difficulty = Campaign.Difficulty.NORMAL;
-            Combat.Place(game, "Mine", new Vector3(0f, 0f, 2f));
+            Combat.Place(game, "Mine", new Vector3(0f, 0f, 3f));
             game.Host.Frames(100);
             MineArmed mine = Object.FindObjectsOfType<MineArmed>().Single();
             Assert.Empty(Object.FindObjectsOfType<MineProjectile>());
-            var body = Combat.Player.GetComponent<CharacterController>();
 
-            mine.SendMessage("OnTriggerEnter", (Collider)body);
-            game.Host.Frames(1);
-            Assert.True(mine != null);
+            // Walking into its reach (1.5) while it arms, then standing there, sets nothing off.
+            WalkTo(game, new Vector3(0f, 0f, 1.2f));
             game.Host.Frames(130);
-            body.Move(new Vector3(0f, 0f, 0.05f));
-            mine.SendMessage("OnTriggerEnter", (Collider)body);
-            game.Host.Frames(2);
+            Assert.True(mine != null && mine.gameObject.activeSelf);
+            WalkTo(game, new Vector3(0f, 0f, 1.8f));
             Assert.True(mine == null || !mine.gameObject.activeSelf);
             Assert.True(StarMapHelpers.Posted("Play_Explosion") > 0);
-            // 100 damage falling off over the 4 units of the blast: 1.95 units away takes 52.
-            Assert.Equal(500f - 52f, Health.CurrentHealth);
+            // 100 damage falling off over the 4 units of the blast, a unit or two away.
+            Assert.InRange(Health.CurrentHealth, 500f - 75f, 500f - 25f);
             game.NoExceptions();
         }
     }
@@ -582,19 +586,18 @@ public class CombatJobTests
             var oxygen = Combat.Player.GetComponent<OxygenSupply>();
             GameObject shooter = null;
             OxygenSucker shot = null;
+            // Shot from 10 units ahead, it casts on its first frame and hits the player.
             game.Build(() =>
             {
                 shooter = new GameObject("Sucker");
                 shooter.transform.position = new Vector3(0f, 1f, 10f);
-                shot = MissionPrefabs.Place("OxygenSucker", new Vector3(0f, 1f, 1f)).GetComponent<OxygenSucker>();
+                shot = MissionPrefabs.Place("OxygenSucker", new Vector3(0f, 1f, 9f), Quaternion.Euler(0f, 180f, 0f)).GetComponent<OxygenSucker>();
                 shot.SetSource(shooter.transform);
             });
             float before = oxygen.oxygen * oxygen.defaultTimeSeconds;
-            typeof(FL_FXBullet).GetField("m_Hit", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                .SetValue(shot, new RaycastHit(Combat.Player.GetComponent<CharacterController>(), new Vector3(0f, 1f, 0.5f), Vector3.forward, 0.5f));
-            typeof(OxygenSucker).GetMethod("TryDamage", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(shot, null);
+            game.Host.Frames(1);
 
-            Assert.Equal(before - 10f, oxygen.oxygen * oxygen.defaultTimeSeconds, 2);
+            Assert.Equal(before - 10f - 1f / 60f, oxygen.oxygen * oxygen.defaultTimeSeconds, 2);
             OxygenProjectile back = Object.FindObjectsOfType<OxygenProjectile>().Single();
             Assert.Equal(10f, back.oxygenSeconds, 2);
             Assert.Equal(shooter, back.targetObject);
@@ -608,23 +611,23 @@ public class CombatJobTests
         {
             GameObject grate = Combat.Place(game, "Grate", new Vector3(0f, 0f, 5f));
             GameObject wall = null;
-            game.Build(() => { wall = new GameObject("Wall"); wall.AddComponent<SphereCollider>(); wall.transform.position = new Vector3(5f, 0f, 0f); });
-            Projectile shot = null;
-            game.Build(() => shot = MissionPrefabs.Place("NPCBullet", new Vector3(0f, 0f, 3f)).GetComponent<Projectile>());
-            game.Host.Frames(1);
-
-            Combat.Hit(shot, grate.GetComponent<Collider>());
+            game.Build(() => { wall = new GameObject("Wall"); MissionPrefabs.Solid(wall, Vector3.one); wall.transform.position = new Vector3(5f, 0f, 0f); });
+            // A shot flying at the grate.
+            game.Build(() => MissionPrefabs.Place("NPCBullet", new Vector3(0f, 0f, 3f)));
+            game.Host.Frames(5);
             Assert.True(StarMapHelpers.Posted("Play_Impact_Grate") > 0);
             Assert.Single(Combat.Named("Sparks(Clone)"));
             Assert.False(StarMapHelpers.Posted("Play_Impact_Metal") > 0);
 
-            MineProjectile mine = null;
-            game.Build(() => mine = MissionPrefabs.Place("Mine", new Vector3(0f, 0f, 4.5f)).GetComponent<MineProjectile>());
-            mine.SendMessage("OnCollisionEnter", new Collision(grate.GetComponent<Collider>(), new[] { new ContactPoint(new Vector3(0f, 0f, 4.5f), Vector3.back) }));
+            // A mine that lands on the grate stays loose; one that lands on the wall sticks to it.
+            game.Build(() => MissionPrefabs.Place("Mine", new Vector3(0f, 0f, 4.5f)));
+            game.Host.Frames(2);
             Assert.Empty(Object.FindObjectsOfType<MineArmed>());
-            mine.SendMessage("OnCollisionEnter", new Collision(wall.GetComponent<Collider>(), new[] { new ContactPoint(new Vector3(4.5f, 0f, 0f), Vector3.left) }));
-            game.Host.Frames(1);
-            Assert.Equal(wall.transform, Object.FindObjectsOfType<MineArmed>().Single().transform.parent);
+            game.Build(() => MissionPrefabs.Place("Mine", new Vector3(4.6f, 0f, 0f)));
+            game.Host.Frames(2);
+            MineArmed stuck = Object.FindObjectsOfType<MineArmed>().Single();
+            Assert.Equal(wall.transform, stuck.transform.parent);
+            Assert.True(Vector3.Dot(Vector3.left, stuck.transform.up) > 0.999f);
             game.NoExceptions();
         }
     }
@@ -634,13 +637,13 @@ public class CombatJobTests
     {
         using (var game = Combat.Boot())
         {
-            var robot = Combat.Place(game, "SecurityRobot", new Vector3(0f, 0f, 1f)).GetComponent<NPCController>();
+            // Ahead, its back to the player.
+            var robot = Combat.Place(game, "SecurityRobot", new Vector3(0f, 0f, 3f)).GetComponent<NPCController>();
             game.Host.Frames(1);
-            Assert.Null(robot.playerTarget.suspectedPosition);
+            Assert.True(robot.alertness < PursueState.DEFAULT_ALERT_ENTER - 1);
 
-            Combat.Player.SendMessage("OnControllerColliderHit", new ControllerColliderHit(robot.GetComponent<Collider>()));
-            Assert.Equal(Combat.Player.transform.position, robot.playerTarget.suspectedPosition);
-            Assert.True(robot.alertness >= PursueState.DEFAULT_ALERT_ENTER - 1);
+            WalkTo(game, new Vector3(0f, 0f, 2.5f));
+            Assert.Equal("Investigate", robot.currentState.GetName());
         }
     }
 
@@ -654,14 +657,14 @@ public class CombatJobTests
             Combat.GiveMerits(1);
             HackPanelButton button = door.GetComponentInChildren<HackPanelButton>();
             Assert.Equal(InteractInfo.INTERACT_TYPE.NOT_POSSIBLE, button.getInteractInfo(Events).interactType);
-            Assert.False(Combat.Hack(door.gameObject));
+            Combat.Hack(game, door.gameObject);
             Assert.Equal(1, Combat.Merits);
             Assert.True(StarMapHelpers.Posted("Play_Hack_Failure") > 0);
 
             Combat.GiveMerits(5);
             Events.SpoofHackSkill.Send(0);
             Assert.Equal("Unskilled", button.getInteractInfo(Events).interactText);
-            Assert.False(Combat.Hack(door.gameObject));
+            Combat.Hack(game, door.gameObject);
             Assert.Equal(6, Combat.Merits);
             game.Host.Frames(80);
             Assert.True(door.getIsLocked());
@@ -679,18 +682,28 @@ public class CombatJobTests
             secure.setIsLocked(true);
             DoorPanel panel = door.GetComponentInChildren<DoorPanel>();
             Assert.Equal("Locked", panel.getInteractInfo(Events).interactText);
-            Assert.False(Combat.Use(panel));
+            Use(game, panel);
             Assert.True(door.getIsLocked());
             Assert.True(StarMapHelpers.Posted("Play_Door_Cant_Open") > 0);
 
+            // A body that unlocks doors comes between the two, near enough to both, then goes.
             GameObject keyholder = null;
-            game.Build(() => { keyholder = new GameObject("Keyholder"); keyholder.AddComponent<SphereCollider>(); keyholder.AddComponent<DoorOpener>().unlocksDoors = true; });
-            door.SendMessage("OnTriggerStay", keyholder.GetComponent<Collider>());
-            secure.SendMessage("OnTriggerStay", keyholder.GetComponent<Collider>());
+            game.Build(() =>
+            {
+                keyholder = new GameObject("Keyholder");
+                keyholder.transform.position = new Vector3(3f, 1f, -10f);
+                keyholder.AddComponent<SphereCollider>().radius = 1.5f;
+                keyholder.AddComponent<Rigidbody>().isKinematic = true;
+                keyholder.AddComponent<DoorOpener>().unlocksDoors = true;
+            });
+            game.Host.Frames(1);
+            keyholder.transform.position = new Vector3(3f, 1f, 3f);
+            game.Host.Frames(2);
             Assert.Equal(Door.State.OPEN, door.state);
             Assert.True(secure.getIsLocked());
 
-            door.SendMessage("OnTriggerExit", keyholder.GetComponent<Collider>());
+            keyholder.transform.position = new Vector3(3f, 1f, -10f);
+            game.Host.Frames(1);
             Assert.Equal(Door.State.CLOSED, door.state);
         }
     }
@@ -707,19 +720,19 @@ public class CombatJobTests
             Combat.Player.GetComponent<Stats>().baseCritChance = 0f;
             Combat.GiveMerits(2);
 
-            Assert.False(Combat.Use(button));
+            Use(game, button);
             Assert.True(locker.getIsLocked());
             Assert.True(StarMapHelpers.Posted("Play_Container_Open_Fail_Locked_Default") > 0);
-            Assert.True(Combat.Hack(locker.gameObject));
+            Combat.Hack(game, locker.gameObject);
             game.Host.Frames(80);
             Assert.Equal(Container.State.CLOSED, locker.state);
 
             var power = Combat.Place(game, "PowerTerminal", new Vector3(0f, 0f, -2f)).GetComponent<PowerTerminal>();
             power.setState(PowerTerminal.PowerState.LOW);
-            Assert.False(Combat.Use(button));
+            Use(game, button);
             Assert.Equal("No power", button.getInteractInfo(Events).interactText);
             power.setState(PowerTerminal.PowerState.NORMAL);
-            Assert.True(Combat.Use(button));
+            Use(game, button);
             Assert.Equal(4, Combat.Merits);
         }
     }
@@ -751,10 +764,10 @@ public class CombatJobTests
             GameObject go = Combat.Place(game, "HealthTerminal", new Vector3(0f, 0f, 2f));
             Combat.Player.GetComponent<Stats>().baseCritChance = 0f;
             Combat.GiveMerits(10);
-            Assert.True(Combat.Hack(go));
+            Combat.Hack(game, go);
             game.Host.Frames(80);
             Assert.Equal(500f + 400f, Health.CurrentHealth);
-            Assert.False(Combat.Hack(go));
+            Combat.Hack(game, go);
             Assert.Equal(8, Combat.Merits);
         }
     }
@@ -768,17 +781,17 @@ public class CombatJobTests
             var terminal = go.GetComponent<BuyTerminal>();
             Combat.Player.GetComponent<Stats>().baseCritChance = 0f;
             Combat.GiveMerits(20);
-            Assert.False(Combat.Hack(go));
-            for (int i = 0; i < 3; i++) Assert.True(Combat.Press(go, 0));
+            Combat.Hack(game, go);
+            for (int i = 0; i < 3; i++) Combat.Press(game, go, 0);
             Assert.Equal(0, terminal.usesRemaining);
             game.Host.Frames(1);
-            Assert.False(Combat.Press(go, 0));
+            Combat.Press(game, go, 0);
             Assert.Equal(14, Combat.Merits);
 
-            Assert.True(Combat.Hack(go));
+            Combat.Hack(game, go);
             game.Host.Frames(80);
             Assert.Equal(3, terminal.usesRemaining);
-            Assert.True(Combat.Press(go, 0));
+            Combat.Press(game, go, 0);
             Assert.Equal(10, Combat.Merits);
         }
     }

@@ -26,9 +26,9 @@ public class EndToEndTests
             // The printer taken and the ambush sprung, a pirate's shot kills the clone (as J60's)
             // and the campaign flow takes over.
             Assert.True(WaitFor(game, () => coldOpen.currentPhase > ColdOpenMission.Phase.Start_Delay));
-            Enter("ContainerPromptZone");
-            Assert.True(Use(Find<ContainerButton>("PrinterContainerButton")));
-            Enter("AmbushPromptZone");
+            Enter(game, "ContainerPromptZone");
+            Use(game, Find<ContainerButton>("PrinterContainerButton"));
+            Enter(game, "AmbushPromptZone");
             PirateController pirate = Object.FindObjectsOfType<PirateController>()[0];
             ThePlayer.Health.Damage(new vp_DamageInfo(10000f, pirate.transform, vp_DamageInfo.DamageType.Bullet));
             Assert.True(UntilFlow(game, 30f));
@@ -61,11 +61,11 @@ public class EndToEndTests
             Assert.True(WaitFor(game, () => Scene == level && StartMenuHelpers.Shows(game, "Exit map")));
             Assert.True(StartMenuHelpers.Click(game, "Exit map"));
             foreach (Container locker in Container.all.Where(c => !c.getIsLocked()).ToArray())
-                Use(locker.GetComponentInChildren<ContainerButton>());
+                Use(game, locker.GetComponentInChildren<ContainerButton>());
             foreach (InteractivePickup loot in Object.FindObjectsOfType<InteractivePickup>())
-                Use(loot);
+                Use(game, loot);
             Assert.NotEmpty(ThePlayer.Inventory.missionInventory);
-            Assert.True(Use(Object.FindObjectsOfType<ExitButton>()[0]));
+            Use(game, Object.FindObjectsOfType<ExitButton>()[0]);
 
             Assert.True(UntilFlow(game, 10f));
             Settle(game);

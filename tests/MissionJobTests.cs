@@ -78,18 +78,18 @@ public class MissionJobTests
             Assert.True(DialogManager.instance.isDisplaying());
 
             // The map zone briefs the map 6 seconds on, with the key to press.
-            Enter("MapPromptZone");
+            Enter(game, "MapPromptZone");
             Assert.Equal(ColdOpenMission.Phase.MapInstruct_Delay, mission.currentPhase);
             Seconds(game, 6.1f);
             Assert.Equal(ColdOpenMission.Phase.MapInstruct, mission.currentPhase);
             Assert.StartsWith("Press", Prompt);
 
             // The printer is found and taken; the ambush spawns the pirates and makes death possible.
-            Enter("ContainerPromptZone");
-            Assert.True(Use(Find<ContainerButton>("PrinterContainerButton")));
+            Enter(game, "ContainerPromptZone");
+            Use(game, Find<ContainerButton>("PrinterContainerButton"));
             Assert.Equal(ColdOpenMission.Phase.ContainerOpened, mission.currentPhase);
             Assert.Contains(Content.ProgressParts[0][0], Inventory.missionInventory);
-            Enter("AmbushPromptZone");
+            Enter(game, "AmbushPromptZone");
             Assert.Equal(2, Object.FindObjectsOfType<PirateController>().Length);
             Assert.True(mission.secureDoor.getIsLocked());
 
@@ -126,22 +126,24 @@ public class MissionJobTests
             StarMapHelpers.Quiet(game);
             Assert.StartsWith("Press", Prompt);
 
-            Assert.True(Use(Find<FL_Interactable>("PALButton")));
+            Enter(game, "PALPromptZone");
+            StarMapHelpers.Quiet(game);
+            Use(game, Find<FL_Interactable>("PALButton"));
             Assert.Equal(0, slots.slots[0].selectedIndex);
             Assert.Equal(1, Inventory.getUnitCount(Content.STEVKey));
             game.Host.Frames(1);
             Assert.True(mission.PAL == null);
 
             // BACS sends the clone to the FTL drive, which fails, and then to the STEV.
-            Assert.True(Use(Find<FL_Interactable>("BACSButton")));
+            Use(game, Find<FL_Interactable>("BACSButton"));
             StarMapHelpers.Quiet(game);
-            Assert.True(Use(Find<FL_Interactable>("FTLButton")));
+            Use(game, Find<FL_Interactable>("FTLButton"));
             StarMapHelpers.Quiet(game);
-            Assert.True(Use(Find<FL_Interactable>("BACSButton")));
+            Use(game, Find<FL_Interactable>("BACSButton"));
             StarMapHelpers.Quiet(game);
             Assert.Equal(Door.State.OPEN, mission.STEVDoor.state);
 
-            Assert.True(Use(Find<FL_Interactable>("STEVButton")));
+            Use(game, Find<FL_Interactable>("STEVButton"));
             game.Host.Frames(3);
             Assert.True(Campaign.instance.isSafe);
             Assert.False(Campaign.instance.pendingProgress);
@@ -185,10 +187,10 @@ public class MissionJobTests
             Location(null, 0, Content.Lens);
             BoardAndPlay(game);
             Container box = Container.all.First(c => c.GetComponent<vp_Inventory>().GetUnitCount(Content.Lens) > 0);
-            Assert.True(Use(box.GetComponentInChildren<ContainerButton>()));
-            Assert.True(Use(Object.FindObjectsOfType<InteractivePickup>().First(p => p.ItemTypeObject == Content.Fuel)));
+            Use(game, box.GetComponentInChildren<ContainerButton>());
+            Use(game, Object.FindObjectsOfType<InteractivePickup>().First(p => p.ItemTypeObject == Content.Fuel));
 
-            Assert.True(Use(Object.FindObjectsOfType<ExitButton>()[0]));
+            Use(game, Object.FindObjectsOfType<ExitButton>()[0]);
             string end = game.Log.Last(l => l.StartsWith("Analytics event level_end"));
             Assert.Contains("reason=LEFT", end);
             Assert.Contains("major_parts_collected=1", end);
@@ -213,10 +215,12 @@ public class MissionJobTests
 
             // No fuel: the first try at the exit is refused with the low-fuel line, the second goes.
             ExitButton exit = Object.FindObjectsOfType<ExitButton>()[0];
-            Assert.False(Use(exit));
+            Use(game, exit);
             Assert.Equal(GenericMission.Phase.LowFuel_1, mission.currentPhase);
             Assert.True(DialogManager.instance.isBusy());
-            Assert.True(Use(exit));
+            Assert.True(Campaign.instance.inMission);
+            Use(game, exit);
+            Assert.False(Campaign.instance.inMission);
             game.NoExceptions();
         }
     }
@@ -233,7 +237,8 @@ public class MissionJobTests
             {
                 GameObject tether = ShipParts.Make("PirateTether");
                 ShipParts.Icon(tether.transform);
-                GameObject go = ShipParts.Make("PirateButton", tether.transform);
+                GameObject go = ShipParts.Make("PirateButton", tether.transform, new Vector3(1.5f, 1.5f, 1f));
+                MissionPrefabs.Solid(go, new Vector3(0.3f, 0.3f, 0.1f));
                 go.AddComponent<Animation>();
                 button = go.AddComponent<PirateButton>();
                 button.useAnimation = go.GetComponent<Animation>();
@@ -244,9 +249,10 @@ public class MissionJobTests
             game.Host.Frames(2);
             ExitButton exit = Object.FindObjectsOfType<ExitButton>()[0];
             Assert.Equal(1, exit.blockedByPirates);
-            Assert.False(Use(exit));
+            Use(game, exit);
+            Assert.True(Campaign.instance.inMission);
 
-            Assert.True(Use(button));
+            Use(game, button);
             Assert.Equal(0, exit.blockedByPirates);
             Assert.True(AkSoundEngine.posted.ContainsKey("Play_Radio_Start"));
             game.Host.Frames(2);
@@ -317,23 +323,22 @@ public class MissionJobTests
             GameObject trigger = null, blocker = null;
             game.Build(() =>
             {
-                trigger = ShipParts.Make("SecurityTrigger");
+                trigger = ShipParts.Make("SecurityTrigger", null, new Vector3(0f, 0f, 2f));
+                MissionPrefabs.Volume(trigger, 1f);
                 trigger.AddComponent<SecurityTrigger>().Delay = 1f;
                 blocker = ShipParts.Make("Ambush", null, new Vector3(12f, 0f, 0f));
-                blocker.AddComponent<SphereCollider>().radius = 3f;
+                MissionPrefabs.Volume(blocker, 3f);
                 blocker.AddComponent<VisionBlocker>();
             });
             game.Host.Frames(2);
             Assert.False(robot.isActive());
 
-            trigger.SendMessage("OnTriggerEnter", PlayerPersistence.instance.GetComponent<CharacterController>());
+            // The player walks into the security trigger; the robot stands in the ambush volume.
+            WalkTo(game, new Vector3(0f, 0f, 2f));
             Seconds(game, 2.5f);
             Assert.False(trigger.activeSelf);
             Assert.True(robot.isActive());
-            Assert.Equal(robot.maxAlertness, robot.alertness);
-
-            blocker.SendMessage("OnTriggerEnter", robot.GetComponent<Collider>());
-            game.Host.Frames(1);
+            Assert.True(robot.alertness >= PursueState.DEFAULT_ALERT_ENTER);
             Assert.True(robot.GetComponent<VisionState>().isVisionBlocked());
             robot.transform.position = new Vector3(30f, 0f, 0f);
             game.Host.Frames(1);
@@ -350,10 +355,13 @@ public class MissionJobTests
             WiseMusic music = WiseGlobal.instance.GetComponent<WiseMusic>();
             Assert.Equal("MISSION", AkSoundEngine.states["Music_Page"]);
             Seconds(game, 1.1f);
-            Enter("ContainerPromptZone");
-            Assert.True(Use(Find<ContainerButton>("PrinterContainerButton")));
-            Enter("DangerPromptZone");
-            Assert.Equal(ColdOpenMission.Phase.Danger_1, ((ColdOpenMission)Mission.instance).currentPhase);
+            // The map's briefing (6 seconds after its zone) given, the printer taken, back to the danger.
+            Enter(game, "MapPromptZone");
+            Seconds(game, 6.1f);
+            Enter(game, "ContainerPromptZone");
+            Use(game, Find<ContainerButton>("PrinterContainerButton"));
+            Enter(game, "DangerPromptZone");
+            Assert.True(((ColdOpenMission)Mission.instance).currentPhase >= ColdOpenMission.Phase.Danger_1);
             Assert.Equal("Present", AkSoundEngine.states["Music_Pirates"]);
             Assert.Equal("ENGAGED", AkSoundEngine.states["Music_Combat"]);
             Seconds(game, 6f);

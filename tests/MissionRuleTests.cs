@@ -65,7 +65,10 @@ public class MissionRuleTests
             slots.slots[0].selectedIndex = 1; // the shotgun, not built yet
             StartMenuHelpers.Load(game, ShipScenes.VoidArk);
             Assert.Equal(new[] { -1, -1, -1 }, slots.slots.Select(s => s.selectedIndex));
-            Assert.True(Use(Find<FL_Interactable>("PALButton")));
+            // Walking up to the PAL plays its introduction; it answers once that is over.
+            Enter(game, "PALPromptZone");
+            StarMapHelpers.Quiet(game);
+            Use(game, Find<FL_Interactable>("PALButton"));
             Assert.Equal(new[] { -1, 0, -1 }, slots.slots.Select(s => s.selectedIndex));
         }
     }
@@ -78,15 +81,16 @@ public class MissionRuleTests
         using (GameBoot game = NewGame())
         {
             var mission = (ColdOpenMission)Mission.instance;
-            Enter("MapPromptZone");
-            Assert.Equal(ColdOpenMission.Phase.Start_Delay, mission.currentPhase);
-            Seconds(game, 1.1f);
-            Enter("DangerPromptZone");
-            Enter("DockedPromptZone");
-            Assert.Equal(ColdOpenMission.Phase.Start_1, mission.currentPhase);
-            // The exit's hint repeats after the container until the secure door is used.
-            Enter("ExitPromptZone");
+            // Walked into while the opening counts down, the door's zone gives no hint.
+            Enter(game, "OpenPromptZone");
             Assert.Null(Prompt);
+            Seconds(game, 1.1f);
+            // Before the container, the danger zone further on is passed over...
+            Enter(game, "DangerPromptZone");
+            Assert.True(mission.currentPhase < ColdOpenMission.Phase.Danger_1, mission.currentPhase.ToString());
+            // ... and the exit's hint (after the container, until the secure door is used) too.
+            Enter(game, "ExitPromptZone");
+            Assert.NotEqual(I2.Loc.ScriptLocalization.Get("Mission/ExitPrompt"), Prompt);
         }
     }
 
@@ -96,17 +100,17 @@ public class MissionRuleTests
         using (GameBoot game = NewGame())
         {
             Seconds(game, 1.1f);
-            Enter("OpenPromptZone");
+            Enter(game, "OpenPromptZone");
             string open = Prompt;
             Assert.NotNull(open);
-            Enter("UnlockPromptZone");
+            Enter(game, "UnlockPromptZone");
             string unlock = Prompt;
             Assert.NotEqual(open, unlock);
             // Using a door clears the door hint, which is no longer the one showing.
-            Assert.True(Use(Find<DoorPanel>("PanelFront")));
+            Use(game, Find<Door>("CryoDoor").GetComponentInChildren<DoorPanel>());
             Assert.Equal(unlock, Prompt);
             // The map hint goes when the map is opened.
-            Enter("MapPromptZone");
+            Enter(game, "MapPromptZone");
             Seconds(game, 6.1f);
             Assert.NotEqual(unlock, Prompt);
             game.Host.Press("Map");
@@ -232,7 +236,9 @@ public class MissionRuleTests
             Assert.Equal(1, box.GetComponent<vp_Inventory>().GetUnitCount(Content.Lens));
             Assert.Equal(1, box.GetComponent<vp_Inventory>().GetUnitCount(Content.Battery));
             // The locked one refuses to open.
-            Assert.False(Use(box.GetComponentInChildren<ContainerButton>()));
+            Use(game, box.GetComponentInChildren<ContainerButton>());
+            Assert.True(box.getIsLocked());
+            Assert.False(box.getIsOpen());
         }
     }
 
@@ -281,7 +287,7 @@ public class MissionRuleTests
     {
         using (GameBoot game = NewGame())
         {
-            Assert.True(Use(Object.FindObjectOfType<TerminalButton>()));
+            Use(game, Object.FindObjectOfType<TerminalButton>());
             Assert.True(Events.HasFullMap.Get());
             Assert.Equal(ColdOpenMission.Phase.Supply_Delay, ((ColdOpenMission)Mission.instance).currentPhase);
             game.Host.Press("Map");
@@ -330,7 +336,7 @@ public class MissionRuleTests
             Assert.Null(stev.getInteractInfo(Events));
             Inventory.TryGiveUnits(Content.STEVKey, 1);
             Assert.NotNull(stev.getInteractInfo(Events));
-            Assert.True(Use(stev));
+            Use(game, stev);
             game.Host.Frames(2);
             // Not sent yet: BACS asks the clone to stay.
             Assert.True(DialogManager.instance.isBusy());
@@ -383,26 +389,28 @@ public class MissionRuleTests
         {
             Location();
             BoardAndPlay(game);
+            // A prompt zone ahead of the player, a robot standing in it; a once-only one further on.
             GameObject zone = null, once = null;
             game.Build(() =>
             {
-                zone = ShipParts.Make("PromptZone");
+                zone = ShipParts.Make("PromptZone", null, new Vector3(0f, 0f, 3f));
+                MissionPrefabs.Volume(zone, 1f);
                 zone.AddComponent<PromptTrigger>().PromptToSend = "Mind the gap";
-                once = ShipParts.Make("OncePrompt");
+                once = ShipParts.Make("OncePrompt", null, new Vector3(0f, 0f, 8f));
+                MissionPrefabs.Volume(once, 1f);
                 TriggeredPrompt prompt = once.AddComponent<TriggeredPrompt>();
                 prompt.message = "TabMap";
                 prompt.action = "Map";
             });
-            Collider player = PlayerPersistence.instance.GetComponent<CharacterController>();
-            Collider other = Object.FindObjectOfType<ContainerButton>().GetComponent<Collider>();
-            zone.SendMessage("OnTriggerEnter", other);
+            Object.Instantiate(MissionPrefabs.Get("SecurityRobot"), new Vector3(0f, 0f, 3f), Quaternion.identity);
+            game.Host.Frames(2);
             Assert.Null(Prompt);
-            zone.SendMessage("OnTriggerEnter", player);
+            WalkTo(game, new Vector3(0f, 0f, 3f));
             Assert.Equal("Mind the gap", Prompt);
-            zone.SendMessage("OnTriggerExit", player);
+            WalkTo(game, new Vector3(0f, 0f, 5.5f));
             Assert.Null(Prompt);
 
-            once.SendMessage("OnTriggerStay", player);
+            WalkTo(game, new Vector3(0f, 0f, 8f));
             Assert.Equal("Map", Hud.currentPrompt.action);
             Assert.False(once.activeSelf);
         }

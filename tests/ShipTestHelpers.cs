@@ -1,10 +1,11 @@
 // Boots the mission scenes the ways the game reaches them (New Game into the cold open, a level
-// location boarded from the campaign) and drives what physics would: trigger zones entered and
-// interactables used, as the interact manager does.
+// location boarded from the campaign) and moves the player as a player does: walking (Vertical
+// held) into zones and up to what it uses, looking at it and pressing Interact.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Xunit;
 
 static class ShipTestHelpers
 {
@@ -62,16 +63,53 @@ static class ShipTestHelpers
         game.Host.Frames(1);
     }
 
-    /// The player enters a trigger zone of the mission.
-    public static void Enter(string zone) =>
-        Object.FindObjectsOfType<MissionTrigger>().First(z => z.name == zone).OnTriggerEnter(PlayerPersistence.instance.GetComponent<CharacterController>());
+    static FL_FPCamera View => PlayerPersistence.instance.GetComponentInChildren<FL_FPCamera>();
 
-    /// Uses an interactable as the interact manager does: the mission hears of it when it took place.
-    public static bool Use(FL_Interactable target)
+    /// Turns the player's view to a point, as mouse look does (the camera's yaw and pitch).
+    public static void Face(Vector3 point)
     {
-        if (!target.TryInteract(ThePlayer.Events)) return false;
-        if (Mission.instance != null) Mission.instance.onInteraction(target);
-        return true;
+        Vector3 to = point - View.transform.position;
+        View.Yaw = Mathf.Atan2(to.x, to.z) * Mathf.Rad2Deg;
+        View.Pitch = -Mathf.Atan2(to.y, Flat(to)) * Mathf.Rad2Deg;
+    }
+
+    static float Flat(Vector3 v) => new Vector2(v.x, v.z).magnitude;
+
+    /// Walks the player to a point: facing it, Vertical held until it is a step away, then
+    /// standing still.
+    public static void WalkTo(GameBoot game, Vector3 point)
+    {
+        Transform body = PlayerPersistence.instance.transform;
+        for (int i = 0; i < 3600 && Flat(point - body.position) > 0.2f; i++)
+        {
+            Face(new Vector3(point.x, View.transform.position.y, point.z));
+            Input.Hold("Vertical");
+            game.Host.Frames(1);
+        }
+        Input.Release("Vertical");
+        game.Host.Frames(30);
+    }
+
+    /// The player walks into a trigger zone of the mission (to its centre).
+    public static void Enter(GameBoot game, string zone) => WalkTo(game, Find<MissionTrigger>(zone).transform.position);
+
+    /// Uses an interactable as the player does: looks at it (first walking up to a step in front of
+    /// it when the view does not find it from where the player stands) and presses Interact; the
+    /// interact manager finds it by its view ray.
+    public static void Use(GameBoot game, FL_Interactable target)
+    {
+        Vector3 at = target.GetComponent<Collider>().bounds.center;
+        Face(at);
+        game.Host.Frames(2);
+        if (!target.selected)
+        {
+            Vector3 front = target.transform.forward;
+            WalkTo(game, at - new Vector3(front.x, 0f, front.z).normalized * 0.8f);
+            Face(at);
+            game.Host.Frames(2);
+        }
+        Assert.True(target.selected, "the player's view finds " + target.name);
+        game.Host.Press("Interact");
     }
 
     /// Runs frames (for at most the seconds given) until the campaign flow is the scene in play, as

@@ -29,10 +29,10 @@ static class MissionPrefabs
         Place(name, position, rotation).GetComponentInChildren<T>(true);
 
     /// What content aims at, shoots or stands on: a solid box of the object's size (centred where
-    /// given, in the object's frame) on the object's layer: Default for props, floors, panels and
-    /// buttons (every cast of the game looks for it), Entity for NPCs, LocalPlayer for the player's
-    /// own (the game's casts from the player leave it out). The interaction view ray is at eye
-    /// height (1.6) when the player looks straight ahead, so panels and buttons stand at 1.5.
+    /// given, in the object's frame) on the object's layer, Default, which every cast of the game
+    /// looks for (NPCs' capsules are on Entity, the player's controller on LocalPlayer, which the
+    /// player's own casts leave out). Panels and buttons stand at 1.5, in the view ray of a player
+    /// looking straight ahead (its eye at 1.6).
     public static BoxCollider Solid(GameObject go, Vector3 size, Vector3 center = default(Vector3))
     {
         BoxCollider box = go.AddComponent<BoxCollider>();

@@ -1,7 +1,7 @@
 // The pieces the ship scenes are made of, in their plainest working form: rooms lit by an ambient
-// light volume and standing on a floor, spawn points, the exit button, trigger zones that report to the mission, a
-// mission's plain buttons and map icons; and MissionPrefabs' containers, doors and map terminal
-// placed under a module with the names the missions know them by.
+// light volume, each with its floor, spawn points, the exit button, trigger zones that report to the
+// mission, a mission's plain buttons and map icons; and MissionPrefabs' containers, doors and map
+// terminal placed under a module with the names the missions know them by.
 using System.Collections.Generic;
 using UnityEngine;
 

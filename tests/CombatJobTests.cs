@@ -450,11 +450,15 @@ public class CombatJobTests
             Combat.Wield(game, Content.Pistol, 12);
             Assert.Equal(6, Events.CurrentWeaponAmmoCount.Get());
             Transform eye = Combat.Player.GetComponentInChildren<FL_FPCamera>().transform;
+            // A gremlin in front of the player, as the console makes one; the bullets' casts hit it.
+            game.Host.Run("console npc Gremlin");
+            var gremlin = Object.FindObjectOfType<GremlinController>().GetComponent<NPCDamageHandler>();
 
             var bullets = Combat.HoldFire<FL_FXBullet>(game, 60);
             Assert.Equal(4, bullets.Count);
             Assert.Equal(2, Events.CurrentWeaponAmmoCount.Get());
             Assert.All(bullets, b => Assert.True(b == null || Vector3.Dot(b.transform.forward, eye.forward) > 0.999f));
+            Assert.True(gremlin.CurrentHealth < gremlin.MaxHealth);
             game.NoExceptions();
         }
     }

@@ -1,9 +1,9 @@
-// Stand-in for the engine's contact reports, sent once a frame after FixedUpdate (there is no
-// simulation: bodies are where the game put them). Colliders touch when their world bounds
-// overlap. A trigger that the collider of a CharacterController or of a Rigidbody starts, keeps or
-// stops touching gets OnTriggerEnter, OnTriggerStay or OnTriggerExit, sent to both colliders'
-// objects (and to the object of each one's rigidbody) with the other collider; a pair that a
-// disabled or destroyed collider leaves ends without a message, as in the engine. Two solid
+// Stand-in for the engine's contact reports, sent once a frame after FixedUpdate unless the game is
+// paused (there is no simulation: bodies are where the game put them). Colliders touch when their
+// world bounds overlap. A trigger that the collider of a CharacterController or of a Rigidbody
+// starts, keeps or stops touching gets OnTriggerEnter, OnTriggerStay or OnTriggerExit, sent to both
+// colliders' objects (and to the object of each one's rigidbody) with the other collider; a pair
+// that a disabled or destroyed collider leaves ends without a message, as in the engine. Two solid
 // colliders, one on a non-kinematic Rigidbody, send OnCollisionEnter and OnCollisionStay alike,
 // the contact on the face of least overlap, its normal pointing at the receiver.
 using System.Collections.Generic;
@@ -18,6 +18,8 @@ namespace UnityEngine
 
         internal static void Step()
         {
+            // A paused game (time scale 0) takes no physics step.
+            if (Time.timeScale <= 0f) return;
             Collider[] all = Physics.Colliders().ToArray();
             Bounds[] bounds = all.Select(c => c.bounds).ToArray();
             Rigidbody[] bodies = all.Select(c => c.attachedRigidbody).ToArray();

@@ -149,9 +149,10 @@ static class ShipScenes
         shipClass = "Freighter", defaultShipName = "Cold Comfort", shipOrganization = ShipOrganization.WCG, noFuelObjective = true,
     };
 
-    /// The cold open: a short freighter of three rooms along a corridor. The player wakes in the
-    /// first, learns doors and the map at a terminal in the second, finds the printer in the third
-    /// and is ambushed on the way back to the exit, behind the secure door.
+    /// The cold open: a short freighter of rooms along x. The player wakes in the cryo room, learns
+    /// doors and the map at a terminal in the corridor east of it, finds the printer in the hold
+    /// and is ambushed on the way back to the exit, behind the secure door west of the cryo room.
+    /// Each zone lies on that walk where its hint belongs, none where the player wakes.
     static void BuildColdOpen()
     {
         MissionBase(Vector3.zero, ColdOpenInfo());
@@ -171,23 +172,23 @@ static class ShipScenes
         printer.GetComponent<vp_Inventory>().TryGiveUnits(Content.ProgressParts[0][0], 1);
         ShipParts.Container(cargo, "Locker", new Vector3(-4f, 0f, 4f)).excludeFromModuleState = true;
 
-        Transform dock = ShipParts.Make("Dock", ship.transform, new Vector3(-12f, 0f, 0f)).transform;
+        Transform dock = ShipParts.Make("Dock", ship.transform, new Vector3(-8f, 0f, 0f)).transform;
         dock.gameObject.AddComponent<Module>().moduleName = "Airlock";
         ShipParts.Room(dock, "Airlock", Vector3.zero, new Vector3(8f, 4f, 8f));
         Door secure = ShipParts.Door(dock, "SecureDoor", new Vector3(4f, 0f, 0f), secure: true);
         GameObject stev = ShipParts.Exit("STEV", dock, new Vector3(-3f, 0f, 0f));
 
         Transform zones = ShipParts.Make("Zones").transform;
-        ShipParts.Zone(zones, "OpenPromptZone", new Vector3(2f, 0f, 0f));
-        ShipParts.Zone(zones, "UnlockPromptZone", new Vector3(-8f, 0f, 0f));
+        ShipParts.Zone(zones, "OpenPromptZone", new Vector3(3f, 0f, 0f));
+        ShipParts.Zone(zones, "UnlockPromptZone", new Vector3(-2.5f, 0f, 0f), 1.5f);
         ShipParts.Zone(zones, "MapPromptZone", new Vector3(8f, 0f, 0f));
         ShipParts.Zone(zones, "CombatWarningPromptZone", new Vector3(14f, 0f, 0f));
         ShipParts.Zone(zones, "MinimapPromptZone", new Vector3(18f, 0f, 0f));
         ShipParts.Zone(zones, "ContainerPromptZone", new Vector3(24f, 0f, 2f));
         ShipParts.Zone(zones, "DangerPromptZone", new Vector3(12f, 0f, 0f));
-        ShipParts.Zone(zones, "DockedPromptZone", new Vector3(2f, 0f, 0f));
-        ShipParts.Zone(zones, "AmbushPromptZone", new Vector3(-6f, 0f, 0f));
-        ShipParts.Zone(zones, "ExitPromptZone", new Vector3(-10f, 0f, 0f));
+        ShipParts.Zone(zones, "DockedPromptZone", new Vector3(3f, 0f, 0f));
+        ShipParts.Zone(zones, "AmbushPromptZone", new Vector3(-7f, 0f, 0f));
+        ShipParts.Zone(zones, "ExitPromptZone", new Vector3(-2.5f, 0f, 0f), 1.5f);
 
         ColdOpenMission mission = ShipParts.Make("Mission").AddComponent<ColdOpenMission>();
         mission.objectivePart = Content.ProgressParts[0][0];
@@ -224,19 +225,19 @@ static class ShipScenes
         ShipParts.Room(property, "PropertyRoom", Vector3.zero, new Vector3(8f, 4f, 8f));
         ShipParts.Container(property, "PropertyLocker", new Vector3(2f, 0f, 3f));
         GameObject pal = ShipParts.Make("PAL", property, new Vector3(-2f, 0f, 3f));
-        ShipParts.Button(pal.transform, "PALButton", new Vector3(0f, 1.2f, 0f));
+        ShipParts.Button(pal.transform, "PALButton", new Vector3(0f, 1.5f, 0f));
         ShipParts.Zone(property, "PALPromptZone", Vector3.zero);
 
         Transform bridge = ShipParts.Make("Bridge", ship.transform, new Vector3(20f, 0f, 0f)).transform;
         bridge.gameObject.AddComponent<Module>().moduleName = "Bridge";
         ShipParts.Room(bridge, "BridgeRoom", Vector3.zero, new Vector3(10f, 4f, 10f));
         Door bridgeDoor = ShipParts.Door(bridge, "BridgeDoor", new Vector3(-5f, 0f, 0f));
-        ShipParts.Button(bridge, "BACSButton", new Vector3(0f, 1.2f, 4f));
-        ShipParts.Button(bridge, "FTLButton", new Vector3(3f, 1.2f, 4f));
+        ShipParts.Button(bridge, "BACSButton", new Vector3(0f, 1.5f, 4f));
+        ShipParts.Button(bridge, "FTLButton", new Vector3(3f, 1.5f, 4f));
         Door hrDoor = ShipParts.Door(bridge, "HRDoor", new Vector3(5f, 0f, 0f));
-        ShipParts.Button(bridge, "HRButton", new Vector3(4f, 1.2f, -4f));
+        ShipParts.Button(bridge, "HRButton", new Vector3(4f, 1.5f, -4f));
         GameObject hrUnit = ShipParts.Make("HRUnit", bridge, new Vector3(7f, 0f, 0f));
-        ShipParts.Button(hrUnit.transform, "HRUnitButton", new Vector3(0f, 1.2f, 0f));
+        ShipParts.Button(hrUnit.transform, "HRUnitButton", new Vector3(0f, 1.5f, 0f));
         hrUnit.SetActive(false);
         GameObject hrExplosion = ShipParts.Make("HRExplosion", bridge, new Vector3(7f, 0f, 0f));
         hrExplosion.SetActive(false);
@@ -246,7 +247,7 @@ static class ShipScenes
         ShipParts.Room(stevBay, "Launch", Vector3.zero, new Vector3(8f, 4f, 8f));
         Door stevDoor = ShipParts.Door(stevBay, "STEVDoor", new Vector3(4f, 0f, 0f));
         SpawnPoint stevSpawn = ShipParts.SpawnPoint(stevBay, new Vector3(-2f, 0f, 0f));
-        ShipParts.Button(stevBay, "STEVButton", new Vector3(-3f, 1.2f, 2f));
+        ShipParts.Button(stevBay, "STEVButton", new Vector3(-3f, 1.5f, 2f));
 
         GameObject go = ShipParts.Make("Mission");
         VoidArkMission mission = go.AddComponent<VoidArkMission>();

@@ -1,5 +1,5 @@
 // Stand-in for the engine's Instantiate copy: clones a GameObject hierarchy with its components and
-// their serialised fields; references into the original hierarchy point into the clone.
+// their serialised fields; references into the original hierarchy point into the clone, listeners too.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -79,7 +79,9 @@ namespace UnityEngine
                 case null: return null;
                 case Object o: return map.TryGetValue(o, out object mapped) ? mapped : o;
                 case string _: return value;
-                case Delegate _: return value;
+                // A listener on an object of the copied hierarchy calls the copy's (as the engine
+                // retargets a persistent listener).
+                case Delegate d: return d.Target is Object t && map.TryGetValue(t, out object to) ? Delegate.CreateDelegate(d.GetType(), to, d.Method) : value;
             }
             Type type = value.GetType();
             if (type.IsPrimitive || type.IsEnum || (type.IsValueType && type.Assembly == engine)) return value;

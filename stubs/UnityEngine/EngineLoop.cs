@@ -217,6 +217,7 @@ namespace UnityEngine
             vp_Gameplay.Reset();
             I2.Loc.LocalizationManager.Reset();
             Screen.Reset(); QualitySettings.Reset(); Cursor.Reset();
+            SteamManager.SignIn(null);
         }
 
         internal static IEnumerable<GameObject> Roots(SceneData scene) =>

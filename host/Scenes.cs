@@ -20,5 +20,7 @@ static class Scenes
         SceneManager.Register(StarMapScene.Name, Inspector.Scene(StarMapScene.Build));
         ShipScenes.Register();
         CampaignFlowScenes.Register();
+        LegacyScenes.Register();
+        TestScenes.Register();
     }
 }

@@ -3,7 +3,7 @@
 // stretch additively, one screen below the other) and those pages, each a scene of its own holding
 // a PageManager and its screen: the new crew member with the care package (characterV2, character_N,
 // care_<cutscene>), the debrief, the workbench with the parts locker, the loadout, and the comic
-// pages of each cutscene; the star map page is StarMapScene's.
+// pages of each cutscene (with a looping picture); the star map page is StarMapScene's.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -225,6 +225,17 @@ static class CampaignFlowScenes
         screen.nextPageButtonOffset = new Vector2(-10f, -10f);
         screen.prevPageButtonOffset = new Vector2(10f, 10f);
         page.drawsGutter = true;
-        Comic(page, "Comic", ("Page", 1f));
+        // The comic's animation events post its sounds through the player beside it; the page's
+        // canvas holds a picture that loops its frames.
+        Comic(page, "Comic", ("Page", 1f)).gameObject.AddComponent<AnimationAudioEventPlayer>();
+        var canvas = new GameObject("Canvas", typeof(RectTransform));
+        canvas.transform.SetParent(page.transform, false);
+        page.sceneCanvas = canvas.AddComponent<Canvas>();
+        var picture = new GameObject("Picture", typeof(RectTransform), typeof(Image));
+        picture.transform.SetParent(canvas.transform, false);
+        picture.GetComponent<RectTransform>().anchoredPosition = new Vector2(800f, 400f);
+        ImageAnimator animator = picture.AddComponent<ImageAnimator>();
+        SceneParts.SetField(animator, "m_frameTime", 0.25f);
+        SceneParts.SetField(animator, "m_sprites", FlowContent.Frames);
     }
 }

@@ -16,6 +16,8 @@ static class FlowContent
     public static RecycleEffect Recycle;
     /// A wide plate for the tiles' names, so a name lies inside its tile.
     public static Texture2D Plate;
+    /// The frames of a comic page's looping picture.
+    public static Sprite[] Frames;
 
     /// Cutscene name, its page scenes, whether a care package follows, whether it ends the game.
     public static readonly (string name, string[] scenes, bool care, bool end)[] Cutscenes =
@@ -40,6 +42,7 @@ static class FlowContent
         Recycle.trailTexture = Content.BlankTexture;
         Recycle.startAudioEvent = "Play_Recycle_Start";
         Recycle.endAudioEvent = "Play_Recycle_End";
+        Frames = new[] { "Frame1", "Frame2" }.Select(n => Sprite.Create(new Texture2D(64, 64) { name = n }, new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f))).ToArray();
         Profile = Content.Prefab<ProfileDisplay>("Profile", MakeProfile);
         UpgradeTile = Content.Prefab<UpgradeElementV2>("UpgradeTile", MakeUpgradeTile);
         ProgressTile = Content.Prefab<UpgradeElementV2>("ProgressTile", MakeUpgradeTile);

@@ -118,6 +118,12 @@ namespace UnityEngine.UI
                 part.buildFor(playerInventory);
                 playSound(build);
             }
+            // The parts held decide how far each upgrade is, and the inventory tab lists them.
+            player.GetComponent<Upgrades>().refreshStates();
+            if (ProfileTabs.instance != null)
+            {
+                ProfileTabs.instance.RefreshInvTab();
+            }
             Campaign.instance.Save(null);
             // Every slot's state may change with the materials.
             screen.refreshParts();

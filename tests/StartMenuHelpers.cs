@@ -32,6 +32,14 @@ static class StartMenuHelpers
         game.Host.Frames(2);
     }
 
+    /// Opens a scene by name with the developer console's `open`, as a user of the program does, and
+    /// runs the frames until it is up.
+    public static void Open(GameBoot game, string scene)
+    {
+        game.Host.Run("console open " + scene);
+        game.Host.Frames(2);
+    }
+
     /// Back to the main menu as a run does when it ends (Campaign.loadMainMenu), keeping the save.
     public static void ReturnToMainMenu(GameBoot game)
     {

@@ -1,19 +1,16 @@
 // Helpers for the tests of the start menu's and the pause menu's jobs: sliders dragged by the
 // mouse, a gamepad plugged in, the scenes a menu hands on to (an empty stand-in that records it
-// was loaded), a mission-like scene under the pause menu, and the older uGUI start menu.
+// was loaded) and a mission-like scene under the pause menu.
 using System;
 using System.IO;
 using System.Linq;
 using Rewired;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 
 static class MenuJobHelpers
 {
     public const string Mission = "MenuTestMission";
-    public const string LegacyMenu = "MenuTestLegacyStartMenu";
 
     /// The data file a platform buffer is kept in (VB the run's save, VB_Persist the progress).
     public static string SaveFile(GameBoot game, string buffer = "VB") => Path.Combine(game.DataDir, buffer + DesktopPlatform.FileExtension);
@@ -94,90 +91,5 @@ static class MenuJobHelpers
         }
 
         public void Dispose() => ReInput.controllers.Disconnect(Joystick);
-    }
-
-    /// The older start menu as its scene would hold it: uGUI panels of buttons wired to StartMenu's
-    /// handlers (start, confirm, difficulty) and the intro comic. It comes after the first scene,
-    /// whose kept managers it uses.
-    public static StartMenu LoadLegacyMenu(GameBoot game)
-    {
-        StartMenu menu = null;
-        SceneManager.Register(LegacyMenu, Inspector.Scene(() =>
-        {
-            new GameObject("EventSystem").AddComponent<EventSystem>();
-            var canvas = new GameObject("Canvas", typeof(RectTransform));
-            canvas.AddComponent<Canvas>();
-            menu = new GameObject("StartMenu").AddComponent<StartMenu>();
-
-            menu.startPanel = Panel(canvas, "StartPanel", true);
-            Button newGame = LegacyButton(menu.startPanel, "New Game", 200f, menu.onNewGame);
-            menu.continueButton = LegacyButton(menu.startPanel, "Continue", 280f, null).gameObject;
-            LegacyButton(menu.startPanel, "Depth 2", 0f, menu.devLoad1);
-            LegacyButton(menu.startPanel, "Depth 3", -80f, menu.devLoad2);
-            LegacyButton(menu.startPanel, "Depth 4", -160f, menu.devLoad3);
-            LegacyButton(menu.startPanel, "Depth 5", -240f, menu.devLoad4);
-
-            menu.confirmPanel = Panel(canvas, "ConfirmPanel", false);
-            menu.confirmNewGameText = LegacyText(menu.confirmPanel, "Overwrite the saved game?", 200f).gameObject;
-            menu.confirmDevLoadText = LegacyText(menu.confirmPanel, "Overwrite the saved game with a developer save?", 200f).gameObject;
-            Button confirm = LegacyButton(menu.confirmPanel, "Confirm", 0f, menu.onConfirm);
-            LegacyButton(menu.confirmPanel, "Back", -80f, menu.onCancel);
-
-            menu.difficultyPanel = Panel(canvas, "DifficultyPanel", false);
-            Button normal = null;
-            float y = 160f;
-            foreach (var (name, handler) in new (string, Action)[] { ("Cakewalk", menu.onDifficultyCakewalk), ("Easy", menu.onDifficultyEasy),
-                ("Normal", menu.onDifficultyNormal), ("Hard", menu.onDifficultyHard), ("Insane", menu.onDifficultyInsane) })
-            {
-                Button b = LegacyButton(menu.difficultyPanel, name, y, handler);
-                if (name == "Normal") normal = b;
-                y -= 80f;
-            }
-            menu.defaultButtons = new System.Collections.Generic.List<Button> { newGame, confirm, normal };
-
-            menu.introComic = new GameObject("IntroComic");
-            var comic = new GameObject("Comic");
-            comic.transform.SetParent(menu.introComic.transform, false);
-            comic.AddComponent<Animation>().clip = new AnimationClip { name = "Intro", length = 2f };
-            comic.AddComponent<CutsceneAnimation>().startsNewGame = true;
-            menu.introComic.SetActive(false);
-        }));
-        StartMenuHelpers.Load(game, LegacyMenu);
-        return menu;
-    }
-
-    static GameObject Panel(GameObject canvas, string name, bool active)
-    {
-        var panel = new GameObject(name, typeof(RectTransform));
-        panel.transform.SetParent(canvas.transform, false);
-        panel.SetActive(active);
-        return panel;
-    }
-
-    static Text LegacyText(GameObject parent, string text, float y)
-    {
-        var go = new GameObject(text, typeof(RectTransform));
-        go.transform.SetParent(parent.transform, false);
-        var rect = go.GetComponent<RectTransform>();
-        rect.sizeDelta = new Vector2(800f, 60f);
-        rect.anchoredPosition = new Vector2(0f, y);
-        Text label = go.AddComponent<Text>();
-        label.text = text;
-        return label;
-    }
-
-    static Button LegacyButton(GameObject parent, string text, float y, Action onClick)
-    {
-        var go = new GameObject(text + " Button", typeof(RectTransform));
-        go.transform.SetParent(parent.transform, false);
-        var rect = go.GetComponent<RectTransform>();
-        rect.sizeDelta = new Vector2(300f, 60f);
-        rect.anchoredPosition = new Vector2(0f, y);
-        go.AddComponent<Image>();
-        Button button = go.AddComponent<Button>();
-        if (onClick != null) button.onClick.AddListener(() => onClick());
-        Text label = LegacyText(go, text, 0f);
-        label.GetComponent<RectTransform>().sizeDelta = new Vector2(300f, 60f);
-        return button;
     }
 }

@@ -92,22 +92,22 @@ public class MenuJobTests
         using (GameBoot game = StartMenuHelpers.Boot())
         {
             Campaign.instance.Save();
-            MenuJobHelpers.LoadLegacyMenu(game);
-            MenuJobHelpers.StandIn("campaignflow");
+            StartMenuHelpers.Open(game, "startmenu");
 
-            MenuJobHelpers.Click(game, "Depth 3");
+            MenuJobHelpers.Click(game, "Depth 2");
             Assert.True(StartMenuHelpers.Shows(game, "Overwrite the saved game with a developer save?"));
-            Assert.False(StartMenuHelpers.Shows(game, "Depth 3"));
+            Assert.False(StartMenuHelpers.Shows(game, "Depth 2"));
             MenuJobHelpers.Click(game, "Confirm");
-            game.Host.Frames(3);
 
             Campaign campaign = Campaign.instance;
-            Assert.Equal(2, campaign.startDepth);
-            Assert.Equal(2, campaign.respawns);
-            Assert.True(campaign.respawning);
-            Assert.Equal(20, campaign.getInventory().GetUnitCount("Nanobot"));
-            Assert.Equal(2, campaign.getUpgrades().getLevel("DepthProgress"));
+            Assert.Equal(1, campaign.startDepth);
+            Assert.Equal(10, campaign.getInventory().GetUnitCount("Nanobot"));
+            Assert.Equal(1, campaign.getUpgrades().getLevel("DepthProgress"));
+            // Loaded as a respawn: the flow opens with a new clone of the save's depth.
+            CampaignFlowHelpers.Settle(game);
             Assert.Equal("campaignflow", MenuJobHelpers.ActiveScene);
+            Assert.Equal(new[] { "cutscene_short_death", "character_1" }, CampaignFlowHelpers.Pages().Take(2));
+            Assert.Equal(2, campaign.respawns);
         }
     }
 

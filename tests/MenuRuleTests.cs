@@ -352,9 +352,9 @@ public class DemoAndLegacyRuleTests
     {
         using (GameBoot game = StartMenuHelpers.Boot())
         {
-            MenuJobHelpers.LoadLegacyMenu(game);
+            StartMenuHelpers.Open(game, "startmenu");
             MenuJobHelpers.StandIn("ColdOpen_Ship");
-            MenuJobHelpers.Click(game, "New Game");
+            game.Host.Press("Submit");
             MenuJobHelpers.Click(game, "Hard");
             Assert.False(StartMenuHelpers.Shows(game, "Hard"));
             game.Host.Frames(130);

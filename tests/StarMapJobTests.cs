@@ -421,21 +421,24 @@ public class StarMapJobTests
     [Fact]
     public void J37_TheOlderMapScreenMovesTheShipAlongARoad()
     {
-        using var game = new GameBoot();
-        game.Host.Frames(2);
+        using var game = StartMenuHelpers.Boot();
         Run.getUpgrades().init();
         SetCount(Content.Fuel, 3); SetCount(Content.Food, 3);
-        CampaignMapScreen screen = BuildLegacyMap(game);
-        LocationButton button = screen.mapArea.GetComponentsInChildren<LocationButton>().First(b => b.getLocation().distanceFromPlayer == 1);
+        StartMenuHelpers.Open(game, "campaignmap");
+        LocationButton button = Object.FindObjectsOfType<LocationButton>().First(b => b.getLocation().distanceFromPlayer == 1);
         CampaignLocation target = button.getLocation();
 
-        button.onClick();
-        Assert.True(screen.travelButton.gameObject.activeSelf);
-        screen.moveToSelectedLocation();
+        // The location's button is a picture: the mouse on it, the button pressed.
+        button.GetComponent<UnityEngine.UI.Image>().ScreenRect(out Rect picture);
+        Input.mousePosition = new Vector3(picture.center.x, picture.center.y, 0f);
+        game.Host.Frames(1);
+        game.Host.Press("Mouse0");
+        game.Host.Frames(1);
+        Assert.True(Click(game, "Travel"));
 
         Assert.Equal(target, Run.currentLocation);
-        Assert.Equal("Fuel: 2", screen.fuelStatusText.text);
-        Assert.Equal("Food: 2", screen.foodStatusText.text);
+        Assert.True(StartMenuHelpers.Shows(game, "Fuel: 2"));
+        Assert.True(StartMenuHelpers.Shows(game, "Food: 2"));
     }
 
     [Fact]

@@ -16,55 +16,36 @@ public class BootTests
     }
 
     [Fact]
-    public void J07_DebugLightControlKeysStepTheLightAndTheAmbientIntensity()
+    public void J07_TheTestRoomsStartScriptsArmThePlayerAndHideTheHudAndItsLightStepsByKeys()
     {
-        using (var game = new GameBoot())
-        {
-            Light light = null;
-            RenderSettings.ambientIntensity = 0.5f;
-            game.Build(() =>
-            {
-                var go = new GameObject("Light");
-                light = go.AddComponent<Light>();
-                light.intensity = 2f;
-                go.AddComponent<DebugLightControl>();
-            });
-            game.Host.Frames(1);
-
-            game.Host.Press("Minus");
-            Assert.Equal(0.81f * 2f, light.intensity, 4);
-            game.Host.Press("Equals");
-            game.Host.Press("Equals");
-            Assert.Equal(1.21f * 2f, light.intensity, 4);
-
-            game.Host.Press("RightBracket");
-            Assert.Equal(1.21f * 0.5f, RenderSettings.ambientIntensity, 4);
-            for (int i = 0; i < 12; i++) game.Host.Press("LeftBracket");
-            Assert.Equal(0f, RenderSettings.ambientIntensity);
-            game.Host.Press("RightBracket");
-            Assert.Equal(0.01f * 0.5f, RenderSettings.ambientIntensity, 4);
-        }
-    }
-    [Fact]
-    public void J07_JaysStartScriptMakesThePlayerInvulnerableWithAmmoAndTheScreenshotScriptHidesTheHud()
-    {
-        using (var game = Combat.Boot())
+        using (GameBoot game = StartMenuHelpers.Boot())
         {
             int shells = Inventory.GetUnitCount(Content.ShotgunShell);
-            game.Build(() =>
-            {
-                var go = new GameObject("TestScene");
-                go.AddComponent<JaysStartScipt>();
-                go.AddComponent<ScreenshotStartScript>();
-            });
-            game.Host.Frames(1);
+            StartMenuHelpers.Open(game, "testroom");
+
+            // Jay's start script and the screenshot one.
             Assert.Equal(shells + 900, Inventory.GetUnitCount(Content.ShotgunShell));
-            Assert.False(Combat.Player.GetComponent<OxygenSupply>().enabled);
-            Assert.True(Combat.Player.GetComponent<FL_WeaponHandler>().ignoreSlots);
+            Assert.False(PlayerPersistence.instance.GetComponent<OxygenSupply>().enabled);
+            Assert.True(PlayerPersistence.instance.GetComponent<FL_WeaponHandler>().ignoreSlots);
             float health = Health.CurrentHealth;
-            Health.Damage(new vp_DamageInfo(100f, Combat.Player.transform, vp_DamageInfo.DamageType.Explosion));
+            Health.Damage(new vp_DamageInfo(100f, PlayerPersistence.instance.transform, vp_DamageInfo.DamageType.Explosion));
             Assert.Equal(health, Health.CurrentHealth);
             Assert.True(FL_NewHUD.hideCheat);
+
+            // The room's light and the ambient light step by keys.
+            Light light = Object.FindObjectOfType<DebugLightControl>().GetComponent<Light>();
+            game.Host.Run("key Minus");
+            Assert.Equal(0.81f * 2f, light.intensity, 4);
+            game.Host.Run("key Equals");
+            game.Host.Run("key Equals");
+            Assert.Equal(1.21f * 2f, light.intensity, 4);
+
+            game.Host.Run("key RightBracket");
+            Assert.Equal(1.21f * 0.5f, RenderSettings.ambientIntensity, 4);
+            for (int i = 0; i < 12; i++) game.Host.Run("key LeftBracket");
+            Assert.Equal(0f, RenderSettings.ambientIntensity);
+            game.Host.Run("key RightBracket");
+            Assert.Equal(0.01f * 0.5f, RenderSettings.ambientIntensity, 4);
         }
     }
 }

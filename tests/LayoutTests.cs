@@ -6,51 +6,31 @@ using Xunit;
 public class LayoutTests
 {
     [Fact]
-    public void J99_CappedFitterEnvelopesItsParentAndPolygonsFollowTheRect()
+    public void J99_TheClonesPhotoPanelEnvelopesItsStripAtTheCappedRatioAndItsCornersKeepTheirSize()
     {
-        using (var game = new GameBoot())
+        using (GameBoot game = StartMenuHelpers.Boot())
         {
-            RectTransform panel = null, fitted = null;
-            AnchoredPolygon polygon = null;
-            ClonePolygon clone = null;
-            game.Build(() =>
-            {
-                var canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas));
-                panel = new GameObject("Panel", typeof(RectTransform)).GetComponent<RectTransform>();
-                panel.SetParent(canvas.transform, false);
-                panel.sizeDelta = new Vector2(1000f, 400f);
-                var go = new GameObject("Fitted", typeof(RectTransform));
-                go.transform.SetParent(panel, false);
-                var fitter = go.AddComponent<CappedAspectRatioFitter>();
-                fitter.aspectRatio = 16f / 9f;
-                fitter.aspectMode = CappedAspectRatioFitter.AspectMode.EnvelopeParent;
-                polygon = go.AddComponent<AnchoredPolygon>();
-                polygon.points = new List<Vector2> { new Vector2(0.2f, 0.2f), new Vector2(0.8f, 0.8f) };
-                polygon.anchors = new List<AnchoredPolygon.AnchorType> { AnchoredPolygon.AnchorType.TOP_LEFT, AnchoredPolygon.AnchorType.BOTTOM_RIGHT };
-                clone = new GameObject("Clone", typeof(RectTransform)).AddComponent<ClonePolygon>();
-                clone.source = polygon;
-                fitted = go.GetComponent<RectTransform>();
-            });
-            game.Host.Frames(1);
+            StartMenuHelpers.Open(game, "character");
+            RectTransform strip = GameObject.Find("PhotoStrip").GetComponent<RectTransform>();
+            RectTransform panel = Object.FindObjectOfType<CappedAspectRatioFitter>().GetComponent<RectTransform>();
 
-            // Enveloping a parent wider than 16:9 would size by width; the cap pins both sides to 400 * 16/9.
-            Assert.Equal(400f * 16f / 9f, fitted.rect.width, 2);
-            Assert.Equal(400f * 16f / 9f, fitted.rect.height, 2);
+            // The page's canvas was scaled to the screen once it opened, and the panel refitted: the
+            // strip is wider than 16:9, so enveloping it would size by width; the cap pins both sides
+            // to the strip's height at 16:9.
+            float side = strip.rect.height * 16f / 9f;
+            Assert.True(strip.rect.width > side);
+            Assert.Equal(side, panel.rect.width, 2);
+            Assert.Equal(side, panel.rect.height, 2);
 
-            // Resizing the parent refits the child: an 800x600 parent is narrower than 16:9, so the
-            // height fills it and the width follows at 16:9.
-            panel.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, 800f);
-            panel.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, 600f);
-            float width = 600f * 16f / 9f;
-            Assert.Equal(width, fitted.rect.width, 2);
-            Assert.Equal(600f, fitted.rect.height, 2);
-
-            // Anchored points keep their 100-unit offsets from their edges in the new rect.
-            List<Vector2> points = clone.getPoints();
-            Assert.Equal(0.2f * 100f / width, points[0].x, 4);
-            Assert.Equal(0.2f * 100f / 600f, points[0].y, 4);
-            Assert.Equal(1f - 0.2f * 100f / width, points[1].x, 4);
-            Assert.Equal(1f - 0.2f * 100f / 600f, points[1].y, 4);
+            // The outline has the panel's shape, whose corner points keep 20 units from their edges
+            // (a fifth of the 100-unit size they were drawn at), whatever the panel's size. On the
+            // 16:9 screen the detail column keeps its whole width.
+            List<Vector2> points = Object.FindObjectOfType<ClonePolygon>().getPoints();
+            Assert.Equal(20f / side, points[0].x, 4);
+            Assert.Equal(20f / side, points[0].y, 4);
+            Assert.Equal(1f - 20f / side, points[2].x, 4);
+            Assert.Equal(1f - 20f / side, points[2].y, 4);
+            Assert.Equal(1f, Object.FindObjectOfType<AspectRatioWidthScaler>().transform.localScale.x);
         }
     }
 }

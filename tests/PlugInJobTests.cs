@@ -9,13 +9,15 @@ using Xunit;
 public class PlugInJobTests
 {
     [Fact]
-    public void J06_SteamTestLogsNoUserWhenNobodyIsSignedIn()
+    public void J06_SteamTestNamesTheSignedInUserAndNobodyWhenNoneIs()
     {
         using (var game = new GameBoot())
         {
-            game.Build(() => new GameObject("Steam").AddComponent<SteamTest>());
-            game.Host.Frames(2);
+            StartMenuHelpers.Open(game, "steamtest");
             Assert.DoesNotContain(game.Log, line => line.Contains("Steam user"));
+            SteamManager.SignIn("Tester");
+            StartMenuHelpers.Open(game, "steamtest");
+            Assert.Contains("Logged in as Steam user: Tester", game.Log);
         }
     }
 

@@ -71,8 +71,12 @@ public class CampaignFlowJobTests
     [Fact]
     public void J84_ACutscenePagePlaysItsComicOnceAndHoldsThePageUntilItEnds()
     {
-        using (GameBoot game = Boot())
+        // The developers' cutscene test scene lays the first cutscenes' pages side by side.
+        using (GameBoot game = StartMenuHelpers.Boot())
         {
+            StartMenuHelpers.Open(game, "cutscenetest");
+            Settle(game);
+            Assert.Equal(new[] { "cutscene_intro_1", "cutscene_intro_2", "cutscene_intro_3" }, Pages());
             CutsceneAnimation first = Page("cutscene_intro_1").GetComponentInChildren<CutsceneAnimation>();
             CutsceneAnimation second = Page("cutscene_intro_2").GetComponentInChildren<CutsceneAnimation>();
             Assert.True(first.isPlaying());
@@ -94,6 +98,13 @@ public class CampaignFlowJobTests
             Assert.Equal(0f, PageManager.master.scroll);
             Assert.True(first.hasPlayed);
             Assert.False(first.isPlaying());
+
+            // The page's picture loops its frames.
+            UnityEngine.UI.Image picture = Page("cutscene_intro_1").GetComponentInChildren<ImageAnimator>().GetComponent<UnityEngine.UI.Image>();
+            var shown = new HashSet<Sprite>();
+            for (int i = 0; i < 40; i++, game.Host.Frames(1))
+                shown.Add(picture.sprite);
+            Assert.Equal(FlowContent.Frames, shown.OrderBy(f => f.name));
         }
     }
 
@@ -382,16 +393,8 @@ public class CampaignFlowJobTests
             Assert.Equal(new[] { "cutscene_end_1", "cutscene_end_2" }, Pages());
 
             // The older victory screen counts the clones it took.
-            UnityEngine.UI.Text label = null;
-            game.Build(() =>
-            {
-                var canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas));
-                label = new GameObject("Victory", typeof(RectTransform)).AddComponent<UnityEngine.UI.Text>();
-                label.transform.SetParent(canvas.transform, false);
-                label.gameObject.AddComponent<Victory>();
-            });
-            game.Host.Frames(1);
-            Assert.Equal("Victory!\n\nClone Generation: 1", label.text);
+            StartMenuHelpers.Open(game, "victory");
+            Assert.True(Shows(game, "Victory! Clone Generation: 1"));
         }
     }
 }

@@ -11,7 +11,7 @@ public class PlugInJobTests
     [Fact]
     public void J06_SteamTestNamesTheSignedInUserAndNobodyWhenNoneIs()
     {
-        using (var game = new GameBoot())
+        using (GameBoot game = StartMenuHelpers.Boot())
         {
             StartMenuHelpers.Open(game, "steamtest");
             Assert.DoesNotContain(game.Log, line => line.Contains("Steam user"));
@@ -56,10 +56,11 @@ public class PlugInJobTests
     [Fact]
     public void J94_AnimationAudioEventStopsThePreviousEventOfItsObject()
     {
-        using (var game = new GameBoot())
+        using (GameBoot game = StartMenuHelpers.Boot())
         {
-            AnimationAudioEventPlayer player = null;
-            game.Build(() => player = new GameObject("Cutscene").AddComponent<AnimationAudioEventPlayer>());
+            StartMenuHelpers.Open(game, "cutscenetest");
+            CampaignFlowHelpers.Settle(game);
+            AnimationAudioEventPlayer player = UnityEngine.Object.FindObjectOfType<AnimationAudioEventPlayer>();
             player.postAudioEvent("Play_Page_1");
             player.postAudioEvent("Play_Page_2");
             Assert.False(AkSoundEngine.IsPlaying("Play_Page_1", player.gameObject));

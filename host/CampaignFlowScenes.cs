@@ -224,18 +224,19 @@ static class CampaignFlowScenes
         screen.startAudioEvent = "Play_Cutscene_Page";
         screen.nextPageButtonOffset = new Vector2(-10f, -10f);
         screen.prevPageButtonOffset = new Vector2(10f, 10f);
-        page.drawsGutter = true;
-        // The comic's animation events post its sounds through the player beside it; the page's
-        // canvas holds a picture that loops its frames.
-        Comic(page, "Comic", ("Page", 1f)).gameObject.AddComponent<AnimationAudioEventPlayer>();
+        // The page's canvas holds an animated picture: it loops its frames, and the sounds that its
+        // animation events post go through its player.
         var canvas = new GameObject("Canvas", typeof(RectTransform));
         canvas.transform.SetParent(page.transform, false);
         page.sceneCanvas = canvas.AddComponent<Canvas>();
         var picture = new GameObject("Picture", typeof(RectTransform), typeof(Image));
         picture.transform.SetParent(canvas.transform, false);
         picture.GetComponent<RectTransform>().anchoredPosition = new Vector2(800f, 400f);
+        picture.AddComponent<AnimationAudioEventPlayer>();
         ImageAnimator animator = picture.AddComponent<ImageAnimator>();
         SceneParts.SetField(animator, "m_frameTime", 0.25f);
         SceneParts.SetField(animator, "m_sprites", FlowContent.Frames);
+        page.drawsGutter = true;
+        Comic(page, "Comic", ("Page", 1f));
     }
 }

@@ -391,10 +391,6 @@ public class CampaignFlowJobTests
             game.Host.Frames(2);
             Settle(game);
             Assert.Equal(new[] { "cutscene_end_1", "cutscene_end_2" }, Pages());
-
-            // The older victory screen counts the clones it took.
-            StartMenuHelpers.Open(game, "victory");
-            Assert.True(Shows(game, "Victory! Clone Generation: 1"));
         }
     }
 }

@@ -6,7 +6,7 @@ using Xunit;
 using static StartMenuHelpers;
 using Object = UnityEngine.Object;
 
-/// The older uGUI screens (new clone, respawn goods and counters, debrief, loadout, workbench),
+/// The older uGUI screens (new clone, respawn goods, counters and victory, debrief, loadout, workbench),
 /// opened by name from the start menu as a user of the program opens them, and driven by clicks.
 public class LegacyScreenJobTests
 {
@@ -40,6 +40,9 @@ public class LegacyScreenJobTests
             Assert.True(Shows(game, "Clone generation: 1"));
             Assert.True(Shows(game, "Day: 1"));
             Assert.True(Shows(game, "Fuel: 3"));
+            // And the victory label counts the clones the run took.
+            Open(game, "victory");
+            Assert.True(Shows(game, "Victory! Clone Generation: 1"));
         }
     }
 

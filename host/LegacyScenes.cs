@@ -325,9 +325,10 @@ static class LegacyScenes
         w.partsBuildMode = Label(w.partsLocker, "BuildTitle", 0f, 420f, "Build parts from materials").gameObject;
         w.partsRecycleMode = Label(w.partsLocker, "RecycleTitle", 0f, 420f, "Recycle parts into materials").gameObject;
         w.partsRecycleMode.SetActive(false);
-        for (int i = 0; i < Content.Parts.Length; i++)
+        PartItem[] parts = { Content.Spring, Content.CircuitBoard, Content.Lens, Content.Battery, Content.Gearbox };
+        for (int i = 0; i < parts.Length; i++)
         {
-            PartItem part = Content.Parts[i];
+            PartItem part = parts[i];
             GameObject go = Rect(w.partsLocker, part.name, 0f, 0f, 150f, 150f);
             var rect = go.GetComponent<RectTransform>();
             rect.anchorMin = rect.anchorMax = new Vector2(0.15f + 0.175f * i, 0.6f);

@@ -64,9 +64,9 @@ static class LegacyScenes
         Rect(parent, name, x, y, width, 50f).AddComponent<TextMeshProUGUI>();
 
     /// A button with its label; a click calls onClick.
-    static Button Button(GameObject parent, string text, float x, float y, UnityAction onClick, bool active = true)
+    static Button Button(GameObject parent, string text, float x, float y, UnityAction onClick)
     {
-        GameObject go = Rect(parent, text + " Button", x, y, 300f, 60f, active);
+        GameObject go = Rect(parent, text + " Button", x, y, 300f, 60f);
         go.AddComponent<Image>();
         Button button = go.AddComponent<Button>();
         if (onClick != null) button.onClick.AddListener(onClick);
@@ -189,9 +189,9 @@ static class LegacyScenes
 
     /// The older new-clone page: the clone's name, sex and two traits; the goods a new clone gets
     /// back (Respawn: of the fuel and the ammunition it holds, what the upgrades keep), one row each;
-    /// and the clone's photo panel, a comic panel that envelops its strip at 16:9
-    /// at most (CappedAspectRatioFitter), its corners cut at a fixed size (AnchoredPolygon), an outline
-    /// of the same shape (ClonePolygon), beside a column whose width follows the screen's shape
+    /// and the clone's photo panel, a comic panel that envelops its strip at 16:9 at most
+    /// (CappedAspectRatioFitter), its corners cut at a fixed size (AnchoredPolygon), an outline of the
+    /// same shape (ClonePolygon), above a column whose width follows the screen's shape
     /// (AspectRatioWidthScaler).
     static void Character()
     {

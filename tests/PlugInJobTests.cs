@@ -9,13 +9,15 @@ using Xunit;
 public class PlugInJobTests
 {
     [Fact]
-    public void J06_SteamTestLogsNoUserWhenNobodyIsSignedIn()
+    public void J06_SteamTestNamesTheSignedInUserAndNobodyWhenNoneIs()
     {
-        using (var game = new GameBoot())
+        using (GameBoot game = StartMenuHelpers.Boot())
         {
-            game.Build(() => new GameObject("Steam").AddComponent<SteamTest>());
-            game.Host.Frames(2);
+            StartMenuHelpers.Open(game, "steamtest");
             Assert.DoesNotContain(game.Log, line => line.Contains("Steam user"));
+            SteamManager.SignIn("Tester");
+            StartMenuHelpers.Open(game, "steamtest");
+            Assert.Contains("Logged in as Steam user: Tester", game.Log);
         }
     }
 
@@ -42,10 +44,11 @@ public class PlugInJobTests
     [Fact]
     public void J84_AnimationAudioEventStopsThePreviousEventOfItsObject()
     {
-        using (var game = new GameBoot())
+        using (GameBoot game = StartMenuHelpers.Boot())
         {
-            AnimationAudioEventPlayer player = null;
-            game.Build(() => player = new GameObject("Cutscene").AddComponent<AnimationAudioEventPlayer>());
+            StartMenuHelpers.Open(game, "cutscenetest");
+            CampaignFlowHelpers.Settle(game);
+            AnimationAudioEventPlayer player = UnityEngine.Object.FindObjectOfType<AnimationAudioEventPlayer>();
             player.postAudioEvent("Play_Page_1");
             player.postAudioEvent("Play_Page_2");
             Assert.False(AkSoundEngine.IsPlaying("Play_Page_1", player.gameObject));

@@ -97,9 +97,10 @@ static class LegacyScenes
         return screen;
     }
 
-    /// The older start menu: the start panel (Continue, New Game and the developers' quick-loads of
-    /// the saves at the start of depths 2 to 5), the panel that asks before a save is overwritten,
-    /// the difficulty panel, and the intro comic, whose end starts the run at the difficulty picked.
+    /// The older start menu: the start panel (Continue, New Game, the developers' quick-loads of the
+    /// saves at the start of depths 2 to 5 and the language list), the panel that asks before a save
+    /// is overwritten, the difficulty panel, and the intro comic, whose end starts the run at the
+    /// difficulty picked.
     static void StartMenu()
     {
         SceneParts.PageSceneParts(out _);
@@ -113,6 +114,11 @@ static class LegacyScenes
         UnityAction[] devLoads = { menu.devLoad1, menu.devLoad2, menu.devLoad3, menu.devLoad4 };
         for (int i = 0; i < devLoads.Length; i++)
             Button(menu.startPanel, "Depth " + (i + 2), 0f, -80f * i, devLoads[i]);
+        // The language list (the localisation plug-in's dropdown): the current language is chosen,
+        // choosing another switches to it.
+        GameObject languages = Rect(menu.startPanel, "Languages", 0f, -400f, 300f, 60f);
+        languages.AddComponent<Dropdown>();
+        languages.AddComponent<I2.Loc.SetLanguageDropdown>();
 
         menu.confirmPanel = Stretch(canvas, "ConfirmPanel", Vector2.zero, Vector2.one);
         menu.confirmNewGameText = Label(menu.confirmPanel, "NewGameText", 0f, 200f, "Overwrite the saved game?", 800f).gameObject;

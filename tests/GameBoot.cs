@@ -14,10 +14,13 @@ public sealed class GameBoot : IDisposable
 {
     public readonly GameHost Host = new GameHost();
     public readonly List<string> Log = new List<string>();
-    public readonly string DataDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+    public readonly string DataDir;
 
-    public GameBoot(string scene = GameHost.FirstScene)
+    /// A start on the data folder given (a later start of the game on an earlier boot's data, that
+    /// boot kept until this one is done), or else on a fresh one.
+    public GameBoot(string scene = GameHost.FirstScene, string dataDir = null)
     {
+        DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
         EngineLoop.Reset();
         foreach (var (field, value) in freshStatics.Value) field.SetValue(null, value);

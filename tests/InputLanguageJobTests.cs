@@ -22,18 +22,19 @@ public class InputLanguageJobTests
             Assert.Equal("Œil de lynx", trait.getName());
             Assert.Equal("French", SaveData.Load(Path.Combine(game.DataDir, "options.xml")).GetValue<string>("language"));
 
-            // The next start's options read the language back.
-            LocalizationManager.CurrentLanguage = "English";
-            UnityEngine.Object.Destroy(Options.instance.gameObject);
-            game.Host.Frames(1);
-            game.Build(() => SceneParts.Options());
-            Assert.Equal("French", LocalizationManager.CurrentLanguage);
-
-            Dropdown dropdown = null;
-            game.Build(() => dropdown = new GameObject("Languages", typeof(Dropdown), typeof(SetLanguageDropdown)).GetComponent<Dropdown>());
-            Assert.Equal("French", dropdown.options[dropdown.value].text);
-            dropdown.value = dropdown.options.FindIndex(o => o.text == "English");
-            Assert.Equal("New Game", ScriptLocalization.Get("PauseMenu/NewGame"));
+            // The next start on the same data: its options read the language back, and the older
+            // start menu's language list shows it chosen; choosing English switches back.
+            using (GameBoot next = new GameBoot(dataDir: game.DataDir))
+            {
+                next.Host.Frames(2);
+                Assert.Equal("French", LocalizationManager.CurrentLanguage);
+                Assert.True(StartMenuHelpers.Shows(next, "Nouvelle partie"));
+                StartMenuHelpers.Open(next, "startmenu");
+                Dropdown dropdown = UnityEngine.Object.FindObjectOfType<Dropdown>();
+                Assert.Equal("French", dropdown.options[dropdown.value].text);
+                dropdown.value = dropdown.options.FindIndex(o => o.text == "English");
+                Assert.Equal("New Game", ScriptLocalization.Get("PauseMenu/NewGame"));
+            }
         }
     }
 

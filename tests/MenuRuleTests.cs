@@ -57,13 +57,13 @@ public class MenuRuleTests
             MenuJobHelpers.Click(game, "Back");
             Assert.False(File.Exists(OptionsFile(game)));
 
-            // A file that can't be read leaves the defaults, and says so.
+            // A file that can't be read leaves the next start's defaults, and says so.
             File.WriteAllText(OptionsFile(game), "not a save");
-            UnityEngine.Object.Destroy(Options.instance.gameObject);
-            game.Host.Frames(1);
-            game.Build(() => SceneParts.Options());
-            Assert.Equal(100f, Options.instance.volume);
-            Assert.Contains(game.Log, l => l.StartsWith("[Options] Could not read"));
+            using (GameBoot next = new GameBoot(dataDir: game.DataDir))
+            {
+                Assert.Equal(100f, Options.instance.volume);
+                Assert.Contains(next.Log, l => l.StartsWith("[Options] Could not read"));
+            }
         }
     }
 

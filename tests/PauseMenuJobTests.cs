@@ -38,12 +38,13 @@ public class PauseMenuJobTests
             Assert.Equal("On", AkSoundEngine.states["NightMode"]);
             MenuJobHelpers.Click(game, "Back");
 
-            Object.Destroy(Options.instance.gameObject);
-            game.Host.Frames(1);
-            game.Build(() => SceneParts.Options());
-            Assert.Equal(0f, Options.instance.volume);
-            Assert.True(Options.instance.audioNightMode);
-            Assert.Equal(100f, Options.instance.musicVolume);
+            // The next start on the same data reads them back.
+            using (GameBoot next = new GameBoot(dataDir: game.DataDir))
+            {
+                Assert.Equal(0f, Options.instance.volume);
+                Assert.True(Options.instance.audioNightMode);
+                Assert.Equal(100f, Options.instance.musicVolume);
+            }
         }
     }
 

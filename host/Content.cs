@@ -105,6 +105,8 @@ static class Content
     static T Part<T>(string name, int depth, (ComponentItem item, int count)[] construct, params (ComponentItem item, int count)[] destruct) where T : PartItem, new()
     {
         T part = Unit<T>(name);
+        // A part's icon is named after it: it flies from the crates to the profile, and marks its ship.
+        part.logIcon = Picture(name);
         part.foundAtDepth = depth;
         part.constructComponents = (construct ?? new (ComponentItem, int)[0]).Select(c => new PartItem.ComponentCount { componentItem = c.item, count = c.count }).ToArray();
         part.destructComponents = destruct.Select(c => new PartItem.ComponentCount { componentItem = c.item, count = c.count }).ToArray();

@@ -185,21 +185,41 @@ public class CampaignFlowJobTests
             parts.Remove(Content.Spring);
             Assert.Contains(parts[0], new[] { Content.Spring, Content.Lens, Content.Battery });
 
-            // Each part flies to its own line of the profile, the line of its place in the package.
+            // Each part flies from its place in the crates to its own line of the profile, the line
+            // of its place in the package: every picture of a part in flight lies on one of the two
+            // paths (the second line below the first), and each path is flown.
             Assert.True(Turn(game, "New Clone"));
             CharacterScreenV2 screen = CharacterScreenV2.instance;
             Assert.True(WaitFor(game, () => screen.getState() == CharacterScreenV2.State.CARE_PACKAGE_CLICKBREAK));
-            Assert.True(Click(game, "Receive"));
-            var items = (List<CarePackageItem>)typeof(CharacterScreenV2).GetField("carePackageItems", Private).GetValue(screen);
+            Quiet(game);
+            Vector2[] from = PartPictures(game);
+            Assert.Equal(2, from.Length);
             ProfileDisplay profile = Page("care_one").getProfileDisplay();
-            float[] targets = items.Where(i => i.unit is PartItem)
-                .Select(i => (float)typeof(CarePackageItem).GetField("processTargetY", Private).GetValue(i)).ToArray();
-            Assert.Equal(new[] { profile.getItemTargetY(Content.Spring, 0), profile.getItemTargetY(Content.Spring, 1) }, targets);
-            Assert.True(targets[1] > targets[0]);
+            Vector2[] to = new[] { 0, 1 }.Select(i => ScreenPoint(profile.getItemTargetX(Content.Spring, i), profile.getItemTargetY(Content.Spring, i))).ToArray();
+            Assert.True(to[1].y < to[0].y);
+            Assert.True(game.Host.Click("Receive"));
+            float[] flown = new float[2];
+            for (int frame = 0; frame < 60; frame++)
+            {
+                game.Host.Frames(1);
+                foreach (Vector2 at in PartPictures(game))
+                {
+                    // The path nearest to the picture, how far off it and how far along it.
+                    float[] off = new[] { 0, 1 }.Select(i => Mathf.Abs(Cross(to[i] - from[i], at - from[i])) / (to[i] - from[i]).magnitude).ToArray();
+                    int path = off[0] <= off[1] ? 0 : 1;
+                    Assert.True(off[path] < 0.5f, "a part's picture is " + off[path] + " off its path");
+                    flown[path] = Mathf.Max(flown[path], Dot(at - from[path], to[path] - from[path]) / (to[path] - from[path]).sqrMagnitude);
+                }
+            }
+            Assert.All(flown, f => Assert.True(f > 0.5f));
         }
     }
 
-    const System.Reflection.BindingFlags Private = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+    static Vector2[] PartPictures(GameBoot game) =>
+        Shown(game).Where(t => Content.Parts.Any(p => t.text == "[" + p.name + "]")).Select(t => t.point).ToArray();
+
+    static float Cross(Vector2 a, Vector2 b) => a.x * b.y - a.y * b.x;
+    static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
 
     [Fact]
     public void J45_TheProfileTabsShowTheCloneItsStatusAndItsInventory()

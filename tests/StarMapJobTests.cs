@@ -1,5 +1,6 @@
 // The star-map jobs (J30-J41, J50, J54) and the rules they rest on. Each boots the start menu,
-// starts a run and opens the star-map page (StarMapHelpers.Boot), then clicks what the map draws.
+// starts a run and opens the star-map page (StarMapHelpers.Boot), or turns to the star map of the
+// campaign flow (J36), then clicks what the map draws.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -283,16 +284,23 @@ public class StarMapJobTests
     }
 
     [Fact]
-    public void J36_BoardingTheShipHereStartsItsMission()
+    public void J36_BoardingTheShipHereTurnsToTheLoadoutWhoseStartStartsItsMission()
     {
-        using GameBoot game = Boot();
+        using GameBoot game = CampaignFlowHelpers.Boot();
+        CampaignFlowHelpers.Enter(game);
+        Assert.True(CampaignFlowHelpers.Turn(game, "Star Map"));
         LevelCampaignLocation ship = AheadOf<LevelCampaignLocation>();
         Arrive(game, ship);
         string scene = ship.levelInstance.getSummary().scene;
-        // The page after the star map (the loadout's place), which starts the mission when shown.
-        game.Build(() => new GameObject("StartMission", typeof(RectTransform)).AddComponent<StartMissionPage>());
 
-        Assert.True(Click(game, "Board"));
+        // Board turns to the page after the map, the loadout; its Start, with the weapons chosen,
+        // starts the mission.
+        Assert.True(CampaignFlowHelpers.Turn(game, "Board"));
+        Assert.Equal("LOADOUT", WiseMusic.getLastPageState());
+        Assert.False(Run.inMission);
+        Assert.True(Click(game, "Pistol_L1") && Click(game, "DartGun_L1"));
+        game.Host.Frames(30);
+        Assert.True(Click(game, "Start"));
         game.Host.Frames(90);
 
         Assert.True(ship.exhausted && Run.inMission && !Run.isSafe);

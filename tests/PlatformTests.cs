@@ -1,37 +1,40 @@
 using UnityEngine;
 using Xunit;
+using static ShipTestHelpers;
 
 public class PlatformTests
 {
     [Fact]
-    public void J73_MoverSnapsToAWaypointThenMovesBackAtItsSpeed()
+    public void J73_ADoorsLeafSnapsToItsWaypointThenMovesToTheOtherAtItsSpeedAndBack()
     {
-        using (var game = new GameBoot())
+        using (GameBoot game = NewGame())
         {
-            FL_Mover mover = null;
-            game.Build(() =>
-            {
-                var path = new GameObject("Path").transform;
-                new GameObject("Closed").transform.SetParent(path);
-                var open = new GameObject("Open").transform;
-                open.SetParent(path);
-                open.position = new Vector3(0f, 3f, 0f);
-                open.rotation = Quaternion.Euler(0f, 90f, 0f);
-                mover = new GameObject("Door").AddComponent<FL_Mover>();
-                mover.PathWaypoints = path;
-                mover.MoveSpeed = 1.5f;
-            });
+            // The cold open's cryo door starts closed: its leaf snapped to the first waypoint.
+            Door door = Find<Door>("CryoDoor");
+            FL_Mover leaf = door.GetComponentInChildren<FL_Mover>();
+            Transform closed = leaf.PathWaypoints.GetChild(0), open = leaf.PathWaypoints.GetChild(1);
+            At(closed, leaf.transform);
 
-            mover.snapTo(1);
-            Assert.Equal(new Vector3(0f, 3f, 0f), mover.transform.position);
-            Assert.Equal(90f, mover.transform.eulerAngles.y, 3);
-
-            mover.GoTo(0);
+            // Its panel opens it: the leaf slides to the open waypoint at its speed, then its panel
+            // closes it again.
+            DoorPanel panel = door.GetComponentInChildren<DoorPanel>();
+            Use(game, panel);
+            float from = leaf.transform.position.y;
+            game.Host.Frames(15);
+            Assert.Equal(from + leaf.MoveSpeed * 0.25f, leaf.transform.position.y, 3);
             game.Host.Frames(60);
-            Assert.Equal(1.5f, mover.transform.position.y, 3);
-            game.Host.Frames(120);
-            Assert.Equal(Vector3.zero, mover.transform.position);
-            Assert.Equal(Quaternion.identity, mover.transform.rotation);
+            At(open, leaf.transform);
+
+            Use(game, panel);
+            game.Host.Frames(60);
+            At(closed, leaf.transform);
         }
+    }
+
+    /// The leaf stands at the waypoint, turned as it is.
+    static void At(Transform waypoint, Transform leaf)
+    {
+        Assert.Equal(0f, Vector3.Distance(waypoint.position, leaf.position), 4);
+        Assert.Equal(0f, Quaternion.Angle(waypoint.rotation, leaf.rotation), 2);
     }
 }

@@ -1,17 +1,16 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 using static CampaignFlowHelpers;
 
-/// A desktop platform that also keeps what the game hands the platform's services.
+/// A desktop platform that also keeps the presence that the game hands it (the desktop platform has
+/// nowhere to show it).
 public class RecordingPlatform : DesktopPlatform
 {
-    public readonly List<string> presence = new List<string>(), achievements = new List<string>();
-    public int cleared;
+    public readonly List<string> presence = new List<string>();
     public override void SetPresence(string location) => presence.Add(location);
-    public override void UnlockAchievement(string id) => achievements.Add(id);
-    public override void ClearAchievements() => cleared++;
 }
 
 public class CampaignSaveJobTests
@@ -148,7 +147,6 @@ public class CampaignSaveJobTests
     {
         using (GameBoot game = Boot())
         {
-            RecordingPlatform platform = Record(game);
             Campaign campaign = Campaign.instance;
             campaign.getInventory().TryGiveUnits(Content.Spring, 1);
             campaign.getInventory().TryGiveUnits(Content.Lens, 1);
@@ -161,13 +159,21 @@ public class CampaignSaveJobTests
             Assert.True(WaitFor(game, () => PageManager.master.scroll == 3f && !WorkbenchScreenV2.instance.isAnimating()));
             Assert.True(Click(game, "Shotgun"));
             Assert.Equal(1, PlayerPrefs.GetInt("achievements.upgrades"));
-            Assert.Equal(new[] { "FIRST_UPGRADE" }, platform.achievements);
+            Assert.Equal(new[] { "FIRST_UPGRADE" }, Unlocked(game));
 
+            // The desktop platform keeps no achievements of its own, and says so when asked to
+            // clear them.
             game.Host.Run("console clearachs");
             Assert.Equal(0, PlayerPrefs.GetInt("achievements.upgrades"));
-            Assert.Equal(1, platform.cleared);
+            Assert.Empty(Unlocked(game));
+            Assert.Single(game.Log, "Clear achievements not implemented for this platform");
         }
     }
+
+    /// The achievements that the player prefs file in the data folder holds unlocked.
+    static string[] Unlocked(GameBoot game) =>
+        File.ReadAllLines(Path.Combine(game.DataDir, "PlayerPrefs.txt")).Select(l => l.Split('\t'))
+            .Where(p => p[0].StartsWith("achievements.unlocked.") && p[1] != "0").Select(p => p[0].Substring("achievements.unlocked.".Length)).ToArray();
 
     [Fact]
     public void J96_SigningInFromTheEngagementScreenSetsThePresence()

@@ -126,19 +126,18 @@ public class CampaignSaveJobTests
     {
         using (GameBoot game = StartMenuHelpers.Boot())
         {
-            Campaign.instance.devLoad("TestDepth3");
-            game.Host.Frames(2);
+            // The older start menu's quick-load of depth 3 (no save to overwrite, so nothing asks).
+            StartMenuHelpers.Open(game, "startmenu");
+            Assert.True(StartMenuHelpers.Click(game, "Depth 3"));
             Settle(game);
             Campaign campaign = Campaign.instance;
-            Assert.Equal("dev-save-depth3", campaign.guid);
             Assert.Equal(2, campaign.startDepth);
-            Assert.Equal(12, campaign.days);
+            Assert.Equal(20, campaign.days);
             Assert.True(campaign.getUpgrades().findUpgrade("DepthProgress_L2").crafted);
-            Assert.Equal(1, campaign.getUpgrades().getLevel("Shotgun"));
-            Assert.Equal(4, campaign.getInventory().GetUnitCount("Duranium"));
+            Assert.Equal(6, campaign.levelAttempts);
             // Loaded as a respawn: the short death and a new clone of the save's depth.
             Assert.Equal(new[] { "cutscene_short_death", "character_2" }, Pages().Take(2));
-            Assert.Equal(4, campaign.respawns);
+            Assert.Equal(3, campaign.respawns);
         }
     }
 

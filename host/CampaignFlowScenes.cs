@@ -69,11 +69,13 @@ static class CampaignFlowScenes
         return go;
     }
 
-    /// A comic panel: its Animation's clips, the first one its default, played by name.
+    /// A comic panel: its Animation's clips, the first one its default, played by name (by its
+    /// CutsceneAnimation, not as the page comes alive).
     static CutsceneAnimation Comic(Component parent, string name, params (string clip, float length)[] clips)
     {
         GameObject go = Child(parent, name);
         var animation = go.AddComponent<Animation>();
+        animation.playAutomatically = false;
         foreach (var (clip, length) in clips)
             animation.AddClip(new AnimationClip { name = clip, length = length }, clip);
         animation.clip = new AnimationClip { name = clips[0].clip, length = clips[0].length };
@@ -184,7 +186,9 @@ static class CampaignFlowScenes
         GameObject anim = Child(page, "UpgradeAnim");
         anim.AddComponent<RectTransform>();
         var clip = new AnimationClip { name = "Build", length = 0.5f };
-        anim.AddComponent<Animation>().clip = clip;
+        Animation build = anim.AddComponent<Animation>();
+        build.clip = clip;
+        build.playAutomatically = false;
         anim.SetActive(false);
         w.upgradeAnim = anim;
         w.upgradeAnimSize = new Vector2(300f, 300f);
@@ -225,8 +229,9 @@ static class CampaignFlowScenes
         screen.startAudioEvent = "Play_Cutscene_Page";
         screen.nextPageButtonOffset = new Vector2(-10f, -10f);
         screen.prevPageButtonOffset = new Vector2(10f, 10f);
-        // The page's canvas holds an animated picture: it loops its frames, and the sounds that its
-        // animation events post go through its player.
+        // The page's canvas holds an animated picture: it loops its frames, and its animation plays
+        // as the page comes alive, whose events at half a second post two sounds through the
+        // picture's player (the second cuts the first).
         var canvas = new GameObject("Canvas", typeof(RectTransform));
         canvas.transform.SetParent(page.transform, false);
         page.sceneCanvas = canvas.AddComponent<Canvas>();
@@ -234,6 +239,10 @@ static class CampaignFlowScenes
         picture.transform.SetParent(canvas.transform, false);
         picture.GetComponent<RectTransform>().anchoredPosition = new Vector2(800f, 400f);
         picture.AddComponent<AnimationAudioEventPlayer>();
+        var sounds = new AnimationClip { name = "Picture", length = 1f };
+        foreach (string sound in new[] { "Play_Page_1", "Play_Page_2" })
+            sounds.AddEvent(new AnimationEvent { functionName = "postAudioEvent", stringParameter = sound, time = 0.5f });
+        picture.AddComponent<Animation>().clip = sounds;
         ImageAnimator animator = picture.AddComponent<ImageAnimator>();
         SceneParts.SetField(animator, "m_frameTime", 0.25f);
         SceneParts.SetField(animator, "m_sprites", FlowContent.Frames);

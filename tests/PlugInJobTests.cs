@@ -46,16 +46,18 @@ public class PlugInJobTests
     {
         using (GameBoot game = StartMenuHelpers.Boot())
         {
+            // The test page manager lays out the first cutscenes' comic pages; as a page comes
+            // alive, its picture's animation plays, whose two events at one moment post their
+            // sounds through the picture's player: the second cuts the first.
             StartMenuHelpers.Open(game, "cutscenetest");
-            CampaignFlowHelpers.Settle(game);
-            AnimationAudioEventPlayer player = UnityEngine.Object.FindObjectOfType<AnimationAudioEventPlayer>();
-            player.postAudioEvent("Play_Page_1");
-            player.postAudioEvent("Play_Page_2");
-            Assert.False(AkSoundEngine.IsPlaying("Play_Page_1", player.gameObject));
-            Assert.True(AkSoundEngine.IsPlaying("Play_Page_2", player.gameObject));
+            Assert.True(CampaignFlowHelpers.WaitFor(game, () => AkSoundEngine.posted.ContainsKey("Play_Page_2"), 60));
+            GameObject picture = AkSoundEngine.posted["Play_Page_2"].lastOn;
+            Assert.NotNull(picture.GetComponent<AnimationAudioEventPlayer>());
+            Assert.Equal(picture, AkSoundEngine.posted["Play_Page_1"].lastOn);
+            Assert.False(AkSoundEngine.IsPlaying("Play_Page_1", picture));
+            Assert.True(AkSoundEngine.IsPlaying("Play_Page_2", picture));
             game.Host.Frames(2);
-            Assert.False(AkSoundEngine.IsPlaying("Play_Page_2", player.gameObject));
-            Assert.Equal(player.gameObject, AkSoundEngine.posted["Play_Page_2"].lastOn);
+            Assert.False(AkSoundEngine.IsPlaying("Play_Page_2", picture));
         }
     }
 }

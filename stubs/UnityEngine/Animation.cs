@@ -1,5 +1,7 @@
 // Stand-in for the engine's Animation: plays its clips by name on the game clock (nothing is posed);
-// a state plays from Play until its clip's length has passed at its speed.
+// a state plays from Play until its clip's length has passed at its speed. The default clip plays
+// when the object comes alive unless playAutomatically is off; each frame after Update the events
+// that the playing clips passed are sent to the object's behaviours.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -9,6 +11,9 @@ namespace UnityEngine
     {
         List<AnimationState> states = new List<AnimationState>();
         AnimationClip defaultClip;
+        bool wasLive;
+
+        public bool playAutomatically { get; set; } = true;
 
         /// The clip that Play() plays; it also gets a state of its own name.
         public AnimationClip clip
@@ -42,6 +47,20 @@ namespace UnityEngine
         }
 
         AnimationState Find(string name) => states.Find(s => s.name == name);
+
+        /// Called by the engine loop as it becomes live (its object active, itself enabled) or stops being so.
+        internal void OnLiveChanged(bool live)
+        {
+            if (live == wasLive) return;
+            wasLive = live;
+            if (live && playAutomatically) Play();
+        }
+
+        /// Called by the engine loop once a frame.
+        internal void SendEvents()
+        {
+            foreach (AnimationState s in states.ToArray()) s.SendEvents(gameObject);
+        }
 
         public IEnumerator GetEnumerator() => states.ToArray().GetEnumerator();
     }

@@ -1,6 +1,6 @@
 // Stand-in for the engine's player loop: the objects of the loaded scenes, the lifecycle calls
-// (Awake, OnEnable, Start, Update, LateUpdate, OnPreRender, OnGUI, OnDisable, OnDestroy), the end-of-frame
-// destroys and scene loads. Driven by the host, one Step a frame.
+// (Awake, OnEnable, Start, Update, LateUpdate, OnPreRender, OnGUI, OnDisable, OnDestroy), the
+// animation events, the end-of-frame destroys and scene loads. Driven by the host, one Step a frame.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -85,6 +85,7 @@ namespace UnityEngine
         static void RefreshComponent(Component c)
         {
             if (c is ParticleSystem ps && !ps.destroyed) ps.OnLiveChanged(ps.owner.isLive);
+            if (c is Animation anim && !anim.destroyed) anim.OnLiveChanged(anim.owner.isLive && anim.enabled);
             if (!(c is MonoBehaviour mb) || mb.destroyed || mb.owner.destroyed) return;
             if (mb.owner.isLive && !mb.awoken) { mb.awoken = true; Call(mb, "Awake"); }
             bool live = !mb.destroyed && mb.owner.isLive;
@@ -129,6 +130,8 @@ namespace UnityEngine
                 CallAll(behaviours, "Update", mb => mb.started);
                 Invocations.Run();
                 Coroutines.Run(false);
+                foreach (Animation anim in LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Animation>()).ToList())
+                    if (!anim.destroyed && anim.enabled) anim.SendEvents();
                 CallAll(behaviours, "LateUpdate", mb => mb.started);
                 CallAll(behaviours, "OnPreRender", mb => mb.started && mb.GetComponent<Camera>() is Camera cam && cam.enabled);
                 Rendered?.Invoke();

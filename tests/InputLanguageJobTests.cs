@@ -97,10 +97,10 @@ public class InputLanguageJobTests
         {
             Rewired.Joystick pad = MenuJobHelpers.Pad(game);
             MenuJobHelpers.LoadMission(game);
-            FL_PlayerDamageHandler health = PlayerPersistence.instance.GetComponent<FL_PlayerDamageHandler>();
-            Transform shooter = new GameObject("Shooter").transform;
-            health.Damage(new FL_DamageInfo(10f, shooter, shooter, vp_DamageInfo.DamageType.Bullet, null));
-            Assert.Equal(0.6f, pad.GetVibration(0), 3);
+            // The console's death deals the last point of health (1 of 500: half strength and a
+            // fiftieth of the other half).
+            game.Host.Run("console die");
+            Assert.Equal(0.51f, pad.GetVibration(0), 3);
             game.Host.Frames(61);
             Assert.Equal(0f, pad.GetVibration(0));
         }

@@ -1,6 +1,6 @@
 // Helpers for the tests of the start menu's and the pause menu's jobs: sliders dragged by the
-// mouse, a gamepad plugged in and used, the scenes a menu hands on to (an empty stand-in that
-// records it was loaded) and a mission-like scene under the pause menu.
+// mouse, a gamepad plugged in and used, and the first mission reached from the menu as a new run
+// reaches it, under the pause menu.
 using System;
 using System.IO;
 using System.Linq;
@@ -10,16 +10,10 @@ using UnityEngine.SceneManagement;
 
 static class MenuJobHelpers
 {
-    public const string Mission = "MenuTestMission";
-
     /// The data file a platform buffer is kept in (VB the run's save, VB_Persist the progress).
     public static string SaveFile(GameBoot game, string buffer = "VB") => Path.Combine(game.DataDir, buffer + DesktopPlatform.FileExtension);
 
     public static SaveData ReadSave(GameBoot game, string buffer = "VB") => SaveData.Load(SaveFile(game, buffer));
-
-    /// Registers an empty scene under a name that a menu loads next, so a test sees the load
-    /// happen without building what lies beyond the menu.
-    public static void StandIn(string scene) => SceneManager.Register(scene, () => new GameObject(scene + " (stand-in)"));
 
     public static string ActiveScene => SceneManager.GetActiveScene().name;
 
@@ -55,24 +49,15 @@ static class MenuJobHelpers
             throw new InvalidOperationException("No \"" + text + "\" on the screen: " + string.Join(" | ", game.Host.Texts().Select(t => t.text)));
     }
 
-    /// A mission-like scene: a player, the pause menu, the demo dialog, the controller watcher and
-    /// the UI camera, and no page manager (so the pause menu may open). The kept managers carry on.
-    /// It is loaded as the game loads a mission, through the load screen.
+    /// Starts a new run from the start menu as a player does (New Game, Next, the intro comic) and
+    /// runs frames until the first mission, the cold open, is in play (past the load screen's Continue).
     public static void LoadMission(GameBoot game)
     {
-        SceneManager.Register(Mission, Inspector.Scene(() =>
-        {
-            PlayerPrefab.Place();
-            SceneParts.PauseMenu();
-            SceneParts.DemoRestartDialog();
-            SceneParts.ControllerWatcher();
-            SceneParts.UICamera();
-        }));
-        Campaign.instance.inMission = true;
-        LoadScreen.instance.loadScene(Mission);
-        for (int i = 0; i < 10 && LoadScreen.instance.isLoading; i++)
-            game.Host.Frames(1);
-        game.Host.Frames(1);
+        Click(game, "New Game");
+        Click(game, "Next");
+        for (int i = 0; i < 600 && !StartMenuHelpers.Shows(game, "Continue"); i++) game.Host.Frames(1);
+        Click(game, "Continue");
+        for (int i = 0; i < 10 && (Time.timeScale == 0f || LoadScreen.instance.showLoadScreen); i++) game.Host.Frames(1);
     }
 
     /// Plugs a pad in by the start's command and clicks its stick, so it is the controller used last.

@@ -9,7 +9,6 @@ public class MenuJobTests
     {
         using (GameBoot game = StartMenuHelpers.Boot())
         {
-            MenuJobHelpers.StandIn("ColdOpen_Ship");
             MenuJobHelpers.Click(game, "New Game");
             MenuJobHelpers.Slide(game, "Difficulty", true);
             Assert.Equal("Insane", MenuJobHelpers.SliderValue(game, "Difficulty"));
@@ -134,15 +133,13 @@ public class MenuJobTests
             game.Host.Run("console demo");
             game.Host.Frames(1);
             Assert.False(StartMenuHelpers.Shows(game, "New Game"));
-            MenuJobHelpers.StandIn("campaignflow");
             MenuJobHelpers.Click(game, "Demo");
-            game.Host.Frames(3);
+            CampaignFlowHelpers.Settle(game);
             Assert.Equal("campaignflow", MenuJobHelpers.ActiveScene);
             Assert.StartsWith("demo-", Campaign.instance.guid);
 
-            MenuJobHelpers.LoadMission(game);
-            Campaign.instance.inMission = false;
-            Campaign.instance.handleOutOfMissionDeath("test", "cheat");
+            // A death between missions (the console's, as the star map's hazards deal it).
+            game.Host.Run("console die");
             game.Host.Frames(2);
             Assert.True(StartMenuHelpers.Shows(game, "The demo will restart."));
             Campaign.instance.startDepth = 3;

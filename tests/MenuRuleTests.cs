@@ -122,7 +122,6 @@ public class MenuRuleTests
             MenuJobHelpers.Slide(game, "Time pressure", true);
             MenuJobHelpers.Slide(game, "Weapon restriction", true);
             Assert.Equal("No", MenuJobHelpers.SliderValue(game, "Tutorial"));
-            MenuJobHelpers.StandIn("campaignflow");
             MenuJobHelpers.Click(game, "Next");
             game.Host.Frames(130);
 
@@ -151,8 +150,7 @@ public class PauseAndPadRuleTests
             MenuJobHelpers.LoadMission(game);
             game.Host.Press("Menu");
             Assert.True(PauseMenu.instance.isShowing());
-            MenuJobHelpers.StandIn("Extra");
-            LoadScreen.instance.loadScene("Extra", LoadScreen.POST_LOAD_BEHAVIOUR.NONE, UnityEngine.SceneManagement.LoadSceneMode.Additive);
+            LoadScreen.instance.loadScene("steamtest", LoadScreen.POST_LOAD_BEHAVIOUR.NONE, UnityEngine.SceneManagement.LoadSceneMode.Additive);
             game.Host.Frames(1);
             Assert.False(PauseMenu.instance.isShowing());
 
@@ -178,8 +176,7 @@ public class PauseAndPadRuleTests
             Assert.False(PauseMenu.instance.isShowing());
             Assert.False(ControllerWatcher.Instance.WantsPause());
 
-            MenuJobHelpers.StandIn("Extra");
-            LoadScreen.instance.loadScene("Extra", LoadScreen.POST_LOAD_BEHAVIOUR.NONE, UnityEngine.SceneManagement.LoadSceneMode.Additive);
+            LoadScreen.instance.loadScene("steamtest", LoadScreen.POST_LOAD_BEHAVIOUR.NONE, UnityEngine.SceneManagement.LoadSceneMode.Additive);
             game.Host.Run("pad disconnect");
             Assert.False(ControllerWatcher.Instance.WantsPause());
 
@@ -269,18 +266,20 @@ public class DemoAndLegacyRuleTests
     {
         using (GameBoot game = StartMenuHelpers.Boot())
         {
-            Campaign.instance.demoMode = true;
-            MenuJobHelpers.LoadMission(game);
+            game.Host.Run("console demo");
+            game.Host.Frames(1);
+            MenuJobHelpers.Click(game, "Demo");
+            CampaignFlowHelpers.Settle(game);
             game.Host.Frames(240);
             Assert.False(DemoRestartDialog.instance.isShowing);
             game.Host.Frames(70);
             Assert.True(StartMenuHelpers.Shows(game, "Are you still there?"));
             MenuJobHelpers.Click(game, "Continue");
             Assert.False(DemoRestartDialog.instance.isShowing);
-            Assert.Equal(MenuJobHelpers.Mission, MenuJobHelpers.ActiveScene);
+            Assert.Equal(CampaignFlowScenes.Name, MenuJobHelpers.ActiveScene);
 
-            Campaign.instance.inMission = false;
-            Campaign.instance.handleOutOfMissionDeath("test", "cheat");
+            // A death between missions, left unanswered.
+            game.Host.Run("console die");
             Assert.True(File.Exists(MenuJobHelpers.SaveFile(game)));
             game.Host.Frames(320);
             Assert.Equal(StartMenuScene.Name, MenuJobHelpers.ActiveScene);
@@ -294,7 +293,6 @@ public class DemoAndLegacyRuleTests
         using (GameBoot game = StartMenuHelpers.Boot())
         {
             StartMenuHelpers.Open(game, "startmenu");
-            MenuJobHelpers.StandIn("ColdOpen_Ship");
             game.Host.Press("Submit");
             MenuJobHelpers.Click(game, "Hard");
             Assert.False(StartMenuHelpers.Shows(game, "Hard"));

@@ -101,6 +101,16 @@ static class CampaignFlowHelpers
         return false;
     }
 
+    /// From the workbench, turns to the star map, jumps to a ship one road ahead and boards it:
+    /// Board turns to the loadout page. The ship boarded (null if a page didn't turn).
+    public static LevelCampaignLocation BoardAShipAhead(GameBoot game)
+    {
+        if (!Turn(game, "Star Map")) return null;
+        LevelCampaignLocation ship = StarMapHelpers.AheadOf<LevelCampaignLocation>();
+        StarMapHelpers.Arrive(game, ship);
+        return Turn(game, "Board") ? ship : null;
+    }
+
     /// The page of a page scene (the page manager of that scene).
     public static PageManager Page(string scene) =>
         Object.FindObjectsOfType<PageManager>().First(p => p != PageManager.master && p.gameObject.scene.name == scene);

@@ -288,14 +288,12 @@ public class StarMapJobTests
     {
         using GameBoot game = CampaignFlowHelpers.Boot();
         CampaignFlowHelpers.Enter(game);
-        Assert.True(CampaignFlowHelpers.Turn(game, "Star Map"));
-        LevelCampaignLocation ship = AheadOf<LevelCampaignLocation>();
-        Arrive(game, ship);
-        string scene = ship.levelInstance.getSummary().scene;
 
         // Board turns to the page after the map, the loadout; its Start, with the weapons chosen,
         // starts the mission.
-        Assert.True(CampaignFlowHelpers.Turn(game, "Board"));
+        LevelCampaignLocation ship = CampaignFlowHelpers.BoardAShipAhead(game);
+        Assert.NotNull(ship);
+        string scene = ship.levelInstance.getSummary().scene;
         Assert.Equal("LOADOUT", WiseMusic.getLastPageState());
         Assert.False(Run.inMission);
         Assert.True(Click(game, "Pistol_L1") && Click(game, "DartGun_L1"));

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 using static CampaignFlowHelpers;
@@ -166,9 +165,7 @@ public class WorkbenchLoadoutJobTests
             // A run restricted to primary weapons shows the primary slot only.
             campaign.weaponRestriction = Campaign.WeaponRestriction.PRIMARY;
             Enter(game);
-            ShipTestHelpers.Location();
-            PageManager.master.scrollBy(2f);
-            Assert.True(WaitFor(game, () => PageManager.master.scroll == 2f));
+            Assert.NotNull(BoardAShipAhead(game));
             Assert.Equal("LOADOUT", WiseMusic.getLastPageState());
             Assert.All(slots.slots, s => Assert.Equal(-1, s.selectedIndex));
             Assert.True(Click(game, "Start"));
@@ -210,9 +207,7 @@ public class WorkbenchLoadoutJobTests
             EquipmentSlots slots = campaign.getPlayer().GetComponent<EquipmentSlots>();
             Texture dartGun = campaign.getUpgrades().findUpgrade("DartGun_L1").workbenchTexture;
             Enter(game);
-            ShipTestHelpers.Location();
-            PageManager.master.scrollBy(2f);
-            Assert.True(WaitFor(game, () => PageManager.master.scroll == 2f));
+            Assert.NotNull(BoardAShipAhead(game));
 
             // The primary slot (the pistol) and the secondary (the dart gun alone) are the first
             // and second of the three rows; an item's place in its row starts past the offset,

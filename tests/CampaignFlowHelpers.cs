@@ -111,6 +111,21 @@ static class CampaignFlowHelpers
         return Turn(game, "Board") ? ship : null;
     }
 
+    /// Takes the haul in on the debrief in view: stows its parts and recycles its junk (a phase
+    /// with nothing to show is passed over); whether the debrief finished.
+    public static bool Debrief(GameBoot game)
+    {
+        DebriefV2 debrief = DebriefV2.instance;
+        var waiting = new[] { DebriefV2.State.POPULATED, DebriefV2.State.STOWED, DebriefV2.State.FINISHED };
+        for (int i = 0; i < 3; i++)
+        {
+            if (!WaitFor(game, () => waiting.Contains(debrief.getState()))) return false;
+            if (debrief.getState() == DebriefV2.State.FINISHED) break;
+            if (!Click(game, debrief.getState() == DebriefV2.State.POPULATED ? "Stow" : "Recycle")) return false;
+        }
+        return debrief.getState() == DebriefV2.State.FINISHED;
+    }
+
     /// The page of a page scene (the page manager of that scene).
     public static PageManager Page(string scene) =>
         Object.FindObjectsOfType<PageManager>().First(p => p != PageManager.master && p.gameObject.scene.name == scene);

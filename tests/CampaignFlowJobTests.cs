@@ -257,9 +257,7 @@ public class CampaignFlowJobTests
                 inventory.TryGiveUnits(part, 1);
             // A haul puts the debrief before the workbench; the workbench is reached past it.
             Enter(game, () => inventory.missionInventory.Add(Content.Scrap));
-            PageManager.master.scrollBy(1f);
-            Assert.True(WaitFor(game, () => PageManager.master.scroll == 1f));
-            game.Host.Frames(2);
+            Assert.True(Debrief(game) && Turn(game, "Workbench"));
             ProfileDisplay profile = Page("workbenchV2").getProfileDisplay();
             float Row(string text) => Shown(game).Find(t => t.text == text).point.y;
             float first = Row("Atomic clock");

@@ -154,8 +154,12 @@ public class CampaignSaveJobTests
             Assert.True(WaitFor(game, () => CharacterScreenV2.instance.getState() >= CharacterScreenV2.State.CARE_PACKAGE_ANIM));
             Assert.Equal(1, PlayerPrefs.GetInt("achievements.clients"));
 
-            PageManager.master.scrollBy(2f);
-            Assert.True(WaitFor(game, () => PageManager.master.scroll == 3f && !WorkbenchScreenV2.instance.isAnimating()));
+            // On past the care package and the comic to the workbench.
+            Assert.True(WaitFor(game, () => CharacterScreenV2.instance.getState() == CharacterScreenV2.State.CARE_PACKAGE_CLICKBREAK));
+            Assert.True(Click(game, "Receive"));
+            Assert.True(WaitFor(game, () => CharacterScreenV2.instance.getState() == CharacterScreenV2.State.FINISHED));
+            Assert.True(Turn(game, "Continue") && Turn(game, "Workbench"));
+            Assert.True(WaitFor(game, () => !WorkbenchScreenV2.instance.isAnimating()));
             Assert.True(Click(game, "Shotgun"));
             Assert.Equal(1, PlayerPrefs.GetInt("achievements.upgrades"));
             Assert.Equal(new[] { "FIRST_UPGRADE" }, Unlocked(game));

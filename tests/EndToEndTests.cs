@@ -70,17 +70,8 @@ public class EndToEndTests
             Assert.True(UntilFlow(game, 10f));
             Settle(game);
             Assert.Equal("debriefV2", Pages()[0]);
-            // The debrief takes in the haul: its parts stowed, its junk recycled (a phase with
-            // nothing to show is passed over).
-            DebriefV2 debrief = DebriefV2.instance;
-            var waiting = new[] { DebriefV2.State.POPULATED, DebriefV2.State.STOWED, DebriefV2.State.FINISHED };
-            for (int i = 0; i < 3; i++)
-            {
-                Assert.True(WaitFor(game, () => waiting.Contains(debrief.getState())));
-                if (debrief.getState() == DebriefV2.State.FINISHED) break;
-                Assert.True(Click(game, debrief.getState() == DebriefV2.State.POPULATED ? "Stow" : "Recycle"));
-            }
-            Assert.Equal(DebriefV2.State.FINISHED, debrief.getState());
+            // The debrief takes in the haul.
+            Assert.True(Debrief(game));
             Assert.Empty(ThePlayer.Inventory.missionInventory);
             game.NoExceptions();
         }

@@ -193,8 +193,8 @@ public class PauseAndPadRuleTests
     {
         using (GameBoot game = StartMenuHelpers.Boot())
         {
-            Rewired.Joystick pad = MenuJobHelpers.Pad(game);
             MenuJobHelpers.LoadMission(game);
+            Rewired.Joystick pad = MenuJobHelpers.Pad(game);
             Rumble rumble = PlayerPersistence.instance.rumble;
             Options.instance.rumble = false;
             rumble.onDamage(50f, vp_DamageInfo.DamageType.Explosion);
@@ -217,8 +217,8 @@ public class PauseAndPadRuleTests
     {
         using (GameBoot game = StartMenuHelpers.Boot())
         {
-            MenuJobHelpers.Pad(game);
             MenuJobHelpers.LoadMission(game);
+            MenuJobHelpers.Pad(game);
             game.Host.Press("Menu");
             game.Host.Frames(2);
             // Down to the last button of the column, Quit; a step past the end stays there.

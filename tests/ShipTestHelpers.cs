@@ -14,17 +14,12 @@ static class ShipTestHelpers
 
     public static void Seconds(GameBoot game, float seconds) => game.Host.Frames(Mathf.CeilToInt(seconds * 60f));
 
-    /// New Game as the difficulty page starts it, up to the first frame of play in the cold open
-    /// (past the load screen's Continue).
+    /// New Game from the start menu, up to the first frame of play in the cold open (past the load
+    /// screen's Continue).
     public static GameBoot NewGame()
     {
         GameBoot game = StartMenuHelpers.Boot();
-        Campaign.instance.onDifficulty(Campaign.Difficulty.NORMAL);
-        for (int i = 0; i < 10 && SceneManager.GetActiveScene().name != ShipScenes.ColdOpen; i++) game.Host.Frames(1);
-        game.Host.Frames(2);
-        // The load screen waits for the player before the mission starts.
-        game.Host.Click("Continue");
-        for (int i = 0; i < 10 && (Time.timeScale == 0f || LoadScreen.instance.showLoadScreen); i++) game.Host.Frames(1);
+        MenuJobHelpers.LoadMission(game);
         return game;
     }
 

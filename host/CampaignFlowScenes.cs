@@ -80,10 +80,11 @@ static class CampaignFlowScenes
         return go.AddComponent<CutsceneAnimation>();
     }
 
-    /// The new crew member's page (newCharacter) or, after a progress cutscene, the top-up care package.
+    /// The new crew member's page (newCharacter) or, after a progress cutscene, the top-up care
+    /// package (a page of its own name, so the page before it names the care package).
     static void Character(bool newCharacter)
     {
-        PageManager page = Page("Character", ProfileDisplay.Tab.BIO);
+        PageManager page = Page(newCharacter ? "Character" : "CarePackage", ProfileDisplay.Tab.BIO);
         CharacterScreenV2 screen = page.gameObject.AddComponent<CharacterScreenV2>();
         screen.generateNewCharacter = newCharacter;
         // The crate's contents: what a care package gives at most, before the upgrades' rules.

@@ -17,8 +17,9 @@ static class Content
     public static AmmoItem PistolBullet, ShotgunShell, LaserCharge, Nail, PoisonDart, RadDart, Grenade, Mine, Decoy, PowerPack, TeleporterCharge, VacCharge;
     // Weapons: Pistol and Shotgun (primary), DartGun (secondary), GrenadeThrower (tool, thrown), Foon (melee, no ammo).
     public static FL_UnitBankType Pistol, Shotgun, DartGun, GrenadeThrower, Foon;
-    // Parts found on ships: minor (Spring, CircuitBoard) and major (built from components: Lens, Battery, Gearbox).
-    public static PartItem Spring, Lens, Battery, Gearbox, CircuitBoard;
+    // Parts found on ships: minor (Spring, CircuitBoard) and major (built from components: Lens,
+    // Battery, Gearbox, and the drone controller that the first tutorial ship holds).
+    public static PartItem Spring, Lens, Battery, Gearbox, CircuitBoard, DroneController;
     public static JunkItem Scrap, Teapot;
     /// The progress parts of each depth (0 to 4), the parts of DepthProgress_L1 to _L5.
     public static PartItem[][] ProgressParts;
@@ -73,6 +74,7 @@ static class Content
         Lens = Part<PartItem>("Lens", 0, new[] { (Plastic, 2), (CPU, 1) }, (Plastic, 1));
         Battery = Part<PartItem>("Battery", 0, new[] { (EnergyCell, 2) }, (EnergyCell, 1));
         Gearbox = Part<PartItem>("Gearbox", 1, new[] { (Duranium, 2) }, (Duranium, 1));
+        DroneController = Part<PartItem>("DroneController", 0, new[] { (CPU, 1), (Plastic, 1) }, (CPU, 1));
         Scrap = Part<JunkItem>("Scrap", 0, null, (Duranium, 1));
         Teapot = Part<JunkItem>("Teapot", 0, null, (BioMass, 1));
         string[][] progress =
@@ -85,7 +87,7 @@ static class Content
         };
         // Progress parts are major parts (built from components, never recycled as junk).
         ProgressParts = progress.Select((names, depth) => names.Select(n => Part<PartItem>(n, depth, new[] { (CPU, 2) }, (CPU, 1))).ToArray()).ToArray();
-        Parts = new[] { Spring, CircuitBoard, Lens, Battery, Gearbox, Scrap, Teapot }.Concat(ProgressParts.SelectMany(p => p)).ToArray();
+        Parts = new[] { Spring, CircuitBoard, Lens, Battery, Gearbox, DroneController, Scrap, Teapot }.Concat(ProgressParts.SelectMany(p => p)).ToArray();
     }
 
     /// A font: a TextMeshPro prefab that the immediate-mode UI copies for each text it draws.
@@ -112,7 +114,8 @@ static class Content
     }
 
     /// The upgrades of a player's workbench: the starting weapons (no parts, built at once), the
-    /// others built from parts, and the five progress upgrades, one a depth.
+    /// others built from parts (the monster scanner among them), and the five progress upgrades,
+    /// one a depth.
     public static Upgrade[] MakeUpgrades()
     {
         var list = new List<Upgrade>
@@ -125,6 +128,8 @@ static class Content
             MakeUpgrade("Health_L1", Upgrade.Slot.NONE, null, Battery, CircuitBoard),
             MakeUpgrade("Health_L2", Upgrade.Slot.NONE, "Health_L1", Battery, Gearbox),
             MakeUpgrade("Resurrect_L1", Upgrade.Slot.NONE, null, CircuitBoard),
+            // The scanner that lets the workbench locate a part on the star map.
+            MakeUpgrade("MonsterScan_L1", Upgrade.Slot.NONE, null, DroneController, CircuitBoard),
         };
         for (int depth = 0; depth < ProgressParts.Length; depth++)
         {

@@ -68,7 +68,7 @@ static class FlowContent
         {
             { "Pistol", new Vector2(0, 0) }, { "DartGun", new Vector2(1, 0) }, { "Shotgun", new Vector2(2, 0) },
             { "GrenadeThrower", new Vector2(3, 0) }, { "PistolAmmo", new Vector2(0, 1) }, { "Health", new Vector2(1, 1) },
-            { "Resurrect", new Vector2(2, 1) }, { "DepthProgress", Vector2.zero },
+            { "Resurrect", new Vector2(2, 1) }, { "MonsterScan", new Vector2(3, 1) }, { "DepthProgress", Vector2.zero },
         };
         foreach (Upgrade upgrade in upgrades)
             if (cells.TryGetValue(upgrade.getBaseNameAndLevel().baseName, out Vector2 cell))

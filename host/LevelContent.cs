@@ -1,9 +1,12 @@
 // The level content in its plainest working form, made once a boot by Build (Scenes.Register): the
 // loot rates (Resources "LootDropRates"), the ship levels the campaign boards, each described once
 // (its scene's modules, built by ShipScenes, and its summary among "AllLevelSummaries" that the
-// campaign reads, both from the same specification), and the level's spawn groups (the player's
-// arrival, fuel, the ship's exit). The derelict tug has no Powerplant module (its power is always
-// on); the freighter and the lab have one (their power may run low).
+// campaign reads, both from the same specification), and each ship's level generator spawn groups
+// (the player's arrival, fuel, the ship's exit, and its terminals at the modules' terminal points).
+// A level's allowances of turrets, cameras, security robots, enemy spawners and hazards are what
+// the campaign's depths fill; a module's fixed fittings are named in its specification. The
+// derelict tug has no Powerplant module (its power is always on); the freighter and the lab have
+// one (their power may run low, and its terminal switches it back on).
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -22,6 +25,8 @@ static class LevelContent
         public int containers;
         public int lootSpawns;
         public List<Module.LootTableEntry> loot;
+        /// Its fixed fittings, which ShipScenes places in the module's room.
+        public string[] fittings = new string[0];
     }
 
     /// A ship level: its scene, its level info and its modules.
@@ -30,49 +35,56 @@ static class LevelContent
         public string scene;
         public LevelInfo.Data info;
         public ModuleSpec[] modules;
+        /// The level generator's groups: what every ship's generator places, then the ship's terminals.
+        public List<LevelGenerator.SpawnGroup> spawnGroups;
     }
 
     public static ShipSpec Derelict, Freighter, Lab;
     public static ShipSpec[] Ships;
     public static ModuleSpec[] DerelictModules => Derelict.modules;
-    /// The level generator's groups, the same in every ship; each summary holds the list.
-    public static List<LevelGenerator.SpawnGroup> SpawnGroups;
     public static GameObject STEV;
 
     public static void Build()
     {
         Resources.Register("LootDropRates", EngineLoop.Asset(DropRates));
         STEV = EngineLoop.Asset(() => Inspector.Fill(ShipParts.Exit("STEV")));
-        SpawnGroups = new List<LevelGenerator.SpawnGroup>
+        var common = new List<LevelGenerator.SpawnGroup>
         {
             Group(SpawnPoint.Category.Player, PlayerPrefab.Prefab, 1, 1),
             Group(SpawnPoint.Category.Consumable, MissionPrefabs.Get("FuelPickup"), 1, 2),
             Group(SpawnPoint.Category.Exit, STEV, 1, 1),
         };
+        List<LevelGenerator.SpawnGroup> Terminals(params string[] terminals) =>
+            common.Concat(terminals.Select(t => Group(SpawnPoint.Category.Terminal, MissionPrefabs.Get(t), 1, 1))).ToList();
 
         Derelict = Ship(DerelictScene, Info("Tug", "Bucket", ShipOrganization.WCG, LevelInfoData.LevelSize.SMALL),
+            Terminals("HealthTerminal", "BuyTerminal", "TorpedoTerminal", "CharacterTerminal"),
             Module(0, "Crew", new Vector3(0f, 0f, 0f), 2, 1,
-                Loot(Content.Food), Loot(Content.PistolBullet), Loot(Content.Spring), Loot(Content.Teapot)),
+                Loot(Content.Food), Loot(Content.PistolBullet), Loot(Content.Spring), Loot(Content.Teapot)).Fit("Prompts"),
             Module(1, "Cargo", new Vector3(12f, 0f, 0f), 3, 1,
                 Loot(Content.ShotgunShell), Loot(Content.PoisonDart), Loot(Content.Scrap), Loot(Content.Lens), Loot(Content.Battery),
-                Loot(Content.ProgressParts[0][0]), Loot(Content.ProgressParts[1][0]), Loot(Content.ProgressParts[2][0])),
+                Loot(Content.ProgressParts[0][0]), Loot(Content.ProgressParts[1][0]), Loot(Content.ProgressParts[2][0])).Fit("Grate", "Ambush", "Security"),
             Module(2, "Bridge", new Vector3(24f, 0f, 0f), 2, 1,
-                Loot(Content.Fuel), Loot(Content.CircuitBoard), Loot(Content.Gearbox),
+                Loot(Content.Fuel), Loot(Content.CircuitBoard), Loot(Content.Gearbox), Loot(Content.DroneController),
                 Loot(Content.ProgressParts[3][0]), Loot(Content.ProgressParts[4][0])));
         Freighter = Ship(FreighterScene, Info("Freighter", "Freighter", ShipOrganization.CNT, LevelInfoData.LevelSize.MED, Content.Fuel),
+            Terminals("HealthTerminal", "BuyMaterialsTerminal", "OxygenTerminal"),
             Module(0, "Bridge", new Vector3(0f, 0f, 0f), 1, 1,
                 Loot(Content.Food), Loot(Content.Fuel), Loot(Content.CircuitBoard)),
             Module(1, "Cargo", new Vector3(12f, 0f, 0f), 3, 2,
                 Loot(Content.Fuel), Loot(Content.ShotgunShell), Loot(Content.Scrap), Loot(Content.Battery),
-                Loot(Content.ProgressParts[0][0]), Loot(Content.ProgressParts[1][0]), Loot(Content.ProgressParts[2][0])),
+                Loot(Content.ProgressParts[0][0]), Loot(Content.ProgressParts[1][0]), Loot(Content.ProgressParts[2][0])).Fit("Grate", "Ambush", "Security"),
             Module(2, "Powerplant", new Vector3(24f, 0f, 0f), 1, 1,
-                Loot(Content.PistolBullet), Loot(Content.Gearbox), Loot(Content.ProgressParts[3][0]), Loot(Content.ProgressParts[4][0])));
+                Loot(Content.PistolBullet), Loot(Content.Gearbox), Loot(Content.ProgressParts[3][0]), Loot(Content.ProgressParts[4][0])).Fit("Spawners", "Furnace"));
         Lab = Ship(LabScene, Info("Lab", "Lab", ShipOrganization.OTO, LevelInfoData.LevelSize.MED),
+            Terminals("HealthTerminal", "CharacterTerminal", "BuyMaterialsTerminal"),
             Module(0, "Lab", new Vector3(0f, 0f, 0f), 2, 1,
                 Loot(Content.PoisonDart), Loot(Content.Lens), Loot(Content.Spring),
-                Loot(Content.ProgressParts[0][0]), Loot(Content.ProgressParts[1][0]), Loot(Content.ProgressParts[2][0])),
+                Loot(Content.ProgressParts[0][0]), Loot(Content.ProgressParts[1][0]), Loot(Content.ProgressParts[2][0])).Fit("PirateRadio"),
             Module(1, "Powerplant", new Vector3(12f, 0f, 0f), 1, 1,
-                Loot(Content.Food), Loot(Content.Fuel), Loot(Content.Battery), Loot(Content.ProgressParts[3][0]), Loot(Content.ProgressParts[4][0])));
+                Loot(Content.Food), Loot(Content.Fuel), Loot(Content.Battery), Loot(Content.ProgressParts[3][0]), Loot(Content.ProgressParts[4][0])),
+            Module(2, "Warp", new Vector3(24f, 0f, 0f), 1, 1,
+                Loot(Content.ShotgunShell), Loot(Content.Gearbox), Loot(Content.Teapot)).Fit("WarpRoom"));
         Ships = new[] { Derelict, Freighter, Lab };
 
         Resources.Register("AllLevelSummaries", EngineLoop.Asset(() =>
@@ -86,15 +98,19 @@ static class LevelContent
         LevelSummaryCollection.buildDropLookupForAll();
     }
 
-    static ShipSpec Ship(string scene, LevelInfo.Data info, params ModuleSpec[] modules) =>
-        new ShipSpec { scene = scene, info = info, modules = modules };
+    static ShipSpec Ship(string scene, LevelInfo.Data info, List<LevelGenerator.SpawnGroup> spawnGroups, params ModuleSpec[] modules) =>
+        new ShipSpec { scene = scene, info = info, spawnGroups = spawnGroups, modules = modules };
 
-    /// A ship's level info: one or two enemy groups, its featured loot plentiful.
+    /// A ship's level info: one or two enemy groups, up to one turret, camera and security robot
+    /// (twice as many on alert), up to one enemy spawner, one hazard (six when irradiated); its
+    /// featured loot plentiful.
     static LevelInfo.Data Info(string shipClass, string name, ShipOrganization org, LevelInfoData.LevelSize size, params FL_UnitType[] featured) => new LevelInfo.Data
     {
         shipClass = shipClass, defaultShipName = name, shipOrganization = org,
         size = size, selectionWeight = 1, occurrenceByDepth = new[] { 1f },
         minEnemyGroups = 1, maxEnemyGroups = 2,
+        maxTurrets = 1, maxCameras = 1, maxSecurityBots = 1, maxSpawners = 2,
+        minRadiation = 1, maxRadiation = 1,
         locationSprite = Content.Picture(shipClass), inaccessibleLocationSprite = Content.Picture(shipClass), explodingSprite = Content.BlankSprite,
         featuredLoot = featured, lotsOfLoot = featured.Select(_ => true).ToArray(),
     };
@@ -136,6 +152,12 @@ static class LevelContent
     static ModuleSpec Module(int id, string name, Vector3 position, int containers, int lootSpawns, params Module.LootTableEntry[] loot) =>
         new ModuleSpec { id = id, name = name, position = position, containers = containers, lootSpawns = lootSpawns, loot = loot.ToList() };
 
+    static ModuleSpec Fit(this ModuleSpec module, params string[] fittings)
+    {
+        module.fittings = fittings;
+        return module;
+    }
+
     static Module.LootTableEntry Loot(vp_UnitType type, LootDropRates.Frequency frequency = LootDropRates.Frequency.Normal) =>
         new Module.LootTableEntry { unitType = type, frequency = frequency };
 
@@ -150,7 +172,7 @@ static class LevelContent
         ModuleSpec[] modules = ship.modules;
         var summary = new LevelSummary
         {
-            scene = ship.scene, levelInfoData = ship.info, moduleCount = modules.Length, levelGeneratorSpawnGroups = SpawnGroups,
+            scene = ship.scene, levelInfoData = ship.info, moduleCount = modules.Length, levelGeneratorSpawnGroups = ship.spawnGroups,
             moduleSummaries = new LevelSummary.ModuleSummaryDictionary(),
             itemsAnyDepth = new LevelSummary.ItemDictionary(),
             itemsAtDepth = Enumerable.Range(0, Depths).Select(_ => new LevelSummary.ItemDictionary()).ToArray(),

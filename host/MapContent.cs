@@ -1,9 +1,10 @@
 // The campaign's map content in its plainest working form: the non-ship locations (empty space,
 // trade stops, the hermit, a minefield and a wormhole), the roaming star-map entities, a few ship
-// traits, and the five depths with the other Campaign fields that generate the map, with the
-// loot-bias manager's reference amounts (Apply, called on the Campaign that SceneParts.Campaign
-// builds). The ship levels and their loot rates are LevelContent's; the depths' enemies and the
-// prefabs a level instance names are MissionPrefabs'. Made once a boot by Register.
+// traits, the three tutorial ships a new run meets first, and the five depths (their enemies,
+// security machines, enemy spawner and hazards) with the other Campaign fields that generate the
+// map, with the loot-bias manager's reference amounts (Apply, called on the Campaign that
+// SceneParts.Campaign builds). The ship levels and their loot rates are LevelContent's; the depths'
+// enemies and the prefabs a level instance names are MissionPrefabs'. Made once a boot by Register.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -31,6 +32,7 @@ static class MapContent
     public static AnimationStarMapEntity Explosion;
     /// Enemy prefabs of the depths' groups, and the mission prefabs a level instance names.
     public static GameObject Gremlin, Grub, PirateSpawner, TreasureBot, CleaningBot;
+    public static GameObject Turret, SecurityCamera, SecurityRobot, Spawner;
 
     public static void Register()
     {
@@ -59,6 +61,8 @@ static class MapContent
         // Treasure and cleaning bots come only with a trait and an add-on this content doesn't
         // hand out; the plainest robot stands for both.
         TreasureBot = CleaningBot = MissionPrefabs.Get("SecurityRobot");
+        Turret = MissionPrefabs.Get("Turret"); SecurityCamera = MissionPrefabs.Get("Camera");
+        SecurityRobot = MissionPrefabs.Get("SecurityRobot"); Spawner = MissionPrefabs.Get("NPCSpawner");
 
         Empty = Location<EmptyCampaignLocation>("EmptyLocation", CampaignLocation.LocationSelectionType.EMPTY, l => { });
         FuelStop = Trade("FuelStop", CampaignLocation.LocationSelectionType.FUEL, (Content.Food, 1, 2), (Content.Fuel, 2, 3), 0, 0, 0, 0);
@@ -136,8 +140,19 @@ static class MapContent
                 Trait(ShipTrait.Tag.SECURITY_ALERT, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.NONE),
                 Trait(ShipTrait.Tag.IRRADIATED, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.NONE),
                 Trait(ShipTrait.Tag.SHUFFLED_LOOT, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.NONE),
+                Trait(ShipTrait.Tag.FORCE_BULLETS, ShipTrait.Alignment.POSITIVE, ShipTrait.TagGroup.NONE, tutorialOnly: true),
             },
         };
+        // The tutorial ships, one a column ahead of the start: each holds a useful part (its
+        // finding marks the tutorial done) and a fixed crew; the first, whose mission waits for its
+        // drone controller, tops the pistol bullets up.
+        campaign.tutorialLocations = new List<Campaign.TutorialLocation>
+        {
+            Tutorial(LevelContent.DerelictScene, Content.DroneController, new List<ShipTrait.Tag> { ShipTrait.Tag.FORCE_BULLETS }, (Grub, 1, 1)),
+            Tutorial(LevelContent.FreighterScene, Content.Battery, new List<ShipTrait.Tag>(), (Gremlin, 1, 2)),
+            Tutorial(LevelContent.LabScene, Content.Gearbox, new List<ShipTrait.Tag>(), (Gremlin, 2, 3), (Grub, 1, 1)),
+        };
+        campaign.tutorialAmmoLevels = new List<Module.ForceAmmo> { new Module.ForceAmmo(Content.PistolBullet, 18) };
         campaign.supplyShipPrefab = Supply;
         campaign.starveDisplayConfig = EventConfig;
         campaign.starveIllustration = EventArt;
@@ -173,7 +188,14 @@ static class MapContent
             new Campaign.DepthInfo.EnemyGroup { prefab = Gremlin, min = 1 + depth, max = 3 + depth * 2 },
             new Campaign.DepthInfo.EnemyGroup { prefab = Grub, min = 1, max = 2 + depth },
         },
+        // Turrets wake more often deeper down; security robots start switched off.
+        turretPrefab = Turret, turretActiveChance = 0.25f + 0.15f * depth,
         cameraAndBotChance = 1f,
+        cameraPrefab = SecurityCamera, securityBotPrefab = SecurityRobot,
+        radiationPrefab = MissionPrefabs.Get("Radiation"), smallRadiationPrefab = MissionPrefabs.Get("SmallRadiation"),
+        floorRadiationPrefab = MissionPrefabs.Get("FloorRadiation"), oilPrefab = MissionPrefabs.Get("Oil"),
+        toxicPrefab = MissionPrefabs.Get("Toxic"), firePrefab = MissionPrefabs.Get("Fire"), electricalPrefab = MissionPrefabs.Get("Electrical"),
+        spawnerPrefab = Spawner,
         pirateSpawnerPrefab = PirateSpawner,
         treasureBotPrefab = TreasureBot,
         cleaningBotPrefab = CleaningBot,
@@ -205,8 +227,15 @@ static class MapContent
     static Campaign.DepthInfo.StarMapEntitySpawn Spawn(StarMapEntity prefab, float chance, Campaign.EffectType effect, PlatformManager.DLC dlc = PlatformManager.DLC.BASE) =>
         new Campaign.DepthInfo.StarMapEntitySpawn { prefab = prefab, chance = chance, minHorizontalDistance = 3, effectType = effect, dlc = dlc };
 
-    static ShipTrait Trait(ShipTrait.Tag tag, ShipTrait.Alignment alignment, ShipTrait.TagGroup group) =>
-        new ShipTrait { tag = tag, alignment = alignment, tagGroups = group == ShipTrait.TagGroup.NONE ? new List<ShipTrait.TagGroup>() : new List<ShipTrait.TagGroup> { group } };
+    static ShipTrait Trait(ShipTrait.Tag tag, ShipTrait.Alignment alignment, ShipTrait.TagGroup group, bool tutorialOnly = false) =>
+        new ShipTrait { tag = tag, alignment = alignment, tutorialOnly = tutorialOnly, tagGroups = group == ShipTrait.TagGroup.NONE ? new List<ShipTrait.TagGroup>() : new List<ShipTrait.TagGroup> { group } };
+
+    static Campaign.TutorialLocation Tutorial(string scene, PartItem part, List<ShipTrait.Tag> traits, params (GameObject prefab, int min, int max)[] crew) =>
+        new Campaign.TutorialLocation
+        {
+            scene = scene, guaranteedItem = part, traitTags = traits, spoofedPopulations = new List<LevelInstance.Population>(),
+            enemyGroups = crew.Select(c => new Campaign.DepthInfo.EnemyGroup { prefab = c.prefab, min = c.min, max = c.max }).ToList(),
+        };
 
     /// A fixed-price stop: costs and benefits as (unit, min, max), and health ranges.
     static SimpleTransactionCampaignLocation Trade(string title, CampaignLocation.LocationSelectionType type,

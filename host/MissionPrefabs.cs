@@ -124,18 +124,17 @@ static class MissionPrefabs
         Add("Mission/SecurityTerminal", () => MakeTerminal<SecurityTerminal>("SecurityTerminal", 1, null));
         Add("Mission/CharacterTerminal", () => MakeTerminal<CharacterTerminal>("CharacterTerminal", 3, HackPanel.HackClass.TERMINAL));
         Add("Mission/WarpEffect", () => Effect("WarpEffect", 1f));
-        Add("Mission/WarpRoom", BuildWarpRoom);
 
         // Hazards (the names a depth's prefab lookups use).
-        Add("Mission/Radiation", () => DamageZone("Radiation", vp_DamageInfo.DamageType.Radiation, 3f, 10f, 5f, "Play_Radiation_Zone_Enter", "Play_Radiation_Zone_Exit"));
-        Add("Mission/SmallRadiation", () => DamageZone("SmallRadiation", vp_DamageInfo.DamageType.Radiation, 1.5f, 5f, 3f, "Play_Radiation_Zone_Enter", "Play_Radiation_Zone_Exit"));
-        Add("Mission/FloorRadiation", () => DamageZone("FloorRadiation", vp_DamageInfo.DamageType.Radiation, 4f, 5f, 3f, "Play_Radiation_Zone_Enter", "Play_Radiation_Zone_Exit"));
+        Add("Mission/Radiation", () => DamageZone("Radiation", vp_DamageInfo.DamageType.Radiation, 2f, 10f, 5f, "Play_Radiation_Zone_Enter", "Play_Radiation_Zone_Exit"));
+        Add("Mission/SmallRadiation", () => DamageZone("SmallRadiation", vp_DamageInfo.DamageType.Radiation, 1f, 5f, 3f, "Play_Radiation_Zone_Enter", "Play_Radiation_Zone_Exit"));
+        Add("Mission/FloorRadiation", () => DamageZone("FloorRadiation", vp_DamageInfo.DamageType.Radiation, 1.5f, 5f, 3f, "Play_Radiation_Zone_Enter", "Play_Radiation_Zone_Exit"));
         Add("Mission/Fire", () => DamageZone("Fire", vp_DamageInfo.DamageType.Fire, 1.5f, 20f, 10f, "Play_Fire_Enter", "Play_Fire_Exit"));
         Add("Mission/Electrical", () => DamageZone("Electrical", vp_DamageInfo.DamageType.Electrical, 1.5f, 25f, 10f, "Play_Sparks_Enter", "Play_Sparks_Exit"));
         Add("Mission/Toxic", () =>
         {
             var go = new GameObject("Toxic");
-            Volume(go, 3f);
+            Volume(go, 2f);
             ToxicZone zone = go.AddComponent<ToxicZone>();
             zone.audioEnterEvent = "Play_Toxic_Enter";
             zone.audioExitEvent = "Play_Toxic_Exit";
@@ -144,7 +143,7 @@ static class MissionPrefabs
         Add("Mission/Oil", () =>
         {
             var go = new GameObject("Oil");
-            Volume(go, 2f);
+            Volume(go, 1.5f);
             go.AddComponent<OilZone>();
             return go;
         });
@@ -295,6 +294,25 @@ static class MissionPrefabs
             return go;
         });
 
+        // The depths' enemy spawner: one of the level's enemies (its own list left empty) now and
+        // then, up to three; a level script's spawners set no interval and spawn when it says.
+        Add("Mission/NPCSpawner", () =>
+        {
+            var go = new GameObject("NPCSpawner");
+            go.AddComponent<WiseAudioPropagator>();
+            NPCSpawner spawner = go.AddComponent<NPCSpawner>();
+            spawner.respawnItems = new List<NPCSpawner.RespawnItem>();
+            spawner.initialSpawnDelay = 20f;
+            spawner.minSpawnInterval = 30f;
+            spawner.maxSpawnInterval = 60f;
+            spawner.respawnMax = 3;
+            spawner.spawnEffect = prefabs["ExplosionSmoke"];
+            spawner.spawnEffectDuration = 0.5f;
+            spawner.spawnAudioEvent = "Play_NPC_Spawn";
+            return go;
+        });
+        Add("Mission/WarpRoom", BuildWarpRoom);
+
         Add("Mission/Door", () => BuildDoor("Door", false));
         Add("Mission/SecureDoor", () => BuildDoor("SecureDoor", true));
         Add("Mission/Locker", BuildLocker);
@@ -415,8 +433,22 @@ static class MissionPrefabs
         panel.hackFailureAudioEvent = "Play_Hack_Failure";
         panel.hackSuccessAudioEvent = "Play_Hack_Success";
         GameObject lights = Child(go.transform, "Lights");
+        HackPanelLights row = lights.AddComponent<HackPanelLights>();
+        row.rows = 1;
+        row.columns = HackPanel.MAX_DURATION;
+        row.xDelta = 0.04f;
+        row.minX = -0.04f * (HackPanel.MAX_DURATION - 1) / 2f;
+        row.yOffset = 0.15f;
         for (int i = 0; i < HackPanel.MAX_DURATION; i++)
-            Child(lights.transform, "Light" + i).AddComponent<MeshRenderer>();
+        {
+            GameObject light = Child(lights.transform, "Light" + i);
+            light.transform.localPosition = new Vector3(row.minX + row.xDelta * i, row.yOffset, row.minZ);
+            light.AddComponent<MeshRenderer>();
+            HackPanelLight bulb = light.AddComponent<HackPanelLight>();
+            bulb.unhackedMaterial = UnlitMaterial;
+            bulb.hackingMaterial = SelectedMaterial;
+            bulb.hackedMaterial = LitMaterial;
+        }
         panel.hackLightsParent = lights;
         GameObject b = Child(go.transform, "Button");
         Solid(b, ButtonSize);
@@ -469,10 +501,11 @@ static class MissionPrefabs
             go.AddComponent<FL_SurfaceManager>().DefaultSurfaceType = Metal;
             return go;
         });
+        // A grating panel of floor, two units square, its top a little above the floor it lies on.
         Add("Mission/Grate", () =>
         {
             var go = new GameObject("Grate");
-            go.AddComponent<SphereCollider>().radius = 1f;
+            Solid(go, new Vector3(2f, 0.1f, 2f), new Vector3(0f, -0.03f, 0f));
             FL_SurfaceIdentifier surface = go.AddComponent<FL_SurfaceIdentifier>();
             surface.SurfaceType = Grate;
             surface.canAttachMines = false;
@@ -621,13 +654,15 @@ static class MissionPrefabs
         return go;
     }
 
-    /// A warp room: the zone that holds what stands in the room, and the terminal on a console
-    /// (the terminal finds the zone two levels up).
+    /// A warp room: the zone that holds what stands in the room (an enemy of the level, or a
+    /// gremlin, is put there), and the terminal on a console (the terminal finds the zone two
+    /// levels up). The zone locks the doors of the module that holds the room.
     static GameObject BuildWarpRoom()
     {
         var room = new GameObject("WarpRoom");
         GameObject zone = Child(room.transform, "Zone");
-        zone.AddComponent<WarpZone>();
+        Volume(zone, 2.5f);
+        zone.AddComponent<WarpZone>().defaultNPCPrefab = prefabs["Gremlin"];
         GameObject console = Child(room.transform, "Console");
         console.transform.localPosition = new Vector3(0f, 0f, 4f);
         GameObject terminal = MakeTerminal<WarpRoomTerminal>("WarpRoomTerminal", 1, HackPanel.HackClass.TERMINAL, t => t.warpEffect = prefabs["WarpEffect"]);
@@ -656,6 +691,10 @@ static class MissionPrefabs
         mover.PathWaypoints = path.transform;
         mover.MoveSpeed = 4f;
         Child(go.transform, "Portal").AddComponent<Portal>();
+        // Its mark on the ship's map, drawn above the rooms while open, below them while shut.
+        door.mapShape = MapShape(go.transform, new Vector3(-1f, 0f, 0f), new Vector3(1f, 0f, 0f));
+        door.openLayer = 2;
+        door.closedLayer = 0;
         for (int side = -1; side <= 1; side += 2)
         {
             GameObject p = Child(go.transform, side < 0 ? "PanelFront" : "PanelBack");
@@ -665,6 +704,22 @@ static class MissionPrefabs
         }
         MakeHackPanel(go.transform, new Vector3(-1.3f, 1.5f, -0.3f), HackPanel.HackClass.DOOR, Level(1, 3, 2, "Unlock", 1, name), Level(1, 2, 1, "Lock", 0, name));
         return go;
+    }
+
+    /// A shape of the ship's map through its points (children of the shape, where they are given).
+    public static TORVATRA.DMMapShape MapShape(Transform parent, params Vector3[] points)
+    {
+        TORVATRA.DMMapShape shape = Child(parent, "MapShape").AddComponent<TORVATRA.DMMapShape>();
+        shape.layer = 1;
+        for (int i = 0; i < points.Length; i++)
+        {
+            GameObject point = Child(shape.transform, "Point" + i);
+            point.transform.localPosition = points[i];
+            TORVATRA.DMMapPoint mark = point.AddComponent<TORVATRA.DMMapPoint>();
+            mark.parentShape = shape;
+            shape.points.Add(mark);
+        }
+        return shape;
     }
 
     /// A locker: a container (closed, holding nothing until Module.init fills it) with its open

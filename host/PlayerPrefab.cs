@@ -118,6 +118,9 @@ static class PlayerPrefab
         FL_FPWeaponShooter shooter = go.AddComponent<FL_FPWeaponShooter>();
         shooter.ProjectilePrefab = type.Unit != null ? Bullet : null;
         shooter.ProjectileFiringRate = 0.3f;
+        // The sound events by the weapon's name (Play_Pistol_Fire); NPCs hear the shot.
+        shooter.fireAudioEvent = "Play_" + type.name + "_Fire";
+        shooter.dryFireAudioEvent = "Play_" + type.name + "_Dry_Fire";
     }
 
     /// A pain HUD overlay: placeholder art named for the screen.

@@ -187,10 +187,13 @@ static class SceneParts
             new ControllerOptionsScreen.ControllerLayoutInfo
             {
                 platform = global::PlatformManager.PlatformType.DESKTOP, controllerImage = Content.BlankTexture,
+                // Beside the pad's picture, each of its buttons' gameplay action (its name under Action/).
                 controllerLabels = new[]
                 {
-                    new ControllerOptionsScreen.ControllerLabel { x = -200, y = 0, label = "Options/ControllerMenuTitle", font = Content.SmallFont },
-                },
+                    ("Zoom", -300, -120), ("SetPrevWeapon", -300, -80), ("Map", -300, -20), ("Run", -300, 40),
+                    ("Attack", 300, -120), ("SetNextWeapon", 300, -80), ("Menu", 300, -20), ("Reload", 300, 20),
+                    ("Interact", 300, 60), ("Jump", 300, 100), ("Crouch", 300, 140),
+                }.Select(l => new ControllerOptionsScreen.ControllerLabel { label = l.Item1, x = l.Item2, y = l.Item3, font = Content.SmallFont }).ToArray(),
             },
         };
         options.controllerScreen = controller;

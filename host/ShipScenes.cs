@@ -20,6 +20,12 @@ static class ShipScenes
     public static void Register()
     {
         Hull = new Material { name = "Hull" };
+        ShipParts.LightFitting = EngineLoop.Asset(() =>
+        {
+            GameObject fitting = ShipParts.Make("LightFitting");
+            fitting.AddComponent<MeshRenderer>();
+            return fitting;
+        });
         SceneManager.Register(ColdOpen, Inspector.Scene(BuildColdOpen));
         foreach (LevelContent.ShipSpec ship in LevelContent.Ships)
             SceneManager.Register(ship.scene, Inspector.Scene(() => BuildShip(ship)));
@@ -49,10 +55,15 @@ static class ShipScenes
     }
 
     /// The ship's dressing: lighting modes over the rooms' light volumes, the organisation's colours
-    /// on the shared ship materials, and the tableau sets.
+    /// on the shared ship materials, the tableau sets, and the camera of the vista outside, which
+    /// turns as the player's view does.
     static void Dressing()
     {
         GameObject go = ShipParts.Make("ShipDressing");
+        GameObject vista = ShipParts.Make("VistaCamera", go.transform);
+        vista.layer = FL_Layer.Vista;
+        vista.AddComponent<Camera>();
+        vista.AddComponent<VistaCamera>().fovScale = 1f;
         ShipLightingManager lighting = go.AddComponent<ShipLightingManager>();
         lighting.lightMeshMaterials = new ShipLightingLightMeshMaterials
         {
@@ -95,29 +106,48 @@ static class ShipScenes
 
     static GameObject Prop(string name) => EngineLoop.Asset(() => ShipParts.Make(name));
 
-    /// A module of a ship: its room (a lit volume), its containers, spawn points, machinery and the
-    /// door to the next.
+    /// A module of a ship: its room (a lit volume), its containers, spawn points, machinery, the
+    /// door to the next and its fixed fittings. Its spawn points, for the level generator: the
+    /// terminals' two on the back wall (facing the room), a turret's and a camera's in the back
+    /// corners, a security robot's in a front corner, one of each size of radiation and two more
+    /// hazards' on the floor.
     static Module Module(Transform ship, LevelContent.ModuleSpec spec, ShipOrganization org)
     {
         GameObject go = ShipParts.Make(spec.name, ship, spec.position);
+        Transform t = go.transform;
         Module module = go.AddComponent<Module>();
         module.id = spec.id;
         module.moduleName = spec.name;
         module.lootTable = spec.loot;
         module.org = org;
-        ShipParts.Room(go.transform, spec.name + "Room", Vector3.zero, new Vector3(10f, 4f, 10f), entry: spec.id == 0);
+        ShipParts.Room(t, spec.name + "Room", Vector3.zero, new Vector3(10f, 4f, 10f), entry: spec.id == 0);
         for (int i = 0; i < spec.containers; i++)
-            ShipParts.Container(go.transform, "Container" + i, new Vector3(-3f + 3f * i, 0f, 3f));
+            ShipParts.Container(t, "Container" + i, new Vector3(-3f + 3f * i, 0f, 3f));
         for (int i = 0; i < spec.lootSpawns; i++)
-            ShipParts.SpawnPoint(go.transform, new Vector3(-3f + 2f * i, 0f, -3f), SpawnPoint.Category.Loot, SpawnPoint.Category.Tableau);
-        ShipParts.SpawnPoint(go.transform, new Vector3(3f, 0f, -3f), SpawnPoint.Category.Enemy);
-        ShipParts.SpawnPoint(go.transform, new Vector3(3f, 0f, 0f), SpawnPoint.Category.Consumable);
-        // The module's machinery, moving at the higher quality levels.
-        ShipQualitySelector machinery = ShipParts.Make("Machinery", go.transform, new Vector3(-4f, 0f, 0f)).AddComponent<ShipQualitySelector>();
+            ShipParts.SpawnPoint(t, new Vector3(-3f + 2f * i, 0f, -3f), SpawnPoint.Category.Loot, SpawnPoint.Category.Tableau);
+        ShipParts.SpawnPoint(t, new Vector3(3f, 0f, -3f), SpawnPoint.Category.Enemy);
+        ShipParts.SpawnPoint(t, new Vector3(3f, 0f, 0f), SpawnPoint.Category.Consumable);
+        ShipParts.SpawnPoint(t, new Vector3(-1.5f, 0f, 4.4f), SpawnPoint.Category.Terminal);
+        ShipParts.SpawnPoint(t, new Vector3(1.5f, 0f, 4.4f), SpawnPoint.Category.Terminal);
+        ShipParts.SpawnPoint(t, new Vector3(4.4f, 0f, 4.4f), SpawnPoint.Category.Turret).transform.localRotation = Quaternion.Euler(0f, 225f, 0f);
+        ShipParts.SpawnPoint(t, new Vector3(-4.4f, 2f, 4.4f), SpawnPoint.Category.Camera).transform.localRotation = Quaternion.Euler(0f, 135f, 0f);
+        ShipParts.SpawnPoint(t, new Vector3(4.4f, 0f, -4.4f), SpawnPoint.Category.SecurityBot).transform.localRotation = Quaternion.Euler(0f, 315f, 0f);
+        ShipParts.SpawnPoint(t, new Vector3(-4.2f, 0f, -0.5f), SpawnPoint.Category.Radiation);
+        ShipParts.SpawnPoint(t, new Vector3(1f, 0f, -4.4f), SpawnPoint.Category.SmallRadiation);
+        ShipParts.SpawnPoint(t, new Vector3(-2f, 0f, -4.4f), SpawnPoint.Category.FloorRadiation);
+        ShipParts.SpawnPoint(t, new Vector3(4.2f, 0f, -1.5f), SpawnPoint.Category.FloorRadiation);
+        ShipParts.SpawnPoint(t, new Vector3(0f, 0f, 4.6f), SpawnPoint.Category.Tableau);
+        // The module's machinery, moving at the higher quality levels, set down on the floor.
+        ShipQualitySelector machinery = ShipParts.Make("Machinery", t, new Vector3(-4f, 1f, 0f)).AddComponent<ShipQualitySelector>();
+        machinery.gameObject.AddComponent<PlaceOnGround>();
         machinery.StaticAsset = ShipParts.Make("StaticMachinery", machinery.transform);
         machinery.DynamicAsset = ShipParts.Make("DynamicMachinery", machinery.transform);
         // The door out to the next module, between the two rooms.
-        ShipParts.Door(go.transform, spec.name + "Door", new Vector3(6f, 0f, 0f));
+        Door door = ShipParts.Door(t, spec.name + "Door", new Vector3(6f, 0f, 0f));
+        if (spec.name == "Powerplant")
+            ShipParts.Place("PowerTerminal", t, "PowerTerminal", new Vector3(4.4f, 0f, 2f)).transform.localRotation = Quaternion.Euler(0f, 90f, 0f);
+        foreach (string fitting in spec.fittings)
+            ShipParts.Fitting(t, fitting, door);
         return module;
     }
 
@@ -138,7 +168,9 @@ static class ShipScenes
         ShipParts.Make("VanBay", first, new Vector3(-4f, 0f, 4f)).AddComponent<TydyVanSpawner>().tydyVanPrefab = Prop("TydyVan");
 
         LevelGenerator generator = ShipParts.Make("LevelGenerator").AddComponent<LevelGenerator>();
-        generator.spawnGroups = LevelContent.SpawnGroups;
+        generator.spawnGroups = spec.spawnGroups;
+        // The optional tableaux go on what tableau points the modules' loot left free.
+        ShipParts.Make("Tableaux").AddComponent<ShipTableauOptions>().Options = new List<GameObject> { Prop("Poster"), Prop("Plant") };
 
         GenericMission mission = ShipParts.Make("Mission").AddComponent<GenericMission>();
         mission.pistolType = Content.Pistol;

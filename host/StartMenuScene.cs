@@ -1,8 +1,10 @@
 // The first scene, startmenuV2: the kept-alive managers, a player, the Campaign, the pause menu,
-// the UI camera, and the menu page itself (a page manager with StartMenuLanding, which draws the
-// main menu through the immediate-mode UI) with its intro comic, whose end starts the new run.
+// the UI camera with the menu's video backdrop (an intro clip, then a loop with an idle clip now
+// and then), and the menu page itself (a page manager with StartMenuLanding, which draws the main
+// menu through the immediate-mode UI) with its intro comic, whose end starts the new run.
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Video;
 
 static class StartMenuScene
 {
@@ -11,6 +13,11 @@ static class StartMenuScene
     public static void Build()
     {
         FUI fui = SceneParts.PageSceneParts(out LoadScreen loadScreen);
+        fui.gameObject.AddComponent<VideoPlayer>();
+        MainMenuVideo video = fui.gameObject.AddComponent<MainMenuVideo>();
+        video.introClip = new VideoClip { name = "MenuIntro", frameCount = 180 };
+        video.loopClip = new VideoClip { name = "MenuLoop", frameCount = 240 };
+        video.idleClips = new[] { new VideoClip { name = "MenuIdle1", frameCount = 120 }, new VideoClip { name = "MenuIdle2", frameCount = 120 } };
 
         var page = new GameObject("StartMenu", typeof(RectTransform));
         PageManager pages = page.AddComponent<PageManager>();

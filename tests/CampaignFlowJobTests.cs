@@ -172,10 +172,11 @@ public class CampaignFlowJobTests
             List<PartItem> parts = inventory.getAllParts();
             Assert.Equal(2, parts.Count);
             parts.Remove(Content.Spring);
-            Assert.Contains(parts[0], new[] { Content.Spring, Content.Lens, Content.Battery });
+            Assert.Contains(parts[0], new[] { Content.Spring, Content.Lens, Content.Battery, Content.DroneController });
 
-            // Each part flies to its own line of the profile, the line of its place in the package.
-            Assert.True(Turn(game, "New Clone"));
+            // The cutscene leads on to the care package (no new clone); each part flies to its own
+            // line of the profile, the line of its place in the package.
+            Assert.True(Turn(game, "Care Package"));
             CharacterScreenV2 screen = CharacterScreenV2.instance;
             Assert.True(WaitFor(game, () => screen.getState() == CharacterScreenV2.State.CARE_PACKAGE_CLICKBREAK));
             Assert.True(Click(game, "Receive"));
@@ -212,7 +213,8 @@ public class CampaignFlowJobTests
             Assert.Equal(ProfileDisplay.Tab.STATUS, profile.currentTab);
             FL_PlayerDamageHandler health = clone.GetComponent<FL_PlayerDamageHandler>();
             Assert.True(Shows(game, Mathf.CeilToInt(health.CurrentHealth) + "/" + Mathf.FloorToInt(health.MaxHealth)));
-            Assert.True(Shows(game, "2 fuel"));
+            // A first clone, the tutorial ships still ahead, gets one fuel.
+            Assert.True(Shows(game, "1 fuel"));
         }
     }
 

@@ -76,7 +76,8 @@ public class CampaignSaveJobTests
                         FL_PlayerInventory inventoryBack = loaded.getInventory();
                         Assert.Equal(2, inventoryBack.GetUnitCount("Lens"));
                         Assert.Equal(3, inventoryBack.GetUnitCount("Plastic"));
-                        Assert.Equal(2, inventoryBack.GetUnitCount("Fuel"));
+                        // The first clone's care package (the tutorial ships ahead) held one fuel.
+                        Assert.Equal(1, inventoryBack.GetUnitCount("Fuel"));
                         Assert.Equal(1, loaded.getUpgrades().getLevel("Shotgun"));
                         Assert.Equal(new FL_UnitType[] { Content.Scrap }, inventoryBack.missionInventory);
                         Assert.Equal("debriefV2", Pages()[0]);

@@ -164,6 +164,8 @@ public class StarMapJobTests
         using GameBoot game = Boot();
         PlayerPersistence.instance.GetComponent<Character>().addTrait(new CharacterTrait { tag = CharacterTrait.Tag.DISORIENTED, alignment = CharacterTrait.Alignment.NEGATIVE });
         Map.disorientedChance = 1f;
+        // From the start only the first tutorial ship is in reach; from there, several places.
+        Onward(game);
         var jumpable = Ahead().Where(l => l.getRouteType() == CampaignLocation.RouteType.JUMP).ToList();
         Assert.True(jumpable.Count > 1);
 
@@ -276,7 +278,8 @@ public class StarMapJobTests
         Assert.Contains(game.Host.Texts(), t => t.text.StartsWith("Source of"));
         foreach (LevelInstance.Population group in level.getEnemyPopulation().Where(p => p.count > 0).Take(3))
             Assert.True(StartMenuHelpers.Shows(game, group.hidden ? "Unknown" : group.getDisplayName()));
-        foreach (ShipTrait.Tag trait in level.traitTags)
+        // A tutorial ship's own traits are not listed.
+        foreach (ShipTrait.Tag trait in level.traitTags.Where(t => !Run.shipTraits.getFromTag(t).tutorialOnly))
             Assert.True(StartMenuHelpers.Shows(game, I2.Loc.ScriptLocalization.Get("Ship Trait/" + trait)));
         if (level.getFeaturedPart() != null)
             Assert.True(StartMenuHelpers.Shows(game, level.getFeaturedPart().singularName + " detected"));

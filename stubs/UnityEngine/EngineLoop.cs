@@ -1,5 +1,5 @@
 // Stand-in for the engine's player loop: the objects of the loaded scenes, the lifecycle calls
-// (Awake, OnEnable, Start, Update, LateUpdate, OnPreRender, OnGUI, OnDisable, OnDestroy), the end-of-frame
+// (Awake, OnEnable, Start, Update, LateUpdate, OnPreCull, OnPreRender, OnGUI, OnDisable, OnDestroy), the end-of-frame
 // destroys and scene loads. Driven by the host, one Step a frame.
 using System;
 using System.Collections;
@@ -130,6 +130,7 @@ namespace UnityEngine
                 Invocations.Run();
                 Coroutines.Run(false);
                 CallAll(behaviours, "LateUpdate", mb => mb.started);
+                CallAll(behaviours, "OnPreCull", mb => mb.started && mb.GetComponent<Camera>() is Camera cam && cam.enabled);
                 CallAll(behaviours, "OnPreRender", mb => mb.started && mb.GetComponent<Camera>() is Camera cam && cam.enabled);
                 Rendered?.Invoke();
                 CallAll(behaviours, "OnGUI", mb => mb.started);

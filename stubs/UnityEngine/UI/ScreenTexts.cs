@@ -1,11 +1,13 @@
 // Stand-in for what the player shows, for the start's `screen` and `click`: the texts that canvases
 // draw (enabled UI texts on active objects under an enabled canvas whose camera, if it has one, is
 // on), the text meshes and textured quads drawn in the last frame by a command buffer (the game's
-// immediate-mode UI), and the labels and textures of the last GUI pass; each with the screen point
-// at its centre (pixels, origin bottom left, as the mouse position). Pictures are named by their
-// texture or sprite; unnamed or fully transparent ones are left out.
+// immediate-mode UI), the labels and textures of the last GUI pass, and the clip of a video playing
+// on a camera (on its far plane, behind all else); each with the screen point at its centre
+// (pixels, origin bottom left, as the mouse position). Pictures are named by their texture, sprite
+// or clip; unnamed or fully transparent ones are left out.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 
@@ -67,8 +69,15 @@ namespace UnityEngine.UI
         internal static List<(string text, Vector2 point)> Current() => Shown(drawn, g => Plain(g.shownText));
 
         /// The pictures the last frame showed, in drawing order.
-        internal static List<(string name, Vector2 point)> Pictures() =>
-            Shown(drawnPictures, g => g is Image image && image.sprite != null && image.color.a > 0f ? image.sprite.name : "");
+        internal static List<(string name, Vector2 point)> Pictures()
+        {
+            List<(string, Vector2)> shown = Shown(drawnPictures, g => g is Image image && image.sprite != null && image.color.a > 0f ? image.sprite.name : "");
+            shown.InsertRange(0, EngineLoop.LiveObjects().Where(g => g.activeInHierarchy)
+                .SelectMany(g => g.GetComponents<Video.VideoPlayer>())
+                .Where(v => v.enabled && v.isPlaying && v.clip.name.Length > 0 && v.GetComponent<Camera>() is Camera cam && cam.enabled)
+                .Select(v => (v.clip.name, new Vector2(Screen.width * 0.5f, Screen.height * 0.5f))));
+            return shown;
+        }
 
         static List<(string, Vector2)> Shown(List<(string, Vector2)> frame, Func<Graphic, string> shows)
         {

@@ -58,7 +58,7 @@ static class LevelContent
             common.Concat(terminals.Select(t => Group(SpawnPoint.Category.Terminal, MissionPrefabs.Get(t), 1, 1))).ToList();
 
         Derelict = Ship(DerelictScene, Info("Tug", "Bucket", ShipOrganization.WCG, LevelInfoData.LevelSize.SMALL),
-            Terminals("HealthTerminal", "BuyTerminal", "TorpedoTerminal", "CharacterTerminal"),
+            Terminals("HealthTerminal", "BuyTerminal", "TorpedoTerminal", "CharacterTerminal", "MapTerminal", "SanitationTerminal"),
             Module(0, "Crew", new Vector3(0f, 0f, 0f), 2, 1,
                 Loot(Content.Food), Loot(Content.PistolBullet), Loot(Content.Spring), Loot(Content.Teapot)).Fit("Prompts"),
             Module(1, "Cargo", new Vector3(12f, 0f, 0f), 3, 1,
@@ -68,7 +68,7 @@ static class LevelContent
                 Loot(Content.Fuel), Loot(Content.CircuitBoard), Loot(Content.Gearbox), Loot(Content.DroneController),
                 Loot(Content.ProgressParts[3][0]), Loot(Content.ProgressParts[4][0])));
         Freighter = Ship(FreighterScene, Info("Freighter", "Freighter", ShipOrganization.CNT, LevelInfoData.LevelSize.MED, Content.Fuel),
-            Terminals("HealthTerminal", "BuyMaterialsTerminal", "OxygenTerminal"),
+            Terminals("HealthTerminal", "BuyMaterialsTerminal", "OxygenTerminal", "HeartstarterTerminal"),
             Module(0, "Bridge", new Vector3(0f, 0f, 0f), 1, 1,
                 Loot(Content.Food), Loot(Content.Fuel), Loot(Content.CircuitBoard)),
             Module(1, "Cargo", new Vector3(12f, 0f, 0f), 3, 2,

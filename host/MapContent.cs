@@ -140,6 +140,9 @@ static class MapContent
                 Trait(ShipTrait.Tag.SECURITY_ALERT, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.NONE),
                 Trait(ShipTrait.Tag.IRRADIATED, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.NONE),
                 Trait(ShipTrait.Tag.SHUFFLED_LOOT, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.NONE),
+                Trait(ShipTrait.Tag.HAZARDOUS, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.NONE),
+                Trait(ShipTrait.Tag.FLAMMABLE, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.NONE),
+                Trait(ShipTrait.Tag.LOW_POWER, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.NONE),
                 Trait(ShipTrait.Tag.FORCE_BULLETS, ShipTrait.Alignment.POSITIVE, ShipTrait.TagGroup.NONE, tutorialOnly: true),
             },
         };
@@ -218,7 +221,7 @@ static class MapContent
             Spawn(Supply, 0.03f, Campaign.EffectType.BENEFICIAL),
             Spawn(Tydy, 0.03f, Campaign.EffectType.NEUTRAL, PlatformManager.DLC.TYDY),
         },
-        healthTerminalAmount = 25f,
+        healthTerminalAmount = 200f,
     };
 
     static Campaign.DepthInfo.NonLevelSelectionWeight Weight(CampaignLocation.LocationSelectionType type, Campaign.EffectType effect) =>

@@ -55,9 +55,28 @@ static class MissionPrefabs
 
     static readonly Vector3 ButtonSize = new Vector3(0.25f, 0.25f, 0.1f);
 
+    /// The map icons' markers by their art's name (the map's legend names a kind by it).
+    static readonly Dictionary<string, GameObject> iconArt = new Dictionary<string, GameObject>();
+
+    /// Marks an object on the ship's map with named art.
+    public static TORVATRA.DMMapIcon MapIcon(GameObject go, string art)
+    {
+        if (!iconArt.TryGetValue(art, out GameObject marker))
+            iconArt[art] = marker = EngineLoop.Asset(() =>
+            {
+                var icon = new GameObject(art, typeof(RectTransform));
+                icon.AddComponent<UnityEngine.UI.Image>().sprite = Content.Picture(art);
+                return icon;
+            });
+        TORVATRA.DMMapIcon mark = go.AddComponent<TORVATRA.DMMapIcon>();
+        mark.iconPrefab = marker;
+        return mark;
+    }
+
     public static void Register()
     {
         prefabs = new Dictionary<string, GameObject>();
+        iconArt.Clear();
         LitMaterial = new Material { name = "Lit" };
         UnlitMaterial = new Material { name = "Unlit" };
         UnpoweredMaterial = new Material { name = "Unpowered" };
@@ -135,6 +154,7 @@ static class MissionPrefabs
         {
             var go = new GameObject("Toxic");
             Volume(go, 2f);
+            MapIcon(go, "Toxic");
             ToxicZone zone = go.AddComponent<ToxicZone>();
             zone.audioEnterEvent = "Play_Toxic_Enter";
             zone.audioExitEvent = "Play_Toxic_Exit";
@@ -144,6 +164,7 @@ static class MissionPrefabs
         {
             var go = new GameObject("Oil");
             Volume(go, 1.5f);
+            MapIcon(go, "Oil");
             go.AddComponent<OilZone>();
             return go;
         });
@@ -385,7 +406,7 @@ static class MissionPrefabs
         Solid(go, new Vector3(1.2f, 1.8f, 0.5f), new Vector3(0f, 0.9f, 0f));
         T terminal = go.AddComponent<T>();
         terminal.useAudioEvent = "Play_Terminal_Use";
-        go.AddComponent<TORVATRA.DMMapIcon>();
+        MapIcon(go, name);
         Child(go.transform, "Light").AddComponent<Light>();
         GameObject hum = Child(go.transform, "Hum");
         AmbientAudio ambient = hum.AddComponent<AmbientAudio>();
@@ -468,6 +489,7 @@ static class MissionPrefabs
     {
         var go = new GameObject(name);
         Volume(go, radius);
+        MapIcon(go, type.ToString());
         PeriodicDamageZone zone = go.AddComponent<PeriodicDamageZone>();
         zone.damageType = type;
         zone.initialDamage = initial;
@@ -731,7 +753,7 @@ static class MissionPrefabs
         go.AddComponent<vp_Inventory>();
         go.AddComponent<Container>().state = Container.State.CLOSED;
         go.AddComponent<WiseAudioPropagator>();
-        go.AddComponent<TORVATRA.DMMapIcon>();
+        MapIcon(go, "Locker");
         GameObject b = Child(go.transform, "Button");
         b.transform.localPosition = new Vector3(0f, 1.5f, -0.35f);
         Solid(b, ButtonSize);

@@ -199,7 +199,7 @@ static GameObject UI(string name, Transform parent, bool active = true)
             };
         }
         hud.legendEntries = UI("Legend", layout.transform);
-        for (int i = 0; i < 6; i++)
+        for (int i = 0; i < 10; i++)
         {
             GameObject row = UI("Entry" + i, hud.legendEntries.transform, false);
             Img("Icon", row.transform);

@@ -100,7 +100,7 @@ static class ShipParts
         button.tag = "Exit Button";
         MissionPrefabs.Solid(button, new Vector3(0.3f, 0.3f, 0.3f));
         button.AddComponent<ExitButton>();
-        Icon(go.transform);
+        MissionPrefabs.MapIcon(go, "Exit");
         return go;
     }
 
@@ -166,7 +166,7 @@ static class ShipParts
                 // The pirates' tether: its radio holds the ship's exits until it is switched off.
                 GameObject tether = Make("PirateTether", module, new Vector3(4.4f, 0f, 2f));
                 tether.transform.localRotation = Quaternion.Euler(0f, 90f, 0f);
-                Icon(tether.transform);
+                MissionPrefabs.MapIcon(tether, "PirateTether");
                 GameObject button = Make("PirateButton", tether.transform, new Vector3(0f, 1.5f, -0.3f));
                 MissionPrefabs.Solid(button, new Vector3(0.3f, 0.3f, 0.1f));
                 PirateButton radio = button.AddComponent<PirateButton>();

@@ -1,5 +1,7 @@
-// Boots the game and places mission objects (host/MissionPrefabs.cs) around the player, for the
-// tests of the player's weapons, health and oxygen, the NPCs, terminals, doors and containers.
+// Boots the game into a ship level the campaign boards (the objects its jobs use placed by the
+// level, found there), or into a bare room with mission objects (host/MissionPrefabs.cs) placed
+// around the player, for the tests of the player's weapons, health and oxygen, the NPCs,
+// terminals, doors and containers.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -22,6 +24,7 @@ static class Combat
             new GameObject("LevelInfo").AddComponent<LevelInfo>().data.noFuelObjective = true;
             new GameObject("Mission").AddComponent<Mission>();
             new GameObject("Room").AddComponent<Room>().size = new Vector3(40f, 6f, 40f);
+            new GameObject("Map").AddComponent<TORVATRA.DMMap>();
             MissionPrefabs.Place("Navigation", Vector3.zero);
             MissionPrefabs.Place("SurfaceManager", Vector3.zero);
         }));
@@ -33,6 +36,22 @@ static class Combat
         Campaign.instance.depths[0].healthTerminalAmount = 400f;
         return game;
     }
+
+    /// Boards a ship of the level content at depth 0 (with no enemies, security or hazards) and
+    /// starts playing.
+    public static GameBoot Board(string scene) => Board(() => ShipTestHelpers.Location(scene));
+
+    /// Boards the ship location that make() makes the campaign's current one and starts playing.
+    public static GameBoot Board(System.Func<LevelInstance> make)
+    {
+        GameBoot game = StartMenuHelpers.Boot();
+        make();
+        ShipTestHelpers.BoardAndPlay(game);
+        return game;
+    }
+
+    /// The one object of a kind the level placed.
+    public static T Placed<T>() where T : Component => Object.FindObjectsOfType<T>().Single();
 
     public static GameObject Player => PlayerPersistence.instance.gameObject;
 

@@ -1,5 +1,6 @@
 // The mission's jobs: terminals, hack panels, doors, containers, the player's health, oxygen and
-// weapons, hazards, projectiles and the NPCs, on the prefabs of host/MissionPrefabs.cs.
+// weapons, hazards, projectiles and the NPCs: those a ship level places, found on a boarded ship;
+// the rest on the prefabs of host/MissionPrefabs.cs.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -11,10 +12,10 @@ public class CombatJobTests
     [Fact]
     public void J69_HealthTerminalHealsFromItsPoolAndRefusesAtFullHealth()
     {
-        using (var game = Combat.Boot())
+        using (var game = Combat.Board(LevelContent.DerelictScene))
         {
-            GameObject go = Combat.Place(game, "HealthTerminal", new Vector3(0f, 0f, 2f));
-            var terminal = go.GetComponent<HealthTerminal>();
+            var terminal = Combat.Placed<HealthTerminal>();
+            GameObject go = terminal.gameObject;
             float pool = terminal.healthAvailable;
             Events.Health.Set(450f);
 
@@ -30,43 +31,47 @@ public class CombatJobTests
     [Fact]
     public void J68_OxygenRunsDownAndTheTerminalRefillsItFromItsPool()
     {
-        using (var game = Combat.Boot())
+        using (var game = Combat.Board(LevelContent.FreighterScene))
         {
             var oxygen = Combat.Player.GetComponent<OxygenSupply>();
-            GameObject go = Combat.Place(game, "OxygenTerminal", new Vector3(0f, 0f, 2f));
+            var terminal = Combat.Placed<OxygenTerminal>();
             oxygen.oxygen = 0.25f;
             game.Host.Frames(60);
             Assert.Equal(0.25f - 1f / oxygen.defaultTimeSeconds, oxygen.oxygen, 4);
 
-            Combat.Press(game, go);
+            Combat.Press(game, terminal.gameObject);
             Assert.Equal(1f, oxygen.oxygen);
+            // The pool held one tank: the first refill took what the walk there left missing, the
+            // second the rest (the time left that the terminal shows, rounded up to a second).
+            string[] time = terminal.getFollowupText().Split(' ')[0].Split(':');
+            float left = (int.Parse(time[0]) * 60 + int.Parse(time[1])) / oxygen.defaultTimeSeconds;
             oxygen.oxygen = 0.5f;
-            Combat.Press(game, go);
-            // The pool held one tank: the first refill took 0.75 and a second's worth, the second the rest.
-            Assert.Equal(0.75f - 1f / oxygen.defaultTimeSeconds, oxygen.oxygen, 2);
-            Assert.False(go.GetComponent<OxygenTerminal>().isUsable());
+            Combat.Press(game, terminal.gameObject);
+            Assert.InRange(oxygen.oxygen, 0.5f + left - 0.02f, 0.5f + left);
+            Assert.False(terminal.isUsable());
         }
     }
 
     [Fact]
     public void J42_BuyTerminalSpendsMeritsOnAPickupAndRefusesWithoutThem()
     {
-        using (var game = Combat.Boot())
+        using (var game = Combat.Board(LevelContent.DerelictScene))
         {
-            GameObject go = Combat.Place(game, "BuyTerminal", new Vector3(0f, 0f, 2f));
-            var terminal = go.GetComponent<BuyTerminal>();
-            Combat.GiveMerits(4);
+            var terminal = Combat.Placed<BuyTerminal>();
+            GameObject go = terminal.gameObject;
+            var loot = Object.FindObjectsOfType<InteractivePickup>();
+            Combat.GiveMerits(4 - Combat.Merits);
 
             Combat.Press(game, go, 1);
             Assert.Equal(1, Combat.Merits);
-            InteractivePickup bought = Object.FindObjectsOfType<InteractivePickup>().Single();
+            InteractivePickup bought = Object.FindObjectsOfType<InteractivePickup>().Except(loot).Single();
             Assert.Equal(Content.ShotgunShell, bought.ItemTypeObject);
             Assert.Equal(4, bought.Amount);
             Assert.Equal(2, terminal.usesRemaining);
 
             Combat.Press(game, go, 0);
             Assert.Equal(1, Combat.Merits);
-            Assert.Single(Object.FindObjectsOfType<InteractivePickup>());
+            Assert.Single(Object.FindObjectsOfType<InteractivePickup>().Except(loot));
             Assert.Equal(2, terminal.usesRemaining);
         }
     }
@@ -74,11 +79,11 @@ public class CombatJobTests
     [Fact]
     public void J42_BuyMaterialsTerminalGivesMaterialsScaledByDepthAndLogsThePurchase()
     {
-        using (var game = Combat.Boot())
+        using (var game = Combat.Board(LevelContent.FreighterScene))
         {
-            GameObject go = Combat.Place(game, "BuyMaterialsTerminal", new Vector3(0f, 0f, 2f));
+            GameObject go = Combat.Placed<BuyMaterialsTerminal>().gameObject;
             var log = Combat.CatchLog();
-            Combat.GiveMerits(3);
+            Combat.GiveMerits(3 - Combat.Merits);
             int plastic = Inventory.GetUnitCount(Content.Plastic);
 
             Combat.Press(game, go, 0);
@@ -149,34 +154,34 @@ public class CombatJobTests
     [Fact]
     public void J82_TorpedoTerminalSpawnsATorpedoAndAnotherOnlyAfterPickupAndHack()
     {
-        using (var game = Combat.Boot())
+        using (var game = Combat.Board(LevelContent.DerelictScene))
         {
-            GameObject go = Combat.Place(game, "TorpedoTerminal", new Vector3(0f, 0f, 2f));
+            GameObject go = Combat.Placed<TorpedoTerminal>().gameObject;
             Combat.Player.GetComponent<Stats>().baseCritChance = 0f;
-            Combat.GiveMerits(10);
-            InteractivePickup torpedo = Object.FindObjectsOfType<InteractivePickup>().Single();
-            Assert.Equal(Content.Torpedo, torpedo.ItemTypeObject);
+            Combat.GiveMerits(10 - Combat.Merits);
+            InteractivePickup[] Torpedoes() => Object.FindObjectsOfType<InteractivePickup>().Where(p => p.ItemTypeObject == Content.Torpedo).ToArray();
+            InteractivePickup torpedo = Assert.Single(Torpedoes());
             Combat.Hack(game, go);
             Assert.Equal(10, Combat.Merits);
 
             Use(game, torpedo);
             game.Host.Frames(1);
             Assert.Equal(1, Inventory.GetUnitCount(Content.Torpedo));
-            Assert.Empty(Object.FindObjectsOfType<InteractivePickup>());
+            Assert.Empty(Torpedoes());
             Combat.Hack(game, go);
             Assert.Equal(8, Combat.Merits);
             game.Host.Frames(80);
-            Assert.Equal(Content.Torpedo, Object.FindObjectsOfType<InteractivePickup>().Single().ItemTypeObject);
+            Assert.Single(Torpedoes());
         }
     }
 
     [Fact]
     public void J67_HeartStarterFromItsTerminalRevivesThePlayerAfterALethalHit()
     {
-        using (var game = Combat.Boot())
+        using (var game = Combat.Board(LevelContent.FreighterScene))
         {
-            GameObject go = Combat.Place(game, "HeartstarterTerminal", new Vector3(0f, 0f, 2f));
-            Use(game, Object.FindObjectsOfType<InteractivePickup>().Single());
+            GameObject go = Combat.Placed<HeartstarterTerminal>().gameObject;
+            Use(game, Object.FindObjectsOfType<InteractivePickup>().Single(p => p.ItemTypeObject == Content.Resurrect));
             Assert.Equal(1, Inventory.GetUnitCount(Content.Resurrect));
 
             Health.Damage(new vp_DamageInfo(1000f, go.transform, vp_DamageInfo.DamageType.Explosion));
@@ -191,13 +196,11 @@ public class CombatJobTests
     [Fact]
     public void DeathWithoutAHeartStarterClearsTheHaulAndReturnsToTheCampaignFlow()
     {
-        using (var game = Combat.Boot())
+        using (var game = Combat.Board(LevelContent.DerelictScene))
         {
             Health.MinDeathDelay = Health.MaxDeathDelay = 0.5f;
             Inventory.missionInventory.Add(Content.Spring);
-            GameObject enemy = null;
-            game.Build(() => enemy = new GameObject("Enemy"));
-            Health.Damage(new vp_DamageInfo(1000f, enemy.transform, vp_DamageInfo.DamageType.Bullet));
+            game.Host.Run("console die");
             Assert.Equal(0f, Health.CurrentHealth);
             game.Host.Frames(40);
             Assert.Empty(Inventory.missionInventory);
@@ -214,10 +217,10 @@ public class CombatJobTests
     {
         using (var game = Combat.Boot())
         {
-            GameObject enemy = null;
-            game.Build(() => enemy = new GameObject("Enemy"));
+            game.Host.Run("console npc Gremlin");
+            Transform enemy = Object.FindObjectOfType<GremlinController>().transform;
             Campaign.instance.difficulty = Campaign.Difficulty.CAKEWALK;
-            Health.Damage(new vp_DamageInfo(10.2f, enemy.transform, vp_DamageInfo.DamageType.Bullet));
+            Health.Damage(new vp_DamageInfo(10.2f, enemy, vp_DamageInfo.DamageType.Bullet));
             Assert.Equal(500f - 3f, Health.CurrentHealth);
 
             Health.Damage(new vp_DamageInfo(50f, Combat.Player.transform, vp_DamageInfo.DamageType.Bullet));
@@ -228,13 +231,12 @@ public class CombatJobTests
     [Fact]
     public void J78_MapTerminalButtonOffersTheDownloadThenSaysItIsDone()
     {
-        using (var game = Combat.Boot())
+        using (var game = Combat.Board(LevelContent.DerelictScene))
         {
-            GameObject go = Combat.Place(game, "MapTerminal", new Vector3(0f, 0f, 2f));
+            GameObject go = Combat.Placed<MapTerminal>().gameObject;
             Assert.Contains(go.GetComponent<Terminal>(), Terminal.all);
             // Facing its button, the HUD offers the download; pressing Interact downloads the map.
-            Face(go.GetComponentInChildren<TerminalButton>().GetComponent<Collider>().bounds.center);
-            game.Host.Frames(2);
+            Approach(game, go.GetComponentInChildren<TerminalButton>());
             Assert.Contains(game.Host.Texts(), t => t.text == "Download map");
 
             Combat.Press(game, go);
@@ -248,13 +250,17 @@ public class CombatJobTests
     [Fact]
     public void J81_LowPowerOpensDoorsAndStopsTerminalsUntilThePlayerSwitchesItBackOn()
     {
-        using (var game = Combat.Boot())
+        // A freighter the campaign rolled low power for: its powerplant's terminal applies it.
+        using (var game = Combat.Board(() =>
         {
-            Combat.Place(game, "Navigation", Vector3.zero);
-            var door = Combat.Place(game, "Door", new Vector3(0f, 0f, 3f)).GetComponent<Door>();
-            GameObject health = Combat.Place(game, "HealthTerminal", new Vector3(2f, 0f, 0f));
-            GameObject power = Combat.Place(game, "PowerTerminal", new Vector3(-2f, 0f, 0f),
-                go => go.GetComponent<PowerTerminal>().initialPowerState = PowerTerminal.PowerState.LOW);
+            LevelInstance ship = ShipTestHelpers.Location(LevelContent.FreighterScene);
+            ship.powerState = PowerTerminal.PowerState.LOW;
+            return ship;
+        }))
+        {
+            var door = Find<Door>("BridgeDoor");
+            GameObject health = Combat.Placed<HealthTerminal>().gameObject;
+            GameObject power = Combat.Placed<PowerTerminal>().gameObject;
             Assert.Equal(PowerTerminal.PowerState.LOW, PowerTerminal.powerState);
             Assert.Equal(Door.State.OPEN, door.state);
             Assert.False(health.GetComponentInChildren<Light>().enabled);
@@ -274,18 +280,24 @@ public class CombatJobTests
     [Fact]
     public void J70_FireBurnsThePlayerOnEntryThenEverySecondInside()
     {
-        using (var game = Combat.Boot())
+        // A flammable ship: its hazards are fires.
+        using (var game = Combat.Board(() => Ship(LevelContent.DerelictScene, null, 0, ShipTrait.Tag.FLAMMABLE)))
         {
             Campaign.instance.difficulty = Campaign.Difficulty.NORMAL;
-            Combat.Place(game, "Navigation", Vector3.zero);
-            Combat.Place(game, "Fire", new Vector3(0f, 0f, 3f));
+            Vector3 here = Combat.Player.transform.position;
+            PeriodicDamageZone[] fires = Object.FindObjectsOfType<PeriodicDamageZone>();
+            Assert.All(fires, f => Assert.Equal(vp_DamageInfo.DamageType.Fire, f.damageType));
+            Vector3 fire = fires.Select(f => f.transform.position).OrderBy(p => (p - here).sqrMagnitude).First();
+            Vector3 way = (here - fire).normalized;
 
-            // Its reach (1.5) begins a step ahead.
-            WalkTo(game, new Vector3(0f, 0f, 1.2f));
-            Assert.Equal(480f, Health.CurrentHealth);
+            // Its reach (1.5) begins a step away; entering burns, then every second inside.
+            WalkTo(game, fire + way * 3f);
+            float health = Health.CurrentHealth;
+            WalkTo(game, fire + way * 1.8f);
+            Assert.Equal(health - 20f, Health.CurrentHealth);
             game.Host.Frames(61);
-            Assert.Equal(470f, Health.CurrentHealth);
-            WalkTo(game, new Vector3(0f, 0f, -2f));
+            Assert.Equal(health - 30f, Health.CurrentHealth);
+            WalkTo(game, fire + way * 4f);
             float left = Health.CurrentHealth;
             game.Host.Frames(120);
             Assert.Equal(left, Health.CurrentHealth);
@@ -763,14 +775,15 @@ public class CombatJobTests
     [Fact]
     public void HackedHealthTerminalGivesExtraHealthOnlyOnce()
     {
-        using (var game = Combat.Boot())
+        using (var game = Combat.Board(LevelContent.DerelictScene))
         {
-            GameObject go = Combat.Place(game, "HealthTerminal", new Vector3(0f, 0f, 2f));
+            GameObject go = Combat.Placed<HealthTerminal>().gameObject;
             Combat.Player.GetComponent<Stats>().baseCritChance = 0f;
-            Combat.GiveMerits(10);
+            Combat.GiveMerits(10 - Combat.Merits);
             Combat.Hack(game, go);
             game.Host.Frames(80);
-            Assert.Equal(500f + 400f, Health.CurrentHealth);
+            // The depth's whole amount (200) on top of full health.
+            Assert.Equal(500f + 200f, Health.CurrentHealth);
             Combat.Hack(game, go);
             Assert.Equal(8, Combat.Merits);
         }
@@ -779,12 +792,12 @@ public class CombatJobTests
     [Fact]
     public void BuyTerminalCanBeHackedOnlyWhenSoldOutAndThenRestocksOnce()
     {
-        using (var game = Combat.Boot())
+        using (var game = Combat.Board(LevelContent.DerelictScene))
         {
-            GameObject go = Combat.Place(game, "BuyTerminal", new Vector3(0f, 0f, 2f));
-            var terminal = go.GetComponent<BuyTerminal>();
+            var terminal = Combat.Placed<BuyTerminal>();
+            GameObject go = terminal.gameObject;
             Combat.Player.GetComponent<Stats>().baseCritChance = 0f;
-            Combat.GiveMerits(20);
+            Combat.GiveMerits(20 - Combat.Merits);
             Combat.Hack(game, go);
             for (int i = 0; i < 3; i++) Combat.Press(game, go, 0);
             Assert.Equal(0, terminal.usesRemaining);

@@ -30,9 +30,29 @@ static class ShipTestHelpers
 
     /// A level location of the derelict at depth 0, with its level generator populations, the
     /// given enemies and major parts; the campaign's current location.
-    public static LevelInstance Location(GameObject enemy = null, int enemies = 0, params PartItem[] parts)
+    public static LevelInstance Location(GameObject enemy = null, int enemies = 0, params PartItem[] parts) =>
+        Locate(new LevelInstance(LevelSummaryCollection.getSummary(LevelContent.DerelictScene), 0), enemy, enemies, parts);
+
+    /// The same of another ship.
+    public static LevelInstance Location(string scene) => Locate(new LevelInstance(LevelSummaryCollection.getSummary(scene), 0), null, 0);
+
+    /// A ship location at depth 0 as the campaign's map makes one: its traits, the turrets,
+    /// cameras, security robots and hazards the depth and the traits give it, low power if a trait
+    /// says so (and it has a powerplant), its generator populations and the given enemies.
+    public static LevelInstance Ship(string scene, GameObject enemy, int enemies, params ShipTrait.Tag[] traits)
     {
-        LevelInstance level = new LevelInstance(LevelSummaryCollection.getSummary(LevelContent.DerelictScene), 0);
+        var level = new LevelInstance(LevelSummaryCollection.getSummary(scene), 0);
+        foreach (ShipTrait.Tag trait in traits) level.setTraitTag(trait);
+        Campaign.instance.addSecurityToLevelInstance(Campaign.instance.depths[0], level);
+        Campaign.instance.addHazardsToLevelInstance(Campaign.instance.depths[0], level);
+        if (level.hasTraitTag(ShipTrait.Tag.LOW_POWER) && level.getSummary().getModuleNames().Contains("Powerplant"))
+            level.powerState = PowerTerminal.PowerState.LOW;
+        return Locate(level, enemy, enemies);
+    }
+
+    static LevelInstance Locate(LevelInstance level, GameObject enemy, int enemies, params PartItem[] parts)
+    {
+        if (level.powerState == PowerTerminal.PowerState.NONE) level.powerState = PowerTerminal.PowerState.NORMAL;
         level.levelGeneratorSpawnGroupPopulations = LevelGenerator.generateSpawnGroupPopulations(level.getSummary().levelGeneratorSpawnGroups, false, 0);
         if (enemy != null) level.addEnemyPopulation(enemy, enemies, false, SpawnPoint.Category.Enemy);
         foreach (PartItem part in parts) level.majorParts.Add(part.name);
@@ -98,6 +118,13 @@ static class ShipTestHelpers
     /// interact manager finds it by its view ray.
     public static void Use(GameBoot game, FL_Interactable target)
     {
+        Approach(game, target);
+        game.Host.Press("Interact");
+    }
+
+    /// Looks at an interactable until the view finds it, walking up to it if need be.
+    public static void Approach(GameBoot game, FL_Interactable target)
+    {
         Vector3 at = target.GetComponent<Collider>().bounds.center;
         Face(at);
         game.Host.Frames(2);
@@ -109,7 +136,6 @@ static class ShipTestHelpers
             game.Host.Frames(2);
         }
         Assert.True(target.selected, "the player's view finds " + target.name);
-        game.Host.Press("Interact");
     }
 
     /// Runs frames (for at most the seconds given) until the campaign flow is the scene in play, as

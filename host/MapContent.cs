@@ -138,6 +138,7 @@ static class MapContent
                 Trait(ShipTrait.Tag.FUEL_CACHE, ShipTrait.Alignment.POSITIVE, ShipTrait.TagGroup.NONE),
                 Trait(ShipTrait.Tag.WARP_CACHE, ShipTrait.Alignment.POSITIVE, ShipTrait.TagGroup.NONE),
                 Trait(ShipTrait.Tag.SECURITY_ALERT, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.NONE),
+                Trait(ShipTrait.Tag.SECURITY_DOWN, ShipTrait.Alignment.POSITIVE, ShipTrait.TagGroup.NONE),
                 Trait(ShipTrait.Tag.IRRADIATED, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.NONE),
                 Trait(ShipTrait.Tag.SHUFFLED_LOOT, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.NONE),
                 Trait(ShipTrait.Tag.HAZARDOUS, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.NONE),

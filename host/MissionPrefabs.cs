@@ -600,19 +600,20 @@ static class MissionPrefabs
     /// An NPC: its brain (the controller, with a fresh copy of each state it declares), the
     /// pathfinding mover, its health, sound, room tracking, sight, the door opener and its sprite; a
     /// shooter on its root (NPCController.Shoot sends Fire to its own object) for those that shoot.
+    /// Its origin is its middle, a unit above its feet, where the level generator and the spawners
+    /// put it (they raise it by half its height).
     static GameObject Npc<T>(string name, float health, bool shoots, Action<T> setup) where T : NPCController
     {
         var go = new GameObject(name);
         go.tag = "Enemy";
         go.layer = FL_Layer.Entity;
-        go.AddComponent<CapsuleCollider>().center = new Vector3(0f, 1f, 0f);
+        go.AddComponent<CapsuleCollider>();
         // A body the pathfinding moves, not physics, as trigger volumes need to feel it.
         Rigidbody body = go.AddComponent<Rigidbody>();
         body.isKinematic = true;
         body.useGravity = false;
         go.AddComponent<Seeker>();
         RVOController mover = go.AddComponent<RVOController>();
-        mover.center = new Vector3(0f, 1f, 0f);
         mover.height = 2f;
         go.AddComponent<WiseAudioPropagator>();
         go.AddComponent<RoomTracker>();
@@ -622,13 +623,12 @@ static class MissionPrefabs
         NPCDamageHandler damage = go.AddComponent<NPCDamageHandler>();
         damage.MaxHealth = damage.CurrentHealth = health;
         GameObject sprite = Child(go.transform, "Sprite");
-        sprite.transform.localPosition = new Vector3(0f, 1f, 0f);
         sprite.AddComponent<SpriteRenderer>().sprite = Content.BlankSprite;
         sprite.AddComponent<FL_Animator>();
         if (shoots)
         {
             GameObject muzzle = Child(go.transform, "Muzzle");
-            muzzle.transform.localPosition = new Vector3(0f, 1.2f, 0.5f);
+            muzzle.transform.localPosition = new Vector3(0f, 0.2f, 0.5f);
             NPCShooter shooter = go.AddComponent<NPCShooter>();
             shooter.ProjectilePrefab = prefabs["NPCBullet"];
             shooter.ProjectileSpawnPoint = muzzle;

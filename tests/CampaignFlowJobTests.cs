@@ -264,21 +264,28 @@ public class CampaignFlowJobTests
     [Fact]
     public void J46_ACharacterTerminalSwapsATraitOnceUntilItIsHackedAgain()
     {
-        using (GameBoot game = Combat.Boot())
+        // A clone with a positive and a negative trait boards the tug, which holds a character terminal.
+        using (GameBoot game = Combat.Board(() =>
+        {
+            Character crew = Combat.Player.GetComponent<Character>();
+            CharacterTraits all = Campaign.instance.characterTraits;
+            crew.clearTraits();
+            crew.addTrait(all.getFromTag(CharacterTrait.Tag.DEADEYE));
+            crew.addTrait(all.getFromTag(CharacterTrait.Tag.PUNY));
+            return ShipTestHelpers.Location(LevelContent.DerelictScene);
+        }))
         {
             Character clone = Combat.Player.GetComponent<Character>();
-            CharacterTraits traits = Campaign.instance.characterTraits;
-            clone.clearTraits();
-            clone.addTrait(traits.getFromTag(CharacterTrait.Tag.DEADEYE));
-            clone.addTrait(traits.getFromTag(CharacterTrait.Tag.PUNY));
-            GameObject go = Combat.Place(game, "CharacterTerminal", new Vector3(0f, 0f, 2f),
-                t => t.GetComponent<CharacterTerminal>().testTraits = new[] { CharacterTrait.Tag.FLEET_FOOT });
+            GameObject go = Combat.Placed<CharacterTerminal>().gameObject;
             FL_PlayerDamageHandler health = ThePlayer.Health;
 
-            // The first button replaces the first trait with the offered one.
-            Assert.Equal("Replace Deadeye with Fleet Foot", go.GetComponent<CharacterTerminal>().getUseText(0));
+            // The first button replaces the first trait with the positive one it offers.
+            string offer = go.GetComponent<CharacterTerminal>().getUseText(0);
             Combat.Press(game, go, 0);
-            Assert.Equal(new[] { CharacterTrait.Tag.FLEET_FOOT, CharacterTrait.Tag.PUNY }, clone.data.traits.Select(t => t.tag));
+            CharacterTrait offered = clone.data.traits[0];
+            Assert.Equal("Replace Deadeye with " + I2.Loc.ScriptLocalization.Get("Character Trait/" + offered.tag), offer);
+            Assert.Equal(CharacterTrait.Alignment.POSITIVE, offered.alignment);
+            Assert.Equal(new[] { offered.tag, CharacterTrait.Tag.PUNY }, clone.data.traits.Select(t => t.tag));
             float punyHealth = health.MaxHealth;
 
             // Used once, it is locked; a hack opens it again and the second button removes the
@@ -286,11 +293,11 @@ public class CampaignFlowJobTests
             Combat.Press(game, go, 1);
             Assert.Equal(2, clone.data.traits.Count);
             Combat.Player.GetComponent<Stats>().baseCritChance = 0f;
-            Combat.GiveMerits(2);
+            Combat.GiveMerits(2 - Combat.Merits);
             Combat.Hack(game, go);
             game.Host.Frames(80);
             Combat.Press(game, go, 1);
-            Assert.Equal(new[] { CharacterTrait.Tag.FLEET_FOOT }, clone.data.traits.Select(t => t.tag));
+            Assert.Equal(new[] { offered.tag }, clone.data.traits.Select(t => t.tag));
             Assert.True(health.MaxHealth > punyHealth);
         }
     }

@@ -388,7 +388,7 @@ public class CombatJobTests
         using (var game = Combat.Boot())
         {
             Campaign.instance.difficulty = Campaign.Difficulty.NORMAL;
-            GameObject turret = Combat.Place(game, "Turret", new Vector3(0f, 0f, 8f), go => go.transform.rotation = Quaternion.Euler(0f, 180f, 0f));
+            GameObject turret = Combat.Place(game, "Turret", new Vector3(0f, 1f, 8f), go => go.transform.rotation = Quaternion.Euler(0f, 180f, 0f));
             Projectile shot = null;
             for (int i = 0; i < 180 && shot == null; i++)
             {
@@ -411,7 +411,7 @@ public class CombatJobTests
     {
         using (var game = Combat.Boot())
         {
-            GameObject robot = Combat.Place(game, "SecurityRobot", new Vector3(0f, 0f, 8f));
+            GameObject robot = Combat.Place(game, "SecurityRobot", new Vector3(0f, 1f, 8f));
             var npc = robot.GetComponent<NPCController>();
             var health = robot.GetComponent<NPCDamageHandler>();
             game.Host.Frames(2);
@@ -434,8 +434,8 @@ public class CombatJobTests
     {
         using (var game = Combat.Boot())
         {
-            var guard = Combat.Place(game, "SecurityRobot", new Vector3(5f, 0f, 5f)).GetComponent<SecurityRobotController>();
-            var turned = Combat.Place(game, "SecurityRobot", new Vector3(-5f, 0f, 5f), go => go.GetComponent<SecurityRobotController>().startSubverted = true)
+            var guard = Combat.Place(game, "SecurityRobot", new Vector3(5f, 1f, 5f)).GetComponent<SecurityRobotController>();
+            var turned = Combat.Place(game, "SecurityRobot", new Vector3(-5f, 1f, 5f), go => go.GetComponent<SecurityRobotController>().startSubverted = true)
                 .GetComponent<SecurityRobotController>();
             var power = Combat.Place(game, "PowerTerminal", new Vector3(0f, 0f, 2f)).GetComponent<PowerTerminal>();
             Assert.Equal(NPCController.Team.SECURITY, guard.team);
@@ -480,7 +480,7 @@ public class CombatJobTests
     {
         using (var game = Combat.Boot())
         {
-            var robot = Combat.Place(game, "SecurityRobot", new Vector3(0f, 0f, 20f)).GetComponent<NPCDamageHandler>();
+            var robot = Combat.Place(game, "SecurityRobot", new Vector3(0f, 1f, 20f)).GetComponent<NPCDamageHandler>();
             Combat.Wield(game, Content.DartGun, 3);
             PoisonProjectile dart = Combat.HoldFire<PoisonProjectile>(game, 1).Single();
             Vector3 start = dart.transform.position;
@@ -510,7 +510,7 @@ public class CombatJobTests
 
             // A turret ahead shoots at the player; its shot meets the shield and flies on the way the
             // player looks.
-            Combat.Place(game, "Turret", new Vector3(0f, 0f, 8f), go => go.transform.rotation = Quaternion.Euler(0f, 180f, 0f));
+            Combat.Place(game, "Turret", new Vector3(0f, 1f, 8f), go => go.transform.rotation = Quaternion.Euler(0f, 180f, 0f));
             Projectile shot = null;
             for (int i = 0; i < 180 && shot == null; i++)
             {
@@ -534,7 +534,7 @@ public class CombatJobTests
     {
         using (var game = Combat.Boot())
         {
-            GameObject robot = Combat.Place(game, "SecurityRobot", new Vector3(3f, 0f, 12f));
+            GameObject robot = Combat.Place(game, "SecurityRobot", new Vector3(3f, 1f, 12f));
             Combat.Wield(game, MissionPrefabs.Rifter, 2);
             var rifter = Combat.Player.GetComponentInChildren<WeaponRifter>();
 
@@ -549,7 +549,7 @@ public class CombatJobTests
             Combat.HoldFire<RifterRemover>(game, 1);
             Assert.True(robot.activeSelf);
             Assert.Null(rifter.riftedNPC);
-            Assert.Equal(new Vector3(0f, 2f, 5f), robot.transform.position);
+            Assert.Equal(new Vector3(0f, 1f, 5f), robot.transform.position);
             game.NoExceptions();
         }
     }
@@ -583,8 +583,8 @@ public class CombatJobTests
     {
         using (var game = Combat.Boot())
         {
-            var robot = Combat.Place(game, "SecurityRobot", new Vector3(0f, 0f, 11f)).GetComponent<NPCDamageHandler>();
-            Combat.Place(game, "TimedBomb", new Vector3(0f, 0f, 10f));
+            var robot = Combat.Place(game, "SecurityRobot", new Vector3(0f, 1f, 11f)).GetComponent<NPCDamageHandler>();
+            Combat.Place(game, "TimedBomb", new Vector3(0f, 1f, 10f));
             game.Host.Frames(170);
             Assert.Equal(150f, robot.CurrentHealth);
             game.Host.Frames(20);
@@ -654,7 +654,7 @@ public class CombatJobTests
         using (var game = Combat.Boot())
         {
             // Ahead, its back to the player.
-            var robot = Combat.Place(game, "SecurityRobot", new Vector3(0f, 0f, 3f)).GetComponent<NPCController>();
+            var robot = Combat.Place(game, "SecurityRobot", new Vector3(0f, 1f, 3f)).GetComponent<NPCController>();
             game.Host.Frames(1);
             Assert.True(robot.alertness < PursueState.DEFAULT_ALERT_ENTER - 1);
 

@@ -227,25 +227,12 @@ public class MissionJobTests
     [Fact]
     public void J62_APirateButtonHoldsTheExitsUntilItIsUsed()
     {
+        // The lab: its pirate tether's radio stands in the first room.
         using (GameBoot game = StartMenuHelpers.Boot())
         {
-            Location();
+            Location(LevelContent.LabScene);
             BoardAndPlay(game);
-            PirateButton button = null;
-            game.Build(() =>
-            {
-                GameObject tether = ShipParts.Make("PirateTether");
-                ShipParts.Icon(tether.transform);
-                GameObject go = ShipParts.Make("PirateButton", tether.transform, new Vector3(1.5f, 1.5f, 1f));
-                MissionPrefabs.Solid(go, new Vector3(0.3f, 0.3f, 0.1f));
-                go.AddComponent<Animation>();
-                button = go.AddComponent<PirateButton>();
-                button.useAnimation = go.GetComponent<Animation>();
-                button.useAudioEvent = "Play_Pirate_Radio_Disabled";
-                button.radioStartAudioEvent = "Play_Radio_Start";
-                button.radioStopAudioEvent = "Play_Radio_Stop";
-            });
-            game.Host.Frames(2);
+            PirateButton button = Object.FindObjectsOfType<PirateButton>().Single();
             ExitButton exit = Object.FindObjectsOfType<ExitButton>()[0];
             Assert.Equal(1, exit.blockedByPirates);
             Use(game, exit);
@@ -313,33 +300,30 @@ public class MissionJobTests
     [Fact]
     public void J76_ASecurityTriggerWakesTheRobotsAndAnAmbushVolumeNarrowsSight()
     {
+        // A tug on alert with its security switched off: two sleeping robots, one of them in the
+        // cargo hold's ambush volume (around its enemy point), before its security trigger.
         using (GameBoot game = StartMenuHelpers.Boot())
         {
-            Location();
+            Ship(LevelContent.DerelictScene, null, 0, ShipTrait.Tag.SECURITY_ALERT, ShipTrait.Tag.SECURITY_DOWN);
             BoardAndPlay(game);
-            SecurityRobotController robot = Object.Instantiate(MissionPrefabs.Get("SecurityRobot"), new Vector3(12f, 0f, 0f), Quaternion.identity).GetComponent<SecurityRobotController>();
-            robot.setSpawnStateInactive();
-            GameObject trigger = null, blocker = null;
-            game.Build(() =>
-            {
-                trigger = ShipParts.Make("SecurityTrigger", null, new Vector3(0f, 0f, 2f));
-                MissionPrefabs.Volume(trigger, 1f);
-                trigger.AddComponent<SecurityTrigger>().Delay = 1f;
-                blocker = ShipParts.Make("Ambush", null, new Vector3(12f, 0f, 0f));
-                MissionPrefabs.Volume(blocker, 3f);
-                blocker.AddComponent<VisionBlocker>();
-            });
+            Bounds ambush = Find<VisionBlocker>("Ambush").GetComponent<Collider>().bounds;
+            SecurityRobotController[] robots = Object.FindObjectsOfType<SecurityRobotController>();
+            Assert.Equal(2, robots.Length);
+            SecurityRobotController robot = robots.Single(r => ambush.Contains(r.GetComponent<Collider>().bounds.center));
             game.Host.Frames(2);
-            Assert.False(robot.isActive());
-
-            // The player walks into the security trigger; the robot stands in the ambush volume.
-            WalkTo(game, new Vector3(0f, 0f, 2f));
-            Seconds(game, 2.5f);
-            Assert.False(trigger.activeSelf);
-            Assert.True(robot.isActive());
-            Assert.True(robot.alertness >= PursueState.DEFAULT_ALERT_ENTER);
+            Assert.All(robots, r => Assert.False(r.isActive()));
             Assert.True(robot.GetComponent<VisionState>().isVisionBlocked());
-            robot.transform.position = new Vector3(30f, 0f, 0f);
+
+            // The player walks into the trigger; ten seconds on the robots wake, suspicious.
+            SecurityTrigger trigger = Find<SecurityTrigger>("SecurityTrigger");
+            WalkTo(game, trigger.transform.position);
+            Seconds(game, 10.5f);
+            Assert.False(trigger.gameObject.activeSelf);
+            Assert.All(robots, r => Assert.True(r.isActive()));
+            Assert.True(robot.alertness >= PursueState.DEFAULT_ALERT_ENTER);
+            // Out of the ambush after the player, who goes on to the bridge, it sees freely again.
+            WalkTo(game, trigger.transform.position + new Vector3(8f, 0f, 0f));
+            for (int i = 0; i < 600 && ambush.Contains(robot.GetComponent<Collider>().bounds.center); i++) game.Host.Frames(1);
             game.Host.Frames(1);
             Assert.False(robot.GetComponent<VisionState>().isVisionBlocked());
             game.NoExceptions();

@@ -527,7 +527,7 @@ static class MissionPrefabs
         Add("Mission/Grate", () =>
         {
             var go = new GameObject("Grate");
-            Solid(go, new Vector3(2f, 0.1f, 2f), new Vector3(0f, -0.03f, 0f));
+            Solid(go, new Vector3(2f, 0.1f, 2f));
             FL_SurfaceIdentifier surface = go.AddComponent<FL_SurfaceIdentifier>();
             surface.SurfaceType = Grate;
             surface.canAttachMines = false;

@@ -97,13 +97,12 @@ public class CombatJobTests
     [Fact]
     public void J77_HackPanelChargesNanobotsAndUnlocksTheDoorWhenTheHackEnds()
     {
-        using (var game = Combat.Boot())
+        using (var game = Combat.Board(LevelContent.DerelictScene))
         {
-            Combat.Place(game, "Navigation", Vector3.zero);
-            var door = Combat.Place(game, "Door", new Vector3(0f, 0f, 3f)).GetComponent<Door>();
+            var door = Find<Door>("CrewDoor");
             door.setIsLocked(true);
             Combat.Player.GetComponent<Stats>().baseCritChance = 0f;
-            Combat.GiveMerits(5);
+            Combat.GiveMerits(5 - Combat.Merits);
             var log = Combat.CatchLog();
 
             Combat.Hack(game, door.gameObject);
@@ -118,10 +117,9 @@ public class CombatJobTests
     [Fact]
     public void J79_DoorPanelTogglesTheDoorAndTheLeafSlidesOpen()
     {
-        using (var game = Combat.Boot())
+        using (var game = Combat.Board(LevelContent.DerelictScene))
         {
-            Combat.Place(game, "Navigation", Vector3.zero);
-            var door = Combat.Place(game, "Door", new Vector3(0f, 0f, 3f)).GetComponent<Door>();
+            var door = Find<Door>("CrewDoor");
             Transform leaf = door.transform.Find("Leaf");
 
             Use(game, door.GetComponentInChildren<DoorPanel>());
@@ -623,27 +621,32 @@ public class CombatJobTests
     [Fact]
     public void J66_ShotsSparkOnTheSurfaceTheyHitAndMinesDoNotStickToGrating()
     {
-        using (var game = Combat.Boot())
+        // The tug's cargo hold has a grating panel in its floor.
+        using (var game = Combat.Board(LevelContent.DerelictScene))
         {
-            GameObject grate = Combat.Place(game, "Grate", new Vector3(0f, 0f, 5f));
-            GameObject wall = null;
-            game.Build(() => { wall = new GameObject("Wall"); MissionPrefabs.Solid(wall, Vector3.one); wall.transform.position = new Vector3(5f, 0f, 0f); });
-            // A shot flying at the grate.
-            game.Build(() => MissionPrefabs.Place("NPCBullet", new Vector3(0f, 0f, 3f)));
-            game.Host.Frames(5);
+            Transform grate = Combat.Placed<FL_SurfaceIdentifier>().transform;
+            Combat.Wield(game, Content.Pistol, 12);
+            // Footsteps across it (a step every one and a half units) ring as grating; a shot at it
+            // sparks as grating, not metal.
+            WalkTo(game, grate.position + new Vector3(-2f, 0f, 0f));
+            WalkTo(game, grate.position + new Vector3(2f, 0f, 0f));
+            Assert.True(StarMapHelpers.Posted("Play_Footstep_Grate") > 0);
+            Face(grate.position);
+            game.Host.Frames(2);
+            Combat.HoldFire<FL_FXBullet>(game, 1);
             Assert.True(StarMapHelpers.Posted("Play_Impact_Grate") > 0);
             Assert.Single(Combat.Named("Sparks(Clone)"));
             Assert.False(StarMapHelpers.Posted("Play_Impact_Metal") > 0);
 
-            // A mine that lands on the grate stays loose; one that lands on the wall sticks to it.
-            game.Build(() => MissionPrefabs.Place("Mine", new Vector3(0f, 0f, 4.5f)));
+            // A mine that lands on the grate stays loose; one that lands on the floor beside it sticks.
+            game.Build(() => MissionPrefabs.Place("Mine", grate.position + new Vector3(0.5f, 0.22f, 0.5f)));
             game.Host.Frames(2);
             Assert.Empty(Object.FindObjectsOfType<MineArmed>());
-            game.Build(() => MissionPrefabs.Place("Mine", new Vector3(4.6f, 0f, 0f)));
+            game.Build(() => MissionPrefabs.Place("Mine", grate.position + new Vector3(0f, 0f, 3f)));
             game.Host.Frames(2);
             MineArmed stuck = Object.FindObjectsOfType<MineArmed>().Single();
-            Assert.Equal(wall.transform, stuck.transform.parent);
-            Assert.True(Vector3.Dot(Vector3.left, stuck.transform.up) > 0.999f);
+            Assert.Equal("Floor", stuck.transform.parent.name);
+            Assert.True(Vector3.Dot(Vector3.up, stuck.transform.up) > 0.999f);
             game.NoExceptions();
         }
     }
@@ -666,11 +669,11 @@ public class CombatJobTests
     [Fact]
     public void HackRefusedWithoutEnoughNanobotsOrSkillAndChargedNothing()
     {
-        using (var game = Combat.Boot())
+        using (var game = Combat.Board(LevelContent.DerelictScene))
         {
-            var door = Combat.Place(game, "Door", new Vector3(0f, 0f, 3f)).GetComponent<Door>();
+            var door = Find<Door>("CrewDoor");
             door.setIsLocked(true);
-            Combat.GiveMerits(1);
+            Combat.GiveMerits(1 - Combat.Merits);
             HackPanelButton button = door.GetComponentInChildren<HackPanelButton>();
             Assert.Equal(InteractInfo.INTERACT_TYPE.NOT_POSSIBLE, button.getInteractInfo(Events).interactType);
             Combat.Hack(game, door.gameObject);

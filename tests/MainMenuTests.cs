@@ -1,5 +1,4 @@
-using UnityEngine;
-using UnityEngine.Video;
+using System.Linq;
 using Xunit;
 
 public class MainMenuTests
@@ -7,33 +6,18 @@ public class MainMenuTests
     [Fact]
     public void J14_MainMenuVideoPlaysTheIntroThenTheLoopThenIdleClips()
     {
-        using (var game = new GameBoot())
+        // The start menu's video backdrop: its intro (3 s), its loop (4 s), one of its idle clips
+        // (2 s), the loop again; the screen shows the clip playing behind the menu.
+        using (GameBoot game = StartMenuHelpers.Boot())
         {
-            var intro = new VideoClip { name = "Intro", frameCount = 30 };
-            var loop = new VideoClip { name = "Loop", frameCount = 20 };
-            var idles = new[] { new VideoClip { name = "Idle1", frameCount = 10 }, new VideoClip { name = "Idle2", frameCount = 10 } };
-            VideoPlayer player = null;
-            game.Build(() =>
-            {
-                var go = new GameObject("MenuVideo");
-                player = go.AddComponent<VideoPlayer>();
-                var video = go.AddComponent<MainMenuVideo>();
-                video.introClip = intro;
-                video.loopClip = loop;
-                video.idleClips = idles;
-            });
-
-            game.Host.Frames(29);
-            Assert.Same(intro, player.clip);
-            Assert.True(player.isPlaying);
-            game.Host.Frames(1);
-            Assert.Same(loop, player.clip);
-            Assert.True(player.isPlaying);
-            game.Host.Frames(20);
-            Assert.Contains(player.clip, idles);
-            Assert.True(player.isPlaying);
-            game.Host.Frames(10);
-            Assert.Same(loop, player.clip);
+            string Playing() => game.Host.Shown().Select(t => t.text).Single(t => t.StartsWith("[Menu"));
+            Assert.Equal("[MenuIntro]", Playing());
+            game.Host.Frames(180);
+            Assert.Equal("[MenuLoop]", Playing());
+            game.Host.Frames(240);
+            Assert.Contains(Playing(), new[] { "[MenuIdle1]", "[MenuIdle2]" });
+            game.Host.Frames(120);
+            Assert.Equal("[MenuLoop]", Playing());
         }
     }
 }

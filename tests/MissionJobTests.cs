@@ -364,33 +364,34 @@ public class MissionJobTests
     [Fact]
     public void J94_APirateHearsGunfireThroughAnOpenDoorButNotAShutOne()
     {
+        // A pirate the level put in the next room (a level seed that puts it there).
         using (GameBoot game = StartMenuHelpers.Boot())
         {
-            Location();
+            game.Host.Run("console setseed 4");
+            Location(MissionPrefabs.Get("Pirate"), 1);
             BoardAndPlay(game);
-            Module crew = Object.FindObjectsOfType<Module>().First(m => m.id == 0);
-            // In the next room, its back to the player.
-            PirateController pirate = Object.Instantiate(MissionPrefabs.Get("Pirate"), new Vector3(12f, 0f, 0f), Quaternion.Euler(0f, 90f, 0f)).GetComponent<PirateController>();
-            WiseAudioPropagator gun = null;
-            game.Build(() =>
-            {
-                GameObject go = ShipParts.Make("Gun", null, new Vector3(2f, 1f, 0f));
-                gun = go.AddComponent<WiseAudioPropagator>();
-                go.AddComponent<RoomTracker>();
-            });
-            game.Host.Frames(2);
-            Door door = crew.GetComponentInChildren<Door>();
+            PirateController pirate = Object.FindObjectOfType<PirateController>();
+            Assert.InRange(pirate.transform.position.x, 7f, 17f);
+            Door door = Find<Door>("CrewDoor");
             Assert.Equal(Door.State.CLOSED, door.state);
-            gun.Play("Play_Pistol_Fire", "weaponfire", false, true);
+            // The player fires the pistol at the floor ahead of it.
+            Combat.Wield(game, Content.Pistol, 12);
+            void Shoot()
+            {
+                WalkTo(game, new Vector3(0f, 0f, -1f));
+                Face(new Vector3(0f, 0f, 0.5f));
+                Combat.HoldFire<FL_FXBullet>(game, 1);
+            }
+            Shoot();
+            Assert.True(StarMapHelpers.Posted("Play_Pistol_Fire") > 0);
             // Heard gunfire brings the pirate to just short of pursuit.
             float heard = PursueState.DEFAULT_ALERT_ENTER - 1f;
             Seconds(game, 0.3f);
             Assert.True(pirate.alertness < 1f);
 
-            Assert.True(door.requestOpenState(true, false, null));
-            game.Host.Frames(2);
-            gun.Play("Play_Pistol_Fire", "weaponfire", false, true);
-            Assert.True(AkSoundEngine.posted.ContainsKey("Play_Pistol_Fire"));
+            Use(game, door.GetComponentsInChildren<DoorPanel>().First(p => p.name == "PanelFront"));
+            Assert.Equal(Door.State.OPEN, door.state);
+            Shoot();
             Seconds(game, 0.3f);
             Assert.True(pirate.alertness > heard - 1f);
             game.NoExceptions();

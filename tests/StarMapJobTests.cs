@@ -381,17 +381,30 @@ public class StarMapJobTests
     [Fact]
     public void J50_ALocateTargetPutsAShipWithItsPartOnTheMapAndAnArrowToIt()
     {
-        using GameBoot game = Boot();
-        Assert.Equal(1, Pictures(game, "PartArrow"));
+        // The workbench offers Locate once the monster scanner is built from its parts; an
+        // upgrade clicked in locate mode is the target, and the star map shows a ship holding one
+        // of its parts, with an arrow to it beside the progress part's.
+        using GameBoot game = CampaignFlowHelpers.Boot();
+        CampaignFlowHelpers.Enter(game, () =>
+        {
+            Inventory.TryGiveUnits(Content.DroneController, 1);
+            Inventory.TryGiveUnits(Content.CircuitBoard, 1);
+        });
+        WorkbenchScreenV2 workbench = WorkbenchScreenV2.instance;
+        Assert.True(CampaignFlowHelpers.WaitFor(game, () => !workbench.isAnimating()));
+        Assert.False(StartMenuHelpers.Shows(game, "Locate"));
+        Assert.True(CampaignFlowHelpers.Click(game, "Monster scanner"));
+        Assert.True(CampaignFlowHelpers.WaitFor(game, () => !workbench.isAnimating()));
+        Assert.True(CampaignFlowHelpers.Click(game, "Locate"));
+        Assert.Equal(WorkbenchScreenV2.State.LOCATE, workbench.getState());
+        Assert.True(CampaignFlowHelpers.Click(game, "Shotgun"));
         Upgrades upgrades = PlayerPersistence.instance.GetComponent<Upgrades>();
-        upgrades.locateTarget = upgrades.upgrades.First(u => u.internalName == "Shotgun_L1");
+        Assert.Equal("Shotgun_L1", upgrades.locateTarget.internalName);
 
-        Map.onNavigateTo();
-        game.Host.Frames(1);
-
+        Assert.True(CampaignFlowHelpers.Turn(game, "Star Map"));
+        Assert.Equal(2, Pictures(game, "PartArrow"));
         Campaign.PartPlacementInfo info = Run.getLocatePartInfo();
         Assert.Contains(info.partItem, upgrades.locateTarget.parts);
-        Assert.Equal(2, Pictures(game, "PartArrow"));
         while (Run.getLocation(info.x, info.y) == null)
             Onward(game);
         var ship = (LevelCampaignLocation)Run.getLocation(info.x, info.y);

@@ -31,7 +31,7 @@ static class MapContent
     public static TydyStarMapEntity Tydy;
     public static AnimationStarMapEntity Explosion;
     /// Enemy prefabs of the depths' groups, and the mission prefabs a level instance names.
-    public static GameObject Gremlin, Grub, PirateSpawner, TreasureBot, CleaningBot;
+    public static GameObject Gremlin, Grub, Head, PirateSpawner, TreasureBot, CleaningBot;
     public static GameObject Turret, SecurityCamera, SecurityRobot, Spawner;
 
     public static void Register()
@@ -51,12 +51,12 @@ static class MapContent
             d.detailSourceBackground = d.detailSourceNoneBackground = d.detailPartBackground = d.detailUsesBackground = d.detailNoPartBackground = d.detailsBackground = Color.gray;
             d.orgAppearances = new List<CampaignLocationDetailDisplay.OrgAppearance>();
             // A portrait for each enemy a depth's groups name, and for the unknown ones.
-            d.monsterPortraits = new[] { "Unknown", "Gremlin", "Grub" }
+            d.monsterPortraits = new[] { "Unknown", "Gremlin", "Grub", "Head" }
                 .Select(n => new CampaignLocationDetailDisplay.MonsterPortait { monsterName = n, sprite = Content.BlankSprite }).ToList();
             d.locationPartOverlays = Enumerable.Repeat((Texture)Content.BlankTexture, Campaign.DEPTH_COUNT).ToList();
             d.locationPartOverlayColor = Color.white;
         });
-        Gremlin = MissionPrefabs.Get("Gremlin"); Grub = MissionPrefabs.Get("Grub");
+        Gremlin = MissionPrefabs.Get("Gremlin"); Grub = MissionPrefabs.Get("Grub"); Head = MissionPrefabs.Get("Head");
         PirateSpawner = MissionPrefabs.Get("PirateSpawner");
         // Treasure and cleaning bots come only with a trait and an add-on this content doesn't
         // hand out; the plainest robot stands for both.
@@ -187,11 +187,12 @@ static class MapContent
         progressMinX = 4, progressMaxX = 6,
         shipLocationChance = 0.65f,
         debugColour = Color.white,
+        // From the third depth on, heads (whose shots suck the player's air) join them.
         enemyGroups = new List<Campaign.DepthInfo.EnemyGroup>
         {
             new Campaign.DepthInfo.EnemyGroup { prefab = Gremlin, min = 1 + depth, max = 3 + depth * 2 },
             new Campaign.DepthInfo.EnemyGroup { prefab = Grub, min = 1, max = 2 + depth },
-        },
+        }.Concat(depth < 2 ? new Campaign.DepthInfo.EnemyGroup[0] : new[] { new Campaign.DepthInfo.EnemyGroup { prefab = Head, min = 1, max = depth } }).ToList(),
         // Turrets wake more often deeper down; security robots start switched off.
         turretPrefab = Turret, turretActiveChance = 0.25f + 0.15f * depth,
         cameraAndBotChance = 1f,

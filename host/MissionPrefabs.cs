@@ -287,7 +287,13 @@ static class MissionPrefabs
         }));
         Add("NPCs/Gremlin", () => Npc<GremlinController>("Gremlin", 80f, true, c => { c.walkSpeed = 2f; c.runSpeed = 5f; }));
         Add("NPCs/Grub", () => Npc<GrubController>("Grub", 60f, true, c => { c.walkSpeed = 1f; c.runSpeed = 3f; }));
-        Add("NPCs/Head", () => Npc<HeadController>("Head", 120f, true, c => { c.walkSpeed = 1.5f; c.runSpeed = 3f; }));
+        // The head's shots suck the air out of its target and bring it back.
+        Add("NPCs/Head", () => Npc<HeadController>("Head", 120f, true, c =>
+        {
+            c.walkSpeed = 1.5f;
+            c.runSpeed = 3f;
+            c.GetComponent<NPCShooter>().ProjectilePrefab = prefabs["OxygenSucker"];
+        }));
         Add("NPCs/Pirate", () => Npc<PirateController>("Pirate", 100f, true, c => { c.walkSpeed = 2f; c.runSpeed = 4f; }));
         Add("NPCs/BombSlug", () => Npc<BombSlugController>("BombSlug", 40f, false, c =>
         {

@@ -598,23 +598,25 @@ public class CombatJobTests
         using (var game = Combat.Boot())
         {
             var oxygen = Combat.Player.GetComponent<OxygenSupply>();
-            GameObject shooter = null;
-            OxygenSucker shot = null;
-            // Shot from 10 units ahead, it casts on its first frame and hits the player.
-            game.Build(() =>
-            {
-                shooter = new GameObject("Sucker");
-                shooter.transform.position = new Vector3(0f, 1f, 10f);
-                shot = MissionPrefabs.Place("OxygenSucker", new Vector3(0f, 1f, 9f), Quaternion.Euler(0f, 180f, 0f)).GetComponent<OxygenSucker>();
-                shot.SetSource(shooter.transform);
-            });
+            // A head, as the console makes one in front of the player (its back turned), shot at:
+            // it turns on the player, and its shots are oxygen suckers.
+            Combat.Wield(game, Content.Pistol, 12);
+            game.Host.Run("console npc Head");
+            GameObject head = Object.FindObjectOfType<HeadController>().gameObject;
+            Combat.HoldFire<FL_FXBullet>(game, 1);
             float before = oxygen.oxygen * oxygen.defaultTimeSeconds;
-            game.Host.Frames(1);
+            OxygenProjectile back = null;
+            for (int i = 0; i < 600 && back == null; i++)
+            {
+                game.Host.Frames(1);
+                back = Object.FindObjectsOfType<OxygenProjectile>().FirstOrDefault();
+            }
 
-            Assert.Equal(before - 10f - 1f / 60f, oxygen.oxygen * oxygen.defaultTimeSeconds, 2);
-            OxygenProjectile back = Object.FindObjectsOfType<OxygenProjectile>().Single();
+            Assert.NotNull(back);
             Assert.Equal(10f, back.oxygenSeconds, 2);
-            Assert.Equal(shooter, back.targetObject);
+            Assert.Equal(head, back.targetObject);
+            Assert.True(oxygen.oxygen * oxygen.defaultTimeSeconds <= before - 10f);
+            game.NoExceptions();
         }
     }
 

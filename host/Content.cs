@@ -129,7 +129,7 @@ static class Content
             MakeUpgrade("Health_L2", Upgrade.Slot.NONE, "Health_L1", Battery, Gearbox),
             MakeUpgrade("Resurrect_L1", Upgrade.Slot.NONE, null, CircuitBoard),
             // The scanner that lets the workbench locate a part on the star map.
-            MakeUpgrade("MonsterScan_L1", Upgrade.Slot.NONE, null, DroneController, CircuitBoard),
+            MakeUpgrade("MonsterScan_L1", Upgrade.Slot.NONE, null, DroneController, Lens),
         };
         for (int depth = 0; depth < ProgressParts.Length; depth++)
         {

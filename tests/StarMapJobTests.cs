@@ -388,7 +388,7 @@ public class StarMapJobTests
         CampaignFlowHelpers.Enter(game, () =>
         {
             Inventory.TryGiveUnits(Content.DroneController, 1);
-            Inventory.TryGiveUnits(Content.CircuitBoard, 1);
+            Inventory.TryGiveUnits(Content.Lens, 1);
         });
         WorkbenchScreenV2 workbench = WorkbenchScreenV2.instance;
         Assert.True(CampaignFlowHelpers.WaitFor(game, () => !workbench.isAnimating()));

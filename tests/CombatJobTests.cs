@@ -133,19 +133,18 @@ public class CombatJobTests
     [Fact]
     public void J80_ContainerGivesItsContentsAsItemsAndMerits()
     {
-        using (var game = Combat.Boot())
+        // The tug with a lens among its loot: the locker the module state put it in.
+        using (var game = Combat.Board(() => Location(null, 0, Content.Lens)))
         {
-            var locker = Combat.Place(game, "Locker", new Vector3(0f, 0f, 2f)).GetComponent<Container>();
-            locker.GetComponent<vp_Inventory>().TryGiveUnits(Content.Nanobot, 3);
-            locker.GetComponent<vp_Inventory>().TryGiveUnits(Content.Spring, 1);
-            locker.init(null);
+            var locker = Container.all.Single(c => c.GetComponent<vp_Inventory>().GetUnitCount(Content.Lens) == 1);
+            int merits = Combat.Merits + locker.GetComponent<vp_Inventory>().GetUnitCount(Content.Nanobot);
             var log = Combat.CatchLog();
 
             Use(game, locker.GetComponentInChildren<ContainerButton>());
             Assert.True(locker.getIsOpen());
-            Assert.Equal(3, Combat.Merits);
-            Assert.Equal(1, Inventory.GetUnitCount(Content.Spring));
-            Assert.Contains("Salvaged Spring", log);
+            Assert.Equal(merits, Combat.Merits);
+            Assert.Contains(Content.Lens, Inventory.missionInventory);
+            Assert.Contains("Salvaged Lens", log);
         }
     }
 

@@ -305,39 +305,11 @@ static class MissionPrefabs
 
         // The raiders' spawner that pirates following the pod leave on the ship they board: a
         // pirate now and then, up to three.
-        Add("Mission/PirateSpawner", () =>
-        {
-            var go = new GameObject("PirateSpawner");
-            go.AddComponent<WiseAudioPropagator>();
-            NPCSpawner spawner = go.AddComponent<NPCSpawner>();
-            spawner.respawnItems = new List<NPCSpawner.RespawnItem> { new NPCSpawner.RespawnItem { spawnObject = prefabs["Pirate"], weight = 1f } };
-            spawner.initialSpawnDelay = 5f;
-            spawner.minSpawnInterval = 20f;
-            spawner.maxSpawnInterval = 40f;
-            spawner.respawnMax = 3;
-            spawner.spawnEffect = prefabs["ExplosionSmoke"];
-            spawner.spawnEffectDuration = 0.5f;
-            spawner.spawnAudioEvent = "Play_Pirate_Spawn";
-            return go;
-        });
-
+        Add("Mission/PirateSpawner", () => Spawner("PirateSpawner", 5f, 20f, 40f, "Play_Pirate_Spawn",
+            new NPCSpawner.RespawnItem { spawnObject = prefabs["Pirate"], weight = 1f }));
         // The depths' enemy spawner: one of the level's enemies (its own list left empty) now and
         // then, up to three; a level script's spawners set no interval and spawn when it says.
-        Add("Mission/NPCSpawner", () =>
-        {
-            var go = new GameObject("NPCSpawner");
-            go.AddComponent<WiseAudioPropagator>();
-            NPCSpawner spawner = go.AddComponent<NPCSpawner>();
-            spawner.respawnItems = new List<NPCSpawner.RespawnItem>();
-            spawner.initialSpawnDelay = 20f;
-            spawner.minSpawnInterval = 30f;
-            spawner.maxSpawnInterval = 60f;
-            spawner.respawnMax = 3;
-            spawner.spawnEffect = prefabs["ExplosionSmoke"];
-            spawner.spawnEffectDuration = 0.5f;
-            spawner.spawnAudioEvent = "Play_NPC_Spawn";
-            return go;
-        });
+        Add("Mission/NPCSpawner", () => Spawner("NPCSpawner", 20f, 30f, 60f, "Play_NPC_Spawn"));
         Add("Mission/WarpRoom", BuildWarpRoom);
 
         Add("Mission/Door", () => BuildDoor("Door", false));
@@ -445,6 +417,24 @@ static class MissionPrefabs
             skill = skill, duration = duration, cost = cost, successDescription = description,
             successHackLevel = next, logMessage = true, objectName = objectName, enableMesh = string.Empty,
         };
+
+    /// An NPC spawner: up to three of its items (or the level's enemies) with a puff of smoke,
+    /// the first after a delay, then between min and max seconds apart.
+    static GameObject Spawner(string name, float delay, float min, float max, string audio, params NPCSpawner.RespawnItem[] items)
+    {
+        var go = new GameObject(name);
+        go.AddComponent<WiseAudioPropagator>();
+        NPCSpawner spawner = go.AddComponent<NPCSpawner>();
+        spawner.respawnItems = items.ToList();
+        spawner.initialSpawnDelay = delay;
+        spawner.minSpawnInterval = min;
+        spawner.maxSpawnInterval = max;
+        spawner.respawnMax = 3;
+        spawner.spawnEffect = prefabs["ExplosionSmoke"];
+        spawner.spawnEffectDuration = 0.5f;
+        spawner.spawnAudioEvent = audio;
+        return go;
+    }
 
     /// A hack panel with its button and a row of MAX_DURATION lights; levels in hack-level order.
     static HackPanel MakeHackPanel(Transform parent, Vector3 position, HackPanel.HackClass hackClass, params HackPanel.HackLevelData[] levels)

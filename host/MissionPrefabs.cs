@@ -55,9 +55,28 @@ static class MissionPrefabs
 
     static readonly Vector3 ButtonSize = new Vector3(0.25f, 0.25f, 0.1f);
 
+    /// The map icons' markers by their art's name (the map's legend names a kind by it).
+    static readonly Dictionary<string, GameObject> iconArt = new Dictionary<string, GameObject>();
+
+    /// Marks an object on the ship's map with named art.
+    public static TORVATRA.DMMapIcon MapIcon(GameObject go, string art)
+    {
+        if (!iconArt.TryGetValue(art, out GameObject marker))
+            iconArt[art] = marker = EngineLoop.Asset(() =>
+            {
+                var icon = new GameObject(art, typeof(RectTransform));
+                icon.AddComponent<UnityEngine.UI.Image>().sprite = Content.Picture(art);
+                return icon;
+            });
+        TORVATRA.DMMapIcon mark = go.AddComponent<TORVATRA.DMMapIcon>();
+        mark.iconPrefab = marker;
+        return mark;
+    }
+
     public static void Register()
     {
         prefabs = new Dictionary<string, GameObject>();
+        iconArt.Clear();
         LitMaterial = new Material { name = "Lit" };
         UnlitMaterial = new Material { name = "Unlit" };
         UnpoweredMaterial = new Material { name = "Unpowered" };
@@ -124,18 +143,18 @@ static class MissionPrefabs
         Add("Mission/SecurityTerminal", () => MakeTerminal<SecurityTerminal>("SecurityTerminal", 1, null));
         Add("Mission/CharacterTerminal", () => MakeTerminal<CharacterTerminal>("CharacterTerminal", 3, HackPanel.HackClass.TERMINAL));
         Add("Mission/WarpEffect", () => Effect("WarpEffect", 1f));
-        Add("Mission/WarpRoom", BuildWarpRoom);
 
         // Hazards (the names a depth's prefab lookups use).
-        Add("Mission/Radiation", () => DamageZone("Radiation", vp_DamageInfo.DamageType.Radiation, 3f, 10f, 5f, "Play_Radiation_Zone_Enter", "Play_Radiation_Zone_Exit"));
-        Add("Mission/SmallRadiation", () => DamageZone("SmallRadiation", vp_DamageInfo.DamageType.Radiation, 1.5f, 5f, 3f, "Play_Radiation_Zone_Enter", "Play_Radiation_Zone_Exit"));
-        Add("Mission/FloorRadiation", () => DamageZone("FloorRadiation", vp_DamageInfo.DamageType.Radiation, 4f, 5f, 3f, "Play_Radiation_Zone_Enter", "Play_Radiation_Zone_Exit"));
+        Add("Mission/Radiation", () => DamageZone("Radiation", vp_DamageInfo.DamageType.Radiation, 2f, 10f, 5f, "Play_Radiation_Zone_Enter", "Play_Radiation_Zone_Exit"));
+        Add("Mission/SmallRadiation", () => DamageZone("SmallRadiation", vp_DamageInfo.DamageType.Radiation, 1f, 5f, 3f, "Play_Radiation_Zone_Enter", "Play_Radiation_Zone_Exit"));
+        Add("Mission/FloorRadiation", () => DamageZone("FloorRadiation", vp_DamageInfo.DamageType.Radiation, 1.5f, 5f, 3f, "Play_Radiation_Zone_Enter", "Play_Radiation_Zone_Exit"));
         Add("Mission/Fire", () => DamageZone("Fire", vp_DamageInfo.DamageType.Fire, 1.5f, 20f, 10f, "Play_Fire_Enter", "Play_Fire_Exit"));
         Add("Mission/Electrical", () => DamageZone("Electrical", vp_DamageInfo.DamageType.Electrical, 1.5f, 25f, 10f, "Play_Sparks_Enter", "Play_Sparks_Exit"));
         Add("Mission/Toxic", () =>
         {
             var go = new GameObject("Toxic");
-            Volume(go, 3f);
+            Volume(go, 2f);
+            MapIcon(go, "Toxic");
             ToxicZone zone = go.AddComponent<ToxicZone>();
             zone.audioEnterEvent = "Play_Toxic_Enter";
             zone.audioExitEvent = "Play_Toxic_Exit";
@@ -144,7 +163,8 @@ static class MissionPrefabs
         Add("Mission/Oil", () =>
         {
             var go = new GameObject("Oil");
-            Volume(go, 2f);
+            Volume(go, 1.5f);
+            MapIcon(go, "Oil");
             go.AddComponent<OilZone>();
             return go;
         });
@@ -267,7 +287,13 @@ static class MissionPrefabs
         }));
         Add("NPCs/Gremlin", () => Npc<GremlinController>("Gremlin", 80f, true, c => { c.walkSpeed = 2f; c.runSpeed = 5f; }));
         Add("NPCs/Grub", () => Npc<GrubController>("Grub", 60f, true, c => { c.walkSpeed = 1f; c.runSpeed = 3f; }));
-        Add("NPCs/Head", () => Npc<HeadController>("Head", 120f, true, c => { c.walkSpeed = 1.5f; c.runSpeed = 3f; }));
+        // The head's shots suck the air out of its target and bring it back.
+        Add("NPCs/Head", () => Npc<HeadController>("Head", 120f, true, c =>
+        {
+            c.walkSpeed = 1.5f;
+            c.runSpeed = 3f;
+            c.GetComponent<NPCShooter>().ProjectilePrefab = prefabs["OxygenSucker"];
+        }));
         Add("NPCs/Pirate", () => Npc<PirateController>("Pirate", 100f, true, c => { c.walkSpeed = 2f; c.runSpeed = 4f; }));
         Add("NPCs/BombSlug", () => Npc<BombSlugController>("BombSlug", 40f, false, c =>
         {
@@ -279,21 +305,12 @@ static class MissionPrefabs
 
         // The raiders' spawner that pirates following the pod leave on the ship they board: a
         // pirate now and then, up to three.
-        Add("Mission/PirateSpawner", () =>
-        {
-            var go = new GameObject("PirateSpawner");
-            go.AddComponent<WiseAudioPropagator>();
-            NPCSpawner spawner = go.AddComponent<NPCSpawner>();
-            spawner.respawnItems = new List<NPCSpawner.RespawnItem> { new NPCSpawner.RespawnItem { spawnObject = prefabs["Pirate"], weight = 1f } };
-            spawner.initialSpawnDelay = 5f;
-            spawner.minSpawnInterval = 20f;
-            spawner.maxSpawnInterval = 40f;
-            spawner.respawnMax = 3;
-            spawner.spawnEffect = prefabs["ExplosionSmoke"];
-            spawner.spawnEffectDuration = 0.5f;
-            spawner.spawnAudioEvent = "Play_Pirate_Spawn";
-            return go;
-        });
+        Add("Mission/PirateSpawner", () => Spawner("PirateSpawner", 5f, 20f, 40f, "Play_Pirate_Spawn",
+            new NPCSpawner.RespawnItem { spawnObject = prefabs["Pirate"], weight = 1f }));
+        // The depths' enemy spawner: one of the level's enemies (its own list left empty) now and
+        // then, up to three; a level script's spawners set no interval and spawn when it says.
+        Add("Mission/NPCSpawner", () => Spawner("NPCSpawner", 20f, 30f, 60f, "Play_NPC_Spawn"));
+        Add("Mission/WarpRoom", BuildWarpRoom);
 
         Add("Mission/Door", () => BuildDoor("Door", false));
         Add("Mission/SecureDoor", () => BuildDoor("SecureDoor", true));
@@ -367,7 +384,7 @@ static class MissionPrefabs
         Solid(go, new Vector3(1.2f, 1.8f, 0.5f), new Vector3(0f, 0.9f, 0f));
         T terminal = go.AddComponent<T>();
         terminal.useAudioEvent = "Play_Terminal_Use";
-        go.AddComponent<TORVATRA.DMMapIcon>();
+        MapIcon(go, name);
         Child(go.transform, "Light").AddComponent<Light>();
         GameObject hum = Child(go.transform, "Hum");
         AmbientAudio ambient = hum.AddComponent<AmbientAudio>();
@@ -401,6 +418,24 @@ static class MissionPrefabs
             successHackLevel = next, logMessage = true, objectName = objectName, enableMesh = string.Empty,
         };
 
+    /// An NPC spawner: up to three of its items (or the level's enemies) with a puff of smoke,
+    /// the first after a delay, then between min and max seconds apart.
+    static GameObject Spawner(string name, float delay, float min, float max, string audio, params NPCSpawner.RespawnItem[] items)
+    {
+        var go = new GameObject(name);
+        go.AddComponent<WiseAudioPropagator>();
+        NPCSpawner spawner = go.AddComponent<NPCSpawner>();
+        spawner.respawnItems = items.ToList();
+        spawner.initialSpawnDelay = delay;
+        spawner.minSpawnInterval = min;
+        spawner.maxSpawnInterval = max;
+        spawner.respawnMax = 3;
+        spawner.spawnEffect = prefabs["ExplosionSmoke"];
+        spawner.spawnEffectDuration = 0.5f;
+        spawner.spawnAudioEvent = audio;
+        return go;
+    }
+
     /// A hack panel with its button and a row of MAX_DURATION lights; levels in hack-level order.
     static HackPanel MakeHackPanel(Transform parent, Vector3 position, HackPanel.HackClass hackClass, params HackPanel.HackLevelData[] levels)
     {
@@ -415,8 +450,22 @@ static class MissionPrefabs
         panel.hackFailureAudioEvent = "Play_Hack_Failure";
         panel.hackSuccessAudioEvent = "Play_Hack_Success";
         GameObject lights = Child(go.transform, "Lights");
+        HackPanelLights row = lights.AddComponent<HackPanelLights>();
+        row.rows = 1;
+        row.columns = HackPanel.MAX_DURATION;
+        row.xDelta = 0.04f;
+        row.minX = -0.04f * (HackPanel.MAX_DURATION - 1) / 2f;
+        row.yOffset = 0.15f;
         for (int i = 0; i < HackPanel.MAX_DURATION; i++)
-            Child(lights.transform, "Light" + i).AddComponent<MeshRenderer>();
+        {
+            GameObject light = Child(lights.transform, "Light" + i);
+            light.transform.localPosition = new Vector3(row.minX + row.xDelta * i, row.yOffset, row.minZ);
+            light.AddComponent<MeshRenderer>();
+            HackPanelLight bulb = light.AddComponent<HackPanelLight>();
+            bulb.unhackedMaterial = UnlitMaterial;
+            bulb.hackingMaterial = SelectedMaterial;
+            bulb.hackedMaterial = LitMaterial;
+        }
         panel.hackLightsParent = lights;
         GameObject b = Child(go.transform, "Button");
         Solid(b, ButtonSize);
@@ -436,6 +485,7 @@ static class MissionPrefabs
     {
         var go = new GameObject(name);
         Volume(go, radius);
+        MapIcon(go, type.ToString());
         PeriodicDamageZone zone = go.AddComponent<PeriodicDamageZone>();
         zone.damageType = type;
         zone.initialDamage = initial;
@@ -469,10 +519,11 @@ static class MissionPrefabs
             go.AddComponent<FL_SurfaceManager>().DefaultSurfaceType = Metal;
             return go;
         });
+        // A grating panel of floor, two units square, its top a little above the floor it lies on.
         Add("Mission/Grate", () =>
         {
             var go = new GameObject("Grate");
-            go.AddComponent<SphereCollider>().radius = 1f;
+            Solid(go, new Vector3(2f, 0.1f, 2f));
             FL_SurfaceIdentifier surface = go.AddComponent<FL_SurfaceIdentifier>();
             surface.SurfaceType = Grate;
             surface.canAttachMines = false;
@@ -545,19 +596,20 @@ static class MissionPrefabs
     /// An NPC: its brain (the controller, with a fresh copy of each state it declares), the
     /// pathfinding mover, its health, sound, room tracking, sight, the door opener and its sprite; a
     /// shooter on its root (NPCController.Shoot sends Fire to its own object) for those that shoot.
+    /// Its origin is its middle, a unit above its feet, where the level generator and the spawners
+    /// put it (they raise it by half its height).
     static GameObject Npc<T>(string name, float health, bool shoots, Action<T> setup) where T : NPCController
     {
         var go = new GameObject(name);
         go.tag = "Enemy";
         go.layer = FL_Layer.Entity;
-        go.AddComponent<CapsuleCollider>().center = new Vector3(0f, 1f, 0f);
+        go.AddComponent<CapsuleCollider>();
         // A body the pathfinding moves, not physics, as trigger volumes need to feel it.
         Rigidbody body = go.AddComponent<Rigidbody>();
         body.isKinematic = true;
         body.useGravity = false;
         go.AddComponent<Seeker>();
         RVOController mover = go.AddComponent<RVOController>();
-        mover.center = new Vector3(0f, 1f, 0f);
         mover.height = 2f;
         go.AddComponent<WiseAudioPropagator>();
         go.AddComponent<RoomTracker>();
@@ -567,13 +619,12 @@ static class MissionPrefabs
         NPCDamageHandler damage = go.AddComponent<NPCDamageHandler>();
         damage.MaxHealth = damage.CurrentHealth = health;
         GameObject sprite = Child(go.transform, "Sprite");
-        sprite.transform.localPosition = new Vector3(0f, 1f, 0f);
         sprite.AddComponent<SpriteRenderer>().sprite = Content.BlankSprite;
         sprite.AddComponent<FL_Animator>();
         if (shoots)
         {
             GameObject muzzle = Child(go.transform, "Muzzle");
-            muzzle.transform.localPosition = new Vector3(0f, 1.2f, 0.5f);
+            muzzle.transform.localPosition = new Vector3(0f, 0.2f, 0.5f);
             NPCShooter shooter = go.AddComponent<NPCShooter>();
             shooter.ProjectilePrefab = prefabs["NPCBullet"];
             shooter.ProjectileSpawnPoint = muzzle;
@@ -621,13 +672,15 @@ static class MissionPrefabs
         return go;
     }
 
-    /// A warp room: the zone that holds what stands in the room, and the terminal on a console
-    /// (the terminal finds the zone two levels up).
+    /// A warp room: the zone that holds what stands in the room (an enemy of the level, or a
+    /// gremlin, is put there), and the terminal on a console (the terminal finds the zone two
+    /// levels up). The zone locks the doors of the module that holds the room.
     static GameObject BuildWarpRoom()
     {
         var room = new GameObject("WarpRoom");
         GameObject zone = Child(room.transform, "Zone");
-        zone.AddComponent<WarpZone>();
+        Volume(zone, 2.5f);
+        zone.AddComponent<WarpZone>().defaultNPCPrefab = prefabs["Gremlin"];
         GameObject console = Child(room.transform, "Console");
         console.transform.localPosition = new Vector3(0f, 0f, 4f);
         GameObject terminal = MakeTerminal<WarpRoomTerminal>("WarpRoomTerminal", 1, HackPanel.HackClass.TERMINAL, t => t.warpEffect = prefabs["WarpEffect"]);
@@ -656,6 +709,10 @@ static class MissionPrefabs
         mover.PathWaypoints = path.transform;
         mover.MoveSpeed = 4f;
         Child(go.transform, "Portal").AddComponent<Portal>();
+        // Its mark on the ship's map, drawn above the rooms while open, below them while shut.
+        door.mapShape = MapShape(go.transform, new Vector3(-1f, 0f, 0f), new Vector3(1f, 0f, 0f));
+        door.openLayer = 2;
+        door.closedLayer = 0;
         for (int side = -1; side <= 1; side += 2)
         {
             GameObject p = Child(go.transform, side < 0 ? "PanelFront" : "PanelBack");
@@ -667,6 +724,22 @@ static class MissionPrefabs
         return go;
     }
 
+    /// A shape of the ship's map through its points (children of the shape, where they are given).
+    public static TORVATRA.DMMapShape MapShape(Transform parent, params Vector3[] points)
+    {
+        TORVATRA.DMMapShape shape = Child(parent, "MapShape").AddComponent<TORVATRA.DMMapShape>();
+        shape.layer = 1;
+        for (int i = 0; i < points.Length; i++)
+        {
+            GameObject point = Child(shape.transform, "Point" + i);
+            point.transform.localPosition = points[i];
+            TORVATRA.DMMapPoint mark = point.AddComponent<TORVATRA.DMMapPoint>();
+            mark.parentShape = shape;
+            shape.points.Add(mark);
+        }
+        return shape;
+    }
+
     /// A locker: a container (closed, holding nothing until Module.init fills it) with its open
     /// button and a hack panel (level 0 unlocks).
     static GameObject BuildLocker()
@@ -676,7 +749,7 @@ static class MissionPrefabs
         go.AddComponent<vp_Inventory>();
         go.AddComponent<Container>().state = Container.State.CLOSED;
         go.AddComponent<WiseAudioPropagator>();
-        go.AddComponent<TORVATRA.DMMapIcon>();
+        MapIcon(go, "Locker");
         GameObject b = Child(go.transform, "Button");
         b.transform.localPosition = new Vector3(0f, 1.5f, -0.35f);
         Solid(b, ButtonSize);

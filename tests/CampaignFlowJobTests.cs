@@ -183,12 +183,13 @@ public class CampaignFlowJobTests
             List<PartItem> parts = inventory.getAllParts();
             Assert.Equal(2, parts.Count);
             parts.Remove(Content.Spring);
-            Assert.Contains(parts[0], new[] { Content.Spring, Content.Lens, Content.Battery });
+            Assert.Contains(parts[0], new[] { Content.Spring, Content.Lens, Content.Battery, Content.DroneController });
 
-            // Each part flies from its place in the crates to its own line of the profile, the line
-            // of its place in the package: every picture of a part in flight lies on one of the two
-            // paths (the second line below the first), and each path is flown.
-            Assert.True(Turn(game, "New Clone"));
+            // The cutscene leads on to the care package (no new clone). Each part flies from its place
+            // in the crates to its own line of the profile, the line of its place in the package:
+            // every picture of a part in flight lies on one of the two paths (the second line below
+            // the first), and each path is flown.
+            Assert.True(Turn(game, "Care Package"));
             CharacterScreenV2 screen = CharacterScreenV2.instance;
             Assert.True(WaitFor(game, () => screen.getState() == CharacterScreenV2.State.CARE_PACKAGE_CLICKBREAK));
             Quiet(game);
@@ -243,7 +244,8 @@ public class CampaignFlowJobTests
             Assert.Equal(ProfileDisplay.Tab.STATUS, profile.currentTab);
             FL_PlayerDamageHandler health = clone.GetComponent<FL_PlayerDamageHandler>();
             Assert.True(Shows(game, Mathf.CeilToInt(health.CurrentHealth) + "/" + Mathf.FloorToInt(health.MaxHealth)));
-            Assert.True(Shows(game, "2 fuel"));
+            // A first clone, the tutorial ships still ahead, gets one fuel.
+            Assert.True(Shows(game, "1 fuel"));
         }
     }
 
@@ -291,21 +293,28 @@ public class CampaignFlowJobTests
     [Fact]
     public void J46_ACharacterTerminalSwapsATraitOnceUntilItIsHackedAgain()
     {
-        using (GameBoot game = Combat.Boot())
+        // A clone with a positive and a negative trait boards the tug, which holds a character terminal.
+        using (GameBoot game = Combat.Board(() =>
+        {
+            Character crew = Combat.Player.GetComponent<Character>();
+            CharacterTraits all = Campaign.instance.characterTraits;
+            crew.clearTraits();
+            crew.addTrait(all.getFromTag(CharacterTrait.Tag.DEADEYE));
+            crew.addTrait(all.getFromTag(CharacterTrait.Tag.PUNY));
+            return ShipTestHelpers.Location(LevelContent.DerelictScene);
+        }))
         {
             Character clone = Combat.Player.GetComponent<Character>();
-            CharacterTraits traits = Campaign.instance.characterTraits;
-            clone.clearTraits();
-            clone.addTrait(traits.getFromTag(CharacterTrait.Tag.DEADEYE));
-            clone.addTrait(traits.getFromTag(CharacterTrait.Tag.PUNY));
-            GameObject go = Combat.Place(game, "CharacterTerminal", new Vector3(0f, 0f, 2f),
-                t => t.GetComponent<CharacterTerminal>().testTraits = new[] { CharacterTrait.Tag.FLEET_FOOT });
+            GameObject go = Combat.Placed<CharacterTerminal>().gameObject;
             FL_PlayerDamageHandler health = ThePlayer.Health;
 
-            // The first button replaces the first trait with the offered one.
-            Assert.Equal("Replace Deadeye with Fleet Foot", go.GetComponent<CharacterTerminal>().getUseText(0));
+            // The first button replaces the first trait with the positive one it offers.
+            string offer = go.GetComponent<CharacterTerminal>().getUseText(0);
             Combat.Press(game, go, 0);
-            Assert.Equal(new[] { CharacterTrait.Tag.FLEET_FOOT, CharacterTrait.Tag.PUNY }, clone.data.traits.Select(t => t.tag));
+            CharacterTrait offered = clone.data.traits[0];
+            Assert.Equal("Replace Deadeye with " + I2.Loc.ScriptLocalization.Get("Character Trait/" + offered.tag), offer);
+            Assert.Equal(CharacterTrait.Alignment.POSITIVE, offered.alignment);
+            Assert.Equal(new[] { offered.tag, CharacterTrait.Tag.PUNY }, clone.data.traits.Select(t => t.tag));
             float punyHealth = health.MaxHealth;
 
             // Used once, it is locked; a hack opens it again and the second button removes the
@@ -313,11 +322,11 @@ public class CampaignFlowJobTests
             Combat.Press(game, go, 1);
             Assert.Equal(2, clone.data.traits.Count);
             Combat.Player.GetComponent<Stats>().baseCritChance = 0f;
-            Combat.GiveMerits(2);
+            Combat.GiveMerits(2 - Combat.Merits);
             Combat.Hack(game, go);
             game.Host.Frames(80);
             Combat.Press(game, go, 1);
-            Assert.Equal(new[] { CharacterTrait.Tag.FLEET_FOOT }, clone.data.traits.Select(t => t.tag));
+            Assert.Equal(new[] { offered.tag }, clone.data.traits.Select(t => t.tag));
             Assert.True(health.MaxHealth > punyHealth);
         }
     }

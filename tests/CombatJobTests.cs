@@ -1,5 +1,6 @@
 // The mission's jobs: terminals, hack panels, doors, containers, the player's health, oxygen and
-// weapons, hazards, projectiles and the NPCs, on the prefabs of host/MissionPrefabs.cs.
+// weapons, hazards, projectiles and the NPCs: those a ship level places, found on a boarded ship;
+// the rest on the prefabs of host/MissionPrefabs.cs.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -11,10 +12,10 @@ public class CombatJobTests
     [Fact]
     public void J69_HealthTerminalHealsFromItsPoolAndRefusesAtFullHealth()
     {
-        using (var game = Combat.Boot())
+        using (var game = Combat.Board(LevelContent.DerelictScene))
         {
-            GameObject go = Combat.Place(game, "HealthTerminal", new Vector3(0f, 0f, 2f));
-            var terminal = go.GetComponent<HealthTerminal>();
+            var terminal = Combat.Placed<HealthTerminal>();
+            GameObject go = terminal.gameObject;
             float pool = terminal.healthAvailable;
             Events.Health.Set(450f);
 
@@ -30,43 +31,47 @@ public class CombatJobTests
     [Fact]
     public void J68_OxygenRunsDownAndTheTerminalRefillsItFromItsPool()
     {
-        using (var game = Combat.Boot())
+        using (var game = Combat.Board(LevelContent.FreighterScene))
         {
             var oxygen = Combat.Player.GetComponent<OxygenSupply>();
-            GameObject go = Combat.Place(game, "OxygenTerminal", new Vector3(0f, 0f, 2f));
+            var terminal = Combat.Placed<OxygenTerminal>();
             oxygen.oxygen = 0.25f;
             game.Host.Frames(60);
             Assert.Equal(0.25f - 1f / oxygen.defaultTimeSeconds, oxygen.oxygen, 4);
 
-            Combat.Press(game, go);
+            Combat.Press(game, terminal.gameObject);
             Assert.Equal(1f, oxygen.oxygen);
+            // The pool held one tank: the first refill took what the walk there left missing, the
+            // second the rest (the time left that the terminal shows, rounded up to a second).
+            string[] time = terminal.getFollowupText().Split(' ')[0].Split(':');
+            float left = (int.Parse(time[0]) * 60 + int.Parse(time[1])) / oxygen.defaultTimeSeconds;
             oxygen.oxygen = 0.5f;
-            Combat.Press(game, go);
-            // The pool held one tank: the first refill took 0.75 and a second's worth, the second the rest.
-            Assert.Equal(0.75f - 1f / oxygen.defaultTimeSeconds, oxygen.oxygen, 2);
-            Assert.False(go.GetComponent<OxygenTerminal>().isUsable());
+            Combat.Press(game, terminal.gameObject);
+            Assert.InRange(oxygen.oxygen, 0.5f + left - 0.02f, 0.5f + left);
+            Assert.False(terminal.isUsable());
         }
     }
 
     [Fact]
     public void J42_BuyTerminalSpendsMeritsOnAPickupAndRefusesWithoutThem()
     {
-        using (var game = Combat.Boot())
+        using (var game = Combat.Board(LevelContent.DerelictScene))
         {
-            GameObject go = Combat.Place(game, "BuyTerminal", new Vector3(0f, 0f, 2f));
-            var terminal = go.GetComponent<BuyTerminal>();
-            Combat.GiveMerits(4);
+            var terminal = Combat.Placed<BuyTerminal>();
+            GameObject go = terminal.gameObject;
+            var loot = Object.FindObjectsOfType<InteractivePickup>();
+            Combat.GiveMerits(4 - Combat.Merits);
 
             Combat.Press(game, go, 1);
             Assert.Equal(1, Combat.Merits);
-            InteractivePickup bought = Object.FindObjectsOfType<InteractivePickup>().Single();
+            InteractivePickup bought = Object.FindObjectsOfType<InteractivePickup>().Except(loot).Single();
             Assert.Equal(Content.ShotgunShell, bought.ItemTypeObject);
             Assert.Equal(4, bought.Amount);
             Assert.Equal(2, terminal.usesRemaining);
 
             Combat.Press(game, go, 0);
             Assert.Equal(1, Combat.Merits);
-            Assert.Single(Object.FindObjectsOfType<InteractivePickup>());
+            Assert.Single(Object.FindObjectsOfType<InteractivePickup>().Except(loot));
             Assert.Equal(2, terminal.usesRemaining);
         }
     }
@@ -74,11 +79,11 @@ public class CombatJobTests
     [Fact]
     public void J42_BuyMaterialsTerminalGivesMaterialsScaledByDepthAndLogsThePurchase()
     {
-        using (var game = Combat.Boot())
+        using (var game = Combat.Board(LevelContent.FreighterScene))
         {
-            GameObject go = Combat.Place(game, "BuyMaterialsTerminal", new Vector3(0f, 0f, 2f));
+            GameObject go = Combat.Placed<BuyMaterialsTerminal>().gameObject;
             var log = Combat.CatchLog();
-            Combat.GiveMerits(3);
+            Combat.GiveMerits(3 - Combat.Merits);
             int plastic = Inventory.GetUnitCount(Content.Plastic);
 
             Combat.Press(game, go, 0);
@@ -92,13 +97,12 @@ public class CombatJobTests
     [Fact]
     public void J77_HackPanelChargesNanobotsAndUnlocksTheDoorWhenTheHackEnds()
     {
-        using (var game = Combat.Boot())
+        using (var game = Combat.Board(LevelContent.DerelictScene))
         {
-            Combat.Place(game, "Navigation", Vector3.zero);
-            var door = Combat.Place(game, "Door", new Vector3(0f, 0f, 3f)).GetComponent<Door>();
+            var door = Find<Door>("CrewDoor");
             door.setIsLocked(true);
             Combat.Player.GetComponent<Stats>().baseCritChance = 0f;
-            Combat.GiveMerits(5);
+            Combat.GiveMerits(5 - Combat.Merits);
             var log = Combat.CatchLog();
 
             Combat.Hack(game, door.gameObject);
@@ -113,10 +117,9 @@ public class CombatJobTests
     [Fact]
     public void J79_DoorPanelTogglesTheDoorAndTheLeafSlidesOpen()
     {
-        using (var game = Combat.Boot())
+        using (var game = Combat.Board(LevelContent.DerelictScene))
         {
-            Combat.Place(game, "Navigation", Vector3.zero);
-            var door = Combat.Place(game, "Door", new Vector3(0f, 0f, 3f)).GetComponent<Door>();
+            var door = Find<Door>("CrewDoor");
             Transform leaf = door.transform.Find("Leaf");
 
             Use(game, door.GetComponentInChildren<DoorPanel>());
@@ -130,53 +133,52 @@ public class CombatJobTests
     [Fact]
     public void J80_ContainerGivesItsContentsAsItemsAndMerits()
     {
-        using (var game = Combat.Boot())
+        // The tug with a lens among its loot: the locker the module state put it in.
+        using (var game = Combat.Board(() => Location(null, 0, Content.Lens)))
         {
-            var locker = Combat.Place(game, "Locker", new Vector3(0f, 0f, 2f)).GetComponent<Container>();
-            locker.GetComponent<vp_Inventory>().TryGiveUnits(Content.Nanobot, 3);
-            locker.GetComponent<vp_Inventory>().TryGiveUnits(Content.Spring, 1);
-            locker.init(null);
+            var locker = Container.all.Single(c => c.GetComponent<vp_Inventory>().GetUnitCount(Content.Lens) == 1);
+            int merits = Combat.Merits + locker.GetComponent<vp_Inventory>().GetUnitCount(Content.Nanobot);
             var log = Combat.CatchLog();
 
             Use(game, locker.GetComponentInChildren<ContainerButton>());
             Assert.True(locker.getIsOpen());
-            Assert.Equal(3, Combat.Merits);
-            Assert.Equal(1, Inventory.GetUnitCount(Content.Spring));
-            Assert.Contains("Salvaged Spring", log);
+            Assert.Equal(merits, Combat.Merits);
+            Assert.Contains(Content.Lens, Inventory.missionInventory);
+            Assert.Contains("Salvaged Lens", log);
         }
     }
 
     [Fact]
     public void J82_TorpedoTerminalSpawnsATorpedoAndAnotherOnlyAfterPickupAndHack()
     {
-        using (var game = Combat.Boot())
+        using (var game = Combat.Board(LevelContent.DerelictScene))
         {
-            GameObject go = Combat.Place(game, "TorpedoTerminal", new Vector3(0f, 0f, 2f));
+            GameObject go = Combat.Placed<TorpedoTerminal>().gameObject;
             Combat.Player.GetComponent<Stats>().baseCritChance = 0f;
-            Combat.GiveMerits(10);
-            InteractivePickup torpedo = Object.FindObjectsOfType<InteractivePickup>().Single();
-            Assert.Equal(Content.Torpedo, torpedo.ItemTypeObject);
+            Combat.GiveMerits(10 - Combat.Merits);
+            InteractivePickup[] Torpedoes() => Object.FindObjectsOfType<InteractivePickup>().Where(p => p.ItemTypeObject == Content.Torpedo).ToArray();
+            InteractivePickup torpedo = Assert.Single(Torpedoes());
             Combat.Hack(game, go);
             Assert.Equal(10, Combat.Merits);
 
             Use(game, torpedo);
             game.Host.Frames(1);
             Assert.Equal(1, Inventory.GetUnitCount(Content.Torpedo));
-            Assert.Empty(Object.FindObjectsOfType<InteractivePickup>());
+            Assert.Empty(Torpedoes());
             Combat.Hack(game, go);
             Assert.Equal(8, Combat.Merits);
             game.Host.Frames(80);
-            Assert.Equal(Content.Torpedo, Object.FindObjectsOfType<InteractivePickup>().Single().ItemTypeObject);
+            Assert.Single(Torpedoes());
         }
     }
 
     [Fact]
     public void J67_HeartStarterFromItsTerminalRevivesThePlayerAfterALethalHit()
     {
-        using (var game = Combat.Boot())
+        using (var game = Combat.Board(LevelContent.FreighterScene))
         {
-            GameObject go = Combat.Place(game, "HeartstarterTerminal", new Vector3(0f, 0f, 2f));
-            Use(game, Object.FindObjectsOfType<InteractivePickup>().Single());
+            GameObject go = Combat.Placed<HeartstarterTerminal>().gameObject;
+            Use(game, Object.FindObjectsOfType<InteractivePickup>().Single(p => p.ItemTypeObject == Content.Resurrect));
             Assert.Equal(1, Inventory.GetUnitCount(Content.Resurrect));
 
             Health.Damage(new vp_DamageInfo(1000f, go.transform, vp_DamageInfo.DamageType.Explosion));
@@ -191,13 +193,11 @@ public class CombatJobTests
     [Fact]
     public void DeathWithoutAHeartStarterClearsTheHaulAndReturnsToTheCampaignFlow()
     {
-        using (var game = Combat.Boot())
+        using (var game = Combat.Board(LevelContent.DerelictScene))
         {
             Health.MinDeathDelay = Health.MaxDeathDelay = 0.5f;
             Inventory.missionInventory.Add(Content.Spring);
-            GameObject enemy = null;
-            game.Build(() => enemy = new GameObject("Enemy"));
-            Health.Damage(new vp_DamageInfo(1000f, enemy.transform, vp_DamageInfo.DamageType.Bullet));
+            game.Host.Run("console die");
             Assert.Equal(0f, Health.CurrentHealth);
             game.Host.Frames(40);
             Assert.Empty(Inventory.missionInventory);
@@ -214,10 +214,10 @@ public class CombatJobTests
     {
         using (var game = Combat.Boot())
         {
-            GameObject enemy = null;
-            game.Build(() => enemy = new GameObject("Enemy"));
+            game.Host.Run("console npc Gremlin");
+            Transform enemy = Object.FindObjectOfType<GremlinController>().transform;
             Campaign.instance.difficulty = Campaign.Difficulty.CAKEWALK;
-            Health.Damage(new vp_DamageInfo(10.2f, enemy.transform, vp_DamageInfo.DamageType.Bullet));
+            Health.Damage(new vp_DamageInfo(10.2f, enemy, vp_DamageInfo.DamageType.Bullet));
             Assert.Equal(500f - 3f, Health.CurrentHealth);
 
             Health.Damage(new vp_DamageInfo(50f, Combat.Player.transform, vp_DamageInfo.DamageType.Bullet));
@@ -228,13 +228,12 @@ public class CombatJobTests
     [Fact]
     public void J78_MapTerminalButtonOffersTheDownloadThenSaysItIsDone()
     {
-        using (var game = Combat.Boot())
+        using (var game = Combat.Board(LevelContent.DerelictScene))
         {
-            GameObject go = Combat.Place(game, "MapTerminal", new Vector3(0f, 0f, 2f));
+            GameObject go = Combat.Placed<MapTerminal>().gameObject;
             Assert.Contains(go.GetComponent<Terminal>(), Terminal.all);
             // Facing its button, the HUD offers the download; pressing Interact downloads the map.
-            Face(go.GetComponentInChildren<TerminalButton>().GetComponent<Collider>().bounds.center);
-            game.Host.Frames(2);
+            Approach(game, go.GetComponentInChildren<TerminalButton>());
             Assert.Contains(game.Host.Texts(), t => t.text == "Download map");
 
             Combat.Press(game, go);
@@ -248,13 +247,17 @@ public class CombatJobTests
     [Fact]
     public void J81_LowPowerOpensDoorsAndStopsTerminalsUntilThePlayerSwitchesItBackOn()
     {
-        using (var game = Combat.Boot())
+        // A freighter the campaign rolled low power for: its powerplant's terminal applies it.
+        using (var game = Combat.Board(() =>
         {
-            Combat.Place(game, "Navigation", Vector3.zero);
-            var door = Combat.Place(game, "Door", new Vector3(0f, 0f, 3f)).GetComponent<Door>();
-            GameObject health = Combat.Place(game, "HealthTerminal", new Vector3(2f, 0f, 0f));
-            GameObject power = Combat.Place(game, "PowerTerminal", new Vector3(-2f, 0f, 0f),
-                go => go.GetComponent<PowerTerminal>().initialPowerState = PowerTerminal.PowerState.LOW);
+            LevelInstance ship = ShipTestHelpers.Location(LevelContent.FreighterScene);
+            ship.powerState = PowerTerminal.PowerState.LOW;
+            return ship;
+        }))
+        {
+            var door = Find<Door>("BridgeDoor");
+            GameObject health = Combat.Placed<HealthTerminal>().gameObject;
+            GameObject power = Combat.Placed<PowerTerminal>().gameObject;
             Assert.Equal(PowerTerminal.PowerState.LOW, PowerTerminal.powerState);
             Assert.Equal(Door.State.OPEN, door.state);
             Assert.False(health.GetComponentInChildren<Light>().enabled);
@@ -274,18 +277,24 @@ public class CombatJobTests
     [Fact]
     public void J70_FireBurnsThePlayerOnEntryThenEverySecondInside()
     {
-        using (var game = Combat.Boot())
+        // A flammable ship: its hazards are fires.
+        using (var game = Combat.Board(() => Ship(LevelContent.DerelictScene, null, 0, ShipTrait.Tag.FLAMMABLE)))
         {
             Campaign.instance.difficulty = Campaign.Difficulty.NORMAL;
-            Combat.Place(game, "Navigation", Vector3.zero);
-            Combat.Place(game, "Fire", new Vector3(0f, 0f, 3f));
+            Vector3 here = Combat.Player.transform.position;
+            PeriodicDamageZone[] fires = Object.FindObjectsOfType<PeriodicDamageZone>();
+            Assert.All(fires, f => Assert.Equal(vp_DamageInfo.DamageType.Fire, f.damageType));
+            Vector3 fire = fires.Select(f => f.transform.position).OrderBy(p => (p - here).sqrMagnitude).First();
+            Vector3 way = (here - fire).normalized;
 
-            // Its reach (1.5) begins a step ahead.
-            WalkTo(game, new Vector3(0f, 0f, 1.2f));
-            Assert.Equal(480f, Health.CurrentHealth);
+            // Its reach (1.5) begins a step away; entering burns, then every second inside.
+            WalkTo(game, fire + way * 3f);
+            float health = Health.CurrentHealth;
+            WalkTo(game, fire + way * 1.8f);
+            Assert.Equal(health - 20f, Health.CurrentHealth);
             game.Host.Frames(61);
-            Assert.Equal(470f, Health.CurrentHealth);
-            WalkTo(game, new Vector3(0f, 0f, -2f));
+            Assert.Equal(health - 30f, Health.CurrentHealth);
+            WalkTo(game, fire + way * 4f);
             float left = Health.CurrentHealth;
             game.Host.Frames(120);
             Assert.Equal(left, Health.CurrentHealth);
@@ -376,7 +385,7 @@ public class CombatJobTests
         using (var game = Combat.Boot())
         {
             Campaign.instance.difficulty = Campaign.Difficulty.NORMAL;
-            GameObject turret = Combat.Place(game, "Turret", new Vector3(0f, 0f, 8f), go => go.transform.rotation = Quaternion.Euler(0f, 180f, 0f));
+            GameObject turret = Combat.Place(game, "Turret", new Vector3(0f, 1f, 8f), go => go.transform.rotation = Quaternion.Euler(0f, 180f, 0f));
             Projectile shot = null;
             for (int i = 0; i < 180 && shot == null; i++)
             {
@@ -399,7 +408,7 @@ public class CombatJobTests
     {
         using (var game = Combat.Boot())
         {
-            GameObject robot = Combat.Place(game, "SecurityRobot", new Vector3(0f, 0f, 8f));
+            GameObject robot = Combat.Place(game, "SecurityRobot", new Vector3(0f, 1f, 8f));
             var npc = robot.GetComponent<NPCController>();
             var health = robot.GetComponent<NPCDamageHandler>();
             game.Host.Frames(2);
@@ -422,8 +431,8 @@ public class CombatJobTests
     {
         using (var game = Combat.Boot())
         {
-            var guard = Combat.Place(game, "SecurityRobot", new Vector3(5f, 0f, 5f)).GetComponent<SecurityRobotController>();
-            var turned = Combat.Place(game, "SecurityRobot", new Vector3(-5f, 0f, 5f), go => go.GetComponent<SecurityRobotController>().startSubverted = true)
+            var guard = Combat.Place(game, "SecurityRobot", new Vector3(5f, 1f, 5f)).GetComponent<SecurityRobotController>();
+            var turned = Combat.Place(game, "SecurityRobot", new Vector3(-5f, 1f, 5f), go => go.GetComponent<SecurityRobotController>().startSubverted = true)
                 .GetComponent<SecurityRobotController>();
             var power = Combat.Place(game, "PowerTerminal", new Vector3(0f, 0f, 2f)).GetComponent<PowerTerminal>();
             Assert.Equal(NPCController.Team.SECURITY, guard.team);
@@ -468,7 +477,7 @@ public class CombatJobTests
     {
         using (var game = Combat.Boot())
         {
-            var robot = Combat.Place(game, "SecurityRobot", new Vector3(0f, 0f, 20f)).GetComponent<NPCDamageHandler>();
+            var robot = Combat.Place(game, "SecurityRobot", new Vector3(0f, 1f, 20f)).GetComponent<NPCDamageHandler>();
             Combat.Wield(game, Content.DartGun, 3);
             PoisonProjectile dart = Combat.HoldFire<PoisonProjectile>(game, 1).Single();
             Vector3 start = dart.transform.position;
@@ -498,7 +507,7 @@ public class CombatJobTests
 
             // A turret ahead shoots at the player; its shot meets the shield and flies on the way the
             // player looks.
-            Combat.Place(game, "Turret", new Vector3(0f, 0f, 8f), go => go.transform.rotation = Quaternion.Euler(0f, 180f, 0f));
+            Combat.Place(game, "Turret", new Vector3(0f, 1f, 8f), go => go.transform.rotation = Quaternion.Euler(0f, 180f, 0f));
             Projectile shot = null;
             for (int i = 0; i < 180 && shot == null; i++)
             {
@@ -522,7 +531,7 @@ public class CombatJobTests
     {
         using (var game = Combat.Boot())
         {
-            GameObject robot = Combat.Place(game, "SecurityRobot", new Vector3(3f, 0f, 12f));
+            GameObject robot = Combat.Place(game, "SecurityRobot", new Vector3(3f, 1f, 12f));
             Combat.Wield(game, MissionPrefabs.Rifter, 2);
             var rifter = Combat.Player.GetComponentInChildren<WeaponRifter>();
 
@@ -537,7 +546,7 @@ public class CombatJobTests
             Combat.HoldFire<RifterRemover>(game, 1);
             Assert.True(robot.activeSelf);
             Assert.Null(rifter.riftedNPC);
-            Assert.Equal(new Vector3(0f, 2f, 5f), robot.transform.position);
+            Assert.Equal(new Vector3(0f, 1f, 5f), robot.transform.position);
             game.NoExceptions();
         }
     }
@@ -571,8 +580,8 @@ public class CombatJobTests
     {
         using (var game = Combat.Boot())
         {
-            var robot = Combat.Place(game, "SecurityRobot", new Vector3(0f, 0f, 11f)).GetComponent<NPCDamageHandler>();
-            Combat.Place(game, "TimedBomb", new Vector3(0f, 0f, 10f));
+            var robot = Combat.Place(game, "SecurityRobot", new Vector3(0f, 1f, 11f)).GetComponent<NPCDamageHandler>();
+            Combat.Place(game, "TimedBomb", new Vector3(0f, 1f, 10f));
             game.Host.Frames(170);
             Assert.Equal(150f, robot.CurrentHealth);
             game.Host.Frames(20);
@@ -588,50 +597,57 @@ public class CombatJobTests
         using (var game = Combat.Boot())
         {
             var oxygen = Combat.Player.GetComponent<OxygenSupply>();
-            GameObject shooter = null;
-            OxygenSucker shot = null;
-            // Shot from 10 units ahead, it casts on its first frame and hits the player.
-            game.Build(() =>
-            {
-                shooter = new GameObject("Sucker");
-                shooter.transform.position = new Vector3(0f, 1f, 10f);
-                shot = MissionPrefabs.Place("OxygenSucker", new Vector3(0f, 1f, 9f), Quaternion.Euler(0f, 180f, 0f)).GetComponent<OxygenSucker>();
-                shot.SetSource(shooter.transform);
-            });
+            // A head, as the console makes one in front of the player (its back turned), shot at:
+            // it turns on the player, and its shots are oxygen suckers.
+            Combat.Wield(game, Content.Pistol, 12);
+            game.Host.Run("console npc Head");
+            GameObject head = Object.FindObjectOfType<HeadController>().gameObject;
+            Combat.HoldFire<FL_FXBullet>(game, 1);
             float before = oxygen.oxygen * oxygen.defaultTimeSeconds;
-            game.Host.Frames(1);
+            OxygenProjectile back = null;
+            for (int i = 0; i < 600 && back == null; i++)
+            {
+                game.Host.Frames(1);
+                back = Object.FindObjectsOfType<OxygenProjectile>().FirstOrDefault();
+            }
 
-            Assert.Equal(before - 10f - 1f / 60f, oxygen.oxygen * oxygen.defaultTimeSeconds, 2);
-            OxygenProjectile back = Object.FindObjectsOfType<OxygenProjectile>().Single();
+            Assert.NotNull(back);
             Assert.Equal(10f, back.oxygenSeconds, 2);
-            Assert.Equal(shooter, back.targetObject);
+            Assert.Equal(head, back.targetObject);
+            Assert.True(oxygen.oxygen * oxygen.defaultTimeSeconds <= before - 10f);
+            game.NoExceptions();
         }
     }
 
     [Fact]
     public void J66_ShotsSparkOnTheSurfaceTheyHitAndMinesDoNotStickToGrating()
     {
-        using (var game = Combat.Boot())
+        // The tug's cargo hold has a grating panel in its floor.
+        using (var game = Combat.Board(LevelContent.DerelictScene))
         {
-            GameObject grate = Combat.Place(game, "Grate", new Vector3(0f, 0f, 5f));
-            GameObject wall = null;
-            game.Build(() => { wall = new GameObject("Wall"); MissionPrefabs.Solid(wall, Vector3.one); wall.transform.position = new Vector3(5f, 0f, 0f); });
-            // A shot flying at the grate.
-            game.Build(() => MissionPrefabs.Place("NPCBullet", new Vector3(0f, 0f, 3f)));
-            game.Host.Frames(5);
+            Transform grate = Combat.Placed<FL_SurfaceIdentifier>().transform;
+            Combat.Wield(game, Content.Pistol, 12);
+            // Footsteps across it (a step every one and a half units) ring as grating; a shot at it
+            // sparks as grating, not metal.
+            WalkTo(game, grate.position + new Vector3(-2f, 0f, 0f));
+            WalkTo(game, grate.position + new Vector3(2f, 0f, 0f));
+            Assert.True(StarMapHelpers.Posted("Play_Footstep_Grate") > 0);
+            Face(grate.position);
+            game.Host.Frames(2);
+            Combat.HoldFire<FL_FXBullet>(game, 1);
             Assert.True(StarMapHelpers.Posted("Play_Impact_Grate") > 0);
             Assert.Single(Combat.Named("Sparks(Clone)"));
             Assert.False(StarMapHelpers.Posted("Play_Impact_Metal") > 0);
 
-            // A mine that lands on the grate stays loose; one that lands on the wall sticks to it.
-            game.Build(() => MissionPrefabs.Place("Mine", new Vector3(0f, 0f, 4.5f)));
+            // A mine that lands on the grate stays loose; one that lands on the floor beside it sticks.
+            game.Build(() => MissionPrefabs.Place("Mine", grate.position + new Vector3(0.5f, 0.22f, 0.5f)));
             game.Host.Frames(2);
             Assert.Empty(Object.FindObjectsOfType<MineArmed>());
-            game.Build(() => MissionPrefabs.Place("Mine", new Vector3(4.6f, 0f, 0f)));
+            game.Build(() => MissionPrefabs.Place("Mine", grate.position + new Vector3(0f, 0f, 3f)));
             game.Host.Frames(2);
             MineArmed stuck = Object.FindObjectsOfType<MineArmed>().Single();
-            Assert.Equal(wall.transform, stuck.transform.parent);
-            Assert.True(Vector3.Dot(Vector3.left, stuck.transform.up) > 0.999f);
+            Assert.Equal("Floor", stuck.transform.parent.name);
+            Assert.True(Vector3.Dot(Vector3.up, stuck.transform.up) > 0.999f);
             game.NoExceptions();
         }
     }
@@ -642,7 +658,7 @@ public class CombatJobTests
         using (var game = Combat.Boot())
         {
             // Ahead, its back to the player.
-            var robot = Combat.Place(game, "SecurityRobot", new Vector3(0f, 0f, 3f)).GetComponent<NPCController>();
+            var robot = Combat.Place(game, "SecurityRobot", new Vector3(0f, 1f, 3f)).GetComponent<NPCController>();
             game.Host.Frames(1);
             Assert.True(robot.alertness < PursueState.DEFAULT_ALERT_ENTER - 1);
 
@@ -654,11 +670,11 @@ public class CombatJobTests
     [Fact]
     public void HackRefusedWithoutEnoughNanobotsOrSkillAndChargedNothing()
     {
-        using (var game = Combat.Boot())
+        using (var game = Combat.Board(LevelContent.DerelictScene))
         {
-            var door = Combat.Place(game, "Door", new Vector3(0f, 0f, 3f)).GetComponent<Door>();
+            var door = Find<Door>("CrewDoor");
             door.setIsLocked(true);
-            Combat.GiveMerits(1);
+            Combat.GiveMerits(1 - Combat.Merits);
             HackPanelButton button = door.GetComponentInChildren<HackPanelButton>();
             Assert.Equal(InteractInfo.INTERACT_TYPE.NOT_POSSIBLE, button.getInteractInfo(Events).interactType);
             Combat.Hack(game, door.gameObject);
@@ -763,14 +779,15 @@ public class CombatJobTests
     [Fact]
     public void HackedHealthTerminalGivesExtraHealthOnlyOnce()
     {
-        using (var game = Combat.Boot())
+        using (var game = Combat.Board(LevelContent.DerelictScene))
         {
-            GameObject go = Combat.Place(game, "HealthTerminal", new Vector3(0f, 0f, 2f));
+            GameObject go = Combat.Placed<HealthTerminal>().gameObject;
             Combat.Player.GetComponent<Stats>().baseCritChance = 0f;
-            Combat.GiveMerits(10);
+            Combat.GiveMerits(10 - Combat.Merits);
             Combat.Hack(game, go);
             game.Host.Frames(80);
-            Assert.Equal(500f + 400f, Health.CurrentHealth);
+            // The depth's whole amount (200) on top of full health.
+            Assert.Equal(500f + 200f, Health.CurrentHealth);
             Combat.Hack(game, go);
             Assert.Equal(8, Combat.Merits);
         }
@@ -779,12 +796,12 @@ public class CombatJobTests
     [Fact]
     public void BuyTerminalCanBeHackedOnlyWhenSoldOutAndThenRestocksOnce()
     {
-        using (var game = Combat.Boot())
+        using (var game = Combat.Board(LevelContent.DerelictScene))
         {
-            GameObject go = Combat.Place(game, "BuyTerminal", new Vector3(0f, 0f, 2f));
-            var terminal = go.GetComponent<BuyTerminal>();
+            var terminal = Combat.Placed<BuyTerminal>();
+            GameObject go = terminal.gameObject;
             Combat.Player.GetComponent<Stats>().baseCritChance = 0f;
-            Combat.GiveMerits(20);
+            Combat.GiveMerits(20 - Combat.Merits);
             Combat.Hack(game, go);
             for (int i = 0; i < 3; i++) Combat.Press(game, go, 0);
             Assert.Equal(0, terminal.usesRemaining);

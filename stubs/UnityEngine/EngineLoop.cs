@@ -1,6 +1,6 @@
 // Stand-in for the engine's player loop: the objects of the loaded scenes, the lifecycle calls
-// (Awake, OnEnable, Start, Update, LateUpdate, OnPreRender, OnGUI, OnDisable, OnDestroy), the
-// animation events, the end-of-frame destroys and scene loads. Driven by the host, one Step a frame.
+// (Awake, OnEnable, Start, Update, LateUpdate, OnPreCull, OnPreRender, OnGUI, OnDisable, OnDestroy),
+// the animation events, the end-of-frame destroys and scene loads. Driven by the host, one Step a frame.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -133,6 +133,7 @@ namespace UnityEngine
                 foreach (Animation anim in LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Animation>()).ToList())
                     if (!anim.destroyed && anim.enabled) anim.SendEvents();
                 CallAll(behaviours, "LateUpdate", mb => mb.started);
+                CallAll(behaviours, "OnPreCull", mb => mb.started && mb.GetComponent<Camera>() is Camera cam && cam.enabled);
                 CallAll(behaviours, "OnPreRender", mb => mb.started && mb.GetComponent<Camera>() is Camera cam && cam.enabled);
                 Rendered?.Invoke();
                 CallAll(behaviours, "OnGUI", mb => mb.started);

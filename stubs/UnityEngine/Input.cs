@@ -28,9 +28,7 @@ namespace UnityEngine
         /// A named axis: +1 while NAME is held, -1 while -NAME is held.
         internal static float Axis(string name) => (IsHeld(name) ? 1f : 0f) - (IsHeld("-" + name) ? 1f : 0f);
 
-        public static bool GetKey(KeyCode key) => IsHeld(key.ToString());
         public static bool GetKeyDown(KeyCode key) => WentDown(key.ToString());
-        public static bool GetKeyUp(KeyCode key) => WentUp(key.ToString());
         public static bool GetMouseButton(int button) => IsHeld("Mouse" + button);
         public static bool GetMouseButtonDown(int button) => WentDown("Mouse" + button);
         public static bool GetMouseButtonUp(int button) => WentUp("Mouse" + button);

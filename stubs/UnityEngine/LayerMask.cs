@@ -1,4 +1,4 @@
-// Stand-in for the engine's LayerMask: a bit mask of layers, and layer names and numbers from the
+// Stand-in for the engine's LayerMask: a bit mask of layers, and layer numbers by name from the
 // project's fixed layer table (the engine's built-in layers and those the game's scripts name).
 using System;
 
@@ -24,17 +24,5 @@ namespace UnityEngine
         public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
 
         public static int NameToLayer(string layerName) => string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(layerNames, layerName);
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? layerNames[layer] ?? "" : "";
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string name in layerNames)
-            {
-                int layer = NameToLayer(name);
-                if (layer >= 0) mask |= 1 << layer;
-            }
-            return mask;
-        }
     }
 }

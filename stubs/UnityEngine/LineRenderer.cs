@@ -7,8 +7,6 @@ namespace UnityEngine
     {
         Vector3[] points = new Vector3[2];
 
-        public int positionCount { get => points.Length; set => Array.Resize(ref points, Math.Max(0, value)); }
-
         public void SetPosition(int index, Vector3 position)
         {
             if (index < 0 || index >= points.Length) { Debug.LogError("LineRenderer.SetPosition index out of bounds!"); return; }

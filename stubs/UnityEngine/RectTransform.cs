@@ -17,7 +17,6 @@ namespace UnityEngine
 
         public Vector2 anchorMin { get => anchorMinValue; set => Change(() => anchorMinValue = value, true); }
         public Vector2 anchorMax { get => anchorMaxValue; set => Change(() => anchorMaxValue = value, true); }
-        public Vector2 pivot { get => pivotValue; set => Change(() => pivotValue = value, true); }
         public Vector2 sizeDelta { get => sizeDeltaValue; set => Change(() => sizeDeltaValue = value, true); }
         public Vector2 anchoredPosition { get { Sync(); return anchored; } set => Change(() => anchored = value, false); }
         public Vector3 anchoredPosition3D

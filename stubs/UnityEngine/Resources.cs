@@ -15,7 +15,6 @@ namespace UnityEngine
         static object As(Object asset, Type type) =>
             type.IsInstanceOfType(asset) ? asset : asset is GameObject go && typeof(Component).IsAssignableFrom(type) ? go.GetComponent(type) : null;
 
-        public static Object Load(string path) => Load<Object>(path);
         public static T Load<T>(string path) where T : Object =>
             assets.Where(a => a.path == path).Select(a => As(a.asset, typeof(T))).OfType<T>().FirstOrDefault();
 

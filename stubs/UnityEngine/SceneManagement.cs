@@ -15,7 +15,6 @@ namespace UnityEngine.SceneManagement
         internal readonly SceneData data;
         internal Scene(SceneData data) { this.data = data; }
         public string name => data?.name;
-        public bool isLoaded => data != null && data.isLoaded;
         public int handle => data?.handle ?? 0;
         public GameObject[] GetRootGameObjects() => EngineLoop.Roots(data).ToArray();
         public static bool operator ==(Scene a, Scene b) => a.data == b.data;
@@ -33,7 +32,6 @@ namespace UnityEngine.SceneManagement
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
         internal static void Register(string name, Action builder) => builders[name] = builder;
-        internal static IEnumerable<string> Registered => builders.Keys;
 
         public static Scene GetActiveScene() => new Scene(EngineLoop.activeScene);
 

@@ -1,5 +1,5 @@
 // Stand-in for the engine's Shader: property names numbered by PropertyToID and the global values
-// set on all shaders, kept and readable.
+// set on all shaders, kept.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -16,6 +16,5 @@ namespace UnityEngine
         }
 
         public static void SetGlobalFloat(string name, float value) => globalFloats[PropertyToID(name)] = value;
-        internal static float GetGlobalFloat(string name) => globalFloats.TryGetValue(PropertyToID(name), out float v) ? v : 0f;
     }
 }

@@ -4,9 +4,6 @@ namespace UnityEngine.Video
 {
     public class VideoClip : Object
     {
-        internal const double FrameRate = 60.0;
-
         public ulong frameCount { get; internal set; }
-        public double length => frameCount / FrameRate;
     }
 }

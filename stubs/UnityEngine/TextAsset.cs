@@ -1,6 +1,4 @@
 // Stand-in for the engine's TextAsset: a file's contents, read as bytes.
-using System.Text;
-
 namespace UnityEngine
 {
     public class TextAsset : Object

@@ -33,7 +33,7 @@ public class CampaignFlowJobTests
     [InlineData("deep death", "cutscene_short_death,character_2")]
     [InlineData("progress", "cutscene_one,care_one")]
     [InlineData("demo", "character_0")]
-    public void J83_BetweenMissionsTheFlowOpensWithWhatTheRunAsksFor(string run, string firstPages)
+    public void BetweenMissionsTheFlowOpensWithWhatTheRunAsksFor(string run, string firstPages)
     {
         using (GameBoot game = Boot())
         {
@@ -56,7 +56,7 @@ public class CampaignFlowJobTests
     }
 
     [Fact]
-    public void J83_TheEndCutsceneEndsTheFlowAndARequestedCutsceneDoesNotSave()
+    public void TheEndCutsceneEndsTheFlowAndARequestedCutsceneDoesNotSave()
     {
         using (GameBoot game = Boot())
         {
@@ -164,7 +164,7 @@ public class CampaignFlowJobTests
     }
 
     [Fact]
-    public void J44_AfterAProgressCutsceneTheCarePackageTopsUpTheSameCloneWithAUsefulPart()
+    public void AfterAProgressCutsceneTheCarePackageTopsUpTheSameCloneWithAUsefulPart()
     {
         using (GameBoot game = Boot())
         {
@@ -250,7 +250,7 @@ public class CampaignFlowJobTests
     }
 
     [Fact]
-    public void J45_TheInventoryListScrollsByItsArrowsAndShortcutsAndTheBackButtonExplainsItself()
+    public void TheInventoryListScrollsByItsArrowsAndShortcutsAndTheBackButtonExplainsItself()
     {
         using (GameBoot game = Boot())
         {

@@ -77,7 +77,7 @@ public class CombatJobTests
     }
 
     [Fact]
-    public void J42_BuyMaterialsTerminalGivesMaterialsScaledByDepthAndLogsThePurchase()
+    public void BuyMaterialsTerminalGivesMaterialsScaledByDepthAndLogsThePurchase()
     {
         using (var game = Combat.Board(LevelContent.FreighterScene))
         {
@@ -620,7 +620,7 @@ public class CombatJobTests
     }
 
     [Fact]
-    public void J66_ShotsSparkOnTheSurfaceTheyHitAndMinesDoNotStickToGrating()
+    public void ShotsSparkOnTheSurfaceTheyHitAndMinesDoNotStickToGrating()
     {
         // The tug's cargo hold has a grating panel in its floor.
         using (var game = Combat.Board(LevelContent.DerelictScene))

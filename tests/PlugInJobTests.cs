@@ -42,7 +42,7 @@ public class PlugInJobTests
     }
 
     [Fact]
-    public void J84_AnimationAudioEventStopsThePreviousEventOfItsObject()
+    public void AnimationAudioEventStopsThePreviousEventOfItsObject()
     {
         using (GameBoot game = StartMenuHelpers.Boot())
         {

@@ -66,7 +66,7 @@ public class WorkbenchLoadoutJobTests
     }
 
     [Fact]
-    public void J48_AnUpgradeMissingPartsIsNotBuiltAndAProgressUpgradeAsksBeforeReturningToTheArk()
+    public void AnUpgradeMissingPartsIsNotBuiltAndAProgressUpgradeAsksBeforeReturningToTheArk()
     {
         using (GameBoot game = Boot())
         {

@@ -41,10 +41,12 @@ static class Combat
     /// starts playing.
     public static GameBoot Board(string scene) => Board(() => ShipTestHelpers.Location(scene));
 
-    /// Boards the ship location that make() makes the campaign's current one and starts playing.
-    public static GameBoot Board(System.Func<LevelInstance> make)
+    /// Boards the ship location that make() makes the campaign's current one (laid out by the
+    /// console's level seed, if one is given) and starts playing.
+    public static GameBoot Board(System.Func<LevelInstance> make, int seed = -1)
     {
         GameBoot game = StartMenuHelpers.Boot();
+        if (seed >= 0) game.Host.Run("console setseed " + seed);
         make();
         ShipTestHelpers.BoardAndPlay(game);
         return game;
@@ -52,6 +54,19 @@ static class Combat
 
     /// The one object of a kind the level placed.
     public static T Placed<T>() where T : Component => Object.FindObjectsOfType<T>().Single();
+
+    /// The object of a kind nearest the player.
+    public static T Nearest<T>() where T : Component =>
+        Object.FindObjectsOfType<T>().OrderBy(c => (c.transform.position - Player.transform.position).sqrMagnitude).First();
+
+    /// What the console makes by name (`console npc NAME`): an NPC three units ahead of the
+    /// player's view, its back to the player.
+    public static T Npc<T>(GameBoot game, string name) where T : NPCController
+    {
+        T[] before = Object.FindObjectsOfType<T>();
+        game.Host.Run("console npc " + name);
+        return Object.FindObjectsOfType<T>().Except(before).Single();
+    }
 
     public static GameObject Player => PlayerPersistence.instance.gameObject;
 

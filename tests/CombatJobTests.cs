@@ -337,22 +337,34 @@ public class CombatJobTests
         }
     }
 
+    /// Boards the lab with a bomb slug for its crew, which a level seed puts in the powerplant at
+    /// (15, 1, -3), facing +z (it does not see the arrival); the slug.
+    static GameBoot SlugInLab(out BombSlugController slug)
+    {
+        GameBoot game = Combat.Board(() => Location(LevelContent.LabScene, MissionPrefabs.Get("BombSlug"), 1), 2);
+        slug = Object.FindObjectsOfType<BombSlugController>().OrderBy(n => n.transform.position.x).First();
+        return game;
+    }
+
     [Fact]
     public void J74_NpcThatSeesThePlayerEnragesThenPursuesIt()
     {
-        using (var game = Combat.Boot())
+        // The player steps into the slug's sight, twelve units off across the lab.
+        using (var game = SlugInLab(out BombSlugController npc))
         {
-            NPCController npc = Combat.Brute(game, new EnrageState(), new PursueState());
-            var seen = new System.Collections.Generic.List<string>();
-            for (int i = 0; i < 180; i++)
+            var seen = new System.Collections.Generic.List<string> { npc.currentState.GetName() };
+            WalkTo(game, new Vector3(4f, 0f, 3f));
+            float distance = Vector3.Distance(npc.transform.position, Combat.Player.transform.position);
+            for (int i = 0; i < 180 && seen[seen.Count - 1] != "Pursue"; i++)
             {
-                game.Host.Frames(1);
                 string state = npc.currentState?.GetName();
-                if (state != null && (seen.Count == 0 || seen[seen.Count - 1] != state)) seen.Add(state);
+                if (state != null && seen[seen.Count - 1] != state) seen.Add(state);
+                game.Host.Frames(1);
             }
-            Assert.Equal(new[] { "Idle", "Enrage", "Pursue" }, seen);
+            game.Host.Frames(20);
+            Assert.Equal(new[] { "Idle", "Investigate", "Enrage", "Pursue" }, seen);
             Assert.True(npc.enraged);
-            Assert.True(npc.transform.position.z > -8f, "at " + npc.transform.position);
+            Assert.True(Vector3.Distance(npc.transform.position, Combat.Player.transform.position) < distance - 0.5f, "at " + npc.transform.position);
             game.NoExceptions();
         }
     }
@@ -379,13 +391,20 @@ public class CombatJobTests
         }
     }
 
+    /// Boards a tug on alert with its security off, by a level seed that puts a turret (4.4, 0, 4.4)
+    /// and a security robot (4.4, 1, -4.4) in its first room and the others in the bridge: turrets,
+    /// cameras and robots stay switched off until something switches them on.
+    static GameBoot SecureTug() => Combat.Board(() => Ship(LevelContent.DerelictScene, null, 0, ShipTrait.Tag.SECURITY_ALERT, ShipTrait.Tag.SECURITY_DOWN), 5);
+
     [Fact]
     public void J75_TurretShootsAtThePlayerAndItsShotHurtsThePlayer()
     {
-        using (var game = Combat.Boot())
+        // The console switches the turrets on; the one in the first room faces the arrival.
+        using (var game = SecureTug())
         {
             Campaign.instance.difficulty = Campaign.Difficulty.NORMAL;
-            GameObject turret = Combat.Place(game, "Turret", new Vector3(0f, 1f, 8f), go => go.transform.rotation = Quaternion.Euler(0f, 180f, 0f));
+            GameObject turret = Combat.Nearest<TurretController>().gameObject;
+            game.Host.Run("console ALL_TURRETS");
             Projectile shot = null;
             for (int i = 0; i < 180 && shot == null; i++)
             {
@@ -454,14 +473,13 @@ public class CombatJobTests
     [Fact]
     public void J63_HeldTriggerFiresThePistolAtItsFiringRateFromTheCamera()
     {
-        using (var game = Combat.Boot())
+        using (var game = Combat.Board(LevelContent.DerelictScene))
         {
             Combat.Wield(game, Content.Pistol, 12);
             Assert.Equal(6, Events.CurrentWeaponAmmoCount.Get());
             Transform eye = Combat.Player.GetComponentInChildren<FL_FPCamera>().transform;
             // A gremlin in front of the player, as the console makes one; the bullets' casts hit it.
-            game.Host.Run("console npc Gremlin");
-            var gremlin = Object.FindObjectOfType<GremlinController>().GetComponent<NPCDamageHandler>();
+            var gremlin = Combat.Npc<GremlinController>(game, "Gremlin").GetComponent<NPCDamageHandler>();
 
             var bullets = Combat.HoldFire<FL_FXBullet>(game, 60);
             Assert.Equal(4, bullets.Count);
@@ -495,26 +513,28 @@ public class CombatJobTests
     [Fact]
     public void J64_ShieldRisesWhileHeldUsingAmmoAndReflectsShots()
     {
-        using (var game = Combat.Boot())
+        using (var game = SecureTug())
         {
             Combat.Wield(game, MissionPrefabs.Shield, 5);
             var shield = Combat.Player.GetComponentInChildren<FL_FPWeaponShield>();
             int ammo = Events.CurrentWeaponAmmoCount.Get();
+            // Facing the first room's turret.
+            Face(Combat.Nearest<TurretController>().GetComponent<Collider>().bounds.center);
             Input.Hold("Attack");
             game.Host.Frames(20);
             Assert.True(shield.shieldMeshObject.activeSelf);
             Assert.Equal(ammo - 1, Events.CurrentWeaponAmmoCount.Get());
 
-            // A turret ahead shoots at the player; its shot meets the shield and flies on the way the
-            // player looks.
-            Combat.Place(game, "Turret", new Vector3(0f, 1f, 8f), go => go.transform.rotation = Quaternion.Euler(0f, 180f, 0f));
+            // Switched on by the console, the turret shoots at the player; its shot meets the shield
+            // and flies on the way the player looks.
+            game.Host.Run("console ALL_TURRETS");
             Projectile shot = null;
             for (int i = 0; i < 180 && shot == null; i++)
             {
                 game.Host.Frames(1);
                 shot = Object.FindObjectsOfType<Projectile>().FirstOrDefault();
             }
-            for (int i = 0; i < 30 && shot != null && shot.transform.forward.z < 0f; i++) game.Host.Frames(1);
+            for (int i = 0; i < 30 && shot != null && Vector3.Dot(shot.transform.forward, shield.transform.forward) < 0f; i++) game.Host.Frames(1);
             Assert.True(shot != null);
             Assert.True(Vector3.Dot(shot.transform.forward, shield.transform.forward) > 0.99f);
             Assert.Equal(500f, Health.CurrentHealth);
@@ -529,11 +549,12 @@ public class CombatJobTests
     [Fact]
     public void J65_RifterTakesAnNpcAwayAndPutsItBackAheadOfThePlayer()
     {
-        using (var game = Combat.Boot())
+        using (var game = Combat.Board(LevelContent.DerelictScene))
         {
-            GameObject robot = Combat.Place(game, "SecurityRobot", new Vector3(3f, 1f, 12f));
             Combat.Wield(game, MissionPrefabs.Rifter, 2);
             var rifter = Combat.Player.GetComponentInChildren<WeaponRifter>();
+            // A robot ahead, as the console makes one.
+            GameObject robot = Combat.Npc<SecurityRobotController>(game, "SecurityRobot").gameObject;
 
             Face(robot.GetComponent<Collider>().bounds.center);
             game.Host.Frames(1);
@@ -541,12 +562,13 @@ public class CombatJobTests
             Assert.False(robot.activeSelf);
             Assert.Equal(robot.GetComponent<NPCController>(), rifter.riftedNPC);
 
-            Face(new Vector3(0f, 1.6f, 10f));
+            // Turned east, the player puts it back five units ahead, on the room's floor.
+            Face(new Vector3(10f, 1.6f, -1f));
             game.Host.Frames(40);
             Combat.HoldFire<RifterRemover>(game, 1);
             Assert.True(robot.activeSelf);
             Assert.Null(rifter.riftedNPC);
-            Assert.Equal(new Vector3(0f, 1f, 5f), robot.transform.position);
+            Assert.Equal(0f, Vector3.Distance(new Vector3(5f, 1f, -1f), robot.transform.position), 3);
             game.NoExceptions();
         }
     }

@@ -26,10 +26,11 @@ static class ShipTestHelpers
     /// A level location of the derelict at depth 0, with its level generator populations, the
     /// given enemies and major parts; the campaign's current location.
     public static LevelInstance Location(GameObject enemy = null, int enemies = 0, params PartItem[] parts) =>
-        Locate(new LevelInstance(LevelSummaryCollection.getSummary(LevelContent.DerelictScene), 0), enemy, enemies, parts);
+        Location(LevelContent.DerelictScene, enemy, enemies, parts);
 
     /// The same of another ship.
-    public static LevelInstance Location(string scene) => Locate(new LevelInstance(LevelSummaryCollection.getSummary(scene), 0), null, 0);
+    public static LevelInstance Location(string scene, GameObject enemy = null, int enemies = 0, params PartItem[] parts) =>
+        Locate(new LevelInstance(LevelSummaryCollection.getSummary(scene), 0), enemy, enemies, parts);
 
     /// A ship location at depth 0 as the campaign's map makes one: its traits, the turrets,
     /// cameras, security robots and hazards the depth and the traits give it, low power if a trait

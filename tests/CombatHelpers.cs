@@ -60,11 +60,12 @@ static class Combat
         Object.FindObjectsOfType<T>().OrderBy(c => (c.transform.position - Player.transform.position).sqrMagnitude).First();
 
     /// What the console makes by name (`console npc NAME`): an NPC three units ahead of the
-    /// player's view, its back to the player.
+    /// player's view, its back to the player; a frame on, once it has started.
     public static T Npc<T>(GameBoot game, string name) where T : NPCController
     {
         T[] before = Object.FindObjectsOfType<T>();
         game.Host.Run("console npc " + name);
+        game.Host.Frames(1);
         return Object.FindObjectsOfType<T>().Except(before).Single();
     }
 

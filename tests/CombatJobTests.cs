@@ -372,22 +372,31 @@ public class CombatJobTests
     [Fact]
     public void CampaignVisionRangeOverrideBlindsOnlyNpcsBelowMediumAlertness()
     {
-        using (var game = Combat.Boot())
+        // The lab's slug, ten units off past the open door, at first blind to the player; the
+        // player's gunfire alerts it.
+        using (var game = SlugInLab(out BombSlugController npc))
         {
             var mode = new CampaignMode { internalName = "ShortSight", modifiers = new System.Collections.Generic.List<CampaignMode.Modifier>
                 { new CampaignMode.Modifier { key = CampaignMode.Modifier.Key.MONSTER_VISION_RANGE_OVERRIDE, value = 5f } } };
             Campaign.instance.setMode(mode);
-            var investigate = new InvestigateState();
-            var enrage = new EnrageState();
-            NPCController npc = Combat.Brute(game, investigate, enrage);
-            game.Host.Frames(1);
+            Combat.Wield(game, Content.Pistol, 12);
+            Use(game, Find<Door>("LabDoor").GetComponentsInChildren<DoorPanel>().First(p => p.name == "PanelFront"));
             NPCTarget player = npc.playerTarget;
-
+            Assert.InRange(Vector3.Distance(npc.transform.position, Combat.Player.transform.position), 8f, 15f);
+            Assert.Equal("Idle", npc.currentState.GetName());
             Assert.Equal(0f, npc.getRotationIndependentVisibility(player));
-            npc.currentState = investigate;
-            Assert.Equal(100f, npc.getRotationIndependentVisibility(player));
-            npc.currentState = enrage;
-            Assert.Equal(100f, npc.getRotationIndependentVisibility(player));
+
+            Face(Combat.Player.transform.position + new Vector3(-1f, 0f, 0f));
+            Combat.HoldFire<FL_FXBullet>(game, 1);
+            var seen = new System.Collections.Generic.Dictionary<string, float>();
+            for (int i = 0; i < 120 && !seen.ContainsKey("Enrage"); i++)
+            {
+                game.Host.Frames(1);
+                string state = npc.currentState.GetName();
+                if (!seen.ContainsKey(state)) seen[state] = npc.getRotationIndependentVisibility(player);
+            }
+            Assert.Equal(100f, seen["Investigate"]);
+            Assert.Equal(100f, seen["Enrage"]);
         }
     }
 
@@ -425,10 +434,10 @@ public class CombatJobTests
     [Fact]
     public void ShotNpcTurnsOnItsAttackerAndDiesWhenItsHealthRunsOut()
     {
-        using (var game = Combat.Boot())
+        using (var game = Combat.Board(LevelContent.DerelictScene))
         {
-            GameObject robot = Combat.Place(game, "SecurityRobot", new Vector3(0f, 1f, 8f));
-            var npc = robot.GetComponent<NPCController>();
+            var npc = Combat.Npc<SecurityRobotController>(game, "SecurityRobot");
+            GameObject robot = npc.gameObject;
             var health = robot.GetComponent<NPCDamageHandler>();
             game.Host.Frames(2);
             Assert.True(npc.alertness < 50f);
@@ -448,24 +457,25 @@ public class CombatJobTests
     [Fact]
     public void RestoredPowerSwitchesBackOnlyTheSecurityTeamsRobots()
     {
-        using (var game = Combat.Boot())
+        // The lab on alert with its security off: the console befriends its two robots, then makes a
+        // guard of the ship's security team.
+        using (var game = Combat.Board(() => Ship(LevelContent.LabScene, null, 0, ShipTrait.Tag.SECURITY_ALERT, ShipTrait.Tag.SECURITY_DOWN)))
         {
-            var guard = Combat.Place(game, "SecurityRobot", new Vector3(5f, 1f, 5f)).GetComponent<SecurityRobotController>();
-            var turned = Combat.Place(game, "SecurityRobot", new Vector3(-5f, 1f, 5f), go => go.GetComponent<SecurityRobotController>().startSubverted = true)
-                .GetComponent<SecurityRobotController>();
-            var power = Combat.Place(game, "PowerTerminal", new Vector3(0f, 0f, 2f)).GetComponent<PowerTerminal>();
+            SecurityRobotController[] turned = Object.FindObjectsOfType<SecurityRobotController>();
+            game.Host.Run("console friends");
+            var guard = Combat.Npc<SecurityRobotController>(game, "SecurityRobot");
             Assert.Equal(NPCController.Team.SECURITY, guard.team);
-            Assert.Equal(NPCController.Team.PLAYER, turned.team);
+            Assert.All(turned, r => Assert.Equal(NPCController.Team.PLAYER, r.team));
 
-            power.setState(PowerTerminal.PowerState.LOW);
+            game.Host.Run("console power");
             game.Host.Frames(90);
             Assert.Equal(NPCController.ActivationState.DEACTIVATED, guard.activationState);
-            Assert.Equal(NPCController.ActivationState.DEACTIVATED, turned.activationState);
+            Assert.All(turned, r => Assert.Equal(NPCController.ActivationState.DEACTIVATED, r.activationState));
 
-            Combat.Press(game, power.gameObject);
+            Combat.Press(game, Combat.Placed<PowerTerminal>().gameObject);
             game.Host.Frames(90);
             Assert.Equal(NPCController.ActivationState.ACTIVE, guard.activationState);
-            Assert.Equal(NPCController.ActivationState.DEACTIVATED, turned.activationState);
+            Assert.All(turned, r => Assert.Equal(NPCController.ActivationState.DEACTIVATED, r.activationState));
             game.NoExceptions();
         }
     }
@@ -493,10 +503,14 @@ public class CombatJobTests
     [Fact]
     public void DartGunShootsAMovingDartThatPoisonsAndExpiresOnAHit()
     {
-        using (var game = Combat.Boot())
+        // The robot in the first room's corner, switched off, shot at from across the room.
+        using (var game = SecureTug())
         {
-            var robot = Combat.Place(game, "SecurityRobot", new Vector3(0f, 1f, 20f)).GetComponent<NPCDamageHandler>();
+            var robot = Combat.Nearest<SecurityRobotController>().GetComponent<NPCDamageHandler>();
+            WalkTo(game, new Vector3(-3f, 0f, 1f));
             Combat.Wield(game, Content.DartGun, 3);
+            Face(robot.GetComponent<Collider>().bounds.center);
+            game.Host.Frames(1);
             PoisonProjectile dart = Combat.HoldFire<PoisonProjectile>(game, 1).Single();
             Vector3 start = dart.transform.position;
             game.Host.Frames(6);
@@ -677,14 +691,14 @@ public class CombatJobTests
     [Fact]
     public void PlayerBumpingIntoAnNpcThatCannotSeeItMakesItSuspicious()
     {
-        using (var game = Combat.Boot())
+        using (var game = Combat.Board(LevelContent.DerelictScene))
         {
-            // Ahead, its back to the player.
-            var robot = Combat.Place(game, "SecurityRobot", new Vector3(0f, 1f, 3f)).GetComponent<NPCController>();
-            game.Host.Frames(1);
+            // Ahead, its back to the player, as the console makes one.
+            var robot = Combat.Npc<SecurityRobotController>(game, "SecurityRobot");
             Assert.True(robot.alertness < PursueState.DEFAULT_ALERT_ENTER - 1);
 
-            WalkTo(game, new Vector3(0f, 0f, 2.5f));
+            Vector3 ahead = robot.transform.position;
+            WalkTo(game, new Vector3(ahead.x, 0f, ahead.z - 0.5f));
             Assert.Equal("Investigate", robot.currentState.GetName());
         }
     }

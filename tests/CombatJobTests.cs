@@ -305,31 +305,33 @@ public class CombatJobTests
     [Fact]
     public void RadiationKeepsHurtingAfterLeavingAndGasAndOilMarkThePlayerUnlessSanitised()
     {
-        using (var game = Combat.Boot())
+        // A hazardous tug, by a level seed that puts small radiation, oil and gas in the crew room
+        // along with the sanitation terminal.
+        using (var game = Combat.Board(() => Ship(LevelContent.DerelictScene, null, 0, ShipTrait.Tag.HAZARDOUS), 32))
         {
             Campaign.instance.difficulty = Campaign.Difficulty.NORMAL;
-            Combat.Place(game, "Navigation", Vector3.zero);
-            // Radiation ahead (reach 3), gas (3) and oil (2) to the right, the sanitation terminal behind.
-            Combat.Place(game, "Radiation", new Vector3(0f, 0f, 5f));
-            Combat.Place(game, "Toxic", new Vector3(8f, 0f, 0f));
-            Combat.Place(game, "Oil", new Vector3(8f, 0f, 0f));
-            GameObject sanitation = Combat.Place(game, "SanitationTerminal", new Vector3(0f, 0f, -4f));
+            Vector3 start = Combat.Player.transform.position;
+            Vector3 radiation = Combat.Nearest<PeriodicDamageZone>().transform.position;
+            Vector3 gas = Combat.Nearest<ToxicZone>().transform.position;
+            Vector3 oil = Combat.Nearest<OilZone>().transform.position;
+            Assert.Equal(vp_DamageInfo.DamageType.Radiation, Combat.Nearest<PeriodicDamageZone>().damageType);
 
-            WalkTo(game, new Vector3(0f, 0f, 3f));
-            WalkTo(game, Vector3.zero);
+            WalkTo(game, radiation);
+            WalkTo(game, start);
             game.Host.Frames(200);
             Assert.True(Health.CurrentHealth < 500f);
-            WalkTo(game, new Vector3(8f, 0f, 0f));
+            WalkTo(game, gas);
+            WalkTo(game, oil);
             Assert.True(Events.IsNauseous.Get());
             Assert.True(Events.IsInOil.Get());
-            WalkTo(game, new Vector3(3f, 0f, 0f));
+            WalkTo(game, start);
             Assert.False(Events.IsInOil.Get());
 
-            Combat.Press(game, sanitation);
+            Combat.Press(game, Combat.Placed<SanitationTerminal>().gameObject);
             Assert.False(Events.IsNauseous.Get());
             float health = Health.CurrentHealth;
-            WalkTo(game, new Vector3(0f, 0f, 4f));
-            WalkTo(game, new Vector3(8f, 0f, 0f));
+            WalkTo(game, radiation);
+            WalkTo(game, gas);
             game.Host.Frames(120);
             Assert.Equal(health, Health.CurrentHealth);
             Assert.False(Events.IsNauseous.Get());
@@ -767,14 +769,15 @@ public class CombatJobTests
     [Fact]
     public void LockedContainerRefusesUntilHackedAndNoContainerOpensWithoutPower()
     {
-        using (var game = Combat.Boot())
+        // The lab with a lens (its featured part) and a progress part among its loot: the module
+        // state locks the locker that holds the second. The console cuts its power and restores it.
+        using (var game = Combat.Board(() => Location(LevelContent.LabScene, null, 0, Content.Lens, Content.ProgressParts[0][0])))
         {
-            var locker = Combat.Place(game, "Locker", new Vector3(0f, 0f, 2f)).GetComponent<Container>();
-            locker.GetComponent<vp_Inventory>().TryGiveUnits(Content.Nanobot, 4);
-            locker.init(new LevelInstance.ContainerState { locked = true, contents = new System.Collections.Generic.List<LevelInstance.ContainerItem>() });
+            Container locker = Container.all.Single(c => c.getIsLocked());
+            int nanobots = locker.GetComponent<vp_Inventory>().GetUnitCount(Content.Nanobot);
             ContainerButton button = locker.GetComponentInChildren<ContainerButton>();
             Combat.Player.GetComponent<Stats>().baseCritChance = 0f;
-            Combat.GiveMerits(2);
+            Combat.GiveMerits(2 - Combat.Merits);
 
             Use(game, button);
             Assert.True(locker.getIsLocked());
@@ -783,13 +786,14 @@ public class CombatJobTests
             game.Host.Frames(80);
             Assert.Equal(Container.State.CLOSED, locker.state);
 
-            var power = Combat.Place(game, "PowerTerminal", new Vector3(0f, 0f, -2f)).GetComponent<PowerTerminal>();
-            power.setState(PowerTerminal.PowerState.LOW);
+            game.Host.Run("console power");
             Use(game, button);
             Assert.Equal("No power", button.getInteractInfo(Events).interactText);
-            power.setState(PowerTerminal.PowerState.NORMAL);
+            game.Host.Run("console power");
             Use(game, button);
-            Assert.Equal(4, Combat.Merits);
+            // The hack took the two nanobots; the locker's contents come to the player.
+            Assert.Equal(nanobots, Combat.Merits);
+            Assert.Contains(Content.ProgressParts[0][0], Inventory.missionInventory);
         }
     }
 

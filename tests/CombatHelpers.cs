@@ -1,7 +1,8 @@
 // Boots the game into a ship level the campaign boards (the objects its jobs use placed by the
-// level, found there), or into a bare room with mission objects (host/MissionPrefabs.cs) placed
-// around the player, for the tests of the player's weapons, health and oxygen, the NPCs,
-// terminals, doors and containers.
+// level or made by the console, found there), for the tests of the player's weapons, health and
+// oxygen, the NPCs, terminals, doors and containers; or, for what no weapon or level of the game
+// delivers (thrown mines, timed bombs), into a bare room with such mission objects
+// (host/MissionPrefabs.cs) placed around the player.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -9,8 +10,7 @@ using static ThePlayer;
 
 static class Combat
 {
-    /// Boots the start menu, whose scene holds the player and the campaign, and lets it start. The
-    /// campaign gets a depth to be at if it has none yet (terminals read the depth's amounts).
+    /// Boots the start menu, whose scene holds the player and the campaign, and lets it start.
     public static GameBoot Boot()
     {
         GameBoot game = StartMenuHelpers.Boot();
@@ -24,16 +24,11 @@ static class Combat
             new GameObject("LevelInfo").AddComponent<LevelInfo>().data.noFuelObjective = true;
             new GameObject("Mission").AddComponent<Mission>();
             new GameObject("Room").AddComponent<Room>().size = new Vector3(40f, 6f, 40f);
-            new GameObject("Map").AddComponent<TORVATRA.DMMap>();
             MissionPrefabs.Place("Navigation", Vector3.zero);
             MissionPrefabs.Place("SurfaceManager", Vector3.zero);
         }));
         UnityEngine.SceneManagement.SceneManager.LoadScene("CombatRoom");
         game.Host.Frames(2);
-        if (Campaign.instance.depths.Count == 0)
-            Campaign.instance.depths.Add(new Campaign.DepthInfo { enemyGroups = new List<Campaign.DepthInfo.EnemyGroup>() });
-        // The health terminals' pools in these tests.
-        Campaign.instance.depths[0].healthTerminalAmount = 400f;
         return game;
     }
 
@@ -72,10 +67,10 @@ static class Combat
     public static GameObject Player => PlayerPersistence.instance.gameObject;
 
     /// Places a mission prefab as a scene load does, and runs a frame so that it has started.
-    public static GameObject Place(GameBoot game, string name, Vector3 position, System.Action<GameObject> setup = null)
+    public static GameObject Place(GameBoot game, string name, Vector3 position)
     {
         GameObject go = null;
-        game.Build(() => { go = MissionPrefabs.Place(name, position); setup?.Invoke(go); });
+        game.Build(() => go = MissionPrefabs.Place(name, position));
         game.Host.Frames(1);
         game.NoExceptions();
         return go;
@@ -109,35 +104,6 @@ static class Combat
 
     public static GameObject[] Named(string name) =>
         Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).Where(g => g.name == name).ToArray();
-
-    /// A plain NPC brain (no species) in front of the player, looking at it from 10 units away,
-    /// with the states given registered as a species registers its own in Awake.
-    public static NPCController Brute(GameBoot game, params NPCState[] states)
-    {
-        NPCController npc = null;
-        game.Build(() =>
-        {
-            var go = new GameObject("Brute");
-            go.transform.position = new Vector3(0f, 0f, -10f);
-            go.AddComponent<Pathfinding.Seeker>();
-            go.AddComponent<Pathfinding.RVO.RVOController>();
-            go.AddComponent<WiseAudioPropagator>();
-            npc = go.AddComponent<NPCController>();
-            npc.idleState = new IdleState();
-            npc.walkSpeed = 2f;
-            npc.runSpeed = 4f;
-            Inspector.Fill(go);
-        });
-        foreach (NPCState state in states)
-        {
-            // A state's unset sounds are empty, as the serialiser leaves them.
-            foreach (var f in state.GetType().GetFields())
-                if (f.FieldType == typeof(string) && !f.IsStatic && f.GetValue(state) == null) f.SetValue(state, string.Empty);
-            state.Init(npc);
-            npc.addState(state);
-        }
-        return npc;
-    }
 
     /// Wields a weapon (any, whatever the loadout) with a full load, as after a reload.
     public static void Wield(GameBoot game, FL_UnitBankType weapon, int spare)

@@ -1,6 +1,7 @@
 // The mission's jobs: terminals, hack panels, doors, containers, the player's health, oxygen and
-// weapons, hazards, projectiles and the NPCs: those a ship level places, found on a boarded ship;
-// the rest on the prefabs of host/MissionPrefabs.cs.
+// weapons, hazards, projectiles and the NPCs: what a ship level or the cold open places, or the
+// console makes, found there; thrown mines and timed bombs, which nothing of the game delivers, on
+// the prefabs of host/MissionPrefabs.cs.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -212,10 +213,9 @@ public class CombatJobTests
     [Fact]
     public void PlayerDamageIsScaledByDifficultyAndRoundedUpButOwnBulletsDoNoHarm()
     {
-        using (var game = Combat.Boot())
+        using (var game = Combat.Board(LevelContent.DerelictScene))
         {
-            game.Host.Run("console npc Gremlin");
-            Transform enemy = Object.FindObjectOfType<GremlinController>().transform;
+            Transform enemy = Combat.Npc<GremlinController>(game, "Gremlin").transform;
             Campaign.instance.difficulty = Campaign.Difficulty.CAKEWALK;
             Health.Damage(new vp_DamageInfo(10.2f, enemy, vp_DamageInfo.DamageType.Bullet));
             Assert.Equal(500f - 3f, Health.CurrentHealth);
@@ -592,6 +592,7 @@ public class CombatJobTests
     [Fact]
     public void J66_ThrownMineArmsThenBlowsUpUnderAMovingPlayer()
     {
+        // No weapon or level of the game delivers mines (and the stand-in moves no thrown body): one is placed.
         using (var game = Combat.Boot())
         {
             Campaign.instance.difficulty = Campaign.Difficulty.NORMAL;
@@ -616,6 +617,7 @@ public class CombatJobTests
     [Fact]
     public void TimedBombBlowsUpAfterItsFuseHurtingOnlyWhatIsNear()
     {
+        // No weapon or level of the game delivers timed bombs: one is placed, by a robot placed beside it.
         using (var game = Combat.Boot())
         {
             var robot = Combat.Place(game, "SecurityRobot", new Vector3(0f, 1f, 11f)).GetComponent<NPCDamageHandler>();
@@ -632,14 +634,13 @@ public class CombatJobTests
     [Fact]
     public void OxygenSuckerDrainsThePlayerAndSendsTheOxygenBackToTheShooter()
     {
-        using (var game = Combat.Boot())
+        using (var game = Combat.Board(LevelContent.DerelictScene))
         {
             var oxygen = Combat.Player.GetComponent<OxygenSupply>();
             // A head, as the console makes one in front of the player (its back turned), shot at:
             // it turns on the player, and its shots are oxygen suckers.
             Combat.Wield(game, Content.Pistol, 12);
-            game.Host.Run("console npc Head");
-            GameObject head = Object.FindObjectOfType<HeadController>().gameObject;
+            GameObject head = Combat.Npc<HeadController>(game, "Head").gameObject;
             Combat.HoldFire<FL_FXBullet>(game, 1);
             float before = oxygen.oxygen * oxygen.defaultTimeSeconds;
             OxygenProjectile back = null;
@@ -732,35 +733,37 @@ public class CombatJobTests
     [Fact]
     public void LockedDoorsRefuseTheirPanelsAndOnlyOrdinaryOnesUnlockForOpeners()
     {
-        using (var game = Combat.Boot())
+        // The cold open's cryo door (east of where the player wakes) and secure door (west), locked.
+        using (var game = NewGame())
         {
-            var door = Combat.Place(game, "Door", new Vector3(0f, 0f, 3f)).GetComponent<Door>();
-            var secure = Combat.Place(game, "SecureDoor", new Vector3(6f, 0f, 3f)).GetComponent<Door>();
+            var door = Find<Door>("CryoDoor");
+            var secure = Find<Door>("SecureDoor");
             door.setIsLocked(true);
             secure.setIsLocked(true);
-            DoorPanel panel = door.GetComponentInChildren<DoorPanel>();
+            DoorPanel panel = door.GetComponentsInChildren<DoorPanel>().First(p => p.name == "PanelFront");
             Assert.Equal("Locked", panel.getInteractInfo(Events).interactText);
             Use(game, panel);
             Assert.True(door.getIsLocked());
             Assert.True(StarMapHelpers.Posted("Play_Door_Cant_Open") > 0);
 
-            // A body that unlocks doors comes between the two, near enough to both, then goes.
+            // No opener of the game unlocks doors (its NPCs open only unlocked ones): a body that
+            // does comes between the two, near enough to both, then goes.
             GameObject keyholder = null;
             game.Build(() =>
             {
                 keyholder = new GameObject("Keyholder");
-                keyholder.transform.position = new Vector3(3f, 1f, -10f);
-                keyholder.AddComponent<SphereCollider>().radius = 1.5f;
+                keyholder.transform.position = new Vector3(0f, 1f, -20f);
+                keyholder.AddComponent<SphereCollider>().radius = 2.5f;
                 keyholder.AddComponent<Rigidbody>().isKinematic = true;
                 keyholder.AddComponent<DoorOpener>().unlocksDoors = true;
             });
             game.Host.Frames(1);
-            keyholder.transform.position = new Vector3(3f, 1f, 3f);
+            keyholder.transform.position = new Vector3(0f, 1f, 0f);
             game.Host.Frames(2);
             Assert.Equal(Door.State.OPEN, door.state);
             Assert.True(secure.getIsLocked());
 
-            keyholder.transform.position = new Vector3(3f, 1f, -10f);
+            keyholder.transform.position = new Vector3(0f, 1f, -20f);
             game.Host.Frames(1);
             Assert.Equal(Door.State.CLOSED, door.state);
         }
@@ -800,7 +803,7 @@ public class CombatJobTests
     [Fact]
     public void EmptyOxygenChokesThePlayerOnlyAfterTheGracePeriod()
     {
-        using (var game = Combat.Boot())
+        using (var game = Combat.Board(LevelContent.DerelictScene))
         {
             Campaign.instance.difficulty = Campaign.Difficulty.NORMAL;
             var oxygen = Combat.Player.GetComponent<OxygenSupply>();

@@ -12,19 +12,10 @@ public static class Analytics
 
     public static string playerGUID = makeGUID();
 
-    public static MissionStats missionStats;
-
-    public class MissionStats
+    /// <summary>The running mission's stats (none between missions), which its end reports.</summary>
+    public static Mission.Stats missionStats
     {
-        public int mapOpenCount;
-        public float radiationDamage;
-        public List<int> modulesVisited = new List<int>();
-        public int enemiesKilled;
-
-        public void onEnemyKilled(Component enemy)
-        {
-            enemiesKilled++;
-        }
+        get { return Mission.instance != null ? Mission.instance.stats : null; }
     }
 
     public static string getBuildID()

@@ -188,12 +188,22 @@ public class MissionJobTests
             Container box = Container.all.First(c => c.GetComponent<vp_Inventory>().GetUnitCount(Content.Lens) > 0);
             Use(game, box.GetComponentInChildren<ContainerButton>());
             Use(game, Object.FindObjectsOfType<InteractivePickup>().First(p => p.ItemTypeObject == Content.Fuel));
+            // The map opened three times more (boarding opened it once), the next module walked
+            // into, a pirate shot dead there.
+            for (int i = 0; i < 6; i++) game.Host.Press("Map");
+            WalkTo(game, new Vector3(12f, 0f, 0f));
+            Combat.Wield(game, Content.Pistol, 12);
+            Combat.Npc<PirateController>(game, "Pirate");
+            Combat.HoldFire<FL_FXBullet>(game, 240);
 
             Use(game, Object.FindObjectsOfType<ExitButton>()[0]);
             string end = game.Log.Last(l => l.StartsWith("Analytics event level_end"));
             Assert.Contains("reason=LEFT", end);
             Assert.Contains("major_parts_collected=1", end);
             Assert.Contains("feature_part_collected=1", end);
+            Assert.Contains("pirate_killed=1", end);
+            Assert.Contains("map_open_count=4", end);
+            Assert.Contains("modules_visited=0.6666667", end);
             Assert.False(Campaign.instance.inMission);
             game.NoExceptions();
         }

@@ -42,7 +42,7 @@ public static class Analytics
     {
         List<string> fields = new List<string>();
         if (includeBuild) fields.Add("build=" + getBuildID());
-        if (includePlayer) fields.Add("player=" + playerGUID);
+        if (includePlayer && Array.IndexOf(keys, "player") < 0) fields.Add("player=" + playerGUID);
         for (int i = 0; i < keys.Length && i < values.Length; i++)
             fields.Add(keys[i] + "=" + values[i]);
         Debug.Log("Analytics event " + eventName + ": " + string.Join(", ", fields));

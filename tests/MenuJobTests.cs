@@ -26,6 +26,9 @@ public class MenuJobTests
             Assert.False(campaign.enableTydy);
             Assert.Equal(4, MenuJobHelpers.ReadSave(game).GetValue<int>("campaign.difficulty"));
             Assert.Equal("ColdOpen_Ship", MenuJobHelpers.ActiveScene);
+            string session = game.Log.Single(l => l.StartsWith("Analytics event session:"));
+            Assert.EndsWith("type=newgame", session);
+            Assert.Single(session.Split("player="), p => p.StartsWith(Analytics.playerGUID));
         }
     }
 

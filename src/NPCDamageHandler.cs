@@ -1,11 +1,13 @@
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
 /// An NPC's health. Damage is scaled by the global multiplier (how materialised the NPC is) and by the
 /// enraged multiplier while the NPC is enraged; every hit is reported to the NPC (OnDamage, with the
 /// health left) and running out of health reports OnDie, after which the NPC's own death plays out.
+/// A poisoned shot's poison is taken as Poison damage every interval, as many times as it says.
 /// </summary>
-public class NPCDamageHandler : FL_DamageHandler
+public class NPCDamageHandler : FL_DamageHandler, FL_Events.IPoisonHandler
 {
     public float globalDamageMultiplier = 1f;
     public float enragedDamageMultiplier = 1f;
@@ -33,6 +35,20 @@ public class NPCDamageHandler : FL_DamageHandler
         SendMessage("OnDamage", info, SendMessageOptions.DontRequireReceiver);
 
         if (CurrentHealth <= 0f) Die();
+    }
+
+    public void onPoison(PoisonEventData data)
+    {
+        StartCoroutine(poison(data));
+    }
+
+    IEnumerator poison(PoisonEventData data)
+    {
+        for (int i = 0; i < data.damageIterations; i++)
+        {
+            yield return new WaitForSeconds(data.damageInterval);
+            Damage(new FL_DamageInfo(data.periodicDamage, data.originalSource, data.originalSource, vp_DamageInfo.DamageType.Poison));
+        }
     }
 
     public override void Die()

@@ -522,6 +522,11 @@ public class CombatJobTests
             Assert.Equal(145f, robot.CurrentHealth);
             game.Host.Frames(1);
             Assert.True(dart == null);
+            // Its poison: 5 more a second, five times.
+            game.Host.Frames(60);
+            Assert.Equal(140f, robot.CurrentHealth);
+            game.Host.Frames(300);
+            Assert.Equal(120f, robot.CurrentHealth);
             game.NoExceptions();
         }
     }

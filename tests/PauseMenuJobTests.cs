@@ -37,6 +37,11 @@ public class PauseMenuJobTests
             Assert.Equal(0f, AkSoundEngine.rtpcValues[("Volume", null)]);
             Assert.Equal("On", AkSoundEngine.states["NightMode"]);
             MenuJobHelpers.Click(game, "Back");
+            MenuJobHelpers.Click(game, "Back");
+            // The next scene's own Options copy leaves the sound engine as set.
+            MenuJobHelpers.LoadMission(game);
+            Assert.Equal(0f, AkSoundEngine.rtpcValues[("Volume", null)]);
+            Assert.Equal("On", AkSoundEngine.states["NightMode"]);
 
             // The next start on the same data reads them back.
             using (GameBoot next = new GameBoot(dataDir: game.DataDir))

@@ -50,6 +50,13 @@ namespace UnityEngine
             GameObject[] made = built.ToArray();
             built.Clear();
             foreach (GameObject go in made) Refresh(go);
+            // What a loaded scene destroys as it wakes (a kept manager's copy) gets no Start or Update.
+            if (loadingScene == null) return;
+            foreach (var d in destroyQueue.Where(d => d.time <= Time.time && made.Contains((d.obj as Component)?.owner ?? d.obj as GameObject)).ToList())
+            {
+                destroyQueue.Remove(d);
+                DestroyNow(d.obj);
+            }
         }
 
         /// Makes prefabs: objects that belong to no scene and get no lifecycle calls.

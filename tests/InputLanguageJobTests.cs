@@ -87,6 +87,9 @@ public class InputLanguageJobTests
             game.Host.Frames(2);
             Assert.True(PauseMenu.instance.isShowing());
             Assert.True(StartMenuHelpers.Shows(game, "Graphics"));
+            // The mouse takes the cursor back as soon as it moves.
+            game.Host.Run("mouse 960 540");
+            Assert.Equal(FUI.CursorInputType.MOUSE, FUI.getCursorInputType());
         }
     }
 
@@ -95,8 +98,8 @@ public class InputLanguageJobTests
     {
         using (GameBoot game = StartMenuHelpers.Boot())
         {
-            Rewired.Joystick pad = MenuJobHelpers.Pad(game);
             MenuJobHelpers.LoadMission(game);
+            Rewired.Joystick pad = MenuJobHelpers.Pad(game);
             // The console's death deals the last point of health (1 of 500: half strength and a
             // fiftieth of the other half).
             game.Host.Run("console die");

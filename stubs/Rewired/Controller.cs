@@ -1,12 +1,13 @@
 // Stand-in for Rewired's controllers: a controller's elements are held in the engine's input
-// registry under "<controller name>/<element>" (keyboard keys under their KeyCode name).
+// registry under "<controller name>/<element>" (keyboard keys and mouse buttons under their KeyCode
+// name).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 
 namespace Rewired
 {
-    public enum ControllerType { Keyboard, Joystick, Custom }
+    public enum ControllerType { Keyboard, Mouse, Joystick, Custom }
 
     public class Controller
     {

@@ -1,5 +1,6 @@
 // Stand-in for Rewired's Player: its buttons are named actions held in the engine's input registry,
-// or elements of its controllers bound to the action; it knows which controller was used last.
+// or elements of its controllers bound to the action; it knows which controller was used last (the
+// mouse is used when it moves or a button of it is held).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -13,7 +14,7 @@ namespace Rewired
         internal Player(int id)
         {
             this.id = id;
-            controllers = new ControllerHelper(ReInput.controllers.keyboard);
+            controllers = new ControllerHelper(ReInput.controllers.keyboard, ReInput.controllers.mouse);
         }
 
         public bool GetButton(string actionName) => Input.IsHeld(actionName) || controllers.Bound(actionName, Input.IsHeld);
@@ -23,17 +24,19 @@ namespace Rewired
         {
             readonly List<Controller> owned = new List<Controller>();
             Controller lastActive;
+            Vector3 mouseAt;
             readonly Dictionary<ControllerType, Controller> lastActiveOfType = new Dictionary<ControllerType, Controller>();
             public readonly MapHelper maps = new MapHelper();
 
-            internal ControllerHelper(Controller keyboard) => owned.Add(keyboard);
+            internal ControllerHelper(params Controller[] always) => owned.AddRange(always);
 
             internal void Add(Controller c) => owned.Add(c);
             internal void Reset()
             {
-                owned.RemoveAll(c => c.type != ControllerType.Keyboard);
+                owned.RemoveAll(c => c is Joystick);
                 maps.Clear();
                 lastActive = null;
+                mouseAt = Vector3.zero;
                 lastActiveOfType.Clear();
             }
 
@@ -45,11 +48,13 @@ namespace Rewired
                 if (lastActiveOfType.TryGetValue(c.type, out Controller last) && last == c) lastActiveOfType.Remove(c.type);
             }
 
-            /// A controller becomes the last active one when one of its elements is held.
+            /// A controller becomes the last active one when one of its elements is held (or the mouse moves).
             internal void Poll()
             {
+                bool moved = Input.mousePosition != mouseAt;
+                mouseAt = Input.mousePosition;
                 foreach (Controller c in owned)
-                    if (c != lastActive && Active(c)) lastActive = lastActiveOfType[c.type] = c;
+                    if (c != lastActive && (Active(c) || moved && c.type == ControllerType.Mouse)) lastActive = lastActiveOfType[c.type] = c;
             }
 
             bool Active(Controller c) => c.type == ControllerType.Keyboard ? maps.AnyHeld(c) : c.GetAnyButton();

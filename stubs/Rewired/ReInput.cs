@@ -1,5 +1,6 @@
-// Stand-in for Rewired's ReInput: the players and the connected controllers. The keyboard is always
-// there; joysticks are connected and disconnected by the host or a test, which raises the events.
+// Stand-in for Rewired's ReInput: the players and the connected controllers. The keyboard and the
+// mouse are always there; joysticks are connected and disconnected by the host or a test, which
+// raises the events.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -36,6 +37,7 @@ namespace Rewired
         {
             internal readonly Controller keyboard = new Controller(0, "Keyboard", ControllerType.Keyboard, "");
             public Controller Keyboard => keyboard;
+            internal readonly Controller mouse = new Controller(0, "Mouse", ControllerType.Mouse, "", "Mouse0", "Mouse1", "Mouse2");
             readonly List<Joystick> joysticks = new List<Joystick>();
             int nextJoystickId;
 

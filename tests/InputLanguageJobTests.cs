@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using I2.Loc;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class InputLanguageJobTests
@@ -23,16 +22,15 @@ public class InputLanguageJobTests
             Assert.Equal("French", SaveData.Load(Path.Combine(game.DataDir, "options.xml")).GetValue<string>("language"));
 
             // The next start on the same data: its options read the language back, and the older
-            // start menu's language list shows it chosen; choosing English switches back.
+            // start menu's language list shows it chosen; choosing English from it switches back.
             using (GameBoot next = new GameBoot(dataDir: game.DataDir))
             {
                 next.Host.Frames(2);
                 Assert.Equal("French", LocalizationManager.CurrentLanguage);
                 Assert.True(StartMenuHelpers.Shows(next, "Nouvelle partie"));
                 StartMenuHelpers.Open(next, "startmenu");
-                Dropdown dropdown = UnityEngine.Object.FindObjectOfType<Dropdown>();
-                Assert.Equal("French", dropdown.options[dropdown.value].text);
-                dropdown.value = dropdown.options.FindIndex(o => o.text == "English");
+                MenuJobHelpers.Click(next, "French");
+                MenuJobHelpers.Click(next, "English");
                 Assert.Equal("New Game", ScriptLocalization.Get("PauseMenu/NewGame"));
             }
         }

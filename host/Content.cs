@@ -32,7 +32,7 @@ static class Content
     // Placeholder art (the blank one has no name: the screen lists no picture of it).
     public static Texture2D BlankTexture, PhotoTexture;
     public static Sprite BlankSprite;
-    public static TextMeshPro TitleFont, BodyFont, ButtonFont, LargeButtonFont, SmallFont;
+    public static TextMeshPro TitleFont, BodyFont, ButtonFont, LargeButtonFont, SmallFont, SliderLabelFont;
 
     public static void Build()
     {
@@ -44,6 +44,8 @@ static class Content
         ButtonFont = Font("ButtonFont", 36f);
         LargeButtonFont = Font("LargeButtonFont", 48f);
         SmallFont = Font("SmallFont", 28f);
+        // A slider's name stands right-aligned in the box that ends beside the slider.
+        SliderLabelFont = Font("SliderLabelFont", 28f, TextAlignmentOptions.MidlineRight);
 
         Fuel = Unit<FL_UnitType>("Fuel"); Food = Unit<FL_UnitType>("Food"); Warp = Unit<FL_UnitType>("Warp");
         Torpedo = Unit<FL_UnitType>("Torpedo"); FurnaceKey = Unit<FL_UnitType>("FurnaceKey");
@@ -90,11 +92,14 @@ static class Content
         Parts = new[] { Spring, CircuitBoard, Lens, Battery, Gearbox, DroneController, Scrap, Teapot }.Concat(ProgressParts.SelectMany(p => p)).ToArray();
     }
 
-    /// A font: a TextMeshPro prefab that the immediate-mode UI copies for each text it draws.
-    public static TextMeshPro Font(string name, float size) => EngineLoop.Asset(() =>
+    /// A font: a TextMeshPro prefab that the immediate-mode UI copies for each text it draws, its
+    /// text in the middle of the box it is drawn in unless the game or the font aligns it otherwise.
+    public static TextMeshPro Font(string name, float size, TextAlignmentOptions alignment = TextAlignmentOptions.Center) => EngineLoop.Asset(() =>
     {
         var go = new GameObject(name);
-        go.AddComponent<TextMeshPro>().fontSize = size;
+        TextMeshPro font = go.AddComponent<TextMeshPro>();
+        font.fontSize = size;
+        font.alignment = alignment;
         return go;
     }).GetComponent<TextMeshPro>();
 

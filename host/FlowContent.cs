@@ -97,6 +97,8 @@ static class FlowContent
         p.statusMainLeftMargin = p.statusMainRightMargin = 10f;
         p.statusMainFirstTopMargin = 80f; p.statusMainSecondTopMargin = 260f;
         p.statusAmmoLeftMargin = p.statusAmmoRightMargin = 10f; p.statusAmmoTopMargin = 420f;
+        // The ammunition heading stands left-aligned at the top of a box that starts above the list.
+        p.listTitleFont = Content.Font("ListTitleFont", 36f, TMPro.TextAlignmentOptions.TopLeft); p.statusAmmoTitleOffset = new Vector2(10f, 370f);
         p.inventoryHeaderLeftMargin = p.inventoryHeaderRightMargin = 10f; p.inventoryHeaderTopMargin = 10f;
         p.inventoryDetailLeftMargin = p.inventoryDetailRightMargin = 30f; p.inventoryDetailTopMargin = 50f;
         p.podPartsPanel = Panel("PodParts", 60f, 260f);

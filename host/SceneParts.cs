@@ -114,7 +114,8 @@ static class SceneParts
         fui.buttonSprite = fui.keyInputSprite = fui.sliderSprite = fui.sliderBar = Content.BlankSprite;
         fui.buttonLabelFont = Content.ButtonFont;
         fui.buttonLabelLargeFont = Content.LargeButtonFont;
-        fui.keyInputFont = fui.sliderLabelFont = fui.sliderValueFont = fui.eventTextFont = fui.tooltipFont = Content.SmallFont;
+        fui.keyInputFont = fui.sliderValueFont = fui.eventTextFont = fui.tooltipFont = Content.SmallFont;
+        fui.sliderLabelFont = Content.SliderLabelFont;
         fui.buttonHeight = 70f;
         fui.minButtonWidth = 200f;
         fui.buttonDrop = new Vector2(6f, 6f);

@@ -21,7 +21,7 @@ static class MenuJobHelpers
     /// mouse: press on its thumb (the value text on the label's line), move far out, let go.
     public static void Slide(GameBoot game, string label, bool right)
     {
-        var shown = game.Host.Texts();
+        var shown = game.Host.Shown();
         var (_, at) = shown.Last(t => t.text == label);
         var (_, thumb) = shown.Last(t => t.text != label && Math.Abs(t.point.y - at.y) < 15f && t.point.x > at.x);
         Input.mousePosition = new Vector3(thumb.x, thumb.y, 0f);

@@ -1,6 +1,7 @@
 // Stand-in for the text plug-in's 3D text: a TMP text whose mesh is drawn by its renderer or by a
 // command buffer (the game's immediate-mode UI draws it so, with up to 16 sub-mesh slots, which the
-// stand-in leaves empty). The mesh is named with the text, so that a drawn mesh shows as that text.
+// stand-in leaves empty). The mesh is named with the text, so that a drawn mesh shows as that text
+// where its alignment lays it in its box.
 using System;
 using UnityEngine;
 using UnityEngine.UI;
@@ -23,7 +24,7 @@ namespace TMPro
                 if (textMesh == null)
                 {
                     textMesh = new Mesh();
-                    ScreenTexts.Label(textMesh, () => isActiveAndEnabled ? text : null);
+                    ScreenTexts.Label(textMesh, () => (isActiveAndEnabled ? text : null, TextBounds().center));
                 }
                 return textMesh;
             }

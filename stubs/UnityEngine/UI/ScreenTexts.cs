@@ -3,8 +3,9 @@
 // on), the text meshes and textured quads drawn in the last frame by a command buffer (the game's
 // immediate-mode UI), the labels and textures of the last GUI pass, and the clip of a video playing
 // on a camera (on its far plane, behind all else); each with the screen point at its centre
-// (pixels, origin bottom left, as the mouse position). Pictures are named by their texture, sprite
-// or clip; unnamed or fully transparent ones are left out.
+// (pixels, origin bottom left, as the mouse position; a text mesh's centre is where its alignment
+// lays the text in its box). Pictures are named by their texture, sprite or clip; unnamed or fully
+// transparent ones are left out.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,20 +16,23 @@ namespace UnityEngine.UI
 {
     internal static class ScreenTexts
     {
-        static readonly ConditionalWeakTable<Mesh, Func<string>> meshTexts = new ConditionalWeakTable<Mesh, Func<string>>();
+        static readonly ConditionalWeakTable<Mesh, Func<(string text, Vector3 centre)>> meshTexts = new ConditionalWeakTable<Mesh, Func<(string, Vector3)>>();
         static readonly List<(string text, Vector2 point)> drawn = new List<(string, Vector2)>();
         static readonly List<(string name, Vector2 point)> drawnPictures = new List<(string, Vector2)>();
         static int drawnFrame = -1;
 
-        /// Names the text a mesh shows (null while it shows none).
-        internal static void Label(Mesh mesh, Func<string> text) => meshTexts.AddOrUpdate(mesh, text);
+        /// Names the text a mesh shows (null while it shows none) and where it lies in the mesh.
+        internal static void Label(Mesh mesh, Func<(string text, Vector3 centre)> text) => meshTexts.AddOrUpdate(mesh, text);
 
         /// For the command buffer: a mesh drawn with clip = projection * view * model, with its properties.
         internal static void MeshDrawn(Mesh mesh, Matrix4x4 clip, MaterialPropertyBlock properties)
         {
-            Vector3 ndc = clip.MultiplyPoint(Vector3.zero);
+            Func<(string, Vector3)> label = null;
+            bool isText = mesh != null && meshTexts.TryGetValue(mesh, out label);
+            (string text, Vector3 centre) = isText ? label() : (null, Vector3.zero);
+            Vector3 ndc = clip.MultiplyPoint(centre);
             var point = new Vector2((ndc.x + 1f) * 0.5f * Screen.width, (ndc.y + 1f) * 0.5f * Screen.height);
-            if (mesh != null && meshTexts.TryGetValue(mesh, out Func<string> text)) Drawn(text(), point);
+            if (isText) Drawn(text, point);
             else if (properties != null && properties.values.TryGetValue(Shader.PropertyToID("_MainTex"), out object texture))
                 PictureDrawn(texture as Texture, properties.values.TryGetValue(Shader.PropertyToID("_Color"), out object c) ? (Color)c : Color.white, point);
         }

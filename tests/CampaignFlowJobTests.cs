@@ -262,7 +262,7 @@ public class CampaignFlowJobTests
             Assert.True(Debrief(game) && Turn(game, "Workbench"));
             ProfileDisplay profile = Page("workbenchV2").getProfileDisplay();
             float Row(string text) => Shown(game).Find(t => t.text == text).point.y;
-            float first = Row("Atomic clock");
+            float first = Row("Dot matrix printer");
 
             // The down arrow at the foot of the list scrolls it up by most of a view once pressed.
             Vector2 arrow = Shown(game).Where(t => t.text == "[ScrollArrow]").OrderBy(t => t.point.y).First().point;
@@ -270,7 +270,7 @@ public class CampaignFlowJobTests
             game.Host.Point(arrow.x, arrow.y);
             Input.Hold("Mouse0");
             game.Host.Frames(60);
-            Assert.True(Row("Atomic clock") > first + 100f);
+            Assert.True(Row("Dot matrix printer") > first + 100f);
             LetGo(game);
 
             // The back button to the debrief says what it does.
@@ -283,7 +283,7 @@ public class CampaignFlowJobTests
             game.Host.Run("pad connect");
             game.Host.Press("Pad/Right Stick Up");
             game.Host.Frames(60);
-            Assert.Equal(first, Row("Atomic clock"));
+            Assert.Equal(first, Row("Dot matrix printer"));
             game.Host.Press("Pad/LB");
             game.Host.Frames(2);
             Assert.Equal(ProfileDisplay.Tab.STATUS, profile.currentTab);

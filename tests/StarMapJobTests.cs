@@ -21,6 +21,11 @@ public class StarMapJobTests
         Assert.Null(Run.getLocation(6, 1));
         Campaign.PartPlacementInfo progress = Run.getProgressPartInfo();
         Assert.Contains(progress.partItem, Content.ProgressParts[0]);
+        // The columns past the map area lie under the side panel, whose clip hides their pictures.
+        Rect area = Map.getMapArea();
+        float edge = CampaignFlowHelpers.ScreenPoint(area.x + area.width * 0.5f, 0f).x;
+        var pictures = Run.getLocationsInFrontOf(start).Select(l => "[" + l.getSprite().texture.name + "]").ToList();
+        Assert.DoesNotContain(game.Host.Shown(), t => pictures.Contains(t.text) && t.point.x > edge);
 
         Onward(game);
         Onward(game);
@@ -152,11 +157,9 @@ public class StarMapJobTests
         Click(game, "Jump");
         Assert.Equal((start, StarMap.State.IDLE, 3), (Run.currentLocation, Map.getState(), Count(Content.Fuel)));
 
+        // The places behind lie under the side panel, whose clip hides them: none is there to pick.
         Onward(game);
-        CampaignLocation here = Run.currentLocation;
-        Select(game, start);
-        Click(game, "Jump");
-        Assert.Equal((here, StarMap.State.IDLE, 2), (Run.currentLocation, Map.getState(), Count(Content.Fuel)));
+        Assert.DoesNotContain(game.Host.Shown(), t => t.text == "[" + start.getSprite().texture.name + "]");
     }
 
     [Fact]

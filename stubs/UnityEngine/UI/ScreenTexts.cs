@@ -5,7 +5,7 @@
 // on a camera (on its far plane, behind all else); each with the screen point at its centre
 // (pixels, origin bottom left, as the mouse position; a text mesh's centre is where its alignment
 // lays the text in its box). Pictures are named by their texture, sprite or clip; unnamed or fully
-// transparent ones are left out.
+// transparent ones are left out, and so is a mesh whose centre the clip rect of its draw hides.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -32,9 +32,21 @@ namespace UnityEngine.UI
             (string text, Vector3 centre) = isText ? label() : (null, Vector3.zero);
             Vector3 ndc = clip.MultiplyPoint(centre);
             var point = new Vector2((ndc.x + 1f) * 0.5f * Screen.width, (ndc.y + 1f) * 0.5f * Screen.height);
+            if (Clipped(properties, isText, ndc, point)) return;
             if (isText) Drawn(text, point);
             else if (properties != null && properties.values.TryGetValue(Shader.PropertyToID("_MainTex"), out object texture))
                 PictureDrawn(texture as Texture, properties.values.TryGetValue(Shader.PropertyToID("_Color"), out object c) ? (Color)c : Color.white, point);
+        }
+
+        /// Whether the clip rect in force for a draw hides its centre: a text's is in screen pixels
+        /// (left, bottom, right, top), a quad's in clip space with y flipped.
+        static bool Clipped(MaterialPropertyBlock properties, bool isText, Vector3 ndc, Vector2 point)
+        {
+            if (properties == null || !properties.values.TryGetValue(Shader.PropertyToID(isText ? "_UseFUIClipRect" : "_UseClipRect"), out object on)
+                || !(on is float f && f > 0f) || !properties.values.TryGetValue(Shader.PropertyToID("_ClipRect"), out object rect)) return false;
+            var r = (Vector4)rect;
+            return isText ? point.x < r.x || point.x > r.z || point.y < r.y || point.y > r.w
+                : ndc.x < r.x || ndc.x > r.z || -ndc.y < r.y || -ndc.y > r.w;
         }
 
         /// For the GUI pass: a label or a texture over a rect of the GUI's space (origin top left).

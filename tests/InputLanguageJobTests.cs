@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using I2.Loc;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class InputLanguageJobTests
@@ -23,16 +22,15 @@ public class InputLanguageJobTests
             Assert.Equal("French", SaveData.Load(Path.Combine(game.DataDir, "options.xml")).GetValue<string>("language"));
 
             // The next start on the same data: its options read the language back, and the older
-            // start menu's language list shows it chosen; choosing English switches back.
+            // start menu's language list shows it chosen; choosing English from it switches back.
             using (GameBoot next = new GameBoot(dataDir: game.DataDir))
             {
                 next.Host.Frames(2);
                 Assert.Equal("French", LocalizationManager.CurrentLanguage);
                 Assert.True(StartMenuHelpers.Shows(next, "Nouvelle partie"));
                 StartMenuHelpers.Open(next, "startmenu");
-                Dropdown dropdown = UnityEngine.Object.FindObjectOfType<Dropdown>();
-                Assert.Equal("French", dropdown.options[dropdown.value].text);
-                dropdown.value = dropdown.options.FindIndex(o => o.text == "English");
+                MenuJobHelpers.Click(next, "French");
+                MenuJobHelpers.Click(next, "English");
                 Assert.Equal("New Game", ScriptLocalization.Get("PauseMenu/NewGame"));
             }
         }
@@ -87,6 +85,9 @@ public class InputLanguageJobTests
             game.Host.Frames(2);
             Assert.True(PauseMenu.instance.isShowing());
             Assert.True(StartMenuHelpers.Shows(game, "Graphics"));
+            // The mouse takes the cursor back as soon as it moves.
+            game.Host.Run("mouse 960 540");
+            Assert.Equal(FUI.CursorInputType.MOUSE, FUI.getCursorInputType());
         }
     }
 
@@ -95,8 +96,8 @@ public class InputLanguageJobTests
     {
         using (GameBoot game = StartMenuHelpers.Boot())
         {
-            Rewired.Joystick pad = MenuJobHelpers.Pad(game);
             MenuJobHelpers.LoadMission(game);
+            Rewired.Joystick pad = MenuJobHelpers.Pad(game);
             // The console's death deals the last point of health (1 of 500: half strength and a
             // fiftieth of the other half).
             game.Host.Run("console die");

@@ -2,11 +2,11 @@
 // `campaignmap`, the new clone with the goods it keeps `character`, the debrief `debrief`, the
 // workbench with its parts locker `workbench`, the loadout with the run's counters `loadout` and
 // the victory label `victory`. The start menu holds the kept managers as startmenuV2 does; the
-// others are pages, whose Campaign, player and load screen come from the scenes before them: each
-// has its own event system (one that stands aside for an event system already there), the UI
-// camera and a canvas, and on the page object the screen with a PageManager after it (scaling the
-// canvas and telling the screen when it is navigated to, arrived at and left). Buttons are wired
-// to the screen's handlers.
+// others are pages, whose Campaign, player and load screen come from the scenes before them (the
+// player's HUD switched off, as in the start menu): each has its own event system (one that stands
+// aside for an event system already there), the UI camera and a canvas, and on the page object the
+// screen with a PageManager after it (scaling the canvas and telling the screen when it is
+// navigated to, arrived at and left). Buttons are wired to the screen's handlers.
 using System.Collections.Generic;
 using System.Linq;
 using TMPro;
@@ -30,6 +30,13 @@ static class LegacyScenes
     }
 
     static void Add(string name, System.Action builder) => SceneManager.Register(name, Inspector.Scene(builder));
+
+    /// The kept player's HUD goes off: a page has no level for it (and the player runs on after
+    /// the older respawn and debrief screens show it again).
+    static void HudOff()
+    {
+        if (PlayerPersistence.instance != null) ShipHUD.SwitchFor(PlayerPersistence.instance, false);
+    }
 
     /// A UI object under parent, its centre at (x, y) from the parent's centre.
     static GameObject Rect(GameObject parent, string name, float x, float y, float width, float height, bool active = true)
@@ -85,6 +92,7 @@ static class LegacyScenes
     /// screen T and then the page manager.
     static T Page<T>(string name) where T : Component
     {
+        HudOff();
         new GameObject("EventSystem").AddComponent<AdditiveLevelEventSystem>();
         FUI fui = SceneParts.UICamera();
         var canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas), typeof(CanvasScaler));
@@ -104,6 +112,7 @@ static class LegacyScenes
     static void StartMenu()
     {
         SceneParts.PageSceneParts(out _);
+        HudOff();
         new GameObject("EventSystem").AddComponent<EventSystem>();
         var canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas));
         StartMenu menu = new GameObject("StartMenu").AddComponent<StartMenu>();

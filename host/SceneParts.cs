@@ -77,14 +77,15 @@ static class SceneParts
         return campaign;
     }
 
-    /// What the start menu and the campaign flow both hold: the kept managers, a player with its HUD
-    /// off, the pause menu and its dialogs, the console, and the UI camera with the comic gutters.
+    /// What the start menu and the campaign flow both hold: the kept managers, a player (which the
+    /// load screen keeps inactive on these pages), the pause menu and its dialogs, the console, and
+    /// the UI camera with the comic gutters.
     public static FUI PageSceneParts(out LoadScreen loadScreen)
     {
         Options();
         PlatformManager();
         loadScreen = LoadScreen();
-        ShipHUD.SwitchFor(PlayerPrefab.Place(), false);
+        PlayerPrefab.Place();
         Campaign();
         PauseMenu();
         DemoRestartDialog();

@@ -3,8 +3,8 @@
 // security, interaction, merits, prompt and flash parts; the map mode's ship name, traits, legend
 // and popup), and the player parts a mission reads beside it: the mission state (map downloads),
 // the fog controller that modules set and the player's map icon. The player prefab carries them
-// (so the player's input finds the HUD); the mission scenes switch the HUD on, the menu and the
-// campaign flow switch it off (SwitchFor).
+// (so the player's input finds the HUD); the mission scenes switch the HUD on, the older pages,
+// which the player may run through, switch it off (SwitchFor).
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
@@ -29,8 +29,8 @@ static class ShipHUD
 
     /// Switches the HUD of the player a scene being built runs with: the kept player when there is
     /// one (the scene's own copy then hands it its place and goes). A mission scene switches it on
-    /// (it wakes, and hears of the scene, once the scene is up); the menu and the campaign flow,
-    /// which have no level for it to show, switch it off.
+    /// (it wakes, and hears of the scene, once the scene is up); the older pages, which have no
+    /// level for it to show, switch it off.
     public static void SwitchFor(PlayerPersistence copy, bool on)
     {
         GameObject player = PlayerPersistence.instance != null ? PlayerPersistence.instance.gameObject : copy.gameObject;

@@ -4,7 +4,8 @@
 // each ammunition, and the screenshot one, which hides the HUD's cheat marker) and `cutscenetest`
 // (CutsceneTestPageManager, which loads the pages of the first cutscenes of a run one beside the
 // other, with its own load screen and the UI camera). They come after a scene that holds the kept
-// managers; the test room brings a player of its own, which gives way to the kept one.
+// managers; the test room brings a player of its own, which gives way to the kept one, and a level
+// info as a mission scene does (the player plays there, its HUD reading the level).
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -21,6 +22,7 @@ static class TestScenes
     static void TestRoom()
     {
         PlayerPrefab.Place();
+        new GameObject("LevelInfo").AddComponent<LevelInfo>();
         RenderSettings.ambientIntensity = 0.5f;
         var light = new GameObject("Light");
         light.AddComponent<Light>().intensity = 2f;

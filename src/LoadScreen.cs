@@ -15,7 +15,8 @@ using UnityEngine.SceneManagement;
 /// player's map of the ship just boarded, MISSION_INTRO_PAUSE keeps the screen up with the game held
 /// still until the player continues. Loads may overlap (a page's callback starts the next page);
 /// the screen stays up until the last one is done. A page manager makes its scene's LoadScreen the
-/// instance with init(), which also keeps it across scene loads. Hints are localisation terms, each
+/// instance with init(), which also keeps it across scene loads; the instance then switches the kept
+/// player as scenes load (onSceneLoaded). Hints are localisation terms, each
 /// shown once before any repeats; the shown ones are kept in the campaign save.
 /// </summary>
 public class LoadScreen : MonoBehaviour
@@ -63,6 +64,7 @@ public class LoadScreen : MonoBehaviour
 		instance = this;
 		hasInstance = true;
 		DontDestroyOnLoad(gameObject);
+		SceneManager.sceneLoaded += onSceneLoaded;
 	}
 
 	private void OnDestroy()
@@ -71,7 +73,30 @@ public class LoadScreen : MonoBehaviour
 		{
 			instance = null;
 			hasInstance = false;
+			SceneManager.sceneLoaded -= onSceneLoaded;
 		}
+	}
+
+	/// <summary>
+	/// The kept player plays in a scene that holds a level and is inactive while the pages that
+	/// bring a load screen of their own show (the menu, the campaign flow); its OnEnable readies it
+	/// again for the next level. The older pages hide and show it themselves (Debrief, Respawn).
+	/// </summary>
+	private void onSceneLoaded(Scene scene, LoadSceneMode mode)
+	{
+		bool level = LevelInfo.instance != null;
+		if (mode == LoadSceneMode.Single && (level || PageManager.master != null && PageManager.master.standaloneLoadScreen != null))
+			switchPlayer(level);
+	}
+
+	private static void switchPlayer(bool play)
+	{
+		PlayerPersistence player = PlayerPersistence.instance;
+		if (player == null)
+			return;
+		// Its camera is found while it may still be active: what goes inactive with it asks for it.
+		player.getMainCamera();
+		player.gameObject.SetActive(play);
 	}
 
 	/// <summary>
@@ -101,6 +126,9 @@ public class LoadScreen : MonoBehaviour
 		bool loaded = false;
 		UnityAction<Scene, LoadSceneMode> onLoaded = (scene, loadMode) => loaded |= scene.name == sceneName;
 		SceneManager.sceneLoaded += onLoaded;
+		// Into a mission the player comes awake, so that it hears of the scene as it comes up.
+		if (mode == LoadSceneMode.Single && Campaign.isInMission)
+			switchPlayer(true);
 		SceneManager.LoadScene(sceneName, mode);
 		// A scene asked for during a frame is there by the next one.
 		for (int frames = 0; !loaded && frames < 2; frames++)

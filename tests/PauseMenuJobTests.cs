@@ -65,6 +65,10 @@ public class PauseMenuJobTests
             MenuJobHelpers.Click(game, "Keep");
             Assert.True(StartMenuHelpers.Shows(game, "Field of view"));
             Assert.Equal(45f, SaveData.Load(Path.Combine(game.DataDir, "options.xml")).GetValue<float>("fov"));
+            // The player's view takes it in play.
+            game.Host.Press("Cancel");
+            game.Host.Press("Cancel");
+            MenuJobHelpers.LoadMission(game);
             Assert.Equal(45f, PlayerPersistence.instance.GetComponentInChildren<FL_FPCamera>().Camera.fieldOfView);
         }
     }

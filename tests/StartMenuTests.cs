@@ -42,17 +42,18 @@ public class StartMenuTests
             PlayerPersistence player = PlayerPersistence.instance;
             player.transform.position = new Vector3(5f, 0f, 0f);
 
-            // The scene's copy hands its pose to the kept player and goes.
+            // The scene's copy hands its pose to the kept player and goes (the kept one is away
+            // while the menu shows).
             StartMenuHelpers.Load(game, StartMenuScene.Name);
             Assert.Same(player, PlayerPersistence.instance);
-            Assert.Single(Object.FindObjectsOfType<PlayerPersistence>());
+            Assert.Empty(Object.FindObjectsOfType<PlayerPersistence>());
             Assert.Equal(Vector3.zero, player.transform.position);
 
             // Back to the menu from a run, the menu's new player replaces the old one.
             StartMenuHelpers.ReturnToMainMenu(game);
             Assert.True(player == null);
             Assert.NotNull(PlayerPersistence.instance);
-            Assert.Single(Object.FindObjectsOfType<PlayerPersistence>());
+            Assert.Empty(Object.FindObjectsOfType<PlayerPersistence>());
         }
     }
 

@@ -176,8 +176,13 @@ public class CombatJobTests
     [Fact]
     public void J67_HeartStarterFromItsTerminalRevivesThePlayerAfterALethalHit()
     {
-        using (var game = Combat.Board(LevelContent.FreighterScene))
+        // The run's clone died in the cold open before the freighter is boarded.
+        using (var game = NewGame())
         {
+            game.Host.Run("console die");
+            Assert.True(UntilFlow(game, 30f));
+            Location(LevelContent.FreighterScene);
+            BoardAndPlay(game);
             GameObject go = Combat.Placed<HeartstarterTerminal>().gameObject;
             Use(game, Object.FindObjectsOfType<InteractivePickup>().Single(p => p.ItemTypeObject == Content.Resurrect));
             Assert.Equal(1, Inventory.GetUnitCount(Content.Resurrect));

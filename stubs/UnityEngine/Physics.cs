@@ -1,8 +1,10 @@
 // Stand-in for the engine's Physics: no simulation, but the casts answer from the scene. A cast
 // tests the enabled colliders of active objects by their world bounds (a sphere cast: the bounds
 // grown by its radius), on the layers of its mask, within its distance, triggers as its setting
-// says (the engine's default hits them); a collider that holds the cast's origin is not hit. The
-// nearest hit is given with its point, normal and distance. The transform sync setting is held.
+// says (the engine's default hits them); a collider that holds the cast's origin is not hit, nor one
+// that the cast meets only at its very end (a ray cast to a point on a floor, such as the feet of
+// the one standing there). The nearest hit is given with its point, normal and distance. The
+// transform sync setting is held.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -37,7 +39,7 @@ namespace UnityEngine
                 if ((layerMask & (1 << c.gameObject.layer)) == 0 || (c.isTrigger && triggers == QueryTriggerInteraction.Ignore)) continue;
                 Bounds b = c.bounds;
                 b.Expand(Vector3.one * (2f * radius));
-                if (!Enters(b, origin, dir, out float t, out int axis) || t > nearest) continue;
+                if (!Enters(b, origin, dir, out float t, out int axis) || t > nearest || maxDistance - t < 1e-4f) continue;
                 var normal = Vector3.zero;
                 normal[axis] = dir[axis] > 0f ? -1f : 1f;
                 hitInfo = new RaycastHit(c, origin + dir * t - normal * radius, normal, t);
@@ -48,7 +50,7 @@ namespace UnityEngine
         }
 
         /// Where a ray from outside enters a box (slab test): the distance and the axis of the face.
-        static bool Enters(Bounds b, Vector3 origin, Vector3 dir, out float near, out int axis)
+        internal static bool Enters(Bounds b, Vector3 origin, Vector3 dir, out float near, out int axis)
         {
             near = float.NegativeInfinity;
             float far = float.PositiveInfinity;

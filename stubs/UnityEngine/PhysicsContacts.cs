@@ -1,5 +1,6 @@
-// Stand-in for the engine's contact reports, sent once a frame after FixedUpdate unless the game is
-// paused (there is no simulation: bodies are where the game put them). Colliders touch when their
+// Stand-in for the engine's physics step, taken once a frame after FixedUpdate unless the game is
+// paused: the bodies that are not kinematic move (Rigidbody.Step), then the contacts are reported
+// (there is no other simulation: the rest is where the game put it). Colliders touch when their
 // world bounds overlap. A trigger that the collider of a CharacterController or of a Rigidbody
 // starts, keeps or stops touching gets OnTriggerEnter, OnTriggerStay or OnTriggerExit, sent to both
 // colliders' objects (and to the object of each one's rigidbody) with the other collider; a pair
@@ -20,6 +21,8 @@ namespace UnityEngine
         {
             // A paused game (time scale 0) takes no physics step.
             if (Time.timeScale <= 0f) return;
+            foreach (Rigidbody body in EngineLoop.LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Rigidbody>()).ToList())
+                body.Step(Time.fixedUnscaledDeltaTime * Time.timeScale);
             Collider[] all = Physics.Colliders().ToArray();
             Bounds[] bounds = all.Select(c => c.bounds).ToArray();
             Rigidbody[] bodies = all.Select(c => c.attachedRigidbody).ToArray();
@@ -80,6 +83,17 @@ namespace UnityEngine
         static Collision Contact(Bounds mine, Collider other)
         {
             Bounds theirs = other.bounds;
+            Vector3 normal = Normal(mine, theirs);
+            int axis = normal.x != 0f ? 0 : normal.y != 0f ? 1 : 2;
+            Vector3 point = mine.center;
+            for (int i = 0; i < 3; i++) point[i] = Mathf.Clamp(point[i], theirs.min[i], theirs.max[i]);
+            point[axis] = normal[axis] > 0f ? theirs.max[axis] : theirs.min[axis];
+            return new Collision(other, new[] { new ContactPoint(point, normal) });
+        }
+
+        /// The normal of the other's face of least overlap with the receiver's box, pointing at the receiver.
+        internal static Vector3 Normal(Bounds mine, Bounds theirs)
+        {
             int axis = 0;
             float least = float.PositiveInfinity;
             for (int i = 0; i < 3; i++)
@@ -87,12 +101,9 @@ namespace UnityEngine
                 float depth = Mathf.Min(mine.max[i], theirs.max[i]) - Mathf.Max(mine.min[i], theirs.min[i]);
                 if (depth < least) { least = depth; axis = i; }
             }
-            Vector3 point = mine.center;
-            for (int i = 0; i < 3; i++) point[i] = Mathf.Clamp(point[i], theirs.min[i], theirs.max[i]);
             var normal = Vector3.zero;
             normal[axis] = mine.center[axis] >= theirs.center[axis] ? 1f : -1f;
-            point[axis] = normal[axis] > 0f ? theirs.max[axis] : theirs.min[axis];
-            return new Collision(other, new[] { new ContactPoint(point, normal) });
+            return normal;
         }
     }
 }

@@ -1,6 +1,12 @@
-// Stand-in for the engine's Rigidbody: there is no physics world to move it, but it holds its
-// velocities and settings, and forces change the velocities as they would (unit inertia; frozen axes
-// and kinematic bodies are not pushed).
+// Stand-in for the engine's Rigidbody: it holds its velocities and settings, and forces change the
+// velocities as they would (unit inertia; frozen axes and kinematic bodies are not pushed). Each
+// physics step (PhysicsContacts) a body that is not kinematic falls if it uses gravity and moves by
+// its velocity, its colliders' box swept along the way: the first solid collider that the box meets
+// (one already touched, if the move goes into it) stops it there, touching, so that the contact pass
+// reports the collision; a collider that holds the box's centre (what it was thrown from) does not.
+// It does not turn.
+using System.Linq;
+
 namespace UnityEngine
 {
     public class Rigidbody : Component
@@ -38,6 +44,42 @@ namespace UnityEngine
             if ((constraints & RigidbodyConstraints.FreezeRotationY) != 0) dw.y = 0f;
             if ((constraints & RigidbodyConstraints.FreezeRotationZ) != 0) dw.z = 0f;
             angularVelocity += dw;
+        }
+
+        /// One physics step of dt seconds: gravity, then the move (see the top).
+        internal void Step(float dt)
+        {
+            if (isKinematic) return;
+            if (useGravity) velocity += new Vector3(0f, -9.81f, 0f) * dt;
+            Vector3 move = velocity * dt;
+            float travel = move.magnitude;
+            if (travel == 0f) return;
+            Vector3 dir = move / travel;
+            bool stopped = false;
+            Collider[] own = Physics.Colliders().Where(c => !c.isTrigger && c.attachedRigidbody == this).ToArray();
+            if (own.Length > 0)
+            {
+                Bounds box = own[0].bounds;
+                foreach (Collider c in own) box.Encapsulate(c.bounds);
+                foreach (Collider other in Physics.Colliders().Where(c => !c.isTrigger && c.attachedRigidbody != this).ToArray())
+                {
+                    Bounds b = other.bounds;
+                    if (b.Contains(box.center)) continue;
+                    float t = 0f;
+                    if (Physics.Overlap(box, b))
+                    {
+                        if (Vector3.Dot(move, PhysicsContacts.Normal(box, b)) >= 0f) continue;
+                    }
+                    else
+                    {
+                        b.Expand(box.size);
+                        if (!Physics.Enters(b, box.center, dir, out t, out _)) continue;
+                    }
+                    if (t <= travel) { travel = t; stopped = true; }
+                }
+            }
+            transform.position += dir * travel;
+            if (stopped) velocity = Vector3.zero;
         }
 
         // A force acts over one physics step (a frame here); an impulse at once.

@@ -1,5 +1,6 @@
 // Stand-in for the A* Pathfinding Project's local-avoidance mover: moves its object at the velocity
-// it is given each frame (no other agents are avoided) unless locked.
+// it is given each frame (no other agents are avoided) unless locked; a rigidbody on the object moves
+// with it, at that velocity.
 using UnityEngine;
 
 namespace Pathfinding.RVO
@@ -19,6 +20,8 @@ namespace Pathfinding.RVO
         {
             velocity = locked ? Vector3.zero : desired;
             transform.position += velocity * Time.deltaTime;
+            Rigidbody body = GetComponent<Rigidbody>();
+            if (body != null) body.velocity = velocity;
         }
     }
 }

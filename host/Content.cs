@@ -17,6 +17,8 @@ static class Content
     public static AmmoItem PistolBullet, ShotgunShell, LaserCharge, Nail, PoisonDart, RadDart, Grenade, Mine, Decoy, PowerPack, TeleporterCharge, VacCharge;
     // Weapons: Pistol and Shotgun (primary), DartGun (secondary), GrenadeThrower (tool, thrown), Foon (melee, no ammo).
     public static FL_UnitBankType Pistol, Shotgun, DartGun, GrenadeThrower, Foon;
+    // MineThrower (tool, thrown: sticky mines) and RadDartGun (secondary: radiation darts).
+    public static FL_UnitBankType MineThrower, RadDartGun;
     // Parts found on ships: minor (Spring, CircuitBoard) and major (built from components: Lens,
     // Battery, Gearbox, and the drone controller that the first tutorial ship holds).
     public static PartItem Spring, Lens, Battery, Gearbox, CircuitBoard, DroneController;
@@ -67,7 +69,8 @@ static class Content
         Pistol = Weapon("Pistol", PistolBullet, 6); Shotgun = Weapon("Shotgun", ShotgunShell, 2);
         DartGun = Weapon("DartGun", PoisonDart, 1); GrenadeThrower = Weapon("GrenadeThrower", Grenade, 1);
         Foon = Weapon("Foon", null, 0);
-        Weapons = new[] { Pistol, Shotgun, DartGun, GrenadeThrower, Foon };
+        MineThrower = Weapon("MineThrower", Mine, 1); RadDartGun = Weapon("RadDartGun", RadDart, 1);
+        Weapons = new[] { Pistol, Shotgun, DartGun, GrenadeThrower, Foon, MineThrower, RadDartGun };
 
         Spring = Part<PartItem>("Spring", 0, null, (Plastic, 1));
         CircuitBoard = Part<PartItem>("CircuitBoard", 1, null, (CPU, 1));
@@ -132,6 +135,11 @@ static class Content
             MakeUpgrade("Resurrect_L1", Upgrade.Slot.NONE, null, CircuitBoard),
             // The scanner that lets the workbench locate a part on the star map.
             MakeUpgrade("MonsterScan_L1", Upgrade.Slot.NONE, null, DroneController, Lens),
+            // The mine thrower and the rad dart gun, and the ammo their ships then hold.
+            MakeUpgrade("MineThrower_L1", Upgrade.Slot.TOOL, null, Gearbox, Battery),
+            MakeUpgrade("RadDartGun_L1", Upgrade.Slot.SECONDARY, null, Lens, Battery),
+            MakeUpgrade("MineThrowerAmmo_L1", Upgrade.Slot.NONE, "MineThrower_L1", Spring),
+            MakeUpgrade("RadDartGunAmmo_L1", Upgrade.Slot.NONE, "RadDartGun_L1", CircuitBoard),
         };
         for (int depth = 0; depth < ProgressParts.Length; depth++)
         {

@@ -61,9 +61,9 @@ static class FlowContent
         campaign.foonHint = new Campaign.Hint("LoadScreen/Hint1", Campaign.HintPriority.CRITICAL);
     }
 
-    /// The workbench grid (4 columns, 2 rows): a level chain shares its cell; the progress chain
+    /// The workbench grid (6 columns, 2 rows): a level chain shares its cell; the progress chain
     /// has the one progress cell.
-    public static readonly Vector2 Grid = new Vector2(4, 2);
+    public static readonly Vector2 Grid = new Vector2(6, 2);
 
     static void LayOut(Upgrade[] upgrades)
     {
@@ -72,6 +72,8 @@ static class FlowContent
             { "Pistol", new Vector2(0, 0) }, { "DartGun", new Vector2(1, 0) }, { "Shotgun", new Vector2(2, 0) },
             { "GrenadeThrower", new Vector2(3, 0) }, { "PistolAmmo", new Vector2(0, 1) }, { "Health", new Vector2(1, 1) },
             { "Resurrect", new Vector2(2, 1) }, { "MonsterScan", new Vector2(3, 1) }, { "DepthProgress", Vector2.zero },
+            { "MineThrower", new Vector2(4, 0) }, { "RadDartGun", new Vector2(5, 0) },
+            { "MineThrowerAmmo", new Vector2(4, 1) }, { "RadDartGunAmmo", new Vector2(5, 1) },
         };
         foreach (Upgrade upgrade in upgrades)
             if (cells.TryGetValue(upgrade.getBaseNameAndLevel().baseName, out Vector2 cell))

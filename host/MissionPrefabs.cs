@@ -541,7 +541,8 @@ static class MissionPrefabs
     /// The rifter and the shield: the weapon types that are not firearms of Content.
     public static FL_UnitBankType Rifter, Shield;
 
-    /// The player's weapons get what they shoot (the dart gun darts, the grenade thrower grenades),
+    /// The player's weapons get what they shoot (the dart gun darts, the grenade thrower grenades,
+    /// the mine thrower mines, thrown from clear of the player's own box, the rad dart gun rad darts),
     /// the sound source the shooters look for, and the two special weapons: the rifter (it takes
     /// an NPC away and puts it back where the player looks) and the shield (it reflects shots).
     static void ArmPlayer(GameObject player) => EngineLoop.Asset(() =>
@@ -553,6 +554,8 @@ static class MissionPrefabs
         {
             if (shooter.name == Content.DartGun.name) shooter.ProjectilePrefab = prefabs["PoisonDart"];
             if (shooter.name == Content.GrenadeThrower.name) shooter.ProjectilePrefab = prefabs["Grenade"];
+            if (shooter.name == Content.MineThrower.name) { shooter.ProjectilePrefab = prefabs["Mine"]; shooter.projectileOffset = new Vector3(0f, 0f, 0.8f); }
+            if (shooter.name == Content.RadDartGun.name) shooter.ProjectilePrefab = prefabs["RadDart"];
         }
 
         Rifter = new FL_UnitBankType { name = "Rifter", DisplayName = "Rifter", Unit = Content.TeleporterCharge, Capacity = 3, HUDIcon = Content.BlankSprite };

@@ -52,8 +52,8 @@ static class PlayerPrefab
 
         EquipmentSlots slots = player.AddComponent<EquipmentSlots>();
         slots.slots.Add(Slot(player, "primary", 0, Content.Pistol, Content.Shotgun));
-        slots.slots.Add(Slot(player, "secondary", 0, Content.DartGun));
-        slots.slots.Add(Slot(player, "tool", -1, Content.GrenadeThrower));
+        slots.slots.Add(Slot(player, "secondary", 0, Content.DartGun, Content.RadDartGun));
+        slots.slots.Add(Slot(player, "tool", -1, Content.GrenadeThrower, Content.MineThrower));
         slots.foon = Content.Foon;
 
         // The camera's grading: toxic gas (Nausea) grades a copy of it, the character restores it.
@@ -114,7 +114,7 @@ static class PlayerPrefab
         go.transform.SetParent(parent, false);
         go.AddComponent<vp_ItemIdentifier>().Type = type;
         FL_FPWeapon weapon = go.AddComponent<FL_FPWeapon>();
-        weapon.WeaponType = type == Content.GrenadeThrower ? FL_FPWeapon.Type.Thrown : type.Unit == null ? FL_FPWeapon.Type.Melee : FL_FPWeapon.Type.Firearm;
+        weapon.WeaponType = type == Content.GrenadeThrower || type == Content.MineThrower ? FL_FPWeapon.Type.Thrown : type.Unit == null ? FL_FPWeapon.Type.Melee : FL_FPWeapon.Type.Firearm;
         FL_FPWeaponShooter shooter = go.AddComponent<FL_FPWeaponShooter>();
         shooter.ProjectilePrefab = type.Unit != null ? Bullet : null;
         shooter.ProjectileFiringRate = 0.3f;

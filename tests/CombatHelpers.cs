@@ -1,8 +1,8 @@
 // Boots the game into a ship level the campaign boards (the objects its jobs use placed by the
 // level or made by the console, found there), for the tests of the player's weapons, health and
 // oxygen, the NPCs, terminals, doors and containers; or, for what no weapon or level of the game
-// delivers (thrown mines, timed bombs), into a bare room with such mission objects
-// (host/MissionPrefabs.cs) placed around the player.
+// delivers (timed bombs), into a bare room with such mission objects (host/MissionPrefabs.cs)
+// placed around the player.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

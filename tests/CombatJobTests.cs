@@ -1,7 +1,7 @@
 // The mission's jobs: terminals, hack panels, doors, containers, the player's health, oxygen and
 // weapons, hazards, projectiles and the NPCs: what a ship level or the cold open places, or the
-// console makes, found there; thrown mines and timed bombs, which nothing of the game delivers, on
-// the prefabs of host/MissionPrefabs.cs.
+// console makes, found there; timed bombs, which nothing of the game delivers, on the prefabs of
+// host/MissionPrefabs.cs.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -527,6 +527,23 @@ public class CombatJobTests
     }
 
     [Fact]
+    public void RadDartMakesTheNpcItHitsARadiationSource()
+    {
+        using (var game = Combat.Board(LevelContent.DerelictScene))
+        {
+            Combat.Wield(game, Content.RadDartGun, 1);
+            var gremlin = Combat.Npc<GremlinController>(game, "Gremlin");
+            Face(gremlin.GetComponent<Collider>().bounds.center);
+            game.Host.Frames(2);
+            Assert.Single(Combat.HoldFire<RadiationProjectile>(game, 1));
+            game.Host.Frames(20);
+            Assert.Equal(75f, gremlin.GetComponent<NPCDamageHandler>().CurrentHealth);
+            Assert.Equal(vp_DamageInfo.DamageType.Radiation, gremlin.GetComponentInChildren<PeriodicDamageZone>().damageType);
+            game.NoExceptions();
+        }
+    }
+
+    [Fact]
     public void J64_ShieldRisesWhileHeldUsingAmmoAndReflectsShots()
     {
         using (var game = SecureTug())
@@ -592,20 +609,23 @@ public class CombatJobTests
     [Fact]
     public void J66_ThrownMineArmsThenBlowsUpUnderAMovingPlayer()
     {
-        // No weapon or level of the game delivers mines (and the stand-in moves no thrown body): one is placed.
-        using (var game = Combat.Boot())
+        using (var game = Combat.Board(LevelContent.DerelictScene))
         {
             Campaign.instance.difficulty = Campaign.Difficulty.NORMAL;
-            Combat.Place(game, "Mine", new Vector3(0f, 0f, 3f));
-            game.Host.Frames(100);
+            Combat.Wield(game, Content.MineThrower, 1);
+            // Thrown from the mine thrower at the floor two units east, it sticks there, in reach
+            // (1.5) of the player, who stands still while it arms: nothing goes off.
+            Face(new Vector3(2f, 0f, -1f));
+            game.Host.Frames(1);
+            Assert.Single(Combat.HoldFire<MineProjectile>(game, 1));
+            game.Host.Frames(150);
             MineArmed mine = Object.FindObjectsOfType<MineArmed>().Single();
             Assert.Empty(Object.FindObjectsOfType<MineProjectile>());
+            Assert.Equal("Floor", mine.transform.parent.name);
+            Assert.InRange(mine.transform.position.x, 1f, 2f);
 
-            // Walking into its reach (1.5) while it arms, then standing there, sets nothing off.
-            WalkTo(game, new Vector3(0f, 0f, 1.2f));
-            game.Host.Frames(130);
-            Assert.True(mine != null && mine.gameObject.activeSelf);
-            WalkTo(game, new Vector3(0f, 0f, 1.8f));
+            // A step towards it sets it off.
+            WalkTo(game, new Vector3(0.5f, 0f, -1f));
             Assert.True(mine == null || !mine.gameObject.activeSelf);
             Assert.True(StarMapHelpers.Posted("Play_Explosion") > 0);
             // 100 damage falling off over the 4 units of the blast, a unit or two away.

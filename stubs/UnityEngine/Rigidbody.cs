@@ -2,8 +2,9 @@
 // velocities as they would (unit inertia; frozen axes and kinematic bodies are not pushed). Each
 // physics step (PhysicsContacts) a body that is not kinematic falls if it uses gravity and moves by
 // its velocity, its colliders' box swept along the way: the first solid collider that the box meets
-// (one already touched, if the move goes into it) stops it there, touching, so that the contact pass
-// reports the collision; a collider that holds the box's centre (what it was thrown from) does not.
+// (one already touched, if the move goes into it) stops it there, a hair (0.1 mm) into its face, so
+// that the contact pass reports the collision; a collider that holds the box's centre (what it was
+// thrown from) does not.
 // It does not turn.
 using System.Linq;
 
@@ -56,6 +57,7 @@ namespace UnityEngine
             if (travel == 0f) return;
             Vector3 dir = move / travel;
             bool stopped = false;
+            var into = Vector3.zero;
             Collider[] own = Physics.Colliders().Where(c => !c.isTrigger && c.attachedRigidbody == this).ToArray();
             if (own.Length > 0)
             {
@@ -66,6 +68,7 @@ namespace UnityEngine
                     Bounds b = other.bounds;
                     if (b.Contains(box.center)) continue;
                     float t = 0f;
+                    int axis = -1;
                     if (Physics.Overlap(box, b))
                     {
                         if (Vector3.Dot(move, PhysicsContacts.Normal(box, b)) >= 0f) continue;
@@ -73,12 +76,16 @@ namespace UnityEngine
                     else
                     {
                         b.Expand(box.size);
-                        if (!Physics.Enters(b, box.center, dir, out t, out _)) continue;
+                        if (!Physics.Enters(b, box.center, dir, out t, out axis)) continue;
                     }
-                    if (t <= travel) { travel = t; stopped = true; }
+                    if (t > travel) continue;
+                    travel = t;
+                    stopped = true;
+                    into = Vector3.zero;
+                    if (axis >= 0) into[axis] = Mathf.Sign(dir[axis]) * 1e-4f;
                 }
             }
-            transform.position += dir * travel;
+            transform.position += dir * travel + into;
             if (stopped) velocity = Vector3.zero;
         }
 

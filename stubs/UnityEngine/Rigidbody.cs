@@ -4,8 +4,7 @@
 // its velocity, its colliders' box swept along the way: the first solid collider that the box meets
 // (one already touched, if the move goes into it) stops it there, a hair (0.1 mm) into its face, so
 // that the contact pass reports the collision; a collider that holds the box's centre (what it was
-// thrown from) does not.
-// It does not turn.
+// thrown from) does not. It does not turn.
 using System.Linq;
 
 namespace UnityEngine

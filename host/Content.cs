@@ -51,6 +51,8 @@ static class Content
         STEVKey = Unit<FL_UnitType>("STEVKey"); CitizenCard = Unit<FL_UnitType>("CitizenCard");
         HR = Unit<FL_UnitType>("HR"); Biscuit = Unit<FL_UnitType>("Biscuit");
         Units = new[] { Fuel, Food, Warp, Torpedo, FurnaceKey, Nanobot, Resurrect, STEVKey, CitizenCard, HR, Biscuit };
+        // What a mission finds of these is held until the debrief (or lost with the clone).
+        foreach (FL_UnitType unit in new[] { Fuel, Food, Warp, Torpedo, FurnaceKey }) unit.missionItem = true;
 
         BioMass = Unit<ComponentItem>("BioMass"); CPU = Unit<ComponentItem>("CPU"); EnergyCell = Unit<ComponentItem>("EnergyCell");
         Plastic = Unit<ComponentItem>("Plastic"); Duranium = Unit<ComponentItem>("Duranium");

@@ -164,7 +164,7 @@ public class CombatJobTests
 
             Use(game, torpedo);
             game.Host.Frames(1);
-            Assert.Equal(1, Inventory.GetUnitCount(Content.Torpedo));
+            Assert.Equal(new[] { Content.Torpedo }, Inventory.missionInventory);
             Assert.Empty(Torpedoes());
             Combat.Hack(game, go);
             Assert.Equal(8, Combat.Merits);

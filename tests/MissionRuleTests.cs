@@ -392,6 +392,11 @@ public class MissionRuleTests
             Assert.Single(Container.all, c => c.GetComponent<vp_Inventory>().GetUnitCount(Content.FurnaceKey) == 1);
             Assert.Contains(Hud.customObjectives, o => o.text == I2.Loc.ScriptLocalization.Get("Item/FurnaceKey"));
             Assert.True(furnace.getIsLocked());
+            // The key salvaged is held for the mission, and its objective goes.
+            Inventory.TryGiveUnits(Content.FurnaceKey, 1);
+            game.Host.Frames(1);
+            Assert.Equal(new[] { Content.FurnaceKey }, Inventory.missionInventory);
+            Assert.DoesNotContain(Hud.customObjectives, o => o.text == I2.Loc.ScriptLocalization.Get("Item/FurnaceKey"));
 
             foreach (Container c in Container.all) c.setState(Container.State.OPEN);
             Script();

@@ -151,7 +151,8 @@ static class Content
         prerequisites = prerequisite == null ? new List<string>() : new List<string> { prerequisite },
     };
 
-    /// A few traits of each alignment, in pairs of one tag group.
+    /// A trait for each tag that the game gives an effect, of the alignment that effect implies: the
+    /// opposites in pairs of one tag group, the hacking traits and the security's notice grouped too.
     public static CharacterTraits MakeTraits() => new CharacterTraits
     {
         traits = new[]
@@ -167,6 +168,28 @@ static class Content
             Trait(CharacterTrait.Tag.SMALL_APPETITE, CharacterTrait.TagGroup.APPETITE, CharacterTrait.Alignment.POSITIVE),
             Trait(CharacterTrait.Tag.LARGE_APPETITE, CharacterTrait.TagGroup.APPETITE, CharacterTrait.Alignment.NEGATIVE),
             Trait(CharacterTrait.Tag.RECYCLER, CharacterTrait.TagGroup.NONE, CharacterTrait.Alignment.POSITIVE),
+            Trait(CharacterTrait.Tag.SIXTH_SENSE, CharacterTrait.TagGroup.NONE, CharacterTrait.Alignment.POSITIVE),
+            Trait(CharacterTrait.Tag.LOCKPICKER, CharacterTrait.TagGroup.HACK, CharacterTrait.Alignment.POSITIVE),
+            Trait(CharacterTrait.Tag.AUTHORITATIVE, CharacterTrait.TagGroup.HACK, CharacterTrait.Alignment.POSITIVE),
+            Trait(CharacterTrait.Tag.LOW_PROFILE, CharacterTrait.TagGroup.SECURITY_VISIBILITY, CharacterTrait.Alignment.POSITIVE),
+            Trait(CharacterTrait.Tag.KNOWN_FELON, CharacterTrait.TagGroup.SECURITY_VISIBILITY, CharacterTrait.Alignment.NEGATIVE),
+            Trait(CharacterTrait.Tag.READY_FOR_ANYTHING, CharacterTrait.TagGroup.NONE, CharacterTrait.Alignment.POSITIVE),
+            Trait(CharacterTrait.Tag.FORWARD_THINKER, CharacterTrait.TagGroup.NONE, CharacterTrait.Alignment.POSITIVE),
+            Trait(CharacterTrait.Tag.DEEP_POCKETS, CharacterTrait.TagGroup.NONE, CharacterTrait.Alignment.POSITIVE),
+            Trait(CharacterTrait.Tag.BARGAIN_HUNTER, CharacterTrait.TagGroup.NONE, CharacterTrait.Alignment.POSITIVE),
+            Trait(CharacterTrait.Tag.ACE_PILOT, CharacterTrait.TagGroup.NONE, CharacterTrait.Alignment.POSITIVE),
+            Trait(CharacterTrait.Tag.EVASIVE_FLYER, CharacterTrait.TagGroup.NONE, CharacterTrait.Alignment.POSITIVE),
+            Trait(CharacterTrait.Tag.POWER_ENGINEER, CharacterTrait.TagGroup.NONE, CharacterTrait.Alignment.POSITIVE),
+            Trait(CharacterTrait.Tag.NAVIGATOR, CharacterTrait.TagGroup.NONE, CharacterTrait.Alignment.POSITIVE),
+            Trait(CharacterTrait.Tag.STEV_FRIEND, CharacterTrait.TagGroup.NONE, CharacterTrait.Alignment.POSITIVE),
+            Trait(CharacterTrait.Tag.BISCUIT_SCROUNGER, CharacterTrait.TagGroup.NONE, CharacterTrait.Alignment.POSITIVE),
+            Trait(CharacterTrait.Tag.STICKY_FEET, CharacterTrait.TagGroup.NONE, CharacterTrait.Alignment.POSITIVE),
+            Trait(CharacterTrait.Tag.INSURED, CharacterTrait.TagGroup.NONE, CharacterTrait.Alignment.POSITIVE),
+            Trait(CharacterTrait.Tag.YAHOO, CharacterTrait.TagGroup.NONE, CharacterTrait.Alignment.NEGATIVE),
+            Trait(CharacterTrait.Tag.DISORIENTED, CharacterTrait.TagGroup.NONE, CharacterTrait.Alignment.NEGATIVE),
+            Trait(CharacterTrait.Tag.SLEEPY, CharacterTrait.TagGroup.NONE, CharacterTrait.Alignment.NEGATIVE),
+            Trait(CharacterTrait.Tag.HEEDLESS, CharacterTrait.TagGroup.NONE, CharacterTrait.Alignment.NEGATIVE),
+            Trait(CharacterTrait.Tag.ILL_PREPARED, CharacterTrait.TagGroup.NONE, CharacterTrait.Alignment.NEGATIVE),
         },
     };
 

@@ -99,7 +99,7 @@ public class LegacyScreenJobTests
             upgrades.craft(upgrades.findUpgrade("Shotgun_L1"), campaign.getPlayer(), campaign);
             Character character = campaign.getPlayer().GetComponent<Character>();
             character.clearTraits();
-            character.addTrait(new CharacterTrait { tag = CharacterTrait.Tag.READY_FOR_ANYTHING, alignment = CharacterTrait.Alignment.POSITIVE });
+            game.Host.Run("console trait READY_FOR_ANYTHING");
             EquipmentSlots slots = campaign.getPlayer().GetComponent<EquipmentSlots>();
             Open(game, "loadout");
 

@@ -163,7 +163,7 @@ public class StarMapJobTests
     public void Travel_ADisorientedCloneMayJumpToAnotherNeighbour()
     {
         using GameBoot game = Boot();
-        PlayerPersistence.instance.GetComponent<Character>().addTrait(new CharacterTrait { tag = CharacterTrait.Tag.DISORIENTED, alignment = CharacterTrait.Alignment.NEGATIVE });
+        game.Host.Run("console trait DISORIENTED");
         Map.disorientedChance = 1f;
         // From the start only the first tutorial ship is in reach; from there, several places.
         Onward(game);
@@ -594,7 +594,7 @@ public class StarMapJobTests
     public void Trade_AnAcePilotTakesNoHarmFromAHazard()
     {
         using GameBoot game = Boot();
-        PlayerPersistence.instance.GetComponent<Character>().addTrait(new CharacterTrait { tag = CharacterTrait.Tag.ACE_PILOT, alignment = CharacterTrait.Alignment.POSITIVE });
+        game.Host.Run("console trait ACE_PILOT");
         var rocks = Place(MapContent.Asteroids, AheadOf<CampaignLocation>());
         int gain = rocks.benefit.units[0].getRolledCount(rocks);
 

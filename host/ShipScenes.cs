@@ -107,10 +107,10 @@ static class ShipScenes
     static GameObject Prop(string name) => EngineLoop.Asset(() => ShipParts.Make(name));
 
     /// A module of a ship: its room (a lit volume), its containers, spawn points, machinery, the
-    /// door to the next and its fixed fittings. Its spawn points, for the level generator: the
-    /// terminals' two on the back wall (facing the room), a turret's and a camera's in the back
-    /// corners, a security robot's in a front corner, one of each size of radiation and two more
-    /// hazards' on the floor.
+    /// door to the next and its fixed fittings. Its spawn points, for the level generator: three
+    /// enemies' (and enemy spawners'), a raiders' pirate spawner's, the terminals' two on the back
+    /// wall (facing the room), a turret's and a camera's in the back corners, a security robot's in
+    /// a front corner, one of each size of radiation and two more hazards' on the floor.
     static Module Module(Transform ship, LevelContent.ModuleSpec spec, ShipOrganization org)
     {
         GameObject go = ShipParts.Make(spec.name, ship, spec.position);
@@ -126,6 +126,9 @@ static class ShipScenes
         for (int i = 0; i < spec.lootSpawns; i++)
             ShipParts.SpawnPoint(t, new Vector3(-3f + 2f * i, 0f, -3f), SpawnPoint.Category.Loot, SpawnPoint.Category.Tableau);
         ShipParts.SpawnPoint(t, new Vector3(3f, 0f, -3f), SpawnPoint.Category.Enemy);
+        ShipParts.SpawnPoint(t, new Vector3(-2.5f, 0f, 1.5f), SpawnPoint.Category.Enemy);
+        ShipParts.SpawnPoint(t, new Vector3(2f, 0f, 1.5f), SpawnPoint.Category.Enemy);
+        ShipParts.SpawnPoint(t, new Vector3(-3.5f, 0f, 2f), SpawnPoint.Category.PirateSpawner);
         ShipParts.SpawnPoint(t, new Vector3(3f, 0f, 0f), SpawnPoint.Category.Consumable);
         ShipParts.SpawnPoint(t, new Vector3(-1.5f, 0f, 4.4f), SpawnPoint.Category.Terminal);
         ShipParts.SpawnPoint(t, new Vector3(1.5f, 0f, 4.4f), SpawnPoint.Category.Terminal);

@@ -343,7 +343,7 @@ public class CombatJobTests
     /// (15, 1, -3), facing +z (it does not see the arrival); the slug.
     static GameBoot SlugInLab(out BombSlugController slug)
     {
-        GameBoot game = Combat.Board(() => Location(LevelContent.LabScene, MissionPrefabs.Get("BombSlug"), 1), 2);
+        GameBoot game = Combat.Board(() => Location(LevelContent.LabScene, MissionPrefabs.Get("BombSlug"), 1), 3);
         slug = Object.FindObjectsOfType<BombSlugController>().OrderBy(n => n.transform.position.x).First();
         return game;
     }

@@ -367,7 +367,7 @@ public class MissionJobTests
         // A pirate the level put in the next room (a level seed that puts it there).
         using (GameBoot game = StartMenuHelpers.Boot())
         {
-            game.Host.Run("console setseed 4");
+            game.Host.Run("console setseed 2");
             Location(MissionPrefabs.Get("Pirate"), 1);
             BoardAndPlay(game);
             PirateController pirate = Object.FindObjectOfType<PirateController>();

@@ -175,11 +175,16 @@ public class MissionRuleTests
     {
         using (GameBoot game = StartMenuHelpers.Boot())
         {
-            Location(MissionPrefabs.Get("Pirate"), 10);
+            LevelInstance level = Location(MissionPrefabs.Get("Pirate"), 10);
+            // Pirates followed the pod: their raiders' spawner has a point of its own.
+            level.pirateSpawnerCount = 1;
+            level.pirateSpawnerPrefab = "PirateSpawner";
             Board(game);
-            // One enemy point a module.
-            Assert.Equal(LevelContent.DerelictModules.Length, Object.FindObjectsOfType<PirateController>().Length);
-            Assert.Contains(game.Log, l => l.Contains("could not find spawn points for 7x Pirate"));
+            // Three enemy points a module.
+            Assert.Equal(3 * LevelContent.DerelictModules.Length, Object.FindObjectsOfType<PirateController>().Length);
+            Assert.Contains(game.Log, l => l.Contains("could not find spawn points for 1x Pirate"));
+            Assert.DoesNotContain(game.Log, l => l.Contains("x PirateSpawner"));
+            Assert.Single(Object.FindObjectsOfType<NPCSpawner>(), s => s.name.StartsWith("PirateSpawner"));
         }
     }
 

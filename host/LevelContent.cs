@@ -63,7 +63,7 @@ static class LevelContent
                 Loot(Content.Food), Loot(Content.PistolBullet), Loot(Content.Spring), Loot(Content.Teapot)).Fit("Prompts"),
             Module(1, "Cargo", new Vector3(12f, 0f, 0f), 3, 1,
                 Loot(Content.ShotgunShell), Loot(Content.PoisonDart), Loot(Content.Scrap), Loot(Content.Lens), Loot(Content.Battery),
-                Loot(Content.ProgressParts[0][0]), Loot(Content.ProgressParts[1][0]), Loot(Content.ProgressParts[2][0])).Fit("Grate", "Ambush", "Security"),
+                Loot(Content.ProgressParts[0][0]), Loot(Content.ProgressParts[1][0]), Loot(Content.ProgressParts[2][0])).Fit("Grate", "Ambush", "Security", "Screw"),
             Module(2, "Bridge", new Vector3(24f, 0f, 0f), 2, 1,
                 Loot(Content.Fuel), Loot(Content.CircuitBoard), Loot(Content.Gearbox), Loot(Content.DroneController),
                 Loot(Content.ProgressParts[3][0]), Loot(Content.ProgressParts[4][0])));

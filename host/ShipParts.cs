@@ -129,6 +129,11 @@ static class ShipParts
                 loot.action = "Interact";
                 Trigger<PromptTrigger>(module, "DoorPrompt", new Vector3(4.5f, 0f, 0f), 1f).PromptToSend = I2.Loc.ScriptLocalization.Get("Mission/RightClickOpen");
                 break;
+            case "Screw":
+                // Through the door from the arrival, once the ship's sentinels have been told of, the
+                // guide says what the ship is boarded for (the mission's screw lines).
+                Zone(module, "ScrewPromptZone", new Vector3(-3f, 0f, 0f), 1f);
+                break;
             case "Grate":
                 Place("Grate", module, "Grate", Vector3.zero);
                 break;

@@ -211,6 +211,10 @@ public class MissionJobTests
             Assert.Equal(GenericMission.Phase.Sentinels_1, mission.currentPhase);
             Assert.True(CampaignDialog.isFlagSet("Sentinels"));
             StarMapHelpers.Quiet(game);
+            // Through the door, the guide says what the ship is boarded for.
+            Enter(game, "ScrewPromptZone");
+            Assert.Equal(GenericMission.Phase.Screw_1, mission.currentPhase);
+            StarMapHelpers.Quiet(game);
 
             // No fuel: the first try at the exit is refused with the low-fuel line, the second goes.
             ExitButton exit = Object.FindObjectsOfType<ExitButton>()[0];

@@ -301,6 +301,8 @@ static class MissionPrefabs
             c.runSpeed = 3f;
             c.explosionPrefab = prefabs["Explosion"];
             c.fuseAudioEvent = "Play_BombSlug_Fuse";
+            // It sets its bomb off close enough for the blast (4 units) to reach its target.
+            c.suicideState.suicideRange = 2f;
         }));
 
         // The raiders' spawner that pirates following the pod leave on the ship they board: a

@@ -367,6 +367,10 @@ public class CombatJobTests
             Assert.Equal(new[] { "Idle", "Investigate", "Enrage", "Pursue" }, seen);
             Assert.True(npc.enraged);
             Assert.True(Vector3.Distance(npc.transform.position, Combat.Player.transform.position) < distance - 0.5f, "at " + npc.transform.position);
+            // Close by, the slug sets its bomb off, and the blast hurts the player beside it.
+            float health = Health.CurrentHealth;
+            Assert.True(CampaignFlowHelpers.WaitFor(game, () => Health.CurrentHealth < health, 900));
+            Assert.True(npc == null);
             game.NoExceptions();
         }
     }

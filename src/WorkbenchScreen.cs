@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -108,7 +109,8 @@ public class WorkbenchScreen : MonoBehaviour, IPageNavigateListener
 						PageManager.master.scenes.Add(new PageManager.Scene(cutscene.scenes[i]));
 					}
 					PageManager.master.loadAdditionalPages();
-					PageManager.master.onNextButton();
+					// The queued pages load on a later frame; the page turns once they are there.
+					StartCoroutine(turnOnceLoaded());
 				}
 			}
 		}
@@ -329,5 +331,12 @@ public class WorkbenchScreen : MonoBehaviour, IPageNavigateListener
 	public bool getPartsRecycling()
 	{
 		return partsRecycling;
+	}
+
+	IEnumerator turnOnceLoaded()
+	{
+		while (!PageManager.master.scenes.TrueForAll(scene => scene.loaded))
+			yield return null;
+		PageManager.master.onNextButton();
 	}
 }

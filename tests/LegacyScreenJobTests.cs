@@ -136,6 +136,7 @@ public class LegacyScreenJobTests
             inventory.TryGiveUnits(Content.Plastic, 2);
             inventory.TryGiveUnits(Content.CPU, 1);
             inventory.TryGiveUnits(Content.Gearbox, 1);
+            foreach (PartItem part in Content.ProgressParts[0]) inventory.TryGiveUnits(part, 1);
             Open(game, "workbench");
             WorkbenchScreen screen = Object.FindObjectOfType<WorkbenchScreen>();
             Assert.True(CampaignFlowHelpers.WaitFor(game, () => !screen.getIsAnimating()));
@@ -165,6 +166,12 @@ public class LegacyScreenJobTests
             Assert.Equal(0, inventory.GetUnitCount("Lens"));
             Assert.True(CampaignFlowHelpers.WaitFor(game, () => !screen.getIsAnimating()));
             Assert.NotNull(GameObject.Find("Mk1"));
+
+            // The progress build, once confirmed, turns to its cutscene's page.
+            Tap(game, "DepthProgress");
+            Tap(game, "Confirm");
+            Assert.True(CampaignFlowHelpers.WaitFor(game, () => PageManager.master.scroll == 1f && CampaignFlowHelpers.Shows(game, "[Frame1]")));
+            game.NoExceptions();
         }
     }
 }

@@ -229,7 +229,7 @@ public class PauseAndPadRuleTests
                 }
             game.Host.Press("Accept1");
             game.Host.Frames(2);
-            Assert.True(StartMenuHelpers.Shows(game, "Quit the mission? Progress in this mission will be lost."));
+            Assert.True(StartMenuHelpers.Shows(game, "Quit the game? Progress in this mission will be lost."));
 
             // The dialog's buttons answer their own inputs wherever the cursor is.
             game.Host.Press("Accept1");

@@ -113,7 +113,7 @@ public class PauseMenuJobTests
             MenuJobHelpers.LoadMission(game);
             game.Host.Press("Menu");
             MenuJobHelpers.Click(game, "Quit");
-            Assert.True(StartMenuHelpers.Shows(game, "Quit the mission? Progress in this mission will be lost."));
+            Assert.True(StartMenuHelpers.Shows(game, "Quit the game? Progress in this mission will be lost."));
             MenuJobHelpers.Click(game, "Quit");
             Assert.True(game.Host.QuitRequested);
         }

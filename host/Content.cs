@@ -53,6 +53,8 @@ static class Content
         Units = new[] { Fuel, Food, Warp, Torpedo, FurnaceKey, Nanobot, Resurrect, STEVKey, CitizenCard, HR, Biscuit };
         // What a mission finds of these is held until the debrief (or lost with the clone).
         foreach (FL_UnitType unit in new[] { Fuel, Food, Warp, Torpedo, FurnaceKey }) unit.missionItem = true;
+        // The debrief flies each of these to its column: their icons are named after them.
+        foreach (FL_UnitType unit in new[] { Fuel, Food, Warp, Torpedo }) unit.logIcon = Picture(unit.name);
 
         BioMass = Unit<ComponentItem>("BioMass"); CPU = Unit<ComponentItem>("CPU"); EnergyCell = Unit<ComponentItem>("EnergyCell");
         Plastic = Unit<ComponentItem>("Plastic"); Duranium = Unit<ComponentItem>("Duranium");

@@ -164,7 +164,7 @@ public class CombatJobTests
 
             Use(game, torpedo);
             game.Host.Frames(1);
-            Assert.Equal(1, Inventory.GetUnitCount(Content.Torpedo));
+            Assert.Equal(new[] { Content.Torpedo }, Inventory.missionInventory);
             Assert.Empty(Torpedoes());
             Combat.Hack(game, go);
             Assert.Equal(8, Combat.Merits);
@@ -348,7 +348,7 @@ public class CombatJobTests
     /// (15, 1, -3), facing +z (it does not see the arrival); the slug.
     static GameBoot SlugInLab(out BombSlugController slug)
     {
-        GameBoot game = Combat.Board(() => Location(LevelContent.LabScene, MissionPrefabs.Get("BombSlug"), 1), 2);
+        GameBoot game = Combat.Board(() => Location(LevelContent.LabScene, MissionPrefabs.Get("BombSlug"), 1), 3);
         slug = Object.FindObjectsOfType<BombSlugController>().OrderBy(n => n.transform.position.x).First();
         return game;
     }
@@ -372,6 +372,10 @@ public class CombatJobTests
             Assert.Equal(new[] { "Idle", "Investigate", "Enrage", "Pursue" }, seen);
             Assert.True(npc.enraged);
             Assert.True(Vector3.Distance(npc.transform.position, Combat.Player.transform.position) < distance - 0.5f, "at " + npc.transform.position);
+            // Close by, the slug sets its bomb off, and the blast hurts the player beside it.
+            float health = Health.CurrentHealth;
+            Assert.True(CampaignFlowHelpers.WaitFor(game, () => Health.CurrentHealth < health, 900));
+            Assert.True(npc == null);
             game.NoExceptions();
         }
     }

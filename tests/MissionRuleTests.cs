@@ -175,11 +175,16 @@ public class MissionRuleTests
     {
         using (GameBoot game = StartMenuHelpers.Boot())
         {
-            Location(MissionPrefabs.Get("Pirate"), 10);
+            LevelInstance level = Location(MissionPrefabs.Get("Pirate"), 10);
+            // Pirates followed the pod: their raiders' spawner has a point of its own.
+            level.pirateSpawnerCount = 1;
+            level.pirateSpawnerPrefab = "PirateSpawner";
             Board(game);
-            // One enemy point a module.
-            Assert.Equal(LevelContent.DerelictModules.Length, Object.FindObjectsOfType<PirateController>().Length);
-            Assert.Contains(game.Log, l => l.Contains("could not find spawn points for 7x Pirate"));
+            // Three enemy points a module.
+            Assert.Equal(3 * LevelContent.DerelictModules.Length, Object.FindObjectsOfType<PirateController>().Length);
+            Assert.Contains(game.Log, l => l.Contains("could not find spawn points for 1x Pirate"));
+            Assert.DoesNotContain(game.Log, l => l.Contains("x PirateSpawner"));
+            Assert.Single(Object.FindObjectsOfType<NPCSpawner>(), s => s.name.StartsWith("PirateSpawner"));
         }
     }
 
@@ -392,6 +397,11 @@ public class MissionRuleTests
             Assert.Single(Container.all, c => c.GetComponent<vp_Inventory>().GetUnitCount(Content.FurnaceKey) == 1);
             Assert.Contains(Hud.customObjectives, o => o.text == I2.Loc.ScriptLocalization.Get("Item/FurnaceKey"));
             Assert.True(furnace.getIsLocked());
+            // The key salvaged is held for the mission, and its objective goes.
+            Inventory.TryGiveUnits(Content.FurnaceKey, 1);
+            game.Host.Frames(1);
+            Assert.Equal(new[] { Content.FurnaceKey }, Inventory.missionInventory);
+            Assert.DoesNotContain(Hud.customObjectives, o => o.text == I2.Loc.ScriptLocalization.Get("Item/FurnaceKey"));
 
             foreach (Container c in Container.all) c.setState(Container.State.OPEN);
             Script();

@@ -55,11 +55,12 @@ public class EndToEndTests
             game.Host.Frames(30);
             Assert.True(Click(game, "Start"));
 
-            // The ship: its map closed, its open lockers emptied and its loot picked up, the STEV
-            // taken back.
+            // The ship: its map closed, its NPCs' brains off (the clone can die again), its open
+            // lockers emptied and its loot picked up, the STEV taken back.
             string level = ship.levelInstance.getSummary().scene;
             Assert.True(WaitFor(game, () => Scene == level && StartMenuHelpers.Shows(game, "Exit map")));
             Assert.True(StartMenuHelpers.Click(game, "Exit map"));
+            game.Host.Run("console no_ai");
             foreach (Container locker in Container.all.Where(c => !c.getIsLocked()).ToArray())
                 Use(game, locker.GetComponentInChildren<ContainerButton>());
             foreach (InteractivePickup loot in Object.FindObjectsOfType<InteractivePickup>())

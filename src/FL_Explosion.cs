@@ -82,13 +82,11 @@ public class FL_Explosion : MonoBehaviour
 				vp_Utility.Instantiate(prefab, centre, transform.rotation);
 	}
 
-	/// <summary>Whether something solid stands between the centre and the target's body (the middle
-	/// of its collider: a player's origin is at its feet, on the floor).</summary>
+	/// <summary>Whether something solid stands between the centre and the target.</summary>
 	static bool behindCover(Vector3 centre, Transform target)
 	{
 		RaycastHit hit;
-		Collider body = target.GetComponent<Collider>();
-		Vector3 toTarget = (body != null ? body.bounds.center : target.position) - centre;
+		Vector3 toTarget = target.position - centre;
 		return Physics.Raycast(centre, toTarget, out hit, toTarget.magnitude, FL_Layer.Mask.SolidObjects, QueryTriggerInteraction.Ignore)
 			&& !hit.transform.IsChildOf(target) && !target.IsChildOf(hit.transform);
 	}

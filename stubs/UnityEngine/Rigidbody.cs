@@ -57,12 +57,13 @@ namespace UnityEngine
             Vector3 dir = move / travel;
             bool stopped = false;
             var into = Vector3.zero;
-            Collider[] own = Physics.Colliders().Where(c => !c.isTrigger && c.attachedRigidbody == this).ToArray();
+            ILookup<bool, Collider> solid = Physics.Colliders().Where(c => !c.isTrigger).ToLookup(c => c.attachedRigidbody == this);
+            Collider[] own = solid[true].ToArray();
             if (own.Length > 0)
             {
                 Bounds box = own[0].bounds;
                 foreach (Collider c in own) box.Encapsulate(c.bounds);
-                foreach (Collider other in Physics.Colliders().Where(c => !c.isTrigger && c.attachedRigidbody != this).ToArray())
+                foreach (Collider other in solid[false])
                 {
                     Bounds b = other.bounds;
                     if (b.Contains(box.center)) continue;

@@ -276,6 +276,8 @@ static class LegacyScenes
     static void Loadout()
     {
         LoadoutManager loadout = Page<LoadoutManager>("Loadout");
+        // Its counters read the kept player, awake here as after Debrief and Respawn (its HUD off).
+        if (PlayerPersistence.instance != null) PlayerPersistence.instance.gameObject.SetActive(true);
         GameObject page = loadout.gameObject;
         loadout.slots = Enumerable.Range(0, 3).Select(s => new LoadoutManager.SlotInterface
         {

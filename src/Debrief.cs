@@ -72,8 +72,15 @@ public class Debrief : MonoBehaviour
 		// so the haul is lost.
 		if (!Campaign.instance.respawning)
 		{
-			foreach (PartItem partItem in missionInventory)
+			foreach (FL_UnitType unit in missionInventory)
 			{
+				PartItem partItem = unit as PartItem;
+				if (partItem == null)
+				{
+					// Fuel, food and the other mission items that are no part go to stock.
+					this.inventory.TryGiveMissionUnit(unit.getSalvageType());
+					continue;
+				}
 				Campaign.TutorialLocation tutorialLocation = Campaign.instance.tutorialLocations.Find((Campaign.TutorialLocation x) => !x.completed && x.guaranteedItem == partItem);
 				if (tutorialLocation != null)
 				{

@@ -53,7 +53,8 @@ public class LegacyScreenJobTests
         {
             Campaign.instance.getPlayer().GetComponent<Character>().clearTraits();
             FL_PlayerInventory inventory = ThePlayer.Inventory;
-            inventory.missionInventory.AddRange(new FL_UnitType[] { Content.Spring, Content.Scrap, Content.Teapot });
+            inventory.missionInventory.AddRange(new FL_UnitType[] { Content.Spring, Content.Fuel, Content.Scrap, Content.Teapot });
+            int fuel = inventory.GetUnitCount("Fuel");
             Campaign.instance.respawning = false;
             Open(game, "debrief");
 
@@ -63,6 +64,8 @@ public class LegacyScreenJobTests
             Assert.Equal(1, inventory.GetUnitCount("Spring"));
             Assert.Equal(1, inventory.GetUnitCount("Duranium"));
             Assert.Equal(1, inventory.GetUnitCount("BioMass"));
+            // A mission item that is no part goes to stock.
+            Assert.Equal(fuel + 1, inventory.GetUnitCount("Fuel"));
             Assert.Empty(inventory.missionInventory);
             Assert.False(Campaign.instance.getPlayer().gameObject.activeSelf);
         }
@@ -103,6 +106,8 @@ public class LegacyScreenJobTests
             EquipmentSlots slots = campaign.getPlayer().GetComponent<EquipmentSlots>();
             Open(game, "loadout");
 
+            // The run's fuel is counted off the kept player, awake on the page.
+            Assert.True(Shows(game, "Fuel: " + ThePlayer.Inventory.GetUnitCount("Fuel")));
             Assert.True(Shows(game, "Pistol [0]"));
             // The only secondary weapon is chosen for the player.
             Assert.True(Shows(game, "Dart gun [0]"));

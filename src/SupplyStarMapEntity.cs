@@ -214,6 +214,7 @@ public class SupplyStarMapEntity : ShipStarMapEntity, IStarMapInterruption
         int payloadCount = saveData.GetValue<int>(prefix + "payload.count", 0);
         // Unit types are resolved by name through the player inventory; unknown names are skipped,
         // so indices may not survive a round trip.
+        supplies = new List<SupplyUnit>();
         for (int i = 0; i < payloadCount; i++)
         {
             String key = prefix + "supply." + i + ".";
@@ -221,8 +222,7 @@ public class SupplyStarMapEntity : ShipStarMapEntity, IStarMapInterruption
             int count = saveData.GetValue<int>(key + "count");
             if (type != null)
             {
-                // Appends to the prefab's list, so saved units add to any supplies the prefab
-                // already lists.
+                // The save holds the whole payload, in place of what the prefab lists.
                 supplies.Add(new SupplyUnit(type, count));
             }
         }

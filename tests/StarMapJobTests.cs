@@ -561,6 +561,19 @@ public class StarMapJobTests
         Assert.Equal((1 + 2, 1 + 2), (Count(Content.Fuel), Count(Content.Food)));
     }
 
+    [Fact]
+    public void Entities_ASupplyShipReadFromASaveCarriesTheSavedPayloadAlone()
+    {
+        using GameBoot game = Boot();
+        StarMapEntity ship = Run.addStarMapEntity(MapContent.Supply, AheadOf<CampaignLocation>());
+        var save = new SaveData("supply");
+        Assert.True(ship.save(save, 0));
+        StarMapEntity.fromSaveData(save, 0);
+        var loaded = (SupplyStarMapEntity)Run.currentStarMapEntities.Last();
+        Assert.NotSame(ship, loaded);
+        Assert.Equal(new[] { "Fuel 2", "Food 2" }, loaded.supplies.Select(u => u.unitType.name + " " + u.count));
+    }
+
     // The trade stops' rules: what they take when the clone is short, and what they cost in health.
 
     [Fact]

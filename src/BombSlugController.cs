@@ -74,9 +74,12 @@ public class BombSlugController : NPCController
     void detonate()
     {
         detonated = true;
-        if (explosionPrefab != null) Instantiate(explosionPrefab, transform.position, transform.rotation);
+        // The slug is the blast's source, as a mine's thrower is: it leaves the level at once, and its
+        // object goes once the blast (on its first frame) has named it.
+        if (explosionPrefab != null) Instantiate(explosionPrefab, transform.position, transform.rotation).SendMessage("SetSource", transform);
         if (!string.IsNullOrEmpty(explodeAudioEvent)) playAudio(explodeAudioEvent, "bombexplode", false, true);
         GenerateAllGibs();
-        OnFinishDeathAnim();
+        gameObject.SetActive(false);
+        Destroy(gameObject, 1f);
     }
 }

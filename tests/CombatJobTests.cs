@@ -372,9 +372,13 @@ public class CombatJobTests
             Assert.Equal(new[] { "Idle", "Investigate", "Enrage", "Pursue" }, seen);
             Assert.True(npc.enraged);
             Assert.True(Vector3.Distance(npc.transform.position, Combat.Player.transform.position) < distance - 0.5f, "at " + npc.transform.position);
-            // Close by, the slug sets its bomb off, and the blast hurts the player beside it.
+            // Close by, the slug sets its bomb off, and the blast hurts the player beside it, the
+            // slug named as its source.
             float health = Health.CurrentHealth;
             Assert.True(CampaignFlowHelpers.WaitFor(game, () => Health.CurrentHealth < health, 900));
+            Assert.False(npc.gameObject.activeSelf);
+            Assert.Same(npc.transform, Health.OriginalSource);
+            game.Host.Frames(60);
             Assert.True(npc == null);
             game.NoExceptions();
         }

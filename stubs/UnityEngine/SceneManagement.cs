@@ -68,7 +68,9 @@ namespace UnityEngine.SceneManagement
             EngineLoop.loadingScene = scene;
             try { EngineLoop.Build(build); }
             finally { EngineLoop.loadingScene = null; }
-            sceneLoaded?.Invoke(new Scene(scene), mode);
+            // What a handler throws is logged, as the engine does, and the load goes on.
+            try { sceneLoaded?.Invoke(new Scene(scene), mode); }
+            catch (Exception e) { Debug.LogException(e); }
         }
     }
 }

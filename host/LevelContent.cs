@@ -76,7 +76,7 @@ static class LevelContent
                 Loot(Content.ProgressParts[0][0]), Loot(Content.ProgressParts[1][0]), Loot(Content.ProgressParts[2][0])).Fit("Grate", "Ambush", "Security"),
             Module(2, "Powerplant", new Vector3(24f, 0f, 0f), 1, 1,
                 Loot(Content.PistolBullet), Loot(Content.Gearbox), Loot(Content.ProgressParts[3][0]), Loot(Content.ProgressParts[4][0])).Fit("Spawners", "Furnace"));
-        Lab = Ship(LabScene, Info("Lab", "Lab", ShipOrganization.OTO, LevelInfoData.LevelSize.MED),
+        Lab = Ship(LabScene, Info("Lab", "Lab", ShipOrganization.OTO, LevelInfoData.LevelSize.MED, Content.Food),
             Terminals("HealthTerminal", "CharacterTerminal", "BuyMaterialsTerminal"),
             Module(0, "Lab", new Vector3(0f, 0f, 0f), 2, 1,
                 Loot(Content.PoisonDart), Loot(Content.Lens), Loot(Content.Spring),
@@ -115,8 +115,8 @@ static class LevelContent
         featuredLoot = featured, lotsOfLoot = featured.Select(_ => true).ToArray(),
     };
 
-    /// The loot rates: everything a loot table names, at the normal frequency; ammo and junk also
-    /// plentiful. Deeper depths are richer in units; parts are as rare at every depth.
+    /// The loot rates: everything a loot table names, at the normal frequency; ammo, food, fuel and
+    /// junk also plentiful. Deeper depths are richer in units; parts are as rare at every depth.
     static GameObject DropRates()
     {
         var go = new GameObject("LootDropRates");
@@ -139,6 +139,7 @@ static class LevelContent
         Add(Content.Food, LootDropRates.Frequency.Normal, 0.6f, 1, 1);
         Add(Content.Food, LootDropRates.Frequency.Plentiful, 1f, 1, 2);
         Add(Content.Fuel, LootDropRates.Frequency.Normal, 0.5f, 1, 1);
+        Add(Content.Fuel, LootDropRates.Frequency.Plentiful, 1f, 1, 2);
         Add(Content.Biscuit, LootDropRates.Frequency.Normal, 1f, 1, 1);
         foreach (PartItem part in Content.Parts)
         {

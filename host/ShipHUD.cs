@@ -198,8 +198,9 @@ static GameObject UI(string name, Transform parent, bool active = true)
                 trait = trait, background = trait.AddComponent<Image>(), title = Tmp("Title", trait.transform), detail = Tmp("Detail", trait.transform),
             };
         }
+        // A legend row for each kind of icon the map can show (each with its Legend/ term).
         hud.legendEntries = UI("Legend", layout.transform);
-        for (int i = 0; i < 10; i++)
+        for (int i = 0; i < 20; i++)
         {
             GameObject row = UI("Entry" + i, hud.legendEntries.transform, false);
             Img("Icon", row.transform);

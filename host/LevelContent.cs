@@ -69,7 +69,7 @@ static class LevelContent
                 Loot(Content.ProgressParts[3][0]), Loot(Content.ProgressParts[4][0])));
         Freighter = Ship(FreighterScene, Info("Freighter", "Freighter", ShipOrganization.CNT, LevelInfoData.LevelSize.MED, Content.Fuel),
             Terminals("HealthTerminal", "BuyMaterialsTerminal", "OxygenTerminal", "HeartstarterTerminal"),
-            Module(0, "Bridge", new Vector3(0f, 0f, 0f), 1, 1,
+            Module(0, "Breakroom", new Vector3(0f, 0f, 0f), 1, 1,
                 Loot(Content.Food), Loot(Content.Fuel), Loot(Content.CircuitBoard)),
             Module(1, "Cargo", new Vector3(12f, 0f, 0f), 3, 2,
                 Loot(Content.Fuel), Loot(Content.ShotgunShell), Loot(Content.Scrap), Loot(Content.Battery),

@@ -260,7 +260,7 @@ public class CombatJobTests
             return ship;
         }))
         {
-            var door = Find<Door>("BridgeDoor");
+            var door = Find<Door>("BreakroomDoor");
             GameObject health = Combat.Placed<HealthTerminal>().gameObject;
             GameObject power = Combat.Placed<PowerTerminal>().gameObject;
             Assert.Equal(PowerTerminal.PowerState.LOW, PowerTerminal.powerState);

@@ -52,7 +52,8 @@ static class LevelContent
         {
             Group(SpawnPoint.Category.Player, PlayerPrefab.Prefab, 1, 1),
             Group(SpawnPoint.Category.Consumable, MissionPrefabs.Get("FuelPickup"), 1, 2),
-            Group(SpawnPoint.Category.Exit, STEV, 1, 1),
+            // The exit near the arrival; those farther than 10 units are kept aside as alternatives.
+            Group(SpawnPoint.Category.Exit, STEV, 1, 1, 10f),
         };
         List<LevelGenerator.SpawnGroup> Terminals(params string[] terminals) =>
             common.Concat(terminals.Select(t => Group(SpawnPoint.Category.Terminal, MissionPrefabs.Get(t), 1, 1))).ToList();
@@ -161,8 +162,8 @@ static class LevelContent
     static Module.LootTableEntry Loot(vp_UnitType type, LootDropRates.Frequency frequency = LootDropRates.Frequency.Normal) =>
         new Module.LootTableEntry { unitType = type, frequency = frequency };
 
-    static LevelGenerator.SpawnGroup Group(SpawnPoint.Category category, GameObject prefab, float min, float max) =>
-        new LevelGenerator.SpawnGroup { category = category, prefab = prefab, alts = new Object[0], minCount = min, maxCount = max };
+    static LevelGenerator.SpawnGroup Group(SpawnPoint.Category category, GameObject prefab, float min, float max, float maxPlayerDistance = -1f) =>
+        new LevelGenerator.SpawnGroup { category = category, prefab = prefab, alts = new Object[0], minCount = min, maxCount = max, maxPlayerDistance = maxPlayerDistance };
 
     /// What the editor wrote for a level: its modules' loot tables and counts, and, from the loot
     /// rates, the least, most and expected of each item over the ship (at any depth and at each),

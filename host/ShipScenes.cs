@@ -155,8 +155,8 @@ static class ShipScenes
     }
 
     /// A ship level: its modules from the level content, the player's arrival, the exit and the
-    /// van bay in the first, and the level generator with the level's spawn groups; the
-    /// guide-dialog mission.
+    /// van bay in the first, a far exit in the last, and the level generator with the level's spawn
+    /// groups; the guide-dialog mission.
     static void BuildShip(LevelContent.ShipSpec spec)
     {
         MissionBase(Vector3.zero, spec.info);
@@ -166,6 +166,8 @@ static class ShipScenes
         Transform first = ship.transform.GetChild(0);
         ShipParts.SpawnPoint(first, new Vector3(0f, 0f, -1f), SpawnPoint.Category.Player);
         ShipParts.SpawnPoint(first, new Vector3(-4f, 0f, -4f), SpawnPoint.Category.Exit);
+        // An exit far from the arrival, in the last module: the alternative exit.
+        ShipParts.SpawnPoint(ship.transform.GetChild(spec.modules.Length - 1), new Vector3(-4f, 0f, -4f), SpawnPoint.Category.Exit);
 
         // Where the cleaners park their van when the ship has cleaning bots.
         ShipParts.Make("VanBay", first, new Vector3(-4f, 0f, 4f)).AddComponent<TydyVanSpawner>().tydyVanPrefab = Prop("TydyVan");

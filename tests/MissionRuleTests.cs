@@ -189,6 +189,22 @@ public class MissionRuleTests
     }
 
     [Fact]
+    public void Level_AStevFriendMeetsTheFarExitTooAndABiscuitScroungerFindsABiscuitInTheBreakroom()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            game.Host.Run("console trait");
+            game.Host.Run("console trait BISCUIT_SCROUNGER");
+            game.Host.Run("console trait STEV_FRIEND");
+            Location(LevelContent.FreighterScene);
+            BoardAndPlay(game);
+            Assert.Equal(2, Object.FindObjectsOfType<ExitButton>().Length);
+            Module breakroom = Object.FindObjectsOfType<Module>().Single(m => m.moduleName == "Breakroom");
+            Assert.Contains(breakroom.GetComponentsInChildren<Container>(), c => c.GetComponent<vp_Inventory>().GetUnitCount(Content.Biscuit) == 1);
+        }
+    }
+
+    [Fact]
     public void Level_UnknownSummariesAndDropsFallBack()
     {
         using (GameBoot game = StartMenuHelpers.Boot())

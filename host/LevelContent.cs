@@ -52,7 +52,8 @@ static class LevelContent
         {
             Group(SpawnPoint.Category.Player, PlayerPrefab.Prefab, 1, 1),
             Group(SpawnPoint.Category.Consumable, MissionPrefabs.Get("FuelPickup"), 1, 2),
-            Group(SpawnPoint.Category.Exit, STEV, 1, 1),
+            // The exit near the arrival; those farther than 10 units are kept aside as alternatives.
+            Group(SpawnPoint.Category.Exit, STEV, 1, 1, 10f),
         };
         List<LevelGenerator.SpawnGroup> Terminals(params string[] terminals) =>
             common.Concat(terminals.Select(t => Group(SpawnPoint.Category.Terminal, MissionPrefabs.Get(t), 1, 1))).ToList();
@@ -69,7 +70,7 @@ static class LevelContent
                 Loot(Content.ProgressParts[3][0]), Loot(Content.ProgressParts[4][0])));
         Freighter = Ship(FreighterScene, Info("Freighter", "Freighter", ShipOrganization.CNT, LevelInfoData.LevelSize.MED, Content.Fuel),
             Terminals("HealthTerminal", "BuyMaterialsTerminal", "OxygenTerminal", "HeartstarterTerminal"),
-            Module(0, "Bridge", new Vector3(0f, 0f, 0f), 1, 1,
+            Module(0, "Breakroom", new Vector3(0f, 0f, 0f), 1, 1,
                 Loot(Content.Food), Loot(Content.Fuel), Loot(Content.CircuitBoard)),
             Module(1, "Cargo", new Vector3(12f, 0f, 0f), 3, 2,
                 Loot(Content.Fuel), Loot(Content.ShotgunShell), Loot(Content.Scrap), Loot(Content.Battery),
@@ -162,8 +163,8 @@ static class LevelContent
     static Module.LootTableEntry Loot(vp_UnitType type, LootDropRates.Frequency frequency = LootDropRates.Frequency.Normal) =>
         new Module.LootTableEntry { unitType = type, frequency = frequency };
 
-    static LevelGenerator.SpawnGroup Group(SpawnPoint.Category category, GameObject prefab, float min, float max) =>
-        new LevelGenerator.SpawnGroup { category = category, prefab = prefab, alts = new Object[0], minCount = min, maxCount = max };
+    static LevelGenerator.SpawnGroup Group(SpawnPoint.Category category, GameObject prefab, float min, float max, float maxPlayerDistance = -1f) =>
+        new LevelGenerator.SpawnGroup { category = category, prefab = prefab, alts = new Object[0], minCount = min, maxCount = max, maxPlayerDistance = maxPlayerDistance };
 
     /// What the editor wrote for a level: its modules' loot tables and counts, and, from the loot
     /// rates, the least, most and expected of each item over the ship (at any depth and at each),

@@ -241,7 +241,7 @@ public class CampaignFlowJobTests
             Assert.True(Shows(game, "Prisoner: " + clone.data.ID));
             // Each trait's name stands in its box, beside the clone's details.
             foreach (CharacterTrait trait in clone.data.traits)
-                Assert.Contains(Shown(game), t => t.text == I2.Loc.ScriptLocalization.Get("Character Trait/" + trait.tag) && t.point.x < 480f);
+                Assert.Contains(Shown(game), t => t.text == trait.getName() && t.point.x < 480f);
 
             Assert.True(Click(game, "Status"));
             Assert.Equal(ProfileDisplay.Tab.STATUS, profile.currentTab);

@@ -1,8 +1,9 @@
 // Stand-in for what the player shows, for the start's `screen` and `click`: the texts that canvases
 // draw (enabled UI texts on active objects under an enabled canvas whose camera, if it has one, is
 // on), the text meshes and textured quads drawn in the last frame by a command buffer (the game's
-// immediate-mode UI), the labels and textures of the last GUI pass, and the clip of a video playing
-// on a camera (on its far plane, behind all else); each with the screen point at its centre
+// immediate-mode UI), the labels and textures of the last GUI pass, the clip of a video playing
+// on a camera (on its far plane, behind all else) and the sprites in front of the main camera
+// (behind the UI); each with the screen point at its centre
 // (pixels, origin bottom left, as the mouse position; a text mesh's centre is where its alignment
 // lays the text in its box). Pictures are named by their texture, sprite or clip; unnamed or fully
 // transparent ones are left out, and so is a mesh whose centre the clip rect of its draw hides.
@@ -88,6 +89,12 @@ namespace UnityEngine.UI
         internal static List<(string name, Vector2 point)> Pictures()
         {
             List<(string, Vector2)> shown = Shown(drawnPictures, g => g is Image image && image.sprite != null && image.color.a > 0f ? image.sprite.name : "");
+            Camera eye = Camera.main;
+            if (eye != null)
+                shown.InsertRange(0, EngineLoop.LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<SpriteRenderer>())
+                    .Where(r => r.enabled && r.sprite != null && r.sprite.name.Length > 0 && r.color.a > 0f)
+                    .Select(r => (r.sprite.name, eye.WorldToScreenPoint(r.transform.position))).Where(p => p.Item2.z > 0f)
+                    .Select(p => (p.Item1, new Vector2(p.Item2.x, p.Item2.y))));
             shown.InsertRange(0, EngineLoop.LiveObjects().Where(g => g.activeInHierarchy)
                 .SelectMany(g => g.GetComponents<Video.VideoPlayer>())
                 .Where(v => v.enabled && v.isPlaying && v.clip.name.Length > 0 && v.GetComponent<Camera>() is Camera cam && cam.enabled)

@@ -252,6 +252,17 @@ static class MissionPrefabs
             return go;
         });
         Add("Mission/StunSparks", () => { var go = new GameObject("StunSparks"); go.AddComponent<StunDamageState>(); return go; });
+        // A piece of a broken NPC: a small body that falls to the floor (on a layer nothing is
+        // blocked by), its picture named for the screen.
+        Add("Mission/Gib", () =>
+        {
+            var go = new GameObject("Gib");
+            go.layer = FL_Layer.TransparentFX;
+            go.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.2f, 0.2f);
+            go.AddComponent<Rigidbody>();
+            go.AddComponent<SpriteRenderer>().sprite = Content.Picture("Gib");
+            return go;
+        });
 
         ArmPlayer(PlayerPrefab.Prefab);
         // NPCs read the room the player is in (RoomTracker), as they do their own; bumping into
@@ -301,6 +312,7 @@ static class MissionPrefabs
             c.runSpeed = 3f;
             c.explosionPrefab = prefabs["Explosion"];
             c.fuseAudioEvent = "Play_BombSlug_Fuse";
+            c.explodeAudioEvent = "Play_BombSlug_Explode";
             // It sets its bomb off close enough for the blast (4 units) to reach its target.
             c.suicideState.suicideRange = 2f;
         }));
@@ -623,6 +635,8 @@ static class MissionPrefabs
         go.AddComponent<RadiationHandler>().radiationSourcePrefab = prefabs["SmallRadiation"].GetComponent<PeriodicDamageZone>();
         NPCDamageHandler damage = go.AddComponent<NPCDamageHandler>();
         damage.MaxHealth = damage.CurrentHealth = health;
+        // What it breaks into as it dies.
+        go.AddComponent<GibGenerator>().gibPrefabs = new[] { prefabs["Gib"] };
         GameObject sprite = Child(go.transform, "Sprite");
         sprite.AddComponent<SpriteRenderer>().sprite = Content.BlankSprite;
         sprite.AddComponent<FL_Animator>();

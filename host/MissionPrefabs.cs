@@ -194,12 +194,17 @@ static class MissionPrefabs
         }));
         Add("Mission/PoisonDart", () => Projectile<PoisonProjectile>("PoisonDart", 40f, 5f, p =>
         {
+            Trail(p.gameObject);
             p.type = vp_DamageInfo.DamageType.Poison;
             p.periodicDamage = 5f;
             p.damageInterval = 1f;
             p.damageIterations = 5;
         }));
-        Add("Mission/RadDart", () => Projectile<RadiationProjectile>("RadDart", 40f, 5f, p => p.radiationAttachmentDuration = 10f));
+        Add("Mission/RadDart", () => Projectile<RadiationProjectile>("RadDart", 40f, 5f, p =>
+        {
+            Trail(p.gameObject);
+            p.radiationAttachmentDuration = 10f;
+        }));
         Add("Mission/OxygenReturn", () => Projectile<OxygenProjectile>("OxygenReturn", 8f, 0f, p =>
         {
             p.homingDegreesPerSecond = 360f;
@@ -677,6 +682,13 @@ static class MissionPrefabs
         projectile.ImpactEvent = BulletImpact;
         setup(projectile);
         return go;
+    }
+
+    /// A dart's trail, cleared each time the projectile comes alive (ClearTrailRenderer).
+    static void Trail(GameObject go)
+    {
+        go.AddComponent<TrailRenderer>();
+        go.AddComponent<ClearTrailRenderer>();
     }
 
     /// A one-off visual effect: particles for a while, then the object removes itself.

@@ -121,6 +121,17 @@ static class PlayerPrefab
         // The sound events by the weapon's name (Play_Pistol_Fire); NPCs hear the shot.
         shooter.fireAudioEvent = "Play_" + type.name + "_Fire";
         shooter.dryFireAudioEvent = "Play_" + type.name + "_Dry_Fire";
+        if (weapon.WeaponType != FL_FPWeapon.Type.Firearm) return;
+        // A gun's muzzle flash: its picture (named for the screen) shows for a moment after a shot
+        // at the muzzle, half a unit ahead of the eye.
+        var flash = new GameObject("MuzzleFlash");
+        flash.transform.SetParent(go.transform, false);
+        flash.transform.localPosition = new Vector3(0f, -0.1f, 0.5f);
+        SpriteRenderer sprite = flash.AddComponent<SpriteRenderer>();
+        sprite.sprite = Content.Picture("MuzzleFlash");
+        sprite.enabled = false;
+        flash.AddComponent<MuzzleFlash>();
+        shooter.MuzzleFlash = flash;
     }
 
     /// A pain HUD overlay: placeholder art named for the screen.

@@ -30,6 +30,8 @@ static class MapContent
     public static SupplyStarMapEntity Supply;
     public static TydyStarMapEntity Tydy;
     public static AnimationStarMapEntity Explosion;
+    /// Drifting wreckage: a plain marker, placed and saved under its name.
+    public static DebrisStarMapEntity Debris;
     /// Enemy prefabs of the depths' groups, and the mission prefabs a level instance names.
     public static GameObject Gremlin, Grub, Head, PirateSpawner, TreasureBot, CleaningBot;
     public static GameObject Turret, SecurityCamera, SecurityRobot, Spawner;
@@ -121,6 +123,7 @@ static class MapContent
             e.deliverDisplayConfig = EventConfig; e.deliverIllustration = EventArt; e.deliverAudioEvent = "Play_Starmap_Supply";
         });
         Tydy = Ship<TydyStarMapEntity>("Tydy", e => e.botCount = 2);
+        Debris = Content.Prefab<DebrisStarMapEntity>("Debris", e => { }, Content.Picture("Debris"));
     }
 
     /// The Campaign fields that generate the map, as its inspector held them.
@@ -222,6 +225,7 @@ static class MapContent
             Spawn(Treasure, 0.03f, Campaign.EffectType.BENEFICIAL),
             Spawn(Supply, 0.03f, Campaign.EffectType.BENEFICIAL),
             Spawn(Tydy, 0.03f, Campaign.EffectType.NEUTRAL, PlatformManager.DLC.TYDY),
+            Spawn(Debris, 0.05f, Campaign.EffectType.NEUTRAL),
         },
         healthTerminalAmount = 200f,
     };

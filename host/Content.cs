@@ -205,6 +205,7 @@ static class Content
             Trait(CharacterTrait.Tag.SLEEPY, CharacterTrait.TagGroup.NONE, CharacterTrait.Alignment.NEGATIVE),
             Trait(CharacterTrait.Tag.HEEDLESS, CharacterTrait.TagGroup.NONE, CharacterTrait.Alignment.NEGATIVE),
             Trait(CharacterTrait.Tag.ILL_PREPARED, CharacterTrait.TagGroup.NONE, CharacterTrait.Alignment.NEGATIVE),
+            Trait(CharacterTrait.Tag.COLOR_BLIND, CharacterTrait.TagGroup.NONE, CharacterTrait.Alignment.NEGATIVE),
         },
     };
 

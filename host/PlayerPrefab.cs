@@ -56,9 +56,14 @@ static class PlayerPrefab
         slots.slots.Add(Slot(player, "tool", -1, Content.GrenadeThrower, Content.MineThrower));
         slots.foon = Content.Foon;
 
-        // The camera's grading: toxic gas (Nausea) grades a copy of it, the character restores it.
+        // The camera's grading: toxic gas (Nausea) grades a copy of it, the character restores it;
+        // a colour-blind clone sees through a grading that takes the colour out.
         var grading = new PostProcessingProfile { name = "Normal" };
-        player.AddComponent<Character>().normalProfile = grading;
+        Character character = player.AddComponent<Character>();
+        character.normalProfile = grading;
+        character.colorBlindProfile = new PostProcessingProfile { name = "ColorBlind" };
+        character.colorBlindProfile.colorGrading.enabled = true;
+        character.colorBlindProfile.colorGrading.settings.basic.saturation = 0f;
         player.AddComponent<Upgrades>().upgrades = Content.MakeUpgrades();
         FL_PlayerDamageHandler health = player.AddComponent<FL_PlayerDamageHandler>();
         health.MaxHealth = health.CurrentHealth = 500f;

@@ -87,6 +87,15 @@ static class LevelContent
             Module(2, "Warp", new Vector3(24f, 0f, 0f), 1, 1,
                 Loot(Content.ShotgunShell), Loot(Content.Gearbox), Loot(Content.Teapot)).Fit("WarpRoom"));
         Ships = new[] { Derelict, Freighter, Lab };
+        // What the destination panel features: a terminal worth naming aboard, and the components
+        // a ship is a source of (two or more read as junk), some in plenty.
+        Derelict.info.featuredTerminal = MissionPrefabs.Get("TorpedoTerminal");
+        Derelict.info.featuredComponents = new[] { Content.Duranium, Content.BioMass };
+        Freighter.info.featuredTerminal = MissionPrefabs.Get("HeartstarterTerminal");
+        Freighter.info.featuredComponents = new[] { Content.Plastic, Content.CPU };
+        Freighter.info.lotsOfComponent = true;
+        Lab.info.featuredComponents = new[] { Content.Plastic };
+        Lab.info.lotsOfComponent = true;
 
         Resources.Register("AllLevelSummaries", EngineLoop.Asset(() =>
         {

@@ -200,6 +200,16 @@ static class LegacyScenes
         Button(page, "Rest", 550f, -400f, screen.onRestButton);
         screen.profilePrefab = FlowContent.Profile;
         screen.defaultProfileTab = ProfileDisplay.Tab.STATUS;
+        // The part's and the traits' tooltip, shown below them (over the description) while the
+        // pointer is on one.
+        GameObject tooltip = Rect(page, "Tooltip", 550f, 40f, 500f, 140f, false);
+        TextMeshProUGUI tooltipLabel = Tmp(tooltip, "Text", 0f, 0f, 500f);
+        foreach (Text text in screen.traitText.Append(screen.majorPartText))
+        {
+            TooltipEventHandler handler = text.gameObject.AddComponent<TooltipEventHandler>();
+            handler.tooltip = tooltip;
+            handler.tooltipLabel = tooltipLabel;
+        }
     }
 
     /// The older new-clone page: the clone's name, sex and two traits; the goods a new clone gets

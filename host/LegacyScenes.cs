@@ -344,6 +344,23 @@ static class LegacyScenes
             Label(go, "Name", 0f, 0f, tiles[i].upgrade, 200f);
         }
         Button(w.workbench, "Parts Locker", 0f, -400f, w.showPartsLocker);
+        // The crafting list: a toggle for each of the player's upgrades, named after it, with a
+        // check (built, green) and a cross (its parts wanting, red); switching one on builds it.
+        CraftingManager crafting = Rect(w.workbench, "CraftingList", 0f, 0f, 0f, 0f).AddComponent<CraftingManager>();
+        Sprite check = Content.Picture("Check"), cross = Content.Picture("Cross");
+        Upgrade[] upgrades = PlayerPersistence.instance.GetComponent<Upgrades>().upgrades;
+        for (int i = 0; i < upgrades.Length; i++)
+        {
+            GameObject go = Rect(crafting.gameObject, upgrades[i].internalName, -450f + 250f * (i / 9), 30f - 38f * (i % 9), 240f, 36f);
+            go.AddComponent<Image>();
+            CraftToggle toggle = go.AddComponent<CraftToggle>();
+            toggle.upgrade = upgrades[i];
+            toggle.craftingManager = crafting;
+            go.AddComponent<ToggleButton>().onValueChanged.AddListener(toggle.onValueChanged);
+            Label(go, "Name", 0f, 0f, upgrades[i].internalName, 200f);
+            (toggle.checkImage = Picture(go, "Check", -105f, 0f, 24f)).sprite = check;
+            (toggle.crossImage = Picture(go, "Cross", -105f, 0f, 24f)).sprite = cross;
+        }
 
         PartOverlay partOverlay = Rect(page, "PartOverlay", 0f, 0f, 300f, 100f).AddComponent<PartOverlay>();
         partOverlay.description = Rect(partOverlay.gameObject, "Description", 0f, -150f, 400f, 100f).GetComponent<RectTransform>();

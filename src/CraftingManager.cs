@@ -23,11 +23,35 @@ public class CraftingManager : MonoBehaviour
 			Upgrades upgrades = player.GetComponent<Upgrades>();
 			upgrades.craft(toggle.upgrade, player, Campaign.instance, true);
 			Campaign.instance.Save(null);
+			// The parts it took leave the profile's inventory tab.
+			if (ProfileTabs.instance != null)
+			{
+				ProfileTabs.instance.RefreshInvTab();
+			}
 		}
 		// Crafting changes what the others can do; a refused toggle goes back to its state.
+		refresh();
+	}
+
+	/// <summary>
+	/// Every toggle shows its upgrade's state: as the list comes up, and after each toggle.
+	/// </summary>
+	void Start()
+	{
+		refresh();
+	}
+
+	void refresh()
+	{
 		foreach (CraftToggle craftToggle in GetComponentsInChildren<CraftToggle>(true))
 		{
 			craftToggle.refresh();
+			// A refused toggle is off again, so the next click tries once more.
+			ToggleButton button = craftToggle.GetComponent<ToggleButton>();
+			if (button != null)
+			{
+				button.isOn = craftToggle.upgrade.crafted;
+			}
 		}
 	}
 }

@@ -179,4 +179,40 @@ public class LegacyScreenJobTests
             game.NoExceptions();
         }
     }
+
+    [Fact]
+    public void TheOldCraftingListBuildsAnUpgradeWhosePartsAreHeldAndRefusesOneWhoseAreNot()
+    {
+        using (GameBoot game = Boot())
+        {
+            Campaign campaign = Campaign.instance;
+            campaign.getPlayer().GetComponent<Character>().clearTraits();
+            FL_PlayerInventory inventory = ThePlayer.Inventory;
+            inventory.TryGiveUnits(Content.Spring, 1);
+            Open(game, "workbench");
+            WorkbenchScreen screen = Object.FindObjectOfType<WorkbenchScreen>();
+            Assert.True(CampaignFlowHelpers.WaitFor(game, () => !screen.getIsAnimating()));
+            CraftToggle Toggle(string upgrade) => Object.FindObjectsOfType<CraftToggle>().Single(t => t.name == upgrade);
+
+            // The pistol's ammo wants the spring held: its toggle builds it and turns green.
+            Tap(game, "PistolAmmo_L1");
+            Assert.True(campaign.getUpgrades().findUpgrade("PistolAmmo_L1").crafted);
+            Assert.Equal(0, inventory.GetUnitCount("Spring"));
+            Assert.True(Toggle("PistolAmmo_L1").checkImage.enabled);
+            Assert.Equal(Color.green, Toggle("PistolAmmo_L1").checkImage.color);
+
+            // Health wants a battery and a circuit board, not held: refused, red; once they are
+            // held, the next click builds it.
+            Tap(game, "Health_L1");
+            Assert.False(campaign.getUpgrades().findUpgrade("Health_L1").crafted);
+            Assert.True(Toggle("Health_L1").crossImage.enabled);
+            Assert.Equal(Color.red, Toggle("Health_L1").crossImage.color);
+            inventory.TryGiveUnits(Content.Battery, 1);
+            inventory.TryGiveUnits(Content.CircuitBoard, 1);
+            campaign.getUpgrades().refreshStates();
+            Tap(game, "Health_L1");
+            Assert.True(campaign.getUpgrades().findUpgrade("Health_L1").crafted);
+            game.NoExceptions();
+        }
+    }
 }

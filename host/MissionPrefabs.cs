@@ -194,12 +194,17 @@ static class MissionPrefabs
         }));
         Add("Mission/PoisonDart", () => Projectile<PoisonProjectile>("PoisonDart", 40f, 5f, p =>
         {
+            Trail(p.gameObject);
             p.type = vp_DamageInfo.DamageType.Poison;
             p.periodicDamage = 5f;
             p.damageInterval = 1f;
             p.damageIterations = 5;
         }));
-        Add("Mission/RadDart", () => Projectile<RadiationProjectile>("RadDart", 40f, 5f, p => p.radiationAttachmentDuration = 10f));
+        Add("Mission/RadDart", () => Projectile<RadiationProjectile>("RadDart", 40f, 5f, p =>
+        {
+            Trail(p.gameObject);
+            p.radiationAttachmentDuration = 10f;
+        }));
         Add("Mission/OxygenReturn", () => Projectile<OxygenProjectile>("OxygenReturn", 8f, 0f, p =>
         {
             p.homingDegreesPerSecond = 360f;
@@ -252,6 +257,17 @@ static class MissionPrefabs
             return go;
         });
         Add("Mission/StunSparks", () => { var go = new GameObject("StunSparks"); go.AddComponent<StunDamageState>(); return go; });
+        // A piece of a broken NPC: a small body that falls to the floor (on a layer nothing is
+        // blocked by), its picture named for the screen.
+        Add("Mission/Gib", () =>
+        {
+            var go = new GameObject("Gib");
+            go.layer = FL_Layer.TransparentFX;
+            go.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.2f, 0.2f);
+            go.AddComponent<Rigidbody>();
+            go.AddComponent<SpriteRenderer>().sprite = Content.Picture("Gib");
+            return go;
+        });
 
         ArmPlayer(PlayerPrefab.Prefab);
         // NPCs read the room the player is in (RoomTracker), as they do their own; bumping into
@@ -301,6 +317,7 @@ static class MissionPrefabs
             c.runSpeed = 3f;
             c.explosionPrefab = prefabs["Explosion"];
             c.fuseAudioEvent = "Play_BombSlug_Fuse";
+            c.explodeAudioEvent = "Play_BombSlug_Explode";
             // It sets its bomb off close enough for the blast (4 units) to reach its target.
             c.suicideState.suicideRange = 2f;
         }));
@@ -623,6 +640,8 @@ static class MissionPrefabs
         go.AddComponent<RadiationHandler>().radiationSourcePrefab = prefabs["SmallRadiation"].GetComponent<PeriodicDamageZone>();
         NPCDamageHandler damage = go.AddComponent<NPCDamageHandler>();
         damage.MaxHealth = damage.CurrentHealth = health;
+        // What it breaks into as it dies.
+        go.AddComponent<GibGenerator>().gibPrefabs = new[] { prefabs["Gib"] };
         GameObject sprite = Child(go.transform, "Sprite");
         sprite.AddComponent<SpriteRenderer>().sprite = Content.BlankSprite;
         sprite.AddComponent<FL_Animator>();
@@ -663,6 +682,13 @@ static class MissionPrefabs
         projectile.ImpactEvent = BulletImpact;
         setup(projectile);
         return go;
+    }
+
+    /// A dart's trail, cleared each time the projectile comes alive (ClearTrailRenderer).
+    static void Trail(GameObject go)
+    {
+        go.AddComponent<TrailRenderer>();
+        go.AddComponent<ClearTrailRenderer>();
     }
 
     /// A one-off visual effect: particles for a while, then the object removes itself.

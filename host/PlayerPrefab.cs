@@ -56,9 +56,14 @@ static class PlayerPrefab
         slots.slots.Add(Slot(player, "tool", -1, Content.GrenadeThrower, Content.MineThrower));
         slots.foon = Content.Foon;
 
-        // The camera's grading: toxic gas (Nausea) grades a copy of it, the character restores it.
+        // The camera's grading: toxic gas (Nausea) grades a copy of it, the character restores it;
+        // a colour-blind clone sees through a grading that takes the colour out.
         var grading = new PostProcessingProfile { name = "Normal" };
-        player.AddComponent<Character>().normalProfile = grading;
+        Character character = player.AddComponent<Character>();
+        character.normalProfile = grading;
+        character.colorBlindProfile = new PostProcessingProfile { name = "ColorBlind" };
+        character.colorBlindProfile.colorGrading.enabled = true;
+        character.colorBlindProfile.colorGrading.settings.basic.saturation = 0f;
         player.AddComponent<Upgrades>().upgrades = Content.MakeUpgrades();
         FL_PlayerDamageHandler health = player.AddComponent<FL_PlayerDamageHandler>();
         health.MaxHealth = health.CurrentHealth = 500f;
@@ -121,6 +126,17 @@ static class PlayerPrefab
         // The sound events by the weapon's name (Play_Pistol_Fire); NPCs hear the shot.
         shooter.fireAudioEvent = "Play_" + type.name + "_Fire";
         shooter.dryFireAudioEvent = "Play_" + type.name + "_Dry_Fire";
+        if (weapon.WeaponType != FL_FPWeapon.Type.Firearm) return;
+        // A gun's muzzle flash: its picture (named for the screen) shows for a moment after a shot
+        // at the muzzle, half a unit ahead of the eye.
+        var flash = new GameObject("MuzzleFlash");
+        flash.transform.SetParent(go.transform, false);
+        flash.transform.localPosition = new Vector3(0f, -0.1f, 0.5f);
+        SpriteRenderer sprite = flash.AddComponent<SpriteRenderer>();
+        sprite.sprite = Content.Picture("MuzzleFlash");
+        sprite.enabled = false;
+        flash.AddComponent<MuzzleFlash>();
+        shooter.MuzzleFlash = flash;
     }
 
     /// A pain HUD overlay: placeholder art named for the screen.

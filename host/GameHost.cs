@@ -22,7 +22,7 @@ public class GameHost
     public void Boot(string firstScene = FirstScene)
     {
         RunInitializers(RuntimeInitializeLoadType.BeforeSceneLoad);
-        InputMaps.BindKeyboard();
+        InputMaps.BindKeyboardAndMouse();
         Scenes.Register();
         SceneManager.LoadScene(firstScene);
         RunInitializers(RuntimeInitializeLoadType.AfterSceneLoad);

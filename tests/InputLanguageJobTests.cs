@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using I2.Loc;
 using UnityEngine;
 using Xunit;
@@ -66,6 +67,28 @@ public class InputLanguageJobTests
             game.Host.Frames(1);
             game.Host.Press("Crouch");
             Assert.False(player.Crouch.Active);
+        }
+    }
+
+    [Fact]
+    public void TheMouseButtonsFireAndUseAsAttackAndInteract()
+    {
+        // On the tug, its lens in a locker, the pistol wielded: the left button held fires it, the
+        // right button opens the locker the player faces (the keyboard and mouse maps of the start).
+        using (GameBoot game = Combat.Board(() => ShipTestHelpers.Location(null, 0, Content.Lens)))
+        {
+            Combat.Wield(game, Content.Pistol, 12);
+            game.Host.Run("hold Mouse0");
+            game.Host.Run("wait 60");
+            game.Host.Run("release Mouse0");
+            Assert.Equal(2, ThePlayer.Events.CurrentWeaponAmmoCount.Get());
+
+            Container locker = Container.all.Single(c => c.GetComponent<vp_Inventory>().GetUnitCount(Content.Lens) == 1);
+            ShipTestHelpers.Approach(game, locker.GetComponentInChildren<ContainerButton>());
+            game.Host.Run("key Mouse1");
+            Assert.True(locker.getIsOpen());
+            Assert.Contains(Content.Lens, ThePlayer.Inventory.missionInventory);
+            game.NoExceptions();
         }
     }
 

@@ -228,19 +228,48 @@ static class Content
     /// The regular campaign.
     public static CampaignMode MakeDefaultMode() => new CampaignMode { internalName = "Default", modifiers = new List<CampaignMode.Modifier>() };
 
-    /// Two workplace challenges: one open after a completion, one that also needs points.
+    /// The workplace challenges: Brittle opens after a completion, the others also need points.
     public static CampaignMode[] MakeChallengeModes() => new[]
     {
-        new CampaignMode
-        {
-            internalName = "Brittle", releaseGroup = CampaignMode.ReleaseGroup.WORKPLACE_CHALLENGES,
-            modifiers = new List<CampaignMode.Modifier> { new CampaignMode.Modifier { key = CampaignMode.Modifier.Key.BRITTLE_PLAYER, value = 1f } },
-        },
-        new CampaignMode
-        {
-            internalName = "Slippery", releaseGroup = CampaignMode.ReleaseGroup.WORKPLACE_CHALLENGES, pointsRequired = 3,
-            modifiers = new List<CampaignMode.Modifier> { new CampaignMode.Modifier { key = CampaignMode.Modifier.Key.PERMANENTLY_SLIPPERY_PLAYER, value = 1f } },
-        },
+        Challenge("Brittle", 0, (CampaignMode.Modifier.Key.BRITTLE_PLAYER, 1f)),
+        Challenge("Slippery", 3, (CampaignMode.Modifier.Key.PERMANENTLY_SLIPPERY_PLAYER, 1f)),
+        // The map and its parts: depths two lanes deep of which only the first holds anything,
+        // the first progress part three columns on, the later ones as close as they fit, one or
+        // two major parts a ship and a single part to each upgrade.
+        Challenge("Flotsam", 5, (CampaignMode.Modifier.Key.DEPTH_SIZE, 2f), (CampaignMode.Modifier.Key.FLOTSAM, 1f),
+            (CampaignMode.Modifier.Key.FIRST_PART_DISTANCE, 3f), (CampaignMode.Modifier.Key.CLOSE_PARTS, 1f),
+            (CampaignMode.Modifier.Key.MAJOR_PART_COUNT, 1.5f), (CampaignMode.Modifier.Key.MAX_PARTS_PER_UPGRADE, 1f)),
+        // What a location is: wormholes and empty space anywhere, from the first columns on, fewer
+        // ships, and half the roads between depths gone.
+        Challenge("Uncharted", 8, (CampaignMode.Modifier.Key.WORMHOLE_OVERRIDE_CHANCE, 0.1f),
+            (CampaignMode.Modifier.Key.EMPTY_LOCATION_OVERRIDE_CHANCE, 0.15f), (CampaignMode.Modifier.Key.ALLOW_EARLY_NON_LEVEL_LOCATIONS, 1f),
+            (CampaignMode.Modifier.Key.SHIP_LOCATION_CHANCE, 0.4f), (CampaignMode.Modifier.Key.DEPTH_CROSSING_CULL_CHANCE, 0.5f)),
+        // The star map hides each ship's crew and traits, and every clone is disoriented.
+        Challenge("BlindJump", 10, CharacterTrait.Tag.DISORIENTED, Campaign.WeaponRestriction.NONE,
+            (CampaignMode.Modifier.Key.ALL_NPCS_HIDDEN_IN_STARMAP, 1f), (CampaignMode.Modifier.Key.SHIP_TRAITS_HIDDEN_IN_STARMAP, 1f)),
+        // The player: tools only, a longer reach, fast doors, the light always on, and the upgrades
+        // of a weapon open before the weapon is built.
+        Challenge("Handyman", 12, CharacterTrait.Tag.NONE, Campaign.WeaponRestriction.TOOL,
+            (CampaignMode.Modifier.Key.BASE_UPGRADES_UNLOCKED, 1f), (CampaignMode.Modifier.Key.ADDITIONAL_INTERACT_DISTANCE, 2f),
+            (CampaignMode.Modifier.Key.DOOR_SPEED_OVERRIDE, 4f), (CampaignMode.Modifier.Key.PLAYER_LIGHT_FORCE_ON, 1f)),
+        // Every ship with spawnable enemies has an enemy spawner, which starts soon, spawns often
+        // and with its other effect.
+        Challenge("Infestation", 15, (CampaignMode.Modifier.Key.MIN_NPC_SPAWNERS, 1f), (CampaignMode.Modifier.Key.NPC_SPAWNER_INITIAL_DELAY, 5f),
+            (CampaignMode.Modifier.Key.NPC_SPAWNER_MIN_INTERVAL, 10f), (CampaignMode.Modifier.Key.NPC_SPAWNER_MAX_INTERVAL, 15f),
+            (CampaignMode.Modifier.Key.NPC_SPAWNER_ALT_EFFECTS, 1f)),
+        // Every enemy is a boss, and an unalerted one sees twenty units.
+        Challenge("Bosses", 20, (CampaignMode.Modifier.Key.ALL_BOSS, 1f), (CampaignMode.Modifier.Key.MONSTER_VISION_RANGE_OVERRIDE, 20f)),
+    };
+
+    static CampaignMode Challenge(string name, int points, params (CampaignMode.Modifier.Key key, float value)[] modifiers) =>
+        Challenge(name, points, CharacterTrait.Tag.NONE, Campaign.WeaponRestriction.NONE, modifiers);
+
+    static CampaignMode Challenge(string name, int points, CharacterTrait.Tag trait, Campaign.WeaponRestriction weapons,
+        params (CampaignMode.Modifier.Key key, float value)[] modifiers) => new CampaignMode
+    {
+        internalName = name, releaseGroup = CampaignMode.ReleaseGroup.WORKPLACE_CHALLENGES, pointsRequired = points,
+        fixedCharacterTrait = trait, weaponRestriction = weapons,
+        modifiers = modifiers.Select(m => new CampaignMode.Modifier { key = m.key, value = m.value }).ToList(),
     };
 
     /// Placeholder art that the screen lists by its name (a picture a player points at).

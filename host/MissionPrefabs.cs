@@ -171,6 +171,8 @@ static class MissionPrefabs
 
         // Explosions, projectiles, mines and bombs.
         Add("Mission/ExplosionSmoke", () => Effect("ExplosionSmoke", 1f));
+        // The spawners' other spawn effect (the NPC_SPAWNER_ALT_EFFECTS challenges').
+        Add("Mission/SpawnSparks", () => Effect("SpawnSparks", 1f));
         Add("Mission/Explosion", () =>
         {
             var go = new GameObject("Explosion");
@@ -420,8 +422,9 @@ static class MissionPrefabs
             successHackLevel = next, logMessage = true, objectName = objectName, enableMesh = string.Empty,
         };
 
-    /// An NPC spawner: up to three of its items (or the level's enemies) with a puff of smoke,
-    /// the first after a delay, then between min and max seconds apart.
+    /// An NPC spawner: up to three of its items (or the level's enemies) with a puff of smoke (or
+    /// sparks and their sound, in a challenge that asks for them), the first after a delay, then
+    /// between min and max seconds apart.
     static GameObject Spawner(string name, float delay, float min, float max, string audio, params NPCSpawner.RespawnItem[] items)
     {
         var go = new GameObject(name);
@@ -435,6 +438,8 @@ static class MissionPrefabs
         spawner.spawnEffect = prefabs["ExplosionSmoke"];
         spawner.spawnEffectDuration = 0.5f;
         spawner.spawnAudioEvent = audio;
+        spawner.altSpawnEffect = prefabs["SpawnSparks"];
+        spawner.altSpawnAdditionalAudioEvent = "Play_NPC_Spawn_Sparks";
         return go;
     }
 

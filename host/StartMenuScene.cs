@@ -40,6 +40,7 @@ static class StartMenuScene
         menu.tydyTextHeight = 60f;
         menu.challengesBackground = menu.challengesUnlockedIllustration = menu.browniePointIcon = Content.BlankTexture;
         menu.challengeLockClosed = menu.challengeLockOpen = Content.BlankTexture;
+        menu.challengeOptionButtonMinWidth = 360f; // leaves the page's right part to a challenge's description
         menu.newChallengeAlertAnim = new List<Texture> { Content.BlankTexture, Content.BlankTexture };
         menu.unlockSequenceScale = Content.Curve(1f, 1f);
         menu.unlockSequenceFrame = Content.Curve(0f, 1f);

@@ -8,9 +8,15 @@ using UnityEngine.SceneManagement;
 
 static class StarMapHelpers
 {
-    public static GameBoot Boot(int fuel = 3, int food = 3, int warp = 0, int seed = 7)
+    /// A mode (a challenge's name) is the run's as the start menu sets it, its tutorials skipped.
+    public static GameBoot Boot(int fuel = 3, int food = 3, int warp = 0, int seed = 7, string mode = null)
     {
         GameBoot game = StartMenuHelpers.Boot();
+        if (mode != null)
+        {
+            Run.setMode(Run.getModeByName(mode));
+            Run.tutorialLocations.ForEach(t => t.completed = true);
+        }
         Random.InitState(seed);
         Campaign.instance.getUpgrades().init();
         SetCount(Content.Fuel, fuel);

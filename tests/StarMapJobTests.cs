@@ -1,6 +1,7 @@
 // The star-map jobs (J30-J41, J50, J54) and the rules they rest on. Each boots the start menu,
 // starts a run and opens the star-map page (StarMapHelpers.Boot), or turns to the star map of the
 // campaign flow (J36), then clicks what the map draws.
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -632,6 +633,61 @@ public class StarMapJobTests
             .Where(l => l != null && !(l is StartCampaignLocation)).ToList();
         Assert.NotEmpty(early);
         Assert.All(early, l => Assert.IsType<LevelCampaignLocation>(l));
+    }
+
+    static List<CampaignLocation> Placed() => Enumerable.Range(0, 12)
+        .SelectMany(x => Enumerable.Range(0, 8).Select(y => Run.getLocation(x, y))).Where(l => l != null).ToList();
+
+    [Fact]
+    public void Generation_FlotsamKeepsToEachDepthsTopLaneAndBringsItsPartsClose()
+    {
+        using GameBoot game = Boot(mode: "Flotsam");
+        List<CampaignLocation> placed = Placed();
+        // Depths two lanes deep, the second lane empty; the first part three columns on.
+        Assert.All(Run.depths, d => Assert.Equal(2, d.size));
+        Assert.All(placed.Where(l => l.y % 2 == 1), l => Assert.IsType<EmptyCampaignLocation>(l));
+        Assert.Contains(placed, l => l.y == 2 && l is LevelCampaignLocation);
+        Campaign.PartPlacementInfo part = Run.getProgressPartInfo();
+        Assert.Equal((3, 0), (part.x, part.y));
+        // One or two major parts a ship, one part an upgrade (progress upgrades keep theirs).
+        Assert.All(placed.OfType<LevelCampaignLocation>(), s => Assert.InRange(s.levelInstance.majorParts.Count, 1, 2));
+        Upgrades upgrades = Run.getUpgrades();
+        Assert.All(upgrades.upgrades.Where(u => !u.isProgress), u => Assert.True(u.parts.Count <= 1));
+        Assert.Single(upgrades.findUpgrade("Shotgun_L1").parts);
+        Assert.Equal(2, upgrades.findUpgrade("DepthProgress_L1").parts.Count);
+
+        // A later part, of a depth not yet generated, comes to the nearest column.
+        foreach (string progress in new[] { "DepthProgress_L1", "DepthProgress_L2" })
+            upgrades.findUpgrade(progress).craft(PlayerPersistence.instance, null);
+        Run.populateMap();
+        part = Run.getProgressPartInfo();
+        Assert.Equal((Run.currentLocation.x + 1, Run.getDepthStartY(2)), (part.x, part.y));
+    }
+
+    [Fact]
+    public void Generation_UnchartedPutsEmptySpaceAndWormholesAnywhereAndCutsRoadsBetweenDepths()
+    {
+        using GameBoot game = Boot(mode: "Uncharted");
+        List<CampaignLocation> placed = Placed();
+        Assert.Contains(placed, l => l.x < 3 && !(l is LevelCampaignLocation) && !(l is StartCampaignLocation));
+        Assert.Contains(placed, l => l is WormholeCampaignLocation);
+        // Some pair of neighbours on either side of a depth's bottom edge has no road.
+        var crossings = placed.Where(l => l.y == Run.getDepthStartY(1) - 1 && Run.getLocation(l.x, l.y + 1) != null).ToList();
+        Assert.Contains(crossings, l => !l.allOutRoads.Concat(l.allInRoads).Contains(Run.getLocation(l.x, l.y + 1)));
+    }
+
+    [Fact]
+    public void Select_ABlindJumpsDetailPanelHidesTheCrewAndTheTraits()
+    {
+        using GameBoot game = Boot(mode: "BlindJump");
+        LevelCampaignLocation ship = Placed().OfType<LevelCampaignLocation>()
+            .First(l => l.distanceFromPlayer == 1 && l.levelInstance.traitTags.Count > 0);
+        Assert.All(ship.levelInstance.getEnemyPopulation(), p => Assert.True(p.hidden));
+
+        Select(game, ship);
+        Assert.True(StartMenuHelpers.Shows(game, "Unknown") && StartMenuHelpers.Shows(game, "?"));
+        foreach (ShipTrait.Tag trait in ship.levelInstance.traitTags)
+            Assert.False(StartMenuHelpers.Shows(game, I2.Loc.ScriptLocalization.Get("Ship Trait/" + trait)));
     }
 
     [Fact]

@@ -251,7 +251,7 @@ static class Content
         // of a weapon open before the weapon is built.
         Challenge("Handyman", 12, CharacterTrait.Tag.NONE, Campaign.WeaponRestriction.TOOL,
             (CampaignMode.Modifier.Key.BASE_UPGRADES_UNLOCKED, 1f), (CampaignMode.Modifier.Key.ADDITIONAL_INTERACT_DISTANCE, 2f),
-            (CampaignMode.Modifier.Key.DOOR_SPEED_OVERRIDE, 4f), (CampaignMode.Modifier.Key.PLAYER_LIGHT_FORCE_ON, 1f)),
+            (CampaignMode.Modifier.Key.DOOR_SPEED_OVERRIDE, 12f), (CampaignMode.Modifier.Key.PLAYER_LIGHT_FORCE_ON, 1f)),
         // Every ship with spawnable enemies has an enemy spawner, which starts soon, spawns often
         // and with its other effect.
         Challenge("Infestation", 15, (CampaignMode.Modifier.Key.MIN_NPC_SPAWNERS, 1f), (CampaignMode.Modifier.Key.NPC_SPAWNER_INITIAL_DELAY, 5f),

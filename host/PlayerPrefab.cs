@@ -91,6 +91,10 @@ static class PlayerPrefab
         camera.AddComponent<FL_FPCamera>();
         camera.AddComponent<PostProcessingBehaviour>().profile = grading;
         camera.AddComponent<MotionBlur>();
+        // The torch, which the ship's lighting switches on in the dark and off in the light.
+        var torch = new GameObject("Torch");
+        torch.transform.SetParent(camera.transform, false);
+        torch.AddComponent<Light>().enabled = false;
 
         foreach (FL_UnitBankType type in Content.Weapons)
             Weapon(camera.transform, type);

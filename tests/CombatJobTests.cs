@@ -132,6 +132,33 @@ public class CombatJobTests
     }
 
     [Fact]
+    public void Handyman_ReachesTwoUnitsFurtherOpensDoorsFastAndKeepsTheTorchOn()
+    {
+        using (var game = Combat.Board(() =>
+        {
+            Campaign.instance.setMode(Campaign.instance.getModeByName("Handyman"));
+            return Location(LevelContent.DerelictScene);
+        }))
+        {
+            // The tug's rooms are lit, yet the torch is on.
+            Assert.True(PlayerPersistence.instance.GetComponentInChildren<Light>().enabled);
+
+            // The crew door's panel answers from three and a half units away.
+            var door = Find<Door>("CrewDoor");
+            DoorPanel panel = door.GetComponentsInChildren<DoorPanel>().First(p => p.name == "PanelFront");
+            WalkTo(game, new Vector3(2.2f, 0f, -1.3f));
+            Face(panel.GetComponent<Collider>().bounds.center);
+            game.Host.Frames(2);
+            Assert.True(panel.selected);
+            game.Host.Press("Interact");
+            Assert.Equal(Door.State.OPEN, door.state);
+            // Open in a quarter of a second, a third of the door's own time.
+            game.Host.Frames(15);
+            Assert.Equal(2.8f, door.transform.Find("Leaf").localPosition.y, 3);
+        }
+    }
+
+    [Fact]
     public void J80_ContainerGivesItsContentsAsItemsAndMerits()
     {
         // The tug with a lens among its loot: the locker the module state put it in.

@@ -153,6 +153,26 @@ public class WorkbenchLoadoutJobTests
             .Select(d => new Vector2(d.matrix.m03, d.matrix.m13)).ToArray();
 
     [Fact]
+    public void Handyman_TheWorkbenchOffersAWeaponsAmmoFirstAndTheLoadoutOnlyTools()
+    {
+        using (GameBoot game = Boot())
+        {
+            Campaign campaign = Campaign.instance;
+            campaign.setMode(campaign.getModeByName("Handyman"));
+            Upgrades upgrades = campaign.getUpgrades();
+            upgrades.craft(upgrades.findUpgrade("GrenadeThrower_L1"), campaign.getPlayer(), campaign);
+            AtWorkbench(game);
+            // The mine thrower's ammo before the mine thrower; no gun.
+            Assert.True(Shows(game, "Mine thrower ammo") && Shows(game, "Mine thrower"));
+            Assert.False(Shows(game, "Pistol") || Shows(game, "Shotgun"));
+
+            Assert.NotNull(BoardAShipAhead(game));
+            Assert.True(Shows(game, "Tool") && Shows(game, "[GrenadeThrower_L1]"));
+            Assert.False(Shows(game, "Primary") || Shows(game, "Secondary") || Shows(game, "[Pistol_L1]"));
+        }
+    }
+
+    [Fact]
     public void J52_TheLoadoutEquipsTheChosenWeaponOfEachShownSlotAndStartsTheMission()
     {
         using (GameBoot game = Boot())

@@ -335,6 +335,32 @@ public class CampaignFlowJobTests
     }
 
     [Fact]
+    public void BlindJump_EveryCloneIsDisorientedForGoodAndTheShipsMapHidesItsTraits()
+    {
+        // A Blind Jump run's clone boards a tug with a food cache; the tug holds a character terminal.
+        using (GameBoot game = Combat.Board(() =>
+        {
+            Campaign.instance.setMode(Campaign.instance.getModeByName("BlindJump"));
+            Combat.Player.GetComponent<Character>().generate(Campaign.instance);
+            return ShipTestHelpers.Ship(LevelContent.DerelictScene, null, 0, ShipTrait.Tag.FOOD_CACHE);
+        }))
+        {
+            Character clone = Combat.Player.GetComponent<Character>();
+            Assert.Equal(CharacterTrait.Tag.DISORIENTED, clone.data.traits[0].tag);
+            // The terminal's first button offers the fixed trait back, negative as it is.
+            GameObject go = Combat.Placed<CharacterTerminal>().gameObject;
+            Assert.Equal("Replace Disoriented with Disoriented", go.GetComponent<CharacterTerminal>().getUseText(0));
+            Combat.Press(game, go, 0);
+            Assert.Equal(CharacterTrait.Tag.DISORIENTED, clone.data.traits[0].tag);
+
+            game.Host.Press("Map");
+            game.Host.Frames(1);
+            Assert.True(Shows(game, "Unknown") && Shows(game, "?"));
+            Assert.False(Shows(game, I2.Loc.ScriptLocalization.Get("Ship Trait/FOOD_CACHE")));
+        }
+    }
+
+    [Fact]
     public void J85_TheDebriefStowsTheHaulThenRecyclesTheJunkIntoMaterialsAndSaves()
     {
         using (GameBoot game = Boot())

@@ -189,6 +189,31 @@ public class MissionRuleTests
     }
 
     [Fact]
+    public void Level_AnInfestedShipsEnemySpawnerSpawnsSoonWithSparks()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            Campaign campaign = Campaign.instance;
+            campaign.setMode(campaign.getModeByName("Infestation"));
+            LevelInstance level = Location(MapContent.Gremlin, 1);
+            campaign.addSpawnersToLevelInstance(campaign.depths[0], level);
+            Assert.Equal(1, level.spawnerCount);
+            BoardAndPlay(game);
+            game.Host.Run("console god");
+            Assert.Single(Object.FindObjectsOfType<NPCSpawner>(), s => s.name.StartsWith("NPCSpawner"));
+            int npcs = NPCController.all.Count;
+
+            // The first gremlin comes 5 seconds and 10 to 15 more after boarding (half a second
+            // of sparks first), not 20 and 30 to 60.
+            Seconds(game, 14f);
+            Assert.Equal(npcs, NPCController.all.Count);
+            Seconds(game, 7f);
+            Assert.Equal(npcs + 1, NPCController.all.Count);
+            Assert.Equal(1, StarMapHelpers.Posted("Play_NPC_Spawn_Sparks"));
+        }
+    }
+
+    [Fact]
     public void Level_AStevFriendMeetsTheFarExitTooAndABiscuitScroungerFindsABiscuitInTheBreakroom()
     {
         using (GameBoot game = StartMenuHelpers.Boot())

@@ -58,6 +58,8 @@ static class SceneParts
         campaign.startCharacters = new Character.CharacterData[0];
         campaign.defaultMode = Content.MakeDefaultMode();
         campaign.challengeModes = Content.MakeChallengeModes();
+        // Sparks where a longer reach than the player's own (a challenge's) interacts.
+        campaign.superInterractEffect = MissionPrefabs.Get("Sparks");
         // Cakewalk, Easy, Normal, Hard, Insane.
         campaign.difficultyPlayerDamageMultipliers = new[] { 0.25f, 0.5f, 1f, 1.5f, 2f };
         campaign.difficultyOxygenMultipliers = new[] { 2f, 1.5f, 1f, 0.9f, 0.8f };

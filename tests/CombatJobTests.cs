@@ -132,7 +132,7 @@ public class CombatJobTests
     }
 
     [Fact]
-    public void Handyman_ReachesTwoUnitsFurtherOpensDoorsFastAndKeepsTheTorchOn()
+    public void Handyman_ReachesTwoUnitsFurtherWithSparksOpensDoorsFastAndKeepsTheTorchOn()
     {
         using (var game = Combat.Board(() =>
         {
@@ -152,6 +152,8 @@ public class CombatJobTests
             Assert.True(panel.selected);
             game.Host.Press("Interact");
             Assert.Equal(Door.State.OPEN, door.state);
+            Assert.Contains(Object.FindObjectsOfType<ParticleSystem>(), p => p.name.StartsWith("Sparks")
+                && Vector3.Distance(p.transform.position, panel.transform.position) < 0.5f);
             // Open in a quarter of a second, a third of the door's own time.
             game.Host.Frames(15);
             Assert.Equal(2.8f, door.transform.Find("Leaf").localPosition.y, 3);

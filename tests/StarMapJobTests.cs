@@ -677,7 +677,7 @@ public class StarMapJobTests
     }
 
     [Fact]
-    public void Select_ABlindJumpsDetailPanelHidesTheCrewAndTheTraits()
+    public void Select_ABlindJumpsDetailPanelHidesTheCrewAndTheTraitsAndATwisterLeavesTheFixedTrait()
     {
         using GameBoot game = Boot(mode: "BlindJump");
         LevelCampaignLocation ship = Placed().OfType<LevelCampaignLocation>()
@@ -688,6 +688,18 @@ public class StarMapJobTests
         Assert.True(StartMenuHelpers.Shows(game, "Unknown") && StartMenuHelpers.Shows(game, "?"));
         foreach (ShipTrait.Tag trait in ship.levelInstance.traitTags)
             Assert.False(StartMenuHelpers.Shows(game, I2.Loc.ScriptLocalization.Get("Ship Trait/" + trait)));
+
+        // A twister leaves the clone's fixed trait: with nothing else to take, it gives one.
+        Character clone = PlayerPersistence.instance.GetComponent<Character>();
+        clone.clearTraits();
+        clone.addTrait(Run.characterTraits.getFromTag(CharacterTrait.Tag.DISORIENTED));
+        CampaignLocation at = AheadOf<CampaignLocation>();
+        Run.addStarMapEntity(MapContent.Twister, at);
+        TravelTo(game, at, "Jump");
+        Assert.True(StartMenuHelpers.Shows(game, "Twister"));
+        Proceed(game);
+        Assert.Equal(2, clone.data.traits.Count);
+        Assert.Equal(CharacterTrait.Tag.DISORIENTED, clone.data.traits[0].tag);
     }
 
     [Fact]

@@ -6,7 +6,8 @@
 // A level's allowances of turrets, cameras, security robots, enemy spawners and hazards are what
 // the campaign's depths fill; a module's fixed fittings are named in its specification. The
 // derelict tug has no Powerplant module (its power is always on); the freighter and the lab have
-// one (their power may run low, and its terminal switches it back on).
+// one (their power may run low, and its terminal switches it back on). The lab has two airlocks
+// (ShipEntry modules), which hold its exits.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -69,23 +70,26 @@ static class LevelContent
                 Loot(Content.Fuel), Loot(Content.CircuitBoard), Loot(Content.Gearbox), Loot(Content.DroneController),
                 Loot(Content.ProgressParts[3][0]), Loot(Content.ProgressParts[4][0])));
         Freighter = Ship(FreighterScene, Info("Freighter", "Freighter", ShipOrganization.CNT, LevelInfoData.LevelSize.MED, Content.Fuel),
-            Terminals("HealthTerminal", "BuyMaterialsTerminal", "OxygenTerminal", "HeartstarterTerminal"),
+            Terminals("HealthTerminal", "BuyMaterialsTerminal", "OxygenTerminal", "HeartstarterTerminal", "SecurityTerminal"),
             Module(0, "Breakroom", new Vector3(0f, 0f, 0f), 1, 1,
                 Loot(Content.Food), Loot(Content.Fuel), Loot(Content.CircuitBoard)),
             Module(1, "Cargo", new Vector3(12f, 0f, 0f), 3, 2,
-                Loot(Content.Fuel), Loot(Content.ShotgunShell), Loot(Content.Scrap), Loot(Content.Battery),
+                Loot(Content.Fuel), Loot(Content.ShotgunShell), Loot(Content.Mine), Loot(Content.Scrap), Loot(Content.Battery),
                 Loot(Content.ProgressParts[0][0]), Loot(Content.ProgressParts[1][0]), Loot(Content.ProgressParts[2][0])).Fit("Grate", "Ambush", "Security"),
             Module(2, "Powerplant", new Vector3(24f, 0f, 0f), 1, 1,
                 Loot(Content.PistolBullet), Loot(Content.Gearbox), Loot(Content.ProgressParts[3][0]), Loot(Content.ProgressParts[4][0])).Fit("Spawners", "Furnace"));
         Lab = Ship(LabScene, Info("Lab", "Lab", ShipOrganization.OTO, LevelInfoData.LevelSize.MED, Content.Food),
-            Terminals("HealthTerminal", "CharacterTerminal", "BuyMaterialsTerminal"),
+            Terminals("HealthTerminal", "CharacterTerminal", "BuyMaterialsTerminal", "SecurityTerminal"),
             Module(0, "Lab", new Vector3(0f, 0f, 0f), 2, 1,
-                Loot(Content.PoisonDart), Loot(Content.Lens), Loot(Content.Spring),
+                Loot(Content.PoisonDart), Loot(Content.Mine), Loot(Content.Lens), Loot(Content.Spring),
                 Loot(Content.ProgressParts[0][0]), Loot(Content.ProgressParts[1][0]), Loot(Content.ProgressParts[2][0])).Fit("PirateRadio"),
             Module(1, "Powerplant", new Vector3(12f, 0f, 0f), 1, 1,
-                Loot(Content.Food), Loot(Content.Fuel), Loot(Content.Battery), Loot(Content.ProgressParts[3][0]), Loot(Content.ProgressParts[4][0])),
+                Loot(Content.Food), Loot(Content.Fuel), Loot(Content.PistolBullet), Loot(Content.Battery), Loot(Content.ProgressParts[3][0]), Loot(Content.ProgressParts[4][0])),
             Module(2, "Warp", new Vector3(24f, 0f, 0f), 1, 1,
-                Loot(Content.ShotgunShell), Loot(Content.Gearbox), Loot(Content.Teapot)).Fit("WarpRoom"));
+                Loot(Content.ShotgunShell), Loot(Content.Gearbox), Loot(Content.Teapot)).Fit("WarpRoom"),
+            // Its airlocks, where it is entered and left: one by the lab, one beyond the warp module.
+            Module(3, "ShipEntry", new Vector3(-12f, 0f, 0f), 0, 0),
+            Module(4, "ShipEntry", new Vector3(36f, 0f, 0f), 0, 0));
         Ships = new[] { Derelict, Freighter, Lab };
 
         Resources.Register("AllLevelSummaries", EngineLoop.Asset(() =>

@@ -168,6 +168,16 @@ static class MissionPrefabs
             go.AddComponent<OilZone>();
             return go;
         });
+        // Smoke: NPCs inside it see only what is near them.
+        Add("Mission/Smoke", () =>
+        {
+            var go = new GameObject("Smoke");
+            go.AddComponent<ParticleSystem>();
+            Volume(go, 2f);
+            MapIcon(go, "Smoke");
+            go.AddComponent<VisionBlocker>();
+            return go;
+        });
 
         // Explosions, projectiles, mines and bombs.
         Add("Mission/ExplosionSmoke", () => Effect("ExplosionSmoke", 1f));
@@ -295,7 +305,8 @@ static class MissionPrefabs
             c.GetComponent<NPCShooter>().ProjectilePrefab = prefabs["OxygenSucker"];
         }));
         Add("NPCs/Pirate", () => Npc<PirateController>("Pirate", 100f, true, c => { c.walkSpeed = 2f; c.runSpeed = 4f; }));
-        Add("NPCs/BombSlug", () => Npc<BombSlugController>("BombSlug", 40f, false, c =>
+        // Named as the game's code reads it (BOMBSLUGS_ONLY, its kill count).
+        Add("NPCs/BombSlug L1", () => Npc<BombSlugController>("BombSlug L1", 40f, false, c =>
         {
             c.walkSpeed = 1f;
             c.runSpeed = 3f;
@@ -303,6 +314,25 @@ static class MissionPrefabs
             c.fuseAudioEvent = "Play_BombSlug_Fuse";
             // It sets its bomb off close enough for the blast (4 units) to reach its target.
             c.suicideState.suicideRange = 2f;
+        }));
+        // The treasure bot (TREASURE_BOT): a robot that shoots nothing and carries loot in its
+        // container, which the player opens as a locker's.
+        Add("NPCs/TreasureBot", () => Npc<SecurityRobotController>("TreasureBot", 150f, false, c =>
+        {
+            c.walkSpeed = 1.5f;
+            c.runSpeed = 3f;
+            GameObject hold = Child(c.transform, "Container");
+            Solid(hold, new Vector3(0.6f, 0.6f, 0.6f));
+            Container container = hold.AddComponent<Container>();
+            container.type = Container.Type.TREASURE_BOT;
+            container.state = Container.State.CLOSED;
+            container.excludeFromModuleState = true;
+            hold.GetComponent<vp_Inventory>().TryGiveUnits(Content.Fuel, 2);
+            hold.GetComponent<vp_Inventory>().TryGiveUnits(Content.Food, 2);
+            GameObject button = Child(hold.transform, "Button");
+            button.transform.localPosition = new Vector3(0f, 0.5f, -0.35f);
+            Solid(button, ButtonSize);
+            button.AddComponent<ContainerButton>();
         }));
 
         // The raiders' spawner that pirates following the pod leave on the ship they board: a
@@ -644,6 +674,12 @@ static class MissionPrefabs
                 f.SetValue(controller, Activator.CreateInstance(f.FieldType));
         foreach (System.Reflection.FieldInfo f in typeof(T).GetFields())
             if (f.GetValue(controller) is StunState stun) stun.stunDamageStatePrefab = prefabs["StunSparks"].GetComponent<StunDamageState>();
+        // Its health bar, above it: the share of health left and its name (a boss's own).
+        GameObject bar = Child(go.transform, "HealthBar");
+        bar.transform.localPosition = new Vector3(0f, 1.3f, 0f);
+        HealthBar healthBar = bar.AddComponent<HealthBar>();
+        healthBar.fill = Child(bar.transform, "Fill").transform;
+        healthBar.nameText = Child(bar.transform, "Name").AddComponent<TMPro.TextMeshPro>();
         controller.rotationSpeed = 360f;
         controller.damageAudioEvent = "Play_" + name + "_Damage";
         controller.deathAudioEvent = "Play_" + name + "_Death";
@@ -703,8 +739,9 @@ static class MissionPrefabs
         Volume(go, 2f, new Vector3(0f, 1f, 0f));
         Door door = go.AddComponent<Door>();
         door.secure = secure;
-        door.startOpen = 0f;
-        door.startLocked = 0f;
+        // Some doors start open, some locked (a hack opens them); a secure door more often.
+        door.startOpen = secure ? 0f : 0.2f;
+        door.startLocked = secure ? 0.5f : 0.15f;
         GameObject path = Child(go.transform, "Path");
         Child(path.transform, "Closed");
         Child(path.transform, "Open").transform.localPosition = new Vector3(0f, 2.8f, 0f);

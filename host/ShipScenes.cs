@@ -110,7 +110,8 @@ static class ShipScenes
     /// door to the next and its fixed fittings. Its spawn points, for the level generator: three
     /// enemies' (and enemy spawners'), a raiders' pirate spawner's, the terminals' two on the back
     /// wall (facing the room), a turret's and a camera's in the back corners, a security robot's in
-    /// a front corner, one of each size of radiation and two more hazards' on the floor.
+    /// a front corner, a turret's by the left wall for FORCED_TURRETS, one of each size of radiation
+    /// and two more hazards' on the floor. An airlock (ShipEntry) holds an exit point and its door.
     static Module Module(Transform ship, LevelContent.ModuleSpec spec, ShipOrganization org)
     {
         GameObject go = ShipParts.Make(spec.name, ship, spec.position);
@@ -121,6 +122,13 @@ static class ShipScenes
         module.lootTable = spec.loot;
         module.org = org;
         ShipParts.Room(t, spec.name + "Room", Vector3.zero, new Vector3(10f, 4f, 10f), entry: spec.id == 0);
+        if (spec.name == "ShipEntry")
+        {
+            // An airlock: the ship's exit point and its door on, nothing else.
+            ShipParts.SpawnPoint(t, new Vector3(4f, 0f, -4f), SpawnPoint.Category.Exit);
+            ShipParts.Door(t, spec.name + "Door", new Vector3(6f, 0f, 0f));
+            return module;
+        }
         for (int i = 0; i < spec.containers; i++)
             ShipParts.Container(t, "Container" + i, new Vector3(-3f + 3f * i, 0f, 3f));
         for (int i = 0; i < spec.lootSpawns; i++)
@@ -133,6 +141,10 @@ static class ShipScenes
         ShipParts.SpawnPoint(t, new Vector3(-1.5f, 0f, 4.4f), SpawnPoint.Category.Terminal);
         ShipParts.SpawnPoint(t, new Vector3(1.5f, 0f, 4.4f), SpawnPoint.Category.Terminal);
         ShipParts.SpawnPoint(t, new Vector3(4.4f, 0f, 4.4f), SpawnPoint.Category.Turret).transform.localRotation = Quaternion.Euler(0f, 225f, 0f);
+        // A turret's that only FORCED_TURRETS fills.
+        SpawnPoint forced = ShipParts.SpawnPoint(t, new Vector3(-4.4f, 0f, -2.5f), SpawnPoint.Category.Turret);
+        forced.transform.localRotation = Quaternion.Euler(0f, 90f, 0f);
+        forced.forceViaShipTrait = true;
         ShipParts.SpawnPoint(t, new Vector3(-4.4f, 2f, 4.4f), SpawnPoint.Category.Camera).transform.localRotation = Quaternion.Euler(0f, 135f, 0f);
         ShipParts.SpawnPoint(t, new Vector3(4.4f, 0f, -4.4f), SpawnPoint.Category.SecurityBot).transform.localRotation = Quaternion.Euler(0f, 315f, 0f);
         ShipParts.SpawnPoint(t, new Vector3(-4.2f, 0f, -0.5f), SpawnPoint.Category.Radiation);
@@ -155,7 +167,8 @@ static class ShipScenes
     }
 
     /// A ship level: its modules from the level content, the player's arrival, the exit and the
-    /// van bay in the first, a far exit in the last, and the level generator with the level's spawn
+    /// van bay in the first, a far exit in the last (or the exits in its airlocks), and the level
+    /// generator with the level's spawn
     /// groups; the guide-dialog mission.
     static void BuildShip(LevelContent.ShipSpec spec)
     {
@@ -165,9 +178,13 @@ static class ShipScenes
             Module(ship.transform, module, spec.info.shipOrganization);
         Transform first = ship.transform.GetChild(0);
         ShipParts.SpawnPoint(first, new Vector3(0f, 0f, -1f), SpawnPoint.Category.Player);
-        ShipParts.SpawnPoint(first, new Vector3(-4f, 0f, -4f), SpawnPoint.Category.Exit);
-        // An exit far from the arrival, in the last module: the alternative exit.
-        ShipParts.SpawnPoint(ship.transform.GetChild(spec.modules.Length - 1), new Vector3(-4f, 0f, -4f), SpawnPoint.Category.Exit);
+        // The exits are its airlocks' (ShipEntry modules), else by the arrival and, far from it in
+        // the last module, the alternative exit.
+        if (!System.Array.Exists(spec.modules, m => m.name == "ShipEntry"))
+        {
+            ShipParts.SpawnPoint(first, new Vector3(-4f, 0f, -4f), SpawnPoint.Category.Exit);
+            ShipParts.SpawnPoint(ship.transform.GetChild(spec.modules.Length - 1), new Vector3(-4f, 0f, -4f), SpawnPoint.Category.Exit);
+        }
 
         // Where the cleaners park their van when the ship has cleaning bots.
         ShipParts.Make("VanBay", first, new Vector3(-4f, 0f, 4f)).AddComponent<TydyVanSpawner>().tydyVanPrefab = Prop("TydyVan");
@@ -237,6 +254,8 @@ static class ShipScenes
         mission.pirate1Spawn = ShipParts.Make("Pirate1Spawn", dock, new Vector3(-2f, 0f, 2f));
         mission.pirate2Spawn = ShipParts.Make("Pirate2Spawn", dock, new Vector3(-2f, 0f, -2f));
         mission.stev = stev;
+        // The tutorial's doors start shut and unlocked.
+        foreach (Door door in ship.GetComponentsInChildren<Door>()) door.startOpen = door.startLocked = 0f;
     }
 
     static LevelInfo.Data VoidArkInfo() => new LevelInfo.Data
@@ -302,6 +321,8 @@ static class ShipScenes
         mission.STEVDoor = stevDoor;
         mission.HRDoor = hrDoor;
         mission.BridgeDoor = bridgeDoor;
+        // The hub's doors start shut and unlocked; its mission opens them.
+        foreach (Door door in ship.GetComponentsInChildren<Door>()) door.startOpen = door.startLocked = 0f;
         mission.propertyModule = propertyModule;
         mission.HRUnit = hrUnit;
         mission.HRExplosion = hrExplosion;

@@ -312,7 +312,7 @@ public class CombatJobTests
     {
         // A hazardous tug, by a level seed that puts small radiation, oil and gas in the crew room
         // along with the sanitation terminal.
-        using (var game = Combat.Board(() => Ship(LevelContent.DerelictScene, null, 0, ShipTrait.Tag.HAZARDOUS), 32))
+        using (var game = Combat.Board(() => Ship(LevelContent.DerelictScene, null, 0, ShipTrait.Tag.HAZARDOUS), 168))
         {
             Campaign.instance.difficulty = Campaign.Difficulty.NORMAL;
             Vector3 start = Combat.Player.transform.position;
@@ -348,7 +348,7 @@ public class CombatJobTests
     /// (15, 1, -3), facing +z (it does not see the arrival); the slug.
     static GameBoot SlugInLab(out BombSlugController slug)
     {
-        GameBoot game = Combat.Board(() => Location(LevelContent.LabScene, MissionPrefabs.Get("BombSlug"), 1), 3);
+        GameBoot game = Combat.Board(() => Location(LevelContent.LabScene, MissionPrefabs.Get("BombSlug L1"), 1), 20);
         slug = Object.FindObjectsOfType<BombSlugController>().OrderBy(n => n.transform.position.x).First();
         return game;
     }

@@ -31,7 +31,7 @@ static class MapContent
     public static TydyStarMapEntity Tydy;
     public static AnimationStarMapEntity Explosion;
     /// Enemy prefabs of the depths' groups, and the mission prefabs a level instance names.
-    public static GameObject Gremlin, Grub, Head, PirateSpawner, TreasureBot, CleaningBot;
+    public static GameObject Gremlin, Grub, Head, BombSlug, PirateSpawner, TreasureBot, CleaningBot;
     public static GameObject Turret, SecurityCamera, SecurityRobot, Spawner;
 
     public static void Register()
@@ -51,16 +51,18 @@ static class MapContent
             d.detailSourceBackground = d.detailSourceNoneBackground = d.detailPartBackground = d.detailUsesBackground = d.detailNoPartBackground = d.detailsBackground = Color.gray;
             d.orgAppearances = new List<CampaignLocationDetailDisplay.OrgAppearance>();
             // A portrait for each enemy a depth's groups name, and for the unknown ones.
-            d.monsterPortraits = new[] { "Unknown", "Gremlin", "Grub", "Head" }
+            d.monsterPortraits = new[] { "Unknown", "Gremlin", "Grub", "Head", "BombSlug L1" }
                 .Select(n => new CampaignLocationDetailDisplay.MonsterPortait { monsterName = n, sprite = Content.BlankSprite }).ToList();
             d.locationPartOverlays = Enumerable.Repeat((Texture)Content.BlankTexture, Campaign.DEPTH_COUNT).ToList();
             d.locationPartOverlayColor = Color.white;
         });
         Gremlin = MissionPrefabs.Get("Gremlin"); Grub = MissionPrefabs.Get("Grub"); Head = MissionPrefabs.Get("Head");
+        BombSlug = MissionPrefabs.Get("BombSlug L1");
         PirateSpawner = MissionPrefabs.Get("PirateSpawner");
-        // Treasure and cleaning bots come only with a trait and an add-on this content doesn't
-        // hand out; the plainest robot stands for both.
-        TreasureBot = CleaningBot = MissionPrefabs.Get("SecurityRobot");
+        // Cleaning bots come only with an add-on this content doesn't hand out; the plainest robot
+        // stands for them. The treasure bot (TREASURE_BOT) carries a container of loot.
+        TreasureBot = MissionPrefabs.Get("TreasureBot");
+        CleaningBot = MissionPrefabs.Get("SecurityRobot");
         Turret = MissionPrefabs.Get("Turret"); SecurityCamera = MissionPrefabs.Get("Camera");
         SecurityRobot = MissionPrefabs.Get("SecurityRobot"); Spawner = MissionPrefabs.Get("NPCSpawner");
 
@@ -134,29 +136,80 @@ static class MapContent
         {
             traits = new[]
             {
-                Trait(ShipTrait.Tag.FOOD_CACHE, ShipTrait.Alignment.POSITIVE, ShipTrait.TagGroup.NONE),
-                Trait(ShipTrait.Tag.FUEL_CACHE, ShipTrait.Alignment.POSITIVE, ShipTrait.TagGroup.NONE),
+                Trait(ShipTrait.Tag.FOOD_CACHE, ShipTrait.Alignment.POSITIVE, ShipTrait.TagGroup.NONE, modules: new[] { "Crew", "Barracks" }),
+                Trait(ShipTrait.Tag.FUEL_CACHE, ShipTrait.Alignment.POSITIVE, ShipTrait.TagGroup.NONE, modules: new[] { "Ion Engine", "Warp Engine" }),
                 Trait(ShipTrait.Tag.WARP_CACHE, ShipTrait.Alignment.POSITIVE, ShipTrait.TagGroup.NONE),
-                Trait(ShipTrait.Tag.SECURITY_ALERT, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.NONE),
-                Trait(ShipTrait.Tag.SECURITY_DOWN, ShipTrait.Alignment.POSITIVE, ShipTrait.TagGroup.NONE),
-                Trait(ShipTrait.Tag.IRRADIATED, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.NONE),
+                Trait(ShipTrait.Tag.SECURITY_ALERT, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.SECURITY),
+                Trait(ShipTrait.Tag.SECURITY_DOWN, ShipTrait.Alignment.POSITIVE, ShipTrait.TagGroup.SECURITY),
+                Trait(ShipTrait.Tag.IRRADIATED, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.HAZARD),
                 Trait(ShipTrait.Tag.SHUFFLED_LOOT, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.NONE),
-                Trait(ShipTrait.Tag.HAZARDOUS, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.NONE),
-                Trait(ShipTrait.Tag.FLAMMABLE, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.NONE),
-                Trait(ShipTrait.Tag.LOW_POWER, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.NONE),
+                Trait(ShipTrait.Tag.HAZARDOUS, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.HAZARD),
+                Trait(ShipTrait.Tag.FLAMMABLE, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.HAZARD),
+                Trait(ShipTrait.Tag.LOW_POWER, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.NONE, modules: new[] { "Powerplant" }),
                 Trait(ShipTrait.Tag.FORCE_BULLETS, ShipTrait.Alignment.POSITIVE, ShipTrait.TagGroup.NONE, tutorialOnly: true),
+                // Who is aboard.
+                Trait(ShipTrait.Tag.GREMLINS_ONLY, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.ENEMY_TYPE),
+                Trait(ShipTrait.Tag.BOMBSLUGS_ONLY, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.ENEMY_TYPE, rarity: ShipTrait.Rarity.UNCOMMON),
+                Trait(ShipTrait.Tag.SINGLE_ENEMY_GROUP, ShipTrait.Alignment.POSITIVE, ShipTrait.TagGroup.NONE),
+                Trait(ShipTrait.Tag.MINIMAL_ENEMY_GROUP_SIZE, ShipTrait.Alignment.POSITIVE, ShipTrait.TagGroup.NONE),
+                Trait(ShipTrait.Tag.MAXIMAL_ENEMY_GROUP_SIZE, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.NONE),
+                Trait(ShipTrait.Tag.REVEALED_ENEMY, ShipTrait.Alignment.POSITIVE, ShipTrait.TagGroup.NONE),
+                Trait(ShipTrait.Tag.ENEMY_DEPTH_REPLACEMENT, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.ENEMY_DEPTH),
+                Trait(ShipTrait.Tag.ENEMY_DEPTH_SHALLOW, ShipTrait.Alignment.POSITIVE, ShipTrait.TagGroup.ENEMY_DEPTH),
+                Trait(ShipTrait.Tag.NO_ENEMY_RESPAWN, ShipTrait.Alignment.POSITIVE, ShipTrait.TagGroup.NONE),
+                Trait(ShipTrait.Tag.SPAWNER_SHIP, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.NONE, rarity: ShipTrait.Rarity.UNCOMMON),
+                Trait(ShipTrait.Tag.BOSS, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.ENEMY_BOSS, rarity: ShipTrait.Rarity.UNCOMMON),
+                Trait(ShipTrait.Tag.ALLIES, ShipTrait.Alignment.POSITIVE, ShipTrait.TagGroup.ENEMY_ALLEGIANCE, rarity: ShipTrait.Rarity.UNCOMMON),
+                Trait(ShipTrait.Tag.TREASURE_BOT, ShipTrait.Alignment.POSITIVE, ShipTrait.TagGroup.ENEMY_LOOT, rarity: ShipTrait.Rarity.RARE),
+                // Its security and hazards.
+                Trait(ShipTrait.Tag.FORCED_TURRETS, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.SECURITY, rarity: ShipTrait.Rarity.UNCOMMON),
+                Trait(ShipTrait.Tag.SUBVERTED_SECURITY, ShipTrait.Alignment.POSITIVE, ShipTrait.TagGroup.SECURITY, rarity: ShipTrait.Rarity.RARE),
+                Trait(ShipTrait.Tag.SAFE, ShipTrait.Alignment.POSITIVE, ShipTrait.TagGroup.HAZARD),
+                Trait(ShipTrait.Tag.SMOKY, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.HAZARD),
+                Trait(ShipTrait.Tag.ELECTRIFIED, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.HAZARD),
+                Trait(ShipTrait.Tag.DIRTY, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.HAZARD),
+                Trait(ShipTrait.Tag.SLIPPERY, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.HAZARD),
+                Trait(ShipTrait.Tag.ALL_HAZARDS, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.HAZARD, rarity: ShipTrait.Rarity.RARE),
+                // Power, doors, light, air, map and hacking.
+                Trait(ShipTrait.Tag.NORMAL_POWER, ShipTrait.Alignment.POSITIVE, ShipTrait.TagGroup.NONE, modules: new[] { "Powerplant" }),
+                Trait(ShipTrait.Tag.FAULTY_POWER, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.NONE, modules: new[] { "Powerplant" }),
+                Trait(ShipTrait.Tag.LOCKDOWN, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.DOOR_LOCK, rarity: ShipTrait.Rarity.UNCOMMON),
+                Trait(ShipTrait.Tag.NO_DOOR_LOCK, ShipTrait.Alignment.POSITIVE, ShipTrait.TagGroup.DOOR_LOCK),
+                Trait(ShipTrait.Tag.LOW_LIGHT, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.NONE),
+                Trait(ShipTrait.Tag.INCREASED_OXYGEN_USE, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.AIR_ENVIRONMENT),
+                Trait(ShipTrait.Tag.DECREASED_OXYGEN_USE, ShipTrait.Alignment.POSITIVE, ShipTrait.TagGroup.AIR_ENVIRONMENT),
+                Trait(ShipTrait.Tag.NO_MINIMAP, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.NONE),
+                Trait(ShipTrait.Tag.FREE_HACK, ShipTrait.Alignment.POSITIVE, ShipTrait.TagGroup.NONE, rarity: ShipTrait.Rarity.UNCOMMON),
+                // Its loot and its exits.
+                Trait(ShipTrait.Tag.NANO_PROBES, ShipTrait.Alignment.POSITIVE, ShipTrait.TagGroup.NONE, modules: new[] { "Probe Bay" }),
+                Trait(ShipTrait.Tag.BULLET_SPREAD, ShipTrait.Alignment.POSITIVE, ShipTrait.TagGroup.NONE),
+                Trait(ShipTrait.Tag.RIVET_BRIDGE, ShipTrait.Alignment.POSITIVE, ShipTrait.TagGroup.NONE, modules: new[] { "Bridge" }),
+                Trait(ShipTrait.Tag.AMMO_CACHE, ShipTrait.Alignment.POSITIVE, ShipTrait.TagGroup.NONE),
+                Trait(ShipTrait.Tag.JANITOR_CACHE, ShipTrait.Alignment.POSITIVE, ShipTrait.TagGroup.NONE, modules: new[] { "Janitorial" }),
+                Trait(ShipTrait.Tag.TORPEDO_CACHE, ShipTrait.Alignment.POSITIVE, ShipTrait.TagGroup.NONE, rarity: ShipTrait.Rarity.UNCOMMON),
+                Trait(ShipTrait.Tag.ONLY_JUNK, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.NONE),
+                Trait(ShipTrait.Tag.RANSACKED, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.NONE),
+                Trait(ShipTrait.Tag.RICH_CARGO, ShipTrait.Alignment.POSITIVE, ShipTrait.TagGroup.NONE, rarity: ShipTrait.Rarity.UNCOMMON, modules: new[] { "Cargo" }),
+                Trait(ShipTrait.Tag.NO_SPAWNED_LOOT, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.NONE, rarity: ShipTrait.Rarity.RARE),
+                Trait(ShipTrait.Tag.FUEL_MOVED, ShipTrait.Alignment.NON_POSITIVE, ShipTrait.TagGroup.NONE),
+                Trait(ShipTrait.Tag.ALT_EXIT, ShipTrait.Alignment.POSITIVE, ShipTrait.TagGroup.NONE, rarity: ShipTrait.Rarity.UNCOMMON),
+                Trait(ShipTrait.Tag.FORCE_BULLETS_AND_MINES, ShipTrait.Alignment.POSITIVE, ShipTrait.TagGroup.NONE, tutorialOnly: true),
+                Trait(ShipTrait.Tag.FORCE_BULLETS_MINES_AND_RIVETS, ShipTrait.Alignment.POSITIVE, ShipTrait.TagGroup.NONE, tutorialOnly: true),
             },
         };
         // The tutorial ships, one a column ahead of the start: each holds a useful part (its
         // finding marks the tutorial done) and a fixed crew; the first, whose mission waits for its
-        // drone controller, tops the pistol bullets up.
+        // drone controller, tops the pistol bullets up, the second mines too, the third shells too.
         campaign.tutorialLocations = new List<Campaign.TutorialLocation>
         {
             Tutorial(LevelContent.DerelictScene, Content.DroneController, new List<ShipTrait.Tag> { ShipTrait.Tag.FORCE_BULLETS }, (Grub, 1, 1)),
-            Tutorial(LevelContent.FreighterScene, Content.Battery, new List<ShipTrait.Tag>(), (Gremlin, 1, 2)),
-            Tutorial(LevelContent.LabScene, Content.Gearbox, new List<ShipTrait.Tag>(), (Gremlin, 2, 3), (Grub, 1, 1)),
+            Tutorial(LevelContent.FreighterScene, Content.Battery, new List<ShipTrait.Tag> { ShipTrait.Tag.FORCE_BULLETS_AND_MINES }, (Gremlin, 1, 2)),
+            Tutorial(LevelContent.LabScene, Content.Gearbox, new List<ShipTrait.Tag> { ShipTrait.Tag.FORCE_BULLETS_MINES_AND_RIVETS }, (Gremlin, 2, 3), (Grub, 1, 1)),
         };
-        campaign.tutorialAmmoLevels = new List<Module.ForceAmmo> { new Module.ForceAmmo(Content.PistolBullet, 18) };
+        campaign.tutorialAmmoLevels = new List<Module.ForceAmmo>
+        {
+            new Module.ForceAmmo(Content.PistolBullet, 18), new Module.ForceAmmo(Content.Mine, 4), new Module.ForceAmmo(Content.ShotgunShell, 8),
+        };
         campaign.supplyShipPrefab = Supply;
         campaign.starveDisplayConfig = EventConfig;
         campaign.starveIllustration = EventArt;
@@ -187,18 +240,20 @@ static class MapContent
         progressMinX = 4, progressMaxX = 6,
         shipLocationChance = 0.65f,
         debugColour = Color.white,
-        // From the third depth on, heads (whose shots suck the player's air) join them.
+        // Gremlins, grubs and bomb slugs; from the third depth on, heads (whose shots suck the
+        // player's air) join them.
         enemyGroups = new List<Campaign.DepthInfo.EnemyGroup>
         {
             new Campaign.DepthInfo.EnemyGroup { prefab = Gremlin, min = 1 + depth, max = 3 + depth * 2 },
             new Campaign.DepthInfo.EnemyGroup { prefab = Grub, min = 1, max = 2 + depth },
+            new Campaign.DepthInfo.EnemyGroup { prefab = BombSlug, min = 1, max = 1 + depth },
         }.Concat(depth < 2 ? new Campaign.DepthInfo.EnemyGroup[0] : new[] { new Campaign.DepthInfo.EnemyGroup { prefab = Head, min = 1, max = depth } }).ToList(),
         // Turrets wake more often deeper down; security robots start switched off.
         turretPrefab = Turret, turretActiveChance = 0.25f + 0.15f * depth,
         cameraAndBotChance = 1f,
         cameraPrefab = SecurityCamera, securityBotPrefab = SecurityRobot,
         radiationPrefab = MissionPrefabs.Get("Radiation"), smallRadiationPrefab = MissionPrefabs.Get("SmallRadiation"),
-        floorRadiationPrefab = MissionPrefabs.Get("FloorRadiation"), oilPrefab = MissionPrefabs.Get("Oil"),
+        floorRadiationPrefab = MissionPrefabs.Get("FloorRadiation"), oilPrefab = MissionPrefabs.Get("Oil"), smokePrefab = MissionPrefabs.Get("Smoke"),
         toxicPrefab = MissionPrefabs.Get("Toxic"), firePrefab = MissionPrefabs.Get("Fire"), electricalPrefab = MissionPrefabs.Get("Electrical"),
         spawnerPrefab = Spawner,
         pirateSpawnerPrefab = PirateSpawner,
@@ -232,8 +287,10 @@ static class MapContent
     static Campaign.DepthInfo.StarMapEntitySpawn Spawn(StarMapEntity prefab, float chance, Campaign.EffectType effect, PlatformManager.DLC dlc = PlatformManager.DLC.BASE) =>
         new Campaign.DepthInfo.StarMapEntitySpawn { prefab = prefab, chance = chance, minHorizontalDistance = 3, effectType = effect, dlc = dlc };
 
-    static ShipTrait Trait(ShipTrait.Tag tag, ShipTrait.Alignment alignment, ShipTrait.TagGroup group, bool tutorialOnly = false) =>
-        new ShipTrait { tag = tag, alignment = alignment, tutorialOnly = tutorialOnly, tagGroups = group == ShipTrait.TagGroup.NONE ? new List<ShipTrait.TagGroup>() : new List<ShipTrait.TagGroup> { group } };
+    /// A ship trait; one of a group doesn't stack with another of it; modules: one of them aboard.
+    static ShipTrait Trait(ShipTrait.Tag tag, ShipTrait.Alignment alignment, ShipTrait.TagGroup group, bool tutorialOnly = false,
+        ShipTrait.Rarity rarity = ShipTrait.Rarity.NORMAL, string[] modules = null) =>
+        new ShipTrait { tag = tag, alignment = alignment, tutorialOnly = tutorialOnly, rarity = rarity, requiresModule = (modules ?? new string[0]).ToList(), tagGroups = group == ShipTrait.TagGroup.NONE ? new List<ShipTrait.TagGroup>() : new List<ShipTrait.TagGroup> { group } };
 
     static Campaign.TutorialLocation Tutorial(string scene, PartItem part, List<ShipTrait.Tag> traits, params (GameObject prefab, int min, int max)[] crew) =>
         new Campaign.TutorialLocation

@@ -239,7 +239,8 @@ public class StarMapJobTests
             Run.clearMap();
             Run.populateMap();
             var ships = Enumerable.Range(0, 8).SelectMany(x => Enumerable.Range(0, 15).Select(y => Run.getLocation(x, y))).OfType<LevelCampaignLocation>()
-                .Select(l => l.levelInstance).Where(l => l.traitTags.Count < 3).ToList();
+                .Select(l => l.levelInstance).Where(l => l.traitTags.Count < 3)
+                .Where(l => !new[] { ShipTrait.Tag.LOCKDOWN, ShipTrait.Tag.LOW_LIGHT, ShipTrait.Tag.NORMAL_POWER }.Any(l.hasTraitTag)).ToList();
             var withPlant = ships.Where(l => l.getSummary().getModuleNames().Contains("Powerplant")).ToList();
             Assert.NotEmpty(withPlant);
             Assert.NotEmpty(ships.Except(withPlant));

@@ -322,6 +322,7 @@ static class MissionPrefabs
             c.walkSpeed = 1.5f;
             c.runSpeed = 3f;
             GameObject hold = Child(c.transform, "Container");
+            hold.transform.localPosition = new Vector3(0f, 0.5f, 0f);
             Solid(hold, new Vector3(0.6f, 0.6f, 0.6f));
             Container container = hold.AddComponent<Container>();
             container.type = Container.Type.TREASURE_BOT;
@@ -330,7 +331,7 @@ static class MissionPrefabs
             hold.GetComponent<vp_Inventory>().TryGiveUnits(Content.Fuel, 2);
             hold.GetComponent<vp_Inventory>().TryGiveUnits(Content.Food, 2);
             GameObject button = Child(hold.transform, "Button");
-            button.transform.localPosition = new Vector3(0f, 0.5f, -0.35f);
+            button.transform.localPosition = new Vector3(0f, 0f, -0.6f);
             Solid(button, ButtonSize);
             button.AddComponent<ContainerButton>();
         }));

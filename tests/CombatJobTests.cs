@@ -354,6 +354,72 @@ public class CombatJobTests
     }
 
     [Fact]
+    public void SmokeFillsASmokyShipsHazardPointsAndBlindsTheNpcsInsideIt()
+    {
+        using (var game = Combat.Board(() => Ship(LevelContent.DerelictScene, null, 0, ShipTrait.Tag.SMOKY)))
+        {
+            // Six floor points, two a module, and the map's legend names it.
+            VisionBlocker[] smoke = Object.FindObjectsOfType<VisionBlocker>().Where(b => b.name.StartsWith("Smoke")).ToArray();
+            Assert.Equal(6, smoke.Length);
+            Assert.Empty(Object.FindObjectsOfType<PeriodicDamageZone>());
+            Assert.Equal("Smoke", I2.Loc.ScriptLocalization.Get("Legend/Smoke"));
+
+            var gremlin = Combat.Npc<GremlinController>(game, "Gremlin");
+            VisionState sight = gremlin.GetComponent<VisionState>();
+            Assert.False(sight.isVisionBlocked());
+            gremlin.transform.position = smoke[0].transform.position + Vector3.up;
+            game.Host.Frames(2);
+            Assert.True(sight.isVisionBlocked());
+            Assert.Equal(0f, gremlin.getRotationIndependentVisibility(gremlin.playerTarget));
+            gremlin.transform.position = Combat.Player.transform.position + new Vector3(0f, 1f, 2f);
+            game.Host.Frames(2);
+            Assert.False(sight.isVisionBlocked());
+            game.NoExceptions();
+        }
+    }
+
+    [Fact]
+    public void ABossHasTenTimesTheHealthAndItsHealthBarNamesItByItsOwnName()
+    {
+        // Every NPC has a health bar: the share of its health left, and its kind, or a boss's name.
+        using (var game = Combat.Board(() => Ship(LevelContent.DerelictScene, MissionPrefabs.Get("Gremlin"), 3, ShipTrait.Tag.BOSS)))
+        {
+            GremlinController[] gremlins = Object.FindObjectsOfType<GremlinController>();
+            GremlinController boss = gremlins.Single(g => g.healthBar.isBoss);
+            Assert.Equal(800f, boss.GetComponent<NPCDamageHandler>().MaxHealth);
+            Assert.Equal(boss.lastName, boss.healthBar.nameText.text);
+            Assert.All(gremlins.Where(g => g != boss), g => Assert.Equal("Gremlin", g.healthBar.nameText.text));
+            Assert.All(Object.FindObjectsOfType<NPCController>(), n => Assert.NotNull(n.healthBar));
+
+            boss.GetComponent<NPCDamageHandler>().Damage(new FL_DamageInfo(200f, Combat.Player.transform, Combat.Player.transform, vp_DamageInfo.DamageType.Bullet, null, true));
+            game.Host.Frames(1);
+            Assert.Equal(0.75f, boss.healthBar.fill.localScale.x, 3);
+            game.NoExceptions();
+        }
+    }
+
+    [Fact]
+    public void ATreasureBotsContainerGivesItsLoot()
+    {
+        using (var game = Combat.Board(() => Ship(LevelContent.DerelictScene, null, 0, ShipTrait.Tag.TREASURE_BOT)))
+        {
+            // Away from the arrival, with a container of the treasure bot's kind.
+            SecurityRobotController bot = Object.FindObjectsOfType<SecurityRobotController>().Single(r => r.name.StartsWith("TreasureBot"));
+            Assert.True(Vector3.Distance(bot.transform.position, Combat.Player.transform.position) >= 10f);
+            Container hold = bot.GetComponentInChildren<Container>();
+            Assert.Equal(Container.Type.TREASURE_BOT, hold.type);
+            game.Host.Run("console no_ai");
+            var log = Combat.CatchLog();
+
+            Use(game, bot.GetComponentInChildren<ContainerButton>());
+            Assert.True(hold.getIsOpen());
+            Assert.Equal(new[] { "Salvaged 2 Fuel", "Salvaged 2 Food" }, log);
+            Assert.Equal(1, PlayerPrefs.GetInt("achievements.treasureBots"));
+            game.NoExceptions();
+        }
+    }
+
+    [Fact]
     public void J74_NpcThatSeesThePlayerEnragesThenPursuesIt()
     {
         // The player steps into the slug's sight, twelve units off across the lab.
@@ -492,6 +558,51 @@ public class CombatJobTests
             Assert.Equal(NPCController.ActivationState.ACTIVE, guard.activationState);
             Assert.All(turned, r => Assert.Equal(NPCController.ActivationState.DEACTIVATED, r.activationState));
             game.NoExceptions();
+        }
+    }
+
+    [Fact]
+    public void TheFreightersSecurityTerminalSwitchesOffTheSecurityOnAlert()
+    {
+        using (var game = Combat.Board(() => Ship(LevelContent.FreighterScene, null, 0, ShipTrait.Tag.SECURITY_ALERT, ShipTrait.Tag.NORMAL_POWER)))
+        {
+            TurretController[] turrets = Object.FindObjectsOfType<TurretController>();
+            Assert.Equal(2, turrets.Length);
+            Assert.All(turrets, t => Assert.Equal(NPCController.ActivationState.ACTIVE, t.activationState));
+
+            Combat.Press(game, Combat.Placed<SecurityTerminal>().gameObject);
+            game.Host.Frames(90);
+            Assert.True(SecurityTerminal.securityIsDeactivated());
+            Assert.All(turrets, t => Assert.Equal(NPCController.ActivationState.DEACTIVATED, t.activationState));
+            Assert.All(Object.FindObjectsOfType<SecurityRobotController>(), r => Assert.Equal(NPCController.ActivationState.DEACTIVATED, r.activationState));
+            game.NoExceptions();
+        }
+    }
+
+    [Fact]
+    public void DoorsStartOpenOrLockedByChanceAllLockedInALockdownAndNoneWithoutLocks()
+    {
+        // A level seed that leaves the tug's crew door shut, opens its cargo door and locks its
+        // bridge door.
+        using (var game = Combat.Board(() => Ship(LevelContent.DerelictScene, null, 0), 3))
+        {
+            Assert.Equal(new[] { Door.State.CLOSED, Door.State.OPEN, Door.State.LOCKED }, new[] { "CrewDoor", "CargoDoor", "BridgeDoor" }.Select(n => Find<Door>(n).state));
+            // A locked door is hacked open.
+            var bridge = Find<Door>("BridgeDoor");
+            Combat.Player.GetComponent<Stats>().baseCritChance = 0f;
+            Combat.GiveMerits(5);
+            Combat.Hack(game, bridge.gameObject);
+            game.Host.Frames(80);
+            Assert.Equal(Door.State.OPEN, bridge.state);
+        }
+        using (var game = Combat.Board(() => Ship(LevelContent.DerelictScene, null, 0, ShipTrait.Tag.LOCKDOWN), 3))
+            Assert.All(Object.FindObjectsOfType<Door>(), d => Assert.True(d.getIsLocked(), d.name));
+        using (var game = Combat.Board(() => Ship(LevelContent.DerelictScene, null, 0, ShipTrait.Tag.NO_DOOR_LOCK), 3))
+        {
+            Assert.All(Object.FindObjectsOfType<Door>(), d => Assert.False(d.getIsLocked(), d.name));
+            var data = new HackEventData(null, Events, 1, 0);
+            Find<Door>("BridgeDoor").canHack(data);
+            Assert.False(data.canHack);
         }
     }
 

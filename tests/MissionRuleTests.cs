@@ -205,6 +205,20 @@ public class MissionRuleTests
     }
 
     [Fact]
+    public void Level_TheLabsExitIsInItsAirlockByTheArrivalOrWithAnAltExitInTheFarOne()
+    {
+        foreach (bool alternative in new[] { false, true })
+            using (GameBoot game = StartMenuHelpers.Boot())
+            {
+                LevelInstance lab = Location(LevelContent.LabScene);
+                if (alternative) lab.setTraitTag(ShipTrait.Tag.ALT_EXIT);
+                BoardAndPlay(game);
+                Module airlock = Object.FindObjectsOfType<Module>().Where(m => m.moduleName == "ShipEntry").OrderBy(m => m.transform.position.x).ElementAt(alternative ? 1 : 0);
+                Assert.InRange(Object.FindObjectsOfType<ExitButton>().Single().transform.position.x - airlock.transform.position.x, -5f, 5f);
+            }
+    }
+
+    [Fact]
     public void Level_UnknownSummariesAndDropsFallBack()
     {
         using (GameBoot game = StartMenuHelpers.Boot())

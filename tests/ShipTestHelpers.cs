@@ -33,7 +33,7 @@ static class ShipTestHelpers
         Locate(new LevelInstance(LevelSummaryCollection.getSummary(scene), 0), enemy, enemies, parts);
 
     /// A ship location at depth 0 as the campaign's map makes one: its traits, the turrets,
-    /// cameras, security robots and hazards the depth and the traits give it, low power if a trait
+    /// cameras, security robots, hazards and treasure bot the depth and the traits give it, low power if a trait
     /// says so (and it has a powerplant), its generator populations and the given enemies.
     public static LevelInstance Ship(string scene, GameObject enemy, int enemies, params ShipTrait.Tag[] traits)
     {
@@ -41,6 +41,7 @@ static class ShipTestHelpers
         foreach (ShipTrait.Tag trait in traits) level.setTraitTag(trait);
         Campaign.instance.addSecurityToLevelInstance(Campaign.instance.depths[0], level);
         Campaign.instance.addHazardsToLevelInstance(Campaign.instance.depths[0], level);
+        level.treasureBotPrefab = Campaign.instance.depths[0].treasureBotPrefab.name;
         if (level.hasTraitTag(ShipTrait.Tag.LOW_POWER) && level.getSummary().getModuleNames().Contains("Powerplant"))
             level.powerState = PowerTerminal.PowerState.LOW;
         return Locate(level, enemy, enemies);

@@ -636,6 +636,63 @@ public class StarMapJobTests
     }
 
     [Fact]
+    public void Generation_EveryTraitTheGameActsOnIsRolledOnlyOnShipsWithTheModulesItActsOn()
+    {
+        using GameBoot game = Boot();
+        // A trait for each tag but those no code acts on (BLASTERS_ONLY's enemy is not in the game),
+        // each with its tooltip, and the console gives each by its name.
+        var untraited = new[] { ShipTrait.Tag.NONE, ShipTrait.Tag.BLASTERS_ONLY, ShipTrait.Tag.MERIT_MONSTERS, ShipTrait.Tag.HURT_SENTINELS, ShipTrait.Tag.NO_ANNOUNCEMENTS };
+        Assert.Equal(System.Enum.GetValues(typeof(ShipTrait.Tag)).Cast<ShipTrait.Tag>().Except(untraited), Run.shipTraits.traits.Select(t => t.tag).OrderBy(t => t));
+        foreach (ShipTrait trait in Run.shipTraits.traits)
+        {
+            Assert.True(I2.Loc.ScriptLocalization.Get("Ship Trait Tooltip/" + trait.tag) != "", trait.tag + " has a tooltip");
+            game.Host.Run("console shiptrait");
+            game.Host.Run("console shiptrait " + trait.getName());
+            Assert.Same(trait, Run.testShipTraits.Single());
+        }
+
+        // Rolled for each ship: a trait that acts on modules only where one is aboard, the
+        // alternative exit only with two airlocks, and never two of a group.
+        var rolled = new System.Collections.Generic.HashSet<ShipTrait.Tag>();
+        var aboard = new System.Collections.Generic.HashSet<string>();
+        foreach (LevelSummary ship in LevelSummaryCollection.getAll())
+        {
+            var modules = ship.getModuleNames();
+            aboard.UnionWith(modules);
+            for (int i = 0; i < 300; i++)
+                foreach (ShipTrait.Alignment alignment in new[] { ShipTrait.Alignment.POSITIVE, ShipTrait.Alignment.NON_POSITIVE })
+                {
+                    ShipTrait first = Run.shipTraits.getRandom(modules, alignment, i % Campaign.DEPTH_COUNT, new System.Collections.Generic.List<ShipTrait>());
+                    ShipTrait second = Run.shipTraits.getRandom(modules, alignment, i % Campaign.DEPTH_COUNT, new System.Collections.Generic.List<ShipTrait> { first });
+                    foreach (ShipTrait trait in new[] { first, second })
+                    {
+                        Assert.True(trait.requiresModule.Count == 0 || trait.requiresModule.Any(modules.Contains), trait.tag + " on " + ship.scene);
+                        Assert.True(trait.tag != ShipTrait.Tag.ALT_EXIT || modules.Count(m => m == "ShipEntry") == 2);
+                        rolled.Add(trait.tag);
+                    }
+                    Assert.Empty(first.tagGroups.Intersect(second.tagGroups));
+                }
+        }
+        Assert.Equal(Run.shipTraits.traits.Where(t => !t.tutorialOnly && (t.requiresModule.Count == 0 || t.requiresModule.Any(aboard.Contains))).Select(t => t.tag).OrderBy(t => t),
+            rolled.OrderBy(t => t));
+    }
+
+    [Fact]
+    public void Generation_BombSlugsOnlyCrewsEveryShipWithTheDepthsBombSlugs()
+    {
+        using GameBoot game = Boot();
+        game.Host.Run("console shiptrait Bombslugs Only");
+        Run.clearMap();
+        Run.populateMap();
+        var ships = Enumerable.Range(0, 8).SelectMany(x => Enumerable.Range(0, 15).Select(y => Run.getLocation(x, y))).OfType<LevelCampaignLocation>()
+            .Select(l => l.levelInstance).Where(l => l.tutorial < 0).ToList();
+        Assert.NotEmpty(ships);
+        Assert.All(ships, l => Assert.Equal(new[] { "BombSlug L1" }, l.getEnemyPopulation().Select(p => p.getPrefab().name).Distinct()));
+        Assert.All(ships, l => Assert.True(l.getEnemyPopulation().Sum(p => p.count) > 0));
+        Assert.Equal("Bomb Slug", ships[0].getEnemyPopulation()[0].getDisplayName());
+    }
+
+    [Fact]
     public void Generation_DlcEntitiesAppearOnlyWhenTheDlcIsOn()
     {
         using GameBoot game = Boot();

@@ -1,7 +1,8 @@
 // The campaign's map content in its plainest working form: the non-ship locations (empty space,
-// trade stops, the hermit, a minefield and a wormhole), the roaming star-map entities, a few ship
-// traits, the three tutorial ships a new run meets first, and the five depths (their enemies,
-// security machines, enemy spawner and hazards) with the other Campaign fields that generate the
+// trade stops, the hermit, a minefield and a wormhole), the roaming star-map entities, a ship trait
+// for each tag the game's code acts on (BLASTERS_ONLY, whose "Alien" the game has no class for, is
+// left out), the three tutorial ships a new run meets first, and the five depths (their enemies,
+// security machines, enemy spawner, hazards and treasure bot) with the other Campaign fields that generate the
 // map, with the loot-bias manager's reference amounts (Apply, called on the Campaign that
 // SceneParts.Campaign builds). The ship levels and their loot rates are LevelContent's; the depths'
 // enemies and the prefabs a level instance names are MissionPrefabs'. Made once a boot by Register.

@@ -2,8 +2,8 @@
 // draw (enabled UI texts on active objects under an enabled canvas whose camera, if it has one, is
 // on), the text meshes and textured quads drawn in the last frame by a command buffer (the game's
 // immediate-mode UI), the labels and textures of the last GUI pass, the clip of a video playing
-// on a camera (on its far plane, behind all else) and the sprites in front of the main camera
-// (behind the UI); each with the screen point at its centre
+// on a camera (on its far plane, behind all else) and the sprites and 3D texts (drawn by their
+// renderer) in front of the main camera (behind the UI); each with the screen point at its centre
 // (pixels, origin bottom left, as the mouse position; a text mesh's centre is where its alignment
 // lays the text in its box). Pictures are named by their texture, sprite or clip; unnamed or fully
 // transparent ones are left out, and so is a mesh whose centre the clip rect of its draw hides.
@@ -83,23 +83,38 @@ namespace UnityEngine.UI
             text == null ? "" : Regex.Replace(Regex.Replace(text, "<[^>]*>", ""), @"\s*\n\s*", " ").Trim();
 
         /// The texts the last frame showed, in drawing order.
-        internal static List<(string text, Vector2 point)> Current() => Shown(drawn, g => Plain(g.shownText));
+        internal static List<(string text, Vector2 point)> Current()
+        {
+            List<(string, Vector2)> shown = Shown(drawn, g => Plain(g.shownText));
+            shown.InsertRange(0, InView(LiveComponents<TMPro.TextMeshPro>()
+                .Where(t => t.isActiveAndEnabled && t.GetComponent<MeshRenderer>() is MeshRenderer r && r.enabled)
+                .Select(t => (Plain(t.text), t.transform.position))));
+            return shown;
+        }
 
         /// The pictures the last frame showed, in drawing order.
         internal static List<(string name, Vector2 point)> Pictures()
         {
             List<(string, Vector2)> shown = Shown(drawnPictures, g => g is Image image && image.sprite != null && image.color.a > 0f ? image.sprite.name : "");
-            Camera eye = Camera.main;
-            if (eye != null)
-                shown.InsertRange(0, EngineLoop.LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<SpriteRenderer>())
-                    .Where(r => r.enabled && r.sprite != null && r.sprite.name.Length > 0 && r.color.a > 0f)
-                    .Select(r => (r.sprite.name, eye.WorldToScreenPoint(r.transform.position))).Where(p => p.Item2.z > 0f)
-                    .Select(p => (p.Item1, new Vector2(p.Item2.x, p.Item2.y))));
+            shown.InsertRange(0, InView(LiveComponents<SpriteRenderer>()
+                .Where(r => r.enabled && r.sprite != null && r.color.a > 0f).Select(r => (r.sprite.name, r.transform.position))));
             shown.InsertRange(0, EngineLoop.LiveObjects().Where(g => g.activeInHierarchy)
                 .SelectMany(g => g.GetComponents<Video.VideoPlayer>())
                 .Where(v => v.enabled && v.isPlaying && v.clip.name.Length > 0 && v.GetComponent<Camera>() is Camera cam && cam.enabled)
                 .Select(v => (v.clip.name, new Vector2(Screen.width * 0.5f, Screen.height * 0.5f))));
             return shown;
+        }
+
+        static IEnumerable<T> LiveComponents<T>() where T : Component =>
+            EngineLoop.LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<T>());
+
+        /// The named things in the world in front of the main camera, where it shows them.
+        static IEnumerable<(string, Vector2)> InView(IEnumerable<(string name, Vector3 position)> things)
+        {
+            Camera eye = Camera.main;
+            if (eye == null) return Enumerable.Empty<(string, Vector2)>();
+            return things.Where(t => t.name.Length > 0).Select(t => (t.name, eye.WorldToScreenPoint(t.position)))
+                .Where(p => p.Item2.z > 0f).Select(p => (p.Item1, new Vector2(p.Item2.x, p.Item2.y)));
         }
 
         static List<(string, Vector2)> Shown(List<(string, Vector2)> frame, Func<Graphic, string> shows)

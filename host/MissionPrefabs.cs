@@ -673,6 +673,7 @@ static class MissionPrefabs
         go.AddComponent<RoomTracker>();
         go.AddComponent<VisionState>();
         go.AddComponent<DoorOpener>();
+        go.AddComponent<ScrambleHandler>();
         go.AddComponent<RadiationHandler>().radiationSourcePrefab = prefabs["SmallRadiation"].GetComponent<PeriodicDamageZone>();
         NPCDamageHandler damage = go.AddComponent<NPCDamageHandler>();
         damage.MaxHealth = damage.CurrentHealth = health;
@@ -703,7 +704,9 @@ static class MissionPrefabs
         GameObject bar = Child(go.transform, "HealthBar");
         bar.transform.localPosition = new Vector3(0f, 1.3f, 0f);
         HealthBar healthBar = bar.AddComponent<HealthBar>();
-        healthBar.fill = Child(bar.transform, "Fill").transform;
+        GameObject fill = Child(bar.transform, "Fill");
+        fill.AddComponent<SpriteRenderer>().sprite = Content.Picture("HealthBar");
+        healthBar.fill = fill.transform;
         healthBar.nameText = Child(bar.transform, "Name").AddComponent<TMPro.TextMeshPro>();
         controller.rotationSpeed = 360f;
         controller.damageAudioEvent = "Play_" + name + "_Damage";

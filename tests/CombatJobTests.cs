@@ -428,6 +428,39 @@ public class CombatJobTests
     }
 
     [Fact]
+    public void InBossesEveryEnemyAboardIsABossOnce()
+    {
+        // ALL_BOSS makes each enemy a boss, and keeps no BOSS trait that would make one twice.
+        using (var game = Combat.Board(() =>
+        {
+            Campaign.instance.setMode(Campaign.instance.getModeByName("Bosses"));
+            return Ship(LevelContent.DerelictScene, MissionPrefabs.Get("Gremlin"), 3, ShipTrait.Tag.BOSS);
+        }))
+        {
+            Assert.DoesNotContain(ShipTrait.Tag.BOSS, ((LevelCampaignLocation)Campaign.instance.currentLocation).levelInstance.traitTags);
+            GremlinController[] gremlins = Object.FindObjectsOfType<GremlinController>();
+            Assert.Equal(3, gremlins.Length);
+            Assert.All(gremlins, g => Assert.True(g.healthBar.isBoss));
+            Assert.All(gremlins, g => Assert.Equal(800f, g.GetComponent<NPCDamageHandler>().MaxHealth));
+            game.NoExceptions();
+        }
+    }
+
+    [Fact]
+    public void AnAlliesShipsEnemiesOfOneGroupFightOnThePlayersSide()
+    {
+        // The ship's one group starts scrambled: on the player's side, named in the friendly colour.
+        using (var game = Combat.Board(() => Ship(LevelContent.DerelictScene, MissionPrefabs.Get("Gremlin"), 2, ShipTrait.Tag.ALLIES)))
+        {
+            GremlinController[] gremlins = Object.FindObjectsOfType<GremlinController>();
+            Assert.Equal(2, gremlins.Length);
+            Assert.All(gremlins, g => Assert.Equal(NPCController.Team.PLAYER, g.team));
+            Assert.All(gremlins, g => Assert.Equal(g.healthBar.friendlyColor, g.healthBar.nameText.color));
+            game.NoExceptions();
+        }
+    }
+
+    [Fact]
     public void ATreasureBotsContainerGivesItsLoot()
     {
         using (var game = Combat.Board(() => Ship(LevelContent.DerelictScene, null, 0, ShipTrait.Tag.TREASURE_BOT)))

@@ -141,7 +141,11 @@ static class Content
             MakeUpgrade("PistolAmmo_L1", Upgrade.Slot.NONE, "Pistol_L1", Spring),
             MakeUpgrade("Health_L1", Upgrade.Slot.NONE, null, Battery, CircuitBoard),
             MakeUpgrade("Health_L2", Upgrade.Slot.NONE, "Health_L1", Battery, Gearbox),
+            MakeUpgrade("Health_L3", Upgrade.Slot.NONE, "Health_L2", Battery, Lens),
+            MakeUpgrade("Health_L4", Upgrade.Slot.NONE, "Health_L3", Battery, Gearbox, CircuitBoard),
+            MakeUpgrade("Health_L5", Upgrade.Slot.NONE, "Health_L4", Battery, Gearbox, Lens),
             MakeUpgrade("Resurrect_L1", Upgrade.Slot.NONE, null, CircuitBoard),
+            MakeUpgrade("Resurrect_L2", Upgrade.Slot.NONE, "Resurrect_L1", CircuitBoard, Battery),
             // The scanner that lets the workbench locate a part on the star map.
             MakeUpgrade("MonsterScan_L1", Upgrade.Slot.NONE, null, DroneController, Lens),
             // The mine thrower and the rad dart gun, and the ammo their ships then hold.
@@ -149,6 +153,29 @@ static class Content
             MakeUpgrade("RadDartGun_L1", Upgrade.Slot.SECONDARY, null, Lens, Battery),
             MakeUpgrade("MineThrowerAmmo_L1", Upgrade.Slot.NONE, "MineThrower_L1", Spring),
             MakeUpgrade("RadDartGunAmmo_L1", Upgrade.Slot.NONE, "RadDartGun_L1", CircuitBoard),
+            // The rifter (a tool) and the shield (secondary), and the ammo of the starting weapons,
+            // the shotgun, the grenade thrower, the shield and the rifter that ships then hold.
+            MakeUpgrade("Rifter_L1", Upgrade.Slot.TOOL, null, Lens, Gearbox),
+            MakeUpgrade("Shield_L1", Upgrade.Slot.SECONDARY, null, Battery, Gearbox),
+            MakeUpgrade("DartGunAmmo_L1", Upgrade.Slot.NONE, "DartGun_L1", Spring),
+            MakeUpgrade("ShotgunAmmo_L1", Upgrade.Slot.NONE, "Shotgun_L1", Spring),
+            MakeUpgrade("GrenadeThrowerAmmo_L1", Upgrade.Slot.NONE, "GrenadeThrower_L1", Spring),
+            MakeUpgrade("ZapperAmmo_L1", Upgrade.Slot.NONE, "Shield_L1", CircuitBoard),
+            MakeUpgrade("TeleporterAmmo_L1", Upgrade.Slot.NONE, "Rifter_L1", CircuitBoard),
+            // What the clone keeps and resists, what the star map gives, what a container adds.
+            MakeUpgrade("HealthRecovery_L1", Upgrade.Slot.NONE, null, Spring, CircuitBoard),
+            MakeUpgrade("Rebreather_L1", Upgrade.Slot.NONE, null, Spring, Battery),
+            MakeUpgrade("RadResist_L1", Upgrade.Slot.NONE, null, Lens, CircuitBoard),
+            MakeUpgrade("FireResist_L1", Upgrade.Slot.NONE, null, Spring, Gearbox),
+            MakeUpgrade("ToxicResist_L1", Upgrade.Slot.NONE, null, Spring, Lens),
+            MakeUpgrade("OilResist_L1", Upgrade.Slot.NONE, null, Gearbox, Battery),
+            MakeUpgrade("Scavenger_L1", Upgrade.Slot.NONE, null, Gearbox, CircuitBoard),
+            MakeUpgrade("FuelGenerate_L1", Upgrade.Slot.NONE, null, Battery, Spring),
+            MakeUpgrade("FuelRespawn_L1", Upgrade.Slot.NONE, null, Battery, CircuitBoard),
+            MakeUpgrade("AmmoRespawn_L1", Upgrade.Slot.NONE, null, Gearbox, Lens),
+            // The older star map's scanners: the ship's class, then its featured part.
+            MakeUpgrade("ShipScan_L1", Upgrade.Slot.NONE, null, Lens, Spring),
+            MakeUpgrade("PartsScan_L1", Upgrade.Slot.NONE, "ShipScan_L1", Lens, Battery),
         };
         for (int depth = 0; depth < ProgressParts.Length; depth++)
         {
@@ -162,6 +189,8 @@ static class Content
     static Upgrade MakeUpgrade(string name, Upgrade.Slot slot, string prerequisite, params PartItem[] parts) => new Upgrade
     {
         internalName = name, slot = slot, workbenchTexture = Picture(name).texture,
+        // A clone's maximum health is worked out afresh from its traits, then every health level adds to it.
+        reapplyToNewCharacter = name.StartsWith("Health_"),
         parts = new List<PartItem>(parts),
         prerequisites = prerequisite == null ? new List<string>() : new List<string> { prerequisite },
     };

@@ -61,9 +61,9 @@ static class FlowContent
         campaign.foonHint = new Campaign.Hint("LoadScreen/Hint1", Campaign.HintPriority.CRITICAL);
     }
 
-    /// The workbench grid (6 columns, 2 rows): a level chain shares its cell; the progress chain
+    /// The workbench grid (8 columns, 4 rows): a level chain shares its cell; the progress chain
     /// has the one progress cell.
-    public static readonly Vector2 Grid = new Vector2(6, 2);
+    public static readonly Vector2 Grid = new Vector2(8, 4);
 
     static void LayOut(Upgrade[] upgrades)
     {
@@ -74,6 +74,13 @@ static class FlowContent
             { "Resurrect", new Vector2(2, 1) }, { "MonsterScan", new Vector2(3, 1) }, { "DepthProgress", Vector2.zero },
             { "MineThrower", new Vector2(4, 0) }, { "RadDartGun", new Vector2(5, 0) },
             { "MineThrowerAmmo", new Vector2(4, 1) }, { "RadDartGunAmmo", new Vector2(5, 1) },
+            { "Rifter", new Vector2(6, 0) }, { "Shield", new Vector2(7, 0) },
+            { "TeleporterAmmo", new Vector2(6, 1) }, { "ZapperAmmo", new Vector2(7, 1) },
+            { "DartGunAmmo", new Vector2(0, 2) }, { "ShotgunAmmo", new Vector2(1, 2) }, { "GrenadeThrowerAmmo", new Vector2(2, 2) },
+            { "HealthRecovery", new Vector2(3, 2) }, { "Rebreather", new Vector2(4, 2) }, { "RadResist", new Vector2(5, 2) },
+            { "FireResist", new Vector2(6, 2) }, { "ToxicResist", new Vector2(7, 2) }, { "OilResist", new Vector2(0, 3) },
+            { "Scavenger", new Vector2(1, 3) }, { "FuelGenerate", new Vector2(2, 3) }, { "FuelRespawn", new Vector2(3, 3) },
+            { "AmmoRespawn", new Vector2(4, 3) }, { "ShipScan", new Vector2(5, 3) }, { "PartsScan", new Vector2(6, 3) },
         };
         foreach (Upgrade upgrade in upgrades)
             if (cells.TryGetValue(upgrade.getBaseNameAndLevel().baseName, out Vector2 cell))

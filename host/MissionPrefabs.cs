@@ -545,8 +545,9 @@ static class MissionPrefabs
 
     /// The player's weapons get what they shoot (the dart gun darts, the grenade thrower grenades,
     /// the mine thrower mines, thrown from clear of the player's own box, the rad dart gun rad darts),
-    /// the sound source the shooters look for, and the two special weapons: the rifter (it takes
-    /// an NPC away and puts it back where the player looks) and the shield (it reflects shots).
+    /// the sound source the shooters look for, and the two special weapons: the rifter (a tool: it
+    /// takes an NPC away and puts it back where the player looks) and the shield (a secondary: it
+    /// reflects shots).
     static void ArmPlayer(GameObject player) => EngineLoop.Asset(() =>
     {
         Transform camera = player.GetComponentInChildren<FL_FPCamera>().transform;
@@ -564,6 +565,9 @@ static class MissionPrefabs
         Shield = new FL_UnitBankType { name = "Shield", DisplayName = "Shield", Unit = Content.PowerPack, Capacity = 10, HUDIcon = Content.BlankSprite };
         FL_PlayerInventory inventory = player.GetComponent<FL_PlayerInventory>();
         inventory.weaponTypes = inventory.weaponTypes.Concat(new[] { Rifter, Shield }).ToArray();
+        EquipmentSlots slots = player.GetComponent<EquipmentSlots>();
+        slots.slots[1].itemTypes.Add(Shield);
+        slots.slots[2].itemTypes.Add(Rifter);
 
         GameObject rifter = PlayerWeapon(camera, Rifter);
         WeaponRifter rift = rifter.AddComponent<WeaponRifter>();

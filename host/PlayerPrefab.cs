@@ -60,6 +60,16 @@ static class PlayerPrefab
         var grading = new PostProcessingProfile { name = "Normal" };
         player.AddComponent<Character>().normalProfile = grading;
         player.AddComponent<Upgrades>().upgrades = Content.MakeUpgrades();
+        // What the scavenger upgrade may find in a container opened, a level for each of its levels.
+        player.AddComponent<ScavengeData>().scavengeDataByLevel = new[]
+        {
+            new ScavengeLevel { chance = 0.5f, items = new[]
+            {
+                new ScavengeLevel.ScavengeItem { unitType = Content.Food },
+                new ScavengeLevel.ScavengeItem { unitType = Content.PistolBullet, minCount = 2, maxCount = 4 },
+                new ScavengeLevel.ScavengeItem { unitType = Content.Spring },
+            } },
+        };
         FL_PlayerDamageHandler health = player.AddComponent<FL_PlayerDamageHandler>();
         health.MaxHealth = health.CurrentHealth = 500f;
         health.recentHealthAnim = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));

@@ -130,10 +130,10 @@ static class CampaignFlowHelpers
     public static PageManager Page(string scene) =>
         Object.FindObjectsOfType<PageManager>().First(p => p != PageManager.master && p.gameObject.scene.name == scene);
 
-    /// Waits until no line of dialogue is on the screen (a line locks the page's input).
+    /// Waits until no line of dialogue is on the screen or waiting for it (a line locks the page's input).
     public static void Quiet(GameBoot game)
     {
-        if (WaitFor(game, () => !DialogManager.instance.isDisplaying(), 900)) game.Host.Frames(2);
+        if (WaitFor(game, () => !DialogManager.instance.isBusy(), 900)) game.Host.Frames(2);
     }
 
     public static bool Wait(GameBoot game, int frames)

@@ -6,7 +6,8 @@
 // A level's allowances of turrets, cameras, security robots, enemy spawners and hazards are what
 // the campaign's depths fill; a module's fixed fittings are named in its specification. The
 // derelict tug has no Powerplant module (its power is always on); the freighter and the lab have
-// one (their power may run low, and its terminal switches it back on).
+// one (their power may run low, and its terminal switches it back on). The tug and the freighter
+// end in the modules that the upgrades' and the ship traits' rules name, a locker each.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -67,7 +68,11 @@ static class LevelContent
                 Loot(Content.ProgressParts[0][0]), Loot(Content.ProgressParts[1][0]), Loot(Content.ProgressParts[2][0])).Fit("Grate", "Ambush", "Security", "Screw"),
             Module(2, "Bridge", new Vector3(24f, 0f, 0f), 2, 1,
                 Loot(Content.Fuel), Loot(Content.CircuitBoard), Loot(Content.Gearbox), Loot(Content.DroneController),
-                Loot(Content.ProgressParts[3][0]), Loot(Content.ProgressParts[4][0])));
+                Loot(Content.ProgressParts[3][0]), Loot(Content.ProgressParts[4][0])),
+            Module(3, "Surgery", new Vector3(36f, 0f, 0f), 1, 0),
+            Module(4, "Detention", new Vector3(48f, 0f, 0f), 1, 0),
+            Module(5, "Cabins", new Vector3(60f, 0f, 0f), 1, 0),
+            Module(6, "Ion Engine", new Vector3(72f, 0f, 0f), 1, 0));
         Freighter = Ship(FreighterScene, Info("Freighter", "Freighter", ShipOrganization.CNT, LevelInfoData.LevelSize.MED, Content.Fuel),
             Terminals("HealthTerminal", "BuyMaterialsTerminal", "OxygenTerminal", "HeartstarterTerminal"),
             Module(0, "Breakroom", new Vector3(0f, 0f, 0f), 1, 1,
@@ -76,7 +81,11 @@ static class LevelContent
                 Loot(Content.Fuel), Loot(Content.ShotgunShell), Loot(Content.Scrap), Loot(Content.Battery),
                 Loot(Content.ProgressParts[0][0]), Loot(Content.ProgressParts[1][0]), Loot(Content.ProgressParts[2][0])).Fit("Grate", "Ambush", "Security"),
             Module(2, "Powerplant", new Vector3(24f, 0f, 0f), 1, 1,
-                Loot(Content.PistolBullet), Loot(Content.Gearbox), Loot(Content.ProgressParts[3][0]), Loot(Content.ProgressParts[4][0])).Fit("Spawners", "Furnace"));
+                Loot(Content.PistolBullet), Loot(Content.Gearbox), Loot(Content.ProgressParts[3][0]), Loot(Content.ProgressParts[4][0])).Fit("Spawners", "Furnace"),
+            Module(3, "Bomb", new Vector3(36f, 0f, 0f), 1, 0),
+            Module(4, "Probe Bay", new Vector3(48f, 0f, 0f), 1, 0),
+            Module(5, "Janitorial", new Vector3(60f, 0f, 0f), 1, 0),
+            Module(6, "Warp Engine", new Vector3(72f, 0f, 0f), 1, 0));
         Lab = Ship(LabScene, Info("Lab", "Lab", ShipOrganization.OTO, LevelInfoData.LevelSize.MED, Content.Food),
             Terminals("HealthTerminal", "CharacterTerminal", "BuyMaterialsTerminal"),
             Module(0, "Lab", new Vector3(0f, 0f, 0f), 2, 1,

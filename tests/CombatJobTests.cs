@@ -310,9 +310,9 @@ public class CombatJobTests
     [Fact]
     public void RadiationKeepsHurtingAfterLeavingAndGasAndOilMarkThePlayerUnlessSanitised()
     {
-        // A hazardous tug, by a level seed that puts small radiation, oil and gas in the crew room
-        // along with the sanitation terminal.
-        using (var game = Combat.Board(() => Ship(LevelContent.DerelictScene, null, 0, ShipTrait.Tag.HAZARDOUS), 32))
+        // A hazardous tug, by a level seed that puts radiation and gas in the crew room along with
+        // the sanitation terminal, and oil in the cargo hold.
+        using (var game = Combat.Board(() => Ship(LevelContent.DerelictScene, null, 0, ShipTrait.Tag.HAZARDOUS), 130))
         {
             Campaign.instance.difficulty = Campaign.Difficulty.NORMAL;
             Vector3 start = Combat.Player.transform.position;
@@ -416,9 +416,9 @@ public class CombatJobTests
     }
 
     /// Boards a tug on alert with its security off, by a level seed that puts a turret (4.4, 0, 4.4)
-    /// and a security robot (4.4, 1, -4.4) in its first room and the others in the bridge: turrets,
+    /// and a security robot (4.4, 1, -4.4) in its first room and the others farther on: turrets,
     /// cameras and robots stay switched off until something switches them on.
-    static GameBoot SecureTug() => Combat.Board(() => Ship(LevelContent.DerelictScene, null, 0, ShipTrait.Tag.SECURITY_ALERT, ShipTrait.Tag.SECURITY_DOWN), 5);
+    static GameBoot SecureTug() => Combat.Board(() => Ship(LevelContent.DerelictScene, null, 0, ShipTrait.Tag.SECURITY_ALERT, ShipTrait.Tag.SECURITY_DOWN), 10);
 
     [Fact]
     public void J75_TurretShootsAtThePlayerAndItsShotHurtsThePlayer()

@@ -13,7 +13,7 @@ public class MissionJobTests
         using (GameBoot game = StartMenuHelpers.Boot())
         {
             LevelSummary summary = LevelSummaryCollection.getSummary(LevelContent.DerelictScene);
-            Assert.Equal(new[] { "Crew", "Cargo", "Bridge" }, summary.getModuleNames());
+            Assert.Equal(new[] { "Crew", "Cargo", "Bridge", "Surgery", "Detention", "Cabins", "Ion Engine" }, summary.getModuleNames());
             Assert.Same(Content.Lens, LevelSummaryCollection.getDrop("Lens"));
 
             var level = new LevelInstance(summary, 0);
@@ -23,7 +23,7 @@ public class MissionJobTests
 
             // Every module has its containers; the forced major part sits in one, unlocked as the
             // featured part, and the star map counts it.
-            Assert.Equal(new[] { 2, 3, 2 }, level.moduleStates.Values.Select(m => m.containerStates.Count));
+            Assert.Equal(new[] { 2, 3, 2, 1, 1, 1, 1 }, level.moduleStates.Values.Select(m => m.containerStates.Count));
             LevelInstance.ContainerState lens = level.findItemContainer(Content.Lens);
             Assert.False(lens.locked);
             Assert.Equal(1, level.countMajorParts());
@@ -162,8 +162,8 @@ public class MissionJobTests
             ShipLightingManager lighting = ShipLightingManager.instance;
             // A WCG ship wears Foxtrot; each room takes one mode, the entry by the exit stays lit.
             Assert.Equal(5f / 9f, ShipScenes.Hull.GetFloat("_Hue"), 4);
-            Assert.Equal(3, lighting.lightVolumes.Count);
-            Assert.Equal(3, lighting.normalRooms.Count + lighting.darkRooms.Count + lighting.flickeringRooms.Count);
+            Assert.Equal(7, lighting.lightVolumes.Count);
+            Assert.Equal(7, lighting.normalRooms.Count + lighting.darkRooms.Count + lighting.flickeringRooms.Count);
             AmbientLightVolume entry = lighting.lightVolumes.First(v => v.isEntry);
             Assert.Contains(entry, lighting.normalRooms);
             // At the highest quality the machinery moves.
@@ -187,7 +187,8 @@ public class MissionJobTests
             BoardAndPlay(game);
             Container box = Container.all.First(c => c.GetComponent<vp_Inventory>().GetUnitCount(Content.Lens) > 0);
             Use(game, box.GetComponentInChildren<ContainerButton>());
-            Use(game, Object.FindObjectsOfType<InteractivePickup>().First(p => p.ItemTypeObject == Content.Fuel));
+            // The fuel nearest the arrival.
+            Use(game, Object.FindObjectsOfType<InteractivePickup>().Where(p => p.ItemTypeObject == Content.Fuel).OrderBy(p => p.transform.position.x).First());
             // The map opened three times more (boarding opened it once), the next module walked
             // into, a pirate shot dead there.
             for (int i = 0; i < 6; i++) game.Host.Press("Map");
@@ -203,7 +204,7 @@ public class MissionJobTests
             Assert.Contains("feature_part_collected=1", end);
             Assert.Contains("pirate_killed=1", end);
             Assert.Contains("map_open_count=4", end);
-            Assert.Contains("modules_visited=0.6666667", end);
+            Assert.Contains("modules_visited=0.2857143", end);
             Assert.False(Campaign.instance.inMission);
             game.NoExceptions();
         }
@@ -381,7 +382,7 @@ public class MissionJobTests
         // A pirate the level put in the next room (a level seed that puts it there).
         using (GameBoot game = StartMenuHelpers.Boot())
         {
-            game.Host.Run("console setseed 2");
+            game.Host.Run("console setseed 39");
             Location(MissionPrefabs.Get("Pirate"), 1);
             BoardAndPlay(game);
             PirateController pirate = Object.FindObjectOfType<PirateController>();

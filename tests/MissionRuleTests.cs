@@ -175,7 +175,7 @@ public class MissionRuleTests
     {
         using (GameBoot game = StartMenuHelpers.Boot())
         {
-            LevelInstance level = Location(MissionPrefabs.Get("Pirate"), 10);
+            LevelInstance level = Location(MissionPrefabs.Get("Pirate"), 3 * LevelContent.DerelictModules.Length + 1);
             // Pirates followed the pod: their raiders' spawner has a point of its own.
             level.pirateSpawnerCount = 1;
             level.pirateSpawnerPrefab = "PirateSpawner";

@@ -163,6 +163,62 @@ public class CampaignFlowJobTests
         }
     }
 
+    /// A respawned clone of a run that built these upgrades; its inventory once the crate is in.
+    static FL_PlayerInventory Respawned(GameBoot game, params string[] built)
+    {
+        Campaign campaign = Campaign.instance;
+        Upgrades upgrades = campaign.getUpgrades();
+        foreach (string name in built)
+            upgrades.craft(upgrades.findUpgrade(name), campaign.getPlayer(), campaign);
+        Enter(game, () => campaign.respawning = true);
+        return campaign.getInventory();
+    }
+
+    [Fact]
+    public void AFuelReserveGivesARespawnedCloneMoreFuelAndFood()
+    {
+        using (GameBoot game = Boot())
+        {
+            FL_PlayerInventory inventory = Respawned(game, "FuelRespawn_L1");
+            Assert.Equal(3, inventory.GetUnitCount("Fuel"));
+            Assert.Equal(3, inventory.GetUnitCount("Food"));
+        }
+    }
+
+    [Fact]
+    public void AnAmmoReserveGivesARespawnedCloneHalfAsMuchAmmoAgain()
+    {
+        using (GameBoot game = Boot())
+        {
+            FL_PlayerInventory inventory = Respawned(game, "AmmoRespawn_L1");
+            Assert.Equal(18, inventory.GetUnitCount("PistolBullet"));
+            Assert.Equal(6, inventory.GetUnitCount("PoisonDart"));
+        }
+    }
+
+    [Fact]
+    public void HealthLevelsAddUpForEveryCloneAndTheSecondResurrectionKeepsTwo()
+    {
+        using (GameBoot game = Boot())
+        {
+            FL_PlayerDamageHandler health = Campaign.instance.getPlayer().GetComponent<FL_PlayerDamageHandler>();
+            float before = health.MaxHealth;
+            Upgrades upgrades = Campaign.instance.getUpgrades();
+            foreach (string name in new[] { "Health_L1", "Health_L2", "Health_L3" })
+                upgrades.craft(upgrades.findUpgrade(name), Campaign.instance.getPlayer(), Campaign.instance);
+            Assert.Equal(before + 650f, health.MaxHealth);
+
+            // The next clone's maximum is its own (by its health trait) and the three levels again;
+            // its crate tops the resurrections up to two.
+            FL_PlayerInventory inventory = Respawned(game, "Resurrect_L1", "Resurrect_L2");
+            Character clone = Campaign.instance.getPlayer().GetComponent<Character>();
+            float multiplier = clone.hasTrait(CharacterTrait.Tag.PUNY) ? clone.punyHealthMultiplier : clone.hasTrait(CharacterTrait.Tag.BRAWNY) ? clone.brawnyHealthMultiplier : 1f;
+            Assert.Equal(Mathf.Round(500f * multiplier) + 650f, health.MaxHealth);
+            Assert.Equal(health.MaxHealth, health.CurrentHealth);
+            Assert.Equal(2, inventory.GetUnitCount("Resurrect"));
+        }
+    }
+
     [Fact]
     public void AfterAProgressCutsceneTheCarePackageTopsUpTheSameCloneWithAUsefulPart()
     {

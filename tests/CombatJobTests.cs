@@ -10,6 +10,13 @@ using static ShipTestHelpers;
 
 public class CombatJobTests
 {
+    /// Builds an upgrade of the player's workbench, as the workbench's build does.
+    static void Build(string upgrade)
+    {
+        Upgrades upgrades = Combat.Player.GetComponent<Upgrades>();
+        upgrades.craft(upgrades.findUpgrade(upgrade), PlayerPersistence.instance, Campaign.instance);
+    }
+
     [Fact]
     public void J69_HealthTerminalHealsFromItsPoolAndRefusesAtFullHealth()
     {
@@ -50,6 +57,20 @@ public class CombatJobTests
             Combat.Press(game, terminal.gameObject);
             Assert.InRange(oxygen.oxygen, 0.5f + left - 0.02f, 0.5f + left);
             Assert.False(terminal.isUsable());
+        }
+    }
+
+    [Fact]
+    public void ARebreatherMakesTheOxygenLastHalfAsLongAgain()
+    {
+        using (var game = Combat.Board(LevelContent.FreighterScene))
+        {
+            var oxygen = Combat.Player.GetComponent<OxygenSupply>();
+            float time = oxygen.defaultTimeSeconds;
+            Build("Rebreather_L1");
+            oxygen.oxygen = 0.5f;
+            game.Host.Frames(60);
+            Assert.Equal(0.5f - 1f / (time * 1.5f), oxygen.oxygen, 4);
         }
     }
 
@@ -146,6 +167,24 @@ public class CombatJobTests
             Assert.Equal(merits, Combat.Merits);
             Assert.Contains(Content.Lens, Inventory.missionInventory);
             Assert.Contains("Salvaged Lens", log);
+        }
+    }
+
+    [Fact]
+    public void AScavengerSometimesFindsSomethingMoreInAContainerOpened()
+    {
+        using (var game = Combat.Board(LevelContent.DerelictScene))
+        {
+            Build("Scavenger_L1");
+            var log = Combat.CatchLog();
+            // The tug's lockers opened one by one, until one gave something more (one in two do).
+            foreach (Container locker in Container.all.Where(c => !c.getIsLocked()).OrderBy(c => c.transform.position.x).ToArray())
+            {
+                Use(game, locker.GetComponentInChildren<ContainerButton>());
+                if (log.Any(l => l.StartsWith("Scavenged "))) break;
+            }
+            Assert.Contains(log, l => l.StartsWith("Scavenged "));
+            game.NoExceptions();
         }
     }
 
@@ -303,6 +342,75 @@ public class CombatJobTests
             float left = Health.CurrentHealth;
             game.Host.Frames(120);
             Assert.Equal(left, Health.CurrentHealth);
+            game.NoExceptions();
+        }
+    }
+
+    [Fact]
+    public void FireResistanceHalvesWhatFireDoes()
+    {
+        using (var game = Combat.Board(() => Ship(LevelContent.DerelictScene, null, 0, ShipTrait.Tag.FLAMMABLE)))
+        {
+            Campaign.instance.difficulty = Campaign.Difficulty.NORMAL;
+            Build("FireResist_L1");
+            Vector3 here = Combat.Player.transform.position;
+            Vector3 fire = Object.FindObjectsOfType<PeriodicDamageZone>().Select(f => f.transform.position).OrderBy(p => (p - here).sqrMagnitude).First();
+            Vector3 way = (here - fire).normalized;
+            WalkTo(game, fire + way * 3f);
+            float health = Health.CurrentHealth;
+            WalkTo(game, fire + way * 1.8f);
+            Assert.Equal(health - 10f, Health.CurrentHealth);
+            game.Host.Frames(61);
+            Assert.Equal(health - 15f, Health.CurrentHealth);
+            game.NoExceptions();
+        }
+    }
+
+    [Fact]
+    public void RadiationResistanceHalvesWhatRadiationDoes()
+    {
+        using (var game = Combat.Board(() => Ship(LevelContent.DerelictScene, null, 0, ShipTrait.Tag.IRRADIATED)))
+        {
+            Campaign.instance.difficulty = Campaign.Difficulty.NORMAL;
+            Build("RadResist_L1");
+            PeriodicDamageZone zone = Combat.Nearest<PeriodicDamageZone>();
+            WalkTo(game, zone.transform.position);
+            // Standing in it, each second's unit of radiation does half the zone's damage (rounded up).
+            var hits = new System.Collections.Generic.List<float>();
+            for (int i = 0; i < 180; i++)
+            {
+                float health = Health.CurrentHealth;
+                game.Host.Frames(1);
+                if (Health.CurrentHealth < health) hits.Add(health - Health.CurrentHealth);
+            }
+            Assert.Equal(vp_DamageInfo.DamageType.Radiation, zone.damageType);
+            Assert.True(hits.Count >= 2);
+            Assert.Equal(Mathf.CeilToInt(zone.damage * 0.5f), hits.Last());
+            Assert.True(hits.Last() < zone.damage);
+            game.NoExceptions();
+        }
+    }
+
+    [Fact]
+    public void ToxicAndOilResistanceHalveHowLongGasAndOilLast()
+    {
+        // The hazardous tug of the next test: gas in the crew room, oil in the cargo hold.
+        using (var game = Combat.Board(() => Ship(LevelContent.DerelictScene, null, 0, ShipTrait.Tag.HAZARDOUS), 130))
+        {
+            Build("ToxicResist_L1");
+            Build("OilResist_L1");
+            Vector3 start = Combat.Player.transform.position;
+            WalkTo(game, Combat.Nearest<ToxicZone>().transform.position);
+            WalkTo(game, start);
+            Assert.True(Events.IsNauseous.Get());
+            Seconds(game, 7.5f);
+            Assert.False(Events.IsNauseous.Get());
+
+            WalkTo(game, Combat.Nearest<OilZone>().transform.position);
+            WalkTo(game, start);
+            Assert.True(Events.IsOily.Get());
+            Seconds(game, 10f);
+            Assert.False(Events.IsOily.Get());
             game.NoExceptions();
         }
     }

@@ -235,6 +235,37 @@ public class MissionRuleTests
     }
 
     [Fact]
+    public void Level_AnAmmoUpgradeStocksTheModuleItNames()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            Upgrades upgrades = Campaign.instance.getUpgrades();
+            foreach (string upgrade in new[] { "ShotgunAmmo_L1", "GrenadeThrowerAmmo_L1", "DartGunAmmo_L1", "TeleporterAmmo_L1", "ZapperAmmo_L1", "RadDartGunAmmo_L1" })
+                upgrades.craft(upgrades.findUpgrade(upgrade), PlayerPersistence.instance, Campaign.instance);
+            // The freighter as a level instance plans it: rad darts in its bomb bay, power packs in
+            // its powerplant.
+            var freighter = new LevelInstance(LevelSummaryCollection.getSummary(LevelContent.FreighterScene), 0);
+            freighter.moduleStates = Module.generateStates(freighter, 0, freighter.majorParts);
+            int Planned(string module, vp_UnitType unit) => freighter.moduleStates[freighter.getSummary().moduleSummaries.Single(m => m.Value.name == module).Key]
+                .containerStates.SelectMany(c => c.contents).Where(i => i.unitType == unit.name).Sum(i => i.count);
+            Assert.True(Planned("Bomb", Content.RadDart) > 0);
+            Assert.True(Planned("Powerplant", Content.PowerPack) > 0);
+
+            // Aboard the tug: shells in the surgery, grenades in the detention block, darts in the
+            // cabins, teleporter charges in the ion engine.
+            Location();
+            BoardAndPlay(game);
+            int Held(string module, vp_UnitType unit) => Object.FindObjectsOfType<Module>().Single(m => m.moduleName == module)
+                .GetComponentsInChildren<Container>().Sum(c => c.GetComponent<vp_Inventory>().GetUnitCount(unit));
+            Assert.True(Held("Surgery", Content.ShotgunShell) > 0);
+            Assert.True(Held("Detention", Content.Grenade) > 0);
+            Assert.True(Held("Cabins", Content.PoisonDart) > 0);
+            Assert.True(Held("Ion Engine", Content.TeleporterCharge) > 0);
+            game.NoExceptions();
+        }
+    }
+
+    [Fact]
     public void Level_LockedContentsGatherInOneLockedContainer()
     {
         using (GameBoot game = StartMenuHelpers.Boot())

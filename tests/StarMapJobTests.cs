@@ -70,6 +70,37 @@ public class StarMapJobTests
         Assert.Equal(1, Posted("Play_Eat"));
     }
 
+    static void Build(string upgrade) => Run.getUpgrades().craft(Run.getUpgrades().findUpgrade(upgrade), Run.getPlayer(), Run);
+
+    [Fact]
+    public void Upgrade_HealthRecoveryBringsBackHalfAsMuchAgainADay()
+    {
+        using GameBoot game = Boot(food: 2);
+        Build("HealthRecovery_L1");
+        Health.CurrentHealth = Health.MaxHealth - 200f;
+        float before = Health.CurrentHealth;
+        Assert.True(Click(game, "Rest"));
+        Settle(game);
+        Assert.Equal(before + Run.getHealthRecoveryPerDay(Health.MaxHealth, true), Health.CurrentHealth);
+        Assert.True(Run.getHealthRecoveryPerDay(Health.MaxHealth, true) > Run.getHealthRecoveryPerDay(Health.MaxHealth, false));
+    }
+
+    [Fact]
+    public void Upgrade_AFuelGeneratorMakesSomeJumpsBurnNoFuel()
+    {
+        using GameBoot game = Boot(fuel: 5, food: 5);
+        Build("FuelGenerate_L1");
+        var burnt = new System.Collections.Generic.List<int>();
+        for (int i = 0; i < 4; i++)
+        {
+            int fuel = Count(Content.Fuel);
+            Arrive(game, Ahead().OrderByDescending(l => l.x).First());
+            burnt.Add(fuel - Count(Content.Fuel));
+        }
+        Assert.Contains(0, burnt);
+        Assert.Contains(1, burnt);
+    }
+
     [Fact]
     public void J33_StarvingCostsHealthAndToDeathStopsTheMapWithAnEventThenRestartsOrEndsTheRun()
     {
@@ -453,6 +484,36 @@ public class StarMapJobTests
         Assert.Equal(target, Run.currentLocation);
         Assert.True(StartMenuHelpers.Shows(game, "Fuel: 2"));
         Assert.True(StartMenuHelpers.Shows(game, "Food: 2"));
+    }
+
+    [Fact]
+    public void Upgrade_TheScannersLetTheOlderMapNameAShipsClassAndItsPart()
+    {
+        using var game = StartMenuHelpers.Boot();
+        Run.getUpgrades().init();
+        StartMenuHelpers.Open(game, "campaignmap");
+        // A ship in view with a part, its button clicked (a picture: the mouse on it, pressed).
+        LocationButton button = Object.FindObjectsOfType<LocationButton>().First(b => b.getLocation() is LevelCampaignLocation l && l.levelInstance.getFeaturedPart() != null);
+        var ship = (LevelCampaignLocation)button.getLocation();
+        void Pick()
+        {
+            button.GetComponent<UnityEngine.UI.Image>().ScreenRect(out Rect picture);
+            Input.mousePosition = new Vector3(picture.center.x, picture.center.y, 0f);
+            game.Host.Frames(1);
+            game.Host.Press("Mouse0");
+            game.Host.Frames(1);
+        }
+        Pick();
+        string shipClass = ship.getDisplayShipClass() + " " + ship.getTitle();
+        Assert.False(StartMenuHelpers.Shows(game, shipClass));
+        Assert.True(StartMenuHelpers.Shows(game, "Parts out of scan range"));
+
+        Build("ShipScan_L1");
+        Build("PartsScan_L1");
+        Pick();
+        Assert.True(StartMenuHelpers.Shows(game, shipClass));
+        Assert.True(StartMenuHelpers.Shows(game, ship.levelInstance.getFeaturedPart().singularName));
+        Assert.False(StartMenuHelpers.Shows(game, "Parts out of scan range"));
     }
 
     [Fact]

@@ -199,6 +199,45 @@ public class WorkbenchLoadoutJobTests
     }
 
     [Fact]
+    public void TheShieldAndTheRifterAreBuiltChosenInTheirSlotsAndWieldedAboard()
+    {
+        using (GameBoot game = Boot())
+        {
+            Campaign campaign = Campaign.instance;
+            EquipmentSlots slots = campaign.getPlayer().GetComponent<EquipmentSlots>();
+            WorkbenchScreenV2 workbench = AtWorkbench(game, (Content.Lens, 1), (Content.Gearbox, 2), (Content.Battery, 1));
+            Assert.True(Click(game, "Shield"));
+            Assert.True(WaitFor(game, () => !workbench.isAnimating()));
+            Assert.True(Click(game, "Rifter"));
+            Assert.True(campaign.getUpgrades().findUpgrade("Shield_L1").crafted && campaign.getUpgrades().findUpgrade("Rifter_L1").crafted);
+
+            // The shield is a secondary, the rifter a tool.
+            LevelCampaignLocation ship = BoardAShipAhead(game);
+            Assert.NotNull(ship);
+            Assert.True(Click(game, "Pistol_L1"));
+            Assert.True(Click(game, "Shield_L1"));
+            Assert.True(Click(game, "Rifter_L1"));
+            Assert.Same(MissionPrefabs.Shield, slots.slots[1].getSelection());
+            Assert.Same(MissionPrefabs.Rifter, slots.slots[2].getSelection());
+            game.Host.Frames(30);
+            Assert.True(Click(game, "Start"));
+
+            // Aboard, the second and third slot keys wield them.
+            string level = ship.levelInstance.getSummary().scene;
+            Assert.True(WaitFor(game, () => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == level && !LoadScreen.instance.isLoading));
+            game.Host.Frames(2);
+            game.Host.Press("Map");
+            game.Host.Press("SetWeapon2");
+            game.Host.Frames(70);
+            Assert.Same(MissionPrefabs.Shield, ThePlayer.Events.CurrentWeaponUnitBankType.Get());
+            game.Host.Press("SetWeapon3");
+            game.Host.Frames(70);
+            Assert.Same(MissionPrefabs.Rifter, ThePlayer.Events.CurrentWeaponUnitBankType.Get());
+            game.NoExceptions();
+        }
+    }
+
+    [Fact]
     public void Mend_TheOneWeaponOfASlotSitsAtTheStartOfItsRowAndIsEquippedByAClick()
     {
         using (GameBoot game = Boot())

@@ -142,10 +142,10 @@ static class Content
             MakeUpgrade("Health_L1", Upgrade.Slot.NONE, null, Battery, CircuitBoard),
             MakeUpgrade("Health_L2", Upgrade.Slot.NONE, "Health_L1", Battery, Gearbox),
             MakeUpgrade("Health_L3", Upgrade.Slot.NONE, "Health_L2", Battery, Lens),
-            MakeUpgrade("Health_L4", Upgrade.Slot.NONE, "Health_L3", Battery, Gearbox, CircuitBoard),
-            MakeUpgrade("Health_L5", Upgrade.Slot.NONE, "Health_L4", Battery, Gearbox, Lens),
+            MakeUpgrade("Health_L4", Upgrade.Slot.NONE, "Health_L3", Battery, Gearbox, Lens),
+            MakeUpgrade("Health_L5", Upgrade.Slot.NONE, "Health_L4", Battery, Battery, Gearbox),
             MakeUpgrade("Resurrect_L1", Upgrade.Slot.NONE, null, CircuitBoard),
-            MakeUpgrade("Resurrect_L2", Upgrade.Slot.NONE, "Resurrect_L1", CircuitBoard, Battery),
+            MakeUpgrade("Resurrect_L2", Upgrade.Slot.NONE, "Resurrect_L1", Battery, Lens),
             // The scanner that lets the workbench locate a part on the star map.
             MakeUpgrade("MonsterScan_L1", Upgrade.Slot.NONE, null, DroneController, Lens),
             // The mine thrower and the rad dart gun, and the ammo their ships then hold.
@@ -153,29 +153,30 @@ static class Content
             MakeUpgrade("RadDartGun_L1", Upgrade.Slot.SECONDARY, null, Lens, Battery),
             MakeUpgrade("MineThrowerAmmo_L1", Upgrade.Slot.NONE, "MineThrower_L1", Spring),
             MakeUpgrade("RadDartGunAmmo_L1", Upgrade.Slot.NONE, "RadDartGun_L1", CircuitBoard),
-            // The rifter (a tool) and the shield (secondary), and the ammo of the starting weapons,
-            // the shotgun, the grenade thrower, the shield and the rifter that ships then hold.
+            // From here on built from major parts only (the debrief recycles minor ones): the rifter
+            // (a tool) and the shield (secondary), and the ammo that ships then hold for the dart
+            // gun, the shotgun, the grenade thrower, the shield and the rifter.
             MakeUpgrade("Rifter_L1", Upgrade.Slot.TOOL, null, Lens, Gearbox),
             MakeUpgrade("Shield_L1", Upgrade.Slot.SECONDARY, null, Battery, Gearbox),
-            MakeUpgrade("DartGunAmmo_L1", Upgrade.Slot.NONE, "DartGun_L1", Spring),
-            MakeUpgrade("ShotgunAmmo_L1", Upgrade.Slot.NONE, "Shotgun_L1", Spring),
-            MakeUpgrade("GrenadeThrowerAmmo_L1", Upgrade.Slot.NONE, "GrenadeThrower_L1", Spring),
-            MakeUpgrade("ZapperAmmo_L1", Upgrade.Slot.NONE, "Shield_L1", CircuitBoard),
-            MakeUpgrade("TeleporterAmmo_L1", Upgrade.Slot.NONE, "Rifter_L1", CircuitBoard),
+            MakeUpgrade("DartGunAmmo_L1", Upgrade.Slot.NONE, "DartGun_L1", Lens),
+            MakeUpgrade("ShotgunAmmo_L1", Upgrade.Slot.NONE, "Shotgun_L1", Gearbox),
+            MakeUpgrade("GrenadeThrowerAmmo_L1", Upgrade.Slot.NONE, "GrenadeThrower_L1", Battery),
+            MakeUpgrade("ZapperAmmo_L1", Upgrade.Slot.NONE, "Shield_L1", Battery),
+            MakeUpgrade("TeleporterAmmo_L1", Upgrade.Slot.NONE, "Rifter_L1", Lens),
             // What the clone keeps and resists, what the star map gives, what a container adds.
-            MakeUpgrade("HealthRecovery_L1", Upgrade.Slot.NONE, null, Spring, CircuitBoard),
-            MakeUpgrade("Rebreather_L1", Upgrade.Slot.NONE, null, Spring, Battery),
-            MakeUpgrade("RadResist_L1", Upgrade.Slot.NONE, null, Lens, CircuitBoard),
-            MakeUpgrade("FireResist_L1", Upgrade.Slot.NONE, null, Spring, Gearbox),
-            MakeUpgrade("ToxicResist_L1", Upgrade.Slot.NONE, null, Spring, Lens),
-            MakeUpgrade("OilResist_L1", Upgrade.Slot.NONE, null, Gearbox, Battery),
-            MakeUpgrade("Scavenger_L1", Upgrade.Slot.NONE, null, Gearbox, CircuitBoard),
-            MakeUpgrade("FuelGenerate_L1", Upgrade.Slot.NONE, null, Battery, Spring),
-            MakeUpgrade("FuelRespawn_L1", Upgrade.Slot.NONE, null, Battery, CircuitBoard),
+            MakeUpgrade("HealthRecovery_L1", Upgrade.Slot.NONE, null, Battery, Lens),
+            MakeUpgrade("Rebreather_L1", Upgrade.Slot.NONE, null, Gearbox, Battery),
+            MakeUpgrade("RadResist_L1", Upgrade.Slot.NONE, null, Lens, Gearbox),
+            MakeUpgrade("FireResist_L1", Upgrade.Slot.NONE, null, Gearbox, Gearbox),
+            MakeUpgrade("ToxicResist_L1", Upgrade.Slot.NONE, null, Lens, Lens),
+            MakeUpgrade("OilResist_L1", Upgrade.Slot.NONE, null, Battery, Battery),
+            MakeUpgrade("Scavenger_L1", Upgrade.Slot.NONE, null, DroneController, Gearbox),
+            MakeUpgrade("FuelGenerate_L1", Upgrade.Slot.NONE, null, Battery, Battery, Lens),
+            MakeUpgrade("FuelRespawn_L1", Upgrade.Slot.NONE, null, Battery, Gearbox, Lens),
             MakeUpgrade("AmmoRespawn_L1", Upgrade.Slot.NONE, null, Gearbox, Lens),
             // The older star map's scanners: the ship's class, then its featured part.
-            MakeUpgrade("ShipScan_L1", Upgrade.Slot.NONE, null, Lens, Spring),
-            MakeUpgrade("PartsScan_L1", Upgrade.Slot.NONE, "ShipScan_L1", Lens, Battery),
+            MakeUpgrade("ShipScan_L1", Upgrade.Slot.NONE, null, Lens),
+            MakeUpgrade("PartsScan_L1", Upgrade.Slot.NONE, "ShipScan_L1", Lens, DroneController),
         };
         for (int depth = 0; depth < ProgressParts.Length; depth++)
         {

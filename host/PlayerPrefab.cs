@@ -67,7 +67,7 @@ static class PlayerPrefab
             {
                 new ScavengeLevel.ScavengeItem { unitType = Content.Food },
                 new ScavengeLevel.ScavengeItem { unitType = Content.PistolBullet, minCount = 2, maxCount = 4 },
-                new ScavengeLevel.ScavengeItem { unitType = Content.Spring },
+                new ScavengeLevel.ScavengeItem { unitType = Content.Nanobot, minCount = 2, maxCount = 3 },
             } },
         };
         FL_PlayerDamageHandler health = player.AddComponent<FL_PlayerDamageHandler>();

@@ -7,7 +7,8 @@
 // the campaign's depths fill; a module's fixed fittings are named in its specification. The
 // derelict tug has no Powerplant module (its power is always on); the freighter and the lab have
 // one (their power may run low, and its terminal switches it back on). The lab has two airlocks
-// (ShipEntry modules), which hold its exits.
+// (ShipEntry modules), which hold its exits. The tug and the freighter end in the modules that the
+// upgrades' and the ship traits' rules name, a locker each.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -68,7 +69,11 @@ static class LevelContent
                 Loot(Content.ProgressParts[0][0]), Loot(Content.ProgressParts[1][0]), Loot(Content.ProgressParts[2][0])).Fit("Grate", "Ambush", "Security", "Screw"),
             Module(2, "Bridge", new Vector3(24f, 0f, 0f), 2, 1,
                 Loot(Content.Fuel), Loot(Content.CircuitBoard), Loot(Content.Gearbox), Loot(Content.DroneController),
-                Loot(Content.ProgressParts[3][0]), Loot(Content.ProgressParts[4][0])));
+                Loot(Content.ProgressParts[3][0]), Loot(Content.ProgressParts[4][0])),
+            Module(3, "Surgery", new Vector3(36f, 0f, 0f), 1, 0),
+            Module(4, "Detention", new Vector3(48f, 0f, 0f), 1, 0),
+            Module(5, "Cabins", new Vector3(60f, 0f, 0f), 1, 0),
+            Module(6, "Ion Engine", new Vector3(72f, 0f, 0f), 1, 0));
         Freighter = Ship(FreighterScene, Info("Freighter", "Freighter", ShipOrganization.CNT, LevelInfoData.LevelSize.MED, Content.Fuel),
             Terminals("HealthTerminal", "BuyMaterialsTerminal", "OxygenTerminal", "HeartstarterTerminal", "SecurityTerminal"),
             Module(0, "Breakroom", new Vector3(0f, 0f, 0f), 1, 1,
@@ -77,7 +82,11 @@ static class LevelContent
                 Loot(Content.Fuel), Loot(Content.ShotgunShell), Loot(Content.Mine), Loot(Content.Scrap), Loot(Content.Battery),
                 Loot(Content.ProgressParts[0][0]), Loot(Content.ProgressParts[1][0]), Loot(Content.ProgressParts[2][0])).Fit("Grate", "Ambush", "Security"),
             Module(2, "Powerplant", new Vector3(24f, 0f, 0f), 1, 1,
-                Loot(Content.PistolBullet), Loot(Content.Gearbox), Loot(Content.ProgressParts[3][0]), Loot(Content.ProgressParts[4][0])).Fit("Spawners", "Furnace"));
+                Loot(Content.PistolBullet), Loot(Content.Gearbox), Loot(Content.ProgressParts[3][0]), Loot(Content.ProgressParts[4][0])).Fit("Spawners", "Furnace"),
+            Module(3, "Bomb", new Vector3(36f, 0f, 0f), 1, 0),
+            Module(4, "Probe Bay", new Vector3(48f, 0f, 0f), 1, 0),
+            Module(5, "Janitorial", new Vector3(60f, 0f, 0f), 1, 0),
+            Module(6, "Warp Engine", new Vector3(72f, 0f, 0f), 1, 0));
         Lab = Ship(LabScene, Info("Lab", "Lab", ShipOrganization.OTO, LevelInfoData.LevelSize.MED, Content.Food),
             Terminals("HealthTerminal", "CharacterTerminal", "BuyMaterialsTerminal", "SecurityTerminal"),
             Module(0, "Lab", new Vector3(0f, 0f, 0f), 2, 1,

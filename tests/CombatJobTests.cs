@@ -139,7 +139,8 @@ public class CombatJobTests
     [Fact]
     public void J79_DoorPanelTogglesTheDoorAndTheLeafSlidesOpen()
     {
-        using (var game = Combat.Board(LevelContent.DerelictScene))
+        // A level seed that leaves the tug's crew door shut (a door may start open or locked).
+        using (var game = Combat.Board(() => Location(LevelContent.DerelictScene), 4))
         {
             var door = Find<Door>("CrewDoor");
             Transform leaf = door.transform.Find("Leaf");
@@ -202,7 +203,8 @@ public class CombatJobTests
     [Fact]
     public void AScavengerSometimesFindsSomethingMoreInAContainerOpened()
     {
-        using (var game = Combat.Board(LevelContent.DerelictScene))
+        // A level seed whose random numbers let one of the tug's first lockers give something more.
+        using (var game = Combat.Board(() => Location(LevelContent.DerelictScene), 5))
         {
             Build("Scavenger_L1");
             var log = Combat.CatchLog();
@@ -424,7 +426,7 @@ public class CombatJobTests
     public void ToxicAndOilResistanceHalveHowLongGasAndOilLast()
     {
         // The hazardous tug of the next test: gas in the crew room, oil in the cargo hold.
-        using (var game = Combat.Board(() => Ship(LevelContent.DerelictScene, null, 0, ShipTrait.Tag.HAZARDOUS), 130))
+        using (var game = Combat.Board(() => Ship(LevelContent.DerelictScene, null, 0, ShipTrait.Tag.HAZARDOUS), 895))
         {
             Build("ToxicResist_L1");
             Build("OilResist_L1");
@@ -449,7 +451,7 @@ public class CombatJobTests
     {
         // A hazardous tug, by a level seed that puts radiation and gas in the crew room along with
         // the sanitation terminal, and oil in the cargo hold.
-        using (var game = Combat.Board(() => Ship(LevelContent.DerelictScene, null, 0, ShipTrait.Tag.HAZARDOUS), 130))
+        using (var game = Combat.Board(() => Ship(LevelContent.DerelictScene, null, 0, ShipTrait.Tag.HAZARDOUS), 895))
         {
             Campaign.instance.difficulty = Campaign.Difficulty.NORMAL;
             Vector3 start = Combat.Player.transform.position;
@@ -754,7 +756,7 @@ public class CombatJobTests
     {
         // A level seed that leaves the tug's crew door shut, opens its cargo door and locks its
         // bridge door.
-        using (var game = Combat.Board(() => Ship(LevelContent.DerelictScene, null, 0), 3))
+        using (var game = Combat.Board(() => Ship(LevelContent.DerelictScene, null, 0), 130))
         {
             Assert.Equal(new[] { Door.State.CLOSED, Door.State.OPEN, Door.State.LOCKED }, new[] { "CrewDoor", "CargoDoor", "BridgeDoor" }.Select(n => Find<Door>(n).state));
             // A locked door is hacked open.

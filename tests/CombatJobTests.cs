@@ -497,9 +497,10 @@ public class CombatJobTests
     {
         using (var game = Combat.Board(() => Ship(LevelContent.DerelictScene, null, 0, ShipTrait.Tag.SMOKY)))
         {
-            // Six floor points, two a module, and the map's legend names it.
+            // Eight of its floor points (two a module), the level's hazard count under the trait,
+            // and the map's legend names it.
             VisionBlocker[] smoke = Object.FindObjectsOfType<VisionBlocker>().Where(b => b.name.StartsWith("Smoke")).ToArray();
-            Assert.Equal(6, smoke.Length);
+            Assert.Equal(8, smoke.Length);
             Assert.Empty(Object.FindObjectsOfType<PeriodicDamageZone>());
             Assert.Equal("Smoke", I2.Loc.ScriptLocalization.Get("Legend/Smoke"));
 

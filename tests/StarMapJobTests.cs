@@ -592,7 +592,9 @@ public class StarMapJobTests
     [Fact]
     public void Entities_AWhirlpoolEmptiesTheLocationsItPasses()
     {
-        using GameBoot game = Boot();
+        // A map whose location beyond the next has a road in from one a whirlpool may enter (not
+        // a tutorial ship).
+        using GameBoot game = Boot(seed: 1);
         CampaignLocation next = AheadOf<CampaignLocation>();
         CampaignLocation beyond = next.outRoads.First(l => l.inRoads.Count > 0);
         var whirlpool = (WhirlpoolStarMapEntity)Run.addStarMapEntity(MapContent.Whirlpool, beyond);
@@ -741,7 +743,8 @@ public class StarMapJobTests
     [Fact]
     public void Select_ABlindJumpsDetailPanelHidesTheCrewAndTheTraitsAndATwisterLeavesTheFixedTrait()
     {
-        using GameBoot game = Boot(mode: "BlindJump");
+        // A map with a ship of some traits one jump away.
+        using GameBoot game = Boot(mode: "BlindJump", seed: 4);
         LevelCampaignLocation ship = Placed().OfType<LevelCampaignLocation>()
             .First(l => l.distanceFromPlayer == 1 && l.levelInstance.traitTags.Count > 0);
         Assert.All(ship.levelInstance.getEnemyPopulation(), p => Assert.True(p.hidden));

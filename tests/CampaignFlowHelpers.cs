@@ -102,11 +102,13 @@ static class CampaignFlowHelpers
     }
 
     /// From the workbench, turns to the star map, jumps to a ship one road ahead and boards it:
-    /// Board turns to the loadout page. The ship boarded (null if a page didn't turn).
+    /// Board turns to the loadout page. The ship boarded (null if a page didn't turn). The map's
+    /// entities take their turns by a seed under which none comes to the ship (a whale ends the run).
     public static LevelCampaignLocation BoardAShipAhead(GameBoot game)
     {
         if (!Turn(game, "Star Map")) return null;
         LevelCampaignLocation ship = StarMapHelpers.AheadOf<LevelCampaignLocation>();
+        UnityEngine.Random.InitState(2);
         StarMapHelpers.Arrive(game, ship);
         return Turn(game, "Board") ? ship : null;
     }

@@ -139,7 +139,8 @@ static class LevelContent
     };
 
     /// The loot rates: everything a loot table names, at the normal frequency; ammo, food, fuel and
-    /// junk also plentiful. Deeper depths are richer in units; parts are as rare at every depth.
+    /// junk also plentiful, and nanobots only so. Deeper depths are richer in units; parts are as
+    /// rare at every depth.
     static GameObject DropRates()
     {
         var go = new GameObject("LootDropRates");
@@ -164,6 +165,8 @@ static class LevelContent
         Add(Content.Fuel, LootDropRates.Frequency.Normal, 0.5f, 1, 1);
         Add(Content.Fuel, LootDropRates.Frequency.Plentiful, 1f, 1, 2);
         Add(Content.Biscuit, LootDropRates.Frequency.Normal, 1f, 1, 1);
+        // Nanobots lie only where a trait caches them (in a probe bay, a janitor's closet).
+        Add(Content.Nanobot, LootDropRates.Frequency.Plentiful, 1f, 2, 4);
         foreach (PartItem part in Content.Parts)
         {
             bool major = part.isMajor();

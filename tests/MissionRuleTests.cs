@@ -305,6 +305,21 @@ public class MissionRuleTests
     }
 
     [Fact]
+    public void Level_NanoProbesAndAJanitorsCacheStockNanobotsInTheModulesTheyName()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            Ship(LevelContent.FreighterScene, null, 0, ShipTrait.Tag.NANO_PROBES, ShipTrait.Tag.JANITOR_CACHE);
+            BoardAndPlay(game);
+            int Held(string module) => Object.FindObjectsOfType<Module>().Single(m => m.moduleName == module)
+                .GetComponentsInChildren<Container>().Sum(c => c.GetComponent<vp_Inventory>().GetUnitCount(Content.Nanobot));
+            Assert.True(Held("Probe Bay") > 0);
+            Assert.True(Held("Janitorial") > 0);
+            game.NoExceptions();
+        }
+    }
+
+    [Fact]
     public void Level_LockedContentsGatherInOneLockedContainer()
     {
         using (GameBoot game = StartMenuHelpers.Boot())

@@ -168,8 +168,7 @@ static class ShipScenes
 
     /// A ship level: its modules from the level content, the player's arrival, the exit and the
     /// van bay in the first, a far exit in the last (or the exits in its airlocks), and the level
-    /// generator with the level's spawn
-    /// groups; the guide-dialog mission.
+    /// generator with the level's spawn groups; the guide-dialog mission.
     static void BuildShip(LevelContent.ShipSpec spec)
     {
         MissionBase(Vector3.zero, spec.info);

@@ -128,34 +128,33 @@ static class Content
     }
 
     /// The upgrades of a player's workbench: the starting weapons (no parts, built at once), the
-    /// others built from parts (the monster scanner among them), and the five progress upgrades,
-    /// one a depth.
+    /// others built from major parts (the debrief recycles minor ones; the monster scanner among
+    /// them), and the five progress upgrades, one a depth.
     public static Upgrade[] MakeUpgrades()
     {
         var list = new List<Upgrade>
         {
             MakeUpgrade("Pistol_L1", Upgrade.Slot.PRIMARY, null),
             MakeUpgrade("DartGun_L1", Upgrade.Slot.SECONDARY, null),
-            MakeUpgrade("Shotgun_L1", Upgrade.Slot.PRIMARY, null, Spring, Lens),
+            MakeUpgrade("Shotgun_L1", Upgrade.Slot.PRIMARY, null, Gearbox, Lens),
             MakeUpgrade("GrenadeThrower_L1", Upgrade.Slot.TOOL, null, Gearbox),
-            MakeUpgrade("PistolAmmo_L1", Upgrade.Slot.NONE, "Pistol_L1", Spring),
-            MakeUpgrade("Health_L1", Upgrade.Slot.NONE, null, Battery, CircuitBoard),
+            MakeUpgrade("PistolAmmo_L1", Upgrade.Slot.NONE, "Pistol_L1", Gearbox),
+            MakeUpgrade("Health_L1", Upgrade.Slot.NONE, null, Battery, DroneController),
             MakeUpgrade("Health_L2", Upgrade.Slot.NONE, "Health_L1", Battery, Gearbox),
             MakeUpgrade("Health_L3", Upgrade.Slot.NONE, "Health_L2", Battery, Lens),
             MakeUpgrade("Health_L4", Upgrade.Slot.NONE, "Health_L3", Battery, Gearbox, Lens),
             MakeUpgrade("Health_L5", Upgrade.Slot.NONE, "Health_L4", Battery, Battery, Gearbox),
-            MakeUpgrade("Resurrect_L1", Upgrade.Slot.NONE, null, CircuitBoard),
+            MakeUpgrade("Resurrect_L1", Upgrade.Slot.NONE, null, DroneController),
             MakeUpgrade("Resurrect_L2", Upgrade.Slot.NONE, "Resurrect_L1", Battery, Lens),
             // The scanner that lets the workbench locate a part on the star map.
             MakeUpgrade("MonsterScan_L1", Upgrade.Slot.NONE, null, DroneController, Lens),
             // The mine thrower and the rad dart gun, and the ammo their ships then hold.
             MakeUpgrade("MineThrower_L1", Upgrade.Slot.TOOL, null, Gearbox, Battery),
             MakeUpgrade("RadDartGun_L1", Upgrade.Slot.SECONDARY, null, Lens, Battery),
-            MakeUpgrade("MineThrowerAmmo_L1", Upgrade.Slot.NONE, "MineThrower_L1", Spring),
-            MakeUpgrade("RadDartGunAmmo_L1", Upgrade.Slot.NONE, "RadDartGun_L1", CircuitBoard),
-            // From here on built from major parts only (the debrief recycles minor ones): the rifter
-            // (a tool) and the shield (secondary), and the ammo that ships then hold for the dart
-            // gun, the shotgun, the grenade thrower, the shield and the rifter.
+            MakeUpgrade("MineThrowerAmmo_L1", Upgrade.Slot.NONE, "MineThrower_L1", Gearbox),
+            MakeUpgrade("RadDartGunAmmo_L1", Upgrade.Slot.NONE, "RadDartGun_L1", DroneController),
+            // The rifter (a tool) and the shield (secondary), and the ammo that ships then hold for
+            // the dart gun, the shotgun, the grenade thrower, the shield and the rifter.
             MakeUpgrade("Rifter_L1", Upgrade.Slot.TOOL, null, Lens, Gearbox),
             MakeUpgrade("Shield_L1", Upgrade.Slot.SECONDARY, null, Battery, Gearbox),
             MakeUpgrade("DartGunAmmo_L1", Upgrade.Slot.NONE, "DartGun_L1", Lens),

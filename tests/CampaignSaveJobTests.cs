@@ -148,7 +148,7 @@ public class CampaignSaveJobTests
         using (GameBoot game = Boot())
         {
             Campaign campaign = Campaign.instance;
-            campaign.getInventory().TryGiveUnits(Content.Spring, 1);
+            campaign.getInventory().TryGiveUnits(Content.Gearbox, 1);
             campaign.getInventory().TryGiveUnits(Content.Lens, 1);
             Enter(game, () => campaign.respawning = true);
             Assert.True(Turn(game, "New Clone"));

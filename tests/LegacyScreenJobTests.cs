@@ -53,15 +53,15 @@ public class LegacyScreenJobTests
         {
             Campaign.instance.getPlayer().GetComponent<Character>().clearTraits();
             FL_PlayerInventory inventory = ThePlayer.Inventory;
-            inventory.missionInventory.AddRange(new FL_UnitType[] { Content.Spring, Content.Fuel, Content.Scrap, Content.Teapot });
+            inventory.missionInventory.AddRange(new FL_UnitType[] { Content.Gearbox, Content.Fuel, Content.Scrap, Content.Teapot });
             int fuel = inventory.GetUnitCount("Fuel");
             Campaign.instance.respawning = false;
             Open(game, "debrief");
 
             Assert.True(Shows(game, "Mission Complete"));
-            Assert.Equal(new[] { "Spring Kept", "Scrap Recycled", "Teapot Recycled" },
+            Assert.Equal(new[] { "Gearbox Kept", "Scrap Recycled", "Teapot Recycled" },
                 Object.FindObjectOfType<Debrief>().ammo.GetComponentsInChildren<LootEntry>().Select(e => e.typeText.text + " " + e.countText.text));
-            Assert.Equal(1, inventory.GetUnitCount("Spring"));
+            Assert.Equal(1, inventory.GetUnitCount("Gearbox"));
             Assert.Equal(1, inventory.GetUnitCount("Duranium"));
             Assert.Equal(1, inventory.GetUnitCount("BioMass"));
             // A mission item that is no part goes to stock.
@@ -137,27 +137,27 @@ public class LegacyScreenJobTests
             Campaign campaign = Campaign.instance;
             campaign.getPlayer().GetComponent<Character>().clearTraits();
             FL_PlayerInventory inventory = ThePlayer.Inventory;
-            inventory.TryGiveUnits(Content.Spring, 1);
+            inventory.TryGiveUnits(Content.Gearbox, 1);
             inventory.TryGiveUnits(Content.Plastic, 2);
             inventory.TryGiveUnits(Content.CPU, 1);
-            inventory.TryGiveUnits(Content.Gearbox, 1);
+            inventory.TryGiveUnits(Content.Battery, 1);
             foreach (PartItem part in Content.ProgressParts[0]) inventory.TryGiveUnits(part, 1);
             Open(game, "workbench");
             WorkbenchScreen screen = Object.FindObjectOfType<WorkbenchScreen>();
             Assert.True(CampaignFlowHelpers.WaitFor(game, () => !screen.getIsAnimating()));
 
-            // The parts locker builds a lens from materials and recycles a gearbox into them.
+            // The parts locker builds a lens from materials and recycles a battery into them.
             Tap(game, "Parts Locker");
             Tap(game, "Lens");
             Assert.Equal(1, inventory.GetUnitCount("Lens"));
             Assert.Equal(0, inventory.GetUnitCount("Plastic"));
             Assert.True(Shows(game, "x1"));
             Tap(game, "Recycle");
-            Tap(game, "Gearbox");
-            Assert.Equal(0, inventory.GetUnitCount("Gearbox"));
-            Assert.Equal(1, inventory.GetUnitCount("Duranium"));
+            Tap(game, "Battery");
+            Assert.Equal(0, inventory.GetUnitCount("Battery"));
+            Assert.Equal(1, inventory.GetUnitCount("EnergyCell"));
             // The profile's inventory tab lists the parts held.
-            Assert.Contains(game.Host.Texts(), t => t.text.Contains("Lens  x1") && !t.text.Contains("Gearbox"));
+            Assert.Contains(game.Host.Texts(), t => t.text.Contains("Lens  x1") && !t.text.Contains("Battery"));
 
             // Back at the workbench the shotgun shows it can be built; once still, the run is saved.
             PlatformManager.Instance.DeleteData("VB");
@@ -167,7 +167,7 @@ public class LegacyScreenJobTests
             Assert.True(PlatformManager.Instance.SaveExists());
             Tap(game, "Shotgun");
             Assert.True(campaign.getUpgrades().findUpgrade("Shotgun_L1").crafted);
-            Assert.Equal(0, inventory.GetUnitCount("Spring"));
+            Assert.Equal(0, inventory.GetUnitCount("Gearbox"));
             Assert.Equal(0, inventory.GetUnitCount("Lens"));
             Assert.True(CampaignFlowHelpers.WaitFor(game, () => !screen.getIsAnimating()));
             Assert.NotNull(GameObject.Find("Mk1"));
@@ -188,27 +188,27 @@ public class LegacyScreenJobTests
             Campaign campaign = Campaign.instance;
             campaign.getPlayer().GetComponent<Character>().clearTraits();
             FL_PlayerInventory inventory = ThePlayer.Inventory;
-            inventory.TryGiveUnits(Content.Spring, 1);
+            inventory.TryGiveUnits(Content.Gearbox, 1);
             Open(game, "workbench");
             WorkbenchScreen screen = Object.FindObjectOfType<WorkbenchScreen>();
             Assert.True(CampaignFlowHelpers.WaitFor(game, () => !screen.getIsAnimating()));
             CraftToggle Toggle(string upgrade) => Object.FindObjectsOfType<CraftToggle>().Single(t => t.name == upgrade);
 
-            // The pistol's ammo wants the spring held: its toggle builds it and turns green.
+            // The pistol's ammo wants the gearbox held: its toggle builds it and turns green.
             Tap(game, "PistolAmmo_L1");
             Assert.True(campaign.getUpgrades().findUpgrade("PistolAmmo_L1").crafted);
-            Assert.Equal(0, inventory.GetUnitCount("Spring"));
+            Assert.Equal(0, inventory.GetUnitCount("Gearbox"));
             Assert.True(Toggle("PistolAmmo_L1").checkImage.enabled);
             Assert.Equal(Color.green, Toggle("PistolAmmo_L1").checkImage.color);
 
-            // Health wants a battery and a circuit board, not held: refused, red; once they are
+            // Health wants a battery and a drone controller, not held: refused, red; once they are
             // held, the next click builds it.
             Tap(game, "Health_L1");
             Assert.False(campaign.getUpgrades().findUpgrade("Health_L1").crafted);
             Assert.True(Toggle("Health_L1").crossImage.enabled);
             Assert.Equal(Color.red, Toggle("Health_L1").crossImage.color);
             inventory.TryGiveUnits(Content.Battery, 1);
-            inventory.TryGiveUnits(Content.CircuitBoard, 1);
+            inventory.TryGiveUnits(Content.DroneController, 1);
             campaign.getUpgrades().refreshStates();
             Tap(game, "Health_L1");
             Assert.True(campaign.getUpgrades().findUpgrade("Health_L1").crafted);

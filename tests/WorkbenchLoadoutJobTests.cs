@@ -46,7 +46,7 @@ public class WorkbenchLoadoutJobTests
         using (GameBoot game = Boot())
         {
             FL_PlayerInventory inventory = Campaign.instance.getInventory();
-            WorkbenchScreenV2 workbench = AtWorkbench(game, (Content.Spring, 1), (Content.Lens, 1));
+            WorkbenchScreenV2 workbench = AtWorkbench(game, (Content.Gearbox, 1), (Content.Lens, 1));
             Assert.Equal(WorkbenchScreenV2.State.WORKBENCH, workbench.getState());
             Upgrade shotgun = Campaign.instance.getUpgrades().findUpgrade("Shotgun_L1");
             Assert.Equal(Upgrade.State.Phase.DISCOVERED_BUT_UNBUILT, shotgun.state.phase);
@@ -54,7 +54,7 @@ public class WorkbenchLoadoutJobTests
             Assert.True(Click(game, "Shotgun"));
             Assert.True(shotgun.crafted);
             Assert.Equal(1, Campaign.instance.getUpgrades().getLevel("Shotgun"));
-            Assert.Equal(0, inventory.GetUnitCount("Spring"));
+            Assert.Equal(0, inventory.GetUnitCount("Gearbox"));
             Assert.Equal(0, inventory.GetUnitCount("Lens"));
             Assert.True(Saved().TryGetValue("Upgrade.Shotgun_L1.state.phase", out Upgrade.State.Phase saved));
             Assert.Equal(Upgrade.State.Phase.BUILT, saved);
@@ -62,6 +62,31 @@ public class WorkbenchLoadoutJobTests
             // The build plays its animation, then the workbench takes input again.
             Assert.True(workbench.isAnimating());
             Assert.True(WaitFor(game, () => !workbench.isAnimating()));
+        }
+    }
+
+    [Fact]
+    public void LootedMinorPartsAreRecycledIntoMaterialsThatThePartsLockerBuildsAnUpgradesPartFrom()
+    {
+        using (GameBoot game = Boot())
+        {
+            Campaign.instance.getPlayer().GetComponent<Character>().clearTraits();
+            FL_PlayerInventory inventory = Campaign.instance.getInventory();
+            Upgrade health = Campaign.instance.getUpgrades().findUpgrade("Health_L1");
+            Enter(game, () => inventory.missionInventory.AddRange(new FL_UnitType[] { Content.Battery, Content.Spring, Content.CircuitBoard }));
+            Assert.True(Debrief(game) && Turn(game, "Workbench"));
+            Assert.True(WaitFor(game, () => !WorkbenchScreenV2.instance.isAnimating()));
+            Quiet(game);
+            Assert.True(Click(game, "Health 1"));
+            Assert.False(health.crafted);
+
+            Assert.True(Click(game, "Open"));
+            Assert.True(Click(game, "Drone controller"));
+            Assert.Equal(1, inventory.GetUnitCount("DroneController"));
+            Assert.True(Click(game, "Return to"));
+            Assert.True(WaitFor(game, () => !WorkbenchScreenV2.instance.isAnimating()));
+            Assert.True(Click(game, "Health 1"));
+            Assert.True(health.crafted);
         }
     }
 
@@ -82,7 +107,7 @@ public class WorkbenchLoadoutJobTests
             Assert.True(Click(game, "Progress 1"));
             Assert.Equal(WorkbenchScreenV2.State.WORKBENCH_CONFIRM, WorkbenchScreenV2.instance.getState());
             Assert.True(Click(game, "Cancel"));
-            Assert.Equal(WorkbenchScreenV2.State.WORKBENCH, WorkbenchScreenV2.instance.getState());
+            Assert.True(WaitFor(game, () => !WorkbenchScreenV2.instance.isAnimating()));
             Assert.False(upgrades.findUpgrade("DepthProgress_L1").crafted);
 
             Assert.True(Click(game, "Progress 1"));

@@ -87,7 +87,7 @@ static class FlowContent
                 upgrade.workbenchPosition = cell;
     }
 
-    static void MakeProfile(ProfileDisplay p)
+    public static void MakeProfile(ProfileDisplay p)
     {
         p.headingColor = Color.white;
         p.photoTextRaise = 20f;

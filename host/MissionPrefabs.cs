@@ -65,6 +65,8 @@ static class MissionPrefabs
             iconArt[art] = marker = EngineLoop.Asset(() =>
             {
                 var icon = new GameObject(art, typeof(RectTransform));
+                // Small enough that neighbouring fittings' markers stand apart on the map.
+                icon.GetComponent<RectTransform>().sizeDelta = new Vector2(24f, 24f);
                 icon.AddComponent<UnityEngine.UI.Image>().sprite = Content.Picture(art);
                 return icon;
             });

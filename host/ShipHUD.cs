@@ -63,6 +63,9 @@ static GameObject UI(string name, Transform parent, bool active = true)
         hud.HUDCanvas = root.AddComponent<Canvas>();
         GameObject cameraObject = UI("HUDCamera", root.transform);
         hud.hudCamera = cameraObject.AddComponent<Camera>();
+        // It looks at the canvas from where its view just covers it, so a point of the canvas
+        // projects to the screen point it is drawn at.
+        cameraObject.transform.localPosition = new Vector3(0f, 0f, -Screen.height * 0.5f / (float)System.Math.Tan(hud.hudCamera.fieldOfView * 0.5f * Mathf.Deg2Rad));
         hud.HUDCanvas.worldCamera = hud.hudCamera;
         hud.worldCamera = player.GetComponentInChildren<Camera>();
 
@@ -72,7 +75,9 @@ static GameObject UI(string name, Transform parent, bool active = true)
         hud.minimapImage = hud.map.AddComponent<RawImage>();
         hud.miniUIPosition = hud.map.GetComponent<RectTransform>();
         hud.minimapBlinkControl = Blink(hud.map);
+        // The map's icons stand over the full-screen map.
         hud.iconContainer = UI("MapIcons", root.transform);
+        hud.iconContainer.GetComponent<RectTransform>().sizeDelta = new Vector2(1000f, 800f);
         hud.overlayImage = Raw("MapOverlay", root.transform);
 
         hud.ammo = UI("Ammo", normal.transform);
@@ -210,8 +215,9 @@ static GameObject UI(string name, Transform parent, bool active = true)
         hud.mapPopup = UI("MapPopup", layout.transform, false);
         Txt("Text", hud.mapPopup.transform);
         hud.mapOpenPlayerBounce = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(0.25f, 1.5f), new Keyframe(0.5f, 1f));
-        // The profile beside the map, drawn by nothing in this plain HUD.
+        // The profile beside the map, which draws itself.
         ProfileDisplay profile = UI("Profile", layout.transform).AddComponent<ProfileDisplay>();
-        profile.drawsSelf = false;
+        Content.Art(profile);
+        FlowContent.MakeProfile(profile);
     }
 }

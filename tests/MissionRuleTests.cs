@@ -432,6 +432,26 @@ public class MissionRuleTests
         }
     }
 
+    [Fact]
+    public void HUD_TheShipMapShowsThePopupOfTheIconUnderThePointerAndNoneElsewhere()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            Location();
+            Board(game);
+            string Popup(Vector2 at)
+            {
+                game.Host.Point(at.x, at.y);
+                game.Host.Frames(1);
+                return Hud.mapPopup.activeSelf ? Hud.mapPopup.GetComponentInChildren<UnityEngine.UI.Text>().text : null;
+            }
+            Vector2 Icon(string art) => game.Host.Shown().First(t => t.text == "[" + art + "]").point;
+            Assert.Equal("Exit: back to the STEV", Popup(Icon("Exit")));
+            Assert.Equal("Locker: may hold loot", Popup(Icon("Locker")));
+            Assert.Null(Popup(new Vector2(960f, 200f)));
+        }
+    }
+
     static string[] Shown(FL_NewHUD hud) => hud.GetComponentsInChildren<TMPro.TextMeshProUGUI>()
         .Where(t => t.name == "Object" && t.gameObject.activeInHierarchy && t.text.StartsWith("ITEM")).Select(t => t.text).ToArray();
 

@@ -1,5 +1,6 @@
 // Stand-in for the minimap asset's map: keeps the icons on the map, the shapes it last drew (by
-// layer), the display configuration and the image it draws into; nothing is rendered.
+// layer) and the area they cover, the display configuration and the image it draws into; nothing
+// is rendered, but each icon's marker stands where its owner stands on the map.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -23,8 +24,30 @@ namespace TORVATRA
         void Awake() => instance = this;
         void OnDestroy() { if (instance == this) instance = null; }
 
-        /// Draws the map again from the live shapes, lower layers first.
-        public void Generate() => drawn = FindObjectsOfType<DMMapShape>().OrderBy(s => s.layer).ToList();
+        internal Bounds? area;
+
+        /// Draws the map again from the live shapes, lower layers first, over the area their points cover.
+        public void Generate()
+        {
+            drawn = FindObjectsOfType<DMMapShape>().OrderBy(s => s.layer).ToList();
+            area = null;
+            foreach (Component point in drawn.SelectMany(s => s.points).Where(p => p != null))
+            {
+                var at = new Bounds(point.transform.position, Vector3.zero);
+                if (area is Bounds b) { b.Encapsulate(at); at = b; }
+                area = at;
+            }
+        }
+
+        /// Where a world point stands in the icon holder: its x and z within the drawn area, fitted
+        /// into the holder's rect (x to the right, z up); null before anything is drawn.
+        internal Vector2? Place(Vector3 world)
+        {
+            if (!(area is Bounds b) || iconContainer == null || !(iconContainer.transform is RectTransform holder)) return null;
+            Rect r = holder.rect;
+            float scale = Mathf.Min(r.width / Mathf.Max(b.size.x, 0.001f), r.height / Mathf.Max(b.size.z, 0.001f));
+            return r.center + new Vector2(world.x - b.center.x, world.z - b.center.z) * scale;
+        }
 
         public void LoadConfig(int index) => config = index;
 

@@ -1,5 +1,6 @@
 // Stand-in for the minimap asset's icon: a marker object (a copy of iconPrefab, with an Image or a
-// Text) that stands for its owner on the map while registered; hidden while disabled.
+// Text) that stands for its owner on the map while registered, at its owner's place on the map;
+// hidden while disabled.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -49,6 +50,9 @@ namespace TORVATRA
             if (iconGO == null) return;
             iconGO.SetActive(!disabled);
             iconGO.transform.localScale = baseScale * localScaleMultiplier;
+            DMMap map = DMMap.instance;
+            if (map != null && map.iconContainer != null && iconGO.transform.parent == map.iconContainer.transform && map.Place(transform.position) is Vector2 at)
+                iconGO.transform.localPosition = at;
         }
     }
 }

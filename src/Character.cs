@@ -213,12 +213,13 @@ public class Character : MonoBehaviour
 	#region Applying the traits
 	/// <summary>
 	/// After generating or loading: the traits' effects on the player's stats (a new clone starts
-	/// at full health and gets the upgrades' starting items), and on the mission when in one.
+	/// at full health and gets the upgrades' starting items) and camera, and on the mission when in one.
 	/// </summary>
 	public void apply()
 	{
 		applyStats(newCharacter);
 		newCharacter = false;
+		applyPostProcessing();
 		if (Campaign.isInMission)
 			applyToMission();
 	}
@@ -227,12 +228,14 @@ public class Character : MonoBehaviour
 	public void applyInCampaignFlow()
 	{
 		applyStats(false);
+		applyPostProcessing();
 	}
 
 	/// <summary>After the traits change during a mission.</summary>
 	public void applyInMission()
 	{
 		applyStats(false);
+		applyPostProcessing();
 		applyToMission();
 	}
 
@@ -277,7 +280,6 @@ public class Character : MonoBehaviour
 		// The HUD's minimap choice needs the map.
 		if (hud != null && TORVATRA.DMMap.instance != null)
 			hud.ApplyCharacter();
-		applyPostProcessing();
 	}
 
 	public void applyPostProcessing()

@@ -452,6 +452,19 @@ public class MissionRuleTests
         }
     }
 
+    [Fact]
+    public void HUD_ATraitGivenBetweenMissionsGradesTheViewTheCloneBoardsWith()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            Character clone = PlayerPersistence.instance.getCharacter();
+            game.Host.Run("console trait COLOR_BLIND");
+            Location();
+            BoardAndPlay(game);
+            Assert.Same(clone.colorBlindProfile, Camera.main.GetComponent<UnityEngine.PostProcessing.PostProcessingBehaviour>().profile);
+        }
+    }
+
     static string[] Shown(FL_NewHUD hud) => hud.GetComponentsInChildren<TMPro.TextMeshProUGUI>()
         .Where(t => t.name == "Object" && t.gameObject.activeInHierarchy && t.text.StartsWith("ITEM")).Select(t => t.text).ToArray();
 

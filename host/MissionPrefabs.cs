@@ -342,8 +342,11 @@ static class MissionPrefabs
         {
             c.walkSpeed = 1.5f;
             c.runSpeed = 3f;
+            // Its origin at its feet: the level generator puts it on the floor, with no height offset.
+            c.GetComponent<CapsuleCollider>().center = Vector3.up;
+            foreach (Transform part in c.transform) part.localPosition += Vector3.up;
             GameObject hold = Child(c.transform, "Container");
-            hold.transform.localPosition = new Vector3(0f, 0.5f, 0f);
+            hold.transform.localPosition = new Vector3(0f, 1.5f, 0f);
             Solid(hold, new Vector3(0.6f, 0.6f, 0.6f));
             Container container = hold.AddComponent<Container>();
             container.type = Container.Type.TREASURE_BOT;

@@ -34,9 +34,15 @@ public class CraftingManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Every toggle shows its upgrade's state: as the list comes up, and after each toggle.
+	/// Every toggle shows its upgrade's state: as the list comes up, as it is shown again (the
+	/// parts locker may have built parts meanwhile), and after each toggle.
 	/// </summary>
 	void Start()
+	{
+		refresh();
+	}
+
+	void OnEnable()
 	{
 		refresh();
 	}

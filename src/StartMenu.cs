@@ -36,7 +36,7 @@ public class StartMenu : MonoBehaviour
         }
         else
         {
-            continueButton.SetActive(true);
+            continueButton.SetActive(false);
             selectDefaultButton();
         }
 
@@ -68,6 +68,7 @@ public class StartMenu : MonoBehaviour
     {
         difficulty = Campaign.Difficulty.CAKEWALK;
         introComic.SetActive(true);
+        difficultyPanel.SetActive(false);
         introComic.GetComponentInChildren<CutsceneAnimation>().play("");
     }
 

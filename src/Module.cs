@@ -652,9 +652,7 @@ public class Module : MonoBehaviour {
 		}
 
 		if (unitType is AmmoItem) {
-			// The ammo branch drops isCache, so ammo added through here is never marked as a
-			// cache.
-			addItems(moduleSummary, moduleState, unitType, instances, Mathf.RoundToInt(dropRate.minCountPerInstance * Campaign.getDifficultyAmmoCountMultiplier()), Mathf.RoundToInt(dropRate.maxCountPerInstance * Campaign.getDifficultyAmmoCountMultiplier()));
+			addItems(moduleSummary, moduleState, unitType, instances, Mathf.RoundToInt(dropRate.minCountPerInstance * Campaign.getDifficultyAmmoCountMultiplier()), Mathf.RoundToInt(dropRate.maxCountPerInstance * Campaign.getDifficultyAmmoCountMultiplier()), isCache);
 		} else {
 			addItems(moduleSummary, moduleState, unitType, instances, dropRate.minCountPerInstance, dropRate.maxCountPerInstance, isCache);
 		}

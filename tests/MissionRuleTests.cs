@@ -320,6 +320,19 @@ public class MissionRuleTests
     }
 
     [Fact]
+    public void Level_AnAmmoCacheLiesInOneContainerMarkedAsACache()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            LevelInstance level = Ship(LevelContent.FreighterScene, null, 0, ShipTrait.Tag.AMMO_CACHE);
+            BoardAndPlay(game);
+            LevelInstance.ContainerState cache = Assert.Single(level.moduleStates.Values.SelectMany(m => m.containerStates), c => c.contents.Any(i => i.isCache));
+            Assert.All(cache.contents.Where(i => i.isCache), i => Assert.IsAssignableFrom<AmmoItem>(LevelSummaryCollection.getDrop(i.unitType)));
+            game.NoExceptions();
+        }
+    }
+
+    [Fact]
     public void Level_LockedContentsGatherInOneLockedContainer()
     {
         using (GameBoot game = StartMenuHelpers.Boot())

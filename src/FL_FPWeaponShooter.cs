@@ -120,7 +120,7 @@ public class FL_FPWeaponShooter : vp_FPWeaponShooter
                 if (noAmmoAllowance != null)
                 {
                     // 80% chance to *not* have scrounged any ammo
-                    if (UnityEngine.Random.value < 0.8f)
+                    if (UnityEngine.Random.value >= 0.8f)
                     {
                         FL_UnitBankType type = (Player as FL_FPPlayerEventHandler).CurrentWeaponUnitBankType.Get();
                         // A negative scroungeAmount means a full unit bank capacity is given.

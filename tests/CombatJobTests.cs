@@ -800,6 +800,26 @@ public class CombatJobTests
     }
 
     [Fact]
+    public void DeepPocketsFindsAmmoForAnEmptiedGunOnlyNowAndThen()
+    {
+        using (var game = Combat.Board(LevelContent.DerelictScene))
+        {
+            game.Host.Run("console trait DEEP_POCKETS");
+            var log = Combat.CatchLog();
+            // Each last round fired with none spare rolls once: it finds a load or says so.
+            for (int i = 0; i < 10; i++)
+            {
+                Combat.Wield(game, Content.Pistol, 1);
+                Combat.HoldFire<FL_FXBullet>(game, 200);
+            }
+            string[] rolls = log.Where(l => l.StartsWith("Deep Pockets")).ToArray();
+            int found = rolls.Count(l => l != "Deep Pockets No ammo");
+            Assert.True(found > 0 && found < rolls.Length - found, found + " of " + rolls.Length);
+            game.NoExceptions();
+        }
+    }
+
+    [Fact]
     public void DartGunShootsAMovingDartThatPoisonsAndExpiresOnAHit()
     {
         // The robot in the first room's corner, switched off, shot at from across the room.

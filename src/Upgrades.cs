@@ -578,7 +578,7 @@ public class Upgrades : MonoBehaviour
 		FL_PlayerInventory inventory = PlayerPersistence.instance.gameObject.GetComponent<FL_PlayerInventory>();
 		// A second pass with search depth 1 runs only when the first pass found fewer than
 		// minimumCount parts.
-		for (int rehash = 0; usefulPartsAtDepth.Count < minimumCount && rehash < 2; ++rehash)
+		for (int rehash = 0; rehash < 2 && (rehash == 0 || usefulPartsAtDepth.Count < minimumCount); ++rehash)
 		{
 			foreach (PartItem part in inventory.partTypes)
 			{

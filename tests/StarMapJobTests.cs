@@ -41,7 +41,7 @@ public class StarMapJobTests
     [Fact]
     public void J31_AJumpToANeighbourBurnsAFuelAndADaysFood()
     {
-        using GameBoot game = Boot(fuel: 3, food: 3);
+        using GameBoot game = Boot(fuel: 3, food: 3, seed: 8);
         CampaignLocation target = AheadOf<LevelCampaignLocation>();
 
         TravelTo(game, target, "Jump");
@@ -89,7 +89,7 @@ public class StarMapJobTests
     [Fact]
     public void Upgrade_AFuelGeneratorMakesSomeJumpsBurnNoFuel()
     {
-        using GameBoot game = Boot(fuel: 5, food: 5);
+        using GameBoot game = Boot(fuel: 5, food: 5, seed: 8);
         Build("FuelGenerate_L1");
         var burnt = new System.Collections.Generic.List<int>();
         for (int i = 0; i < 4; i++)
@@ -408,7 +408,7 @@ public class StarMapJobTests
     [Fact]
     public void J41_TheStartCannotBeBoardedAndEmptySpaceHoldsNoEvent()
     {
-        using GameBoot game = Boot();
+        using GameBoot game = Boot(seed: 8);
         Assert.True(StartMenuHelpers.Shows(game, "Void Ark") && StartMenuHelpers.Shows(game, "Board"));
         Click(game, "Board");
         Assert.Equal((0f, 0), (Map.pageManager.scroll, Run.levelAttempts));
@@ -688,6 +688,21 @@ public class StarMapJobTests
     }
 
     // The map's generation rules.
+
+    [Fact]
+    public void Generation_APartIsUsefulNowForAnUpgradeOpenToBuildOrOneStepOnWhenTooFewAre()
+    {
+        using GameBoot game = Boot();
+        Upgrades upgrades = Run.getUpgrades();
+        // At depth 1: the gearbox builds the shotgun now; the wiring diagram only the depth
+        // progress after the one open now, looked for when fewer than the minimum are found.
+        var now = upgrades.getCurrentlyUsefulPartsAtDepth(1);
+        Assert.Contains(Content.Gearbox, now);
+        PartItem next = Content.ProgressParts[1][0];
+        Assert.DoesNotContain(next, now);
+        Assert.Equal(now, upgrades.getCurrentlyUsefulPartsAtDepth(1, now.Count));
+        Assert.Contains(next, upgrades.getCurrentlyUsefulPartsAtDepth(1, now.Count + 1));
+    }
 
     [Fact]
     public void Generation_TheFirstColumnsAreAllShips()

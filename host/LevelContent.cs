@@ -132,7 +132,7 @@ static class LevelContent
         shipClass = shipClass, defaultShipName = name, shipOrganization = org,
         size = size, selectionWeight = 1, occurrenceByDepth = new[] { 1f },
         minEnemyGroups = 1, maxEnemyGroups = 2,
-        maxTurrets = 1, maxCameras = 1, maxSecurityBots = 1, maxSpawners = 2,
+        maxTurrets = 1, maxCameras = 1, maxSecurityBots = 1, maxSpawners = 1,
         minRadiation = 1, maxRadiation = 1,
         locationSprite = Content.Picture(shipClass), inaccessibleLocationSprite = Content.Picture(shipClass), explodingSprite = Content.BlankSprite,
         featuredLoot = featured, lotsOfLoot = featured.Select(_ => true).ToArray(),

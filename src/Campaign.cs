@@ -1918,7 +1918,7 @@ public class Campaign : MonoBehaviour, IStarMapInterruption {
 			}
 			levelInstance.spawnerCount = levelInstance.hasTraitTag(ShipTrait.Tag.SPAWNER_SHIP)
 				? summary.levelInfoData.maxSpawners * 5
-				: UnityEngine.Random.Range(minCount, maxCount);
+				: UnityEngine.Random.Range(minCount, maxCount + 1);
 		} else {
 			levelInstance.spawnerCount = 0;
 		}

@@ -23,7 +23,7 @@ public class FL_PainHUD : MonoBehaviour
 
 	public float beepDelay = 2f;
 	public float beepDuration = 0.3f;
-	public float heartStartDuration = 6.4f;
+	public float heartStartDuration = 0.4f;
 
 	public Texture PreResurrectTexture;
 	public Texture beep1Texture;
@@ -344,9 +344,8 @@ public class FL_PainHUD : MonoBehaviour
 	protected virtual void UpdateResurrectTexture()
 	{
 
-		// The res sequence only draws while Time.time is within resRampDownTime of resStartTime,
-		// so HEART_START shows for at most that long; if heartStartDuration is longer, POST_RES is
-		// never reached and the screen simply stops drawing.
+		// The res sequence only draws while Time.time is within resRampDownTime of resStartTime:
+		// HEART_START for heartStartDuration, then POST_RES for the rest of it.
 		if (resStartTime >= 0f && Time.time <= (resStartTime + resRampDownTime))
 		{
 			switch (resPhase)

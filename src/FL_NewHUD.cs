@@ -516,6 +516,8 @@ public class FL_NewHUD : MonoBehaviour
         }
 
         currentLocation = null;
+        shipName = string.Empty;
+        shipType = string.Empty;
 
         if (Campaign.instance != null)
         {
@@ -747,7 +749,7 @@ public class FL_NewHUD : MonoBehaviour
     #region Update
     private void LateUpdate()
     {
-        hudCamera.enabled = !hideCheat;
+        hudCamera.enabled = !hideCheat && (Mission.instance == null || !Mission.instance.hideUI());
 
         if (vp_Input.GetButtonDown("Map"))
         {

@@ -405,7 +405,7 @@ public class CampaignLocationDetailDisplay : MonoBehaviour
                 var pops = new List<LevelInstance.Population>(location.getSpoofedEnemyPopulation().Count>0? location.getSpoofedEnemyPopulation() : location.getEnemyPopulation());
                 pops.RemoveAll((LevelInstance.Population pop) => { return (pop.count == 0 ); });
 
-                //the first group stays unknown to heedless players
+                //heedless players know only the first group
                 LevelInstance.Population alwaysShow = null;
                 if (pops.Count > 0)
                 {
@@ -455,10 +455,10 @@ public class CampaignLocationDetailDisplay : MonoBehaviour
                     }
 
                     //draw name
-                    FUI.drawString(detailMonsterNameFont, (PlayerPersistence.hasTrait(CharacterTrait.Tag.HEEDLESS) && pop == alwaysShow || pop.hidden ? ScriptLocalization.Get("NPC/Unknown") : pop.getDisplayName()), "star-map-monster-name-" + i, x, titleArea2.y + 11, monsterArea.width / 3 , titleArea2.height + 10);
+                    FUI.drawString(detailMonsterNameFont, (PlayerPersistence.hasTrait(CharacterTrait.Tag.HEEDLESS) && pop != alwaysShow || pop.hidden ? ScriptLocalization.Get("NPC/Unknown") : pop.getDisplayName()), "star-map-monster-name-" + i, x, titleArea2.y + 11, monsterArea.width / 3 , titleArea2.height + 10);
 
                     //draw portrait
-                    MonsterPortait portrait = (PlayerPersistence.hasTrait(CharacterTrait.Tag.HEEDLESS) && pop == alwaysShow || pop.hidden ? monsterPortraits.Find((MonsterPortait p) => { return p.monsterName == "Unknown"; }) : monsterPortraits.Find((MonsterPortait p) => { return p.monsterName == pop.getPrefab().name; }));
+                    MonsterPortait portrait = (PlayerPersistence.hasTrait(CharacterTrait.Tag.HEEDLESS) && pop != alwaysShow || pop.hidden ? monsterPortraits.Find((MonsterPortait p) => { return p.monsterName == "Unknown"; }) : monsterPortraits.Find((MonsterPortait p) => { return p.monsterName == pop.getPrefab().name; }));
                     if (portrait != null)
                     {
                         FUI.drawTexture(portrait.sprite.texture, x, monsterArea.y);

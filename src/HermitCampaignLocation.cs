@@ -211,6 +211,7 @@ public class HermitCampaignLocation : CampaignLocation, IStarMapInterruption
 		this.illustration = hermitCampaignLocation.illustration;
 		this.eventDisplayConfig = hermitCampaignLocation.eventDisplayConfig;
 		this.eventIllustration = hermitCampaignLocation.eventIllustration;
+		this.eventAudioEvent = hermitCampaignLocation.eventAudioEvent;
 		this.costType = hermitCampaignLocation.costType;
 		this.excludeParts = new List<PartItem>(hermitCampaignLocation.excludeParts);
 	}

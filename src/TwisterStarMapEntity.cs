@@ -231,6 +231,6 @@ public class TwisterStarMapEntity : ShipStarMapEntity, IStarMapInterruption
 
 	public override float getFacingAngle()
 	{
-		return spinOffset * Time.time * spinSpeed;
+		return spinOffset + Time.time * spinSpeed;
 	}
 }

@@ -151,12 +151,13 @@ static class SceneParts
     }
 
     /// The pad button glyphs drawn beside buttons bound to an input (a blank glyph a button of a
-    /// plain pad, each naming the action it stands for); any pad uses the default layout.
+    /// plain pad, each naming the action it stands for, but the profile's tab hints, drawn by
+    /// name); any pad uses the default layout.
     static ControllerPrompts ControllerPrompts()
     {
         var elements = new List<ControllerPrompts.ControllerType.Element>();
         foreach (var (button, action) in new[] { ("A", "Accept1"), ("B", "Cancel"), ("X", "Interact"), ("Y", "Reload"),
-            ("Start", "Menu"), ("LB", "Scroll Left"), ("RB", "Scroll Right") })
+            ("Start", "Menu"), ("LB", "Scroll Left"), ("RB", "Scroll Right"), ("Left DPad Alt", ""), ("Right DPad Alt", "") })
             elements.Add(new ControllerPrompts.ControllerType.Element { elementIdentifierName = button, action = action, texture = new Texture2D(64, 64) { name = "Prompt " + button } });
         GameObject go = EngineLoop.Asset(() => new GameObject("ControllerPrompts", typeof(ControllerPrompts)));
         ControllerPrompts prompts = go.GetComponent<ControllerPrompts>();

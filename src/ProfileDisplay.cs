@@ -650,7 +650,7 @@ public class ProfileDisplay : MonoBehaviour {
 
         FUI.clearClipRect();
 
-        if (FUI.usingControllerPrompts() && mode == TabMode.CURRENT) {
+        if (FUI.usingControllerPrompts() && mode != TabMode.CURRENT) {
             string prompt = null;
             switch (tab) {
                 case Tab.BIO: {

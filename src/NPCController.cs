@@ -838,6 +838,7 @@ public class NPCController : MonoBehaviour, FL_Events.IAudioHandler, FL_Events.I
 			// lastTargetEvalTime of -1 forces the check at once. Damage and priority resets set it
 			// to -1.
 			if (lastTargetEvalTime < 0 || Time.time - lastTargetEvalTime > targetEvalInterval) {
+				lastTargetEvalTime = Time.time;
 				if (!disableRetargeting && currentTarget.compareTo(viableTargets[0], this) > 0) {
 					addTarget(currentTarget);
 					currentTarget = viableTargets[0];

@@ -156,11 +156,11 @@ namespace UnityEngine.UI
 					if (parentSize.y*aspectRatio < parentSize.x ^ (m_AspectMode == AspectMode.FitInParent))
 					{
 						// Caps the width at parent height times aspectRatioCap. With a 1000x400
-						// parent and a 16/9 cap, the limit is about 711, so both axes are pinned
-						// to about 711 instead of the width filling 1000.
+						// parent and a 16/9 cap, the width is pinned to about 711 instead of
+						// filling 1000, and the height follows it over aspectRatio.
 						if(parentSize.x > parentSize.y*aspectRatioCap) {
 							sizeDelta.x = GetSizeDeltaToProduceSize(parentSize.y*aspectRatioCap, 0);
-							sizeDelta.y = GetSizeDeltaToProduceSize(parentSize.y*aspectRatioCap, 1);
+							sizeDelta.y = GetSizeDeltaToProduceSize(parentSize.y*aspectRatioCap/aspectRatio, 1);
 						} else {
 							sizeDelta.y = GetSizeDeltaToProduceSize(parentSize.x/aspectRatio, 1);
 						}

@@ -205,6 +205,10 @@ static class CampaignFlowScenes
         Content.Art(l);
         l.titleFont = Content.TitleFont;
         l.titleDrop = 450f;
+        // A slot's title and its equipped item's name stand left-aligned at the top of a box that
+        // starts at their anchor, an ammo count right-aligned at the top of one that ends at it.
+        l.equipSlotTitleFont = l.equippedItemNameFont = Content.Font("EquipTitleFont", 36f, TMPro.TextAlignmentOptions.TopLeft);
+        l.ammoFont = Content.Font("AmmoFont", 36f, TMPro.TextAlignmentOptions.TopRight);
         l.nextPageIllustration = new Texture2D(400, 250) { name = "LoadoutNext" };
         l.nextPageButtonOffset = new Vector2(-10f, -10f);
         l.locationDetailPrefab = MapContent.LocationDetail;

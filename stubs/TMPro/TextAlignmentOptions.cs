@@ -5,7 +5,7 @@ namespace TMPro
 {
     public enum TextAlignmentOptions
     {
-        TopLeft = 0x101, Top = 0x102, Center = 0x202, Bottom = 0x402,
+        TopLeft = 0x101, Top = 0x102, TopRight = 0x104, Center = 0x202, Bottom = 0x402,
         Midline = 0x802, MidlineLeft = 0x801, MidlineRight = 0x804
     }
 }

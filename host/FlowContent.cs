@@ -110,6 +110,8 @@ static class FlowContent
         p.listTitleFont = Content.Font("ListTitleFont", 36f, TMPro.TextAlignmentOptions.TopLeft); p.statusAmmoTitleOffset = new Vector2(10f, 370f);
         // A trait's name is drawn from the top left of its box, as the heading is.
         p.bioGoodTraitDisplay.titleFont = p.bioBadTraitDisplay.titleFont = p.listTitleFont;
+        // The traits' heading stands at the top of a box that starts at the trait area's top.
+        p.bioTraitTitleFont = Content.Font("TraitTitleFont", 36f, TMPro.TextAlignmentOptions.Top);
         p.inventoryHeaderLeftMargin = p.inventoryHeaderRightMargin = 10f; p.inventoryHeaderTopMargin = 10f;
         p.inventoryDetailLeftMargin = p.inventoryDetailRightMargin = 30f; p.inventoryDetailTopMargin = 50f;
         p.podPartsPanel = Panel("PodParts", 60f, 260f);

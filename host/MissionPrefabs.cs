@@ -309,6 +309,9 @@ static class MissionPrefabs
             c.walkSpeed = c.runSpeed = 0f;
             c.scanState.arc = 90f;
             c.attackState.firstShotDelay = 0.5f;
+            // Its origin at its feet: the level generator puts it on its point, on the floor.
+            c.GetComponent<CapsuleCollider>().center = Vector3.up;
+            foreach (Transform part in c.transform) part.localPosition += Vector3.up;
         }));
         Add("NPCs/Camera", () => Npc<CameraController>("Camera", 50f, false, c =>
         {

@@ -196,9 +196,9 @@ public class Character : MonoBehaviour
 
 	public void replaceTrait(int index, CharacterTrait trait)
 	{
-		if (trait == null)
-			removeTrait(index);
-		else if (index >= 0 && index < data.traits.Count)
+		if (trait == null || hasTrait(trait.tag))
+			return;
+		if (index >= 0 && index < data.traits.Count)
 			data.traits[index] = trait;
 		else
 			addTrait(trait);

@@ -369,7 +369,7 @@ static class LegacyScenes
         w.partsBuildMode = Label(w.partsLocker, "BuildTitle", 0f, 420f, "Build parts from materials").gameObject;
         w.partsRecycleMode = Label(w.partsLocker, "RecycleTitle", 0f, 420f, "Recycle parts into materials").gameObject;
         w.partsRecycleMode.SetActive(false);
-        PartItem[] parts = { Content.Spring, Content.CircuitBoard, Content.Lens, Content.Battery, Content.Gearbox };
+        PartItem[] parts = { Content.Lens, Content.Battery, Content.Gearbox, Content.DroneController };
         for (int i = 0; i < parts.Length; i++)
         {
             PartItem part = parts[i];

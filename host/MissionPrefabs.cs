@@ -309,9 +309,8 @@ static class MissionPrefabs
             c.walkSpeed = c.runSpeed = 0f;
             c.scanState.arc = 90f;
             c.attackState.firstShotDelay = 0.5f;
-            // Its origin at its feet: the level generator puts it on its point, on the floor.
-            c.GetComponent<CapsuleCollider>().center = Vector3.up;
-            foreach (Transform part in c.transform) part.localPosition += Vector3.up;
+            // The level generator puts it on its point, on the floor.
+            OriginAtFeet(c);
         }));
         Add("NPCs/Camera", () => Npc<CameraController>("Camera", 50f, false, c =>
         {
@@ -345,9 +344,8 @@ static class MissionPrefabs
         {
             c.walkSpeed = 1.5f;
             c.runSpeed = 3f;
-            // Its origin at its feet: the level generator puts it on the floor, with no height offset.
-            c.GetComponent<CapsuleCollider>().center = Vector3.up;
-            foreach (Transform part in c.transform) part.localPosition += Vector3.up;
+            // The level generator puts it on the floor, with no height offset.
+            OriginAtFeet(c);
             GameObject hold = Child(c.transform, "Container");
             hold.transform.localPosition = new Vector3(0f, 1.5f, 0f);
             Solid(hold, new Vector3(0.6f, 0.6f, 0.6f));
@@ -395,6 +393,13 @@ static class MissionPrefabs
             internalName = n, workbenchTexture = Content.BlankTexture, hidden = true,
             parts = new List<PartItem>(), prerequisites = new List<string>(),
         })).ToArray();
+    }
+
+    /// Moves an NPC's body and parts a unit up, so that its origin is at its feet, not its middle.
+    static void OriginAtFeet(NPCController npc)
+    {
+        npc.GetComponent<CapsuleCollider>().center = Vector3.up;
+        foreach (Transform part in npc.transform) part.localPosition += Vector3.up;
     }
 
     static GameObject Child(Transform parent, string name)

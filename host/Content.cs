@@ -197,6 +197,8 @@ static class Content
 
     /// A trait for each tag that the game gives an effect, of the alignment that effect implies: the
     /// opposites in pairs of one tag group, the hacking traits and the security's notice grouped too.
+    /// Colour blindness (the world graded in fewer colours) neither helps nor hinders: it is the
+    /// neutral trait that a twister may draw; a generated clone gets a positive and a negative one.
     public static CharacterTraits MakeTraits() => new CharacterTraits
     {
         traits = new[]
@@ -234,7 +236,7 @@ static class Content
             Trait(CharacterTrait.Tag.SLEEPY, CharacterTrait.TagGroup.NONE, CharacterTrait.Alignment.NEGATIVE),
             Trait(CharacterTrait.Tag.HEEDLESS, CharacterTrait.TagGroup.NONE, CharacterTrait.Alignment.NEGATIVE),
             Trait(CharacterTrait.Tag.ILL_PREPARED, CharacterTrait.TagGroup.NONE, CharacterTrait.Alignment.NEGATIVE),
-            Trait(CharacterTrait.Tag.COLOR_BLIND, CharacterTrait.TagGroup.NONE, CharacterTrait.Alignment.NEGATIVE),
+            Trait(CharacterTrait.Tag.COLOR_BLIND, CharacterTrait.TagGroup.NONE, CharacterTrait.Alignment.NEUTRAL),
         },
     };
 

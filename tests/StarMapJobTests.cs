@@ -590,6 +590,25 @@ public class StarMapJobTests
     }
 
     [Fact]
+    public void Entities_ATwistersNeutralDrawGivesColorBlindUnderTheNegativePopup()
+    {
+        using GameBoot game = Boot();
+        Character clone = PlayerPersistence.instance.GetComponent<Character>();
+        CampaignLocation at = AheadOf<CampaignLocation>();
+        var twister = (TwisterStarMapEntity)Run.addStarMapEntity(MapContent.Twister, at);
+        twister.goodTraitChance = twister.badTraitChance = 0f;
+        twister.positiveInterruptDisplayConfig = Object.Instantiate(twister.negativeInterruptDisplayConfig);
+
+        TravelTo(game, at, "Jump");
+        Assert.True(StartMenuHelpers.Shows(game, "Twister") && StartMenuHelpers.Shows(game, "Continue"));
+        Assert.Same(twister.negativeInterruptDisplayConfig, twister.getStarMapInterruptionDisplayConfig());
+        Proceed(game);
+
+        Assert.True(clone.hasTrait(CharacterTrait.Tag.COLOR_BLIND));
+        game.NoExceptions();
+    }
+
+    [Fact]
     public void Entities_AWhirlpoolEmptiesTheLocationsItPasses()
     {
         // A map whose location beyond the next has a road in from one a whirlpool may enter (not

@@ -178,8 +178,8 @@ public class TwisterStarMapEntity : ShipStarMapEntity, IStarMapInterruption
 	{
 		ensureInitialised();
 
-		// Needs a trait to have been picked; neutral traits use the negative config.
-		if ( newTrait.alignment == CharacterTrait.Alignment.POSITIVE )
+		// Neutral traits, and a draw that found none, use the negative config.
+		if ( newTrait != null && newTrait.alignment == CharacterTrait.Alignment.POSITIVE )
 		{
 			return positiveInterruptDisplayConfig;
 		}

@@ -605,6 +605,21 @@ public class StarMapJobTests
         Proceed(game);
 
         Assert.True(clone.hasTrait(CharacterTrait.Tag.COLOR_BLIND));
+
+        // Color Blind is the only neutral trait, so a second twister's neutral draw finds none:
+        // it takes the negative config and removes a trait with no replacement.
+        int traits = clone.data.traits.Count;
+        CampaignLocation next = AheadOf<CampaignLocation>();
+        var second = (TwisterStarMapEntity)Run.addStarMapEntity(MapContent.Twister, next);
+        second.goodTraitChance = second.badTraitChance = 0f;
+        second.positiveInterruptDisplayConfig = twister.positiveInterruptDisplayConfig;
+        TravelTo(game, next, "Jump");
+        Assert.Contains(game.Host.Texts(), t => t.text.StartsWith("• Trait removed: ") && !t.text.Contains("Trait added"));
+        Assert.True(StartMenuHelpers.Shows(game, "Continue"));
+        Assert.Same(second.negativeInterruptDisplayConfig, second.getStarMapInterruptionDisplayConfig());
+        Proceed(game);
+
+        Assert.Equal(traits - 1, clone.data.traits.Count);
         game.NoExceptions();
     }
 

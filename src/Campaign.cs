@@ -1862,12 +1862,14 @@ public class Campaign : MonoBehaviour, IStarMapInterruption {
 			LevelSummary summary = levelInstance.getSummary();
 			numSpawnGroups = UnityEngine.Random.Range(summary.levelInfoData.minEnemyGroups, summary.levelInfoData.maxEnemyGroups + 1);
 		}
+		if (groups.Count == 0)
+			return;
 		// The spawn-group budget g is consumed by each group's destinationGroupWeight, not by one
-		// per pass. The first numGroups passes use each picked group once, and later passes repeat
+		// per pass. The first passes use each picked group once, and later passes repeat
 		// random picked groups.
 		for (int g = 0, i = 0; g < numSpawnGroups; ++i) {
 			DepthInfo.EnemyGroup group;
-			if (i < numGroups) {
+			if (i < groups.Count) {
 				group = groups[i];
 			} else {
 				group = groups[UnityEngine.Random.Range(0, groups.Count)];

@@ -136,8 +136,16 @@ public class CampaignMapScreen : MonoBehaviour, IPageNavigateListener
 
     public void clearMapArea()
     {
-        // DetachChildren only unparents the old layers and does not destroy them. Nulling the
+        // The old layers are destroyed and unparented. Nulling the
         // references makes populateMapArea build fresh layers.
+        if (roadMarkerLayer != null)
+        {
+            Destroy(roadMarkerLayer);
+        }
+        if (locationLayer != null)
+        {
+            Destroy(locationLayer);
+        }
         mapArea.transform.DetachChildren();
         roadMarkerLayer = null;
         locationLayer = null;
@@ -732,7 +740,7 @@ public class CampaignMapScreen : MonoBehaviour, IPageNavigateListener
 
             populateMapArea();
 
-            selectLocation(selectedLocation);
+            selectLocation(campaign.currentLocation);
         }
         else
         {

@@ -523,7 +523,9 @@ public class ColdOpenMission : Mission {
             // The pending time is reset after setPhase, which would discard a new delayPhase
             // issued by the phase just entered; this is why phases that start a new delay are only
             // reached through setPhase calls outside Update.
-            setPhase(nextPhase);
+            if (nextPhase > currentPhase) {
+                setPhase(nextPhase);
+            }
             nextPhaseTime = -1;
         }
     }

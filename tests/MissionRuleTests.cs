@@ -118,6 +118,22 @@ public class MissionRuleTests
         }
     }
 
+    [Fact]
+    public void ColdOpen_ABriefingDueAfterTheNextZoneIsReachedDoesNotWindTheMissionBack()
+    {
+        using (GameBoot game = NewGame())
+        {
+            var mission = (ColdOpenMission)Mission.instance;
+            Seconds(game, 1.1f);
+            Enter(game, "MapPromptZone");
+            Enter(game, "CombatWarningPromptZone");
+            Assert.Equal(ColdOpenMission.Phase.CombatWarning, mission.currentPhase);
+            Seconds(game, 6.1f);
+            Assert.Equal(ColdOpenMission.Phase.CombatWarning, mission.currentPhase);
+            game.NoExceptions();
+        }
+    }
+
     // ---- The mission's end ----
 
     [Fact]

@@ -1727,11 +1727,12 @@ public class FUI : MonoBehaviour {
         float desiredLuminosity = luminosity <= 0.5 ? luminosity * (1 + dif) : luminosity + dif - luminosity * dif;
         float temp1 = 2f * luminosity - desiredLuminosity;
         // Each channel is placed between temp1 and desiredLuminosity by where the target channel
-        // sits in the target's range. colSat is the divisor, so a grey target (colSat 0) divides
-        // by zero here.
-        float r = Mathf.Lerp(temp1, desiredLuminosity, (target.r - colBottom) / colSat);
-        float g = Mathf.Lerp(temp1, desiredLuminosity, (target.g - colBottom) / colSat);
-        float b = Mathf.Lerp(temp1, desiredLuminosity, (target.b - colBottom) / colSat);
+        // sits in the target's range. A grey target (range 0) places every channel at temp1.
+        float colRange = colTop - colBottom;
+        float invColRange = colRange > 0 ? 1f / colRange : 0f;
+        float r = Mathf.Lerp(temp1, desiredLuminosity, (target.r - colBottom) * invColRange);
+        float g = Mathf.Lerp(temp1, desiredLuminosity, (target.g - colBottom) * invColRange);
+        float b = Mathf.Lerp(temp1, desiredLuminosity, (target.b - colBottom) * invColRange);
         return new Color(r, g, b);
     }
 

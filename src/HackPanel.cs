@@ -248,6 +248,7 @@ public class HackPanel : MonoBehaviour {
     }
 
     public void reset() {
+        resetTime = -1;
         isHacking = false;
         progress = 0;
         attempts = 0;

@@ -28,6 +28,7 @@ namespace I2.Loc
 				pos = 0;
 			else
 				pos = (pos + 1) % langs.Count;
+			LocalizationManager.CurrentLanguage = langs[pos];
 
 			// Reschedules itself, so it runs every 3 seconds.
 			Invoke ("test", 3);

@@ -33,6 +33,7 @@ public class MuzzleFlash : MonoBehaviour
 
 
 	private float startTime = 0;
+	private bool m_ShowMesh = true;
 
 	void Awake()
 	{
@@ -100,7 +101,7 @@ public class MuzzleFlash : MonoBehaviour
 		{
 			// only render the component for the given duration after a Shoot had occurred
             if (m_spriteRenderer != null)
-				m_spriteRenderer.enabled = (startTime > 0) && (Time.time < startTime + spriteDuration);
+				m_spriteRenderer.enabled = m_ShowMesh && (startTime > 0) && (Time.time < startTime + spriteDuration);
 			if(m_light != null)
 			    m_light.enabled = (startTime > 0) && (Time.time < startTime + lightDuration);
 		}
@@ -142,6 +143,7 @@ public class MuzzleFlash : MonoBehaviour
 	{
 		// allow component rendering for the given duration
 		startTime = Time.time;
+		m_ShowMesh = showMesh;
 
 		// rotate the flash randomly about the Z axis to give it variety
 		m_Transform.Rotate(0.0f, 0.0f, Random.Range(0, 360));

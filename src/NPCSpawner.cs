@@ -148,9 +148,9 @@ public class NPCSpawner : MonoBehaviour {
 						
 						float curWeight = 0;
 						// Falls back to the first level population even if it is not in the
-						// spawner pool; this indexes populations[0], so an empty population list
-						// would throw.
-						chosenItem = populations[0].getPrefab(); //sometimes there is a remainder leftover since we chose a rather higher weight, so just default
+						// spawner pool (a spawner ship's enemies need not be), or to nothing when
+						// the level has no population.
+						chosenItem = populations.Count > 0 ? populations[0].getPrefab() : null; //sometimes there is a remainder leftover since we chose a rather higher weight, so just default
 						foreach(LevelInstance.Population population in includedInSpawnerPool) {
 							curWeight += population.count; //selecting based on count for now
 							if(curWeight >= chosenWeight) {

@@ -43,6 +43,7 @@ public class NewCharacterManager : UnityEngine.MonoBehaviour
 
 	public void refresh()
 	{
+		ensureInitialized();
 		nameText.text = I2.Loc.ScriptLocalization.Get("Profile/PrisonerTitle") + " " + character.getName();
 		genderText.text = character.data.gender.ToString();
 		// Only the first two traits are shown. A missing trait leaves both its name slot and its

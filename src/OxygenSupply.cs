@@ -337,6 +337,8 @@ public class OxygenSupply : vp_Component
 			// Clamped at zero, so the return value is the time actually removed, which may be less
 			// than requested.
 			oxygen = Mathf.Max(oxygen - seconds / defaultTimeSeconds, 0);
+			if (oxygen <= 0)
+				damageCooldown = graceTimeSeconds;
 
 			// The flash is only sent when some oxygen remained.
 			Player.OxygenLossFlash.Send(source);

@@ -1162,6 +1162,22 @@ public class CombatJobTests
     }
 
     [Fact]
+    public void OxygenDrainedToNothingChokesThePlayerOnlyAfterTheGracePeriod()
+    {
+        using (var game = Combat.Board(LevelContent.DerelictScene))
+        {
+            Campaign.instance.difficulty = Campaign.Difficulty.NORMAL;
+            var oxygen = Combat.Player.GetComponent<OxygenSupply>();
+            oxygen.oxygen = 5f / oxygen.defaultTimeSeconds;
+            oxygen.drain(10f, oxygen.transform);
+            game.Host.Frames(60);
+            Assert.True(oxygen.isEmpty());
+            Assert.Equal(500f, Health.CurrentHealth);
+            Assert.Equal("Critical", AkSoundEngine.states["O2"]);
+        }
+    }
+
+    [Fact]
     public void HackedHealthTerminalGivesExtraHealthOnlyOnce()
     {
         using (var game = Combat.Board(LevelContent.DerelictScene))

@@ -30,13 +30,12 @@ public class PartElementV2 : MonoBehaviour {
 
 	/// <summary>
 	/// Unknown or partless tiles sort after known ones; known tiles sort by singular name,
-	/// case-insensitively. When both x and y are unknown, this returns 1 either way, so the result
-	/// is not antisymmetric for that pair.
+	/// case-insensitively. When both x and y are unknown, they compare as equal.
 	/// </summary>
 	public class KnownThenNameComparer : IComparer<PartElementV2> {
 		public int Compare(PartElementV2 x, PartElementV2 y) {
 			if (x.part == null || !x.isKnown) {
-				return 1;
+				return (y.part == null || !y.isKnown) ? 0 : 1;
 			} else if (y.part == null || !y.isKnown) {
 				return -1;
 			} else {

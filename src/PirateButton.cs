@@ -62,9 +62,8 @@ public class PirateButton : FL_Interactable {
 
 		PlayPirateRadioSpeech(useAudioEvent, 2);
 		
-		// Announcements are unmuted only when the first exit button is no longer blocked by any
-		// pirate button.
-		if( exitButtons.Length > 0 && exitButtons[0].blockedByPirates < 1 ) {
+		// Each button releases the one mute it added, so announcements are unmuted once all are used.
+		if( initialised ) {
 			unMuteAnnouncements();
 		}
 		

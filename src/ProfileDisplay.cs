@@ -383,9 +383,9 @@ public class ProfileDisplay : MonoBehaviour {
 
         if (this.drawsSelf) {
             if (this.pageManager != null) {
-                // Input is locked according to whether the page manager's scroll is exactly 0, so
-                // the lock state follows the page being at rest.
-                FUI.setInputLock(this.pageManager.scroll == 0.0f);
+                // Input is locked while the page manager's scroll is not exactly 0, so only the page
+                // at rest takes input.
+                FUI.setInputLock(this.pageManager.scroll != 0.0f);
                 this.pageManager.setFUIProjection(false);
             } else {
                 FUI.setInputLock(false);

@@ -486,6 +486,11 @@ public class StarMapJobTests
         Assert.Equal(target, Run.currentLocation);
         Assert.True(StartMenuHelpers.Shows(game, "Fuel: 2"));
         Assert.True(StartMenuHelpers.Shows(game, "Food: 2"));
+
+        // The clone's profile beside the map takes its tabs.
+        ProfileDisplay profile = Object.FindObjectsOfType<ProfileDisplay>().Single(p => p.GetComponentInParent<CampaignMapScreen>() != null);
+        Assert.True(Click(game, "Bio"));
+        Assert.Equal(ProfileDisplay.Tab.BIO, profile.currentTab);
     }
 
     [Fact]

@@ -246,7 +246,10 @@ public class ShipTrait
 							usableAmmo.Add(ammo);
 						}
 					}
-					applyToRandomModule(levelInstance, candidates, usableAmmo[UnityEngine.Random.Range(0, usableAmmo.Count)], LootDropRates.Frequency.Plentiful, true);
+					if (usableAmmo.Count > 0)
+					{
+						applyToRandomModule(levelInstance, candidates, usableAmmo[UnityEngine.Random.Range(0, usableAmmo.Count)], LootDropRates.Frequency.Plentiful, true);
+					}
 					break;
 				}
 			case ShipTrait.Tag.JANITOR_CACHE:

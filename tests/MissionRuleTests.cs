@@ -349,6 +349,21 @@ public class MissionRuleTests
     }
 
     [Fact]
+    public void Level_AnAmmoCacheIsLeftOutWhenTheWeaponRestrictionLeavesNoAmmoUsable()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            Campaign.instance.weaponRestriction = Campaign.WeaponRestriction.FOON;
+            Campaign.instance.getUpgrades().init();
+            LevelInstance level = Ship(LevelContent.FreighterScene, null, 0, ShipTrait.Tag.AMMO_CACHE);
+            BoardAndPlay(game);
+            Assert.Equal(LevelContent.FreighterScene, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.DoesNotContain(level.moduleStates.Values.SelectMany(m => m.containerStates), c => c.contents.Any(i => i.isCache));
+            game.NoExceptions();
+        }
+    }
+
+    [Fact]
     public void Level_LockedContentsGatherInOneLockedContainer()
     {
         using (GameBoot game = StartMenuHelpers.Boot())

@@ -397,12 +397,29 @@ public class SimpleTransactionCampaignLocation : CampaignLocation, IStarMapInter
 		inaccessibleExhaustedSprite = prefab.inaccessibleExhaustedSprite;
 		title = prefab.title;
 		illustration = prefab.illustration;
-		cost = prefab.cost;
-		benefit = prefab.benefit;
+		cost = copyPayload(prefab.cost);
+		benefit = copyPayload(prefab.benefit);
 		eventDisplayConfig = prefab.eventDisplayConfig;
 		eventIllustration = prefab.eventIllustration;
 		acePilotEventDisplayConfig = prefab.acePilotEventDisplayConfig;
 		acePilotEventIllustration = prefab.acePilotEventIllustration;
 		eventAudioEvent = prefab.eventAudioEvent;
+	}
+
+	private static SimpleTransactionCampaignLocation.Payload copyPayload(SimpleTransactionCampaignLocation.Payload source)
+	{
+		SimpleTransactionCampaignLocation.Payload copy = new SimpleTransactionCampaignLocation.Payload();
+		copy.minHealth = source.minHealth;
+		copy.maxHealth = source.maxHealth;
+		copy.units = new System.Collections.Generic.List<SimpleTransactionCampaignLocation.Payload.UnitGroup>();
+		foreach (SimpleTransactionCampaignLocation.Payload.UnitGroup group in source.units)
+		{
+			SimpleTransactionCampaignLocation.Payload.UnitGroup groupCopy = new SimpleTransactionCampaignLocation.Payload.UnitGroup();
+			groupCopy.minCount = group.minCount;
+			groupCopy.maxCount = group.maxCount;
+			groupCopy.type = group.type;
+			copy.units.Add(groupCopy);
+		}
+		return copy;
 	}
 }

@@ -678,6 +678,20 @@ public class StarMapJobTests
         Assert.Equal(new[] { "Fuel 2", "Food 2" }, loaded.supplies.Select(u => u.unitType.name + " " + u.count));
     }
 
+    [Fact]
+    public void Trade_StopsOfOneKindReadFromASaveKeepTheirOwnRolls()
+    {
+        using GameBoot game = Boot();
+        CampaignLocation next = Ahead()[0];
+        List<SimpleTransactionCampaignLocation> stops = new[] { next, next.outRoads[0] }.Select(l => Place(MapContent.FuelStop, l)).ToList();
+        var save = new SaveData("stops");
+        for (int i = 0; i < stops.Count; i++) Assert.True(stops[i].save(save, i));
+        (int, int) Rolls(SimpleTransactionCampaignLocation s) => (s.cost.units[0].getRolledCount(s), s.benefit.units[0].getRolledCount(s));
+        List<(int, int)> saved = stops.Select(Rolls).ToList();
+        Assert.NotEqual(saved[0], saved[1]);
+        Assert.Equal(saved, Enumerable.Range(0, stops.Count).Select(i => Rolls((SimpleTransactionCampaignLocation)CampaignLocation.fromSaveData(save, i))));
+    }
+
     // The trade stops' rules: what they take when the clone is short, and what they cost in health.
 
     [Fact]

@@ -67,7 +67,7 @@ public class TreasureStarMapEntity : ShipStarMapEntity, IStarMapInterruption
 			int depth = location.distanceFromPlayer >= 0 ? location.distanceFromPlayer : 0;
 			if ( depth < moveChances.Length && UnityEngine.Random.value <= moveChances[depth] && location.outRoads.Count > 0 )
 			{
-				List<CampaignLocation> outRoads = location.outRoads;
+				List<CampaignLocation> outRoads = new List<CampaignLocation>( location.outRoads );
 				// Avoids fleeing onto the player's own location when another road exists; with a
 				// single road it may still land there.
 				if ( outRoads.Count > 1 && outRoads.Contains( Campaign.instance.currentLocation ) )

@@ -149,6 +149,7 @@ namespace UnityEngine.UI
                 {
                     AkSoundEngine.PostEvent(build, gameObject);
                     animState = AnimState.BUILDING;                    
+                    animAlpha = 0;
                 }
 
                 // While a delay is pending only the hover scale and the immediate build switch

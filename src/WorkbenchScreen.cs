@@ -101,10 +101,10 @@ public class WorkbenchScreen : MonoBehaviour, IPageNavigateListener
 					// Go straight to the progress build:
 					Campaign.instance.clearMap();
 					Campaign.Cutscene cutscene = Campaign.instance.cutscenes.Find(x => x.name == "one");
-					// Scenes are added last to first, so they end up in the page list in reverse
+					// Scenes are added first to last, so they end up in the page list in the
 					// order of the cutscene's array. This loop throws if no cutscene named "one"
 					// exists, because Find returns null.
-					for (int i = cutscene.scenes.Length - 1; i >= 0; --i)
+					for (int i = 0; i < cutscene.scenes.Length; ++i)
 					{
 						PageManager.master.scenes.Add(new PageManager.Scene(cutscene.scenes[i]));
 					}

@@ -118,6 +118,22 @@ public class MissionRuleTests
         }
     }
 
+    [Fact]
+    public void ColdOpen_ABriefingDueAfterTheNextZoneIsReachedDoesNotWindTheMissionBack()
+    {
+        using (GameBoot game = NewGame())
+        {
+            var mission = (ColdOpenMission)Mission.instance;
+            Seconds(game, 1.1f);
+            Enter(game, "MapPromptZone");
+            Enter(game, "CombatWarningPromptZone");
+            Assert.Equal(ColdOpenMission.Phase.CombatWarning, mission.currentPhase);
+            Seconds(game, 6.1f);
+            Assert.Equal(ColdOpenMission.Phase.CombatWarning, mission.currentPhase);
+            game.NoExceptions();
+        }
+    }
+
     // ---- The mission's end ----
 
     [Fact]
@@ -328,6 +344,21 @@ public class MissionRuleTests
             BoardAndPlay(game);
             LevelInstance.ContainerState cache = Assert.Single(level.moduleStates.Values.SelectMany(m => m.containerStates), c => c.contents.Any(i => i.isCache));
             Assert.All(cache.contents.Where(i => i.isCache), i => Assert.IsAssignableFrom<AmmoItem>(LevelSummaryCollection.getDrop(i.unitType)));
+            game.NoExceptions();
+        }
+    }
+
+    [Fact]
+    public void Level_AnAmmoCacheIsLeftOutWhenTheWeaponRestrictionLeavesNoAmmoUsable()
+    {
+        using (GameBoot game = StartMenuHelpers.Boot())
+        {
+            Campaign.instance.weaponRestriction = Campaign.WeaponRestriction.FOON;
+            Campaign.instance.getUpgrades().init();
+            LevelInstance level = Ship(LevelContent.FreighterScene, null, 0, ShipTrait.Tag.AMMO_CACHE);
+            BoardAndPlay(game);
+            Assert.Equal(LevelContent.FreighterScene, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.DoesNotContain(level.moduleStates.Values.SelectMany(m => m.containerStates), c => c.contents.Any(i => i.isCache));
             game.NoExceptions();
         }
     }

@@ -475,38 +475,38 @@ public class ColdOpenMission : Mission {
 
         // Every branch requires layer 30, the layer of the collider expected to enter these zones.
         // Only the first matching branch runs per trigger.
-        if (!flags.Contains("openPrompt") && collider.gameObject.layer == 30 && name == "OpenPromptZone") {
+        if (!flags.Contains("openPrompt") && collider.gameObject.layer == FL_Layer.LocalPlayer && name == "OpenPromptZone") {
             if (FUI.getCursorInputType() == FUI.CursorInputType.GAMEPAD) {
                 showPrompt(ScriptLocalization.Get("Mission/RightClickOpenController"), "open");
             } else {
                 showPrompt(ScriptLocalization.Get("Mission/RightClickOpen"), "open");
             }
             flags.Add("openPrompt");
-        } else if (!flags.Contains("unlockPrompt") && collider.gameObject.layer == 30 && name == "UnlockPromptZone") {
+        } else if (!flags.Contains("unlockPrompt") && collider.gameObject.layer == FL_Layer.LocalPlayer && name == "UnlockPromptZone") {
             if (FUI.getCursorInputType() == FUI.CursorInputType.GAMEPAD) {
                 showPrompt(ScriptLocalization.Get("Mission/RightClickAuthController"), "unlock");
             } else {
                 showPrompt(ScriptLocalization.Get("Mission/RightClickAuth"), "unlock");
             }
-        } else if (currentPhase < Phase.MapInstruct_Delay && collider.gameObject.layer == 30 && name == "MapPromptZone") {
+        } else if (currentPhase < Phase.MapInstruct_Delay && collider.gameObject.layer == FL_Layer.LocalPlayer && name == "MapPromptZone") {
             setPhase(Phase.MapInstruct_Delay);
-        } else if (currentPhase < Phase.CombatWarning && collider.gameObject.layer == 30 && name == "CombatWarningPromptZone") {
+        } else if (currentPhase < Phase.CombatWarning && collider.gameObject.layer == FL_Layer.LocalPlayer && name == "CombatWarningPromptZone") {
             setPhase(Phase.CombatWarning);
-        } else if (currentPhase < Phase.MinimapInstruct_1 && collider.gameObject.layer == 30 && name == "MinimapPromptZone") {
+        } else if (currentPhase < Phase.MinimapInstruct_1 && collider.gameObject.layer == FL_Layer.LocalPlayer && name == "MinimapPromptZone") {
             setPhase(Phase.MinimapInstruct_1);
-        } else if (currentPhase < Phase.ContainerInstruct && collider.gameObject.layer == 30 && name == "ContainerPromptZone") {
+        } else if (currentPhase < Phase.ContainerInstruct && collider.gameObject.layer == FL_Layer.LocalPlayer && name == "ContainerPromptZone") {
             setPhase(Phase.ContainerInstruct);
-        } else if (currentPhase < Phase.Danger_1 && currentPhase >= Phase.ContainerOpened && collider.gameObject.layer == 30 && name == "DangerPromptZone") {
+        } else if (currentPhase < Phase.Danger_1 && currentPhase >= Phase.ContainerOpened && collider.gameObject.layer == FL_Layer.LocalPlayer && name == "DangerPromptZone") {
             setPhase(Phase.Danger_1);
-        } else if (currentPhase < Phase.Docked_1 && currentPhase >= Phase.ContainerOpened && collider.gameObject.layer == 30 && name == "DockedPromptZone") {
+        } else if (currentPhase < Phase.Docked_1 && currentPhase >= Phase.ContainerOpened && collider.gameObject.layer == FL_Layer.LocalPlayer && name == "DockedPromptZone") {
             setPhase(Phase.Docked_1);
-        } else if (currentPhase < Phase.Ambush && collider.gameObject.layer == 30 && name == "AmbushPromptZone") {
+        } else if (currentPhase < Phase.Ambush && collider.gameObject.layer == FL_Layer.LocalPlayer && name == "AmbushPromptZone") {
             setPhase(Phase.Ambush);
         }
 
         // Checked separately from the chain above. The exit hint repeats on every entry after the
         // container until the secure door panel is used.
-        if (currentPhase >= Phase.ContainerOpened && collider.gameObject.layer == 30 && name == "ExitPromptZone" && !openedSecureDoor) {
+        if (currentPhase >= Phase.ContainerOpened && collider.gameObject.layer == FL_Layer.LocalPlayer && name == "ExitPromptZone" && !openedSecureDoor) {
             showPrompt(ScriptLocalization.Get("Mission/ExitPrompt"), "exit");
         }
     }

@@ -384,7 +384,7 @@ public class FL_FPWeaponShooter : vp_FPWeaponShooter
             {
                 // First-person muzzle flash moves to layer 31; third person uses the default
                 // layer.
-                MuzzleFlash.layer = 31;
+                MuzzleFlash.layer = FL_Layer.Weapon;
             }
             m_MuzzleFlashSpawnPoint = null;
             m_ShellEjectSpawnPoint = null;
@@ -396,7 +396,7 @@ public class FL_FPWeaponShooter : vp_FPWeaponShooter
             m_ProjectileSpawnPoint = m_ProjectileDefaultSpawnpoint;
             if (MuzzleFlash != null)
             {
-                MuzzleFlash.layer = 0;
+                MuzzleFlash.layer = FL_Layer.Default;
             }
             m_MuzzleFlashSpawnPoint = null;
             m_ShellEjectSpawnPoint = null;

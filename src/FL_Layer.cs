@@ -1,7 +1,7 @@
 /// <summary>
-/// The physics layers the game's scripts rely on (the numbers the scripts also test directly:
-/// 25 for NPCs and other entities, 30 for the player, 31 for the first-person weapons) and the layer
-/// masks made of them, by what they are for.
+/// The physics layers the game's scripts rely on (Entity for NPCs and other entities, LocalPlayer
+/// for the player, Weapon for the first-person weapons) and the layer masks made of them, by what
+/// they are for.
 /// </summary>
 public static class FL_Layer
 {

@@ -568,7 +568,7 @@ public class GenericMission : Mission
     {
         base.onTriggerEnter(name, collider);
         // Only layer 30 colliders fire the screw dialog, and only once per mission.
-        if (!localFlags.Contains("screwPrompt") && collider.gameObject.layer == 30)
+        if (!localFlags.Contains("screwPrompt") && collider.gameObject.layer == FL_Layer.LocalPlayer)
         {
             if (name == ("ScrewPromptZone"))
             {

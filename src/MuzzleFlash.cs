@@ -72,7 +72,7 @@ public class MuzzleFlash : MonoBehaviour
 		{
 			// Layer 31 is assigned only when the flash shares a parent with the player's weapon
 			// camera.
-			gameObject.layer = 31;
+			gameObject.layer = FL_Layer.Weapon;
 		}
 
 		// start with the flash forcefully not showing

@@ -19,7 +19,7 @@ public class OilZone : MonoBehaviour {
 	}
 	
 	void OnTriggerStay(Collider collider) {
-		if( collider.gameObject.layer != 30 ) { //player layer
+		if( collider.gameObject.layer != FL_Layer.LocalPlayer ) { //player layer
 			return;
 		}
 		
@@ -29,7 +29,7 @@ public class OilZone : MonoBehaviour {
 	}
 	
 	void OnTriggerExit(Collider collider) {
-		if( collider.gameObject.layer != 30 ) { //player layer
+		if( collider.gameObject.layer != FL_Layer.LocalPlayer ) { //player layer
 			return;
 		}
 		

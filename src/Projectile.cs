@@ -135,7 +135,7 @@ public class Projectile : BaseProjectile
 	
 	public bool isPlayerSourced() {
 		// Layer 30 is the layer this code treats as the player's.
-		return m_OriginalSource != null && m_OriginalSource.gameObject.layer == 30; // redundancy check
+		return m_OriginalSource != null && m_OriginalSource.gameObject.layer == FL_Layer.LocalPlayer; // redundancy check
 	}
 	
 	/// <summary>
@@ -146,7 +146,7 @@ public class Projectile : BaseProjectile
 			return false;
 		}
 
-		if (transform.gameObject.layer == 25) {
+		if (transform.gameObject.layer == FL_Layer.Entity) {
 			return true;
 		}
 		
@@ -234,7 +234,7 @@ public class Projectile : BaseProjectile
 			int collisionMask;
 			// Player shots and NPC shots collide against different blocker masks, minus any layers
 			// this projectile ignores.
-			if (m_OriginalSource != null  && m_OriginalSource.gameObject.layer == 30)
+			if (m_OriginalSource != null  && m_OriginalSource.gameObject.layer == FL_Layer.LocalPlayer)
 				collisionMask = FL_Layer.Mask.PlayerBulletBlockers & ~ignoreLayers.value;
 			else
 				collisionMask = FL_Layer.Mask.NPCBulletBlockers & ~ignoreLayers.value;

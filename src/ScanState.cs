@@ -140,7 +140,7 @@ public class ScanState : NPCState
         {
             // Layer 30 is added to the vision blockers so the beam stops on it too. On a miss the
             // beam ends at maxLookRange.
-            if( Physics.Raycast(npcController.getEyePosition(), npcController.transform.forward, out hitInfo, npcController.maxLookRange, FL_Layer.Mask.NPCVisionBlockers | (1 << 30))  == false )
+            if( Physics.Raycast(npcController.getEyePosition(), npcController.transform.forward, out hitInfo, npcController.maxLookRange, FL_Layer.Mask.NPCVisionBlockers | (1 << FL_Layer.LocalPlayer))  == false )
             {
                 hitInfo.point = npcController.getEyePosition() + npcController.transform.forward * npcController.maxLookRange;
             }

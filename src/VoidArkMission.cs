@@ -1626,7 +1626,7 @@ public class VoidArkMission : Mission
 		{
 			// Layer 30 is taken as the player layer, so other colliders entering the zone are
 			// ignored.
-			if (collider.gameObject.layer == 30) // "Player"
+			if (collider.gameObject.layer == FL_Layer.LocalPlayer) // "Player"
 			{
 				// The PALPrompt flag makes the PAL introduction play once per level load.
 				if (name == "PALPromptZone" && !flags.Contains("PALPrompt"))

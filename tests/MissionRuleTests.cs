@@ -1,6 +1,6 @@
-// The rules and error paths the mission jobs rest on, grouped by what they belong to: the mends
-// of the first commit, the cold open, the mission's end, the level's generation and loot, the
-// guide, the HUD, the Void Ark and the level scripts.
+// The rules and error paths the mission jobs rest on, grouped by what they belong to: hack
+// weights, loot estimates and the PAL's slots, the cold open, the mission's end, the level's
+// generation and loot, the guide, the HUD, the Void Ark and the level scripts.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -10,10 +10,10 @@ using static ThePlayer;
 
 public class MissionRuleTests
 {
-    // ---- Mends in first-commit files ----
+    // ---- Hack weights, loot estimates and the PAL's slots ----
 
     [Fact]
-    public void Mend_ClosetHackPanelsTakeTheDepthsHackWeight()
+    public void Level_ClosetHackPanelsTakeTheDepthsHackWeight()
     {
         using (GameBoot game = StartMenuHelpers.Boot())
         {
@@ -40,7 +40,7 @@ public class MissionRuleTests
     }
 
     [Fact]
-    public void Mend_LootEstimatesScaleAmmoAsOnEasyWhateverTheDifficulty()
+    public void Level_LootEstimatesScaleAmmoAsOnEasyWhateverTheDifficulty()
     {
         using (GameBoot game = StartMenuHelpers.Boot())
         {
@@ -57,7 +57,7 @@ public class MissionRuleTests
     }
 
     [Fact]
-    public void Mend_ThePALHandsBackTheSlotsSelectedOnThawOnlyForOwnedItems()
+    public void VoidArk_ThePALHandsBackTheSlotsSelectedOnThawOnlyForOwnedItems()
     {
         using (GameBoot game = StartMenuHelpers.Boot())
         {

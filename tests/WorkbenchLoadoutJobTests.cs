@@ -283,7 +283,7 @@ public class WorkbenchLoadoutJobTests
     }
 
     [Fact]
-    public void Mend_TheOneWeaponOfASlotSitsAtTheStartOfItsRowAndIsEquippedByAClick()
+    public void TheOneWeaponOfASlotSitsAtTheStartOfItsRowAndIsEquippedByAClick()
     {
         using (GameBoot game = Boot())
         {

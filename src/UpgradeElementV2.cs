@@ -340,13 +340,13 @@ public class UpgradeElementV2 : MonoBehaviour
 
 	public void manualUpdate()
 	{
-		WorkbenchScreenV2 instance = WorkbenchScreenV2.instance;
-		WorkbenchScreenV2.State state = instance.getState();
+		WorkbenchScreenV2 workbenchScreen = WorkbenchScreenV2.instance;
+		WorkbenchScreenV2.State state = workbenchScreen.getState();
 		// Tile animations only advance while the page is not scrolling, the screen is idle or
 		// locating, and time is running; with time paused, every timer and hover fade stays
 		// frozen.
-		bool flag = instance.pageManager.scroll == 0f && (state == WorkbenchScreenV2.State.WORKBENCH || state == WorkbenchScreenV2.State.LOCATE) && Time.deltaTime > 0f;
-		if (flag)
+		bool timersAdvance = workbenchScreen.pageManager.scroll == 0f && (state == WorkbenchScreenV2.State.WORKBENCH || state == WorkbenchScreenV2.State.LOCATE) && Time.deltaTime > 0f;
+		if (timersAdvance)
 		{
 			// Only one animation stage advances per frame, in this priority: the shared start
 			// delay, the big build animation, the build flash, then discover, progress and
@@ -357,7 +357,7 @@ public class UpgradeElementV2 : MonoBehaviour
 			}
 			else if (showingBuildAnim)
 			{
-				if (!instance.upgradeAnimAnimation.isPlaying)
+				if (!workbenchScreen.upgradeAnimAnimation.isPlaying)
 				{
 					showingBuildAnim = false;
 				}
@@ -376,7 +376,7 @@ public class UpgradeElementV2 : MonoBehaviour
 				// stage without its sound.
 				if (discoverCooldown == 1f)
 				{
-					AkSoundEngine.PostEvent(discoverAudio, instance.gameObject);
+					AkSoundEngine.PostEvent(discoverAudio, workbenchScreen.gameObject);
 				}
 				discoverCooldown = Mathf.Max(discoverCooldown - Time.deltaTime / discoverAnimPeriod, 0f);
 			}
@@ -384,7 +384,7 @@ public class UpgradeElementV2 : MonoBehaviour
 			{
 				if (progressCooldown == 1f)
 				{
-					AkSoundEngine.PostEvent(progressAudio, instance.gameObject);
+					AkSoundEngine.PostEvent(progressAudio, workbenchScreen.gameObject);
 				}
 				progressCooldown = Mathf.Max(progressCooldown - Time.deltaTime / progressAnimPeriod, 0f);
 			}
@@ -392,7 +392,7 @@ public class UpgradeElementV2 : MonoBehaviour
 			{
 				if (buildableCooldown == 1f)
 				{
-					AkSoundEngine.PostEvent(buildableAudio, instance.gameObject);
+					AkSoundEngine.PostEvent(buildableAudio, workbenchScreen.gameObject);
 				}
 				buildableCooldown = Mathf.Max(buildableCooldown - Time.deltaTime / buildableAnimPeriod, 0f);
 			}
@@ -403,9 +403,9 @@ public class UpgradeElementV2 : MonoBehaviour
 		nextUpgrade = null;
 		if (currentUpgrade == null && upgrades != null)
 		{
-			for (int num = upgrades.Count - 1; num >= 0; num--)
+			for (int index = upgrades.Count - 1; index >= 0; index--)
 			{
-				Upgrade upgrade = upgrades[num];
+				Upgrade upgrade = upgrades[index];
 				if (nextUpgrade == null && upgrade.state.phase == Upgrade.State.Phase.DISCOVERED_BUT_UNBUILT)
 				{
 					nextUpgrade = upgrade;
@@ -415,7 +415,7 @@ public class UpgradeElementV2 : MonoBehaviour
 					currentUpgrade = upgrade;
 					// currentUpgradeIndex keeps its old value when nothing is built. It is read
 					// only when drawing stars for a primaryUpgrade.
-					currentUpgradeIndex = num;
+					currentUpgradeIndex = index;
 				}
 			}
 		}
@@ -427,14 +427,14 @@ public class UpgradeElementV2 : MonoBehaviour
 			// already animating keeps its current schedule.
 			if (!isAnimating())
 			{
-				animDelay = instance.getAnimLockout();
+				animDelay = workbenchScreen.getAnimLockout();
 			}
 			// The discover flash plays only for the first reveal of a chain, when nothing in it is
 			// built yet.
 			if (currentUpgrade == null && nextUpgrade.state.phase > Upgrade.State.Phase.UNDISCOVERED && nextUpgrade.previouslyDisplayedState.phase == Upgrade.State.Phase.UNDISCOVERED)
 			{
 				discoverCooldown = 1f;
-				instance.addAnimLockout(discoverAnimLockout);
+				workbenchScreen.addAnimLockout(discoverAnimLockout);
 			}
 			if (nextUpgrade.previouslyDisplayedState.phase <= Upgrade.State.Phase.DISCOVERED_BUT_UNBUILT && nextUpgrade.state.phase == Upgrade.State.Phase.DISCOVERED_BUT_UNBUILT)
 			{
@@ -446,7 +446,7 @@ public class UpgradeElementV2 : MonoBehaviour
 				progressAnimTotal = nextUpgrade.state.phaseTotal;
 				if (progressAnimStart != progressAnimEnd)
 				{
-					instance.addAnimLockout(progressAnimLockout);
+					workbenchScreen.addAnimLockout(progressAnimLockout);
 					progressCooldown = 1f;
 				}
 				else
@@ -458,7 +458,7 @@ public class UpgradeElementV2 : MonoBehaviour
 				if (progressAnimEnd == progressAnimTotal)
 				{
 					buildableCooldown = 1f;
-					instance.addAnimLockout(buildableAnimLockout);
+					workbenchScreen.addAnimLockout(buildableAnimLockout);
 				}
 			}
 			nextUpgrade.previouslyDisplayedState = nextUpgrade.state;
@@ -484,7 +484,7 @@ public class UpgradeElementV2 : MonoBehaviour
 			progressAnimEnd = nextUpgrade.state.phaseProgress;
 			progressAnimTotal = nextUpgrade.state.phaseTotal;
 		}
-		if (flag)
+		if (timersAdvance)
 		{
 			if (underCursor)
 			{
@@ -538,17 +538,17 @@ public class UpgradeElementV2 : MonoBehaviour
 			// The flying build animation is held inside the allowed area, half its size in from
 			// each edge, on a 1920x1080 reference canvas. It is then eased from the tile toward
 			// that spot along upgradeAnimPosCurve.
-			float min = Mathf.Clamp(x, instance.upgradeAnimArea.left + instance.upgradeAnimSize.x * 0.5f, 1920f - instance.upgradeAnimArea.right - instance.upgradeAnimSize.x * 0.5f);
-			float min2 = Mathf.Clamp(y, instance.upgradeAnimArea.top + instance.upgradeAnimSize.y * 0.5f, 1080f - instance.upgradeAnimArea.bottom - instance.upgradeAnimSize.y * 0.5f);
-			float t = instance.upgradeAnimPosCurve.Evaluate((Time.time - instance.upgradeAnimStartTime) / instance.upgradeAnimAnimation.clip.length);
-			float num2 = Mathf.Lerp(x, min, t);
-			float num3 = Mathf.Lerp(y, min2, t);
-			Vector2 zero = instance.upgradeAnimRectTransform.localPosition;
+			float targetX = Mathf.Clamp(x, workbenchScreen.upgradeAnimArea.left + workbenchScreen.upgradeAnimSize.x * 0.5f, FUI.REFERENCE_WIDTH - workbenchScreen.upgradeAnimArea.right - workbenchScreen.upgradeAnimSize.x * 0.5f);
+			float targetY = Mathf.Clamp(y, workbenchScreen.upgradeAnimArea.top + workbenchScreen.upgradeAnimSize.y * 0.5f, FUI.REFERENCE_HEIGHT - workbenchScreen.upgradeAnimArea.bottom - workbenchScreen.upgradeAnimSize.y * 0.5f);
+			float t = workbenchScreen.upgradeAnimPosCurve.Evaluate((Time.time - workbenchScreen.upgradeAnimStartTime) / workbenchScreen.upgradeAnimAnimation.clip.length);
+			float animX = Mathf.Lerp(x, targetX, t);
+			float animY = Mathf.Lerp(y, targetY, t);
+			Vector2 localPosition = workbenchScreen.upgradeAnimRectTransform.localPosition;
 			// Converts screen coordinates (origin top-left, y down) to local coordinates centred
 			// on the canvas (y up). For example, x 960 and y 540 become 0,0.
-			zero.x = num2 - 960f;
-			zero.y = 540f - num3;
-			instance.upgradeAnimRectTransform.localPosition = zero;
+			localPosition.x = animX - 960f;
+			localPosition.y = 540f - animY;
+			workbenchScreen.upgradeAnimRectTransform.localPosition = localPosition;
 		}
 	}
 
@@ -585,12 +585,11 @@ public class UpgradeElementV2 : MonoBehaviour
 			{
 				primaryUpgrade = null;
 				DisplayState displayState = builtDisplay;
-				string button = hoverInteractive;
-				string button2 = cantBuildClick;
+				string hoverSound = hoverInteractive;
+				string pressSound = cantBuildClick;
 				canBuild = false;
 				canLocate = false;
 				WorkbenchScreenV2.State state = WorkbenchScreenV2.instance.getState();
-				bool flag = WorkbenchScreenV2.instance.isAnimating();
 				if (nextUpgrade != null)
 				{
 					if (state != WorkbenchScreenV2.State.LOCATE)
@@ -632,7 +631,7 @@ public class UpgradeElementV2 : MonoBehaviour
 						canLocate = !nextUpgrade.isProgress && nextUpgrade.state.phaseProgress < nextUpgrade.state.phaseTotal;
 						primaryUpgrade = ((currentUpgrade != null) ? currentUpgrade : nextUpgrade);
 					}
-					button = hoverInteractive;
+					hoverSound = hoverInteractive;
 				}
 				else if (currentUpgrade != null)
 				{
@@ -641,21 +640,21 @@ public class UpgradeElementV2 : MonoBehaviour
 					{
 						displayState = builtDisplay;
 					}
-					button = hoverNonInteractive;
+					hoverSound = hoverNonInteractive;
 				}
 				else
 				{
 					primaryUpgrade = null;
 					displayState = undiscoveredDisplay;
-					button = hoverNonInteractive;
+					hoverSound = hoverNonInteractive;
 				}
 				if (state == WorkbenchScreenV2.State.LOCATE)
 				{
 					if (canLocate)
 					{
 						displayState = canLocateDisplay;
-						button = hoverLocate;
-						button2 = locateClick;
+						hoverSound = hoverLocate;
+						pressSound = locateClick;
 					}
 					else if (isUndiscovered())
 					{
@@ -668,20 +667,20 @@ public class UpgradeElementV2 : MonoBehaviour
 				}
 				else if (canBuild && !nextUpgrade.isProgress)
 				{
-					button2 = buildClick;
+					pressSound = buildClick;
 				}
 				FUI.ButtonState buttonState = FUI.ButtonState.IDLE;
 				// Input is ignored while any animation on the screen is playing, and in locate
 				// mode it is ignored on tiles that cannot be located.
-				if ((state != WorkbenchScreenV2.State.LOCATE || canLocate) && !flag)
+				if ((state != WorkbenchScreenV2.State.LOCATE || canLocate) && !WorkbenchScreenV2.instance.isAnimating())
 				{
 					if (isUndiscovered() && FUI.getCursorInputType() != FUI.CursorInputType.GAMEPAD)
 					{
-						buttonState = FUI.getButtonState(x - undiscoveredHitbox.width * 0.5f + undiscoveredHitbox.x, x + undiscoveredHitbox.width * 0.5f + undiscoveredHitbox.x, y - undiscoveredHitbox.height * 0.5f + undiscoveredHitbox.y, y + undiscoveredHitbox.height * 0.5f + undiscoveredHitbox.y, button, string.Empty, button2);
+						buttonState = FUI.getButtonState(x - undiscoveredHitbox.width * 0.5f + undiscoveredHitbox.x, x + undiscoveredHitbox.width * 0.5f + undiscoveredHitbox.x, y - undiscoveredHitbox.height * 0.5f + undiscoveredHitbox.y, y + undiscoveredHitbox.height * 0.5f + undiscoveredHitbox.y, hoverSound, string.Empty, pressSound);
 					}
 					else
 					{
-						buttonState = FUI.getButtonState(x - hitbox.x * 0.5f, x + hitbox.x * 0.5f, y - hitbox.y * 0.5f, y + hitbox.y * 0.5f, button, string.Empty, button2);
+						buttonState = FUI.getButtonState(x - hitbox.x * 0.5f, x + hitbox.x * 0.5f, y - hitbox.y * 0.5f, y + hitbox.y * 0.5f, hoverSound, string.Empty, pressSound);
 					}
 				}
 				// A gamepad tile with no hover state keeps underCursor false, which makes the
@@ -697,21 +696,21 @@ public class UpgradeElementV2 : MonoBehaviour
 						}
 						else
 						{
-							List<PartItem> list = new List<PartItem>();
-							FL_PlayerInventory component = PlayerPersistence.instance.GetComponent<FL_PlayerInventory>();
+							List<PartItem> partsToConfirm = new List<PartItem>();
+							FL_PlayerInventory inventory = PlayerPersistence.instance.GetComponent<FL_PlayerInventory>();
 							foreach (PartItem part in nextUpgrade.parts)
 							{
 								// A part the player holds exactly one of, and which could also
 								// feed a progress build, needs confirmation before it is used.
 								// Only the first such part is asked about.
-								if (upgradesComponent.isBuildableProgressPart(part) && component.getUnitCount(part) == 1)
+								if (upgradesComponent.isBuildableProgressPart(part) && inventory.getUnitCount(part) == 1)
 								{
-									list.Add(part);
+									partsToConfirm.Add(part);
 								}
 							}
-							if (list.Count > 0)
+							if (partsToConfirm.Count > 0)
 							{
-								WorkbenchScreenV2.instance.confirmUseOfUpgradePart(this, nextUpgrade, list[0]);
+								WorkbenchScreenV2.instance.confirmUseOfUpgradePart(this, nextUpgrade, partsToConfirm[0]);
 							}
 							else
 							{
@@ -731,80 +730,80 @@ public class UpgradeElementV2 : MonoBehaviour
 				}
 				if (hoverAlpha > 0f && FUI.getCursorInputType() == FUI.CursorInputType.GAMEPAD && !isUndiscovered())
 				{
-					Color color = Color.white;
-					color.a = hoverAlpha;
-					FUI.drawTexture(selection, x, y, color);
+					Color selectionColor = Color.white;
+					selectionColor.a = hoverAlpha;
+					FUI.drawTexture(selection, x, y, selectionColor);
 				}
-				Color color2 = displayState.background;
+				Color backgroundColor = displayState.background;
 				if (discoverCooldown > 0f)
 				{
-					color2 = Color.Lerp(color2, Color.white, discoverAnimBackgroundFlash.Evaluate(1f - discoverCooldown));
+					backgroundColor = Color.Lerp(backgroundColor, Color.white, discoverAnimBackgroundFlash.Evaluate(1f - discoverCooldown));
 				}
 				if (buildableCooldown > 0f && buildableCooldown < 1f)
 				{
-					color2 = Color.Lerp(color2, Color.white, buildableAnimBackgroundFlash.Evaluate(1f - buildableCooldown));
+					backgroundColor = Color.Lerp(backgroundColor, Color.white, buildableAnimBackgroundFlash.Evaluate(1f - buildableCooldown));
 				}
 				if (buildCooldown > 0f && !showingBuildAnim)
 				{
-					color2 = Color.Lerp(color2, Color.white, buildAnimBackgroundFlash.Evaluate(1f - buildCooldown));
+					backgroundColor = Color.Lerp(backgroundColor, Color.white, buildAnimBackgroundFlash.Evaluate(1f - buildCooldown));
 				}
 				if (hoverAlpha > 0f && FUI.getCursorInputType() == FUI.CursorInputType.GAMEPAD)
 				{
 					// The idle pulse loops over the curve's length, taken as the time of its last
 					// key. The curve needs at least one key with a non-zero time.
-					float num = hoverAlpha * selectionBrightnessIdle.Evaluate(Time.time % selectionBrightnessIdle.keys[selectionBrightnessIdle.length - 1].time);
-					color2.r = Mathf.Clamp01(color2.r + num);
-					color2.g = Mathf.Clamp01(color2.g + num);
-					color2.b = Mathf.Clamp01(color2.b + num);
+					float brightness = hoverAlpha * selectionBrightnessIdle.Evaluate(Time.time % selectionBrightnessIdle.keys[selectionBrightnessIdle.length - 1].time);
+					backgroundColor.r = Mathf.Clamp01(backgroundColor.r + brightness);
+					backgroundColor.g = Mathf.Clamp01(backgroundColor.g + brightness);
+					backgroundColor.b = Mathf.Clamp01(backgroundColor.b + brightness);
 				}
-				FUI.drawTexture(background, x, y, color2);
-				float num2 = 0f;
+				FUI.drawTexture(background, x, y, backgroundColor);
+				float iconLift = 0f;
 				if ((primaryUpgrade != null && primaryUpgrade.workbenchTexture != null) || (baseUpgrade != null && state != WorkbenchScreenV2.State.LOCATE))
 				{
 					if (displayState.colorize)
 					{
 						FUI.beginColorize(displayState.iconColourHighlight, displayState.iconColourShadow);
 					}
-					float num3 = 1f;
-					Color color3 = displayState.iconColorMultiply;
+					float iconScale = 1f;
+					Color iconColor = displayState.iconColorMultiply;
 					float angle = 0f;
 					if (primaryUpgrade != null)
 					{
 						// Ease-out lift: with hoverAlpha at 0.5 the lift is 0.75 of hoverLift.
-						num2 = hoverLift * (1f - (1f - hoverAlpha) * (1f - hoverAlpha));
+						iconLift = hoverLift * (1f - (1f - hoverAlpha) * (1f - hoverAlpha));
 						if (discoverCooldown > 0f)
 						{
-							num2 += discoverAnimDrop.Evaluate(1f - discoverCooldown);
-							num3 = discoverAnimScale.Evaluate(1f - discoverCooldown);
-							color3 = Color.Lerp(color3, Color.white, discoverAnimBrightness.Evaluate(1f - discoverCooldown));
+							iconLift += discoverAnimDrop.Evaluate(1f - discoverCooldown);
+							iconScale = discoverAnimScale.Evaluate(1f - discoverCooldown);
+							iconColor = Color.Lerp(iconColor, Color.white, discoverAnimBrightness.Evaluate(1f - discoverCooldown));
 						}
 						if (buildableCooldown > 0f && progressCooldown == 0f)
 						{
-							num2 += buildableAnimDrop.Evaluate(1f - buildableCooldown);
-							num3 = buildableAnimScale.Evaluate(1f - buildableCooldown);
+							iconLift += buildableAnimDrop.Evaluate(1f - buildableCooldown);
+							iconScale = buildableAnimScale.Evaluate(1f - buildableCooldown);
 							// The buildable pulse replaces the state's icon tint, lerping from
 							// black instead of from iconColorMultiply.
-							color3 = Color.Lerp(Color.black, Color.white, buildableAnimBrightness.Evaluate(1f - buildableCooldown));
+							iconColor = Color.Lerp(Color.black, Color.white, buildableAnimBrightness.Evaluate(1f - buildableCooldown));
 						}
 						if (buildCooldown > 0f && !showingBuildAnim)
 						{
-							num3 = buildAnimScale.Evaluate(1f - buildCooldown);
+							iconScale = buildAnimScale.Evaluate(1f - buildCooldown);
 						}
-						FUI.drawTexture(primaryUpgrade.workbenchTexture, x, y + iconDrop - num2, color3, (float)primaryUpgrade.workbenchTexture.width * num3, (float)primaryUpgrade.workbenchTexture.height * num3, angle);
+						FUI.drawTexture(primaryUpgrade.workbenchTexture, x, y + iconDrop - iconLift, iconColor, primaryUpgrade.workbenchTexture.width * iconScale, primaryUpgrade.workbenchTexture.height * iconScale, angle);
 					}
 					else
 					{
 						// Undiscovered icons shrink to unhoverScale when not hovered and grow to
 						// full size on hover, with the same ease-out. The hover texture is drawn
 						// at the size of undiscoveredUpgrade.
-						num3 = 1f - (1f - unhoverScale) * (1f - hoverAlpha) * (1f - hoverAlpha);
+						iconScale = 1f - (1f - unhoverScale) * (1f - hoverAlpha) * (1f - hoverAlpha);
 						if (hoverAlpha >= 0.5f)
 						{
-							FUI.drawTexture(hoverUndiscoveredUpgrade, x, y + iconDrop - num2, color3, (float)undiscoveredUpgrade.width * num3, (float)undiscoveredUpgrade.height * num3, angle);
+							FUI.drawTexture(hoverUndiscoveredUpgrade, x, y + iconDrop - iconLift, iconColor, undiscoveredUpgrade.width * iconScale, undiscoveredUpgrade.height * iconScale, angle);
 						}
 						else
 						{
-							FUI.drawTexture(undiscoveredUpgrade, x, y + iconDrop - num2, color3, (float)undiscoveredUpgrade.width * num3, (float)undiscoveredUpgrade.height * num3, angle);
+							FUI.drawTexture(undiscoveredUpgrade, x, y + iconDrop - iconLift, iconColor, undiscoveredUpgrade.width * iconScale, undiscoveredUpgrade.height * iconScale, angle);
 						}
 					}
 					if (displayState.colorize)
@@ -815,23 +814,23 @@ public class UpgradeElementV2 : MonoBehaviour
 				if (primaryUpgrade != null)
 				{
 					FUI.drawTexture(nameplate, x + nameplateOffset.x, y + nameplateOffset.y, displayState.nameplate);
-					FUI.drawString(nameplateFont, primaryUpgrade.name, "Workbench-" + primaryUpgrade.internalName, x - 8f + nameOffset.x + (float)nameplate.width * 0.5f, y - 4f + nameOffset.y + (float)nameplate.height * 0.5f, nameplate.width - 16, nameplate.height - 8, displayState.name);
-					float num4 = x + starLineOffset.x;
-					float num5 = y + nameplateOffset.y - (float)nameplate.height * 0.5f + starLineOffset.y;
+					FUI.drawString(nameplateFont, primaryUpgrade.name, "Workbench-" + primaryUpgrade.internalName, x - 8f + nameOffset.x + nameplate.width * 0.5f, y - 4f + nameOffset.y + nameplate.height * 0.5f, nameplate.width - 16, nameplate.height - 8, displayState.name);
+					float starX = x + starLineOffset.x;
+					float starY = y + nameplateOffset.y - nameplate.height * 0.5f + starLineOffset.y;
 					if (nextUpgrade != null && progressAnimTotal != 0)
 					{
 						// The bar eases from progressAnimStart to progressAnimEnd along the curve
 						// and is then normalised. A total of 0 is skipped above to avoid dividing
 						// by zero.
-						float amount = Mathf.Lerp(progressAnimStart, progressAnimEnd, progressAnimCurve.Evaluate(1f - progressCooldown)) / (float)progressAnimTotal;
+						float amount = Mathf.Lerp(progressAnimStart, progressAnimEnd, progressAnimCurve.Evaluate(1f - progressCooldown)) / progressAnimTotal;
 						FUI.drawProgressBar(progressBar, x + progressBarOffset.x, y + progressBarOffset.y, displayState.progressBar, progressBarPadding, amount);
-						num5 = y + progressBarOffset.y - (float)progressBar.height * 0.5f + starLineOffset.y;
+						starY = y + progressBarOffset.y - progressBar.height * 0.5f + starLineOffset.y;
 					}
 					// There is one star per built level above the base, so the base upgrade at
 					// index 0 shows no stars.
 					for (int i = 0; i < currentUpgradeIndex; i++)
 					{
-						FUI.drawTexture(star, num4 + (float)(i + 1) * starLineStep.x, num5 + (float)(i + 1) * starLineStep.y);
+						FUI.drawTexture(star, starX + (i + 1) * starLineStep.x, starY + (i + 1) * starLineStep.y);
 					}
 					if (upgradesComponent.locateTarget == nextUpgrade && nextUpgrade != null)
 					{
@@ -842,7 +841,7 @@ public class UpgradeElementV2 : MonoBehaviour
 						// The hint values are stored here and drawn later by drawBuildHint, so the
 						// hint can be layered above other tiles.
 						showBuildHint = true;
-						buildHintLift = num2;
+						buildHintLift = iconLift;
 						buildHintBackground = displayState.buildHintBackground;
 						buildHintForeground = displayState.buildHintForeground;
 					}
@@ -876,285 +875,284 @@ public class UpgradeElementV2 : MonoBehaviour
 
 	public void drawOverlay(float lowerUpgradeOverlayZone)
 	{
-		bool flag = FUI.getCursorInputType() == FUI.CursorInputType.GAMEPAD;
-		WorkbenchScreenV2 instance = WorkbenchScreenV2.instance;
-		WorkbenchScreenV2.State state = instance.getState();
+		bool usingGamepad = FUI.getCursorInputType() == FUI.CursorInputType.GAMEPAD;
+		WorkbenchScreenV2 workbenchScreen = WorkbenchScreenV2.instance;
+		WorkbenchScreenV2.State state = workbenchScreen.getState();
 		// Overlay text is split into description, action prompt, separator and next-level
 		// description. Each part is measured on its own so the boxes can be stacked.
 		if (overlayAlpha <= 0f || (currentUpgrade == null && nextUpgrade == null && baseUpgrade == null))
 		{
 			return;
 		}
-		string text = string.Empty;
-		string text2 = string.Empty;
-		string text3 = string.Empty;
-		string text4 = string.Empty;
+		string description = string.Empty;
+		string actionPrompt = string.Empty;
+		string separator = string.Empty;
+		string nextDescription = string.Empty;
 		if (currentUpgrade == null)
 		{
 			if (nextUpgrade != null)
 			{
-				text += nextUpgrade.description;
+				description += nextUpgrade.description;
 				if (state != WorkbenchScreenV2.State.LOCATE && canBuild)
 				{
-					text2 = "<b>" + (flag ? ScriptLocalization.Get("Workbench/Build") : ScriptLocalization.Get("Workbench/ClickToBuild")) + "</b>";
+					actionPrompt = "<b>" + (usingGamepad ? ScriptLocalization.Get("Workbench/Build") : ScriptLocalization.Get("Workbench/ClickToBuild")) + "</b>";
 				}
 				else if (state == WorkbenchScreenV2.State.LOCATE && canLocate)
 				{
-					text2 = "<b>" + (flag ? ScriptLocalization.Get("Workbench/Locate") : ScriptLocalization.Get("Workbench/ClickToLocate")) + "</b>";
+					actionPrompt = "<b>" + (usingGamepad ? ScriptLocalization.Get("Workbench/Locate") : ScriptLocalization.Get("Workbench/ClickToLocate")) + "</b>";
 				}
 			}
 			else
 			{
-				string text5 = text;
-				text = text5 + "<b>" + baseUpgrade.name + "</b>\n" + baseUpgrade.description;
+				description = description + "<b>" + baseUpgrade.name + "</b>\n" + baseUpgrade.description;
 			}
 		}
 		else
 		{
-			text += currentUpgrade.descriptionAtLevel;
-			text3 = "~";
+			description += currentUpgrade.descriptionAtLevel;
+			separator = "~";
 			if (nextUpgrade != null)
 			{
 				if (state != WorkbenchScreenV2.State.LOCATE)
 				{
-					text2 = "<b>" + (flag ? ScriptLocalization.Get(canBuild ? "Workbench/Upgrade" : "Workbench/NextUpgrade") : ScriptLocalization.Get(canBuild ? "Workbench/ClickToUpgrade" : "Workbench/NextUpgrade")) + "</b>";
+					actionPrompt = "<b>" + (usingGamepad ? ScriptLocalization.Get(canBuild ? "Workbench/Upgrade" : "Workbench/NextUpgrade") : ScriptLocalization.Get(canBuild ? "Workbench/ClickToUpgrade" : "Workbench/NextUpgrade")) + "</b>";
 				}
 				else
 				{
-					text2 = "<b>" + (flag ? ScriptLocalization.Get("Workbench/Locate") : ScriptLocalization.Get("Workbench/ClickToLocate")) + "</b>";
+					actionPrompt = "<b>" + (usingGamepad ? ScriptLocalization.Get("Workbench/Locate") : ScriptLocalization.Get("Workbench/ClickToLocate")) + "</b>";
 				}
-				text4 = text4 + nextUpgrade.name + "\n" + nextUpgrade.description;
+				nextDescription = nextDescription + nextUpgrade.name + "\n" + nextUpgrade.description;
 			}
 		}
 		// Measurement and drawing keys use the upgrade that is displayed, which is the current one
 		// first, then the next, then the base.
 		Upgrade upgrade = ((currentUpgrade == null) ? ((nextUpgrade != null) ? nextUpgrade : baseUpgrade) : currentUpgrade);
-		float y = FUI.stringSize(overlayDescriptionFont, text, "workbench-overlay-description-" + upgrade.internalName, (float)descriptionWidth - descriptionPadding * 2f).y;
-		float num = 0f;
-		if (text2 != string.Empty)
+		float descriptionHeight = FUI.stringSize(overlayDescriptionFont, description, "workbench-overlay-description-" + upgrade.internalName, descriptionWidth - descriptionPadding * 2f).y;
+		float promptHeight = 0f;
+		if (actionPrompt != string.Empty)
 		{
 			// With a gamepad action available, the prompt row has a fixed button height instead of
 			// the text height.
-			if (flag && ((canBuild && state != WorkbenchScreenV2.State.LOCATE) || (canLocate && state == WorkbenchScreenV2.State.LOCATE)))
+			if (usingGamepad && ((canBuild && state != WorkbenchScreenV2.State.LOCATE) || (canLocate && state == WorkbenchScreenV2.State.LOCATE)))
 			{
-				num += buildButtonSize - buildButtonSizeTrim;
+				promptHeight += buildButtonSize - buildButtonSizeTrim;
 			}
 			else
 			{
-				num += FUI.stringSize(overlayDescriptionFont, text2, "workbench-overlay-buildinput-" + upgrade.internalName, (float)descriptionWidth - descriptionPadding * 2f).y;
+				promptHeight += FUI.stringSize(overlayDescriptionFont, actionPrompt, "workbench-overlay-buildinput-" + upgrade.internalName, descriptionWidth - descriptionPadding * 2f).y;
 			}
 		}
-		float num2 = 0f;
-		if (text3 != string.Empty)
+		float separatorHeight = 0f;
+		if (separator != string.Empty)
 		{
-			num2 += FUI.stringSize(overlayDescriptionFont, text3, "workbench-overlay-separator-" + upgrade.internalName, (float)descriptionWidth - descriptionPadding * 2f).y;
+			separatorHeight += FUI.stringSize(overlayDescriptionFont, separator, "workbench-overlay-separator-" + upgrade.internalName, descriptionWidth - descriptionPadding * 2f).y;
 		}
-		float num3 = 0f;
-		if (text4 != string.Empty)
+		float nextDescriptionHeight = 0f;
+		if (nextDescription != string.Empty)
 		{
-			num3 += FUI.stringSize(overlayDescriptionFont, text4, "workbench-overlay-next-description-" + upgrade.internalName, (float)descriptionWidth - descriptionPadding * 2f).y;
+			nextDescriptionHeight += FUI.stringSize(overlayDescriptionFont, nextDescription, "workbench-overlay-next-description-" + upgrade.internalName, descriptionWidth - descriptionPadding * 2f).y;
 		}
-		float num4 = y + num + num2 + num3;
-		int num5 = ((nextUpgrade != null) ? nextUpgrade.parts.Count : 0);
-		float num6 = (float)num5 * overlayPartRowHeight;
+		float totalTextHeight = descriptionHeight + promptHeight + separatorHeight + nextDescriptionHeight;
+		int partCount = ((nextUpgrade != null) ? nextUpgrade.parts.Count : 0);
+		float partsHeight = partCount * overlayPartRowHeight;
 		// Tiles below the threshold open their overlay upward, with the parts box nearest the tile
 		// and the description box beyond it. The others open downward with the boxes in the same
 		// order.
-		bool flag2 = this.y > lowerUpgradeOverlayZone;
-		OverlayDisplay overlayDisplay = (flag2 ? upperOverlay : lowerOverlay);
+		bool opensUpward = this.y > lowerUpgradeOverlayZone;
+		OverlayDisplay overlayDisplay = (opensUpward ? upperOverlay : lowerOverlay);
 		// Cubic ease: both boxes slide in from an offset scaled by (1 - alpha)^3, so at alpha 0.5
 		// they sit 1/8 of the offset away.
-		float num7 = (1f - overlayAlpha) * (1f - overlayAlpha) * (1f - overlayAlpha);
-		float num8 = this.y + num7 * overlayAnimInner * (float)(flag2 ? (-1) : 1);
+		float slideFactor = (1f - overlayAlpha) * (1f - overlayAlpha) * (1f - overlayAlpha);
+		float originY = this.y + slideFactor * overlayAnimInner * (opensUpward ? (-1) : 1);
 		if (nextUpgrade != null)
 		{
-			float num9 = 0f;
-			float num10 = 0f;
-			float num11 = 0f;
-			float num12 = 0f;
-			float num13 = 0f;
-			float num14 = 0f;
-			float num18;
-			float num21;
-			float num22;
-			float num27;
-			float num32;
-			float num37;
-			float num44;
-			if (flag2)
+			float promptTop = 0f;
+			float promptBottom = 0f;
+			float separatorTop = 0f;
+			float nextDescriptionTop = 0f;
+			float separatorBottom = 0f;
+			float nextDescriptionBottom = 0f;
+			float partsBoxBottom;
+			float partsBoxTop;
+			float partsContentTop;
+			float descriptionBoxBottom;
+			float descriptionBoxTop;
+			float descriptionTop;
+			float descriptionBottom;
+			if (opensUpward)
 			{
-				num18 = num8 - overlayDisplay.partsVerticalMargin;
-				float num19 = num18 - overlayDisplay.partsBottomPadding;
-				num22 = num19 - num6;
-				num21 = num22 - overlayDisplay.partsTopPadding;
-				num27 = num21 - overlayDisplay.descriptionVerticalMargin - num7 * overlayAnimOuter;
-				if (text4 != string.Empty)
+				partsBoxBottom = originY - overlayDisplay.partsVerticalMargin;
+				float partsContentBottom = partsBoxBottom - overlayDisplay.partsBottomPadding;
+				partsContentTop = partsContentBottom - partsHeight;
+				partsBoxTop = partsContentTop - overlayDisplay.partsTopPadding;
+				descriptionBoxBottom = partsBoxTop - overlayDisplay.descriptionVerticalMargin - slideFactor * overlayAnimOuter;
+				if (nextDescription != string.Empty)
 				{
-					num14 = num27 - overlayDisplay.descriptionBottomPadding;
-					num12 = num14 - num3;
-					num10 = num12;
-					num9 = num10 - num;
-					num13 = num9;
-					num11 = num13 - num2;
-					num44 = num11;
-					num37 = num44 - y;
+					nextDescriptionBottom = descriptionBoxBottom - overlayDisplay.descriptionBottomPadding;
+					nextDescriptionTop = nextDescriptionBottom - nextDescriptionHeight;
+					promptBottom = nextDescriptionTop;
+					promptTop = promptBottom - promptHeight;
+					separatorBottom = promptTop;
+					separatorTop = separatorBottom - separatorHeight;
+					descriptionBottom = separatorTop;
+					descriptionTop = descriptionBottom - descriptionHeight;
 				}
-				else if (text2 != string.Empty)
+				else if (actionPrompt != string.Empty)
 				{
-					num10 = num27 - overlayDisplay.descriptionBottomPadding;
-					num9 = num10 - num;
-					num44 = num9;
-					num37 = num44 - y;
+					promptBottom = descriptionBoxBottom - overlayDisplay.descriptionBottomPadding;
+					promptTop = promptBottom - promptHeight;
+					descriptionBottom = promptTop;
+					descriptionTop = descriptionBottom - descriptionHeight;
 				}
 				else
 				{
-					num44 = num27 - overlayDisplay.descriptionBottomPadding;
-					num37 = num44 - num4;
+					descriptionBottom = descriptionBoxBottom - overlayDisplay.descriptionBottomPadding;
+					descriptionTop = descriptionBottom - totalTextHeight;
 				}
-				num32 = num37 - overlayDisplay.descriptionTopPadding;
+				descriptionBoxTop = descriptionTop - overlayDisplay.descriptionTopPadding;
 			}
 			else
 			{
-				num32 = num8 + overlayDisplay.descriptionVerticalMargin;
-				num37 = num32 + overlayDisplay.descriptionTopPadding;
-				num44 = num37 + y;
-				if (text4 != string.Empty)
+				descriptionBoxTop = originY + overlayDisplay.descriptionVerticalMargin;
+				descriptionTop = descriptionBoxTop + overlayDisplay.descriptionTopPadding;
+				descriptionBottom = descriptionTop + descriptionHeight;
+				if (nextDescription != string.Empty)
 				{
-					num11 = num44;
-					num13 = num11 + num2;
-					num9 = num13;
-					num10 = num9 + num;
-					num12 = num10;
-					num14 = num12 + num3;
-					num27 = num14 + overlayDisplay.descriptionBottomPadding;
+					separatorTop = descriptionBottom;
+					separatorBottom = separatorTop + separatorHeight;
+					promptTop = separatorBottom;
+					promptBottom = promptTop + promptHeight;
+					nextDescriptionTop = promptBottom;
+					nextDescriptionBottom = nextDescriptionTop + nextDescriptionHeight;
+					descriptionBoxBottom = nextDescriptionBottom + overlayDisplay.descriptionBottomPadding;
 				}
-				else if (text2 != string.Empty)
+				else if (actionPrompt != string.Empty)
 				{
-					num9 = num44;
-					num10 = num9 + num;
-					num27 = num10 + overlayDisplay.descriptionBottomPadding;
+					promptTop = descriptionBottom;
+					promptBottom = promptTop + promptHeight;
+					descriptionBoxBottom = promptBottom + overlayDisplay.descriptionBottomPadding;
 				}
 				else
 				{
-					num27 = num44 + overlayDisplay.descriptionBottomPadding;
+					descriptionBoxBottom = descriptionBottom + overlayDisplay.descriptionBottomPadding;
 				}
-				num21 = num27 + overlayDisplay.partsVerticalMargin + num7 * overlayAnimOuter;
-				num22 = num21 + overlayDisplay.partsTopPadding;
-				float num25 = num22 + num6;
-				num18 = num25 + overlayDisplay.partsBottomPadding;
+				partsBoxTop = descriptionBoxBottom + overlayDisplay.partsVerticalMargin + slideFactor * overlayAnimOuter;
+				partsContentTop = partsBoxTop + overlayDisplay.partsTopPadding;
+				float partsContentBottom = partsContentTop + partsHeight;
+				partsBoxBottom = partsContentBottom + overlayDisplay.partsBottomPadding;
 			}
-			FUI.draw9Slice(overlayDisplay.partsBackground, x, 0.5f * (num21 + num18), Color.white, partsWidth, num18 - num21);
-			float num33 = x - (float)partsWidth * 0.5f + overlayPartIconLeftPadding;
-			float num34 = x - (float)partsWidth * 0.5f + overlayPartTextLeftPadding;
-			float num35 = x + (float)partsWidth * 0.5f - overlayPartTextRightPadding;
-			float x2 = 0.5f * (num34 + num35);
-			float x3 = num35 - num34;
-			float num36 = x + (float)partsWidth * 0.5f + overlayPartStatusIconMargin;
-			FL_PlayerInventory component = PlayerPersistence.instance.GetComponent<FL_PlayerInventory>();
-			for (int i = 0; i < num5; i++)
+			FUI.draw9Slice(overlayDisplay.partsBackground, x, 0.5f * (partsBoxTop + partsBoxBottom), Color.white, partsWidth, partsBoxBottom - partsBoxTop);
+			float partIconX = x - partsWidth * 0.5f + overlayPartIconLeftPadding;
+			float partTextLeft = x - partsWidth * 0.5f + overlayPartTextLeftPadding;
+			float partTextRight = x + partsWidth * 0.5f - overlayPartTextRightPadding;
+			float partTextX = 0.5f * (partTextLeft + partTextRight);
+			float partTextWidth = partTextRight - partTextLeft;
+			float partStatusIconX = x + partsWidth * 0.5f + overlayPartStatusIconMargin;
+			FL_PlayerInventory inventory = PlayerPersistence.instance.GetComponent<FL_PlayerInventory>();
+			for (int i = 0; i < partCount; i++)
 			{
 				PartItem partItem = nextUpgrade.parts[i];
 				Texture icon = partItem.logIcon.texture;
 				Color color;
-				Texture texture = null;
+				Texture statusIcon = null;
 				bool colorize = false;
-				if (component.hasAnyOfPart(partItem))
+				if (inventory.hasAnyOfPart(partItem))
 				{
 					color = partAvailable;
-					texture = partAvailableIcon;
+					statusIcon = partAvailableIcon;
 				}
-				else if (partItem.canBuildFrom(component))
+				else if (partItem.canBuildFrom(inventory))
 				{
 					color = partBuildable;
-					texture = partBuildableIcon;
+					statusIcon = partBuildableIcon;
 				}
 				else
 				{
 					color = partMissing;
-					texture = partMissingIcon;
+					statusIcon = partMissingIcon;
 					colorize = true;
 				}
 				// Rows are centred inside the parts area: row i sits at top + (i + 0.5) *
 				// rowHeight.
-				float y2 = num22 + overlayPartRowHeight * ((float)i + 0.5f);
-				FUI.drawTexture(overlayPartBackground, num33, y2, color);
+				float rowY = partsContentTop + overlayPartRowHeight * (i + 0.5f);
+				FUI.drawTexture(overlayPartBackground, partIconX, rowY, color);
 				if (colorize)
 				{
 					FUI.beginColorize(color, color);
 				}
-				FUI.drawTexture(icon, num33, y2, Color.white, (float)icon.width * overlayPartScale, (float)icon.height * overlayPartScale);
+				FUI.drawTexture(icon, partIconX, rowY, Color.white, icon.width * overlayPartScale, icon.height * overlayPartScale);
 				if (colorize)
 				{
 					FUI.endColorize();
 				}
-				FUI.drawString(overlayPartFont, partItem.singularName, "workbench-overlay-part-" + upgrade.internalName + "-" + partItem.name, x2, y2, x3, overlayPartRowHeight, color);
-				if (texture != null)
+				FUI.drawString(overlayPartFont, partItem.singularName, "workbench-overlay-part-" + upgrade.internalName + "-" + partItem.name, partTextX, rowY, partTextWidth, overlayPartRowHeight, color);
+				if (statusIcon != null)
 				{
-					FUI.drawTexture(texture, num36, y2, color);
+					FUI.drawTexture(statusIcon, partStatusIconX, rowY, color);
 				}
 			}
-			FUI.draw9Slice(overlayDisplay.descriptionBackground, x, 0.5f * (num32 + num27), Color.white, descriptionWidth, num27 - num32);
-			FUI.drawString(overlayDescriptionFont, text, "workbench-overlay-description-" + upgrade.internalName, x, 0.5f * (num37 + num44), (float)descriptionWidth - descriptionPadding * 2f, num44 - num37);
-			if (text2 != string.Empty)
+			FUI.draw9Slice(overlayDisplay.descriptionBackground, x, 0.5f * (descriptionBoxTop + descriptionBoxBottom), Color.white, descriptionWidth, descriptionBoxBottom - descriptionBoxTop);
+			FUI.drawString(overlayDescriptionFont, description, "workbench-overlay-description-" + upgrade.internalName, x, 0.5f * (descriptionTop + descriptionBottom), descriptionWidth - descriptionPadding * 2f, descriptionBottom - descriptionTop);
+			if (actionPrompt != string.Empty)
 			{
-				if (flag && ((canBuild && state != WorkbenchScreenV2.State.LOCATE) || (canLocate && state == WorkbenchScreenV2.State.LOCATE)))
+				if (usingGamepad && ((canBuild && state != WorkbenchScreenV2.State.LOCATE) || (canLocate && state == WorkbenchScreenV2.State.LOCATE)))
 				{
 					Texture promptTexture = FUI.getInstance().controllerPromptsPrefab.getPromptTexture("Accept1");
-					float num38 = buildButtonSize + FUI.stringSize(overlayBuildInputFont, text2, "workbench-overlay-build-input-controller-" + upgrade.internalName).x;
-					FUI.drawTexture(promptTexture, x - num38 * 0.5f + buildButtonSize * 0.5f, 0.5f * (num9 + num10), Color.white, buildButtonSize, buildButtonSize);
-					FUI.drawString(overlayBuildInputFont, text2, "workbench-overlay-build-input-controller-" + upgrade.internalName, x + buildButtonSize * 0.5f, 0.5f * (num9 + num10), num38 - buildButtonSize, num10 - num9);
+					float promptWidth = buildButtonSize + FUI.stringSize(overlayBuildInputFont, actionPrompt, "workbench-overlay-build-input-controller-" + upgrade.internalName).x;
+					FUI.drawTexture(promptTexture, x - promptWidth * 0.5f + buildButtonSize * 0.5f, 0.5f * (promptTop + promptBottom), Color.white, buildButtonSize, buildButtonSize);
+					FUI.drawString(overlayBuildInputFont, actionPrompt, "workbench-overlay-build-input-controller-" + upgrade.internalName, x + buildButtonSize * 0.5f, 0.5f * (promptTop + promptBottom), promptWidth - buildButtonSize, promptBottom - promptTop);
 				}
 				else
 				{
-					FUI.drawString(overlayDescriptionFont, text2, "workbench-overlay-build-input-" + upgrade.internalName, x, 0.5f * (num9 + num10), (float)descriptionWidth - descriptionPadding * 2f, num10 - num9);
+					FUI.drawString(overlayDescriptionFont, actionPrompt, "workbench-overlay-build-input-" + upgrade.internalName, x, 0.5f * (promptTop + promptBottom), descriptionWidth - descriptionPadding * 2f, promptBottom - promptTop);
 				}
 			}
-			if (text3 != null)
+			if (separator != null)
 			{
-				FUI.drawString(overlayDescriptionFont, text3, "workbench-overlay-separator-" + upgrade.internalName, x, 0.5f * (num13 + num11), (float)descriptionWidth - descriptionPadding * 2f, num13 - num11);
+				FUI.drawString(overlayDescriptionFont, separator, "workbench-overlay-separator-" + upgrade.internalName, x, 0.5f * (separatorBottom + separatorTop), descriptionWidth - descriptionPadding * 2f, separatorBottom - separatorTop);
 			}
-			if (text4 != null)
+			if (nextDescription != null)
 			{
-				FUI.drawString(overlayDescriptionFont, text4, "workbench-overlay-next-description-" + upgrade.internalName, x, 0.5f * (num14 + num12), (float)descriptionWidth - descriptionPadding * 2f, num14 - num12);
+				FUI.drawString(overlayDescriptionFont, nextDescription, "workbench-overlay-next-description-" + upgrade.internalName, x, 0.5f * (nextDescriptionBottom + nextDescriptionTop), descriptionWidth - descriptionPadding * 2f, nextDescriptionBottom - nextDescriptionTop);
 			}
 		}
 		else
 		{
-			float num30;
-			float num31;
-			float num28;
-			float num29;
-			if (flag2)
+			float finalTextTop;
+			float finalBoxTop;
+			float finalBoxBottom;
+			float finalTextBottom;
+			if (opensUpward)
 			{
 				// With no next upgrade, only the description box is drawn. Undiscovered tiles
 				// shift it by the configured offsets.
-				num28 = num8 - overlayDisplay.finalDescriptionVerticalMargin + (isUndiscovered() ? overlayDisplay.undiscoveredVerticalOffset : 0f) - num7 * overlayAnimOuter;
-				num29 = num28 - overlayDisplay.finalDescriptionBottomPadding;
-				num30 = num29 - num4;
-				num31 = num30 - overlayDisplay.finalDescriptionTopPadding;
+				finalBoxBottom = originY - overlayDisplay.finalDescriptionVerticalMargin + (isUndiscovered() ? overlayDisplay.undiscoveredVerticalOffset : 0f) - slideFactor * overlayAnimOuter;
+				finalTextBottom = finalBoxBottom - overlayDisplay.finalDescriptionBottomPadding;
+				finalTextTop = finalTextBottom - totalTextHeight;
+				finalBoxTop = finalTextTop - overlayDisplay.finalDescriptionTopPadding;
 			}
 			else
 			{
-				num31 = num8 + overlayDisplay.finalDescriptionVerticalMargin + (isUndiscovered() ? overlayDisplay.undiscoveredVerticalOffset : 0f);
-				num30 = num31 + overlayDisplay.finalDescriptionTopPadding;
-				num29 = num30 + num4;
-				num28 = num29 + overlayDisplay.finalDescriptionBottomPadding;
+				finalBoxTop = originY + overlayDisplay.finalDescriptionVerticalMargin + (isUndiscovered() ? overlayDisplay.undiscoveredVerticalOffset : 0f);
+				finalTextTop = finalBoxTop + overlayDisplay.finalDescriptionTopPadding;
+				finalTextBottom = finalTextTop + totalTextHeight;
+				finalBoxBottom = finalTextBottom + overlayDisplay.finalDescriptionBottomPadding;
 			}
-			float x4 = x + (isUndiscovered() ? overlayDisplay.undiscoveredHorizontalOffset : 0f);
-			FUI.draw9Slice(overlayDisplay.finalDescriptionBackground, x4, 0.5f * (num31 + num28), finalDescriptionColor, descriptionWidth, num28 - num31);
-			FUI.drawString(overlayDescriptionFont, text, "workbench-overlay-description-" + upgrade.internalName, x4, 0.5f * (num30 + num29), (float)descriptionWidth - descriptionPadding * 2f, num29 - num30);
+			float finalX = x + (isUndiscovered() ? overlayDisplay.undiscoveredHorizontalOffset : 0f);
+			FUI.draw9Slice(overlayDisplay.finalDescriptionBackground, finalX, 0.5f * (finalBoxTop + finalBoxBottom), finalDescriptionColor, descriptionWidth, finalBoxBottom - finalBoxTop);
+			FUI.drawString(overlayDescriptionFont, description, "workbench-overlay-description-" + upgrade.internalName, finalX, 0.5f * (finalTextTop + finalTextBottom), descriptionWidth - descriptionPadding * 2f, finalTextBottom - finalTextTop);
 		}
 	}
 
 	public void build(Upgrade upgrade)
 	{
-		Campaign instance = Campaign.instance;
-		WorkbenchScreenV2 instance2 = WorkbenchScreenV2.instance;
-		PlayerPersistence player = instance.getPlayer();
-		Upgrades component = player.GetComponent<Upgrades>();
+		Campaign campaign = Campaign.instance;
+		WorkbenchScreenV2 workbenchScreen = WorkbenchScreenV2.instance;
+		PlayerPersistence player = campaign.getPlayer();
+		Upgrades playerUpgrades = player.GetComponent<Upgrades>();
 		// consumeComponents takes the parts, and craft fails without them. The following steps run
 		// either way.
-		component.craft(upgrade, player, instance, consumeComponents: true);
+		playerUpgrades.craft(upgrade, player, campaign, consumeComponents: true);
 		WorkbenchScreenV2.instance.refreshPartsState();
 		if (Analytics.enabled)
 		{
@@ -1168,62 +1166,62 @@ public class UpgradeElementV2 : MonoBehaviour
 		if (!upgrade.isProgress)
 		{
 			showingBuildAnim = true;
-			instance2.upgradeAnimStartTime = Time.time;
-			instance2.upgradeAnimAnimation.Play();
+			workbenchScreen.upgradeAnimStartTime = Time.time;
+			workbenchScreen.upgradeAnimAnimation.Play();
 			// The lockout covers the whole flying animation clip, then the tile's own flash
 			// lockout is added on top.
-			instance2.addAnimLockout(instance2.upgradeAnimAnimation.clip.length);
-			Vector2 localPosition = instance2.upgradeAnimRectTransform.localPosition;
+			workbenchScreen.addAnimLockout(workbenchScreen.upgradeAnimAnimation.clip.length);
+			Vector2 localPosition = workbenchScreen.upgradeAnimRectTransform.localPosition;
 			localPosition.x = x - 960f;
 			localPosition.y = 540f - y;
-			instance2.upgradeAnimRectTransform.localPosition = localPosition;
+			workbenchScreen.upgradeAnimRectTransform.localPosition = localPosition;
 			buildCooldown = 1f;
-			instance2.addAnimLockout(buildAnimLockout);
+			workbenchScreen.addAnimLockout(buildAnimLockout);
 			AkSoundEngine.PostEvent(buildAnimAudio, base.gameObject);
 		}
 		// The built state is marked as shown, so manualUpdate does not play the discover or
 		// progress animations for it again.
 		upgrade.previouslyDisplayedState = upgrade.state;
-		bool flag = true;
+		bool shouldSave = true;
 		if (upgrade.isProgress)
 		{
-			instance.clearMap();
-			instance.respawning = false;
-			instance.pendingProgress = true;
-			string text = "none";
+			campaign.clearMap();
+			campaign.respawning = false;
+			campaign.pendingProgress = true;
+			string cutscene = "none";
 			// The progress level picks the cutscene flag. Level 5 completes the campaign and skips
 			// the normal save. Levels outside 1 to 5 add "want_cutscene_none".
 			switch (upgrade.getBaseNameAndLevel().level)
 			{
 				case 1:
-					text = "one";
+					cutscene = "one";
 					break;
 				case 2:
-					text = "two";
+					cutscene = "two";
 					break;
 				case 3:
-					text = "three";
+					cutscene = "three";
 					break;
 				case 4:
-					text = "four";
+					cutscene = "four";
 					break;
 				case 5:
-					text = "end";
-					flag = false;
-					instance.complete();
+					cutscene = "end";
+					shouldSave = false;
+					campaign.complete();
 					break;
 			}
-			CampaignDialog.instance.flags.Add("want_cutscene_" + text);
+			CampaignDialog.instance.flags.Add("want_cutscene_" + cutscene);
 		}
-		if (flag)
+		if (shouldSave)
 		{
-			instance.Save();
+			campaign.Save();
 		}
 		// A progress build always leaves the screen through the loading sequence, after the map is
 		// cleared and the campaign is saved.
 		if (upgrade.isProgress)
 		{
-			instance.loadFlowSequence("Loading");
+			campaign.loadFlowSequence("Loading");
 		}
 	}
 
@@ -1260,26 +1258,26 @@ public class UpgradeElementV2 : MonoBehaviour
 	public int animOrderCompareTo(UpgradeElementV2 other)
 	{
 		int count = upgrades.Count;
-		int count2 = other.upgrades.Count;
-		if (count == 0 && count2 == 0)
+		int otherCount = other.upgrades.Count;
+		if (count == 0 && otherCount == 0)
 		{
 			return 0;
 		}
-		if (count != 0 && count2 == 0)
+		if (count != 0 && otherCount == 0)
 		{
 			return 1;
 		}
-		if (count == 0 && count2 != 0)
+		if (count == 0 && otherCount != 0)
 		{
 			return -1;
 		}
 		bool isProgress = upgrades[0].isProgress;
-		bool isProgress2 = other.upgrades[0].isProgress;
-		if (isProgress && !isProgress2)
+		bool otherIsProgress = other.upgrades[0].isProgress;
+		if (isProgress && !otherIsProgress)
 		{
 			return 1;
 		}
-		if (!isProgress && isProgress2)
+		if (!isProgress && otherIsProgress)
 		{
 			return -1;
 		}

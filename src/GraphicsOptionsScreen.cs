@@ -72,13 +72,13 @@ public class GraphicsOptionsScreen : PauseMenuScreen
 			// labelList stays empty and the resolution slider and Apply have no entry to index.
 			if (resolution.width >= minScreenWidth && resolution.height >= minScreenHeight)
 			{
-				string item = resolution.width + "x" + resolution.height;
+				string label = resolution.width + "x" + resolution.height;
 				// Screen.resolutions can list the same size several times, for example at
 				// different refresh rates, so only the first label for each width x height is
 				// kept.
-				if (!labelList.Contains(item))
+				if (!labelList.Contains(label))
 				{
-					labelList.Add(item);
+					labelList.Add(label);
 				}
 			}
 		}
@@ -158,8 +158,8 @@ public class GraphicsOptionsScreen : PauseMenuScreen
 		resolutionIndex = 0;
 		while (resolutionIndex < labelList.Count)
 		{
-			var resolution2 = getResolutionFromLabel(labelList[resolutionIndex]);
-			if (resolution2.width == width && resolution2.height == height)
+			var resolution = getResolutionFromLabel(labelList[resolutionIndex]);
+			if (resolution.width == width && resolution.height == height)
 			{
 				return resolutionIndex;
 			}
@@ -171,50 +171,50 @@ public class GraphicsOptionsScreen : PauseMenuScreen
 	public override void draw(PauseMenu host)
 	{
 		base.draw(host);
-		var instance = FUI.getInstance();
+		var fui = FUI.getInstance();
 		OptionsScreen.RefreshSliderLabels();
 		// Counts the reminder down in unscaled time, so it still runs while the game is paused,
 		// and clamps it at zero.
 		applyReminderCooldown = Mathf.Max(applyReminderCooldown - (Time.unscaledDeltaTime * 1f), 0f);
 		FUI.drawString(host.titleFont, ScriptLocalization.Get("Options/GraphicsMenuTitle"), "PauseMenu-GraphicsOptionsTitle", FUI.width * 0.5f, FUI.height * 0.25f, FUI.width, FUI.height * 0.5f, Color.white, TMPro.TextAlignmentOptions.Midline);
-		float num = FUI.height * 0.25f + FUI.stringHeight("PauseMenu-GraphicsOptionsTitle") * 0.5f + MainPauseScreen.titleGap;
-		bool flag = false;
+		float y = FUI.height * 0.25f + FUI.stringHeight("PauseMenu-GraphicsOptionsTitle") * 0.5f + MainPauseScreen.titleGap;
+		bool applyRequired = false;
 		if (!Application.isConsolePlatform)
 		{
-			resolutionIndex = FUI.drawSlider(resolutionIndex, "Options/ResolutionLabel", labelList.ToArray(), FUI.width * 0.5f, num, OptionsScreen.defaultSliderWidth, ref resolutionDirty, resolutionThumbWidth);
-			num += instance.sliderHeight;
-			fullscreen = FUI.drawSlider(fullscreen ? 1 : 0, "Options/Fullscreen", OptionsScreen.noYesLabels, FUI.width * 0.5f, num, OptionsScreen.defaultSliderWidth, ref fullscreenDirty) == 1;
-			num += instance.sliderHeight;
-			quality = FUI.drawSlider(quality, "Options/QualityLabel", OptionsScreen.qualityLabels, FUI.width * 0.5f, num, OptionsScreen.defaultSliderWidth, ref qualityDirty, qualityThumbWidth);
-			num += instance.sliderHeight;
+			resolutionIndex = FUI.drawSlider(resolutionIndex, "Options/ResolutionLabel", labelList.ToArray(), FUI.width * 0.5f, y, OptionsScreen.defaultSliderWidth, ref resolutionDirty, resolutionThumbWidth);
+			y += fui.sliderHeight;
+			fullscreen = FUI.drawSlider(fullscreen ? 1 : 0, "Options/Fullscreen", OptionsScreen.noYesLabels, FUI.width * 0.5f, y, OptionsScreen.defaultSliderWidth, ref fullscreenDirty) == 1;
+			y += fui.sliderHeight;
+			quality = FUI.drawSlider(quality, "Options/QualityLabel", OptionsScreen.qualityLabels, FUI.width * 0.5f, y, OptionsScreen.defaultSliderWidth, ref qualityDirty, qualityThumbWidth);
+			y += fui.sliderHeight;
 			// The slider works on indices, but fov is stored as a value. It is converted back only
 			// when the slider changed, so a value between slider steps is not snapped on every
 			// frame.
-			int index = FUI.drawSlider(Options.instance.fovToSliderIndex(fov), "Options/FovLabel", OptionsScreen.fovLabels, FUI.width * 0.5f, num, OptionsScreen.defaultSliderWidth, ref fovDirty, fovThumbWidth);
+			int fovIndex = FUI.drawSlider(Options.instance.fovToSliderIndex(fov), "Options/FovLabel", OptionsScreen.fovLabels, FUI.width * 0.5f, y, OptionsScreen.defaultSliderWidth, ref fovDirty, fovThumbWidth);
 			if (fovDirty)
 			{
-				fov = Options.instance.fovFromSliderIndex(index);
+				fov = Options.instance.fovFromSliderIndex(fovIndex);
 			}
-			num += instance.sliderHeight;
-			gamma = FUI.drawSlider(gamma, "Options/GammaLabel", OptionsScreen.oneToTwentyLabels, FUI.width * 0.5f, num, OptionsScreen.defaultSliderWidth, ref gammaDirty, gammaThumbWidth);
-			num += instance.sliderHeight;
-			gutterBrightness = FUI.drawSlider(gutterBrightness, "Options/GutterBrightnessLabel", OptionsScreen.gutterBrightnessLabels, FUI.width * 0.5f, num, OptionsScreen.defaultSliderWidth, ref gutterBrightnessDirty, gutterBrightnessThumbWidth);
-			num += instance.sliderHeight;
-			vsync = FUI.drawSlider(vsync ? 1 : 0, "Options/VsyncLabel", OptionsScreen.noYesLabels, FUI.width * 0.5f, num, OptionsScreen.defaultSliderWidth, ref vsyncDirty) == 1;
-			num += instance.sliderHeight;
+			y += fui.sliderHeight;
+			gamma = FUI.drawSlider(gamma, "Options/GammaLabel", OptionsScreen.oneToTwentyLabels, FUI.width * 0.5f, y, OptionsScreen.defaultSliderWidth, ref gammaDirty, gammaThumbWidth);
+			y += fui.sliderHeight;
+			gutterBrightness = FUI.drawSlider(gutterBrightness, "Options/GutterBrightnessLabel", OptionsScreen.gutterBrightnessLabels, FUI.width * 0.5f, y, OptionsScreen.defaultSliderWidth, ref gutterBrightnessDirty, gutterBrightnessThumbWidth);
+			y += fui.sliderHeight;
+			vsync = FUI.drawSlider(vsync ? 1 : 0, "Options/VsyncLabel", OptionsScreen.noYesLabels, FUI.width * 0.5f, y, OptionsScreen.defaultSliderWidth, ref vsyncDirty) == 1;
+			y += fui.sliderHeight;
 			// The frame-skip slider is passed vsync as its last argument, so its state follows the
 			// vsync setting.
-			frameskip = FUI.drawSlider(frameskip, "Options/FrameskipLabel", OptionsScreen.zeroToThreeLabels, FUI.width * 0.5f, num, OptionsScreen.defaultSliderWidth, ref frameskipDirty, frameskipThumbWidth, null, vsync);
-			num += instance.sliderHeight;
+			frameskip = FUI.drawSlider(frameskip, "Options/FrameskipLabel", OptionsScreen.zeroToThreeLabels, FUI.width * 0.5f, y, OptionsScreen.defaultSliderWidth, ref frameskipDirty, frameskipThumbWidth, null, vsync);
+			y += fui.sliderHeight;
 
 			// Check if there's any changes pending.
-			flag = getApplyRequired();
+			applyRequired = getApplyRequired();
 			// Create flashing effect while cooldown is active.
 			Color color = Mathf.FloorToInt(applyReminderCooldown * 8f) % 2 == 0 ? PauseMenu.instance.buttonColor : PauseMenu.instance.buttonColor + Color.white * 0.5f;
 			// Apply pushes the staged values to the engine and Options but does not call Save.
 			// Saving and updating the previous* values happen only in keepChanges. The dirty flags
 			// are cleared before the confirm screen opens.
-			if (FUI.drawButton("Options/ApplyButtonLabel", string.Empty, FUI.width * 0.5f + OptionsScreen.defaultSliderWidth * 0.5f, num, 1f, 0.5f, color, flag))
+			if (FUI.drawButton("Options/ApplyButtonLabel", string.Empty, FUI.width * 0.5f + OptionsScreen.defaultSliderWidth * 0.5f, y, 1f, 0.5f, color, applyRequired))
 			{
 				Resolution resolution = getResolutionFromLabel(labelList[resolutionIndex]);
 				Screen.SetResolution(resolution.width, resolution.height, fullscreen);
@@ -235,7 +235,7 @@ public class GraphicsOptionsScreen : PauseMenuScreen
 			}
 			// Both buttons share the flashing colour and are only enabled while a change is
 			// pending.
-			if (FUI.drawButton("Options/CancelButtonLabel", string.Empty, FUI.width * 0.5f - OptionsScreen.defaultSliderWidth * 0.5f, num, 0f, 0.5f, color, flag))
+			if (FUI.drawButton("Options/CancelButtonLabel", string.Empty, FUI.width * 0.5f - OptionsScreen.defaultSliderWidth * 0.5f, y, 0f, 0.5f, color, applyRequired))
 			{
 				// Restores the engine from the snapshot, then resyncs the working fields. The
 				// resolution index is read back from Screen, which may not show the new size until
@@ -263,40 +263,40 @@ public class GraphicsOptionsScreen : PauseMenuScreen
 				vsyncDirty = false;
 				frameskipDirty = false;
 			}
-			num += instance.buttonHeight;
-			num += instance.buttonHeight;
+			y += fui.buttonHeight;
+			y += fui.buttonHeight;
 			// The display choice is written to PlayerPrefs right away, outside the Apply flow. It
 			// is also outside getApplyRequired, so it never blocks Back.
-			displayIndex = FUI.drawSlider(displayIndex, "Options/DisplayLabel", displayNames, FUI.width * 0.5f, num, OptionsScreen.defaultSliderWidth, ref displayDirty, -1f, null, displayNames.Length > 0);
+			displayIndex = FUI.drawSlider(displayIndex, "Options/DisplayLabel", displayNames, FUI.width * 0.5f, y, OptionsScreen.defaultSliderWidth, ref displayDirty, -1f, null, displayNames.Length > 0);
 			if (displayDirty && displayIndex >= 0 && displayIndex < Display.displays.Length)
 			{
 				PlayerPrefs.SetInt("UnitySelectMonitor", displayIndex);
 			}
-			num += instance.sliderHeight;
+			y += fui.sliderHeight;
 		}
 		else
 		{
 			// On consoles each slider writes straight into Options.instance with no snapshot or
-			// revert. Because flag stays false, Back is always enabled here.
-			int index2 = FUI.drawSlider(Options.instance.fovToSliderIndex(Options.instance.fov), "Options/FovLabel", OptionsScreen.fovLabels, FUI.width * 0.5f, num, OptionsScreen.defaultSliderWidth, ref fovDirty, fovThumbWidth);
+			// revert. Because applyRequired stays false, Back is always enabled here.
+			int fovIndex = FUI.drawSlider(Options.instance.fovToSliderIndex(Options.instance.fov), "Options/FovLabel", OptionsScreen.fovLabels, FUI.width * 0.5f, y, OptionsScreen.defaultSliderWidth, ref fovDirty, fovThumbWidth);
 			if (fovDirty)
 			{
-				Options.instance.fov = Options.instance.fovFromSliderIndex(index2);
+				Options.instance.fov = Options.instance.fovFromSliderIndex(fovIndex);
 			}
-			num += instance.sliderHeight;
-			Options.instance.gamma = FUI.drawSlider(Options.instance.gamma, "Options/GammaLabel", OptionsScreen.oneToTwentyLabels, FUI.width * 0.5f, num, OptionsScreen.defaultSliderWidth, ref gammaDirty, gammaThumbWidth);
-			num += instance.sliderHeight;
-			Options.instance.gutterBrightness = FUI.drawSlider(Options.instance.gutterBrightness, "Options/GutterBrightnessLabel", OptionsScreen.gutterBrightnessLabels, FUI.width * 0.5f, num, OptionsScreen.defaultSliderWidth, ref gutterBrightnessDirty, gutterBrightnessThumbWidth);
-			num += instance.sliderHeight;
-			Options.instance.vsync = FUI.drawSlider(Options.instance.vsync ? 1 : 0, "Options/VsyncLabel", OptionsScreen.noYesLabels, FUI.width * 0.5f, num, OptionsScreen.defaultSliderWidth, ref vsyncDirty) == 1;
-			num += instance.sliderHeight;
-			Options.instance.frameskip = FUI.drawSlider(Options.instance.frameskip, "Options/FrameskipLabel", OptionsScreen.zeroToThreeLabels, FUI.width * 0.5f, num, OptionsScreen.defaultSliderWidth, ref frameskipDirty, frameskipThumbWidth, null, Options.instance.vsync);
-			num += instance.sliderHeight;
+			y += fui.sliderHeight;
+			Options.instance.gamma = FUI.drawSlider(Options.instance.gamma, "Options/GammaLabel", OptionsScreen.oneToTwentyLabels, FUI.width * 0.5f, y, OptionsScreen.defaultSliderWidth, ref gammaDirty, gammaThumbWidth);
+			y += fui.sliderHeight;
+			Options.instance.gutterBrightness = FUI.drawSlider(Options.instance.gutterBrightness, "Options/GutterBrightnessLabel", OptionsScreen.gutterBrightnessLabels, FUI.width * 0.5f, y, OptionsScreen.defaultSliderWidth, ref gutterBrightnessDirty, gutterBrightnessThumbWidth);
+			y += fui.sliderHeight;
+			Options.instance.vsync = FUI.drawSlider(Options.instance.vsync ? 1 : 0, "Options/VsyncLabel", OptionsScreen.noYesLabels, FUI.width * 0.5f, y, OptionsScreen.defaultSliderWidth, ref vsyncDirty) == 1;
+			y += fui.sliderHeight;
+			Options.instance.frameskip = FUI.drawSlider(Options.instance.frameskip, "Options/FrameskipLabel", OptionsScreen.zeroToThreeLabels, FUI.width * 0.5f, y, OptionsScreen.defaultSliderWidth, ref frameskipDirty, frameskipThumbWidth, null, Options.instance.vsync);
+			y += fui.sliderHeight;
 		}
-		num += instance.buttonHeight;
+		y += fui.buttonHeight;
 		// Back is disabled while changes are pending. onBackInput also rejects it with a sound and
 		// a flash.
-		if (FUI.drawButton("Options/BackButtonLabel", string.Empty, FUI.width * 0.5f, num, 0.5f, 0.5f, PauseMenu.instance.buttonColor, !flag))
+		if (FUI.drawButton("Options/BackButtonLabel", string.Empty, FUI.width * 0.5f, y, 0.5f, 0.5f, PauseMenu.instance.buttonColor, !applyRequired))
 		{
 			onBackInput(host);
 		}

@@ -32,8 +32,7 @@ public class LevelInstance
                 }
                 else
                 {
-                    string message = "Campaign::prefabLookup does not contain required prefab: " + this.prefabReference;
-                    Debug.LogError(message, null);
+                    Debug.LogError("Campaign::prefabLookup does not contain required prefab: " + this.prefabReference, null);
                 }
             }
             return this._prefab;
@@ -211,15 +210,15 @@ public class LevelInstance
                 return;
             }
         }
-        LevelInstance.Population population2 = new LevelInstance.Population();
-        population2.setPrefab(prefab);
-        population2.count = count;
-        population2.groups = 1;
+        LevelInstance.Population newPopulation = new LevelInstance.Population();
+        newPopulation.setPrefab(prefab);
+        newPopulation.count = count;
+        newPopulation.groups = 1;
         // The campaign modifier forces every new population hidden on the star map whatever the
         // caller passed.
-        population2.hidden = ((!CampaignMode.hasModifier(CampaignMode.Modifier.Key.ALL_NPCS_HIDDEN_IN_STARMAP)) ? hidden : true);
-        population2.spawnPointCategory = spawnPointCategory;
-        this.enemyPopulations.Add(population2);
+        newPopulation.hidden = ((!CampaignMode.hasModifier(CampaignMode.Modifier.Key.ALL_NPCS_HIDDEN_IN_STARMAP)) ? hidden : true);
+        newPopulation.spawnPointCategory = spawnPointCategory;
+        this.enemyPopulations.Add(newPopulation);
     }
 
     public bool isTutorial()
@@ -229,8 +228,7 @@ public class LevelInstance
 
     public string getShipClass()
     {
-        LevelSummary levelSummary = this.getSummary();
-        return levelSummary.levelInfoData.shipClass;
+        return this.getSummary().levelInfoData.shipClass;
     }
 
     public int getFuelCount()
@@ -298,25 +296,25 @@ public class LevelInstance
     /// </summary>
     public string getDescription(bool inLifeFormScanRange)
     {
-        string text = string.Empty;
-        string str = string.Empty;
-        text = text + "CLASS: " + this.getSummary().levelInfoData.shipClass + "\n";
+        string description = string.Empty;
+        string lines = string.Empty;
+        description = description + "CLASS: " + this.getSummary().levelInfoData.shipClass + "\n";
         // The recipe line appears only when at least one recipe pickup exists; fuel is always
         // shown, even at zero.
-        int levelGeneratorPopulationCount = this.getLevelGeneratorPopulationCount("RecipeDepth1Pickup");
-        if (levelGeneratorPopulationCount > 0)
+        int recipeCount = this.getLevelGeneratorPopulationCount("RecipeDepth1Pickup");
+        if (recipeCount > 0)
         {
-            text = text + "RECIPES: " + levelGeneratorPopulationCount + "\n\n";
+            description = description + "RECIPES: " + recipeCount + "\n\n";
         }
-        text = text + "FUEL: " + this.getLevelGeneratorPopulationCount("FuelPickup") + "\n\n";
-        str = string.Empty;
+        description = description + "FUEL: " + this.getLevelGeneratorPopulationCount("FuelPickup") + "\n\n";
+        lines = string.Empty;
         List<LevelInstance.DropCount> dropCounts = this.getDropCounts(false);
         dropCounts.Sort(new Comparison<LevelInstance.DropCount>(LevelInstance.compareDrops));
         // Without a persistent player the NEW markers and owned counts are left out.
-        FL_PlayerInventory fl_PlayerInventory = null;
+        FL_PlayerInventory inventory = null;
         if (PlayerPersistence.instance != null)
         {
-            fl_PlayerInventory = PlayerPersistence.instance.GetComponent<FL_PlayerInventory>();
+            inventory = PlayerPersistence.instance.GetComponent<FL_PlayerInventory>();
         }
         // Only the first three sorted drops are examined, so fewer than three parts may be listed
         // when non-part drops rank among them.
@@ -326,68 +324,68 @@ public class LevelInstance
             PartItem partItem = dropCount.unitType as PartItem;
             if (partItem != null && partItem.isMajor())
             {
-                str += partItem.DisplayName;
+                lines += partItem.DisplayName;
                 // NEW marks a major part the player does not yet own.
-                if (fl_PlayerInventory != null && fl_PlayerInventory.getUnitCount(dropCount.unitType) < 1)
+                if (inventory != null && inventory.getUnitCount(dropCount.unitType) < 1)
                 {
-                    str += "\t\tNEW";
+                    lines += "\t\tNEW";
                 }
-                str += "\n";
+                lines += "\n";
             }
         }
-        if (str.Length > 0)
+        if (lines.Length > 0)
         {
-            text += "PARTS:\n";
-            text = text + str + "\n";
+            description += "PARTS:\n";
+            description = description + lines + "\n";
         }
-        str = string.Empty;
+        lines = string.Empty;
         // Each star stands for up to three units, rounded up: a count of 7 gives three stars, a
         // count of 3 gives one.
-        for (int j = 0; j < dropCounts.Count && j < 3; j++)
+        for (int i = 0; i < dropCounts.Count && i < 3; i++)
         {
-            LevelInstance.DropCount dropCount2 = dropCounts[j];
-            for (int k = 0; k < Mathf.CeilToInt((float)dropCount2.count / 3f); k++)
+            LevelInstance.DropCount dropCount = dropCounts[i];
+            for (int star = 0; star < Mathf.CeilToInt(dropCount.count / 3f); star++)
             {
-                str += "*";
+                lines += "*";
             }
             // This list also covers the parts already listed above, since it walks the same first
             // three drops.
-            str = str + " " + dropCount2.unitType.DisplayName;
-            if (fl_PlayerInventory != null)
+            lines = lines + " " + dropCount.unitType.DisplayName;
+            if (inventory != null)
             {
-                str = str + " (" + fl_PlayerInventory.getUnitCount(dropCount2.unitType) + ")";
+                lines = lines + " (" + inventory.getUnitCount(dropCount.unitType) + ")";
             }
-            str += "\n";
+            lines += "\n";
         }
-        if (str.Length > 0)
+        if (lines.Length > 0)
         {
-            text += "FRAGMENTS:\n";
-            text = text + str + "\n";
+            description += "FRAGMENTS:\n";
+            description = description + lines + "\n";
         }
-        text += "LIFE FORMS:\n";
+        description += "LIFE FORMS:\n";
         if (inLifeFormScanRange)
         {
             // Sorted on a copy so the stored order of enemyPopulations is left unchanged.
-            List<LevelInstance.Population> list = new List<LevelInstance.Population>(this.enemyPopulations);
-            list.Sort((LevelInstance.Population a, LevelInstance.Population b) => b.groups.CompareTo(a.groups));
-            for (int l = 0; l < list.Count && l < 3; l++)
+            List<LevelInstance.Population> sortedPopulations = new List<LevelInstance.Population>(this.enemyPopulations);
+            sortedPopulations.Sort((LevelInstance.Population a, LevelInstance.Population b) => b.groups.CompareTo(a.groups));
+            for (int i = 0; i < sortedPopulations.Count && i < 3; i++)
             {
-                LevelInstance.Population population = list[l];
+                LevelInstance.Population population = sortedPopulations[i];
                 // Dividing by one leaves one star per group: four groups give four stars.
-                for (int m = 0; m < Mathf.CeilToInt((float)population.groups / 1f); m++)
+                for (int star = 0; star < Mathf.CeilToInt(population.groups / 1f); star++)
                 {
-                    text += "*";
+                    description += "*";
                 }
                 // Hidden populations show a masked name; visible ones show the prefab name rather
                 // than a display name.
-                text = text + " " + ((!population.hidden) ? population.getPrefab().name : "??????") + "\n";
+                description = description + " " + ((!population.hidden) ? population.getPrefab().name : "??????") + "\n";
             }
         }
         else
         {
-            text += "BEYOND SCAN RANGE\n";
+            description += "BEYOND SCAN RANGE\n";
         }
-        return text + "\n";
+        return description + "\n";
     }
 
     /// <summary>
@@ -396,15 +394,15 @@ public class LevelInstance
     /// </summary>
     public static int compareDrops(LevelInstance.DropCount a, LevelInstance.DropCount b)
     {
-        PartItem partItem = a.unitType as PartItem;
-        PartItem partItem2 = b.unitType as PartItem;
-        bool flag = partItem != null && !partItem.isMinor();
-        bool flag2 = partItem2 != null && !partItem2.isMinor();
-        if (flag && !flag2)
+        PartItem partA = a.unitType as PartItem;
+        PartItem partB = b.unitType as PartItem;
+        bool aIsMajor = partA != null && !partA.isMinor();
+        bool bIsMajor = partB != null && !partB.isMinor();
+        if (aIsMajor && !bIsMajor)
         {
             return -1;
         }
-        if (flag2 && !flag)
+        if (bIsMajor && !aIsMajor)
         {
             return 1;
         }
@@ -417,10 +415,10 @@ public class LevelInstance
     /// </summary>
     public LevelInstance.ContainerState findItemContainer(vp_UnitType unitType)
     {
-        foreach (KeyValuePair<int, LevelInstance.ModuleState> keyValuePair in this.moduleStates)
+        foreach (KeyValuePair<int, LevelInstance.ModuleState> pair in this.moduleStates)
         {
-            LevelInstance.ModuleState value = keyValuePair.Value;
-            foreach (LevelInstance.ContainerState containerState in value.containerStates)
+            LevelInstance.ModuleState moduleState = pair.Value;
+            foreach (LevelInstance.ContainerState containerState in moduleState.containerStates)
             {
                 if (containerState.containsItem(unitType))
                 {
@@ -437,7 +435,7 @@ public class LevelInstance
     /// </summary>
     public List<LevelInstance.DropCount> getDropCounts(bool includeLocked)
     {
-        List<LevelInstance.DropCount> list = new List<LevelInstance.DropCount>();
+        List<LevelInstance.DropCount> dropCounts = new List<LevelInstance.DropCount>();
         foreach (int key in this.moduleStates.Keys)
         {
             LevelInstance.ModuleState moduleState = this.moduleStates[key];
@@ -455,11 +453,11 @@ public class LevelInstance
                         vp_UnitType drop = LevelSummaryCollection.getDrop(containerItem.unitType);
                         // Linear search keeps the list in first-seen order and costs quadratic
                         // time in the number of distinct drops.
-                        foreach (LevelInstance.DropCount dropCount2 in list)
+                        foreach (LevelInstance.DropCount existing in dropCounts)
                         {
-                            if (dropCount2.unitType == drop)
+                            if (existing.unitType == drop)
                             {
-                                dropCount = dropCount2;
+                                dropCount = existing;
                                 break;
                             }
                         }
@@ -468,7 +466,7 @@ public class LevelInstance
                             dropCount = new LevelInstance.DropCount();
                             dropCount.unitType = drop;
                             dropCount.count = 0;
-                            list.Add(dropCount);
+                            dropCounts.Add(dropCount);
                         }
                         // Counts are summed as given; zero or negative counts still create an
                         // entry.
@@ -477,7 +475,7 @@ public class LevelInstance
                 }
             }
         }
-        return list;
+        return dropCounts;
     }
 
     /// <summary>
@@ -510,30 +508,30 @@ public class LevelInstance
     /// </summary>
     public int getLevelGeneratorPopulationCount(string name)
     {
-        int num = 0;
+        int total = 0;
         for (int i = 0; i < this.levelGeneratorSpawnGroupPopulations.Count; i++)
         {
             LevelInstance.Population population = this.levelGeneratorSpawnGroupPopulations[i];
             if (population.getPrefab().name == name)
             {
-                num += population.count;
+                total += population.count;
             }
         }
-        return num;
+        return total;
     }
 
     public float getLevelGeneratorSumAverageParam(string name)
     {
-        float num = 0f;
+        float sum = 0f;
         for (int i = 0; i < this.levelGeneratorSpawnGroupPopulations.Count; i++)
         {
             LevelInstance.Population population = this.levelGeneratorSpawnGroupPopulations[i];
             if (population.getPrefab().name == name)
             {
-                num += (population.minParam + population.maxParam) / 2f;
+                sum += (population.minParam + population.maxParam) / 2f;
             }
         }
-        return num;
+        return sum;
     }
 
     /// <summary>
@@ -564,9 +562,9 @@ public class LevelInstance
 
     public void setTraitTags(List<ShipTrait> traits)
     {
-        foreach (ShipTrait ShipTrait in traits)
+        foreach (ShipTrait trait in traits)
         {
-            this.setTraitTag(ShipTrait.tag);
+            this.setTraitTag(trait.tag);
         }
     }
 
@@ -581,7 +579,7 @@ public class LevelInstance
     /// </summary>
     public int countMajorParts()
     {
-        int num = 0;
+        int count = 0;
         foreach (LevelInstance.ModuleState moduleState in this.moduleStates.Values)
         {
             foreach (LevelInstance.ContainerState containerState in moduleState.containerStates)
@@ -593,12 +591,12 @@ public class LevelInstance
                     // major part for them.
                     if (containerItem.unitType != null && drop is PartItem && (drop as PartItem).isMajor())
                     {
-                        num += containerItem.count;
+                        count += containerItem.count;
                     }
                 }
             }
         }
-        return num;
+        return count;
     }
 
     /// <summary>

@@ -34,12 +34,12 @@ public class PartItem : FL_UnitType
 
 	public int getDestructComponentTotal()
 	{
-		int num = 0;
+		int total = 0;
 		for (int i = 0; i < this.destructComponents.Length; i++)
 		{
-			num += this.destructComponents[i].count;
+			total += this.destructComponents[i].count;
 		}
-		return num;
+		return total;
 	}
 
 	public bool canBuildFrom(FL_PlayerInventory inventory)
@@ -63,14 +63,14 @@ public class PartItem : FL_UnitType
 	/// </summary>
 	public float canBuildFromProgress(FL_PlayerInventory inventory)
 	{
-		int num = 0;
-		int num2 = 0;
+		int required = 0;
+		int available = 0;
 		foreach (PartItem.ComponentCount componentCount in this.constructComponents)
 		{
-			num += componentCount.count;
-			num2 += Mathf.Min(inventory.getUnitCount(componentCount.componentItem), componentCount.count);
+			required += componentCount.count;
+			available += Mathf.Min(inventory.getUnitCount(componentCount.componentItem), componentCount.count);
 		}
-		return (float)num2 * 1f / (float)num;
+		return available * 1f / required;
 	}
 
 	public void buildFor(FL_PlayerInventory inventory)
@@ -96,14 +96,14 @@ public class PartItem : FL_UnitType
 		}
 		foreach (PartItem.ComponentCount componentCount in this.destructComponents)
 		{
-			int b = componentCount.count;
+			int giveCount = componentCount.count;
 			if (character.hasTrait(CharacterTrait.Tag.RECYCLER))
 			{
 				// The bonus is rounded up, so any positive bonus adds at least one unit: 3
 				// components at a 0.5 bonus give 3 + 2 = 5.
-				b += Mathf.CeilToInt((float)b * Character.recyclerBonus);
+				giveCount += Mathf.CeilToInt(giveCount * Character.recyclerBonus);
 			}
-			if (componentCount.count > 0 && !inventory.TryGiveUnits(componentCount.componentItem, b))
+			if (componentCount.count > 0 && !inventory.TryGiveUnits(componentCount.componentItem, giveCount))
 			{
 				Debug.LogError("Failed to give components of type " + componentCount.componentItem.name + " when recycling " + base.name);
 			}
@@ -124,14 +124,12 @@ public class PartItem : FL_UnitType
 	{
 		public int Compare(PartItem x, PartItem y)
 		{
-			PartItem partItem = x;
-			PartItem partItem2 = y;
 			// Sorts by shallowest depth first, then by name ignoring case.
-			if (partItem.foundAtDepth < partItem2.foundAtDepth)
+			if (x.foundAtDepth < y.foundAtDepth)
 			{
 				return -1;
 			}
-			if (partItem.foundAtDepth > partItem2.foundAtDepth)
+			if (x.foundAtDepth > y.foundAtDepth)
 			{
 				return 1;
 			}

@@ -39,19 +39,19 @@ public class KeepChangesScreen : PauseMenuScreen
 		{
 			base.draw(host);
 			FUI.drawString(host.titleFont, ScriptLocalization.Get("PauseMenu/KeepChanges"), "PauseMenu-KeepChangesTitle", FUI.width * 0.5f, FUI.height * 0.25f, FUI.width, FUI.height * 0.5f, Color.white, TMPro.TextAlignmentOptions.Midline);
-			float num = FUI.height * 0.25f + FUI.stringHeight("PauseMenu-KeepChangesTitle") * 0.5f + MainPauseScreen.titleGap;
-			FUI.drawString(host.bodyFont, ScriptLocalization.Get("PauseMenu/KeepChangesBody"), "PauseMenu-KeepChangesBody", FUI.width * 0.5f, num, FUI.width, FUI.height * 0.5f, Color.white, TMPro.TextAlignmentOptions.Midline);
-			num += FUI.stringHeight("PauseMenu-KeepChangesBody");
+			float y = FUI.height * 0.25f + FUI.stringHeight("PauseMenu-KeepChangesTitle") * 0.5f + MainPauseScreen.titleGap;
+			FUI.drawString(host.bodyFont, ScriptLocalization.Get("PauseMenu/KeepChangesBody"), "PauseMenu-KeepChangesBody", FUI.width * 0.5f, y, FUI.width, FUI.height * 0.5f, Color.white, TMPro.TextAlignmentOptions.Midline);
+			y += FUI.stringHeight("PauseMenu-KeepChangesBody");
 			// Rounds the remaining time up, so the label shows 1 right until the revert rather
 			// than 0.
-			FUI.drawString(host.bodyFont, ScriptLocalization.Get("PauseMenu/KeepChangesRevertingIn") + " " + Mathf.CeilToInt(entryTime + duration - Time.unscaledTime) + " " + ScriptLocalization.Get("PauseMenu/Seconds"), "PauseMenu-KeepChangesTime", FUI.width * 0.5f, num, FUI.width, FUI.height * 0.5f, Color.white, TMPro.TextAlignmentOptions.Midline);
-			num += FUI.stringHeight("PauseMenu-KeepChangesTime") + MainPauseScreen.titleGap;
-			if (FUI.drawButton("PauseMenu/DiscardChangesLabel", string.Empty, FUI.width * 0.5f - 100f, num, 0.5f, 0.5f, PauseMenu.instance.buttonColor, true, null, null, null, null, "Cancel"))
+			FUI.drawString(host.bodyFont, ScriptLocalization.Get("PauseMenu/KeepChangesRevertingIn") + " " + Mathf.CeilToInt(entryTime + duration - Time.unscaledTime) + " " + ScriptLocalization.Get("PauseMenu/Seconds"), "PauseMenu-KeepChangesTime", FUI.width * 0.5f, y, FUI.width, FUI.height * 0.5f, Color.white, TMPro.TextAlignmentOptions.Midline);
+			y += FUI.stringHeight("PauseMenu-KeepChangesTime") + MainPauseScreen.titleGap;
+			if (FUI.drawButton("PauseMenu/DiscardChangesLabel", string.Empty, FUI.width * 0.5f - 100f, y, 0.5f, 0.5f, PauseMenu.instance.buttonColor, true, null, null, null, null, "Cancel"))
 			{
 				(parent as GraphicsOptionsScreen).discardChanges();
 				onBackInput(host);
 			}
-			if (FUI.drawButton("PauseMenu/KeepChangesLabel", string.Empty, FUI.width * 0.5f + 100f, num, 0.5f, 0.5f, PauseMenu.instance.buttonColor, true, null, null, null, null, "Accept1"))
+			if (FUI.drawButton("PauseMenu/KeepChangesLabel", string.Empty, FUI.width * 0.5f + 100f, y, 0.5f, 0.5f, PauseMenu.instance.buttonColor, true, null, null, null, null, "Accept1"))
 			{
 				(parent as GraphicsOptionsScreen).keepChanges();
 				onBackInput(host);

@@ -139,15 +139,15 @@ public class CampaignLocation : MonoBehaviour
 
     public virtual string getDisplayShipClass()
     {
-        string safe = I2.Loc.ScriptLocalization.GetSafe("Ship/" + this.getShipClass());
+        string localizedClass = I2.Loc.ScriptLocalization.GetSafe("Ship/" + this.getShipClass());
         // An empty localisation result falls back to the raw ship class key.
-        return (!(safe == string.Empty)) ? safe : this.getShipClass();
+        return (!(localizedClass == string.Empty)) ? localizedClass : this.getShipClass();
     }
 
     public virtual string getShipDescription()
     {
-        string safe = I2.Loc.ScriptLocalization.GetSafe("Ship Description/" + this.getShipClass());
-        return (!(safe == string.Empty)) ? safe : "Missing Description";
+        string localizedDescription = I2.Loc.ScriptLocalization.GetSafe("Ship Description/" + this.getShipClass());
+        return (!(localizedDescription == string.Empty)) ? localizedDescription : "Missing Description";
     }
 
     public virtual int getFuelCount()
@@ -167,23 +167,23 @@ public class CampaignLocation : MonoBehaviour
     /// </summary>
     public virtual Dictionary<vp_UnitType, int> getMajorPartDropCountsReachableFromHere()
     {
-        Dictionary<vp_UnitType, int> dictionary = new Dictionary<vp_UnitType, int>();
-        foreach (CampaignLocation campaignLocation in this.outRoads)
+        Dictionary<vp_UnitType, int> dropCounts = new Dictionary<vp_UnitType, int>();
+        foreach (CampaignLocation destination in this.outRoads)
         {
-            Dictionary<vp_UnitType, int> majorPartDropCountsReachableFromHere = campaignLocation.getMajorPartDropCountsReachableFromHere();
+            Dictionary<vp_UnitType, int> majorPartDropCountsReachableFromHere = destination.getMajorPartDropCountsReachableFromHere();
             foreach (vp_UnitType key in majorPartDropCountsReachableFromHere.Keys)
             {
-                if (dictionary.ContainsKey(key))
+                if (dropCounts.ContainsKey(key))
                 {
-                    dictionary[key] += majorPartDropCountsReachableFromHere[key];
+                    dropCounts[key] += majorPartDropCountsReachableFromHere[key];
                 }
                 else
                 {
-                    dictionary.Add(key, majorPartDropCountsReachableFromHere[key]);
+                    dropCounts.Add(key, majorPartDropCountsReachableFromHere[key]);
                 }
             }
         }
-        return dictionary;
+        return dropCounts;
     }
 
     public virtual Dictionary<vp_UnitType, int> getMajorPartDropDict()
@@ -272,7 +272,7 @@ public class CampaignLocation : MonoBehaviour
 
     public virtual void draw(Texture texture, float locationX, float locationY, Color color, float scale, float angle)
     {
-        FUI.drawTexture(texture, locationX, locationY, color, (float)texture.width * scale, (float)texture.height * scale, angle);
+        FUI.drawTexture(texture, locationX, locationY, color, texture.width * scale, texture.height * scale, angle);
     }
 
     public virtual Color getSpriteColor()
@@ -288,22 +288,19 @@ public class CampaignLocation : MonoBehaviour
     /// </summary>
     public CampaignLocation.RouteType getRouteType()
     {
-        CampaignLocation campaignLocation = Campaign.instance.currentLocation;
-        if (campaignLocation == this)
+        CampaignLocation currentLocation = Campaign.instance.currentLocation;
+        if (currentLocation == this)
         {
             return CampaignLocation.RouteType.ALREADY_THERE;
         }
-        bool result = campaignLocation.isBehind(this);
-        if (result)
+        if (currentLocation.isBehind(this))
         {
-            FL_PlayerInventory component = PlayerPersistence.instance.GetComponent<FL_PlayerInventory>();
-            int unitCount = component.GetUnitCount("Fuel");
-            if (unitCount > 0 && this.distanceFromPlayer == 1)
+            FL_PlayerInventory inventory = PlayerPersistence.instance.GetComponent<FL_PlayerInventory>();
+            if (inventory.GetUnitCount("Fuel") > 0 && this.distanceFromPlayer == 1)
             {
                 return CampaignLocation.RouteType.JUMP;
             }
-            int unitCount2 = component.GetUnitCount("Warp");
-            if (unitCount2 > 0)
+            if (inventory.GetUnitCount("Warp") > 0)
             {
                 return CampaignLocation.RouteType.WARP;
             }
@@ -336,7 +333,7 @@ public class CampaignLocation : MonoBehaviour
         }
         if (healthChange < 0f)
         {
-            return "• " + I2.Loc.ScriptLocalization.Get("Star Map/LoseXHealth").Replace("{[x]}", ((float)(-1) * healthChange).ToString()) + "\n";
+            return "• " + I2.Loc.ScriptLocalization.Get("Star Map/LoseXHealth").Replace("{[x]}", (-1 * healthChange).ToString()) + "\n";
         }
         return string.Empty;
     }
@@ -348,107 +345,106 @@ public class CampaignLocation : MonoBehaviour
     protected virtual float drawTravelActionPanel(Rect rect)
     {
         StarMap starMap = StarMap.getInstance();
-        GameObject gameObject = PlayerPersistence.instance.gameObject;
-        FL_PlayerInventory component = gameObject.GetComponent<FL_PlayerInventory>();
+        FL_PlayerInventory inventory = PlayerPersistence.instance.gameObject.GetComponent<FL_PlayerInventory>();
         Texture texture = null;
-        bool flag = true;
-        string text = string.Empty;
-        string text2 = string.Empty;
+        bool buttonEnabled = true;
+        string buttonLabel = string.Empty;
+        string buttonSubLabel = string.Empty;
         CampaignLocation.RouteType routeType = this.getRouteType();
-        int unitCount = component.GetUnitCount("Fuel");
+        int fuelCount = inventory.GetUnitCount("Fuel");
         // This must agree with getRouteType, which prefers JUMP over WARP only at distance 1. That
         // is why warp is treated as the active mode only when the distance is not 1.
-        bool flag2 = component.GetUnitCount("Warp") > 0 && this.distanceFromPlayer != 1;
-        text = ((!flag2) ? ((unitCount <= 0) ? "Star Map/DriftButtonLabel" : "Star Map/JumpButtonLabel") : "Star Map/WarpButtonLabel");
-        text2 = ((!(this is LevelCampaignLocation)) ? "Star Map/TravelNonLevelButtonSubLabel" : "Star Map/TravelLevelButtonSubLabel");
-        string text3 = string.Empty;
-        int value = component.GetUnitCount(component.GetUnitType("Food") as FL_UnitType);
-        float num = 0f;
-        string text4 = null;
+        bool usesWarp = inventory.GetUnitCount("Warp") > 0 && this.distanceFromPlayer != 1;
+        buttonLabel = ((!usesWarp) ? ((fuelCount <= 0) ? "Star Map/DriftButtonLabel" : "Star Map/JumpButtonLabel") : "Star Map/WarpButtonLabel");
+        buttonSubLabel = ((!(this is LevelCampaignLocation)) ? "Star Map/TravelNonLevelButtonSubLabel" : "Star Map/TravelLevelButtonSubLabel");
+        string travelDetail = string.Empty;
+        int foodCount = inventory.GetUnitCount(inventory.GetUnitType("Food") as FL_UnitType);
+        float healthChange = 0f;
+        string buttonTooltip = null;
         switch (routeType)
         {
             case CampaignLocation.RouteType.UNREACHABLE:
                 texture = starMap.unreachableBehindIlllustration;
-                flag = false;
-                text4 = ((!flag2) ? ((unitCount <= 0) ? "Star Map/DriftButtonDisabledBehind" : "Star Map/JumpButtonDisabledBehind") : "Star Map/WarpButtonDisabledBehind");
+                buttonEnabled = false;
+                buttonTooltip = ((!usesWarp) ? ((fuelCount <= 0) ? "Star Map/DriftButtonDisabledBehind" : "Star Map/JumpButtonDisabledBehind") : "Star Map/WarpButtonDisabledBehind");
                 break;
             case CampaignLocation.RouteType.TOO_FAR:
                 texture = starMap.unreachableTooFarIlllustration;
-                flag = false;
-                text4 = ((unitCount <= 0) ? "Star Map/DriftButtonDisabledTooFar" : "Star Map/JumpButtonDisabledTooFar");
+                buttonEnabled = false;
+                buttonTooltip = ((fuelCount <= 0) ? "Star Map/DriftButtonDisabledTooFar" : "Star Map/JumpButtonDisabledTooFar");
                 break;
             case CampaignLocation.RouteType.DRIFT:
             {
                 texture = starMap.driftIllustration;
-                flag = true;
-                text = "Star Map/DriftButtonLabel";
+                buttonEnabled = true;
+                buttonLabel = "Star Map/DriftButtonLabel";
                 if (this is LevelCampaignLocation)
                 {
-                    text2 = "Star Map/TravelLevelButtonSubLabel";
+                    buttonSubLabel = "Star Map/TravelLevelButtonSubLabel";
                 }
                 else
                 {
-                    text2 = "Star Map/TravelNonLevelButtonSubLabel";
+                    buttonSubLabel = "Star Map/TravelNonLevelButtonSubLabel";
                 }
                 // Drifting costs daysPerUnfueledJump days of food, but never more than the player
                 // holds. For example, 3 days with 2 food in store shows "Eat 2".
-                int num2 = Mathf.Min(Campaign.instance.daysPerUnfueledJump, value);
-                text3 += ((num2 <= 0) ? string.Empty : string.Concat(new object[]
+                int foodToEat = Mathf.Min(Campaign.instance.daysPerUnfueledJump, foodCount);
+                travelDetail += ((foodToEat <= 0) ? string.Empty : string.Concat(new object[]
                 {
                     "• ",
                     I2.Loc.ScriptLocalization.Get("Star Map/Eat"),
                     " ",
-                    num2,
+                    foodToEat,
                     " ",
                     I2.Loc.ScriptLocalization.Get("Star Map/Food"),
                     "\n"
                 }));
                 // The predicted health change covers the same number of days that drifting takes,
                 // while JUMP and WARP predict for 1 day.
-                num = Campaign.instance.predictHealthChange(Campaign.instance.daysPerUnfueledJump);
-                text3 += this.getHealthChangeString(num);
+                healthChange = Campaign.instance.predictHealthChange(Campaign.instance.daysPerUnfueledJump);
+                travelDetail += this.getHealthChangeString(healthChange);
                 break;
             }
             case CampaignLocation.RouteType.JUMP:
                 texture = starMap.jumpIllustration;
-                flag = true;
-                text = "Star Map/JumpButtonLabel";
+                buttonEnabled = true;
+                buttonLabel = "Star Map/JumpButtonLabel";
                 if (this is LevelCampaignLocation)
                 {
-                    text2 = "Star Map/TravelLevelButtonSubLabel";
+                    buttonSubLabel = "Star Map/TravelLevelButtonSubLabel";
                 }
                 else
                 {
-                    text2 = "Star Map/TravelNonLevelButtonSubLabel";
+                    buttonSubLabel = "Star Map/TravelNonLevelButtonSubLabel";
                 }
-                text3 = "• " + I2.Loc.ScriptLocalization.Get("Star Map/BurnXFuel").Replace("{[x]}", "1") + "\n";
-                text3 += ((value < 1) ? string.Empty : ("• " + I2.Loc.ScriptLocalization.Get("Star Map/EatXFood").Replace("{[x]}", "1") + "\n"));
-                num = Campaign.instance.predictHealthChange(1);
-                text3 += this.getHealthChangeString(num);
+                travelDetail = "• " + I2.Loc.ScriptLocalization.Get("Star Map/BurnXFuel").Replace("{[x]}", "1") + "\n";
+                travelDetail += ((foodCount < 1) ? string.Empty : ("• " + I2.Loc.ScriptLocalization.Get("Star Map/EatXFood").Replace("{[x]}", "1") + "\n"));
+                healthChange = Campaign.instance.predictHealthChange(1);
+                travelDetail += this.getHealthChangeString(healthChange);
                 break;
             case CampaignLocation.RouteType.WARP:
                 texture = starMap.warpIllustration;
-                flag = true;
-                text = "Star Map/WarpButtonLabel";
+                buttonEnabled = true;
+                buttonLabel = "Star Map/WarpButtonLabel";
                 if (this is LevelCampaignLocation)
                 {
-                    text2 = "Star Map/TravelLevelButtonSubLabel";
+                    buttonSubLabel = "Star Map/TravelLevelButtonSubLabel";
                 }
                 else
                 {
-                    text2 = "Star Map/TravelNonLevelButtonSubLabel";
+                    buttonSubLabel = "Star Map/TravelNonLevelButtonSubLabel";
                 }
                 if (LocTools.JKorR())
                 {
-                    text3 = "• " + I2.Loc.ScriptLocalization.Get("Star Map/Use") + ":" + I2.Loc.ScriptLocalization.Get("Star Map/WarpKey") + "x 1\n";
+                    travelDetail = "• " + I2.Loc.ScriptLocalization.Get("Star Map/Use") + ":" + I2.Loc.ScriptLocalization.Get("Star Map/WarpKey") + "x 1\n";
                 }
                 else
                 {
-                    text3 = "• " + I2.Loc.ScriptLocalization.Get("Star Map/Use") + " 1 " + I2.Loc.ScriptLocalization.Get("Star Map/WarpKey") + "\n";
+                    travelDetail = "• " + I2.Loc.ScriptLocalization.Get("Star Map/Use") + " 1 " + I2.Loc.ScriptLocalization.Get("Star Map/WarpKey") + "\n";
                 }
-                text3 += ((value < 1) ? string.Empty : ("• " + I2.Loc.ScriptLocalization.Get("Star Map/EatXFood").Replace("{[x]}", "1") + "\n"));
-                num = Campaign.instance.predictHealthChange(1);
-                text3 += this.getHealthChangeString(num);
+                travelDetail += ((foodCount < 1) ? string.Empty : ("• " + I2.Loc.ScriptLocalization.Get("Star Map/EatXFood").Replace("{[x]}", "1") + "\n"));
+                healthChange = Campaign.instance.predictHealthChange(1);
+                travelDetail += this.getHealthChangeString(healthChange);
                 break;
         }
         // In languages other than English, the blank artwork is used and the text is drawn over
@@ -466,38 +462,38 @@ public class CampaignLocation : MonoBehaviour
         }
         // Centres the illustration vertically in rect. Texture is set in every case except
         // ALREADY_THERE, so for ALREADY_THERE this line throws.
-        float num3 = rect.y + rect.height * 0.5f - (float)texture.height * 0.5f;
-        FUI.drawTexture(texture, rect.x, num3);
+        float illustrationY = rect.y + rect.height * 0.5f - texture.height * 0.5f;
+        FUI.drawTexture(texture, rect.x, illustrationY);
         if (!I2.Loc.LocalizationManager.CurrentLanguage.Contains("English"))
         {
             if (routeType == CampaignLocation.RouteType.UNREACHABLE)
             {
-                FUI.drawString(starMap.travelDetailBacsFSFont, I2.Loc.ScriptLocalization.Get("Star Map/BackwardTravelProhibited"), "StarMapBackwardTravelProhibited", rect.x - 89f, num3 - 36f, 96f, 52f, null, null, null, null, 1f, true);
-                FUI.drawString(starMap.travelDetailBacsFont, I2.Loc.ScriptLocalization.Get("Star Map/ThatsNotDone"), "StarMapThatsNotDone", rect.x + 4f, num3 + 40f, 66f, 40f, null, null, null, null, 1f, true);
+                FUI.drawString(starMap.travelDetailBacsFSFont, I2.Loc.ScriptLocalization.Get("Star Map/BackwardTravelProhibited"), "StarMapBackwardTravelProhibited", rect.x - 89f, illustrationY - 36f, 96f, 52f, null, null, null, null, 1f, true);
+                FUI.drawString(starMap.travelDetailBacsFont, I2.Loc.ScriptLocalization.Get("Star Map/ThatsNotDone"), "StarMapThatsNotDone", rect.x + 4f, illustrationY + 40f, 66f, 40f, null, null, null, null, 1f, true);
             }
             if (routeType == CampaignLocation.RouteType.TOO_FAR)
             {
-                FUI.drawString(starMap.travelDetailBacsFSFont, I2.Loc.ScriptLocalization.Get("Star Map/OutsideJetRange"), "StarMapOutsideJetRange", rect.x - 74f, num3 - 23f, 100f, 70f, null, null, null, null, 1f, true);
-                FUI.drawString(starMap.travelDetailBacsFont, I2.Loc.ScriptLocalization.Get("Star Map/ThatTooFar"), "StarMapThatTooFar", rect.x - 23f, num3 + 46f, 82f, 40f, null, null, null, null, 1f, true);
+                FUI.drawString(starMap.travelDetailBacsFSFont, I2.Loc.ScriptLocalization.Get("Star Map/OutsideJetRange"), "StarMapOutsideJetRange", rect.x - 74f, illustrationY - 23f, 100f, 70f, null, null, null, null, 1f, true);
+                FUI.drawString(starMap.travelDetailBacsFont, I2.Loc.ScriptLocalization.Get("Star Map/ThatTooFar"), "StarMapThatTooFar", rect.x - 23f, illustrationY + 46f, 82f, 40f, null, null, null, null, 1f, true);
             }
         }
-        if (text3 != string.Empty)
+        if (travelDetail != string.Empty)
         {
             if (I2.Loc.LocalizationManager.CurrentLanguage.Contains("English"))
             {
                 // A negative health change switches the panel to the damage variant.
-                FUI.drawTexture((num >= 0f) ? starMap.travelDetailPanel : starMap.damageTravelDetailPanel, rect.x + starMap.travelDetailOffset.x, num3 + starMap.travelDetailOffset.y);
-                FUI.drawString(starMap.travelDetailFont, text3, "StarMapTravelDetail", rect.x + starMap.travelDetailOffset.x, num3 + starMap.travelDetailOffset.y, starMap.travelDetailPanel.width - 10, starMap.travelDetailPanel.height - 10, null, null, null, null, 1f, true);
+                FUI.drawTexture((healthChange >= 0f) ? starMap.travelDetailPanel : starMap.damageTravelDetailPanel, rect.x + starMap.travelDetailOffset.x, illustrationY + starMap.travelDetailOffset.y);
+                FUI.drawString(starMap.travelDetailFont, travelDetail, "StarMapTravelDetail", rect.x + starMap.travelDetailOffset.x, illustrationY + starMap.travelDetailOffset.y, starMap.travelDetailPanel.width - 10, starMap.travelDetailPanel.height - 10, null, null, null, null, 1f, true);
             }
             else
             {
-                FUI.drawTexture(starMap.travelDetailPanelLarge, rect.x + starMap.travelDetailOffset.x + 32f, num3 + starMap.travelDetailOffset.y);
+                FUI.drawTexture(starMap.travelDetailPanelLarge, rect.x + starMap.travelDetailOffset.x + 32f, illustrationY + starMap.travelDetailOffset.y);
                 // The larger panel is moved 32 right and is 64 wider, to fit longer translated
                 // text.
-                FUI.drawString(starMap.travelDetailFont, text3, "StarMapTravelDetail", rect.x + starMap.travelDetailOffset.x + 32f, num3 + starMap.travelDetailOffset.y, starMap.travelDetailPanel.width - 10 + 64, starMap.travelDetailPanel.height - 10, null, null, null, null, 1f, true);
+                FUI.drawString(starMap.travelDetailFont, travelDetail, "StarMapTravelDetail", rect.x + starMap.travelDetailOffset.x + 32f, illustrationY + starMap.travelDetailOffset.y, starMap.travelDetailPanel.width - 10 + 64, starMap.travelDetailPanel.height - 10, null, null, null, null, 1f, true);
             }
         }
-        this.drawActionButton(text, text2, rect, flag, text4, "Accept1");
+        this.drawActionButton(buttonLabel, buttonSubLabel, rect, buttonEnabled, buttonTooltip, "Accept1");
         return texture.height;
     }
 
@@ -561,18 +557,18 @@ public class CampaignLocation : MonoBehaviour
         // ints. The list lives in the field only while it is being filled and is cleared
         // afterwards.
         this.inRoadSerializationData = new List<int>(2 * this.inRoads.Count);
-        foreach (CampaignLocation campaignLocation in this.inRoads)
+        foreach (CampaignLocation source in this.inRoads)
         {
-            this.inRoadSerializationData.Add(campaignLocation.x);
-            this.inRoadSerializationData.Add(campaignLocation.y);
+            this.inRoadSerializationData.Add(source.x);
+            this.inRoadSerializationData.Add(source.y);
         }
         saveData[prefix + "inRoads"] = this.inRoadSerializationData;
         this.inRoadSerializationData = null;
         this.secretInRoadSerializationData = new List<int>(2 * this.secretInRoads.Count);
-        foreach (CampaignLocation campaignLocation2 in this.secretInRoads)
+        foreach (CampaignLocation source in this.secretInRoads)
         {
-            this.secretInRoadSerializationData.Add(campaignLocation2.x);
-            this.secretInRoadSerializationData.Add(campaignLocation2.y);
+            this.secretInRoadSerializationData.Add(source.x);
+            this.secretInRoadSerializationData.Add(source.y);
         }
         saveData[prefix + "secretInRoads"] = this.secretInRoadSerializationData;
         this.secretInRoadSerializationData = null;
@@ -587,9 +583,9 @@ public class CampaignLocation : MonoBehaviour
     public static CampaignLocation fromSaveData(SaveData saveData, int saveLocationIndex)
     {
         string prefix = "campaign.location." + saveLocationIndex + ".";
-        CampaignLocation.LocationType value = saveData.GetValue<CampaignLocation.LocationType>(prefix + "type");
+        CampaignLocation.LocationType locationType = saveData.GetValue<CampaignLocation.LocationType>(prefix + "type");
         CampaignLocation campaignLocation = null;
-        switch (value)
+        switch (locationType)
         {
             case CampaignLocation.LocationType.EMPTY:
                 campaignLocation = new GameObject().AddComponent<EmptyCampaignLocation>();
@@ -613,7 +609,7 @@ public class CampaignLocation : MonoBehaviour
                 campaignLocation = new GameObject().AddComponent<HermitCampaignLocation>();
                 break;
         }
-        campaignLocation.type = value;
+        campaignLocation.type = locationType;
         campaignLocation.inRoads = new List<CampaignLocation>();
         campaignLocation.outRoads = new List<CampaignLocation>();
         campaignLocation.secretInRoads = new List<CampaignLocation>();
@@ -659,14 +655,12 @@ public class CampaignLocation : MonoBehaviour
     /// </summary>
     public void sewRoads()
     {
-        Campaign instance = Campaign.instance;
+        Campaign campaign = Campaign.instance;
         // The list holds flat pairs: x at even index, y at the following odd index. An odd count
         // would read past the end on the last pair.
         for (int i = 0; i < this.inRoadSerializationData.Count; i += 2)
         {
-            int num = this.inRoadSerializationData[i];
-            int num2 = this.inRoadSerializationData[i + 1];
-            CampaignLocation location = instance.getLocation(num, num2);
+            CampaignLocation location = campaign.getLocation(this.inRoadSerializationData[i], this.inRoadSerializationData[i + 1]);
             if (location != null)
             {
                 this.inRoads.Add(location);
@@ -677,15 +671,13 @@ public class CampaignLocation : MonoBehaviour
         }
         for (int j = 0; j < this.secretInRoadSerializationData.Count; j += 2)
         {
-            int num3 = this.secretInRoadSerializationData[j];
-            int num4 = this.secretInRoadSerializationData[j + 1];
-            CampaignLocation location2 = instance.getLocation(num3, num4);
-            if (location2 != null)
+            CampaignLocation location = campaign.getLocation(this.secretInRoadSerializationData[j], this.secretInRoadSerializationData[j + 1]);
+            if (location != null)
             {
-                this.secretInRoads.Add(location2);
-                location2.secretOutRoads.Add(this);
-                this.allInRoads.Add(location2);
-                location2.allOutRoads.Add(this);
+                this.secretInRoads.Add(location);
+                location.secretOutRoads.Add(this);
+                this.allInRoads.Add(location);
+                location.allOutRoads.Add(this);
             }
         }
     }

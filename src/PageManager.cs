@@ -216,42 +216,42 @@ public class PageManager : MonoBehaviour
 		{
 			return;
 		}
-		bool flag = false;
+		bool reapplyScroll = false;
 		bool notifyArrival = false;
 		if (isMaster())
 		{
 			if (scrollCooldown > 0f)
 			{
-				float num = scrollCooldown;
+				float previousCooldown = scrollCooldown;
 				// scrollCooldown runs from 1 down to 0. At scrollSpeed 1.5 a page turn takes about
 				// 0.67 seconds.
 				scrollCooldown = Mathf.Max(scrollCooldown - scrollSpeed * Time.deltaTime, 0f);
 				// Eases with smoothstep of (1 - c^2). For example, c = 0.5 gives t = 0.75, then
 				// 3(0.5625) - 2(0.4219) = 0.84, so the scroll is 84% of the way to the target.
-				float num2 = 1f - scrollCooldown * scrollCooldown;
-				num2 = 3f * num2 * num2 - 2f * num2 * num2 * num2;
-				scroll = num2 * scrollTarget + (1f - num2) * scrollOrigin;
-				flag = true;
+				float progress = 1f - scrollCooldown * scrollCooldown;
+				progress = 3f * progress * progress - 2f * progress * progress * progress;
+				scroll = progress * scrollTarget + (1f - progress) * scrollOrigin;
+				reapplyScroll = true;
 				notifyArrival = true;
 				// Focus moves once, the frame the cooldown crosses 0.75, a quarter of the way
 				// through the turn. Going forward lands on the first focus root of the new page.
 				// Going backward lands on the last.
-				if (num > 0.75f && scrollCooldown <= 0.75f)
+				if (previousCooldown > 0.75f && scrollCooldown <= 0.75f)
 				{
-					int num3 = Mathf.RoundToInt(scrollTarget);
-					if (num3 >= 0 && num3 < slaves.Count)
+					int targetIndex = Mathf.RoundToInt(scrollTarget);
+					if (targetIndex >= 0 && targetIndex < slaves.Count)
 					{
-						PageManager pageManager = slaves[num3];
-						if (pageManager.focusRoots.Length > 0)
+						PageManager targetPage = slaves[targetIndex];
+						if (targetPage.focusRoots.Length > 0)
 						{
-							ComicFocusRoot comicFocusRoot = ((!(scrollTarget >= scrollOrigin)) ? pageManager.focusRoots[pageManager.focusRoots.Length - 1] : pageManager.focusRoots[0]);
+							ComicFocusRoot arrivalFocus = ((!(scrollTarget >= scrollOrigin)) ? targetPage.focusRoots[targetPage.focusRoots.Length - 1] : targetPage.focusRoots[0]);
 							// desiredFocus is only overwritten when nothing else had claimed it,
 							// so a pending claimFocus survives the scroll.
 							if (desiredFocus == currentFocus)
 							{
-								desiredFocus = comicFocusRoot;
+								desiredFocus = arrivalFocus;
 							}
-							setFocus(comicFocusRoot);
+							setFocus(arrivalFocus);
 						}
 					}
 				}
@@ -264,14 +264,13 @@ public class PageManager : MonoBehaviour
 			}
 			if (Screen.width != lastScreenWidth || Screen.height != lastScreenHeight)
 			{
-				flag = true;
+				reapplyScroll = true;
 				lastScreenWidth = Screen.width;
 				lastScreenHeight = Screen.height;
 			}
 			if (playerInput == null)
 			{
-				Campaign campaign = Campaign.instance;
-				if (campaign != null)
+				if (Campaign.instance != null)
 				{
 					PlayerPersistence player = Campaign.instance.getPlayer();
 					if (player != null)
@@ -285,7 +284,7 @@ public class PageManager : MonoBehaviour
 				playerInput.UpdateFromPageManager();
 			}
 		}
-		if (flag)
+		if (reapplyScroll)
 		{
 			applyScroll(notifyArrival);
 		}
@@ -293,8 +292,7 @@ public class PageManager : MonoBehaviour
 
 	public virtual bool allowPauseMenu()
 	{
-		IPauseMenuDenier[] array = pauseMenuDeniers;
-		foreach (IPauseMenuDenier pauseMenuDenier in array)
+		foreach (IPauseMenuDenier pauseMenuDenier in pauseMenuDeniers)
 		{
 			if (pauseMenuDenier.deniesPauseMenu())
 			{
@@ -333,15 +331,14 @@ public class PageManager : MonoBehaviour
 		float matchWidthOrHeight = canvasScaler.matchWidthOrHeight;
 		// Match width (0) when the screen is relatively taller than 16:9, and height (1)
 		// otherwise. Fields are only written when they differ, which avoids rebuilding the canvas.
-		float num = ((!((float)Screen.width / 1920f < (float)Screen.height / 1080f)) ? 1f : 0f);
-		if (matchWidthOrHeight != num)
+		float targetMatch = ((!(Screen.width / 1920f < Screen.height / 1080f)) ? 1f : 0f);
+		if (matchWidthOrHeight != targetMatch)
 		{
-			canvasScaler.matchWidthOrHeight = num;
+			canvasScaler.matchWidthOrHeight = targetMatch;
 		}
 		tempVec2.x = 1920f * scale;
 		tempVec2.y = 1080f * scale;
-		Vector2 referenceResolution = canvasScaler.referenceResolution;
-		if (referenceResolution != tempVec2)
+		if (canvasScaler.referenceResolution != tempVec2)
 		{
 			canvasScaler.referenceResolution = tempVec2;
 		}
@@ -376,7 +373,7 @@ public class PageManager : MonoBehaviour
 
 	protected float intIndexToScrollY(int index)
 	{
-		return 0f - (float)index;
+		return 0f - index;
 	}
 
 	protected float indexToScrollX(float index)
@@ -393,50 +390,50 @@ public class PageManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Letterboxes to 16:9. On a 2560x1080 screen, num = 1.333 and num2 = 1, so xScale = 0.75 and
-	/// pages fill three quarters of the width.
+	/// Letterboxes to 16:9. On a 2560x1080 screen, widthRatio = 1.333 and heightRatio = 1, so
+	/// xScale = 0.75 and pages fill three quarters of the width.
 	/// </summary>
 	protected void applyScroll(bool notifyArrival = true)
 	{
 		xScale = 1f;
 		yScale = 1f;
-		float num = (float)Screen.width / 1920f;
-		float num2 = (float)Screen.height / 1080f;
-		if (num > num2)
+		float widthRatio = Screen.width / 1920f;
+		float heightRatio = Screen.height / 1080f;
+		if (widthRatio > heightRatio)
 		{
-			xScale *= num2 / num;
+			xScale *= heightRatio / widthRatio;
 		}
 		else
 		{
-			yScale *= num / num2;
+			yScale *= widthRatio / heightRatio;
 		}
 		for (int i = 0; i < slaves.Count; i++)
 		{
-			PageManager pageManager = slaves[i];
-			if (pageManager != this)
+			PageManager page = slaves[i];
+			if (page != this)
 			{
 				// Each page's scroll becomes its offset from the view. The page being shown gets
 				// 0, which draw and getGamepadCursorMode rely on.
-				pageManager.scroll = scroll - (float)i;
+				page.scroll = scroll - i;
 			}
 			// The FUI anchors place each page in normalized screen space, centred on 0.5 and
 			// spanning xScale*scale by yScale*scale.
 			tempVec2.x = (indexToScrollX(i) - indexToScrollX(scroll) - 0.5f) * xScale * scale + 0.5f;
 			tempVec2.y = (indexToScrollY(i) - indexToScrollY(scroll) - 0.5f) * yScale * scale + 0.5f;
-			pageManager.FUIAnchorMin = tempVec2;
+			page.FUIAnchorMin = tempVec2;
 			tempVec2.x += xScale * scale;
 			tempVec2.y += yScale * scale;
-			pageManager.FUIAnchorMax = tempVec2;
-			float num3 = Mathf.Min(num2, num) * scale;
+			page.FUIAnchorMax = tempVec2;
+			float pageScale = Mathf.Min(heightRatio, widthRatio) * scale;
 			// The RectTransform is moved by the same offset in 1920x1080 reference pixels, scaled
 			// to the smaller screen ratio so it matches the anchors.
-			tempVec3.x = (indexToScrollX(i) - indexToScrollX(scroll)) * 1920f * num3;
-			tempVec3.y = (indexToScrollY(i) - indexToScrollY(scroll)) * 1080f * num3;
+			tempVec3.x = (indexToScrollX(i) - indexToScrollX(scroll)) * 1920f * pageScale;
+			tempVec3.y = (indexToScrollY(i) - indexToScrollY(scroll)) * 1080f * pageScale;
 			tempVec3.z = 0f;
-			pageManager.rectTransform.localPosition = tempVec3;
-			tempVec3.x = (tempVec3.y = num3);
+			page.rectTransform.localPosition = tempVec3;
+			tempVec3.x = (tempVec3.y = pageScale);
 			tempVec3.z = 1f;
-			pageManager.rectTransform.localScale = tempVec3;
+			page.rectTransform.localScale = tempVec3;
 		}
 		if (comicGutters != null)
 		{
@@ -470,9 +467,9 @@ public class PageManager : MonoBehaviour
 			return;
 		}
 		scene.loaded = true;
-		foreach (Scene scene2 in scenes)
+		foreach (Scene entry in scenes)
 		{
-			if (!scene2.loaded)
+			if (!entry.loaded)
 			{
 				loadAdditionalPages();
 				return;
@@ -493,17 +490,17 @@ public class PageManager : MonoBehaviour
 
 	public virtual void loadAdditionalPages()
 	{
-		int num = 0;
-		// num is the position of this scene in the list, passed along with the total count for
-		// progress display.
+		int sceneIndex = 0;
+		// sceneIndex is the position of this scene in the list, passed along with the total count
+		// for progress display.
 		foreach (Scene scene in scenes)
 		{
 			if (!scene.loaded)
 			{
-				LoadScreen.instance.loadScene(scene.name, LoadScreen.POST_LOAD_BEHAVIOUR.NONE, LoadSceneMode.Additive, sceneLoadedCallback, false, null, num, scenes.Count, false);
+				LoadScreen.instance.loadScene(scene.name, LoadScreen.POST_LOAD_BEHAVIOUR.NONE, LoadSceneMode.Additive, sceneLoadedCallback, false, null, sceneIndex, scenes.Count, false);
 				break;
 			}
-			num++;
+			sceneIndex++;
 		}
 	}
 
@@ -512,15 +509,15 @@ public class PageManager : MonoBehaviour
 		// Moves the named scene's page to just after the run of cutscene pages that follows the
 		// current position. scroll is decremented so the view stays on the same page after the
 		// removal shifts indices.
-		PageManager item = slaves.Find((PageManager x) => x.gameObject.scene.name == sceneName);
-		slaves.Remove(item);
+		PageManager page = slaves.Find((PageManager x) => x.gameObject.scene.name == sceneName);
+		slaves.Remove(page);
 		scroll -= 1f;
-		int num = Mathf.CeilToInt(scroll);
-		while (num < slaves.Count && slaves[num].isCutscene)
+		int insertIndex = Mathf.CeilToInt(scroll);
+		while (insertIndex < slaves.Count && slaves[insertIndex].isCutscene)
 		{
-			num++;
+			insertIndex++;
 		}
-		slaves.Insert(num, item);
+		slaves.Insert(insertIndex, page);
 	}
 
 	public void onNextButton()
@@ -541,17 +538,16 @@ public class PageManager : MonoBehaviour
 	{
 		// Drops consecutive cutscene pages directly before the current one, keeping scroll on the
 		// same page as each removal shifts it.
-		for (int num = Mathf.CeilToInt(scroll) - 1; num >= 0 && slaves[num].isCutscene; num--)
+		for (int pageIndex = Mathf.CeilToInt(scroll) - 1; pageIndex >= 0 && slaves[pageIndex].isCutscene; pageIndex--)
 		{
-			slaves.RemoveAt(num);
+			slaves.RemoveAt(pageIndex);
 			scroll -= 1f;
 		}
 	}
 
 	public virtual void onScrolledTo()
 	{
-		IPageNavigateListener[] array = pageNavigateListeners;
-		foreach (IPageNavigateListener pageNavigateListener in array)
+		foreach (IPageNavigateListener pageNavigateListener in pageNavigateListeners)
 		{
 			pageNavigateListener.onArriveAt();
 		}
@@ -567,8 +563,7 @@ public class PageManager : MonoBehaviour
 		{
 			profileDisplay.currentTab = defaultProfileTab;
 		}
-		IPageNavigateListener[] array = pageNavigateListeners;
-		foreach (IPageNavigateListener pageNavigateListener in array)
+		foreach (IPageNavigateListener pageNavigateListener in pageNavigateListeners)
 		{
 			pageNavigateListener.onNavigateTo();
 		}
@@ -576,8 +571,7 @@ public class PageManager : MonoBehaviour
 
 	public void scrollBy(float target)
 	{
-		IPageNavigateListener[] array = pageNavigateListeners;
-		foreach (IPageNavigateListener pageNavigateListener in array)
+		foreach (IPageNavigateListener pageNavigateListener in pageNavigateListeners)
 		{
 			pageNavigateListener.onLeave();
 		}
@@ -632,8 +626,7 @@ public class PageManager : MonoBehaviour
 	public void setFocus(ComicFocusRoot newFocus)
 	{
 		currentFocus = newFocus;
-		ComicFocusRoot[] array = focusRoots;
-		foreach (ComicFocusRoot comicFocusRoot in array)
+		foreach (ComicFocusRoot comicFocusRoot in focusRoots)
 		{
 			comicFocusRoot.setFocus(comicFocusRoot == currentFocus);
 		}
@@ -650,11 +643,11 @@ public class PageManager : MonoBehaviour
 
 	public void setFUIProjection(bool inputOnly)
 	{
-		Vector2 fUIAnchorMin = FUIAnchorMin;
-		Vector2 fUIAnchorMax = FUIAnchorMax;
+		Vector2 anchorMin = FUIAnchorMin;
+		Vector2 anchorMax = FUIAnchorMax;
 		// Converts this page's normalized anchors into a centre offset in 1920x1080 reference
 		// units, divided by the master's page scale. Every page projects in the master's frame.
-		FUI.setProjection(master.xScale * master.scale, master.yScale * master.scale, (0f - ((fUIAnchorMin.x + fUIAnchorMax.x - 1f) / (master.xScale * master.scale) * 0.5f)) * 1920f, (fUIAnchorMin.y + fUIAnchorMax.y - 1f) / (master.yScale * master.scale) * 0.5f * 1080f, inputOnly, true);
+		FUI.setProjection(master.xScale * master.scale, master.yScale * master.scale, (0f - ((anchorMin.x + anchorMax.x - 1f) / (master.xScale * master.scale) * 0.5f)) * FUI.REFERENCE_WIDTH, (anchorMin.y + anchorMax.y - 1f) / (master.yScale * master.scale) * 0.5f * FUI.REFERENCE_HEIGHT, inputOnly, true);
 	}
 
 	public PageManager getPrevious()
@@ -663,11 +656,11 @@ public class PageManager : MonoBehaviour
 		{
 			return null;
 		}
-		int num = master.slaves.IndexOf(this);
+		int index = master.slaves.IndexOf(this);
 		// The index is -1 when this page is not in the master's list, which returns null.
-		if (num >= 0 && --num >= 0)
+		if (index >= 0 && --index >= 0)
 		{
-			return master.slaves[num];
+			return master.slaves[index];
 		}
 		return null;
 	}
@@ -678,10 +671,10 @@ public class PageManager : MonoBehaviour
 		{
 			return null;
 		}
-		int num = master.slaves.IndexOf(this);
-		if (num >= 0 && ++num < master.slaves.Count)
+		int index = master.slaves.IndexOf(this);
+		if (index >= 0 && ++index < master.slaves.Count)
 		{
-			return master.slaves[num];
+			return master.slaves[index];
 		}
 		return null;
 	}
@@ -714,12 +707,12 @@ public class PageManager : MonoBehaviour
 		}
 		for (int i = 0; i < slaves.Count; i++)
 		{
-			PageManager pageManager = slaves[i];
+			PageManager page = slaves[i];
 			// The page at exactly scroll 0 decides. During a scroll animation no page is exactly
 			// at 0, so the mode is NONE.
-			if (pageManager != null && pageManager.scroll == 0f)
+			if (page != null && page.scroll == 0f)
 			{
-				return pageManager.gamepadMode;
+				return page.gamepadMode;
 			}
 		}
 		return FUI.GamepadCursorMode.NONE;

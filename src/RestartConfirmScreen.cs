@@ -23,22 +23,22 @@ public class RestartConfirmScreen : PauseMenuScreen
 			FUI.drawString(host.titleFont, ScriptLocalization.Get("PauseMenu/Restart"), "PauseMenu-RestartTitle", FUI.width * 0.5f, FUI.height * 0.25f, FUI.width, FUI.height * 0.5f, UnityEngine.Color.white, TextAlignmentOptions.Bottom, (float?)null, (float?)null, 1f, true);
 			// Same layout rule as the quit screen: body is bodyOffset below the quarter-height
 			// title anchor.
-			float num = FUI.height * 0.25f + (float)this.bodyOffset;
-			FUI.drawString(host.bodyFont, ScriptLocalization.Get("PauseMenu/RestartWarning"), "PauseMenu-RestartBody", FUI.width * 0.5f, num, FUI.width, FUI.height * 0.5f, UnityEngine.Color.white, TextAlignmentOptions.Bottom, (float?)null, (float?)null, 1f, true);
+			float bodyY = FUI.height * 0.25f + this.bodyOffset;
+			FUI.drawString(host.bodyFont, ScriptLocalization.Get("PauseMenu/RestartWarning"), "PauseMenu-RestartBody", FUI.width * 0.5f, bodyY, FUI.width, FUI.height * 0.5f, UnityEngine.Color.white, TextAlignmentOptions.Bottom, (float?)null, (float?)null, 1f, true);
 		}
 		else
 		{
 			FUI.drawString(host.titleFont, ScriptLocalization.Get("PauseMenu/RestartNonMission"), "PauseMenu-RestartTitle", FUI.width * 0.5f, FUI.height * 0.25f, FUI.width, FUI.height * 0.5f, UnityEngine.Color.white, TextAlignmentOptions.Bottom, (float?)null, (float?)null, 1f, true);
-			float num2 = FUI.height * 0.25f + (float)this.bodyOffset;
-			FUI.drawString(host.bodyFont, ScriptLocalization.Get("PauseMenu/RestartWarningNonMission"), "PauseMenu-RestartBody", FUI.width * 0.5f, num2, FUI.width, FUI.height * 0.5f, UnityEngine.Color.white, TextAlignmentOptions.Bottom, (float?)null, (float?)null, 1f, true);
+			float bodyY = FUI.height * 0.25f + this.bodyOffset;
+			FUI.drawString(host.bodyFont, ScriptLocalization.Get("PauseMenu/RestartWarningNonMission"), "PauseMenu-RestartBody", FUI.width * 0.5f, bodyY, FUI.width, FUI.height * 0.5f, UnityEngine.Color.white, TextAlignmentOptions.Bottom, (float?)null, (float?)null, 1f, true);
 		}
 		// The cancel button reuses the quit screen's label key; neither button has a sub-label
 		// here.
-		if (FUI.drawButton("PauseMenu/QuitCancel", string.Empty, FUI.width * 0.5f - 100f, FUI.height * 0.5f + (float)this.buttonOffset, 0.5f, 0.5f, new UnityEngine.Color?(PauseMenu.instance.buttonColor), true, null, null, null, null, "Cancel", false, -1f, false, false))
+		if (FUI.drawButton("PauseMenu/QuitCancel", string.Empty, FUI.width * 0.5f - 100f, FUI.height * 0.5f + this.buttonOffset, 0.5f, 0.5f, new UnityEngine.Color?(PauseMenu.instance.buttonColor), true, null, null, null, null, "Cancel", false, -1f, false, false))
 		{
 			this.onBackInput(host);
 		}
-		if (FUI.drawButton("PauseMenu/RestartConfirm", string.Empty, FUI.width * 0.5f + 100f, FUI.height * 0.5f + (float)this.buttonOffset, 0.5f, 0.5f, new UnityEngine.Color?(PauseMenu.instance.buttonColor), true, null, null, null, null, "Accept1", false, -1f, false, false))
+		if (FUI.drawButton("PauseMenu/RestartConfirm", string.Empty, FUI.width * 0.5f + 100f, FUI.height * 0.5f + this.buttonOffset, 0.5f, 0.5f, new UnityEngine.Color?(PauseMenu.instance.buttonColor), true, null, null, null, null, "Accept1", false, -1f, false, false))
 		{
 			// Confirming loads the main menu through the campaign instance.
 			Campaign.instance.loadMainMenu(false);

@@ -84,19 +84,19 @@ public class HermitCampaignLocation : CampaignLocation, IStarMapInterruption
 		// same part.
 		if (this.part == null)
 		{
-			List<PartItem> list = new List<PartItem>(PlayerPersistence.instance.GetComponent<FL_PlayerInventory>().partTypes);
-			Upgrades component = PlayerPersistence.instance.GetComponent<Upgrades>();
-			Dictionary<int, List<PartItem>> remainingProgressPartsByDepth = component.getRemainingProgressPartsByDepth();
+			List<PartItem> candidates = new List<PartItem>(PlayerPersistence.instance.GetComponent<FL_PlayerInventory>().partTypes);
+			Upgrades upgrades = PlayerPersistence.instance.GetComponent<Upgrades>();
+			Dictionary<int, List<PartItem>> remainingProgressPartsByDepth = upgrades.getRemainingProgressPartsByDepth();
 			// Parts are kept only if found at this depth, not still pending as progress parts at
 			// this depth, not excluded and not from a disabled DLC. If the dictionary has no entry
 			// for this depth, the indexer throws.
-			list.RemoveAll((PartItem p) => p.foundAtDepth != this.depth || remainingProgressPartsByDepth[this.depth].Contains(p) || (this.excludeParts != null && this.excludeParts.Contains(p)) || !Campaign.isDLCEnabled(p.dlc));
+			candidates.RemoveAll((PartItem p) => p.foundAtDepth != this.depth || remainingProgressPartsByDepth[this.depth].Contains(p) || (this.excludeParts != null && this.excludeParts.Contains(p)) || !Campaign.isDLCEnabled(p.dlc));
 			// With no candidates the part stays null and is drawn again on the next call.
-			if (list.Count > 0)
+			if (candidates.Count > 0)
 			{
 				// Range with int bounds excludes the maximum, so the index stays within
 				// 0..Count-1.
-				this.part = list[UnityEngine.Random.Range(0, list.Count)];
+				this.part = candidates[UnityEngine.Random.Range(0, candidates.Count)];
 			}
 		}
 		return this.part;
@@ -104,22 +104,22 @@ public class HermitCampaignLocation : CampaignLocation, IStarMapInterruption
 
 	public void onStarMapInterruptionFinished()
 	{
-		Campaign instance = Campaign.instance;
-		PlayerPersistence player = instance.getPlayer();
-		FL_PlayerInventory component = player.GetComponent<FL_PlayerInventory>();
-		string text = string.Empty;
+		Campaign campaign = Campaign.instance;
+		PlayerPersistence player = campaign.getPlayer();
+		FL_PlayerInventory inventory = player.GetComponent<FL_PlayerInventory>();
+		string message = string.Empty;
 		// The flag is set before the trade so the stop cannot interrupt again.
 		this.exhausted = true;
-		component.TryGiveUnits(this.getPart(), 1);
-		text = text + ((text.Length <= 0) ? string.Empty : "\n") + "+ 1 " + this.part.singularName;
+		inventory.TryGiveUnits(this.getPart(), 1);
+		message = message + ((message.Length <= 0) ? string.Empty : "\n") + "+ 1 " + this.part.singularName;
 		// The whole current stock is read and removed; with 3 units the message reads "-3"
 		// followed by the name for a count of 3, and with 0 it reads "-0".
-		int unitCount = component.getUnitCount(this.costType);
-		component.TryRemoveUnits(this.costType, unitCount, false);
-		text = text + ((text.Length <= 0) ? string.Empty : "\n") + "-" + unitCount + " " + this.costType.getNameForCount(unitCount);
-		if (text.Length > 0)
+		int unitCount = inventory.getUnitCount(this.costType);
+		inventory.TryRemoveUnits(this.costType, unitCount, false);
+		message = message + ((message.Length <= 0) ? string.Empty : "\n") + "-" + unitCount + " " + this.costType.getNameForCount(unitCount);
+		if (message.Length > 0)
 		{
-			StarMap.getInstance().podEventText(text);
+			StarMap.getInstance().podEventText(message);
 		}
 	}
 
@@ -145,20 +145,20 @@ public class HermitCampaignLocation : CampaignLocation, IStarMapInterruption
 
 	public string getStarMapInterruptionEffectText()
 	{
-		string text = string.Empty;
+		string effectText = string.Empty;
 		// Some languages put the label before the item, others after, so the two branches build
 		// the phrase in different orders.
 		if (LocTools.JKorR())
 		{
-			text = text + ScriptLocalization.Get("Star Map Event/ResourceGainedEffect") + ": " + this.getPart().singularName + "\n";
-			text = text + ScriptLocalization.Get("Star Map Event/ResourceLostEffect") + ": " + this.costType.pluralName;
+			effectText = effectText + ScriptLocalization.Get("Star Map Event/ResourceGainedEffect") + ": " + this.getPart().singularName + "\n";
+			effectText = effectText + ScriptLocalization.Get("Star Map Event/ResourceLostEffect") + ": " + this.costType.pluralName;
 		}
 		else
 		{
-			text = text + this.getPart().singularName + " " + ScriptLocalization.Get("Star Map Event/ResourceGainedEffect") + "\n";
-			text = text + ScriptLocalization.Get("Star Map Event/All") + " " + this.costType.pluralName + " " + ScriptLocalization.Get("Star Map Event/ResourceLostEffect");
+			effectText = effectText + this.getPart().singularName + " " + ScriptLocalization.Get("Star Map Event/ResourceGainedEffect") + "\n";
+			effectText = effectText + ScriptLocalization.Get("Star Map Event/All") + " " + this.costType.pluralName + " " + ScriptLocalization.Get("Star Map Event/ResourceLostEffect");
 		}
-		return text;
+		return effectText;
 	}
 
 	public string getStarMapInterruptionAudioEvent()
@@ -175,8 +175,8 @@ public class HermitCampaignLocation : CampaignLocation, IStarMapInterruption
 		}
 		// The illustration is centred vertically in rect, and its height is returned as the height
 		// the panel used.
-		FUI.drawTexture(this.illustration, rect.x, rect.y + rect.height * 0.5f - (float)this.illustration.height * 0.5f);
-		return (float)this.illustration.height;
+		FUI.drawTexture(this.illustration, rect.x, rect.y + rect.height * 0.5f - this.illustration.height * 0.5f);
+		return this.illustration.height;
 	}
 
 	public override string getAnalyticsName()
@@ -202,17 +202,17 @@ public class HermitCampaignLocation : CampaignLocation, IStarMapInterruption
 		// Assets are not saved, so sprites, texts, cost type and exclusions are copied back from
 		// the prefab with the same name. The exclusion list is copied into a new list, so later
 		// edits do not touch the prefab's list.
-		HermitCampaignLocation hermitCampaignLocation = Campaign.instance.getLocationPrefab(base.name) as HermitCampaignLocation;
-		this.sprite = hermitCampaignLocation.sprite;
-		this.inaccessibleSprite = hermitCampaignLocation.inaccessibleSprite;
-		this.exhaustedSprite = hermitCampaignLocation.exhaustedSprite;
-		this.inaccessibleExhaustedSprite = hermitCampaignLocation.inaccessibleExhaustedSprite;
-		this.title = hermitCampaignLocation.title;
-		this.illustration = hermitCampaignLocation.illustration;
-		this.eventDisplayConfig = hermitCampaignLocation.eventDisplayConfig;
-		this.eventIllustration = hermitCampaignLocation.eventIllustration;
-		this.eventAudioEvent = hermitCampaignLocation.eventAudioEvent;
-		this.costType = hermitCampaignLocation.costType;
-		this.excludeParts = new List<PartItem>(hermitCampaignLocation.excludeParts);
+		HermitCampaignLocation prefab = Campaign.instance.getLocationPrefab(base.name) as HermitCampaignLocation;
+		this.sprite = prefab.sprite;
+		this.inaccessibleSprite = prefab.inaccessibleSprite;
+		this.exhaustedSprite = prefab.exhaustedSprite;
+		this.inaccessibleExhaustedSprite = prefab.inaccessibleExhaustedSprite;
+		this.title = prefab.title;
+		this.illustration = prefab.illustration;
+		this.eventDisplayConfig = prefab.eventDisplayConfig;
+		this.eventIllustration = prefab.eventIllustration;
+		this.eventAudioEvent = prefab.eventAudioEvent;
+		this.costType = prefab.costType;
+		this.excludeParts = new List<PartItem>(prefab.excludeParts);
 	}
 }

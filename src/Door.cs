@@ -36,14 +36,14 @@ public class Door : UnityEngine.MonoBehaviour, FL_Events.IHackTarget, UnityEngin
 				switch (state)
 				{
 				case Door.State.OPEN:
-					graphUpdateObject.setTag = 1;
+					graphUpdateObject.setTag = (int)AIData.GraphTags.OpenDoor;
 					break;
 				case Door.State.CLOSED:
-					graphUpdateObject.setTag = 2;
+					graphUpdateObject.setTag = (int)AIData.GraphTags.ClosedDoor;
 					break;
 				case Door.State.LOCKED:
 					// Secure locked doors get a separate tag from ordinary locked ones.
-					graphUpdateObject.setTag = (int)((!secure) ? 3 : 5);
+					graphUpdateObject.setTag = (int)((!secure) ? AIData.GraphTags.LockedDoor : AIData.GraphTags.SecureLockedDoor);
 					break;
 				}
 			}
@@ -304,10 +304,10 @@ public class Door : UnityEngine.MonoBehaviour, FL_Events.IHackTarget, UnityEngin
 			{
 				this.portal.propagatesAudio = (this.m_state == Door.State.OPEN);
 			}
-			foreach (Door.Mover current in this.movers)
+			foreach (Door.Mover doorMover in this.movers)
 			{
-				current.mover.GoTo((this.m_state != Door.State.OPEN) ? 0 : 1);
-				current.updateTag(this.m_state, tag, this.secure);
+				doorMover.mover.GoTo((this.m_state != Door.State.OPEN) ? 0 : 1);
+				doorMover.updateTag(this.m_state, tag, this.secure);
 			}
 			if (this.mapShape != null)
 			{
@@ -342,7 +342,7 @@ public class Door : UnityEngine.MonoBehaviour, FL_Events.IHackTarget, UnityEngin
 		if (locked)
 		{
 			this.m_state = Door.State.OPEN;
-			this.requestOpenState(false, false, new AIData.GraphTags?((AIData.GraphTags)((!this.secure) ? 3 : 5)));
+			this.requestOpenState(false, false, new AIData.GraphTags?((!this.secure) ? AIData.GraphTags.LockedDoor : AIData.GraphTags.SecureLockedDoor));
 			this.m_state = Door.State.LOCKED;
 			this.portal.locked = true;
 		}

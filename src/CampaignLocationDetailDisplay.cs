@@ -304,39 +304,39 @@ public class CampaignLocationDetailDisplay : MonoBehaviour
             float partHeight = 96;
             Rect partArea = new Rect(detailsArea.x, partTitle.y + partTitle.height / 2 + partHeight / 2, detailsArea.width, partHeight);
 
-            PartItem part1 = null;
+            PartItem featuredPart = null;
             if (levelInstance != null)
             {
-                part1 = levelInstance.getFeaturedPart();
+                featuredPart = levelInstance.getFeaturedPart();
             }
-            if (part1 != null)
+            if (featuredPart != null)
             {
                 FUI.drawColor(detailPartBackground, partTitle);
                 // Only English adds the "Detected" suffix after the part name; other languages
                 // show the name alone.
                 if (LocalizationManager.CurrentLanguage.Contains("English"))
                 {
-                    FUI.drawString(detailPartFont, part1.singularName+" "+ScriptLocalization.Get("Star Map/Detected"), "star-map-detail-part", partTitle.x + 30, partTitle.y + 2, partTitle.width, partTitle.height);
+                    FUI.drawString(detailPartFont, featuredPart.singularName+" "+ScriptLocalization.Get("Star Map/Detected"), "star-map-detail-part", partTitle.x + 30, partTitle.y + 2, partTitle.width, partTitle.height);
                 }
                 else
                 {
-                    FUI.drawString(detailPartFont, part1.singularName, "star-map-detail-part", partTitle.x + 30, partTitle.y + 2, partTitle.width, partTitle.height);
+                    FUI.drawString(detailPartFont, featuredPart.singularName, "star-map-detail-part", partTitle.x + 30, partTitle.y + 2, partTitle.width, partTitle.height);
                 }
 
                 FUI.drawColor(detailUsesBackground, partArea);
-                FUI.drawTexture(part1.logIcon.texture, partArea.x + 80, partArea.y, Color.white, 161, 120);
+                FUI.drawTexture(featuredPart.logIcon.texture, partArea.x + 80, partArea.y, Color.white, 161, 120);
                 y = partArea.y + 2;
 
                 // If nothing is buildable now, future upgrades are checked so the panel can say
                 // whether the part will ever be useful.
-                List<Upgrade> upgs = upgrades.getBuildableUpgrades(part1, 0, true);
+                List<Upgrade> upgs = upgrades.getBuildableUpgrades(featuredPart, 0, true);
                 FUI.drawString(detailUsesTitleFont, ScriptLocalization.Get("Star Map/Builds"), "star-map-detail-builds", partArea.x, y, partArea.width - 20, partArea.height);
                 y += FUI.stringHeight("star-map-detail-builds");
 
                 int upgradeIndex = 0;
                 if (upgs.Count < 1)
                 {
-                    upgs = upgrades.getFutureBuildableUpgrades(part1);
+                    upgs = upgrades.getFutureBuildableUpgrades(featuredPart);
                     if (upgs.Count < 1)
                     {
                         FUI.drawString(detailUsesFont, "• " + ScriptLocalization.Get("Star Map/NoPartUses"), "star-map-detail-no-part-use", partArea.x, y, partArea.width - 20, partArea.height);
@@ -363,14 +363,14 @@ public class CampaignLocationDetailDisplay : MonoBehaviour
             }
 
             //found a part that the player needs... mark it
-            if( part1 != null &&
-                !inventory.hasAnyOfPart(part1) &&
-                inventory.wantsAnyOfPartNow(part1))
+            if( featuredPart != null &&
+                !inventory.hasAnyOfPart(featuredPart) &&
+                inventory.wantsAnyOfPartNow(featuredPart))
             {
                 Texture overlay = null;
                 // Negative depths clamp to 0; depths past the end of the overlay list draw
                 // nothing.
-                int useDepth = Mathf.Max(part1.foundAtDepth, 0);
+                int useDepth = Mathf.Max(featuredPart.foundAtDepth, 0);
                 if(useDepth >= 0 && useDepth < locationPartOverlays.Count)
                 {
                     overlay = locationPartOverlays[useDepth];
@@ -385,18 +385,18 @@ public class CampaignLocationDetailDisplay : MonoBehaviour
 
             float monsterTitleHeight = 29;
             ypos = (partArea.y + partArea.height / 2) + 8;
-            Rect titleArea2 = new Rect(detailsArea.x, ypos + monsterTitleHeight / 2, detailsArea.width, monsterTitleHeight);
+            Rect monsterTitleArea = new Rect(detailsArea.x, ypos + monsterTitleHeight / 2, detailsArea.width, monsterTitleHeight);
             float monsterHeight = 164;
-            Rect monsterArea = new Rect(detailsArea.x, titleArea2.y + titleArea2.height / 2 + monsterHeight / 2, detailsArea.width, monsterHeight);
+            Rect monsterArea = new Rect(detailsArea.x, monsterTitleArea.y + monsterTitleArea.height / 2 + monsterHeight / 2, detailsArea.width, monsterHeight);
             float monsterCountHeight = 29;
             Rect monsterCountArea = new Rect(detailsArea.x, monsterArea.y + monsterArea.height / 2 + monsterCountHeight / 2, detailsArea.width, monsterCountHeight);
 
             //clip monster area
-            FUI.setClipRect(titleArea2.x, titleArea2.y, titleArea2.width, monsterHeight + monsterCountHeight + monsterCountHeight + monsterCountHeight + monsterHeight);
+            FUI.setClipRect(monsterTitleArea.x, monsterTitleArea.y, monsterTitleArea.width, monsterHeight + monsterCountHeight + monsterCountHeight + monsterCountHeight + monsterHeight);
 
             if (location.getEnemyPopulation().Count > 0 || location.getSpoofedEnemyPopulation().Count > 0)
             {
-                FUI.drawColor(detailMonsterTitleBackground, titleArea2);
+                FUI.drawColor(detailMonsterTitleBackground, monsterTitleArea);
                 FUI.drawColor(detailsBackground, monsterArea);
                 FUI.drawTexture(detailMonsterBackground, monsterArea.x, monsterArea.y);
                 FUI.drawColor(detailMonsterTitleBackground, monsterCountArea);
@@ -455,7 +455,7 @@ public class CampaignLocationDetailDisplay : MonoBehaviour
                     }
 
                     //draw name
-                    FUI.drawString(detailMonsterNameFont, (PlayerPersistence.hasTrait(CharacterTrait.Tag.HEEDLESS) && pop != alwaysShow || pop.hidden ? ScriptLocalization.Get("NPC/Unknown") : pop.getDisplayName()), "star-map-monster-name-" + i, x, titleArea2.y + 11, monsterArea.width / 3 , titleArea2.height + 10);
+                    FUI.drawString(detailMonsterNameFont, (PlayerPersistence.hasTrait(CharacterTrait.Tag.HEEDLESS) && pop != alwaysShow || pop.hidden ? ScriptLocalization.Get("NPC/Unknown") : pop.getDisplayName()), "star-map-monster-name-" + i, x, monsterTitleArea.y + 11, monsterArea.width / 3 , monsterTitleArea.height + 10);
 
                     //draw portrait
                     MonsterPortait portrait = (PlayerPersistence.hasTrait(CharacterTrait.Tag.HEEDLESS) && pop != alwaysShow || pop.hidden ? monsterPortraits.Find((MonsterPortait p) => { return p.monsterName == "Unknown"; }) : monsterPortraits.Find((MonsterPortait p) => { return p.monsterName == pop.getPrefab().name; }));
@@ -509,10 +509,10 @@ public class CampaignLocationDetailDisplay : MonoBehaviour
                 //special trait override if power is low and we have POWER_ENGINEER
                 if (levelInstance != null && levelInstance.powerState == PowerTerminal.PowerState.LOW && PlayerPersistence.hasTrait(CharacterTrait.Tag.POWER_ENGINEER))
                 {
-                    Rect area3 = new Rect(detailsArea.x - 1, y, detailsArea.width + 4, traitHeight);
-                    FUI.drawTexture(badTraitBackground, area3.x, area3.y);
-                    FUI.drawString(badTraitTitleFont, ScriptLocalization.Get("Ship Trait/LOW_POWER"), "star-map-trait-low-power", area3.x + 56, y + 10, area3.width, area3.height);
-                    FUI.drawString(traitDetailFont, ScriptLocalization.Get("Ship Trait Tooltip/LOW_POWER"), "star-map-trait-detail-low-power", area3.x + 56, y + 10 + 27, area3.width, area3.height);
+                    Rect lowPowerTraitArea = new Rect(detailsArea.x - 1, y, detailsArea.width + 4, traitHeight);
+                    FUI.drawTexture(badTraitBackground, lowPowerTraitArea.x, lowPowerTraitArea.y);
+                    FUI.drawString(badTraitTitleFont, ScriptLocalization.Get("Ship Trait/LOW_POWER"), "star-map-trait-low-power", lowPowerTraitArea.x + 56, y + 10, lowPowerTraitArea.width, lowPowerTraitArea.height);
+                    FUI.drawString(traitDetailFont, ScriptLocalization.Get("Ship Trait Tooltip/LOW_POWER"), "star-map-trait-detail-low-power", lowPowerTraitArea.x + 56, y + 10 + 27, lowPowerTraitArea.width, lowPowerTraitArea.height);
 
                     y += traitHeight + 4;
                     traitsTotal++;
@@ -532,29 +532,29 @@ public class CampaignLocationDetailDisplay : MonoBehaviour
                         continue;
                     }
 
-                    Rect area4 = new Rect(detailsArea.x - 1, y, detailsArea.width + 4, traitHeight);
+                    Rect traitArea = new Rect(detailsArea.x - 1, y, detailsArea.width + 4, traitHeight);
                     //main title
                     if (hideTraits)
                     {
-                        FUI.drawTexture(mysteryTraitBackground, area4.x, area4.y);
-                        FUI.drawString(mysteryTraitTitleFont, ScriptLocalization.Get("NPC/Unknown"), "star-map-trait-" + trait.tag, area4.x + 56, y + 10, area4.width, area4.height);
+                        FUI.drawTexture(mysteryTraitBackground, traitArea.x, traitArea.y);
+                        FUI.drawString(mysteryTraitTitleFont, ScriptLocalization.Get("NPC/Unknown"), "star-map-trait-" + trait.tag, traitArea.x + 56, y + 10, traitArea.width, traitArea.height);
                     }
                     else if (trait.alignment == ShipTrait.Alignment.NON_POSITIVE)
                     {
-                        FUI.drawTexture(badTraitBackground, area4.x, area4.y);
-                        FUI.drawString(badTraitTitleFont, ScriptLocalization.Get("Ship Trait/" + trait.tag), "star-map-trait-" + trait.tag, area4.x + 56, y + 10, area4.width, area4.height);
+                        FUI.drawTexture(badTraitBackground, traitArea.x, traitArea.y);
+                        FUI.drawString(badTraitTitleFont, ScriptLocalization.Get("Ship Trait/" + trait.tag), "star-map-trait-" + trait.tag, traitArea.x + 56, y + 10, traitArea.width, traitArea.height);
                     }
                     else
                     {
-                        FUI.drawTexture(goodTraitBackground, area4.x, area4.y);
-                        FUI.drawString(goodTraitTitleFont, ScriptLocalization.Get("Ship Trait/" + trait.tag), "star-map-trait-" + trait.tag, area4.x + 56, y + 10, area4.width, area4.height);
+                        FUI.drawTexture(goodTraitBackground, traitArea.x, traitArea.y);
+                        FUI.drawString(goodTraitTitleFont, ScriptLocalization.Get("Ship Trait/" + trait.tag), "star-map-trait-" + trait.tag, traitArea.x + 56, y + 10, traitArea.width, traitArea.height);
                     }
                     //profiles
-                    area4.x = detailsArea.x + 25;
-                    area4.y = y + 20;
-                    area4.width = detailsArea.width - 54;
-                    area4.height = traitHeight - 36;
-                    FUI.drawString(traitDetailFont, hideTraits ? "?" : ScriptLocalization.Get("Ship Trait Tooltip/" + trait.tag), "star-map-trait-detail-" + trait.tag, area4);
+                    traitArea.x = detailsArea.x + 25;
+                    traitArea.y = y + 20;
+                    traitArea.width = detailsArea.width - 54;
+                    traitArea.height = traitHeight - 36;
+                    FUI.drawString(traitDetailFont, hideTraits ? "?" : ScriptLocalization.Get("Ship Trait Tooltip/" + trait.tag), "star-map-trait-detail-" + trait.tag, traitArea);
 
                     y += traitHeight + 4;
                     traitsTotal++;
@@ -563,8 +563,8 @@ public class CampaignLocationDetailDisplay : MonoBehaviour
                 // three rows.
                 while (traitsTotal < 3)
                 {
-                    Rect area5 = new Rect(detailsArea.x - 1, y, detailsArea.width + 4, traitHeight);
-                    FUI.drawTexture(noTraitBackground, area5.x, area5.y);
+                    Rect emptyTraitArea = new Rect(detailsArea.x - 1, y, detailsArea.width + 4, traitHeight);
+                    FUI.drawTexture(noTraitBackground, emptyTraitArea.x, emptyTraitArea.y);
                     y += traitHeight + 4;
                     traitsTotal++;
                 }

@@ -762,7 +762,7 @@ public class ProfileDisplay : MonoBehaviour {
 
             float summaryTop = top;
             // The 9-slice keeps the sprite's native width and stretches only vertically.
-            FUI.draw9Slice(this.bioSummaryBackground, (this.tabsLeft + this.tabsRight) * 0.5f, top + idHeight * 0.5f, Color.white, ((float)this.bioSummaryBackground.texture.width), idHeight);
+            FUI.draw9Slice(this.bioSummaryBackground, (this.tabsLeft + this.tabsRight) * 0.5f, top + idHeight * 0.5f, Color.white, this.bioSummaryBackground.texture.width, idHeight);
 
             //Name background
             {
@@ -810,7 +810,7 @@ public class ProfileDisplay : MonoBehaviour {
 
         this.clipToTabs();
 
-        FUI.draw9Slice(this.bioTraitBackground, (this.tabsLeft + this.tabsRight) * 0.5f, top + bioTraitHeight * 0.5f, Color.white, ((float)this.bioTraitBackground.texture.width), bioTraitHeight);
+        FUI.draw9Slice(this.bioTraitBackground, (this.tabsLeft + this.tabsRight) * 0.5f, top + bioTraitHeight * 0.5f, Color.white, this.bioTraitBackground.texture.width, bioTraitHeight);
         FUI.drawString(this.bioTraitTitleFont, I2.Loc.ScriptLocalization.Get("profile/TraitAreaTitle"), "profile-trait-area-title-" + instanceID, (this.tabsLeft + this.tabsRight) * 0.5f + this.bioTraitAreaTitleOffset.x, top + (this.tabsBottom - this.tabsTop) * 0.5f + this.bioTraitAreaTitleOffset.y, this.tabsRight - this.tabsLeft, this.tabsBottom - this.tabsTop);
 
         // Clipping and colourising are paused while traits draw, so animated boxes can slide
@@ -913,16 +913,16 @@ public class ProfileDisplay : MonoBehaviour {
         //Stamp
         {
             top = top + this.bioTraitAreaMargin.bottom;
-            float top2 = top;
-            float bottom2 = maxTop - this.stampAreaBottomMargin;
+            float stampTop = top;
+            float stampBottom = maxTop - this.stampAreaBottomMargin;
             if (allTraitsApplied) {
                 // The stamp is scaled down only, never up. The scale is the smaller of its own
                 // height and the free space, divided by its height. Example: with a 200 px stamp
                 // and 150 px of room, the scale is 0.75. With no room the scale is 0 or below, and
                 // the stamp is skipped.
-                float scale = Mathf.Min(this.bioApprovalStamp.height, bottom2 - top2) / this.bioApprovalStamp.height;
+                float scale = Mathf.Min(this.bioApprovalStamp.height, stampBottom - stampTop) / this.bioApprovalStamp.height;
                 if (scale > 0.0f) {
-                    FUI.drawTexture(this.bioApprovalStamp, (this.tabsLeft + this.tabsRight) * 0.5f, (top2 + bottom2) * 0.5f, Color.white, this.bioApprovalStamp.width * scale, this.bioApprovalStamp.height * scale);
+                    FUI.drawTexture(this.bioApprovalStamp, (this.tabsLeft + this.tabsRight) * 0.5f, (stampTop + stampBottom) * 0.5f, Color.white, this.bioApprovalStamp.width * scale, this.bioApprovalStamp.height * scale);
                 }
             }
         }
@@ -1262,17 +1262,17 @@ public class ProfileDisplay : MonoBehaviour {
         if (type is PartItem) {
             return this.podPartsPanel.getLineY(this, index);
         } else if (type is ComponentItem) {
-            int index2 = 0;
+            int componentIndex = 0;
             for (int i = 0; i < Names.ALL_COMPONENTS.Length; i++) {
                 if (type.name == Names.ALL_COMPONENTS[i]) {
-                    index2 = i;
+                    componentIndex = i;
                     break;
                 }
             }
 
             // The Y is derived from the component's position in Names.ALL_COMPONENTS, matching the
             // materials row order. An unknown name falls back to row 0.
-            return this.tabsBottom - this.podPartsPanel.bottomMargin + this.inventoryDetailTopMargin + this.listElementHeight * (index2 + 0.5f);
+            return this.tabsBottom - this.podPartsPanel.bottomMargin + this.inventoryDetailTopMargin + this.listElementHeight * (componentIndex + 0.5f);
         } else if (type is AmmoItem) {
             float top = this.tabsTop + this.statusAmmoTopMargin;
             int ammoCount = 0;

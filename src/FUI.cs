@@ -807,8 +807,8 @@ public class FUI : MonoBehaviour {
         Vector2 tempVec2 = snapPoints[snapPointsInUse - 1];
         // Converts a UI-space centre back to screen pixels, the exact inverse of
         // setLocalCursorPos, so snap points and cursor positions can be compared directly.
-        tempVec2.x = (((x - inputOffset.x - width * 0.5f) / (inputScale.x * width)) + 0.5f) * (float) Screen.width;
-        tempVec2.y = (((y - inputOffset.y - height * 0.5f) / (inputScale.y * height)) + 0.5f) * (float) Screen.height;
+        tempVec2.x = (((x - inputOffset.x - width * 0.5f) / (inputScale.x * width)) + 0.5f) * Screen.width;
+        tempVec2.y = (((y - inputOffset.y - height * 0.5f) / (inputScale.y * height)) + 0.5f) * Screen.height;
         snapPoints[snapPointsInUse - 1] = tempVec2;
     }
 
@@ -979,8 +979,8 @@ public class FUI : MonoBehaviour {
         Vector4 uvs = DataUtility.GetInnerUV(sprite);
         // wMod and hMod are texture size over drawn size, so the borders keep their pixel size as
         // the panel stretches. A zero size is rejected above to avoid dividing by zero.
-        float wMod = ((Texture)sprite.texture).width / width;
-        float hMod = ((Texture)sprite.texture).height / height;
+        float wMod = sprite.texture.width / width;
+        float hMod = sprite.texture.height / height;
 
         sliderProperties.SetColor("_Color", color);
         sliderProperties.SetTexture("_MainTex", sprite.texture);
@@ -1023,11 +1023,11 @@ public class FUI : MonoBehaviour {
         offset.m13 = y;
 
         Vector4 uvs = DataUtility.GetInnerUV(sprite);
-        float wMod = ((Texture)sprite.texture).width / width;
-        float hMod = ((Texture)sprite.texture).height / height;
+        float wMod = sprite.texture.width / width;
+        float hMod = sprite.texture.height / height;
 
         sliceProperties.SetColor("_Color", color);
-        sliceProperties.SetTexture("_MainTex", (Texture)sprite.texture);
+        sliceProperties.SetTexture("_MainTex", sprite.texture);
         sliceProperties.SetVector("_InnerUVs", uvs);
         sliceProperties.SetVector("_InnerPos", new Vector4(-0.5f * (1 - wMod) + (uvs.x - 0.5f) * wMod, -0.5f * (1 - hMod) + (uvs.y - 0.5f) * hMod, 0.5f * (1 - wMod) + (uvs.z - 0.5f) * wMod, 0.5f * (1 - hMod) + (uvs.w - 0.5f) * hMod));
 
@@ -1300,7 +1300,7 @@ public class FUI : MonoBehaviour {
         }
         if (thumbWidth <= 0) {
             // The default thumb is one slot wide, but it is widened to fit the widest value label.
-            thumbWidth = width * 1.0f / (float) values.Length;
+            thumbWidth = width * 1.0f / values.Length;
         }
         // Find the max thumbWidth to regulate by:
         foreach (string entry in values) {
@@ -1404,7 +1404,7 @@ public class FUI : MonoBehaviour {
         draw9Slice(instance.sliderBar, x + (instance.sliderDrop * -0.5f).x, y + (instance.sliderDrop * -0.5f).y, backColor, barWidth, instance.sliderBar.rect.height, 0f);
 
         // With a single value the thumb is centred and the fill is complete.
-        float value01 = values.Length > 1 ? (float) value / (float) (values.Length - 1) : 1;
+        float value01 = values.Length > 1 ? (float) value / (values.Length - 1) : 1;
         float thumbX = x;
         if (values.Length > 1) {
             thumbX = x - width * 0.5f + 0.5f * thumbWidth + value01 * (width - thumbWidth);

@@ -1075,7 +1075,7 @@ public class FL_NewHUD : MonoBehaviour
             // Converts the horizontal centre of the fullscreen map rect from screen pixels into
             // FUI units; for a 1920 wide screen and a 1000 wide rect it gives (1920 - 1000 + 500)
             // / 1920 of FUI.width.
-            float width = (((float)Screen.width - fullscreenUIPosition.rect.width + fullscreenUIPosition.rect.width / 2f) / (float)Screen.width * FUI.width);
+            float width = ((Screen.width - fullscreenUIPosition.rect.width + fullscreenUIPosition.rect.width / 2f) / Screen.width * FUI.width);
             if (FUI.drawButton(
                     "HUD/ExitMap",
                     null,

@@ -262,7 +262,6 @@ public class HackPanel : MonoBehaviour {
                 lights[i].SetActive(false);
             }
         }
-        resetTime = -1;
     }
 
     public void Update() {

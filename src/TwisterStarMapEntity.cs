@@ -131,6 +131,7 @@ public class TwisterStarMapEntity : ShipStarMapEntity, IStarMapInterruption
 			{
 				// Nothing can be removed, so a trait is only added.
 				removeTraitIndex = -1;
+				removeTrait = null;
 				newTrait = pickTrait( playerCharacter.data.traits, null );
 			}
 

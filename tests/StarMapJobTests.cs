@@ -616,7 +616,7 @@ public class StarMapJobTests
         int traits = clone.data.traits.Count;
         CampaignLocation next = AheadOf<CampaignLocation>();
         var second = (TwisterStarMapEntity)Run.addStarMapEntity(MapContent.Twister, next);
-        second.goodTraitChance = second.badTraitChance = 0f;
+        second.goodTraitChance = second.badTraitChance = second.moveChance = 0f;
         second.positiveInterruptDisplayConfig = twister.positiveInterruptDisplayConfig;
         TravelTo(game, next, "Jump");
         Assert.Contains(game.Host.Texts(), t => t.text.StartsWith("• Trait removed: ") && !t.text.Contains("Trait added"));
@@ -625,6 +625,14 @@ public class StarMapJobTests
         Proceed(game);
 
         Assert.Equal(traits - 1, clone.data.traits.Count);
+
+        // Resting beside it rearms the second twister, which stays put: with no trait left to take, it only adds one.
+        Click(game, "Rest");
+        Settle(game);
+        Assert.True(StartMenuHelpers.Shows(game, "Twister"));
+        Assert.DoesNotContain(game.Host.Texts(), t => t.text.Contains("Trait removed"));
+        Proceed(game);
+        Assert.True(clone.hasTrait(CharacterTrait.Tag.COLOR_BLIND));
         game.NoExceptions();
     }
 

@@ -81,10 +81,11 @@ public class FL_FPWeaponShield : vp_FPWeaponShooter
     {
         // The same call both takes one ammo for this period and plays the reload cue when that
         // succeeds.
-        if (Player.DepleteAmmo.Try() && reloadAudioEvent != string.Empty)
+        bool ammoTaken = Player.DepleteAmmo.Try();
+        if (ammoTaken && reloadAudioEvent != string.Empty)
         { wiseAudio.Play(reloadAudioEvent); }
-        // With no ammo left after depleting, the shield drops instead of staying up.
-        if (Player.CurrentWeaponAmmoCount.Get() < 1)
+        // With no ammo left to take for this period, the shield drops instead of staying up.
+        if (!ammoTaken)
         {
             if (SpriteAnimator as WeaponSpriteSetAnimator != null)
             {

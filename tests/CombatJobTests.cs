@@ -897,6 +897,13 @@ public class CombatJobTests
             Input.Release("Attack");
             game.Host.Frames(2);
             Assert.False(shield.shieldMeshObject.activeSelf);
+
+            // The last charge still raises the shield for its period.
+            while (Events.CurrentWeaponAmmoCount.Get() > 1) Events.DepleteAmmo.Try();
+            Input.Hold("Attack");
+            game.Host.Frames(20);
+            Assert.True(shield.shieldMeshObject.activeSelf);
+            Assert.Equal(0, Events.CurrentWeaponAmmoCount.Get());
             game.NoExceptions();
         }
     }

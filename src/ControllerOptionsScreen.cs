@@ -42,12 +42,12 @@ public class ControllerOptionsScreen : PauseMenuScreen
 	protected bool dirty = false;
 
 	/// <summary>
-	/// Always takes the first entry of controllerLayouts, whatever its platform field says; the
-	/// array must hold at least one layout.
+	/// Takes the entry of controllerLayouts whose platform field is the running platform; the
+	/// array must hold one for it.
 	/// </summary>
 	void UpdateControllerLayout()
 	{
-		ControllerLayoutInfo layout = controllerLayouts[0];
+		ControllerLayoutInfo layout = Array.Find(controllerLayouts, l => l.platform == PlatformManager.CurrentPlatformType);
 		controllerImage = layout.controllerImage;
 		controllerLabels = layout.controllerLabels;
 	}

@@ -83,8 +83,13 @@ public class PauseMenuJobTests
     {
         using (GameBoot game = StartMenuHelpers.Boot())
         {
+            // The pad's picture and labels are the running platform's, wherever its layout stands.
+            var screen = Object.FindObjectOfType<ControllerOptionsScreen>();
+            var console = new ControllerOptionsScreen.ControllerLayoutInfo { platform = PlatformManager.PlatformType.CONSOLE, controllerLabels = new ControllerOptionsScreen.ControllerLabel[0] };
+            screen.controllerLayouts = new[] { console, screen.controllerLayouts[0] };
             MenuJobHelpers.Click(game, "Options");
             MenuJobHelpers.Click(game, "Controller");
+            Assert.True(StartMenuHelpers.Shows(game, "Fire"));
             MenuJobHelpers.Slide(game, "Invert gamepad", true);
             MenuJobHelpers.Slide(game, "Rumble", false);
             MenuJobHelpers.Click(game, "Back");

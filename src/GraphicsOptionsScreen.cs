@@ -109,9 +109,14 @@ public class GraphicsOptionsScreen : PauseMenuScreen
 		gutterBrightnessDirty = false;
 		vsyncDirty = false;
 		frameskipDirty = false;
-		previousWidth = Screen.width;
-		previousHeight = Screen.height;
-		previousFullscreen = Screen.fullScreen;
+		// Back from the keep-changes screen, keepChanges or discardChanges has set the size in the
+		// snapshot, while Screen shows a discarded size undone only from the next frame.
+		if (!isBackNavigation)
+		{
+			previousWidth = Screen.width;
+			previousHeight = Screen.height;
+			previousFullscreen = Screen.fullScreen;
+		}
 		previousQuality = Options.instance.quality;
 		previousFov = Options.instance.fov;
 		previousGamma = Options.instance.gamma;
@@ -120,8 +125,8 @@ public class GraphicsOptionsScreen : PauseMenuScreen
 		previousFrameskip = Options.instance.frameskip;
 		// If the current size is not in labelList, for example because it is below the minimum,
 		// this falls back to index 0. Apply would then switch to the first listed mode.
-		resolutionIndex = getResolutionIndex(Screen.width, Screen.height);
-		fullscreen = Screen.fullScreen;
+		resolutionIndex = getResolutionIndex(previousWidth, previousHeight);
+		fullscreen = previousFullscreen;
 		displayIndex = PlayerPrefs.GetInt("UnitySelectMonitor");
 		quality = Options.instance.quality;
 		fov = Options.instance.fov;
@@ -314,8 +319,9 @@ public class GraphicsOptionsScreen : PauseMenuScreen
 		Options.instance.gamma = previousGamma;
 		Options.instance.gutterBrightness = previousGutterBrightness;
 		QualitySettings.vSyncCount = Options.vsyncAndFrameskipToVsyncCount(previousVsync, previousFrameskip);
-		resolutionIndex = getResolutionIndex(Screen.width, Screen.height);
-		fullscreen = Screen.fullScreen;
+		// The snapshot, not Screen, which shows the restored size only from the next frame.
+		resolutionIndex = getResolutionIndex(previousWidth, previousHeight);
+		fullscreen = previousFullscreen;
 		quality = previousQuality;
 		fov = previousFov;
 		gamma = previousGamma;

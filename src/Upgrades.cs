@@ -196,11 +196,13 @@ public class Upgrades : MonoBehaviour
 	public void ReadKeys(SaveData saveData)
 	{
 		levels.clear();
+		// Every state is read before any is refreshed, so a prerequisite later in the array is
+		// checked against its loaded state.
 		foreach (Upgrade upgrade in upgrades) {
 			upgrade.readKeys(saveData);
+		}
+		foreach (Upgrade upgrade in upgrades) {
 			upgrade.refreshState(this);
-			// Levels are rebuilt together with reading each upgrade, so prerequisites later in the
-			// array are checked against states that are not yet loaded.
 			if (upgrade.state.phase == Upgrade.State.Phase.BUILT) {	// NOTE: Levels is only for built upgrades - not discovered upgrades
 				levels.set(upgrade);
 			}
